@@ -1,0 +1,6 @@
+public class TM_ActionSound    : TM_ActionBase
+{
+    public TM_ActionSound() : base() { }
+	
+
+}

@@ -1,0 +1,6 @@
+public class TM_ActionStep    : TM_ActionBase
+{
+    public TM_ActionStep() : base() { }
+	
+
+}

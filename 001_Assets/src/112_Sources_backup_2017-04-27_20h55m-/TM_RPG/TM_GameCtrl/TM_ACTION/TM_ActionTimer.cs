@@ -1,0 +1,6 @@
+public class TM_ActionTimer    : TM_ActionBase
+{
+    public TM_ActionTimer() : base() { }
+	
+
+}

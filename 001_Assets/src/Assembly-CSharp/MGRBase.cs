@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("")]
+public class TM_MGRBase : TM_OBJBase
+{
+}

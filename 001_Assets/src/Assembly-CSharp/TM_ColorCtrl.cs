@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[AddComponentMenu("TMComponent/Color Ctrl")]
+public class TM_ColorCtrl : TM_SimpleComp
+{
+	[SerializeField] protected Color m_vColor = Color.white; // 대상 색상
+	
+	/////////////////////////////////////////////////////////////////////////////////////
+	// Accessor
+	/////////////////////////////////////////////////////////////////////////////////////
+	public Color a_vColor { get { return m_vColor; } }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using evdeVio;
+
+[AddComponentMenu("TMComponent/Unit/Monster Ctrl")]
+public class TM_MonsterCtrl : TM_MoveableUnit
+{
+	#region Overriding
+	protected override void	Dash()
+	{
+		SetMoveState( TM_MoveState.RunChasePress );
+	}
+
+	public override	bool	CanDash(Vector3 vPOS)
+	{
+		return	true;
+	}
+	#endregion // Overriding
+}

@@ -1,0 +1,7 @@
+namespace M4NetCommon {
+	public class CC_NONE {
+
+
+		public CC_NONE(){}
+	}
+}

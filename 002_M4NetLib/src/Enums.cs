@@ -1,0 +1,37 @@
+namespace M4NetLib
+{
+    public enum HOST_TYPE
+    {
+        HOST_NULL = 0000,
+        HOST_CLIENT = 0001,
+        HOST_SERVER = 0002,
+    }
+
+    public enum LOCAL_EVENT
+    {
+        SESSION_ACCEPT = 1,
+        SESSION_CONNECT,
+        SESSION_CLOSE,
+        SESSION_RECV,
+        SESSION_CHECK,
+        SESSION_ALIVE_REQ,
+        SESSION_ALIVE_ACK,
+        TIMER_NOTICE,
+    }
+
+    public enum PACKET_INDEX
+    {
+        SIZE = 0,
+        VALID = 2,
+        SUB = 10,
+        PRE = 12,
+        ID = 14,
+        DATA = 16,
+    }
+
+    public enum PACKET_SIZE
+    {
+        DEFAULTSIZE = 512,
+        MAXSIZE = 1024 * 20,
+    }
+}
