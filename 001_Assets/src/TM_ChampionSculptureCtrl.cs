@@ -10,6 +10,7 @@ using M4NetCommon;
 [AddComponentMenu("TMComponent/Champion Sculpture Ctrl")]
 public class TM_ChampionSculptureCtrl : TM_Component
 {
+    public enum TM_RankingType { best, burster, saber, blade, count }
     protected TM_CharacterCtrl      m_vChampionCtrl         = null;
 
     protected TM_TopMenuCtrl        m_vTopMenu              = null;
@@ -26,7 +27,7 @@ public class TM_ChampionSculptureCtrl : TM_Component
 
     protected long    m_lEXP = 0L;
 
-    protected TM_ClassType m_eClassType = TM_ClassType.none;
+    protected TM_ClassType m_eClassType = TM_ClassType.None;
 
     protected TM_GearItem[]        m_vGEARs = null;
 
@@ -261,7 +262,7 @@ public class TM_ChampionSculptureCtrl : TM_Component
             if (null == vObj)
                 continue;
 
-            m_vChampionCtrl.ResetMeshPart((byte)vObj.a_vItemData.a_eMeshPartID, vObj.a_vItemData.a_strMeshPack);
+            m_vChampionCtrl.ResetMeshPart((byte)vObj.a_vItemData.a_eMeshPartID, vObj.a_vItemData.a_strMeshPack, null);
         }
 
         TM_MaterialCtrl[] vMaterialCtrl = vCharCTRL.GetComponentsInChildren<TM_MaterialCtrl>();

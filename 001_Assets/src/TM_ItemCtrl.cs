@@ -132,7 +132,7 @@ public class TM_ItemCtrl : TM_SimpleComp
 		case TM_EventUIType.none:
 			TM_ItemAtlasUI vUIBase = (TM_UIBase.a_vCurrentUI as TM_ItemAtlasUI);
 			if(vUIBase == null) return;
-			vUIBase.OnClickEquipItem(this);
+			vUIBase.OnClickEquipItem(this, null);
 			break;
 		default:
 			
@@ -390,7 +390,7 @@ public class TM_ItemCtrl : TM_SimpleComp
 		}
 
 		TM_InventoryUI vInvenUI = (TM_UIBase.a_vCurrentUI as TM_InventoryUI);
-		if(vInvenUI != null && vInvenUI.a_eInvenType == TM_InventoryType.equip)
+		if(vInvenUI != null && vInvenUI.a_eInvenType == TM_InventoryUI.TM_InventoryType.equip)
 		{
 			TM_GearItem vCurItem = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetGearItem(vITEM.a_vItemData.a_eEquipPartID);
 			if(vCurItem != null && vCurItem != vITEM && vITEM.a_vItemData.a_vUseSTATs.Length > 0 && vCurItem.a_vItemData.a_vUseSTATs.Length > 0)

@@ -5,6 +5,8 @@ namespace M4NetLib
         HOST_NULL = 0000,
         HOST_CLIENT = 0001,
         HOST_SERVER = 0002,
+        C2S = 0003,
+        SOCKET = C2S,           // the client sets C2S and reconnects on SOCKET: one host type
     }
 
     public enum LOCAL_EVENT
@@ -17,6 +19,8 @@ namespace M4NetLib
         SESSION_ALIVE_REQ,
         SESSION_ALIVE_ACK,
         TIMER_NOTICE,
+        CONNECT = SESSION_CONNECT,
+        CLOSE = SESSION_CLOSE,
     }
 
     public enum PACKET_INDEX

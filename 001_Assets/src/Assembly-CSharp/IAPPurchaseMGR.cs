@@ -7,6 +7,7 @@ using System;
 
 public class TM_IAPPurchaseMGR : TM_SimpleMGR
 {
+    public enum PLATFORM { android, ios }
 
     #region Android billing
 

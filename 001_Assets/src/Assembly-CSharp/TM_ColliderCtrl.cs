@@ -53,7 +53,7 @@ public class TM_ColliderCtrl : TM_SimpleComp
 		
 		switch(m_ePushDIR)
 		{
-		case TM_PushDIR.none :
+		case TM_PushDIR.None :
 			m_fPushVelocity = 0.0f;
 			m_fPushTime = 0.0f;
 			break;

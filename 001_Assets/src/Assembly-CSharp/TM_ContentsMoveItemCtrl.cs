@@ -102,7 +102,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 		switch(m_eStageType)
 		{
 		case TM_StageType.mission :
-			vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[1]);
+			vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[1]);
 			break;
 		
 		case TM_StageType.daily :
@@ -112,12 +112,12 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[0]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[0]);
 			}
 			break;
 		
 		case TM_StageType.territory :
-			vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[2]);
+			vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[2]);
 			break;
 
 		case TM_StageType.arena :
@@ -127,7 +127,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[4]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[4]);
 			}
 			break;
 
@@ -138,7 +138,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[6]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[6]);
 			}
 			break;
 
@@ -149,7 +149,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[3]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[3]);
 			}
 			break;
 
@@ -160,7 +160,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[5]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[5]);
 			}
 			break;
 
@@ -171,7 +171,7 @@ public class TM_ContentsMoveItemCtrl : TM_SimpleComp
 			}
 			else
 			{
-				vSquareUI.MoveMAIN(vSquareUI.a_vSceneUNITs[7]);
+				vSquareUI.MoveMAIN((TM_AnimatableUnit)vSquareUI.a_vSceneUNITs[7]);
 			}
 			break;
 		}

@@ -270,7 +270,7 @@ public class TM_GamePanelCtrl : TM_SimpleComp
         // 연속은 레귤러에서만 사용.
         switch (m_eStageType)
         {
-            case TM_StageType.regular:
+            case TM_StageType.mission:
             {
                 if (false == bShow)
                     return;
@@ -301,7 +301,7 @@ public class TM_GamePanelCtrl : TM_SimpleComp
     {
         switch (m_eStageType)
         {
-            case TM_StageType.regular:
+            case TM_StageType.mission:
             {
                 for (int i = 0; i < m_vConsecutivelyState.Length; i++)
                 {

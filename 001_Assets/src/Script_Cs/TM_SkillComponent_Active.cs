@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ZENDALIX;
+// using ZENDALIX;
 
 [AddComponentMenu("")]
 public class TM_SkillComponent_Active : TM_SkillComponentBase

@@ -4,7 +4,7 @@ public class TM_SpawnData : TM_ChartData
 {
 	protected TM_SpawnGroupData	  m_vSpawnGroup		= null;
 
-	protected TM_PositionType	  m_ePositionType	= TM_PositionType.zero;							
+	protected TM_PositionType	  m_ePositionType	= TM_PositionType.world;							
 	protected TM_RelationType	  m_eRelationType	= TM_RelationType.none;							
 	protected TM_SpawnType		  m_eType			= 0;									
 
@@ -58,7 +58,7 @@ public class TM_SpawnData : TM_ChartData
 	{
 		switch(m_ePositionType)
 		{
-		case TM_PositionType.zero:
+		case TM_PositionType.world:
 			vHostPOS = Vector3.zero;
 			break;
 		default:

@@ -15,7 +15,7 @@ public class TM_ItemIconCtrl : TM_SimpleComp
         if (vITEM == null || vITEM.a_vItemData == null)
             return null;
 
-        UISprite[] vTmp = (eType == TM_InventoryIconType.normal) ? m_vIconDefaultSet : m_vIconSmallSet;
+        UISprite[] vTmp = (eType == TM_InventoryIconType.big) ? m_vIconDefaultSet : m_vIconSmallSet;
         if (vTmp != null)
         {
             int iIdx = (int)vITEM.a_vItemData.a_eIconType;

@@ -614,7 +614,7 @@ namespace M4NetLib
             if (!CheckPacketSize(wLength)) {
                 return;
             }
-            System.Buffer.BlockCopy(BitConverter.GetBytes((Byte)b), 0, m_buf, m_wOffset, wLength);
+            System.Buffer.BlockCopy(BitConverter.GetBytes((short)(Byte)b), 0, m_buf, m_wOffset, wLength);
             IncOffset(wLength);
 
         }
@@ -671,7 +671,7 @@ namespace M4NetLib
             if (!CheckPacketSize(wLength)) {
                 return;
             }
-            System.Buffer.BlockCopy(BitConverter.GetBytes((SByte)b), 0, m_buf, m_wOffset, wLength);
+            System.Buffer.BlockCopy(BitConverter.GetBytes((short)(SByte)b), 0, m_buf, m_wOffset, wLength);
             IncOffset(wLength);
         }
         void WriteShort(Object b)

@@ -31,6 +31,19 @@ namespace M4NetLib {
         DECRYPT = 9,
 
         //Did not receive a SESS_REQUEST or SESS_RESPONSE as the first packet
-        INVALIDPACKET = 10
+        INVALIDPACKET = 10,
+
+        //The other side closed the connection (receive returned 0)
+        RECV_ZERO = 11,
+        //Closed while the application paused
+        CLOSE_APP_PAUSE = 12,
+        //Closed on purpose: no retry
+        ERR_DISABLE_RETRY = 13,
+
+        //Close reasons the client tells apart
+        CSERROR_SERVER_DOWN = 14,
+        CSERROR_AUTH_TIME_OUT = 15,
+        CSERROR_FAIL_TO_SEND_PACKET = 16,
+        CSERROR_DISCONNECTED_BY_OWN = 17
     }
 }

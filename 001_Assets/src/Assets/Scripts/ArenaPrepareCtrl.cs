@@ -712,7 +712,7 @@ internal class TM_ArenaPrepareCtrl : TM_Component
             }
         }
 
-        vUI.ShowUserInfo(vGearITEMs, vCharSkillBases, lExp, strNickName, strGuildName, iGuildSymbolID, eClassType, TM_MenuStyle.ArenaUserDetialInfo, isDoNotHide: true, vPrevUI: this.gameObject);
+        vUI.ShowUserInfo(vGearITEMs, vCharSkillBases, lExp, strNickName, strGuildName, iGuildSymbolID, eClassType, TM_MenuStyle.ArenaUserDetialInfo, bTopMenuAction: true, vDisableUI: this.gameObject);
     }
 
     public void CancelArenaMatch()
@@ -808,7 +808,7 @@ internal class TM_ArenaPrepareCtrl : TM_Component
             TM_UIBase.a_vCurrentUI.MessageBox(TM_MBType.OneButton,
                 string.Format(Localization.Get("text_key_ui_required_stage"), requiredName),
                 new string[1] { "text_key_ui_ok" },
-                null, isDoNotHide: true);
+                null, bTimer: false);
             return;
         }
 
@@ -875,7 +875,7 @@ internal class TM_ArenaPrepareCtrl : TM_Component
                 new EventDelegate[][]{
                     new EventDelegate[] { CreateEventDelegate(this, "RequestArenaMatch") },
                     new EventDelegate[] { CreateEventDelegate(this, "ResetArenaMatchingUI") }
-                    }, isDoNotHide: true);
+                    }, bTimer: false);
             }
             else
             {

@@ -373,7 +373,7 @@ public class TM_AccountMGR : TM_SimpleMGR
 				continue;
 			}
 			
-			if( vSTAGE.a_vStageData.a_eType == TM_StageType.normal )
+			if( vSTAGE.a_vStageData.a_eType == TM_StageType.mission )
 			{
 				switch( vSTAGE.a_eResult )
 				{

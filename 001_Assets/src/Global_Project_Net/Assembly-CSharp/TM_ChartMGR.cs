@@ -113,7 +113,7 @@ public class TM_ChartMGR : TM_SimpleMGR
 	{
 		for(int i = TM_ChattingMGR.a_inst.a_vChatLog.Count - 1; i >= 0; i--)
 		{
-			if(TM_ChattingMGR.a_inst.a_vChatLog[i].a_eType == TM_ChattingType.Local)
+			if(TM_ChattingMGR.a_inst.a_vChatLog[i].a_eType == M4NetCommon.GROUP_TYPE.GAME_ROOM)
 			{
 				TM_ChattingMGR.a_inst.a_vChatLog.Remove(TM_ChattingMGR.a_inst.a_vChatLog[i]);
 			}

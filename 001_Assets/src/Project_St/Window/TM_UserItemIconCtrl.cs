@@ -165,7 +165,7 @@ public class TM_UserItemIconCtrl : TM_SimpleComp
 				continue;
 
 			m_vOptionLabel[i].gameObject.SetActive(bActive);
-			m_vOptionLabel[i].text = (TM_ItemAtlasUI.a_eAtlasType == TM_UI_AtlasType.SelectTabUpgradeNome) ? TM_FormulaData.GetOptionRATEtoSTR(1.0f) : "?";
+			m_vOptionLabel[i].text = (TM_ItemAtlasUI.a_eAtlasType == TM_AtlasType.package) ? TM_FormulaData.GetOptionRATEtoSTR(1.0f) : "?";
 			m_vOptionLabel[i].color = GetItemOptionRateColor(TM_FormulaData.GetOptionRATEtoINDEX(1.0f));
 		}
 	}

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using M4NetCommon = M4NetData.Json.Common;
+using M4NetCommon;
 
 [AddComponentMenu("")]
 internal class TM_InventoryUI : TM_UIBaseEx
@@ -2196,7 +2196,7 @@ internal class TM_InventoryUI : TM_UIBaseEx
 	
 	protected bool IsItemRare( TM_GearItem vItem )
 	{
-		return (int)vItem.a_eGrade >= (int)TM_ItemGradeType.mytholodia ? true : false;
+		return (int)vItem.a_eGrade >= (int)TM_ItemGradeType.mythology ? true : false;
 	}
 	
 	protected bool IsGrowItemRare()

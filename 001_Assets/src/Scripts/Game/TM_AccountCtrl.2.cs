@@ -553,7 +553,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			return;
 		}
 
-		vResultUI.OnResurrection();
+		vResultUI.OnResurrection(true);
 		this.m_eSTEP = STEP.Completed;
     }
 

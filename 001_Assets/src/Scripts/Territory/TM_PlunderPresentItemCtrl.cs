@@ -163,8 +163,8 @@ public class TM_PlunderPresentItemCtrl : TM_SimpleComp
 		TM_StageType eType = vPlayUI.a_vStageDB.a_vStageData.a_eType;
 		switch (eType)
 		{
-			case TM_StageType.main:
-			case TM_StageType.challenge:
+			case TM_StageType.subjugate:
+			case TM_StageType.battlefield:
 			{
 				// Stage
 				StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_STAGE_RESULT_MISSION(
@@ -176,25 +176,25 @@ public class TM_PlunderPresentItemCtrl : TM_SimpleComp
 				break;
 			}
 			case TM_StageType.raid:
-			case TM_StageType.training:
-			case TM_StageType.subjugate:
+			case TM_StageType.daily:
+			case TM_StageType.kaya:
 			{
 				StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_PVE_STAGE_RESULT(vPlayUI.a_vStageDB.a_vStageData.a_iID, false, CreateEventDelegate(this, strFunc)));
 				break;
 			}
-			case TM_StageType.dungeon:
-			case TM_StageType.event_dungeon:
-			case TM_StageType.solo_dungeon:
+			case TM_StageType.arena:
+			case TM_StageType.duel:
+			case TM_StageType.realtimeduel:
 			{
 				SendInsertAPI();
 				break;
 			}
-			case TM_StageType.guild_alliance:
+			case TM_StageType.territory:
 			{
 				StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_TERRITORY_RESULT(vPlayUI.a_vStageDB.a_vStageData.a_iID, vCharDB.a_lTerritoryPoint, CreateEventDelegate(this, strFunc)));
 				break;
 			}
-			case TM_StageType.guild_plunder:
+			case TM_StageType.plunder:
 			{
 				StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_PLUNDER_RESULT(false, vCharDB.a_lTerritoryPoint, CreateEventDelegate(this, strFunc)));
 				break;

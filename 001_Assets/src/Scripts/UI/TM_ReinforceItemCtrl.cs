@@ -264,7 +264,7 @@ public class TM_ReinforceItemCtrl : TM_SimpleComp
             string ElementalType = Localization.Get(TM_ItemCtrl.GetElementTypeName(m_vItem.GetElementType()));
 
             bool bIsArmor = false;
-            if (m_vItem.a_vItemData.a_eEquipPartID >= TM_EquipPartID.Gear_Head && m_vItem.a_vItemData.a_eEquipPartID <= TM_EquipPartID.Gear_Back)
+            if (m_vItem.a_vItemData.a_eEquipPartID >= TM_EquipPart.armor && m_vItem.a_vItemData.a_eEquipPartID <= TM_EquipPart.shoes)
                 bIsArmor = true;
 
             string AttribColumn = (bIsArmor) ? Localization.Get("text_key_ui_inven_def") : Localization.Get("text_key_ui_inven_attack");

@@ -173,7 +173,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		yield return StartCoroutine( APIUpdate(STEP.API_GUILD_CREATE, null, new object[]{m_strGameDB, m_lSerialNO, iGold, WWW.EscapeURL(strGuildName), (int)eGuildType, iSymbol, iCountry, btRecruitType, btRecruitLevel, null}) );
 	}
 
-	public virtual IEnumerator DoAPI_GUILD_LOAD_MEMBER(int iGuildNo, long lAccountNo, int iGuildHonor, EventDelegate vResultDelegate, EventDelegate vGuildSkillDelegate)
+	public virtual IEnumerator DoAPI_GUILD_LOAD_MEMBER(int iGuildNo, long lAccountNo, int iGuildHonor, EventDelegate vResultDelegate, EventDelegate vGuildSkillDelegate = null)
 	{
 		yield return StartCoroutine( APIUpdate(STEP.API_GUILD_LOAD_MEMBER, null, new object[]{m_strGameDB, iGuildNo, lAccountNo, vResultDelegate}) );
 		if( vGuildSkillDelegate != null )
@@ -381,7 +381,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 	}
 
 	// 투기장 챔피언 쿼리
-	public virtual IEnumerator DoAPI_LOAD_ARENA_CHAMPION(EventDelegate vRepsonse)
+	public virtual IEnumerator DoAPI_LOAD_ARENA_CHAMPION(EventDelegate vRepsonse = null)
     {
 		yield return StartCoroutine(LoadStepFromAPI(STEP.API_LOAD_ARENA_CHAMPION, new object[]{m_strGameDB}));
 		if( vRepsonse != null && m_bAPIResultFail == false )

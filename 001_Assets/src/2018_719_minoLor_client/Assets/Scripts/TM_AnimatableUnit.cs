@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using static TYPE.TM_Define;
 
 [AddComponentMenu("TMComponent/Unit/Animatable Unit")]
 [RequireComponent(typeof(Animator))]
@@ -476,7 +477,7 @@ public class TM_AnimatableUnit : TM_UnitBase
 		else
 		if ( null != m_vAISkill ) m_vAISkill = null;
 		
-		m_eAISkill = null == m_vAISkill ? TM_SkillStatus.NoAssigned : ( null != m_vActiveSkill && ( !m_vActiveSkill.CanBreak() || m_vActiveSkill == m_vAISkill ) ? TM_SkillStatus.Waiting : m_vAISkill.GetStatus( this, m_vTarget, bRevite ) );
+		m_eAISkill = null == m_vAISkill ? TM_SkillStatus.None : ( null != m_vActiveSkill && ( !m_vActiveSkill.CanBreak() || m_vActiveSkill == m_vAISkill ) ? TM_SkillStatus.Waiting : m_vAISkill.GetStatus( this, m_vTarget, bRevite ) );
 		if ( 0 >= m_fAITime && TM_UIBase.a_bCanPlay )
 		{
 			if ( InvokeSkill( vHostUI ) )
@@ -557,7 +558,7 @@ public class TM_AnimatableUnit : TM_UnitBase
 			else	m_vAISkill = null;
 		}
 		
-		m_eAISkill = null == m_vAISkill ? TM_SkillStatus.NoAssigned : m_vAISkill.GetStatus( this, m_vTarget, bApplyRevise );
+		m_eAISkill = null == m_vAISkill ? TM_SkillStatus.None : m_vAISkill.GetStatus( this, m_vTarget, bApplyRevise );
 		m_fAIOverforceRate = null == m_vAISkill ? 1f : vSkill.GetOverforceRate();
 	}
 	
@@ -753,7 +754,7 @@ public class TM_AnimatableUnit : TM_UnitBase
 
 	protected virtual bool InvokeSkill( TM_UIBaseEx vHostUI )
 	{
-		if ( TM_SkillStatus.Available != CanUseSkill( m_vAISkill, m_vTarget, m_eAISkill ) )	return NO;
+		if ( TM_SkillStatus.Ready != CanUseSkill( m_vAISkill, m_vTarget, m_eAISkill ) )	return NO;
 		
 		int iState = m_vAISkill.GetAnimState();
 		switch ( iState )
@@ -1306,7 +1307,7 @@ public class TM_AnimatableUnit : TM_UnitBase
 	public override TM_HitResult OnHIT( TM_ColliderCtrl vAttack )
 	{
 		TM_HitResult eHitResult = base.OnHIT( vAttack );
-		if ( TM_HitResult.OK != eHitResult ) return eHitResult;
+		if ( TM_HitResult.Hit != eHitResult ) return eHitResult;
 		
 		switch( CalcDAMAGE( vAttack ) )
 		{

@@ -301,7 +301,7 @@ public class TM_JoystickCtrl : TM_SimpleComp
             case TM_TutorialStageType.Tutorial_attack:
                 switch (eIndex)
                 {
-                    case TM_SkillSLOT.attack:
+                    case TM_SkillSLOT.basic_attack:
                         if (vSKILL != null)
                             vSKILL.a_UseTutorial = false;
                         m_vButton[(int)eIndex].a_bLockSlot = false;
@@ -318,7 +318,7 @@ public class TM_JoystickCtrl : TM_SimpleComp
             case TM_TutorialStageType.Tutorial_useskill:
                 switch (eIndex)
                 {
-                    case TM_SkillSLOT.attack:
+                    case TM_SkillSLOT.basic_attack:
                         if (vSKILL != null)
                             vSKILL.a_UseTutorial = false;
                         m_vButton[(int)eIndex].a_bLockSlot = false;

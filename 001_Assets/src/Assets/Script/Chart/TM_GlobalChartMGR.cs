@@ -439,15 +439,15 @@ public class TM_GlobalChartMGR : TM_ChartMGR
 		Dictionary<int, TM_ChartData> dicDATA = vDB.GetDIC();
 		if(dicDATA == null || dicDATA.Count <= 0) return;
 
-		for(TM_ClassType eClass=TM_ClassType.burster; eClass < TM_ClassType.max; ++eClass)
+		for(TM_ClassType eClass=TM_ClassType.burster; eClass < TM_ClassType.count; ++eClass)
 		{
 			TM_ClassData vCLASS = TM_ClassData.GetClassData(eClass);
 			if(vCLASS == null)  continue;
 
 			if(TM_ItemOptionData.a_dicOptionBundle.ContainsKey(eClass) == false)
-				TM_ItemOptionData.a_dicOptionBundle.Add(eClass, new Dictionary<int, TM_ItemOptionData[]>[(int)TM_ItemKind.max]);
+				TM_ItemOptionData.a_dicOptionBundle.Add(eClass, new Dictionary<int, TM_ItemOptionData[]>[(int)TM_ItemKind.count]);
 
-			for(TM_ItemKind eKind = TM_ItemKind.weapon; eKind < TM_ItemKind.max; ++eKind)
+			for(TM_ItemKind eKind = TM_ItemKind.weapon; eKind < TM_ItemKind.count; ++eKind)
 			{
 				Dictionary<int, List<TM_ItemOptionData>> dicGroup = new Dictionary<int, List<TM_ItemOptionData>>();
 				foreach(TM_ItemOptionData vDATA in dicDATA.Values)

@@ -11,7 +11,7 @@ public class TM_MailPreviewMsgCtrl : TM_SimpleComp
 
 	public void ResetCTRL( TM_MailPreviewMsgType eTYPE, float fExposeTime )
 	{
-		if( eTYPE == TM_MailPreviewMsgType.Begin )
+		if( eTYPE == TM_MailPreviewMsgType.None )
 		{
 			TM_UIBase.a_vCurrentUI.DestroyUI( this.gameObject );
 			return;

@@ -449,7 +449,7 @@ public class TM_MoveableUnit : TM_AnimatableUnit
         // 캐릭터에 대한 상태 정보 갱신
         switch( m_iActiveAnimState )
         {
-        case TM_UnitBase.m_iAnimHit:
+        case TM_AnimatableUnit.m_iAnimHit:
 
             ReleaseAllGrab();  // 모든 잡기 관련 행위 해제
 
@@ -579,7 +579,7 @@ public class TM_MoveableUnit : TM_AnimatableUnit
 
         switch( m_iActiveAnimState )
         {
-        case TM_UnitBase.m_iAnimIdle:
+        case TM_AnimatableUnit.m_iAnimIdle:
         case TM_MoveableUnit.m_iAnimMove:
         case TM_MoveableUnit.m_iAnimDash:
 
@@ -795,7 +795,7 @@ public class TM_MoveableUnit : TM_AnimatableUnit
 
             switch( m_iActiveAnimState )    // 상태가 Idle 이 아니라면
             {
-            case TM_UnitBase.m_iAnimIdle: break;
+            case TM_AnimatableUnit.m_iAnimIdle: break;
             default:
 
                 // nothing to do
@@ -804,7 +804,7 @@ public class TM_MoveableUnit : TM_AnimatableUnit
 
             switch( m_iLazeAnimState )      // 대기 상태가 Idle 이 아니라면
             {
-            case TM_UnitBase.m_iAnimIdle: break;
+            case TM_AnimatableUnit.m_iAnimIdle: break;
             default:
 
                 // nothing to do
@@ -884,7 +884,7 @@ public class TM_MoveableUnit : TM_AnimatableUnit
 
         switch( eHIT )
         {
-        case TM_HitResult.OK:   break;
+        case TM_HitResult.Hit:   break;
         default:                return eHIT;    // 굿바이
         }
 

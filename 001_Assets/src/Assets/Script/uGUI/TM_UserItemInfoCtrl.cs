@@ -171,7 +171,7 @@ public class TM_UserItemInfoCtrl : TM_SimpleComp
 
 	protected void ResetSkill(TM_ItemBase vITEM)
 	{
-        if(vITEM.a_vItemData.a_eEquipPartID==TM_EquipCtrl.TM_EquipPartType.eWEAPON &&
+        if(vITEM.a_vItemData.a_eEquipPartID==TM_EquipPart.weapon &&
             vITEM.a_vItemSkill!=null)
 		{
             m_vSkillSet.SetActive(true);

@@ -591,7 +591,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 		//---------------------------------------------------------------------------
 			// Inventory Check
-			if(vData.a_eGoodsType == eGoodsType.equip && m_vCHARs[m_btSlotIndex].IsFullInventory(vData.a_iCount))
+			if(vData.a_eGoodsType == TM_ShopGoodsType.item && m_vCHARs[m_btSlotIndex].IsFullInventory(vData.a_iCount))
 			{
 				PopupFullInventory();
 				yield break;

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataEditor;
-using VacuumShaders.TerrainToMesh;
+// using GameDataEditor;
+// using VacuumShaders.TerrainToMesh;
 
 //------------------------------------------------------------------
 //작성일		:	2016-10-27	오후 5:02:43
@@ -102,10 +102,10 @@ public class TM_GameMGR : TM_ChartMGR {
 						int						iTrap	= vTRIGGER.a_vTrap[iIndex];
 						if(dicTRAPs[(int)eTrapType] == null)	dicTRAPs[(int)eTrapType] = new Dictionary<int, List<TM_TriggerData>[]>();
 						if(dicTRAPs[(int)eTrapType].ContainsKey(iTrap))	{
-							if(dicTRAPs[(int)eTrapType][iTrap] == null)	dicTRAPs[(int)eTrapType][iTrap] = new List<TM_TriggerData>[(int)TM_TriggerType.max];
+							if(dicTRAPs[(int)eTrapType][iTrap] == null)	dicTRAPs[(int)eTrapType][iTrap] = new List<TM_TriggerData>[(int)TM_TriggerType.count];
 							vTraps	= dicTRAPs[(int)eTrapType][iTrap];
 						}
-						else	{	vTraps	= new List<TM_TriggerData>[(int)TM_TriggerType.max];	dicTRAPs[(int)eTrapType].Add(iTrap, vTraps);	}
+						else	{	vTraps	= new List<TM_TriggerData>[(int)TM_TriggerType.count];	dicTRAPs[(int)eTrapType].Add(iTrap, vTraps);	}
 						if(vTraps[(int)vTRIGGER.a_eType] == null)	vTraps[(int)vTRIGGER.a_eType]	= new List<TM_TriggerData>();
 						vTraps[(int)vTRIGGER.a_eType].Add(vTRIGGER);
 					}
@@ -123,27 +123,27 @@ public class TM_GameMGR : TM_ChartMGR {
 					TM_TriggerData[][]	vTriggers	= null;
 					switch((TM_TrapType)ind0)	{
 					case	TM_TrapType.none:
-						if(m_vTriggers == null)	m_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.max][];
+						if(m_vTriggers == null)	m_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.count][];
 						vTriggers	= m_vTriggers;
 						break;
 					case	TM_TrapType.act:
 						TM_ActionData	vACTION	= GetData<TM_ActionData>(TM_ChartType.Action, iTrapID);
 						if(vACTION != null)	{
-							if(vACTION.a_vTriggers == null)	vACTION.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.max][];
+							if(vACTION.a_vTriggers == null)	vACTION.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.count][];
 							vTriggers	= vACTION.a_vTriggers;
 						}
 						break;
 					case	TM_TrapType.unit:
 						TM_SpawnGroupData	vSPAWN	= GetData<TM_SpawnGroupData>(TM_ChartType.SpawnGroup, iTrapID);
 						if(vSPAWN != null)	{
-							if(vSPAWN.a_vTriggers == null)	vSPAWN.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.max][];
+							if(vSPAWN.a_vTriggers == null)	vSPAWN.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.count][];
 							vTriggers	= vSPAWN.a_vTriggers;
 						}
 						break;
 					case	TM_TrapType.Tutorial:
 						TM_SpawnGroupData	vTutorialSPAWN	= GetData<TM_SpawnGroupData>(TM_ChartType.SpawnGroup, iTrapID);
 						if(vTutorialSPAWN != null)	{
-							if(vTutorialSPAWN.a_vTriggers == null)	vTutorialSPAWN.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.max][];
+							if(vTutorialSPAWN.a_vTriggers == null)	vTutorialSPAWN.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.count][];
 							vTriggers	= vTutorialSPAWN.a_vTriggers;
 						}
 						break;

@@ -32,6 +32,7 @@ public enum TM_EquipPart
     earring = 8,
     ring = 9,
     count = 10,
+    max = 10,
     none = 255,
 }
 
@@ -154,6 +155,7 @@ public enum TM_GearSetType
     set_1 = 1,
     set_2 = 2,
     count = 3,
+    Count = 3,
     none = 255,
 }
 
@@ -162,6 +164,7 @@ public enum TM_GripType
     Throw = 0,
     Mount = 1,
     Count = 2,
+    none = 255,
 }
 
 public enum TM_GuildAuthorityType
@@ -1032,6 +1035,7 @@ public enum TM_SendGoldParamType
     SG_Min = 0,
     SG_Fee = 1,
     SG_Max = 2,
+    End = 3,
 }
 
 public enum TM_SendInnerFrame

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using TM_Process_Ext;
+// using TM_Process_Ext;
 
 public static class TM_Constant
 {

@@ -27,7 +27,7 @@ public static class TM_Util
 		return m_vRandom.Next(iMin,iMax);
 	}
 
-	public static int Random(int iMax)
+	public static int Random(this int iMax)
 	{
 		return m_vRandom.Next(iMax);
 	}
@@ -97,7 +97,7 @@ public static class TM_Util
 		return ListToArray<int>(vIDX);
 	}
 
-	public static float GetMAX(Vector3 vDATA)
+	public static float GetMAX(this Vector3 vDATA)
 	{
 		float fValue = (vDATA.x > vDATA.y) ? vDATA.x : vDATA.y;
 		return (fValue > vDATA.z) ? fValue : vDATA.z;

@@ -78,8 +78,8 @@ public class TM_ActionBase : TM_NetOBJ
 		if(m_vActionData.a_bAutoLoop)
 			m_fLoopTimer = m_vActionData.a_fLoopDelay;
 
-		if(m_vActionData.a_vTriggers != null && m_vActionData.a_vTriggers[(int)TM_TriggerType.Post] != null)
-			TM_GameMGR.a_inst.DoTRIGGER(m_vActionData.a_vTriggers[(int)TM_TriggerType.Post],vHost,m_vActionData.a_iID);
+		if(m_vActionData.a_vTriggers != null && m_vActionData.a_vTriggers[(int)TM_TriggerType.action] != null)
+			TM_GameMGR.a_inst.DoTRIGGER(m_vActionData.a_vTriggers[(int)TM_TriggerType.action],vHost,m_vActionData.a_iID);
 	}
 
 	public override TM_NetOBJType a_eNetHostTYPE

@@ -322,7 +322,7 @@ public class TM_GuildSkill
 		TM_GuildSkillType skillType = TM_GuildChartDataMgr.m_dicGuildSkillDATA[m_eSkillKind].a_eSkillType;
 		switch(skillType)
 		{
-			case TM_GuildSkillType.Honor:
+			case TM_GuildSkillType.Automatic:
 				{
 					m_btLevel = (byte)TM_GuildChartDataMgr.GetGrade(iHonor);
 				}

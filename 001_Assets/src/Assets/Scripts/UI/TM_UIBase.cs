@@ -463,7 +463,7 @@ public class TM_UIBase : TM_OBJBase
 		m_vIsYetReadyMSG	= null;
 	}
 
-	public virtual GameObject MessageBox(TM_MBType eType, string strMSG, string[] vKEYs, EventDelegate[][] vDelegates, bool bTimer = true)
+	public virtual GameObject MessageBox(TM_MBType eType, string strMSG, string[] vKEYs, EventDelegate[][] vDelegates = null, bool bTimer = true)
 	{
 		GameObject vObj = AddDynamicUI("Prefabs/Base/UI/Common/popup_msgbox", m_vPopupUIs == null ? null : m_vPopupUIs.transform);
 		TM_MessageBoxCtrl vCTRL = vObj.GetComponent<TM_MessageBoxCtrl>();
@@ -483,7 +483,7 @@ public class TM_UIBase : TM_OBJBase
 		return vObj;
 	}
 
-	public virtual GameObject MessageBox_IsyetReady(TM_MBType eType, string strMSG, string[] vKEYs, EventDelegate[][] vDelegates)
+	public virtual GameObject MessageBox_IsyetReady(TM_MBType eType, string strMSG, string[] vKEYs, EventDelegate[][] vDelegates = null)
 	{
 		GameObject vObj = AddDynamicUI("Prefabs/Base/UI/Common/popup_msgbox", m_vPopupUIs == null ? null : m_vPopupUIs.transform);
 		TM_MessageBoxCtrl vCTRL = vObj.GetComponent<TM_MessageBoxCtrl>();
@@ -1017,7 +1017,7 @@ public class TM_UIBase : TM_OBJBase
 	}
 
 	//인앱 웹뷰에 대한 처리
-	public void OpenURL(string strURL, EventDelegate[] vOnClose)
+	public void OpenURL(string strURL, EventDelegate[] vOnClose = null)
 	{
 		if (m_vWebViewCtrl == null)
 		{

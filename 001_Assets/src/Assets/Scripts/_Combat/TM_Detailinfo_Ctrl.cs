@@ -299,7 +299,7 @@ public class TM_DetailinfoCtrl : TM_SimpleComp
 			m_vItemElementTypeName.text = strElementTypeName + " " + strStatTypeName;
 		}
 
-		int iStatValue = vITEM.GetPureSTAT( (bDefense) ? TM_StatType.Magic_DP : TM_StatType.Magic_Int);
+		int iStatValue = vITEM.GetPureSTAT( (bDefense) ? TM_StatType.ElementDP : TM_StatType.ElementAP);
 		if (m_vItemElementStat)
 		{
 			m_vItemElementStat.text = InsertComma(iStatValue.ToString());
@@ -371,7 +371,7 @@ public class TM_DetailinfoCtrl : TM_SimpleComp
 
     protected void ResetSkill(TM_ItemBase vITEM)
     {
-		if((int)vITEM.a_vItemData.a_eEquipPartID == (int)ItemEquipType.Weapon && vITEM.a_vItemSkill != null)
+		if((int)vITEM.a_vItemData.a_eEquipPartID == (int)TM_EquipPart.weapon && vITEM.a_vItemSkill != null)
 		{
 			m_vSkillSet.SetActive(true);
 			ResetLocalizeKEY(m_vSkillName, vITEM.a_vItemSkill.a_vCharSkillData.a_strNameKey);
@@ -439,21 +439,21 @@ public class TM_DetailinfoCtrl : TM_SimpleComp
 				break;
 			case TM_SmithType.mix:
 				if(vITEM.a_iUpgrade >= 20 &&
-                    vITEM.a_eGrade < TM_GEAR_GRADE.legend)
+                    vITEM.a_eGrade < TM_ItemGradeType.legend)
 				{
 					bEnable = true;
 				}
 				break;
 			case TM_SmithType.adv:
 				if(vITEM.a_iUpgrade >= 20 &&
-                    vITEM.a_eGrade < TM_GEAR_GRADE.legend)
+                    vITEM.a_eGrade < TM_ItemGradeType.legend)
 				{
 					bEnable = true;
 				}
 				break;
 			case TM_SmithType.trans:
 				if (vITEM.a_iUpgrade >= vITEM.a_iMaxUpgrade && 
-                    vITEM.a_eGrade >= TM_GEAR_GRADE.legend && 
+                    vITEM.a_eGrade >= TM_ItemGradeType.legend && 
                     vITEM.a_iTranscendence < 10)
 				{
 					bEnable = true;

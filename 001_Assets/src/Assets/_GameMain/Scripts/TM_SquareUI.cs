@@ -71,7 +71,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 		InitMainChar(Vector3.zero, Vector3.zero);
 		InitGameSession();
 
-		for (int i = 0; i < (int)TM_NpcPrepareMenu.count; ++i)
+		for (int i = 0; i < (int)TM_NpcPrepareMenu.Count; ++i)
 		{
 			if (string.IsNullOrEmpty(m_strNpcPopupPrefabs[i])) continue;
 
@@ -268,7 +268,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 
 					UILocalize vLZ = m_vEventBtnText[iCount].GetComponent<UILocalize>();
 					if (vLZ)
-						ResetLocalizeKEY(vLZ, vData.a_strLabelKey, null);
+						ResetLocalizeKEY(vLZ, vData.a_strLabelKey);
 					m_vEventBtnTexture[iCount].mainTexture = vTexture;
 					iCount++;
 				}
@@ -414,7 +414,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 	protected Dictionary<int, TM_WebDownData> m_vEnablePackage = new Dictionary<int, TM_WebDownData>();
 
 	// PROTECTED_ARRAYs
-	protected GameObject[] m_vPopupMenus = new GameObject[(int)TM_NpcPrepareMenu.count];
+	protected GameObject[] m_vPopupMenus = new GameObject[(int)TM_NpcPrepareMenu.Count];
 
 	// PRIVATE_VARIABLEs
 	protected string m_strTargetInfoName = string.Empty;
@@ -1696,7 +1696,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 
 	#endregion
 	#region PREPARE MENU
-	protected string[] m_strNpcPopupPrefabs = new string[(int)TM_NpcPrepareMenu.count]
+	protected string[] m_strNpcPopupPrefabs = new string[(int)TM_NpcPrepareMenu.Count]
 	{
 		"Prefabs/UI/NPCMenu/subjugate_prepare_popup"		// 토벌전
 		,"Prefabs/UI/NPCMenu/battlefield_prepare_popup"		// 전장
@@ -1758,7 +1758,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 
 		if (m_vMysteryBoxPriceICONs != null)
 		{
-			for (TM_MysteryBoxPriceType i = TM_MysteryBoxPriceType.Key; i < TM_MysteryBoxPriceType.count; i++)
+			for (TM_MysteryBoxPriceType i = TM_MysteryBoxPriceType.Key; i < TM_MysteryBoxPriceType.Count; i++)
 			{
 				if ((int)i < m_vMysteryBoxPriceICONs.Length && m_vMysteryBoxPriceICONs[(int)i] != null)
 					m_vMysteryBoxPriceICONs[(int)i].SetActive((eType == i) ? true : false);

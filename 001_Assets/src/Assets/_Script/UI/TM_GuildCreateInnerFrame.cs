@@ -223,7 +223,7 @@ public class TM_GuildCreateInnerFrame : TM_GuildViewInnerFrameBase
 			TM_GuildSymbolItemCtrl vItemCTRL = vObj.GetComponent<TM_GuildSymbolItemCtrl>();
 			if(null == vItemCTRL) { continue; }
 			
-			vItemCTRL.ResetITEM(m_eCurrShowTab, vDATA[i], (i == m_btSymbolCustom[(int)m_eCurrShowTab]) ? true : false, this.CreateEventDelegate(strMethod, i));
+			vItemCTRL.ResetITEM(m_eCurrShowTab, vDATA[i], (i == m_btSymbolCustom[(int)m_eCurrShowTab]) ? true : false, this.CreateEventDelegate(this, strMethod, i));
 		}
 		
 		m_vScrollView.transform.localPosition = new Vector3(0, 0, 0);

@@ -34,7 +34,7 @@ public class TM_GuildInManagementInnerFrame : TM_GuildViewInnerFrameBase
 			
 		ResetLabels();
 		ResetSymbol();
-		if(null == TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildMembers || 0 >= TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildMembers.Count) { StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_LOAD_MEMBER(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildPersonalInfo.a_iGuildNo, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_iHonor, this.CreateEventDelegate("OnMemberResponse"))); }
+		if(null == TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildMembers || 0 >= TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildMembers.Count) { StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_LOAD_MEMBER(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildPersonalInfo.a_iGuildNo, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_iHonor, this.CreateEventDelegate(this, "OnMemberResponse"))); }
 		else { OnMemberResponse(TM_Util.ListToArray(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildMembers)); }
 	}
 
@@ -144,7 +144,7 @@ public class TM_GuildInManagementInnerFrame : TM_GuildViewInnerFrameBase
 			else
 			{
 				EventDelegate rcEvent = null;
-				if(vGuildMember[i].a_lMemberID != TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO)	{ rcEvent = this.CreateEventDelegate("OnMemberItemReaction", vGuildMember[i]); }
+				if(vGuildMember[i].a_lMemberID != TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO)	{ rcEvent = this.CreateEventDelegate(this, "OnMemberItemReaction", vGuildMember[i]); }
 				else { TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuildPersonalInfo.a_ePosition = vGuildMember[i].a_eMemberPosition; }
 			    vItemCTRL.ResetITEM(vGuildMember[i], a_vGUILD, rcEvent);
 			}

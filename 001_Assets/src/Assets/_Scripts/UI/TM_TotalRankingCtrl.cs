@@ -102,7 +102,7 @@ public class TM_TotalRankingCtrl : TM_Component
         if (m_vMainCategoryChangeButtons[1] == vButton) { m_eMainCategoryIndex++; }
 
         if (m_eMainCategoryIndex < 0) { m_eMainCategoryIndex = TM_TotalRankMainCategory.Guild; }
-        else if (m_eMainCategoryIndex >= TM_TotalRankMainCategory.count) { m_eMainCategoryIndex = TM_TotalRankMainCategory.Character; }
+        else if (m_eMainCategoryIndex >= TM_TotalRankMainCategory.Count) { m_eMainCategoryIndex = TM_TotalRankMainCategory.Character; }
 
         ChangeInfo();
     }

@@ -42,15 +42,15 @@ public class TM_SuppressionCtrl : TM_Component
         if(m_vTEXT)
         {
             m_vTEXT.text = "x " + m_lUseTicketQuantity.ToString();
-            m_vTEXT.gameObject.SetActive((m_vStageDB.a_eResult == E_StageResult.Clear) ? true : false);
+            m_vTEXT.gameObject.SetActive((m_vStageDB.a_eResult == TM_StageResult.Perfect) ? true : false);
         }
-        m_vSprite.alpha = (m_vStageDB.a_eResult == E_StageResult.Clear) ? 1.0f : 0.5f;
-        m_vCollider.enabled = (m_vStageDB.a_eResult == E_StageResult.Clear) ? true : false;
+        m_vSprite.alpha = (m_vStageDB.a_eResult == TM_StageResult.Perfect) ? 1.0f : 0.5f;
+        m_vCollider.enabled = (m_vStageDB.a_eResult == TM_StageResult.Perfect) ? true : false;
 
         if(m_vLockSuppression)
-            m_vLockSuppression.SetActive((m_vStageDB.a_eResult == E_StageResult.Clear) ? false : true);
+            m_vLockSuppression.SetActive((m_vStageDB.a_eResult == TM_StageResult.Perfect) ? false : true);
         if(m_vOutline)
-            m_vOutline.SetActive((m_vStageDB.a_eResult == E_StageResult.Clear) ? true : false);
+            m_vOutline.SetActive((m_vStageDB.a_eResult == TM_StageResult.Perfect) ? true : false);
     }
 
     /*  실제 서스펜션 시작 시키는 함수  */
@@ -61,7 +61,7 @@ public class TM_SuppressionCtrl : TM_Component
             return;
         }
 
-        if(m_vStageDB == null || m_vStageDB.a_eResult > E_StageResult.Clear) return;
+        if(m_vStageDB == null || m_vStageDB.a_eResult > TM_StageResult.Perfect) return;
         if(m_vSuppressResultCTRL == null) return;                                       //창을 받아오지 못함
 
         m_vCHAR.ResetSTAGE(TM_ResMGR.a_inst.a_iCurrentStageID);      

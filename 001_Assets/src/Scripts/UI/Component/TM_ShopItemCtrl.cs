@@ -45,7 +45,7 @@ public class TM_ShopItemCtrl : TM_SimpleComp
             return;
 
         m_iClickedShopID = vShop.a_vShopItem.a_vShopData.a_iID;
-        if ((vShop.a_vShopItem.a_vShopData.a_eTabType == TM_ShopTabType.equipment) && (vShop.a_vShopItem.a_vShopData.a_ePriceType == TM_ShopPriceType.odin))
+        if ((vShop.a_vShopItem.a_vShopData.a_eTabType == TM_ShopTabType.gear) && (vShop.a_vShopItem.a_vShopData.a_ePriceType == TM_ShopPriceType.odin))
             a_bFreeTry = false;
         else
             a_bFreeTry = true;
@@ -184,7 +184,7 @@ public class TM_ShopItemCtrl : TM_SimpleComp
         if (m_vCard)
             m_vCard.gameObject.SetActive(false);
         
-        if (m_vShopItem.a_vShopData.a_eGoodsType == TM_ShopGoodsType.card)
+        if (m_vShopItem.a_vShopData.a_eGoodsType == TM_ShopGoodsType.item)
         {
             if (m_vShopItem.a_vShopData.a_iCount > 1)
             {

@@ -136,7 +136,7 @@ public class TM_ItemSellCtrl : TM_SimpleComp
 			if( !bCheck )
 			{
 				//	장착중이라면 패스
-				if( vGEAR.a_bEquip != TM_ItemEquip.None )
+				if( vGEAR.a_bEquip != TM_EquipType.none )
 					continue;
 
 				//	잠김 상태면 패스
@@ -224,7 +224,7 @@ public class TM_ItemSellCtrl : TM_SimpleComp
 				if( vGear==null )
 					continue;
 
-				if( vGear.a_bEquip != TM_ItemEquip.None )
+				if( vGear.a_bEquip != TM_EquipType.none )
 				{
 					vInfoMSG = Localization.Get( "text_key_sell_error_equip" );
 					break;
@@ -237,7 +237,7 @@ public class TM_ItemSellCtrl : TM_SimpleComp
 				}
 
 				//	전설등급 이상이 들어있다면
-				if( vGear.a_eGrade>=TM_ItemGradeType.unique )
+				if( vGear.a_eGrade>=TM_ItemGradeType.legend )
 					bGradeUnique = true;
 			}
 

@@ -387,7 +387,7 @@ using UnityEngine.SceneManagement;
 				vCHAR.a_lUnitID = vMSG.m_lUnitID;
 				vCHAR.a_bIsAutoUNIT = vMSG.m_bAuto;
 				vCHAR.a_vTeam = vMSG.m_btTEAM;
-				vCHAR.a_eRelationType = TM_UIBase.a_bCannotBeTeamWithMonster ? (vCHAR.a_vTeam == m_vMainChar.a_vTeam) ? TM_RelationType.ally : TM_RelationType.enemy : (vMSG.m_btTEAM == 0) ? TM_RelationType.enemy : TM_RelationType.ally;
+				vCHAR.a_eRelationType = TM_UIBase.a_bCannotBeTeamWithMonster ? (vCHAR.a_vTeam == m_vMainChar.a_vTeam) ? TM_RelationType.alliance : TM_RelationType.enemy : (vMSG.m_btTEAM == 0) ? TM_RelationType.enemy : TM_RelationType.alliance;
 				vCHAR.a_strGuildName = vMSG.m_strGuildName;
 				vCHAR.a_iGuildSymbolID = vMSG.m_iGuildSymbolID;
 				vCHAR.a_strNickName = vMSG.m_strNickName;
@@ -399,7 +399,7 @@ using UnityEngine.SceneManagement;
 				RegCHAR(vCHAR);
 
 				if (vCHAR.IsDead())
-				{ vCHAR.ResetAnimation((int)CHAR_STATE.DEAD_ANI, -1); }
+				{ vCHAR.ResetAnimation(TM_AnimatableUnit.m_iAnimDead, -1); }
 
 				if (vCHAR.a_vDynamicGaugeCtrl)
 				{
@@ -609,7 +609,7 @@ using UnityEngine.SceneManagement;
 			vMSG.m_bReply = (lTargetID > 0) ? false : true;
 			vMSG.m_bAuto = m_vMainChar.a_isAutoPlay;
 
-			for (TM_EquipPart vPart = TM_EquipPart.weapon; vPart < TM_EquipPart.end; vPart++)
+			for (TM_EquipPart vPart = TM_EquipPart.weapon; vPart < TM_EquipPart.count; vPart++)
 			{
 				TM_GearItem vGear = vDB.GetGearItem(vPart);
 				if (vGear != null)

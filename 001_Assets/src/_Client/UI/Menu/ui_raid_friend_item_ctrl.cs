@@ -27,7 +27,7 @@ public class TM_RaidFriendItemCtrl : TM_SimpleComp
     public string a_strFriendName       { get { return (m_vFriendINFO == null) ? string.Empty : m_vFriendINFO.a_strFriendName; } }
     public long a_lExp                  { get { return (m_vFriendINFO == null) ? 0 : m_vFriendINFO.a_lExp;} }
     public byte a_btClassID             { get { return (m_vFriendINFO == null) ? (byte)0 : (byte)m_vFriendINFO.a_eClassType; } }
-    public TM_ClassType a_eClassType   { get { return (m_vFriendINFO == null) ? TM_ClassType.asura : m_vFriendINFO.a_eClassType; } }
+    public TM_ClassType a_eClassType   { get { return (m_vFriendINFO == null) ? TM_ClassType.None : m_vFriendINFO.a_eClassType; } }
     public int a_iGameDB                 { get { return (m_vFriendINFO == null) ? 0 : m_vFriendINFO.a_iGameDB; } }
 
     public TM_RaidPrepareCtrl a_vRaidPrepareCTRL { set { m_vRaidPrepareCTRL = value; } }

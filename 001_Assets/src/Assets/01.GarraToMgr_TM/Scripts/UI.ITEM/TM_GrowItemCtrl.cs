@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;			// FOR LIST
+using TYPE;
 
 //-----------------------------------------------------------------------------
 [AddComponentMenu("TMComponent/Grow Item Ctrl")]

@@ -146,7 +146,7 @@ public class TM_UnitBaseData : TM_ChartData
 
 public class TM_ClassData : TM_UnitBaseData
 {
-	protected int m_iClassCode = (int)TM_ClassType.Knight;
+	protected int m_iClassCode = (int)TM_ClassType.burster;
 	protected int[] m_vSkillIDs = null;
 	protected TM_CharSkillData[] m_vSKILLs = null;
 	protected float[] m_vSTATs = new float[9];
@@ -165,7 +165,7 @@ public class TM_ClassData : TM_UnitBaseData
 		base.Load( vNode );
 
 		int iSkillCount = TM_JSONCtrl.GetINT(vNode, "iSkillCount", 0);
-		m_iClassCode = (int)TM_ClassType.Knight;
+		m_iClassCode = (int)TM_ClassType.burster;
 		if( iSkillCount > 0 )
 		{
 			m_vSkillIDs = new int[iSkillCount];
@@ -417,13 +417,13 @@ public class TM_FormulaData : TM_ChartData
 	public static float GetBattlefieldDiffcultyBtRate( TM_Difficulty eDifficulty )
 	{
 		TM_FormulaData vFORMULA = GetFormulaData( TM_StatType.BattlefieldDifficultyByRate );
-		return ( vFORMULA != null && vFORMULA.m_vParam.Length == (int)TM_Difficulty.max ) ? vFORMULA.m_vParam[ (int)eDifficulty ] : 1.0f;
+		return ( vFORMULA != null && vFORMULA.m_vParam.Length == (int)TM_Difficulty.count ) ? vFORMULA.m_vParam[ (int)eDifficulty ] : 1.0f;
 	}
 	
 	public static float GetSubjugateDiffcultyByRate( TM_Difficulty eDifficulty )
 	{
 		TM_FormulaData vFORMULA = GetFormulaData( TM_StatType.SubjugateDifficultyByRate );
-		return ( vFORMULA != null && vFORMULA.m_vParam.Length == (int)TM_Difficulty.max ) ? vFORMULA.m_vParam[ (int)eDifficulty ] : 1.0f;
+		return ( vFORMULA != null && vFORMULA.m_vParam.Length == (int)TM_Difficulty.count ) ? vFORMULA.m_vParam[ (int)eDifficulty ] : 1.0f;
 	}
 
 	public static int GetArenaPlay_OdinPrice()

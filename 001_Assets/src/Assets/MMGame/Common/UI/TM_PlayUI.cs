@@ -144,13 +144,13 @@ public class TM_PlayUI : TM_UIBaseMMO
             return true;
         }
 
-        int[] vSTATs = new int[(int)TM_StatType.Max];
-        for (TM_StatType i = 0; i < TM_StatType.Max; ++i)
+        int[] vSTATs = new int[(int)TM_StatType.Count];
+        for (TM_StatType i = 0; i < TM_StatType.Count; ++i)
         {
             vSTATs[(int)i] = vCharDB.GetSTAT(i);
         }
         vCharDB.UpdateSTATs();
-        for (TM_StatType i = 0; i < TM_StatType.Max; ++i)
+        for (TM_StatType i = 0; i < TM_StatType.Count; ++i)
         {
             if (vSTATs[(int)i] != vCharDB.GetSTAT(i))
             {
@@ -563,7 +563,7 @@ public class TM_PlayUI : TM_UIBaseMMO
     {
         switch (vHOST.a_eType)
         {
-        case GROUP_TYPE.GROUP:
+        case GROUP_TYPE.GAME_ROOM:
             if (!m_bGameStarted)
             {
                 if (m_vGamePanel)
@@ -1616,7 +1616,7 @@ public class TM_PlayUI : TM_UIBaseMMO
         switch (m_vStageDB.a_vStageData.a_eCamType)
         {
         case TM_StageCamType.Centered: eCamTYPE = TM_CamTYPE.centered; break;
-        case TM_StageCamType.Free: eCamTYPE = TM_CamTYPE.free; break;
+        case TM_StageCamType.Free: eCamTYPE = TM_CamTYPE.quaterview; break;
         default: return;
         }
 
@@ -1637,7 +1637,7 @@ public class TM_PlayUI : TM_UIBaseMMO
     {
         if (vSKILLs == null || !m_vNetstick.CanUSE()) return;
 
-        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.Max; ++i)
+        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.count; ++i)
         {
             m_vNetstick.ResetSKILL(i, vSKILLs[(int)i], bCheckTutorial);
         }
@@ -1652,7 +1652,7 @@ public class TM_PlayUI : TM_UIBaseMMO
     {
         if (vSKILLs == null || !m_vNetstick.CanUSE()) return;
 
-        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.Max; ++i)
+        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.count; ++i)
         {
             m_vNetstick.ResetTutorialPad(type, i, vSKILLs[(int)i]);
         }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using evdeVio;
+// using evdeVio;
 
 [AddComponentMenu("TMComponent/Unit/Monster Ctrl")]
 public class TM_MonsterCtrl : TM_MoveableUnit
@@ -7,7 +7,7 @@ public class TM_MonsterCtrl : TM_MoveableUnit
 	#region Overriding
 	protected override void	Dash()
 	{
-		SetMoveState( TM_MoveState.RunChasePress );
+		SetMoveState( (int)TM_MoveState.RunChasePress );
 	}
 
 	public override	bool	CanDash(Vector3 vPOS)

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using evdeVio;
+// using evdeVio;
 
 [AddComponentMenu("TMComponent/Unit/Character Ctrl")]
 public class TM_CharacterCtrl : TM_MoveableUnit
@@ -17,8 +17,8 @@ public class TM_CharacterCtrl : TM_MoveableUnit
 	[SerializeField] protected GameObject[]		m_vChemiBaseFXs;
 	[SerializeField] protected GameObject[]		m_vGradeFXs;
 
-	protected GameObject[]	m_vChemiGradeOBJs = new GameObject[(int)TM_ItemGradeType.MAX];
-	protected GameObject[]	m_vGradeOBJs = new GameObject[(int)TM_ItemGradeType.MAX];
+	protected GameObject[]	m_vChemiGradeOBJs = new GameObject[(int)TM_ItemGradeType.count];
+	protected GameObject[]	m_vGradeOBJs = new GameObject[(int)TM_ItemGradeType.count];
 	#endregion // UNITY_INSPECTOR:
 
 	#region System
@@ -166,7 +166,7 @@ public class TM_CharacterCtrl : TM_MoveableUnit
 		GameObject	vChemiFX = PrepareGradeFX( ref m_vChemiGradeOBJs, ref m_vChemiGradeFXs, eChemiGrade, vGear );
 		GameObject	vGradeFX = PrepareGradeFX( ref m_vGradeOBJs, ref m_vGradeFXs, vGear.a_eGrade, vGear );
 		TM_MeshPartsCtrl[]	xMeshPartsCtrl = new TM_MeshPartsCtrl[2] { null == vChemiFX ? null : vChemiFX.GetComponent<TM_MeshPartsCtrl>(), null == vGradeFX ? null : vGradeFX.GetComponent<TM_MeshPartsCtrl>() };
-		ResetMeshPart( (byte)vGear.a_vItemData.a_eMeshPartID, vGear.a_vItemData.a_strMeshPack, xMeshPackCtrl:xMeshPartsCtrl );
+		ResetMeshPart( (byte)vGear.a_vItemData.a_eMeshPartID, vGear.a_vItemData.a_strMeshPack, vMeshPartsCtrls:xMeshPartsCtrl );
 	}
 
 	public	virtual	void		ResetGEARs()
@@ -174,7 +174,7 @@ public class TM_CharacterCtrl : TM_MoveableUnit
 		if( null == a_vCharacterDB ) return;
 
 		TM_ItemGradeType	eChemiGrade = ResetChemiFXs( a_vCharacterDB );
-		for( TM_MeshPart ePart=TM_MeshPart.weapon; TM_MeshPart.MAX>ePart; ePart=(TM_MeshPart)((int)ePart+1) )
+		for( TM_MeshPart ePart=TM_MeshPart.weapon; TM_MeshPart.count>ePart; ePart=(TM_MeshPart)((int)ePart+1) )
 			EquipGear( a_vCharacterDB.GetGearItem(ePart), eChemiGrade );
 	}
 
@@ -188,7 +188,7 @@ public class TM_CharacterCtrl : TM_MoveableUnit
 
 		TM_ItemGradeType	eGrade = TM_ItemGradeType.imperishability;	//	우선 가장 높은 등급에서 시작 -> 가장 안좋은 아이템의 등급 찾기
 		TM_ElementType		eType = TM_ElementType.None;
-		for( TM_EquipPart ePart=TM_EquipPart.weapon; TM_EquipPart.Items>ePart; ePart=(TM_EquipPart)((int)ePart+1) )
+		for( TM_EquipPart ePart=TM_EquipPart.weapon; TM_EquipPart.count>ePart; ePart=(TM_EquipPart)((int)ePart+1) )
 		{
 			TM_GearItem		vGear = vDB.GetGearItem( ePart );
 			if	( null == vGear || null == vGear.a_vItemData ) return	TM_ItemGradeType.none;

@@ -15,7 +15,7 @@ public class TM_UnitBase : TM_CompBase
 	protected long			m_lUnitID = 0;
 	protected int			m_iNextAI = 0;
 	protected bool			m_bRunTO = false;
-	protected byte			m_btTEAM = (byte)TM_TeamType.NONE;
+	protected byte			m_btTEAM = (byte)TM_TeamType.none;
 	protected float			m_fRemainRevivalTime = 0f;
 	
 	[SerializeField]	protected TM_TriggerUnitType	m_eTriggerUnitTYPE;
@@ -1014,7 +1014,7 @@ public class TM_UnitBase : TM_CompBase
                         {
                             if(vStageData.a_vBossID.Contains(m_vSpawnData.a_iID))
                             {
-                                vPlayUI.a_vMainChar.AddPoint(TM_GuildChartDataMgr.m_dicTerritoryBasicDATA[TM_GuildTerritoryBasicType.OneWaveClearPoint]);
+                                vPlayUI.a_vMainChar.AddPoint((long)TM_GuildChartDataMgr.m_dicTerritoryBasicDATA[TM_GuildTerritoryBasicType.OneWaveClearPoint]);
                                 vPlayUI.a_iTerritoryStage++;
                             }
                         }
@@ -1584,8 +1584,8 @@ public class TM_UnitBase : TM_CompBase
 	}
 
 	public virtual void SendCS_DEFEND_REQ(byte btAction,
-                                          byte btAttackType, long lAttackHost, int iDamage, bool bDie,
-                                          List<int> DamageType, List<int> DamageValue, bool bSendNOW = false)
+                                          byte btAttackType, long lAttackHost, int iDamage, bool bDie = false,
+                                          List<int> DamageType = null, List<int> DamageValue = null, bool bSendNOW = false)
 	{
 		if(false == TM_UIBase.a_bCanUseNET)		return;
 
@@ -2382,7 +2382,7 @@ public class TM_UnitBase : TM_CompBase
 
     public bool a_isAutoPlay
     {
-        get {   return (m_bAutoPlay && ((null!=a_vCharacterDB) ? (TM_AutoType.off!=a_vCharacterDB.a_eAutoType) : false)); }
+        get {   return (m_bAutoPlay && ((null!=a_vCharacterDB) ? (TM_AutoPlayType.none!=a_vCharacterDB.a_eAutoType) : false)); }
         set {   m_bAutoPlay = value; }
     }
 

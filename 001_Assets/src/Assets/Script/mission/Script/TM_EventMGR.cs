@@ -43,7 +43,7 @@ public class TM_EventMGR : TM_Manager
 	private void UpdateChargeResource()
 	{
 		// 어드밴스드 포인트 체크
-		for (TM_ResourceType type = TM_ResourceType.adv_point; type <= TM_ResourceType.WeaponTreasureP3; type++)
+		for (TM_ResourceType type = TM_ResourceType.adv_point; type <= TM_ResourceType.Territory_key; type++)
 		{
 			TM_ResourceData resData = TM_ResourceData.GetData(type);
 			if (resData == null)
@@ -54,7 +54,7 @@ public class TM_EventMGR : TM_Manager
 			if (maxCount <= 0 || maxTime <= 0)
 				return;
 
-			int value = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(type);
+			int value = (int)TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(type);
 			if (maxCount > value)
 			{
 				int adv_point_time = (int)(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetServerDateNow() - TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResourceChargeTime(type)).TotalMinutes;

@@ -351,7 +351,7 @@ public class TM_TopMenuCtrl : TM_Component
 		if(null == vChannelOBJ || false == vChannelOBJ.activeSelf)
 			return;
 
-		if(null == vHOST || M4NetCommon.GROUP_TYPE.LOBBY != vHOST.a_eType)
+		if(null == vHOST || M4NetCommon.GROUP_TYPE.GAME_ROOM != vHOST.a_eType)
 			return;
 
 		UILabel vLabel = vChannelOBJ.GetComponentInChildren<UILabel>();

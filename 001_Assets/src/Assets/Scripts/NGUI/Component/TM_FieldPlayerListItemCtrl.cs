@@ -176,9 +176,9 @@ public class TM_FieldPlayerListItemCtrl : TM_Component
 
 	private TM_ClassType GetCless()
 	{
-		if (this.m_eClass == TM_ClassType.none)
+		if (this.m_eClass == TM_ClassType.None)
 		{
-			for (this.m_eClass = TM_ClassType.burster; this.m_eClass < TM_ClassType.remote; this.m_eClass++)
+			for (this.m_eClass = TM_ClassType.burster; this.m_eClass < TM_ClassType.count; this.m_eClass++)
 			{
 				TM_ClassData classData = TM_ClassData.GetClassData(this.m_eClass);
 				if (classData.CheckClassCode(this.m_vItemCtrl.a_vCharacterDB.a_vClassData.a_iClassCode))

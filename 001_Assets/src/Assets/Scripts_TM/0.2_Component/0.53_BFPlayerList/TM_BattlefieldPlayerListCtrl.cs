@@ -104,7 +104,7 @@ public class TM_BattlefieldPlayerListCtrl : TM_PlayerListCtrl
 		if ( null == this.m_vMainChar )
 			return;
 
-		TM_RelationType vRelation = TM_UIBase.a_bCannotBeTeamWithMonster ? (vCharCtrl.a_vTeam == this.m_vMainChar.a_vTeam ? TM_RelationType.Team : TM_RelationType.Enemy) : (vCharCtrl.a_vTeam == 0 ? TM_RelationType.Enemy : TM_RelationType.Team);
+		TM_RelationType vRelation = TM_UIBase.a_bCannotBeTeamWithMonster ? (vCharCtrl.a_vTeam == this.m_vMainChar.a_vTeam ? TM_RelationType.alliance : TM_RelationType.enemy) : (vCharCtrl.a_vTeam == 0 ? TM_RelationType.enemy : TM_RelationType.alliance);
 		switch( (TM_TeamType)vCharCtrl.a_vTeam )
 		{
 		case TM_TeamType.Blue:

@@ -362,7 +362,7 @@ public class TM_GuildUI : TM_UIBaseEx
 
         m_vUserInformationCtrl.Begin(vGEARs, eClass, vChar, vCTRL, 0L, CreateEventDelegate(this, "DoUserInfomationEnd"));
         m_lTargetNo = lTargetNo;
-        m_vTopMenu.SetCharacterDetialInfoClose(CreateEventDelegate(this, "DoUserInfomationEnd"));
+        m_vTopMenu.SetCharacterDetialInfoClose(new EventDelegate[] { CreateEventDelegate(this, "DoUserInfomationEnd") });
         m_vTopMenu.a_eMenuType = TM_MenuStyle.GuildUserInfo;
         m_vTopMenu.a_vUserCtrl = vCTRL;
         m_vTopMenu.ResetMenuStyle();

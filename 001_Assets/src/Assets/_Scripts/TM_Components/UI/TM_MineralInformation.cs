@@ -29,7 +29,7 @@ public class TM_MineralInfoCtrl : TM_SimpleComp
             if (GetMineralNameSet(eType))
             {
                 string strElement = string.Empty;
-                if (TM_MineralType.firehalcon <= eType && eType <= TM_MineralType.lighthalcon)
+                if (TM_MineralType.firehalcon <= eType && eType <= TM_MineralType.darkhalcon)
                 {
                     strElement = Localization.Get(TM_ItemCtrl.GetElementTypeName((TM_ElementType)eType)) + " " + Localization.Get("text_key_ui_element") + " ";
                 }

@@ -610,10 +610,10 @@ public class TM_ChatCtrl : TM_SimpleComp
                 }break;
             case M4NetCommon.SHOW_KIND.Guild_Position:
                 {
-                    if (iValue != (int)TM_GuildMemberPositionType.GUILDMATER &&
-                        iValue != (int)TM_GuildMemberPositionType.VICEGUILDMATER &&
-                        iValue != (int)TM_GuildMemberPositionType.STAFFMANAGER &&
-                        iValue != (int)TM_GuildMemberPositionType.NORMALMEMBER)
+                    if (iValue != (int)TM_GuildMemberPositionType.owner &&
+                        iValue != (int)TM_GuildMemberPositionType.subowner &&
+                        iValue != (int)TM_GuildMemberPositionType.elder &&
+                        iValue != (int)TM_GuildMemberPositionType.member)
                     {
                         return;
                     }

@@ -5,7 +5,7 @@ using UnityEngine;
 [Serializable]
 public class TM_HallOfHonorData
 {
-    protected TM_ClassType m_eClassType = TM_ClassType.none;
+    protected TM_ClassType m_eClassType = TM_ClassType.None;
 
     protected string m_strNickName = string.Empty;
     protected int m_iRanking = 0;

@@ -14,11 +14,11 @@ public class TM_NetworkCtrl : TM_Component
 
     protected Queue<CPacket> m_vMSGs = new Queue<CPacket>();
 
-    protected static Dictionary<long, int>[] m_dicNetSEQ = new Dictionary<long, int>[(int)TM_NetOBJType.Max];
+    protected static Dictionary<long, int>[] m_dicNetSEQ = new Dictionary<long, int>[(int)TM_NetOBJType.Count];
 
     public static void ResetNetSEQ(TM_NetOBJType eObjTYPE, long lObjID, int iSEQ)
     {
-        if (eObjTYPE >= TM_NetOBJType.Max)
+        if (eObjTYPE >= TM_NetOBJType.Count)
             return;
 
         var vDIC = m_dicNetSEQ[(int)eObjTYPE];
@@ -41,7 +41,7 @@ public class TM_NetworkCtrl : TM_Component
 
     public static int GetNetSEQ(TM_NetOBJType eObjTYPE, long lObjID)
     {
-        if (eObjTYPE >= TM_NetOBJType.Max)
+        if (eObjTYPE >= TM_NetOBJType.Count)
             return 0;
 
         var vDIC = m_dicNetSEQ[(int)eObjTYPE];
@@ -50,7 +50,7 @@ public class TM_NetworkCtrl : TM_Component
 
     public static void ClearNetSEQ()
     {
-        for (var eType = TM_NetOBJType.None; eType < TM_NetOBJType.Max; eType++)
+        for (var eType = TM_NetOBJType.None; eType < TM_NetOBJType.Count; eType++)
         {
             var vDIC = m_dicNetSEQ[(int)eType];
             if (vDIC != null)
@@ -1105,7 +1105,7 @@ public class TM_NetworkCtrl : TM_Component
                 TM_ChatCtrl.GuildNotice(SHOW_TYPE.Guild, SHOW_KIND.Level, vMSG.iValue, string.Empty);
                 break;
             case TM_GuildCSAction.skillreset:
-                for (TM_GuildSkillKind eKind = TM_GuildSkillKind.SubWeaponBuff; eKind < TM_GuildSkillKind.Max; eKind++)
+                for (TM_GuildSkillKind eKind = TM_GuildSkillKind.SubWeaponBuff; eKind < TM_GuildSkillKind.Count; eKind++)
                 {
                     TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_vSKILLs[(int)eKind - 1].a_btLevel = 0; //0 스타트
                 }

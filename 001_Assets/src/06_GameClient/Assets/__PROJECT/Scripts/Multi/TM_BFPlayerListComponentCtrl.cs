@@ -505,7 +505,7 @@ public class TM_BFPlayerListComponentCtrl : TM_SimpleComp
 
                     if (itemCtrl.a_vITEM.a_lUnitID == vCharCtrl.a_lUnitID)
                     {
-                        TM_ItemState eState = (vCharCtrl.a_fRemainRevivalTime > 0f) ? TM_ItemState.revival : TM_ItemState.normal;
+                        TM_ItemState eState = (vCharCtrl.a_fRemainRevivalTime > 0f) ? TM_ItemState.Death : TM_ItemState.Alive;
 
                         itemCtrl.UpdateItemInfo(eState);
                         return;

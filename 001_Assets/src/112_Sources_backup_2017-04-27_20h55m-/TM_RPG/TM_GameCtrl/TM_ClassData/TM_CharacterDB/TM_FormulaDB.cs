@@ -1,6 +1,6 @@
 public class TM_FormulaDB
 {
-    protected   int   []           m_vSTAT  = new int[(int)TM_StatType.count];
+    protected   int   []           m_vSTAT  = new int[(int)TM_StatType.Count];
     
 
     protected virtual float GetStatRate(TM_FormulaData vFormula)            { return 0.0f;           }
@@ -10,7 +10,7 @@ public class TM_FormulaDB
         
     protected virtual int CalcSTAT( TM_StatType eType, int iCoreLevel )
     {
-        if ( eType >= TM_StatType.count )   return 0;
+        if ( eType >= TM_StatType.Count )   return 0;
 
         TM_FormulaData vFormula = TM_FormulaData.GetFormulaData(eType);
 
@@ -22,7 +22,7 @@ public class TM_FormulaDB
 
     public virtual void UpdateSTAT( TM_StatType eType )
     {
-        if ( eType < TM_StatType.count )
+        if ( eType < TM_StatType.Count )
         {
             m_vSTAT[(int)eType]     =   CalcSTAT( eType );
 		}
@@ -31,12 +31,12 @@ public class TM_FormulaDB
 
     public virtual void UpdateSTATs()
 	{
-		for( TM_StatType eStat=TM_StatType.AP;  eStat < TM_StatType.count;  ++eStat )
+		for( TM_StatType eStat=TM_StatType.AP;  eStat < TM_StatType.Count;  ++eStat )
         {  UpdateSTAT( eStat ); }
     }
 
 
-	public virtual int GetSTAT( TM_StatType eType )                         { return (eType < TM_StatType.count) ? m_vSTAT[(int)eType] : 0 ; }
+	public virtual int GetSTAT( TM_StatType eType )                         { return (eType < TM_StatType.Count) ? m_vSTAT[(int)eType] : 0 ; }
 
 
 }

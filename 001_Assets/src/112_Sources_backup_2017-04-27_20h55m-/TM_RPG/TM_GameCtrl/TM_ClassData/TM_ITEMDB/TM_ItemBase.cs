@@ -76,13 +76,13 @@ public class TM_ItemBase    : TM_FormulaDB
 
     protected override float GetStatRate( TM_FormulaData vFormula )
 	{
-		if ( vFormula == null || m_vItemData.a_eEquipPartID >= TM_EquipPartType.count ) return base.GetStatRate( vFormula );
+		if ( vFormula == null || m_vItemData.a_eEquipPartID >= TM_EquipPart.count ) return base.GetStatRate( vFormula );
 		return vFormula.a_vEquipRate[(int)m_vItemData.a_eEquipPartID];
 	}
 
 	public override float GetBASIC(TM_StatType eType)
 	{
-        if ( m_vItemData == null || eType >= TM_StatType.MaxHP ) return base.GetBASIC( eType );
+        if ( m_vItemData == null || eType >= TM_StatType.BasicCount ) return base.GetBASIC( eType );
 		return m_vItemData.a_vSTATs[(int)eType];
 	}
 
@@ -239,7 +239,7 @@ public class TM_ItemBase    : TM_FormulaDB
 	}   
 
 
-	public	virtual	TM_ElementType	GetElementType( ) { return (m_vItemData == null) ? TM_ElementType.count : m_vItemData.a_eElementType ; }
+	public	virtual	TM_ElementType	GetElementType( ) { return (m_vItemData == null) ? TM_ElementType.Count : m_vItemData.a_eElementType ; }
 
 
 
@@ -271,7 +271,7 @@ public class TM_ItemBase    : TM_FormulaDB
 
 	public virtual void CreateItemSkill()
 	{
-		if ( m_eGrade >= TM_ItemGradeType.special_common && m_vItemData != null && m_vItemData.a_iSkillID > 0 )
+		if ( m_eGrade >= TM_ItemGradeType.legend && m_vItemData != null && m_vItemData.a_iSkillID > 0 )
 		{
 			m_vItemSkill = TM_CharSkillBase.CreateSkill<TM_ItemSkill>( TM_GlobalChartMGR.a_inst.GetData<TM_CharSkillData>(TM_ChartType.CharSkill, m_vItemData.a_iSkillID ) );
 		}
@@ -375,7 +375,7 @@ public class TM_ItemBase    : TM_FormulaDB
     public int GetReinforceGrade()
     {
         if (m_eGrade < TM_ItemGradeType.normal) return 0;
-        else if (m_eGrade < TM_ItemGradeType.special_common) return (int)m_eGrade;
+        else if (m_eGrade < TM_ItemGradeType.legend) return (int)m_eGrade;
 
         if (m_iTranscendence <= 0) return 7;
         else if (m_iTranscendence < 10) return 8;

@@ -36,7 +36,7 @@ public class TM_ItemOptionBase : TM_FormulaDB
 
     protected override float GetStatRate( TM_FormulaData vFormula )
 	{
-		if ( vFormula == null || m_vItemData.a_eEquipPartID >= TM_EquipPartType.count ) return base.GetStatRate( vFormula );
+		if ( vFormula == null || m_vItemData.a_eEquipPartID >= TM_EquipPart.count ) return base.GetStatRate( vFormula );
 		return vFormula.a_vOptionRate[(int)m_vItemData.a_eEquipPartID] * m_vItemOptionData.a_fRate * m_fOptionRating;
 	}
 
@@ -46,7 +46,7 @@ public class TM_ItemOptionBase : TM_FormulaDB
 	{
         TM_FormulaData vFormula  = TM_FormulaData.GetFormulaData(eType); 
         if ( vFormula == null ) return base.GetBASIC( eType );
-        return ( vFormula.a_eBasicSTAT < TM_StatType.MaxHP ) ?  TM_ItemGroupData.a_vOptionBasicSTATs[(int)vFormula.a_eBasicSTAT] : base.GetBASIC( eType );
+        return ( vFormula.a_eBasicSTAT < TM_StatType.BasicCount ) ?  TM_ItemGroupData.a_vOptionBasicSTATs[(int)vFormula.a_eBasicSTAT] : base.GetBASIC( eType );
 	}
 
 

@@ -97,7 +97,7 @@ public class TM_CharSkillBase : TM_SkillBase
 
     public override float GetBASIC(TM_StatType eType)
     {
-        if (m_vCharSkillData == null || eType >= TM_StatType.StatMAX)
+        if (m_vCharSkillData == null || eType >= TM_StatType.BasicCount)
             return base.GetBASIC(eType);
             
         return m_vCharSkillData.a_vSTATs[(int)eType];
@@ -173,7 +173,7 @@ public class TM_CharSkillBase : TM_SkillBase
 
         switch (m_vCharSkillData.a_eGroup)
         {
-            case TM_SkillGroup.Base: return true;
+            case TM_SkillGroup.Basic: return true;
         }
 
         return base.CanBreak();

@@ -253,7 +253,7 @@ public class TM_SkillBase : TM_FormulaDB
         if (fDist < fMIN)
             return TM_SkillStatus.TooClose;
 
-        return IsReady() ? TM_SkillStatus.Charging : TM_SkillStatus.CoolTIME;
+        return IsReady() ? TM_SkillStatus.Ready : TM_SkillStatus.NotReady;
     }
 
     public virtual bool CheckTarget(TM_AnimatableUnit vUnit, TM_AnimatableUnit vTarget)

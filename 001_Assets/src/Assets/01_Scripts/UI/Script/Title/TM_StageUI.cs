@@ -741,7 +741,7 @@ public class TM_StageUI : TM_UIBase
 		bool bDoTween = false;
 		for(int iLoop1 = 0; iLoop1<vMissions.Count; iLoop1++)
 		{
-			if(vMissions[iLoop1].a_bComplete == false && vMissions[iLoop1].a_vMissionData.a_btStageType == (int)TM_StageType.normal)
+			if(vMissions[iLoop1].a_bComplete == false && vMissions[iLoop1].a_vMissionData.a_btStageType == (int)TM_StageType.mission)
 			{
 				switch((TM_PrevIconRewardType)vMissions[iLoop1].a_vMissionData.a_iID)
 				{
@@ -853,7 +853,7 @@ public class TM_StageUI : TM_UIBase
 			
 			vBTN.StarExplore();
 
-			if (m_vStageDB.a_vStageData.a_eType == TM_StageType.normal)
+			if (m_vStageDB.a_vStageData.a_eType == TM_StageType.mission)
 			{
 				if (TM_AccountMGR.a_inst.a_vContinuityReward == null)
 				{

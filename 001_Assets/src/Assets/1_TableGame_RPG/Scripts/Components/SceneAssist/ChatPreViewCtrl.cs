@@ -133,9 +133,9 @@ public class TM_ChatPreViewCtrl : TM_Component
 
     void SettingChatItem(int iType, int iSelect, string strName, string strMsg, SHOW_TYPE eShowType)
     {
-        if (eShowType == SHOW_TYPE.Brief)
+        if (eShowType == SHOW_TYPE.None)
         {
-            if(iType == (int)TM_ChatFilterType.World){
+            if(iType == (int)GROUP_TYPE.COUNT){
                 ResetFormatKEY(m_vChatLabel[iSelect], "text_key_chat_filter_world", strName);
             }else{
                 ResetFormatKEY(m_vChatLabel[iSelect], m_strFilterKey[iType], strName);

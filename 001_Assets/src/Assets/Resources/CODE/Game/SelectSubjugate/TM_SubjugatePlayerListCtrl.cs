@@ -56,7 +56,7 @@ public class TM_SubjugatePlayerListCtrl : TM_PlayerListCtrl
                 {
                     if (vListItem == null || vListItem.a_vITEM.a_lUnitID != vCharCTRL.a_lUnitID) continue; 
 
-                    TM_ItemState _szState = vCharCTRL.a_fRemainRevivalTime > 0 ? TM_ItemState.Die : TM_ItemState.Alive;
+                    TM_ItemState _szState = vCharCTRL.a_fRemainRevivalTime > 0 ? TM_ItemState.Death : TM_ItemState.Alive;
                     
                     vListItem.UpdateItemInfo(_szState);
                     break;

@@ -259,7 +259,7 @@ public class TM_MissionCtrl : TM_SimpleComp
 			break;
 			
 		case TM_MissionRewardType.halcon:
-			eResource = (TM_ResourceType)((int)TM_ResourceType.element_red + m_vMission.a_vMissionData.a_iRewardGroupID);
+			eResource = (TM_ResourceType)((int)TM_ResourceType.fire_halcon + m_vMission.a_vMissionData.a_iRewardGroupID);
 			
 			if (m_vMission.a_vMissionData.a_iRewardGroupID < m_strElementIconName.Length) {
 				strSprite = m_strElementIconName[m_vMission.a_vMissionData.a_iRewardGroupID];

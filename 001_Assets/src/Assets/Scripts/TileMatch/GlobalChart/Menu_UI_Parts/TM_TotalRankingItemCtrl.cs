@@ -411,7 +411,7 @@ public class TM_TotalRankingItemCtrl : TM_SimpleComp
 			return ;
 		}
 
-        StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_SAVE_INVITE((byte)TM_GuildEnterType.Request, m_vGuildRankingDATA.a_iGuildNo, CreateEventDelegate(this, "OnSignupRequestResponse")));
+        StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_SAVE_INVITE((byte)TM_GuildInviteType.Request, m_vGuildRankingDATA.a_iGuildNo, CreateEventDelegate(this, "OnSignupRequestResponse")));
     }
 
     private bool CheckMyChar()
@@ -429,7 +429,7 @@ public class TM_TotalRankingItemCtrl : TM_SimpleComp
     {
         if (iStatus == 1)
         {
-            TM_Session vSession = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetLib.M4NetCommon.GROUP_TYPE.CHAT_CHANNEL);
+            TM_Session vSession = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.CHAT_CHANNEL);
 
             if (vSession == null) return;
 

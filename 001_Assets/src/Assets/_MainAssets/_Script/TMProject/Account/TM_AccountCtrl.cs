@@ -444,7 +444,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			lCharNo, btPayType, btTutorial));
 		if( null != onFinish ) { onFinish.Execute(); }
 	}
-	public IEnumerator DoAPI_1VS1ARENA_START_PAYMENT(long lCharNo, byte btPayType, int iArenaSerialNo, byte btTutorial) {
+	public IEnumerator DoAPI_1VS1ARENA_START_PAYMENT(long lCharNo, byte btPayType, int iArenaSerialNo, byte btTutorial = 0) {
 		yield return StartCoroutine(APIUpdate(STEP.API_1VS1ARENA_START_PAYMENT, null, 
 			m_strGameDB, SystemInfo.deviceUniqueIdentifier, m_lSerialNO, 
 			lCharNo, btPayType, iArenaSerialNo, btTutorial));

@@ -222,20 +222,20 @@ public class TM_PlunderRankingItemCtrl : TM_SimpleComp
 
 		switch(eType)
 		{
-		case TM_StageType.mission:
-		case TM_StageType.challenge:
+		case TM_StageType.subjugate:
+		case TM_StageType.battlefield:
 			StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_STAGE_RESULT_MISSION(TM_ResMGR.a_inst.a_iCurrentStageID, (int)(vUI.a_vGamePanel.a_fTimer + 1f), vUI.a_vGamePanel.GetNotSavedExp(), vUI.a_vGamePanel.GetNotSavedGold(), CreateEventDelegate(this, strFunc)));
 			break;
 
-		case TM_StageType.pve:
-		case TM_StageType.completion:
-		case TM_StageType.hidden:
+		case TM_StageType.daily:
+		case TM_StageType.kaya:
+		case TM_StageType.raid:
 			StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_PVE_STAGE_RESULT(vUI.a_vStageDB.a_vStageData.a_iID, false, CreateEventDelegate(this, strFunc)));
 			break;
 
-		case TM_StageType.flash:
-		case TM_StageType.plunder:
-		case TM_StageType.plunder_event:
+		case TM_StageType.arena:
+		case TM_StageType.duel:
+		case TM_StageType.realtimeduel:
 			SendInsertAPI();
 			break;
 
@@ -243,7 +243,7 @@ public class TM_PlunderRankingItemCtrl : TM_SimpleComp
 			StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_TERRITORY_RESULT(vUI.a_vStageDB.a_vStageData.a_iID, vDATA.a_lTerritoryPoint, CreateEventDelegate(this, strFunc)));
 			break;
 
-		case TM_StageType.plunder_area:
+		case TM_StageType.plunder:
 			var btCount = vUI.a_vMainChar.a_vTeam;
 			StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_PLUNDER_RESULT(false, vDATA.a_lTerritoryPoint, CreateEventDelegate(this, strFunc)));
 			break;

@@ -70,20 +70,20 @@ public class TM_CharacterDB : TM_UnitBaseDB
     protected int m_iItemRating;
 
     // Gears
-    protected TM_GearItem[] m_vGEARs = new TM_GearItem[(int)TM_GEAR_SET.GEAR_SET_END * (int)TM_EquipPart.end];
-    protected int[] m_vItemSTATs = new int[(int)TM_GEAR_SET.GEAR_SET_END * (int)TM_StatType.end];
+    protected TM_GearItem[] m_vGEARs = new TM_GearItem[(int)TM_GearSetType.count * (int)TM_EquipPart.count];
+    protected int[] m_vItemSTATs = new int[(int)TM_GearSetType.count * (int)TM_StatType.Count];
 
     // Char Class Data
     protected TM_ClassData m_vClassData;
 
     // Char Skills
-    protected TM_CharSkillBase[] m_vLinkedskillSLOTs = new TM_CharSkillBase[(int)TM_LinkedSkillSLOT.end];
+    protected TM_CharSkillBase[] m_vLinkedskillSLOTs = new TM_CharSkillBase[(int)TM_LinkedSkillSLOT.count];
     protected TM_CharSkillBase[] m_vSkillSLOTs = new TM_CharSkillBase[(int)TM_SkillSLOT.skill_end];
 
-    protected int[] m_vElementAP = new int[(int)TM_GEAR_SET.GEAR_SET_END * (int)TM_ElementType.end];
-    protected int[] m_vElementDP = new int[(int)TM_GEAR_SET.GEAR_SET_END * (int)TM_ElementType.end];
+    protected int[] m_vElementAP = new int[(int)TM_GearSetType.count * (int)TM_ElementType.Count];
+    protected int[] m_vElementDP = new int[(int)TM_GearSetType.count * (int)TM_ElementType.Count];
 
-    protected int[] m_vChemiLines = new int[(int)TM_ElementType.end];
+    protected int[] m_vChemiLines = new int[(int)TM_ElementType.Count];
     protected float m_fEXP;                                                 // 이번 스테이지에서 얻은 경험치
     protected bool m_bNewItem;                                              // 신규 획득 아이템 여부
 
@@ -99,7 +99,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     };
 
     // Skill SLOTs
-    protected int[] m_vSkillSTATs = new int[(int)TM_StatType.end];
+    protected int[] m_vSkillSTATs = new int[(int)TM_StatType.Count];
     protected Dictionary<int, TM_ElementType> m_vChemiSetElements = new Dictionary<int, TM_ElementType>();                      // GroupID에 따른 속성 인자
     protected Dictionary<TM_StatType, int> m_dicChemiSetSTATs = new Dictionary<TM_StatType, int>();                                 // 케미(세트) 스탯
     protected Dictionary<int, int> m_vChemiSetLines = new Dictionary<int, int>();                                                   // 세트케미에서의 GroupID와 GroupID에 대한 케미라인 수를 저장
@@ -141,7 +141,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     public override float GetBASIC(TM_StatType eType)
     {
-        if (m_vClassData == null || eType >= TM_StatType.BasicEnd)
+        if (m_vClassData == null || eType >= TM_StatType.BasicCount)
             return base.GetBASIC(eType);
         return m_vClassData.a_vSTATs[(int)eType];
     }
@@ -171,23 +171,23 @@ public class TM_CharacterDB : TM_UnitBaseDB
     //====================
     protected virtual int GetElementIndex(TM_GearSetType eGearSetID, TM_ElementType eElement)
     {
-        if ((int)eGearSetID >= (int)TM_GEAR_SET.GEAR_SET_END || eElement >= TM_ElementType.end)
+        if ((int)eGearSetID >= (int)TM_GearSetType.count || eElement >= TM_ElementType.Count)
             return -1;
-        return (int)eGearSetID * (int)TM_ElementType.end + (int)eElement;
+        return (int)eGearSetID * (int)TM_ElementType.Count + (int)eElement;
     }
 
     protected virtual int GetGearIndex(TM_GearSetType eGearSetID, int iPart)
     {
-        if ((int)eGearSetID >= (int)TM_GEAR_SET.GEAR_SET_END || iPart < 0 || iPart >= (int)TM_EquipPart.end)
+        if ((int)eGearSetID >= (int)TM_GearSetType.count || iPart < 0 || iPart >= (int)TM_EquipPart.count)
             return -1;
-        return (int)eGearSetID * (int)TM_EquipPart.end + iPart;
+        return (int)eGearSetID * (int)TM_EquipPart.count + iPart;
     }
 
     protected virtual int GetItemStatIndex(TM_GearSetType eGearSetID, TM_StatType eStat)
     {
-        if ((int)eGearSetID >= (int)TM_GEAR_SET.GEAR_SET_END || eStat >= TM_StatType.end)
+        if ((int)eGearSetID >= (int)TM_GearSetType.count || eStat >= TM_StatType.Count)
             return -1;
-        return (int)eGearSetID * (int)TM_StatType.end + (int)eStat;
+        return (int)eGearSetID * (int)TM_StatType.Count + (int)eStat;
     }
 
     protected virtual bool AddCharEXP(long lEXP)
@@ -212,7 +212,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     //====================
     public virtual TM_SkillBase GetLinkedSkill(TM_LinkedSkillSLOT eSlot)
     {
-        return eSlot >= TM_LinkedSkillSLOT.end ? null : m_vLinkedskillSLOTs[(int)eSlot];
+        return eSlot >= TM_LinkedSkillSLOT.count ? null : m_vLinkedskillSLOTs[(int)eSlot];
     }
 
     public override TM_SkillBase GetSKILL(TM_SkillSLOT eSlot)
@@ -628,7 +628,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
         SetCharItemRating(eGearSetID);
         SetCharChemiSetSTAT();
 
-        for (TM_StatType eStatType = TM_StatType.AP; eStatType < TM_StatType.end; eStatType++)
+        for (TM_StatType eStatType = TM_StatType.AP; eStatType < TM_StatType.Count; eStatType++)
         {
             int iIndex = GetItemStatIndex(eGearSetID, eStatType);
 
@@ -636,7 +636,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
             m_vItemSTATs[iIndex] = GetCharChemiSetSTAT(eStatType);     // 세트케미 적용을 받기 위해 변경
 
-            for (TM_EquipPart ePart = TM_EquipPart.weapon; ePart < TM_EquipPart.end; ++ePart)
+            for (TM_EquipPart ePart = TM_EquipPart.weapon; ePart < TM_EquipPart.count; ++ePart)
             {
                 TM_GearItem vGear = GetGearItem(ePart, eGearSetID);
 
@@ -655,7 +655,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
         if (iBaseElementDP < 2)
             iBaseElementDP = 0;
 
-        for (TM_ElementType eElementType = TM_ElementType.Fire; eElementType < TM_ElementType.end; ++eElementType)
+        for (TM_ElementType eElementType = TM_ElementType.Fire; eElementType < TM_ElementType.Count; ++eElementType)
         {
             int iElementIndex = GetElementIndex(eGearSetID, eElementType);
 
@@ -666,7 +666,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
             m_vElementDP[iElementIndex] = iBaseElementDP;
         }
 
-        for (TM_EquipPart ePart = TM_EquipPart.weapon; ePart < TM_EquipPart.end; ++ePart)
+        for (TM_EquipPart ePart = TM_EquipPart.weapon; ePart < TM_EquipPart.count; ++ePart)
         {
             TM_GearItem vGear = GetGearItem(ePart, eGearSetID);
 
@@ -682,7 +682,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
             m_vElementDP[iElementIndex] += vGear.GetSTAT(TM_StatType.ElementDP);
         }
 
-        for (TM_ElementType eElement = TM_ElementType.Fire; eElement < TM_ElementType.end; ++eElement)
+        for (TM_ElementType eElement = TM_ElementType.Fire; eElement < TM_ElementType.Count; ++eElement)
         {
             int iElementIndex = GetElementIndex(eGearSetID, eElement);
             if (iElementIndex >= 0)
@@ -709,7 +709,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     /// </summary>
     public virtual void UpdateSkillSTATs()
     {
-        for (TM_StatType eType = TM_StatType.AP; eType < TM_StatType.end; eType++)
+        for (TM_StatType eType = TM_StatType.AP; eType < TM_StatType.Count; eType++)
         {
             m_vSkillSTATs[(int)eType] = 0;
 
@@ -720,7 +720,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
                 switch (vSkill.a_vCharSkillData.a_eType)
                 {
-                    case TM_SkillType.Passive:
+                    case TM_SkillType.passive:
                         m_vSkillSTATs[(int)eType] += vSkill.GetSTAT(eType);
                         break;
                 }
@@ -780,7 +780,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     public virtual int GetCharSkillSTAT(TM_StatType eType)
     {
-        return eType < TM_StatType.end ? m_vSkillSTATs[(int)eType] : 0;
+        return eType < TM_StatType.Count ? m_vSkillSTATs[(int)eType] : 0;
     }
     #endregion
     #region ChemiSet
@@ -790,7 +790,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     protected void SetCharItemRating(TM_GearSetType eGearSetID)
     {
         m_iItemRating = 0;
-        for (int i = 0; i < (int)TM_EquipPart.end; ++i)
+        for (int i = 0; i < (int)TM_EquipPart.count; ++i)
         {
             TM_GearItem vGear = GetGearItem((TM_EquipPart)i, eGearSetID);
             if (vGear == null)
@@ -799,11 +799,11 @@ public class TM_CharacterDB : TM_UnitBaseDB
             m_iItemRating += vGear.a_iTranscendence > 0 ? (int)vGear.a_eGrade + 1 : (int)vGear.a_eGrade;
         }
 
-        m_iItemRating = m_iItemRating / (int)TM_EquipPart.end;
-        if (m_iItemRating > (int)TM_ItemGradeType.GRADE_MAX)
-            m_iItemRating = (int)TM_ItemGradeType.GRADE_MAX;
-        if (m_iItemRating < (int)TM_ItemGradeType.GRADE_NOMAL)
-            m_iItemRating = (int)TM_ItemGradeType.GRADE_NOMAL;
+        m_iItemRating = m_iItemRating / (int)TM_EquipPart.count;
+        if (m_iItemRating > (int)TM_ItemGradeType.imperishability)
+            m_iItemRating = (int)TM_ItemGradeType.imperishability;
+        if (m_iItemRating < (int)TM_ItemGradeType.normal)
+            m_iItemRating = (int)TM_ItemGradeType.normal;
     }
 
     protected void SetCharChemiLineCount(TM_GearSetType eGearSetID)
@@ -812,7 +812,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
         m_vChemiSetLines.Clear();
         m_vChemiSetElements.Clear();
 
-        for (int i = 0; i < (int)TM_ElementType.end; ++i)
+        for (int i = 0; i < (int)TM_ElementType.Count; ++i)
         {
             m_vChemiLines[i] = 0;
         }
@@ -908,7 +908,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     protected int GetChemiLineSTAT(TM_StatType eType, TM_ElementType eElement)
     {
-        if (eType >= TM_StatType.end)
+        if (eType >= TM_StatType.Count)
             return 0;
 
         TM_ItemChemiData vChemiData = TM_GlobalChartMGR.a_inst.GetData<TM_ItemChemiData>(TM_ChartType.ItemChemi, m_vChemiLines[(int)eElement]);
@@ -925,7 +925,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     protected int GetChemiSetSTAT(TM_StatType eType, int iGroupID)
     {
-        if (eType >= TM_StatType.end)
+        if (eType >= TM_StatType.Count)
             return 0;
 
         TM_ItemChemiData vChemiData = TM_GlobalChartMGR.a_inst.GetData<TM_ItemChemiData>(TM_ChartType.ItemChemi, m_vChemiSetLines[iGroupID]);
@@ -948,7 +948,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
         float fBasicSTAT = 0f;
 
-        if (vFormula != null && vFormula.a_eBasicSTAT < TM_StatType.BasicEnd)
+        if (vFormula != null && vFormula.a_eBasicSTAT < TM_StatType.BasicCount)
             fBasicSTAT = vItemGroup.a_vSTATs[(int)vFormula.a_eBasicSTAT];
 
         return vFormula != null ? vFormula.CalcValue(fBasicSTAT, fRate * vFormula.a_fChemiRate, vGrade.a_iPerformLevel) : 0;
@@ -991,7 +991,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     public virtual TM_ShopGoodsType GetTodayReward()
     {
         var dt = new DateTime(2016, 1, 1, 0, 0, 0);
-        int iType = (int)(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetServerDateNow() - dt).TotalDays % 5 + (int)TM_ShopGoodsType.Money;
+        int iType = (int)(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetServerDateNow() - dt).TotalDays % 5 + (int)TM_ShopGoodsType.UpgradeStone_fire;
 
         return (TM_ShopGoodsType)iType;
     }
@@ -1000,7 +1000,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     {
         List<int> ids = new List<int>();
         foreach (int id in m_dicSTAGEs.Keys)
-            if (m_dicSTAGEs[id].a_eResult < TM_GameResultType.draw && m_dicSTAGEs[id].a_vStageData.a_eType == TM_StageType.none)
+            if (m_dicSTAGEs[id].a_eResult < TM_StageResult.Count && m_dicSTAGEs[id].a_vStageData.a_eType == TM_StageType.mission)
                 ids.Add(id);
 
         ids.Sort(delegate (int first, int next) { return next.CompareTo(first); });
@@ -1017,7 +1017,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
         int iTotalStartCnt = 0;
         foreach (var id in m_dicSTAGEs.Keys)
         {
-            if (m_dicSTAGEs[id].a_vStageData.a_eType == TM_StageType.none && m_dicSTAGEs[id].a_vStageData.a_iChapter == iChapter)
+            if (m_dicSTAGEs[id].a_vStageData.a_eType == TM_StageType.mission && m_dicSTAGEs[id].a_vStageData.a_iChapter == iChapter)
                 iTotalStartCnt += m_dicSTAGEs[id].a_iStarCnt;
         }
         return iTotalStartCnt;
@@ -1093,7 +1093,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     public virtual void EquipGearAll(TM_GearItem vGEAR)
     {
-        for (TM_GearSetType eGearSet = TM_GearSetType.set_0; (int)eGearSet < (int)TM_GEAR_SET.GEAR_SET_END; ++eGearSet)
+        for (TM_GearSetType eGearSet = TM_GearSetType.set_0; (int)eGearSet < (int)TM_GearSetType.count; ++eGearSet)
             EquipGEAR(vGEAR, eGearSet);
     }
 
@@ -1145,7 +1145,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
 
     public virtual void EquipLinkedSkill(TM_CharSkillBase vSkill, TM_LinkedSkillSLOT eSlot)
     {
-        if (eSlot < TM_LinkedSkillSLOT.end)
+        if (eSlot < TM_LinkedSkillSLOT.count)
             m_vLinkedskillSLOTs[(int)eSlot] = vSkill;
     }
 

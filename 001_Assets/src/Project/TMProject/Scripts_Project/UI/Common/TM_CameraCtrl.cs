@@ -41,7 +41,7 @@ public class TM_CameraCtrl : TM_Component {
     public float a_fBasePitch { get { return m_fBasePitch; } set { m_fBasePitch = value; } }
     public bool a_bIgnoreFollow { get { return m_bIgnoreFollow; } set { m_bIgnoreFollow = value; } }
     /*------------------------------------------------------------------------*/
-    public TM_UnitType a_eCenterTYPE { get { return (m_vCenter == null) ? TM_UnitType.none : m_vCenter.a_eUnitTYPE; } }
+    public TM_UnitType a_eCenterTYPE { get { return (m_vCenter == null) ? TM_UnitType.None : m_vCenter.a_eUnitTYPE; } }
     public TM_CamTYPE a_eCamTYPE { get { return m_eCamTYPE; } }
     public UnityEngine.Vector3 a_vCenterPOS { get { return (m_vCenter == null) ? UnityEngine.Vector3.zero : m_vCenter.transform.position; } }
     public long a_lCenterID { get { return (m_vCenter == null) ? 0L : m_vCenter.a_lUnitID; } }
@@ -170,7 +170,7 @@ public class TM_CameraCtrl : TM_Component {
     public virtual void EnableKeepDIR() { ResetKeepDIR(true); }
     public virtual void DisableKeepDIR() { ResetKeepDIR(false); }
     public virtual void ToCenteredTYPE() { ResetTYPE(TM_CamTYPE.centered); }
-    public virtual void ToFreeTYPE() { ResetTYPE(TM_CamTYPE.free); }
+    public virtual void ToFreeTYPE() { ResetTYPE(TM_CamTYPE.quaterview); }
     public virtual void SetCamTarget(TM_UnitBase vTarget) {
         if( !gameObject.activeSelf)
             gameObject.SetActive(true);

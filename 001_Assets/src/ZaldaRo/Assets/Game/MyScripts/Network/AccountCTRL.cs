@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Simple;
+// using Simple;
 using SimpleJSON;
 
 //! 게임내부 갱신 관련 API
@@ -230,7 +230,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp {
 		byte	bClassID	= TM_JSONCtrl.GetBYTE(vRESULT["table0"][0],		m_strClassKEY			, 0);
 		int		iLogDate	= TM_JSONCtrl.GetINT(vRESULT["table0"][0],		"Login Date"			, 0);
 
-		TM_ChattingCtrl vChattingCTRL = TM_UIBase.a_vCurrentUI.a_vChattingCTRL;
+		TM_ChatCtrl vChattingCTRL = TM_UIBase.a_vCurrentUI.a_vChattingCTRL;
 		if (null != vChattingCTRL)	{
 
 			vChattingCTRL.OnFindTargetResult(iAccountNO, iExp, bClassID, iLogDate);

@@ -168,7 +168,7 @@ public class TM_MissionMGR : TM_Manager
 			}
 		}
 
-		for (TM_MissionType i = TM_MissionType.loop; i <= TM_MissionType.squad; ++i)
+		for (TM_MissionType i = TM_MissionType.loop; i <= TM_MissionType.attend; ++i)
 		{
 			if (i == TM_MissionType.advloop) continue;
 
@@ -320,7 +320,7 @@ public class TM_MissionMGR : TM_Manager
 				if (TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB() != null)
 				{
 					TM_StageDB vStageDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetStageDB(vData[i].a_iStageID);
-					if (vStageDB != null && vStageDB.a_eResult < TM_StageResult.three)
+					if (vStageDB != null && vStageDB.a_eResult < TM_StageResult.Count)
 					{
 						vTempData.Add(vData[i]);
 						vRate.Add((int)vData[i].a_fRate);
@@ -338,7 +338,7 @@ public class TM_MissionMGR : TM_Manager
 				if (TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB() != null)
 				{
 					TM_StageDB vStageDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetStageDB(vData[i].a_iStageID);
-					if (vStageDB == null || (vStageDB != null && vStageDB.a_eResult < TM_StageResult.three))
+					if (vStageDB == null || (vStageDB != null && vStageDB.a_eResult < TM_StageResult.Count))
 					{
 						vTempData.Add(vData[i]);
 						vRate.Add((int)vData[i].a_fRate);
@@ -381,7 +381,7 @@ public class TM_MissionMGR : TM_Manager
 		if (iStageID >= 40100) { return false; }
 		
 		TM_StageDB vStageDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetStageDB(iStageID);
-		if (vStageDB == null || (vStageDB != null && vStageDB.a_eResult < TM_StageResult.three))
+		if (vStageDB == null || (vStageDB != null && vStageDB.a_eResult < TM_StageResult.Count))
 		{
 			return true;
 		}
@@ -813,7 +813,7 @@ public class TM_MissionMGR : TM_Manager
 								break;
 							}
 
-							if (vMissionCondition.a_vConditionData.a_eConditionType == TM_MissionConditionType.none)
+							if (vMissionCondition.a_vConditionData.a_eConditionType == TM_MissionConditionType.adv_complete)
 							if (vMission.a_vMissionData.a_eMissionType == TM_MissionType.advloop)
 							{
 								long lHASH = (long)m_iDIV_ADVLOOP_GUID_ID*TM_ResMGR.a_inst.a_iCurrentStageID + TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_btSlotIndex;				
@@ -916,7 +916,7 @@ public class TM_MissionMGR : TM_Manager
 							{
 								vMission.a_bComplete = true;
 								if (vMission.a_vMissionData.a_eMissionType <= TM_MissionType.monthly ||
-									vMission.a_vMissionData.a_eMissionType > TM_MissionType.achievement)
+									vMission.a_vMissionData.a_eMissionType > TM_MissionType.challenge)
 								{
 									cond.a_iProgressValue = cond.a_vConditionData.a_iGoalCount;
 								}
@@ -1031,7 +1031,7 @@ public class TM_MissionMGR : TM_Manager
 	
 	public bool IsCompleteArchive(TM_MissionType eType)
 	{
-		if (eType >= TM_MissionType.achievement && eType != TM_MissionType.challenge) { return false; }
+		if (eType >= TM_MissionType.challenge && eType != TM_MissionType.challenge) { return false; }
 		
 		if (m_dicMission == null) return false;
 		if (!m_dicMission.ContainsKey(eType)) { return false; }

@@ -55,7 +55,7 @@ public class TM_MaterialBoxCtrl : TM_SimpleComp
 
         m_vPanel.clipOffset = new Vector2(0,0);
         m_vScrollView.ResetPosition();
-        for (TM_MineralType i = TM_MineralType.firehalcon; i < TM_MineralType.max; ++i)
+        for (TM_MineralType i = TM_MineralType.firehalcon; i < TM_MineralType.count; ++i)
         {
             if(0 < vCtrl.GetMineral(i))
             {
@@ -98,7 +98,7 @@ public class TM_MaterialBoxCtrl : TM_SimpleComp
                 }
             }
         }
-        for (TM_KeyType i = TM_KeyType.Daliy; i < TM_KeyType.max; ++i)
+        for (TM_KeyType i = TM_KeyType.Daliy; i < TM_KeyType.Count; ++i)
         {
             if (0 < vCtrl.GetKey(i))
             {
@@ -177,11 +177,11 @@ public class TM_MaterialBoxCtrl : TM_SimpleComp
 
     public void RestTabs(GameObject vObj)
     {
-        for (int i = 0; i < (int)TM_MaterialType.max; ++i)
+        for (int i = 0; i < (int)TM_MaterialType.count; ++i)
         {
             this.GetTabSelectObj((TM_MaterialType)i).SetActive(false);
         }
-        for (int i = 0; i < (int)TM_MaterialType.max; ++i)
+        for (int i = 0; i < (int)TM_MaterialType.count; ++i)
         {
             if (this.GetTabObj((TM_MaterialType)i) == vObj)
             {

@@ -59,7 +59,7 @@ using System;
     {
         // Init Category.
         m_vCurrentPassiveSection    = null;
-        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_LIMIT; ++eType)
+        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_END; ++eType)
         {
             m_vPassiveCategory[(int)eType].Reset(m_vMainChar, m_vStrengthenSTAT, m_vPerformanceSet);
             m_vPassiveCategory[(int)eType].CalcCanLearningCount();
@@ -72,7 +72,7 @@ using System;
     public override void        UpdateTotalLearning( TM_CanLearningMarkCtrl vCanLearning )
     {
         base.UpdateTotalLearning(vCanLearning);
-        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_LIMIT; ++eType)
+        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_END; ++eType)
         {
             m_vPassiveCategory[(int)eType].CalcCanLearningCount();
         }
@@ -93,18 +93,18 @@ using System;
         int iMaximumSkillLevel = vItem.a_vSkillBase.a_vCharSkillData.getMaximumSkillLevel();
         if ( iMaximumSkillLevel == iCurSkillLevel )
         {
-            TM_SkillComponentBase.ResetLocalizeKey(m_vButtonLocalize, "text_key_ui_max_level");
+            this.ResetLocalizeKey(m_vButtonLocalize, "text_key_ui_max_level");
         }
         else
         {
-            TM_SkillComponentBase.ResetLocalizeKEY(m_vButtonLocalize, (vItem.a_vSkillBase.a_IsLearning) ? "text_key_ui_skill_up" : "text_key_ui_skill_learn");
+            this.ResetLocalizeKEY(m_vButtonLocalize, (vItem.a_vSkillBase.a_IsLearning) ? "text_key_ui_skill_up" : "text_key_ui_skill_learn");
         }
     }
 
     private bool CategorySelect(TM_PassiveSection eCategory)
     {
         // 유효성 검사
-        if ((int)eCategory < 0 || (int)eCategory >= (int)TM_PassiveSection.Passive_LIMIT)
+        if ((int)eCategory < 0 || (int)eCategory >= (int)TM_PassiveSection.Passive_END)
         {
             return false;
         }
@@ -132,11 +132,11 @@ using System;
         int iMaximumSkillLevel = m_vCurrentPassiveSection.a_vSkillBase.a_vCharSkillData.getMaximumSkillLevel();
         if ( iMaximumSkillLevel == iCurSkillLevel )
         {
-            TM_SkillComponentBase.ResetLocalizeKey(m_vButtonLocalize, "text_key_ui_max_level");
+            this.ResetLocalizeKey(m_vButtonLocalize, "text_key_ui_max_level");
         }
         else
         {
-            TM_SkillComponentBase.ResetLocalizeKEY(m_vButtonLocalize, (m_vCurrentPassiveSection.a_vSkillBase.a_IsLearning) ? "text_key_ui_skill_up" : "text_key_ui_skill_learn");
+            this.ResetLocalizeKEY(m_vButtonLocalize, (m_vCurrentPassiveSection.a_vSkillBase.a_IsLearning) ? "text_key_ui_skill_up" : "text_key_ui_skill_learn");
         }
 
         return true;
@@ -144,7 +144,7 @@ using System;
 
     private void CategorySelectReleaseAll()
     {
-        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_LIMIT; ++eType)
+        for (TM_PassiveSection eType = TM_PassiveSection.Passive_BEGIN; eType < TM_PassiveSection.Passive_END; ++eType)
         {
             m_vPassiveCategory[(int)eType].a_Enable = false;
             m_vPassiveCategory[(int)eType].a_SelectMark = false;

@@ -167,7 +167,7 @@ public class TM_MessageCtrl : TM_PauseCtrl
         UpdateReuse();
         m_vGameObjCtrl.DestroyUI();
 
-        if (TM_TutorialStageType.tutorial_control == m_eType && m_vJoyStickCtrl != null)
+        if (TM_TutorialStageType.Tutorial_move == m_eType && m_vJoyStickCtrl != null)
         {
             m_vJoyStickCtrl.MoveHand();
         }

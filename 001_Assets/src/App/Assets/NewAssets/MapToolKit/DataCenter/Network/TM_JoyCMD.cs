@@ -3,7 +3,6 @@ using M4NetCommon;
 using UnityEngine;
 
 //!-- UI JOYSTICK DATA[NET BROAD_CASTING] --!
-public enum TM_JoyCMD { Attack = 0, Skill1, Skill2, Skill3, Skill4, Craze, Dodge, }
 //!-- CAMERA TYPE --!
 public enum TM_CamTYPE { quaterview, centered, }
 //!-- NET JOYSTICK_CTRL --!

@@ -541,7 +541,7 @@ public class TM_GuildTerritoryInnerFrame : TM_GuildViewInnerFrameBase
             if (m_vStartButtonIcon)
                 m_vStartButtonIcon.spriteName = (!m_bUseOdin) ? TM_ResourceData.GetIconKeyData(TM_ResourceType.Territory_key) : TM_ResourceData.GetIconKeyData(TM_ResourceType.odin);
 
-            TM_ShopTabType eShopType = (TM_AccountCtrl.a_eWarState == TM_GuildWarState.Territory) ? TM_ShopTabType.Item_adventure_primium : TM_ShopTabType.Item_adventure_primium_2;
+            TM_ShopTabType eShopType = (TM_AccountCtrl.a_eWarState == TM_GuildWarState.Territory) ? TM_ShopTabType.territory : TM_ShopTabType.plunder;
 
             if (TM_ShopMGR.a_inst.a_dicShop.ContainsKey(eShopType) && TM_ShopMGR.a_inst.a_dicShop[eShopType] != null && m_vStartButtonValue != null)
             {
@@ -549,7 +549,7 @@ public class TM_GuildTerritoryInnerFrame : TM_GuildViewInnerFrameBase
 
                 foreach (TM_ShopBase m_vShopBase in vShops)
                 {
-                    TM_ShopPriceType eType = (!m_bUseOdin) ? TM_ShopPriceType.Ct : TM_ShopPriceType.Odin;
+                    TM_ShopPriceType eType = (!m_bUseOdin) ? TM_ShopPriceType.terrikey : TM_ShopPriceType.odin;
                     if (m_vShopBase.a_vShopData.a_ePriceType == eType)
                     {
                         m_vStartButtonValue.text = string.Format("X{0}", m_vShopBase.a_vShopData.a_iPriceValue);

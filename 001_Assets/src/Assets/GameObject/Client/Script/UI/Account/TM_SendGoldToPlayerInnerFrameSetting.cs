@@ -174,7 +174,7 @@ public class TM_SendGoldToPlayerInnerFrameSetting : TM_SendItemToPlayerInnerFram
 			return;
 		}
 
-		TM_MailType eType = ( a_isCollectFee == true ) ? TM_MailType.MT_SendGold_Collect : TM_MailType.MT_SendGold;
+		TM_MailType eType = ( a_isCollectFee == true ) ? TM_MailType.Exchange_FeeCollect : TM_MailType.Exchange_FeePayment;
 
 		StartCoroutine( TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_SEND_GOLD( eType, Localization.Get( "text_key_ui_send_gold_basic_msg" ), m_vParent.a_vSendTargetINFO.a_lUserID, string.Empty, string.Empty, 1, 0, a_iSendGoldQuantity, 0, m_vParent.a_vExitDelegate ) );
 	}

@@ -1,29 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum TM_FriendMenuType
-{
-	MENU_INVITE_FRIEND_LEFT_ACCEPT = 0,
-	MENU_INVITE_FRIEND_LEFT_REQ,
-	MENU_INVITE_FRIEND_RIGHT,
-	MENU_FRIEND,
-	MENU_SENDGOLD,
-	MENU_WHISPER,
-	MENU_COUNT
-}
-
-public enum TM_FriendButtonType
-{
-	FRIENDSHIP_POINT = 0,
-	FRIEND_INFO,
-	FRIEND_ACCEPT,
-	FRIEND_NEGATIVE,
-	FRIEND_ADD,
-	FRIEND_CANCEL,
-	FRIEND_DELETE,   // 삭제
-	FRIEND_COUNT
-}
-
 [AddComponentMenu("TMComponent/FriendItem Ctrl")]
 public class TM_FriendItemCtrl : TM_SimpleComp
 {
@@ -290,15 +267,15 @@ public class TM_FriendItemCtrl : TM_SimpleComp
 
 		switch (btClassID)
 		{
-			case (byte)TM_ClassType.CLASS_WARRIOR:
+			case (byte)TM_ClassType.burster:
 				m_vCharacterFaceSprite.spriteName = "ui_face_berserker";
 				break;
 
-			case (byte)TM_ClassType.CLASS_ASSASSIN:
+			case (byte)TM_ClassType.saber:
 				m_vCharacterFaceSprite.spriteName = "ui_face_assassin";
 				break;
 
-			case (byte)TM_ClassType.CLASS_WIZARD:
+			case (byte)TM_ClassType.blade:
 				m_vCharacterFaceSprite.spriteName = "ui_face_wizard";
 				break;
 		}

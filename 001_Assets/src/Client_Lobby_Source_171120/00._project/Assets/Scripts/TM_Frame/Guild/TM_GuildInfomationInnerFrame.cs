@@ -290,14 +290,14 @@ public class TM_GuildInfomationInnerFrame : TM_GuildViewInnerFrameBase
                 {
                     DoNoticeInputClear();
 
-                    StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_LOAD_GUILD_NOTICE(CreateEventDelegate(this, "OnNoticeResponse")));
+                    StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_LOAD_GUILD_NOTICE(int.MaxValue, CreateEventDelegate(this, "OnNoticeResponse")));
                 }
                 break;
         }
     }
 
 
-    void OnNoticeResponse(TM_GuildNotice[] vDATAs)
+    void OnNoticeResponse(int iSeqNo, TM_GuildNotice[] vDATAs)
     {
         if (null == vDATAs || 0 == vDATAs.Length) return;
 
@@ -355,8 +355,8 @@ public class TM_GuildInfomationInnerFrame : TM_GuildViewInnerFrameBase
         vDATA.a_iSeqNo = 0;
         vDATA.a_iWriteSecond = System.TimeSpan.FromTicks(System.DateTime.UtcNow.Ticks).Seconds;
         vDATA.a_lAccNo = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO;
-        vDATA.a_strName = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strNickName;
-        vDATA.a_strNotice = m_vNoticeInput.value;
+        vDATA.a_strWriterName = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strNickName;
+        vDATA.a_strBody = m_vNoticeInput.value;
 
         StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_SAVE_GUILD_NOTICE(vDATA, TM_GuildNoticeAction.Entry, CreateEventDelegate(this, "OnNoticeEntryResponse", vDATA)));
     }

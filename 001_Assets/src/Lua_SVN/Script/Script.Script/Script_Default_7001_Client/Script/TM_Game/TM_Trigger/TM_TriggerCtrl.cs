@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using M4; 
+// using M4; 
 using M4NetCommon; 
  
 

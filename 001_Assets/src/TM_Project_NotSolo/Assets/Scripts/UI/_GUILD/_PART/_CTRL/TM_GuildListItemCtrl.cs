@@ -401,7 +401,7 @@ public class TM_GuildListItemCtrl : TM_SimpleComp
       TM_Session vChatTalk = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.CHAT_CHANNEL);
       if (vChatTalk == null)      return;      
 
-      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildMessage.InviteRequest, 
+      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildCSAction.join, 
                                   TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO, 
                                   m_iGuildNo,
                                   TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strNickName);
@@ -444,7 +444,7 @@ public class TM_GuildListItemCtrl : TM_SimpleComp
       TM_Session vChatTalk = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.CHAT_CHANNEL);
       if (vChatTalk == null)      return;
 
-      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildMessage.InviteRequest, 
+      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildCSAction.join, 
                                    TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO,
                                    m_iGuildNo,
                                    TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strNickName);
@@ -467,7 +467,7 @@ public class TM_GuildListItemCtrl : TM_SimpleComp
       TM_Session vChatTalk = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.CHAT_CHANNEL);
       if (vChatTalk == null)      return;
 
-      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildMessage.InviteRequest,
+      vChatTalk.SendCS_GUILD_REQ( (byte)TM_GuildCSAction.join,
                                    TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO,
                                    m_iGuildNo,
                                    TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strNickName);

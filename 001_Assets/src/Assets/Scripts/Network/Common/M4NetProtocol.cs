@@ -1,0 +1,199 @@
+//------------------------------------------------------------------
+//파일명		:	M4NetProtocol.cs
+//기능			:	소켓 프로토콜 번호와 채팅/자랑하기 열거형
+//				CS_PROTOCOL 멤버 이름 = 메시지 클래스 이름 (M4NetCommon.cs 의 Enum.Parse)
+//				CC_PROTOCOL 은 받는 쪽 번호: CS_* 는 CS_PROTOCOL 과 같은 번호, CC_* 는 중계 하위 번호
+//				번호는 M4NetLib 의 지역 이벤트(30000~) 와 겹치지 않는다
+//------------------------------------------------------------------
+
+namespace M4NetCommon
+{
+	public enum CS_PROTOCOL
+	{
+		CS_LOGIN_REQ				= 1,
+		CS_LOGIN_ACK				= 2,
+		CS_CHANGEGROUP_REQ			= 3,
+		CS_CHANGEGROUP_ACK			= 4,
+		CS_CHAT_REQ					= 5,
+		CS_CHAT_ACK					= 6,
+		CS_LEAVE_REQ				= 7,
+		CS_LEAVE_ACK				= 8,
+		CS_BROADCASTING				= 9,
+		CS_OBJACTION				= 10,
+		CS_OBJACTIONLIST			= 11,
+		CS_PLAYKEY					= 12,
+		CS_HEARTBEAT_ACK			= 13,
+		CS_OBJACT_LIST_REQ			= 14,
+		CS_OBJACT_LIST_ACK			= 15,
+		CS_PVP_REQ					= 16,
+		CS_PVP_ACK					= 17,
+		CS_DEFEND_REQ				= 18,
+		CS_DEFEND_ACK				= 19,
+		CS_DEFENDLIST_REQ			= 20,
+		CS_DEFENDLIST_ACK			= 21,
+		CS_FRIENDINVITE_REQ			= 22,
+		CS_FRIENDINVITE_ACK			= 23,
+		CS_FRIENDINSQUARE_REQ		= 24,
+		CS_FRIENDINSQUARE_ACK		= 25,
+		CS_MAINTAIN_ACK				= 26,
+		CS_SAVESTAGERESOURCE_REQ	= 27,
+		CS_SAVESTAGERESOURCE_ACK	= 28,
+		CS_SAVESTAGEITEM_REQ		= 29,
+		CS_SAVESTAGEITEM_ACK		= 30,
+		CS_GAMEROOMLIST_REQ			= 31,
+		CS_GAMEROOMLIST_ACK			= 32,
+		CS_EVENT_ACK				= 33,
+		CS_ENABLEEVENT_ACK			= 34,
+		CS_GUILD_REQ				= 35,
+		CS_GUILD_ACK				= 36,
+		CS_TERRITORY_ACK			= 37,
+		CS_RTDUEL_INVITE_REQ		= 38,
+		CS_RTDUEL_INVITE_ACK		= 39,
+		CS_RTDUEL_ANSWER_REQ		= 40,
+		CS_RTDUEL_ANSWER_ACK		= 41,
+		CS_KICKVOTESTART_REQ		= 42,
+		CS_KICKVOTESTART_ACK		= 43,
+		CS_KICKVOTE_REQ				= 44,
+		CS_KICKVOTE_ACK				= 45,
+		CS_TERRITORYEND_REQ			= 46,
+		CS_TERRITORYEND_ACK			= 47,
+		CS_TERRITORYREWARD_ACK		= 48,
+		CS_WHISPER_REQ				= 49,
+		CS_WHISPER_ACK				= 50,
+		CS_WHISPERDEL_REQ			= 51,
+		CS_SHOWOFF					= 52,
+		CS_BADGIRL_REQ				= 53,
+		CS_GUILDBATTLEINFO_REQ		= 54,
+		CS_GUILDBATTLEINFO_ACK		= 55,
+	}
+
+	public enum CC_PROTOCOL
+	{
+		CS_LOGIN_ACK				= CS_PROTOCOL.CS_LOGIN_ACK,
+		CS_CHANGEGROUP_ACK			= CS_PROTOCOL.CS_CHANGEGROUP_ACK,
+		CS_CHAT_ACK					= CS_PROTOCOL.CS_CHAT_ACK,
+		CS_LEAVE_ACK				= CS_PROTOCOL.CS_LEAVE_ACK,
+		CS_BROADCASTING				= CS_PROTOCOL.CS_BROADCASTING,
+		CS_OBJACTION				= CS_PROTOCOL.CS_OBJACTION,
+		CS_OBJACTIONLIST			= CS_PROTOCOL.CS_OBJACTIONLIST,
+		CS_OBJACT_LIST_ACK			= CS_PROTOCOL.CS_OBJACT_LIST_ACK,
+		CS_PVP_ACK					= CS_PROTOCOL.CS_PVP_ACK,
+		CS_DEFEND_ACK				= CS_PROTOCOL.CS_DEFEND_ACK,
+		CS_DEFENDLIST_ACK			= CS_PROTOCOL.CS_DEFENDLIST_ACK,
+		CS_FRIENDINVITE_ACK			= CS_PROTOCOL.CS_FRIENDINVITE_ACK,
+		CS_FRIENDINSQUARE_ACK		= CS_PROTOCOL.CS_FRIENDINSQUARE_ACK,
+		CS_MAINTAIN_ACK				= CS_PROTOCOL.CS_MAINTAIN_ACK,
+		CS_SAVESTAGERESOURCE_ACK	= CS_PROTOCOL.CS_SAVESTAGERESOURCE_ACK,
+		CS_SAVESTAGEITEM_ACK		= CS_PROTOCOL.CS_SAVESTAGEITEM_ACK,
+		CS_GAMEROOMLIST_ACK			= CS_PROTOCOL.CS_GAMEROOMLIST_ACK,
+		CS_EVENT_ACK				= CS_PROTOCOL.CS_EVENT_ACK,
+		CS_ENABLEEVENT_ACK			= CS_PROTOCOL.CS_ENABLEEVENT_ACK,
+		CS_GUILD_ACK				= CS_PROTOCOL.CS_GUILD_ACK,
+		CS_TERRITORY_ACK			= CS_PROTOCOL.CS_TERRITORY_ACK,
+		CS_RTDUEL_INVITE_ACK		= CS_PROTOCOL.CS_RTDUEL_INVITE_ACK,
+		CS_RTDUEL_ANSWER_ACK		= CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK,
+		CS_KICKVOTESTART_ACK		= CS_PROTOCOL.CS_KICKVOTESTART_ACK,
+		CS_KICKVOTE_ACK				= CS_PROTOCOL.CS_KICKVOTE_ACK,
+		CS_TERRITORYEND_ACK			= CS_PROTOCOL.CS_TERRITORYEND_ACK,
+		CS_TERRITORYREWARD_ACK		= CS_PROTOCOL.CS_TERRITORYREWARD_ACK,
+		CS_WHISPER_ACK				= CS_PROTOCOL.CS_WHISPER_ACK,
+		CS_SHOWOFF_ACK				= CS_PROTOCOL.CS_SHOWOFF,			// 서버가 CS_SHOWOFF 를 같은 번호로 되돌려 준다
+		CS_GUILDBATTLEINFO_ACK		= CS_PROTOCOL.CS_GUILDBATTLEINFO_ACK,
+
+		CC_ENTER					= 1001,
+		CC_JOYCMD					= 1002,
+		CC_RUN_TO					= 1003,
+		CC_ITEM						= 1004,
+		CC_SKILL					= 1005,
+		CC_OBJACTION				= 1006,
+		CC_CHAR_TRIGGER				= 1007,
+		CC_TRIGGER					= 1008,
+		CC_CHAR_ACTION				= 1009,
+		CC_ACTION					= 1010,
+		CC_CHAR_UNIT				= 1011,
+		CC_UNIT						= 1012,
+		CC_UNIT_DATA				= 1013,
+		CC_FIXLOCATION				= 1014,
+		CC_ARENAGIVEUP				= 1015,
+		CC_BATTLEFIELDINFO			= 1016,
+		CC_CHAT						= 1017,
+	}
+
+	// 세션 종류 (배열 색인), COUNT 는 전체 채팅, WHISPER 는 귓속말
+	public enum GROUP_TYPE
+	{
+		GAME_ROOM = 0,
+		CHAT_CHANNEL = 1,
+		CHAT_GUILD = 2,
+		COUNT = 3,
+		WHISPER = 4,
+	}
+
+	// 자랑하기 차트 btType
+	public enum SHOW_TYPE
+	{
+		None = 0,
+		Announce = 1,
+		QA = 2,
+		ChatBan = 3,
+		Info = 4,
+		Char = 5,
+		Item = 6,
+		Guild = 7,
+		Resource = 8,
+	}
+
+	// 자랑하기 차트 btKind
+	public enum SHOW_KIND
+	{
+		Bonus = 0,
+		Level = 1,
+		Grade = 2,
+		Char_Class = 3,
+		Resource_Stage = 4,
+		MMO = 5,
+		Guild_Help = 6,
+		Guild_Attack = 7,
+		Guild_Join = 8,
+		Guild_Leave = 9,
+		Guild_KickOut = 10,
+		Guild_Position = 11,
+		Guild_SkillUp = 12,
+		Guild_SkillReset = 13,
+		Count = 14,
+	}
+
+	public enum SHOW_ACTION_TYPE
+	{
+		None = 0,
+		Pick = 1,
+		MysteryBox = 2,
+		Mix = 3,
+		Advancement = 4,
+		Achieve = 5,
+		Raid = 6,
+		Kaya = 7,
+		Territory = 8,
+		Plunder = 9,
+	}
+
+	public enum PLAYKEY_ACTION
+	{
+		NONE = 0,
+	}
+
+	// CS_LOGIN_ACK.nResult: 0 성공, 5 중복 접속, 6 버전 오류 (TM_UIBase.OnSessionLoginError)
+	public enum LOGIN_ERROR
+	{
+		DUPLICATED_USER = 5,
+		PLUNDER_CLOSED = 7,
+	}
+
+	// 게임 룸 로그인 실패 (TM_PlayUI.OnSessionLoginError)
+	public enum CC_LOGIN_RESULT
+	{
+		no_user = 1,
+		kick_ok = 2,
+		enter_guild = 3,
+	}
+}

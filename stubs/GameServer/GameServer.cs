@@ -1,0 +1,195 @@
+// Stand-in for the game's server (not the real server): one program on 127.0.0.1 that answers the client's web API
+// (http://127.0.0.1:<TM_HTTP_PORT>/api), serves the data the client fetches (http://127.0.0.1:<TM_HTTP_PORT>/data:
+// chart tables, localisation, patch files and placeholder asset bundles) and its socket sessions (TM_SOCKET_PORT).
+// Its state lives in memory. GameServer.Start(httpPort, socketPort) runs it in the caller's process; Dispose stops it.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public sealed class GameServer : IDisposable
+	{
+		public const string		m_strHost			= "127.0.0.1";
+		public const string		m_strAssetKEY		= "Assets";				// TM_Constant.m_strAssetKEY: the bundles' folder
+		public const string		m_strLocalization	= "Localization.csv";
+		const string			m_strChartExt		= ".bramerex";			// TM_ChartMGR.m_strChartExt
+
+		readonly HttpListener	m_vHttp;
+		readonly GameSocket		m_vSocket;
+		readonly GameApi		m_vApi;
+		readonly string			m_strDataRoot;
+		readonly ConcurrentDictionary<string, Tuple<DateTime, byte[]>> m_dicCharts = new ConcurrentDictionary<string, Tuple<DateTime, byte[]>>();
+
+		public GameState	a_vState		{ get; }
+		public int			a_iHttpPort		{ get; }
+		public int			a_iSocketPort	{ get; }
+		public string		a_strBaseURL	{ get { return "http://" + m_strHost + ":" + a_iHttpPort; } }
+
+		// ports from the settings TM_HTTP_PORT (18080) and TM_SOCKET_PORT (18081)
+		public static GameServer Start()
+		{
+			return Start(Setting("TM_HTTP_PORT", 18080), Setting("TM_SOCKET_PORT", 18081));
+		}
+
+		public static GameServer Start(int iHttpPort, int iSocketPort)
+		{
+			return new GameServer(iHttpPort, iSocketPort);
+		}
+
+		static int Setting(string strName, int iDefault)
+		{
+			int i;
+			return int.TryParse(Environment.GetEnvironmentVariable(strName), out i) ? i : iDefault;
+		}
+
+		GameServer(int iHttpPort, int iSocketPort)
+		{
+			a_iHttpPort = iHttpPort;
+			a_iSocketPort = iSocketPort;
+			m_strDataRoot = Path.Combine(AppContext.BaseDirectory, "GameData");
+			a_vState = new GameState(Path.Combine(AppContext.BaseDirectory, "server.json"));
+			m_vApi = new GameApi(a_vState, this);
+
+			m_vSocket = new GameSocket(a_vState, iSocketPort);
+			m_vHttp = new HttpListener();
+			m_vHttp.Prefixes.Add(a_strBaseURL + "/");
+			m_vHttp.Start();
+			Task.Run(HttpLoop);
+		}
+
+		public void Dispose()
+		{
+			m_vHttp.Close();
+			m_vSocket.Dispose();
+		}
+
+		async Task HttpLoop()
+		{
+			while (m_vHttp.IsListening)
+			{
+				HttpListenerContext vContext;
+				try { vContext = await m_vHttp.GetContextAsync().ConfigureAwait(false); }
+				catch { return; }
+				_ = Task.Run(() => Serve(vContext));
+			}
+		}
+
+		void Serve(HttpListenerContext vContext)
+		{
+			HttpListenerResponse vResponse = vContext.Response;
+			try
+			{
+				string strPath = vContext.Request.Url.AbsolutePath;
+				byte[] vBody = null;
+				if (strPath == "/api")
+				{
+					string strForm;
+					using (StreamReader vReader = new StreamReader(vContext.Request.InputStream, Encoding.UTF8)) strForm = vReader.ReadToEnd();
+					vBody = Encoding.UTF8.GetBytes(m_vApi.Handle(strForm));
+					vResponse.ContentType = "application/json; charset=utf-8";
+				}
+				else if (strPath.StartsWith("/data/"))
+					vBody = DataFile(Uri.UnescapeDataString(strPath.Substring("/data/".Length)));
+
+				if (vBody == null)
+				{
+					Console.WriteLine("[http] not found: " + strPath);
+					vResponse.StatusCode = 404;
+				}
+				else
+				{
+					vResponse.ContentLength64 = vBody.Length;
+					vResponse.OutputStream.Write(vBody, 0, vBody.Length);
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[http] " + e);
+				vResponse.StatusCode = 500;
+			}
+			vResponse.Close();
+		}
+
+		// ------------------------------------------------------------------ data
+		// Charts/<path>.bramerex : the table file 001_Assets/Data/Charts/<path>.json (stage charts under stage/) in the form TM_JSONCtrl.LoadFromWWW reads
+		// patch/<platform root>/v<patch version>/<bundle> : a patch file (one set of bundles for every platform root)
+		// anything else : the file under 001_Assets/Data (first bundles, localisation)
+		byte[] DataFile(string strPath)
+		{
+			string[] vParts = strPath.Split('/');
+			if (vParts.Any(s => s.Length == 0 || s == "." || s == ".."))
+				return null;
+
+			if (vParts[0] == "Charts" && strPath.EndsWith(m_strChartExt))
+				return Chart(strPath);
+
+			if (vParts.Length == 4 && vParts[0] == "patch")
+			{
+				if (vParts[2] != "v" + a_vState.GetConfigINT("PatchVersion") || !PatchFiles().Contains(vParts[3]))
+					return null;
+				strPath = m_strAssetKEY + "/" + vParts[3];
+			}
+
+			string strFile = Path.Combine(m_strDataRoot, strPath);
+			return File.Exists(strFile) ? File.ReadAllBytes(strFile) : null;
+		}
+
+		public IEnumerable<string> PatchFiles()
+		{
+			string strDir = Path.Combine(m_strDataRoot, m_strAssetKEY);
+			return Directory.Exists(strDir) ? Directory.GetFiles(strDir).Select(Path.GetFileName).OrderBy(s => s) : Enumerable.Empty<string>();
+		}
+
+		// the localisation file's version for tm_load_button_img: it grows with every change of the file
+		public int LocalizationVersion()
+		{
+			DateTime dt = File.GetLastWriteTimeUtc(Path.Combine(m_strDataRoot, m_strLocalization));
+			return (int)((dt - new DateTime(2017, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMinutes);
+		}
+
+		// values -> Base64 of their text (TM_JSONCtrl.Get), SimpleJSON's SaveToCompressedBase64, then the game's Encryptor
+		// with the file name as password (TM_JSONCtrl.LoadFromDataWWW)
+		byte[] Chart(string strPath)
+		{
+			string strFileName = Path.GetFileName(strPath);
+			string strFile = Path.Combine(m_strDataRoot, Path.ChangeExtension(strPath, ".json"));
+			if (!File.Exists(strFile))
+				return null;
+
+			DateTime dtWrite = File.GetLastWriteTimeUtc(strFile);
+			Tuple<DateTime, byte[]> vCached;
+			if (m_dicCharts.TryGetValue(strPath, out vCached) && vCached.Item1 == dtWrite)
+				return vCached.Item2;
+
+			JSONNode vTable = EncodeValues(JSON.Parse(File.ReadAllText(strFile)));
+			byte[] vBytes = Encryptor.EncryptByteToByte(Encoding.ASCII.GetBytes(vTable.SaveToCompressedBase64()), strFileName);
+			m_dicCharts[strPath] = Tuple.Create(dtWrite, vBytes);
+			return vBytes;
+		}
+
+		static JSONNode EncodeValues(JSONNode vNode)
+		{
+			if (vNode is JSONArray)
+			{
+				JSONArray vArray = new JSONArray();
+				foreach (JSONNode v in vNode.Childs) vArray.Add(EncodeValues(v));
+				return vArray;
+			}
+			if (vNode is JSONClass)
+			{
+				JSONClass vClass = new JSONClass();
+				foreach (string strKey in vNode.Keys) vClass.Add(strKey, EncodeValues(vNode[strKey]));
+				return vClass;
+			}
+			return new JSONData(Convert.ToBase64String(Encoding.UTF8.GetBytes(vNode.Value)));
+		}
+	}
+}

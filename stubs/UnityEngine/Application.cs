@@ -1,0 +1,109 @@
+// Stand-in for the Unity engine: Application and PlayerPrefs (not Unity's code).
+// Folders live under the setting TM_DATA_DIR (default: "tm_data" under the working folder):
+// persistentDataPath = <root>/persistent, dataPath = <root>/data, temporaryCachePath = <root>/cache,
+// streamingAssetsPath = <root>/data/StreamingAssets; PlayerPrefs are kept in <root>/playerprefs.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum SystemLanguage
+	{
+		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9,
+		English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17, Icelandic = 19,
+		Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27,
+		Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35,
+		Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
+	}
+
+	public static class Application
+	{
+		static string s_root;
+		/// <summary>The data root: TM_DATA_DIR, or "tm_data" under the working folder.</summary>
+		internal static string DataRoot
+		{
+			get
+			{
+				if (s_root == null)
+				{
+					string env = Environment.GetEnvironmentVariable("TM_DATA_DIR");
+					s_root = Path.GetFullPath(string.IsNullOrEmpty(env) ? Path.Combine(Directory.GetCurrentDirectory(), "tm_data") : env);
+				}
+				return s_root;
+			}
+		}
+		static string Folder(string sub)
+		{
+			string p = Path.Combine(DataRoot, sub);
+			Directory.CreateDirectory(p);
+			return p;
+		}
+
+		public static string persistentDataPath => Folder("persistent");
+		public static string dataPath => Folder("data");
+		public static string temporaryCachePath => Folder("cache");
+		public static string streamingAssetsPath => Folder(Path.Combine("data", "StreamingAssets"));
+
+		public static RuntimePlatform platform => RuntimePlatform.Android;
+		public static bool isPlaying => true;
+		public static string version => "1.0.0";
+		public static string identifier => "com.veltatra.global";
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; } = true;
+		public static SystemLanguage systemLanguage => SystemLanguage.English;
+		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			EngineLoop.QuitRequested = true;
+		}
+	}
+
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, JsonElement> s_values;
+		static string FilePath => Path.Combine(Application.DataRoot, "playerprefs.json");
+
+		static Dictionary<string, JsonElement> Values
+		{
+			get
+			{
+				if (s_values != null) return s_values;
+				s_values = new Dictionary<string, JsonElement>();
+				try
+				{
+					if (File.Exists(FilePath))
+						s_values = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)) ?? s_values;
+				}
+				catch (Exception e) { Debug.LogWarning("PlayerPrefs: unreadable file, starting empty: " + e.Message); }
+				return s_values;
+			}
+		}
+
+		static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
+
+		public static void SetInt(string key, int value) => Set(key, value);
+		public static void SetFloat(string key, float value) => Set(key, value);
+		public static void SetString(string key, string value) => Set(key, value ?? "");
+		public static int GetInt(string key) => GetInt(key, 0);
+		public static int GetInt(string key, int defaultValue)
+			=> Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
+		public static float GetFloat(string key) => GetFloat(key, 0f);
+		public static float GetFloat(string key, float defaultValue)
+			=> Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+		public static string GetString(string key) => GetString(key, "");
+		public static string GetString(string key, string defaultValue)
+			=> Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+		public static void Save()
+		{
+			Directory.CreateDirectory(Application.DataRoot);
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+		}
+	}
+}
