@@ -28,6 +28,7 @@ public class M4NetLibTests
         CSession.SetEventCallback(p => { if (p.SHost == m_host) m_events.Add(p); });
         m_host.Connect("127.0.0.1", ((IPEndPoint)m_listener.LocalEndpoint).Port);
         NetworkStream peer = m_listener.AcceptTcpClient().GetStream();
+        peer.ReadTimeout = 3000;
         Assert.Equal((short)CSession.RO_EVENT.CONNECT, Next().GetID());
         return peer;
     }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: AndroidJavaClass / AndroidJavaObject (not Unity's code).
 // No Java is reached here. AndroidJavaClass.RegisterStandIn (this stand-in's own API) names a function that
-// answers for a Java class: every Call/CallStatic/Get/GetStatic on an object of that class name goes to it
-// with the method (or field) name and the arguments; the generic forms convert its answer to T.
+// answers for a Java class: every CallStatic/GetStatic on an object of that class name goes to it
+// with the method (or field) name and the arguments; GetStatic<T> converts its answer to T.
 // An unregistered class name does nothing and answers default.
 using System;
 using System.Collections.Generic;
@@ -30,11 +30,7 @@ namespace UnityEngine
 			catch (Exception) { return default; }
 		}
 
-		public void Call(string methodName, params object[] args) => Send(methodName, args);
-		public T Call<T>(string methodName, params object[] args) => As<T>(Send(methodName, args));
 		public void CallStatic(string methodName, params object[] args) => Send(methodName, args);
-		public T CallStatic<T>(string methodName, params object[] args) => As<T>(Send(methodName, args));
-		public T Get<T>(string fieldName) => As<T>(Send(fieldName, new object[0]));
 		public T GetStatic<T>(string fieldName) => As<T>(Send(fieldName, new object[0]));
 		public void Dispose() { }
 	}

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Application and PlayerPrefs (not Unity's code).
 // Folders live under the setting TM_DATA_DIR (default: "tm_data" under the working folder):
-// persistentDataPath = <root>/persistent, dataPath = <root>/data, temporaryCachePath = <root>/cache,
-// streamingAssetsPath = <root>/data/StreamingAssets; PlayerPrefs are kept in <root>/playerprefs.json.
+// persistentDataPath = <root>/persistent, dataPath = <root>/data; PlayerPrefs are kept in <root>/playerprefs.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,16 +8,8 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum SystemLanguage
-	{
-		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9,
-		English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17, Icelandic = 19,
-		Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27,
-		Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35,
-		Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
-	}
+	public enum SystemLanguage { English = 10 }
 
 	public static class Application
 	{
@@ -45,15 +36,9 @@ namespace UnityEngine
 
 		public static string persistentDataPath => Folder("persistent");
 		public static string dataPath => Folder("data");
-		public static string temporaryCachePath => Folder("cache");
-		public static string streamingAssetsPath => Folder(Path.Combine("data", "StreamingAssets"));
 
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isPlaying => true;
-		public static string version => "1.0.0";
 		public static string identifier => "com.veltatra.global";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; } = true;
 		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 

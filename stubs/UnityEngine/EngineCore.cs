@@ -59,12 +59,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static void Message(GameObject[] targets, string name, object value, SendMessageOptions options)
+		/// <summary>Calls the named method (with the value, or without an argument) on every MonoBehaviour of an active object.</summary>
+		internal static void Message(GameObject go, string name, object value, SendMessageOptions options)
 		{
 			bool received = false;
-			foreach (GameObject go in targets)
-			{
-				if (!go || !go.activeInHierarchy) continue;
+			if (go.activeInHierarchy)
 				foreach (Component c in go.m_components.ToArray())
 				{
 					if (!(c is MonoBehaviour mb) || mb.m_destroyed) continue;
@@ -74,7 +73,6 @@ namespace UnityEngine
 					{ received = true; Invoke(m1, mb, new[] { value }); }
 					else if (m0 != null) { received = true; Invoke(m0, mb, null); }
 				}
-			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError($"SendMessage {name} has no receiver!");
 		}
@@ -95,7 +93,7 @@ namespace UnityEngine
 			}
 			Component c = Create(type, go);
 			if (c == null) return null;
-			FillReferences(c);
+			FillSerialized(c, c, 0);
 			if (go.activeInHierarchy) Wake(c);
 			return c;
 		}
@@ -181,7 +179,6 @@ namespace UnityEngine
 			{
 				if (mb.m_awoken) Call(mb, "OnDestroy");
 				StopRoutines(mb);
-				mb.m_invokes.Clear();
 				s_behaviours.Remove(mb);
 			}
 			c.m_gameObject.m_components.Remove(c);
@@ -200,7 +197,6 @@ namespace UnityEngine
 					{
 						if (mb.m_awoken && !mb.m_destroyed) Call(mb, "OnDestroy");
 						StopRoutines(mb);
-						mb.m_invokes.Clear();
 					}
 			foreach (GameObject g in all)
 			{
@@ -244,7 +240,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
 		{
-			var dst = new GameObject(src.name) { layer = src.layer, tag = src.tag };
+			var dst = new GameObject(src.name) { layer = src.layer };
 			dst.m_activeSelf = src.m_activeSelf;
 			map[src] = dst;
 			map[src.m_transform] = dst.m_transform;
@@ -337,38 +333,62 @@ namespace UnityEngine
 			return engine ? v : Skip;
 		}
 
-		// ---------------- serialized references ----------------
-		static readonly Dictionary<Type, FieldInfo[]> s_refFields = new Dictionary<Type, FieldInfo[]>();
+		// ---------------- serialized fields ----------------
+		static readonly Dictionary<Type, FieldInfo[]> s_serialFields = new Dictionary<Type, FieldInfo[]>();
 
-		static FieldInfo[] ReferenceFields(Type type)
+		/// <summary>The serialized fields of a script (inherited ones included), as the engine's serializer sees them.</summary>
+		static FieldInfo[] SerializedFields(Type type)
 		{
-			if (s_refFields.TryGetValue(type, out FieldInfo[] fs)) return fs;
+			if (s_serialFields.TryGetValue(type, out FieldInfo[] fs)) return fs;
 			var list = new List<FieldInfo>();
-			for (Type t = type; !IsEngineBase(t) && t.Assembly != s_engineAssembly; t = t.BaseType)
+			for (Type t = type; t != null && !IsEngineBase(t) && t.Assembly != s_engineAssembly && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Declared))
-				{
-					Type ft = f.FieldType;
-					if (!IsSerialized(f) || ft.ContainsGenericParameters) continue;
-					if (ft == typeof(GameObject) || ft == typeof(Transform)
-						|| (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !IsEngineBase(ft) && !typeof(Transform).IsAssignableFrom(ft)))
-						list.Add(f);
-				}
-			return s_refFields[type] = list.ToArray();
+					if (IsSerialized(f) && IsSerializable(f.FieldType)) list.Add(f);
+			return s_serialFields[type] = list.ToArray();
 		}
 
-		/// <summary>Where a scene would have wired a reference, gives a null one a child object carrying it.</summary>
-		static void FillReferences(Component c)
+		static bool IsSerializable(Type t)
 		{
-			foreach (FieldInfo f in ReferenceFields(c.GetType()))
+			if (t.ContainsGenericParameters || t.IsAbstract && !typeof(Object).IsAssignableFrom(t)) return false;
+			if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && IsSerializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+				|| (t.IsValueType && t.Assembly == s_engineAssembly) || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
+		}
+
+		/// <summary>
+		/// Gives a new script's serialized fields the values a scene would have loaded: empty strings, arrays and lists,
+		/// instances of serializable classes, and - where a scene would have wired a reference - a child object
+		/// carrying the referenced component (an empty child for a GameObject or Transform).
+		/// </summary>
+		static void FillSerialized(object target, Component host, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				if (c.m_destroyed || f.GetValue(c) is Object cur && cur) continue;
 				Type ft = f.FieldType;
-				if (ft != typeof(GameObject) && ft != typeof(Transform) && OnPath(c.m_gameObject, ft)) continue;
-				var child = new GameObject(f.Name, c.m_gameObject.m_transform.root.m_gameObject.m_isAsset);
-				child.m_transform.SetParent(c.m_gameObject.m_transform, false);
-				if (ft == typeof(GameObject)) f.SetValue(c, child);
-				else if (ft == typeof(Transform)) f.SetValue(c, child.m_transform);
-				else f.SetValue(c, child.AddComponent(ft));
+				object cur = f.GetValue(target);
+				if (cur is Object o ? o : cur != null) continue;
+				if (ft == typeof(string)) f.SetValue(target, "");
+				else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && !ft.IsValueType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+				else if (typeof(Object).IsAssignableFrom(ft))
+				{
+					if (host == null || host.m_destroyed || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) continue;
+					if (ft.IsAbstract || IsEngineBase(ft) || (ft != typeof(Transform) && typeof(Transform).IsAssignableFrom(ft))) continue;
+					if (ft != typeof(GameObject) && ft != typeof(Transform) && OnPath(host.m_gameObject, ft)) continue;
+					var child = new GameObject(f.Name, host.m_gameObject.m_transform.root.m_gameObject.m_isAsset);
+					child.m_transform.SetParent(host.m_gameObject.m_transform, false);
+					if (ft == typeof(GameObject)) f.SetValue(target, child);
+					else if (ft == typeof(Transform)) f.SetValue(target, child.m_transform);
+					else f.SetValue(target, child.AddComponent(ft));
+				}
+				else if (!ft.IsValueType && depth < 7)
+				{
+					object n = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+						? Activator.CreateInstance(ft, true) : RuntimeHelpers.GetUninitializedObject(ft);
+					FillSerialized(n, null, depth + 1);
+					f.SetValue(target, n);
+				}
 			}
 		}
 
@@ -393,8 +413,6 @@ namespace UnityEngine
 
 			AI.NavMeshAgent.MoveAll(Time.deltaTime);
 
-			RunInvokes();
-
 			foreach (Coroutine co in s_coroutines.ToArray())
 				if (!co.m_done && co.Ready(false)) co.Advance();
 
@@ -405,22 +423,6 @@ namespace UnityEngine
 				if (!co.m_done && co.Ready(true)) co.Advance();
 
 			FlushDestroyQueue();
-		}
-
-		static void RunInvokes()
-		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-			{
-				if (mb.m_invokes.Count == 0) continue;
-				foreach (MonoBehaviour.InvokeEntry e in mb.m_invokes.ToArray())
-				{
-					if (mb.m_destroyed || e.at > Time.time || !mb.m_invokes.Contains(e)) continue;
-					if (e.repeat > 0f) e.at += e.repeat; else mb.m_invokes.Remove(e);
-					MethodInfo m = FindMethod(mb.GetType(), e.name, 0);
-					if (m != null) Invoke(m, mb, null);
-					else Debug.LogError($"Trying to Invoke method: {mb.GetType().Name}.{e.name} couldn't be called.");
-				}
-			}
 		}
 	}
 }

@@ -64,7 +64,6 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		const float MaximumDeltaTime = 1f / 3f;
-		public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
 		public static float timeSinceLevelLoad => time - s_levelLoadTime;
 
 		internal static void BeginFrame()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: MonoBehaviour, coroutines, yield instructions, Invoke (not Unity's code).
+// Stand-in for the Unity engine: MonoBehaviour, coroutines and yield instructions (not Unity's code).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,8 +29,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_owner;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
-		internal IEnumerator m_root;
-		internal string m_methodName;
 		internal object m_wait;          // what the routine is waiting on
 		internal float m_resumeAt;       // for WaitForSeconds (game time)
 		internal int m_yieldFrame;       // frame of the last yield
@@ -79,29 +77,9 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_awoken, m_started;
-		internal readonly List<InvokeEntry> m_invokes = new List<InvokeEntry>();
 
-		internal sealed class InvokeEntry { public string name; public float at; public float repeat; }
-
-		// ---- coroutines ----
-		public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineCore.FindMethod(GetType(), methodName, value != null ? 1 : 0);
-			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-			{
-				Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
-				return null;
-			}
-			object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
-			IEnumerator routine;
-			try { routine = (IEnumerator)m.Invoke(this, args); }
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-			return Begin(routine, methodName);
-		}
-
-		Coroutine Begin(IEnumerator routine, string methodName)
+		/// <summary>Runs the routine at once up to its first yield, then once a frame as its yields allow.</summary>
+		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (m_gameObject == null || !m_gameObject.activeInHierarchy || m_destroyed)
@@ -109,36 +87,16 @@ namespace UnityEngine
 				Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_owner = this, m_root = routine, m_methodName = methodName };
+			var co = new Coroutine { m_owner = this };
 			co.m_stack.Push(routine);
 			EngineCore.s_coroutines.Add(co);
 			co.Advance();
 			return co;
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in EngineCore.s_coroutines.ToArray())
-				if (c.m_owner == (object)this && c.m_root == routine) EngineCore.StopRoutine(c);
-		}
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (routine != null && routine.m_owner == (object)this) EngineCore.StopRoutine(routine);
 		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in EngineCore.s_coroutines.ToArray())
-				if (c.m_owner == (object)this && c.m_methodName == methodName) EngineCore.StopRoutine(c);
-		}
-		public void StopAllCoroutines() => EngineCore.StopRoutines(this);
-
-		// ---- invokes ----
-		public void Invoke(string methodName, float time) => m_invokes.Add(new InvokeEntry { name = methodName, at = Time.time + time, repeat = -1f });
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-			=> m_invokes.Add(new InvokeEntry { name = methodName, at = Time.time + time, repeat = Mathf.Max(repeatRate, 0.0001f) });
-		public void CancelInvoke() => m_invokes.Clear();
-		public void CancelInvoke(string methodName) => m_invokes.RemoveAll(e => e.name == methodName);
-		public bool IsInvoking() => m_invokes.Count > 0;
-		public bool IsInvoking(string methodName) => m_invokes.Exists(e => e.name == methodName);
 	}
 }

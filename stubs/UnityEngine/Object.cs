@@ -41,12 +41,9 @@ namespace UnityEngine
 
 		// ---- copies ----
 		public static Object Instantiate(Object original) => EngineCore.Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => EngineCore.Clone(original, parent, false, null, null);
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => EngineCore.Clone(original, parent, instantiateInWorldSpace, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineCore.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => EngineCore.Clone(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
@@ -86,7 +83,6 @@ namespace UnityEngine
 		internal bool m_activeSelf = true;
 		internal bool m_keep;     // DontDestroyOnLoad (on a root)
 		internal bool m_isAsset;  // a loaded asset (prefab): outside every scene, never awake
-		string m_tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
@@ -103,7 +99,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public Transform transform => m_transform;
 		public int layer { get; set; }
-		public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
 
 		public bool activeSelf => m_activeSelf;
 		public bool activeInHierarchy
@@ -164,19 +159,11 @@ namespace UnityEngine
 			return default;
 		}
 
-		// ---- messages (to the MonoBehaviours of active objects, by method name) ----
+		// ---- messages (to the MonoBehaviours of an active object, by method name) ----
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
-			=> EngineCore.Message(new[] { this }, methodName, value, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> EngineCore.Message(SelfAndDescendants(false).ToArray(), methodName, parameter, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			var chain = new List<GameObject>();
-			for (Transform t = m_transform; t != null; t = t.m_parent) chain.Add(t.m_gameObject);
-			EngineCore.Message(chain.ToArray(), methodName, value, options);
-		}
+			=> EngineCore.Message(this, methodName, value, options);
 
 		// ---- searches ----
 		/// <summary>An active object by name, or by a path of names ("/Root/Child" from a root).</summary>
@@ -203,8 +190,6 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag)
-			=> EngineCore.AllObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy);
 	}
 
 	public class Component : Object
@@ -228,10 +213,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> m_gameObject.BroadcastMessage(methodName, parameter, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> m_gameObject.SendMessageUpwards(methodName, value, options);
 	}
 
 	public class Behaviour : Component

@@ -28,29 +28,20 @@ namespace UnityEngine.SceneManagement
 
 	public struct Scene
 	{
-		internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+		internal Scene(string name) { this.name = name; }
 		public string name { get; }
-		public int buildIndex { get; }
 	}
 
 	public static class SceneManager
 	{
-		static readonly List<string> s_buildList = new List<string>();
 		static readonly Dictionary<string, Action<Scene>> s_builders = new Dictionary<string, Action<Scene>>();
 		static readonly List<(string name, AsyncOperation op)> s_pending = new List<(string, AsyncOperation)>();
-		static Scene s_active = new Scene("", -1);
+		static Scene s_active = new Scene("");
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		/// <summary>
-		/// Stand-in API: registers how the scene of this name is built (its root objects and their components).
-		/// Scenes take build indexes in the order they are registered.
-		/// </summary>
-		public static void RegisterScene(string name, Action<Scene> build)
-		{
-			if (!s_buildList.Contains(name)) s_buildList.Add(name);
-			s_builders[name] = build;
-		}
+		/// <summary>Stand-in API: registers how the scene of this name is built (its root objects and their components).</summary>
+		public static void RegisterScene(string name, Action<Scene> build) => s_builders[name] = build;
 
 		public static Scene GetActiveScene() => s_active;
 		public static void LoadScene(string sceneName) => s_pending.Add((sceneName, null));
@@ -77,7 +68,7 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (GameObject g in EngineCore.AllObjects())
 				if (g && g.transform.parent == null && !g.m_keep) Object.DestroyImmediate(g);
-			var scene = new Scene(name, s_buildList.IndexOf(name));
+			var scene = new Scene(name);
 			s_active = scene;
 			Time.s_levelLoadTime = Time.time;
 			if (s_builders.TryGetValue(name, out Action<Scene> build))

@@ -77,7 +77,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 					if( vResultItem != null )
 					{
 						vResultItem.a_vMailCtrl = vCtrl;
-						vResultItem.ResetShopResultItem((TM_MailMGR.a_inst.a_vResultItemGUID.Count > 1) ? TM_ShopResultItemType.Equipment_Reigon : TM_ShopResultItemType.Equipment, TM_RewardType.Mail, M4NetCommon.SHOW_ACTION_TYPE.Pick, TM_MailMGR.a_inst.a_vResultItemGUID.Count);
+						vResultItem.ResetShopResultItem((TM_MailMGR.a_inst.a_vResultItemGUID.Count > 1) ? TM_ShopResultItemType.Ten : TM_ShopResultItemType.One, TM_RewardType.Mail, M4NetCommon.SHOW_ACTION_TYPE.Pick, TM_MailMGR.a_inst.a_vResultItemGUID.Count);
 						vResultItem.OnHideMenu(true);
 						TM_UIBase.a_vCurrentUI.a_vShopResultCtrl = vResultItem;
 					}

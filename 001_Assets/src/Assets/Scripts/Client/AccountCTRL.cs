@@ -189,7 +189,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		JSONNode vPARAM = JSON.Parse("[]");
 
 		// Add
-		for(TM_ResourceType eType = TM_ResourceType.adv_point; eType <= TM_ResourceType.time_advent_TIP_1; ++eType)
+		for(TM_ResourceType eType = TM_ResourceType.adv_point; eType <= TM_ResourceType.Territory_key; ++eType)
 		{
 			if(m_vResources.ContainsKey(eType) == true)	continue;
 			TM_ResourceData vData = TM_ResourceData.GetData(eType);

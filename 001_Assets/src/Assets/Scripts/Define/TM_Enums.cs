@@ -481,7 +481,8 @@ public enum TM_ItemType
 {
     gear = 0,
     expendable = 1,
-    count = 2,
+    SKILL = 2,
+    count = 3,
     none = 255,
 }
 

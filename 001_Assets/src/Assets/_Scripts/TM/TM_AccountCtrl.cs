@@ -384,7 +384,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
         }
         else
         {
-            vShopResultItemCtrl.ResetShopResultItem((TM_ShopMGR.a_inst.a_vPurchaseGearGUID.Count > 1 ? TM_ShopResultItemType.Multi : TM_ShopResultItemType.One), TM_RewardType.Mission, SHOW_ACTION_TYPE.Achieve, TM_ShopMGR.a_inst.a_vPurchaseGearGUID.Count);
+            vShopResultItemCtrl.ResetShopResultItem((TM_ShopMGR.a_inst.a_vPurchaseGearGUID.Count > 1 ? TM_ShopResultItemType.Ten : TM_ShopResultItemType.One), TM_RewardType.Mission, SHOW_ACTION_TYPE.Achieve, TM_ShopMGR.a_inst.a_vPurchaseGearGUID.Count);
         }
 
         TM_ShopUI vShopUI = TM_UIBase.a_vCurrentUI as TM_ShopUI;
