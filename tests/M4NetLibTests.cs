@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using M4NetLib;
 using Xunit;
 
+[Collection("CSession")] // the event callback is static: tests that set it run one at a time
 public class M4NetLibTests
 {
     public class Inner { public int nLevel; public string strName; }
@@ -28,7 +29,6 @@ public class M4NetLibTests
         CSession.SetEventCallback(p => { if (p.SHost == m_host) m_events.Add(p); });
         m_host.Connect("127.0.0.1", ((IPEndPoint)m_listener.LocalEndpoint).Port);
         NetworkStream peer = m_listener.AcceptTcpClient().GetStream();
-        peer.ReadTimeout = 3000;
         Assert.Equal((short)CSession.RO_EVENT.CONNECT, Next().GetID());
         return peer;
     }
@@ -83,12 +83,14 @@ public class M4NetLibTests
         Assert.Equal(SOCK_ERROR.RECV_ZERO, m_host.GetSockError());
     }
 
-    [Fact]
-    public void BadLengthIsRefused()
+    [Theory]
+    [InlineData(4)]
+    [InlineData(60000)]
+    public void BadLengthIsRefused(int nLen)
     {
         NetworkStream peer = Open();
         byte[] header = new byte[16];
-        BitConverter.GetBytes((ushort)4).CopyTo(header, ByteHeader.OFFSET_LEN);
+        BitConverter.GetBytes((ushort)nLen).CopyTo(header, ByteHeader.OFFSET_LEN);
 
         CPacket check = new CPacket();
         header.CopyTo(check.GetBuffer(), 0);

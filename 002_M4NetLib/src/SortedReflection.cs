@@ -7,7 +7,7 @@ namespace M4NetLib
     public static class SortedReflection
     {
         static bool m_bInit = false;
-        static Dictionary<int, FieldInfo[]> m_dicReflection = new Dictionary<int, FieldInfo[]>();
+        static Dictionary<Type, FieldInfo[]> m_dicReflection = new Dictionary<Type, FieldInfo[]>();
         public static FieldInfo[] Get(Type t)
         {
             FieldInfo[] value;
@@ -17,7 +17,7 @@ namespace M4NetLib
             }
             else
             {
-                m_dicReflection.TryGetValue(t.MetadataToken, out value);
+                m_dicReflection.TryGetValue(t, out value);
             }
             return value;
         }
@@ -25,11 +25,11 @@ namespace M4NetLib
         {
             lock (m_dicReflection)
             {
-                if (m_dicReflection.TryGetValue(t.MetadataToken, out value) == false)
+                if (m_dicReflection.TryGetValue(t, out value) == false)
                 {
                     value = t.GetFields();
                     Array.Sort(value, Compare);
-                    m_dicReflection.Add(t.MetadataToken, value);
+                    m_dicReflection.Add(t, value);
                 }
             }
         }

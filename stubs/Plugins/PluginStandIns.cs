@@ -9,11 +9,12 @@ using UnityEngine;
 
 public static class PluginStandIns
 {
-	// Registers the Java plug-ins reached through AndroidJavaClass (Google sign-in, Google Play billing).
+	// Registers the Java plug-ins reached through AndroidJavaClass (Google sign-in, Google Play billing, permissions).
 	public static void Register()
 	{
 		AndroidJavaClass.RegisterStandIn(GoogleAuthStandIn.m_strJavaClassName, GoogleAuthStandIn.Call);
 		AndroidJavaClass.RegisterStandIn(GoogleIAPStandIn.m_strJavaClassName, GoogleIAPStandIn.Call);
+		AndroidJavaClass.RegisterStandIn(PermissionMGRStandIn.m_strJavaClassName, PermissionMGRStandIn.Call);
 	}
 
 	// Setting TM_LOCAL_USER: the id of the local account that sign-in signs in.

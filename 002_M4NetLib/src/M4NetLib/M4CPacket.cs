@@ -75,11 +75,11 @@ namespace M4NetLib
                 return 1; //need more data
             }
             UInt16 wLen = (UInt16)BitConverter.ToInt16(m_buf, m_wOffset);
+            if (wLen < m_wHeaderSize || wLen > ByteHeader.BUFSIZE_CLIENT_MAX)
+                return 2;
             if (m_nReadBytes - m_wOffset < wLen) {
                 return 1; //need more data
             }
-            if (wLen < m_wHeaderSize || wLen > ByteHeader.BUFSIZE_CLIENT_MAX)
-                return 2;
             return 0; //success
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 
 namespace M4NetLib
 {
@@ -20,7 +21,7 @@ namespace M4NetLib
         SOCK_ERROR m_eError = SOCK_ERROR.NONE;
         readonly object m_lock = new object();
 
-        public CSession(CSessionHost host)
+        internal CSession(CSessionHost host)
         {
             m_host = host;
         }
@@ -59,7 +60,13 @@ namespace M4NetLib
             OnSessionEvent?.Invoke(new CPacket((Int16)e, this));
         }
 
-        internal async void Connect(string strIP, int nPort)
+        internal void Connect(string strIP, int nPort)
+        {
+            _ = Run(strIP, nPort);
+        }
+
+        //Connects, then receives until the connection ends; runs on network threads
+        async Task Run(string strIP, int nPort)
         {
             try {
                 await m_sock.ConnectAsync(strIP, nPort).ConfigureAwait(false);
