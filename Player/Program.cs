@@ -1,11 +1,13 @@
-// The start: does the Unity player's part on the engine stand-in - registers the plug-in stand-ins and the scenes,
-// loads the first scene and runs the frame loop - and is the player's screen and touch on the console:
-//   ui                       the active labels (text) and sprites (sprite name) of the screen, with their paths
-//   touch <path>             a touch on the object (OnClick); press <path>: OnPress(true) then OnPress(false)
-//   call <Type.Method> [args] the button a scene wires to that method, on the active component of that type
-//   type <path> <text>       types the text into the UIInput at the path and submits it
+// The start: does the Unity player's part on the engine stand-in - sets up what the built game brings (PlayerSetup),
+// loads the first scene and runs the frame loop - and is the player's screen and touch, read from standard input:
+//   ui                        the active labels (text) and sprites (sprite name) on the screen, with their paths
+//   touch <path>              a touch on the object (OnClick); press <path>: OnPress(true), then OnPress(false)
+//   call <Type.Method> [args] the button a scene wires to that method, run on the active component of that type
+//                             (an argument for an object parameter is the object's path)
+//   type <path> <text>        types the text into the UIInput at the path and submits it
 //   frames <n> / wait <seconds> / quit
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
@@ -20,13 +22,12 @@ public static class Program
 {
 	public static void Main()
 	{
-		PluginStandIns.Register();
-		PlayerScenes.Register();
+		PlayerSetup.Register();
 		SceneManager.LoadScene("ui_scene_start");
 
+		// Commands are read on their own thread; the frame loop takes them between frames and keeps running meanwhile.
 		ConcurrentQueue<string> vCommands = new ConcurrentQueue<string>();
-		Thread vReader = new Thread(() => { for (string s; (s = Console.ReadLine()) != null; ) vCommands.Enqueue(s); }) { IsBackground = true };
-		vReader.Start();
+		new Thread(() => { for (string s; (s = Console.ReadLine()) != null; ) vCommands.Enqueue(s); }) { IsBackground = true }.Start();
 
 		Stopwatch vClock = Stopwatch.StartNew();
 		double dBusyUntil = 0;
@@ -36,21 +37,16 @@ public static class Program
 			if (iFrames > 0) iFrames--;
 			else if (vClock.Elapsed.TotalSeconds >= dBusyUntil && vCommands.TryDequeue(out string strLine))
 			{
-				string[] vArgs = strLine.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-				if (vArgs.Length == 0) continue;
+				string[] vArgs = strLine.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 				try
 				{
-					switch (vArgs[0])
+					switch (vArgs.Length == 0 ? "" : vArgs[0])
 					{
-						case "ui": Console.Write(PrintUI()); break;
-						case "touch": UICamera.Notify(Find(vArgs), "OnClick", null); break;
-						case "press": UICamera.Notify(Find(vArgs), "OnPress", true); UICamera.Notify(Find(vArgs), "OnPress", false); break;
-						case "call": Call(vArgs[1], vArgs.Length > 2 ? vArgs[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]); break;
-						case "type": Type(Find(vArgs), vArgs.Length > 2 ? vArgs[2] : ""); break;
+						case "": break;
 						case "frames": iFrames = int.Parse(vArgs[1]); break;
 						case "wait": dBusyUntil = vClock.Elapsed.TotalSeconds + double.Parse(vArgs[1], CultureInfo.InvariantCulture); break;
 						case "quit": Application.Quit(); break;
-						default: Console.WriteLine("commands: ui, touch <path>, press <path>, call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit"); break;
+						default: Console.Write(Execute(strLine)); break;
 					}
 				}
 				catch (Exception e) { Console.WriteLine("! " + strLine + ": " + (e.InnerException ?? e).Message); }
@@ -60,8 +56,29 @@ public static class Program
 		}
 	}
 
+	// One screen/touch command (ui, touch, press, call, type); answers what it prints.
+	public static string Execute(string strLine)
+	{
+		string[] vArgs = strLine.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		string strRest = vArgs.Length > 1 ? vArgs[1] : "";
+		string[] vPathText = strRest.Split(' ', 2);
+		switch (vArgs[0])
+		{
+			case "ui": return PrintUI();
+			case "touch": UICamera.Notify(Find(strRest), "OnClick", null); return "";
+			case "press": UICamera.Notify(Find(strRest), "OnPress", true); UICamera.Notify(Find(strRest), "OnPress", false); return "";
+			case "call": Call(vPathText[0], vPathText.Length > 1 ? vPathText[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]); return "";
+			case "type":
+				UIInput vInput = Find(vPathText[0]).GetComponent<UIInput>() ?? throw new ArgumentException("no UIInput there");
+				vInput.value = vPathText.Length > 1 ? vPathText[1] : "";
+				vInput.Submit();
+				return "";
+			default: return "commands: ui, touch <path>, press <path>, call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit\n";
+		}
+	}
+
 	// Each active label's text and sprite's name, under the object's path.
-	public static string PrintUI()
+	static string PrintUI()
 	{
 		StringBuilder vOut = new StringBuilder();
 		foreach (UIWidget vWidget in UnityEngine.Object.FindObjectsOfType<UIWidget>().Where(w => w.enabled))
@@ -74,29 +91,25 @@ public static class Program
 
 	static string PathOf(Transform t) => t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
 
-	static GameObject Find(string[] vArgs)
+	// The active object at the path ("/root/child/..."): at each step the active child of that name.
+	static GameObject Find(string strPath)
 	{
-		GameObject vOBJ = vArgs.Length > 1 ? GameObject.Find(vArgs[1]) : null;
-		if (vOBJ == null) throw new ArgumentException("no active object at that path");
-		return vOBJ;
-	}
-
-	static void Type(GameObject vOBJ, string strText)
-	{
-		UIInput vInput = vOBJ.GetComponent<UIInput>() ?? throw new ArgumentException("no UIInput there");
-		vInput.value = strText;
-		vInput.Submit();
+		string[] vNames = strPath.Split('/', StringSplitOptions.RemoveEmptyEntries);
+		Transform t = vNames.Length == 0 ? null : UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(r => r.parent == null && r.name == vNames[0]);
+		for (int i = 1; i < vNames.Length && t != null; i++)
+			t = t.Cast<Transform>().FirstOrDefault(c => c.name == vNames[i] && c.gameObject.activeSelf);
+		return t != null ? t.gameObject : throw new ArgumentException("no active object at " + strPath);
 	}
 
 	// As a button's EventDelegate: the named method on the active component of that type, with the arguments converted.
-	public static void Call(string strTarget, string[] vArgs)
+	static void Call(string strTarget, string[] vArgs)
 	{
 		int iDot = strTarget.LastIndexOf('.');
 		string strType = strTarget.Substring(0, iDot), strMethod = strTarget.Substring(iDot + 1);
 		MonoBehaviour vTarget = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.enabled && m.GetType().Name == strType)
 			?? throw new ArgumentException("no active " + strType);
 		MethodInfo vMethod = null;
-		for (System.Type t = vTarget.GetType(); t != null && vMethod == null; t = t.BaseType)
+		for (Type t = vTarget.GetType(); t != null && vMethod == null; t = t.BaseType)
 			vMethod = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 				.FirstOrDefault(m => m.Name == strMethod && m.GetParameters().Length == vArgs.Length);
 		if (vMethod == null) throw new ArgumentException(strType + " has no " + strMethod + " taking " + vArgs.Length + " arguments");
@@ -104,10 +117,11 @@ public static class Program
 		object[] vValues = new object[vArgs.Length];
 		for (int i = 0; i < vArgs.Length; i++)
 		{
-			System.Type t = vParams[i].ParameterType;
-			vValues[i] = t.IsEnum ? Enum.Parse(t, vArgs[i]) : Convert.ChangeType(vArgs[i], t, CultureInfo.InvariantCulture);
+			Type t = vParams[i].ParameterType;
+			vValues[i] = t == typeof(GameObject) ? Find(vArgs[i])
+				: typeof(Component).IsAssignableFrom(t) ? Find(vArgs[i]).GetComponent(t)
+				: t.IsEnum ? Enum.Parse(t, vArgs[i]) : Convert.ChangeType(vArgs[i], t, CultureInfo.InvariantCulture);
 		}
-		object vResult = vMethod.Invoke(vTarget, vValues);
-		if (vResult is System.Collections.IEnumerator vRoutine) vTarget.StartCoroutine(vRoutine);
+		if (vMethod.Invoke(vTarget, vValues) is IEnumerator vRoutine) vTarget.StartCoroutine(vRoutine);
 	}
 }

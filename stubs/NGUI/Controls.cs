@@ -178,7 +178,7 @@ public class UIInput : MonoBehaviour
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	UILabel mLabel;
+	[SerializeField] UILabel mLabel;
 	public UILabel label { get { return mLabel; } set { mLabel = value; UpdateLabel(); } }
 
 	[SerializeField] string mValue = "";

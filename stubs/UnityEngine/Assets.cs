@@ -2,6 +2,7 @@
 // There is no art here: an asset loaded by name is a blank placeholder - a prefab-like GameObject outside the
 // scene (carrying the component the caller asks for), or an empty instance of the asked type. A TextAsset is
 // read from <data root>/data/Resources/<path>.{txt,bytes,json,csv} when such a file exists.
+// Resources.RegisterPrefab (this stand-in's own API) tells what the prefab of a name holds, as scenes are registered.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,16 +23,27 @@ namespace UnityEngine
 	internal static class Placeholders
 	{
 		static readonly string[] s_textExt = { ".txt", ".bytes", ".json", ".csv" };
+		internal static readonly Dictionary<string, Action<GameObject>> s_prefabs = new Dictionary<string, Action<GameObject>>();
+
+		static GameObject Prefab(string name)
+		{
+			var go = new GameObject(name, true);
+			if (!s_prefabs.TryGetValue(name, out Action<GameObject> build)) return go;
+			build(go);
+			foreach (GameObject g in go.SelfAndDescendants(true)) { g.m_isAsset = true; EngineCore.s_objects.Remove(g); }
+			return go;
+		}
 
 		/// <summary>A blank asset of the asked type, named after the path (null for a type that cannot be made).</summary>
 		internal static Object Make(string path, Type type)
 		{
 			string name = Path.GetFileNameWithoutExtension(path ?? "");
-			if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true);
+			if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(name);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract || typeof(Transform).IsAssignableFrom(type)) return null;
-				return new GameObject(name, true).AddComponent(type);
+				GameObject go = Prefab(name);
+				return go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			if (type == typeof(TextAsset))
 			{
@@ -51,6 +63,9 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<(string, Type), Object> s_loaded = new Dictionary<(string, Type), Object>();
+
+		/// <summary>Stand-in API: builds the prefab of this name (the file name, without folder) when it is loaded.</summary>
+		public static void RegisterPrefab(string name, Action<GameObject> build) => Placeholders.s_prefabs[name] = build;
 
 		/// <summary>The same placeholder for the same path and type, as the engine hands out the same asset.</summary>
 		public static T Load<T>(string path) where T : Object
