@@ -172,6 +172,11 @@ public class TM_ResMGR : TM_SimpleMGR
 	{
 		LoadLocalConfig();
 
+		// 로그인한 계정 (구글 계정 연결 뒤 SaveLocalConfig 로 저장된다)
+		TM_AccountCtrl vAccount = TM_GlobalChartMGR.a_inst.a_vAccountCtrl;
+		vAccount.a_strAccountID	= PlayerPrefs.GetString(m_strAccountIDKEY, vAccount.a_strAccountID);
+		vAccount.a_eAccountType	= (TM_AccountType)PlayerPrefs.GetInt(m_strAccountTypeKEY, (int)vAccount.a_eAccountType);
+
 		m_iCurrentStageID	= 0;
 		m_bKickState		= false;
 		m_bCafeOpenCheck	= !a_bIsLowDevice;
@@ -516,6 +521,8 @@ public class TM_ResMGR : TM_SimpleMGR
 
 	private const string m_strBundleVersionKEY		= "Bundle Version";
 	private const string m_strWorldServerKEY		= "World Server";
+	private const string m_strAccountIDKEY			= "Account ID";
+	private const string m_strAccountTypeKEY		= "Account Type";
 	private const string m_strArenaPremiumKEY		= "Arena Premium";
 	private const string m_strArenaDoNotSeeKEY		= "Arena DoNotSee";
 	private const string m_strAutoPlayKEY			= "Auto Play";
@@ -673,6 +680,8 @@ public class TM_ResMGR : TM_SimpleMGR
 
 		PlayerPrefs.SetInt(m_strBundleVersionKEY, m_iBundleVersion);
 		PlayerPrefs.SetInt(m_strWorldServerKEY, m_iWorldServerID);
+		PlayerPrefs.SetString(m_strAccountIDKEY, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_strAccountID);
+		PlayerPrefs.SetInt(m_strAccountTypeKEY, (int)TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_eAccountType);
 		PlayerPrefs.SetInt(m_strArenaPremiumKEY, (int)m_eArenaPremiumType);
 		SetBOOL(m_strArenaDoNotSeeKEY, m_bArenaDoNotSeeAgain);
 		PlayerPrefs.SetInt(m_strAutoPlayKEY, (int)m_eAutoPlayType);
