@@ -1,4 +1,4 @@
-// The start (issue 10) through the game's own classes, as the Player runs it, against the server stand-in in this
+// The start through the game's own classes, as the Player runs it, against the server stand-in in this
 // process: TM_StartUI -> patch -> log-in -> nick name prompt -> character select -> the town with its sessions;
 // a second start loads the same account without the prompt; a nick name another account holds is asked again.
 using System;

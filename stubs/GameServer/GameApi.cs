@@ -6,10 +6,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 
 using SimpleJSON;
 
@@ -21,8 +19,7 @@ namespace TM_GameServer
 		readonly GameServer	m_vServer;
 		readonly Dictionary<string, Func<Call, JSONNode>> m_dicAPIs;
 
-		// TM_AccountCtrl.STEP machine's "nothing chosen" slot, and the world numbers this server answers
-		const byte		m_btNoSlot		= 3;
+		// the service state and the game DB this server answers
 		const int		m_iServiceOpen	= 2;	// tm_service_status / tm_check_app_version: 0 closed, 1 maintenance
 		const int		m_iGameDB		= 1;
 
@@ -123,13 +120,11 @@ namespace TM_GameServer
 			return vValue.ToString();
 		}
 
-		static JSONNode Value(object vValue)	{ return new JSONData(Convert.ToBase64String(Encoding.UTF8.GetBytes(Text(vValue)))); }
-
 		static JSONNode ToNode(IDictionary<string, string> vRow)
 		{
 			JSONClass v = new JSONClass();
 			foreach (KeyValuePair<string, string> kv in vRow)
-				v.Add(kv.Key, Value(kv.Value));
+				TM_JSONCtrl.Set(v, kv.Key, kv.Value);
 			return v;
 		}
 
@@ -145,7 +140,7 @@ namespace TM_GameServer
 		static JSONNode Answer(int iResult, params IEnumerable<IDictionary<string, string>>[] vTables)
 		{
 			JSONClass v = new JSONClass();
-			v.Add("result", Value(iResult));
+			TM_JSONCtrl.Set(v, "result", Text(iResult));
 			for (int i = 0; i < vTables.Length; ++i)
 			{
 				JSONArray vArray = new JSONArray();
@@ -186,16 +181,13 @@ namespace TM_GameServer
 		JSONNode ChangeAccountID(Call c)
 		{
 			if (c.S(3).Length == 0)
-				return Answer(0, One(R("Result", -1)));
+				return Result(-1);
 
 			if (m_vState.FindByID(c.S(3)) == null)
 			{
 				Account vOld = m_vState.FindByID(c.S(1));
 				if (vOld != null)
-				{
 					vOld.m_strAccountID = c.S(3);
-					vOld.m_iAccountType = c.I(4);
-				}
 			}
 			return Answer(0, One(R("Result", 0, "Account ID", c.S(3), "Account Type", c.I(4))));
 		}
@@ -218,7 +210,7 @@ namespace TM_GameServer
 		JSONNode CheckAppVersion(Call c)
 		{
 			int iResult = !m_vState.IsServedTrial(c.I(1)) ? 0 : !m_vState.IsVersionServed(c.I(2), c.I(3)) ? -1 : m_iServiceOpen;
-			return Answer(0, One(R("Result", iResult)));
+			return Result(iResult);
 		}
 
 		// ------------------------------------------------------------------ log-in: TM_AccountCtrl.LoadFromAPI
@@ -228,7 +220,7 @@ namespace TM_GameServer
 			if (c.S(1).Length == 0)
 				return Answer(-1);
 
-			Account vAcc = m_vState.FindByID(c.S(1)) ?? m_vState.CreateAccount(c.S(1), c.I(2));
+			Account vAcc = m_vState.FindByID(c.S(1)) ?? m_vState.CreateAccount(c.S(1));
 			return Answer(0, One(R("Game DB", m_iGameDB, "Serial No", vAcc.m_lSerialNO, "Now", DateTime.Now,
 								   "Game IP", GameServer.m_strHost, "Port", m_vServer.a_iSocketPort)));
 		}
@@ -311,15 +303,12 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), vShop, new Row[0], new Row[0], new Row[0]);
 		}
 
-		// v1 game DB, v2 account number: the account's mail that has not expired
+		// v1 game DB, v2 account number: the account's mail (none is sent yet)
 		JSONNode LoadMail(Call c)
 		{
-			Account vAcc = m_vState.Find(c.L(2));
-			if (vAcc == null)
+			if (m_vState.Find(c.L(2)) == null)
 				return Result(-1);
-
-			vAcc.m_vMAILs.RemoveAll(v => DateTime.Parse(v["Expire Time"], CultureInfo.InvariantCulture) < DateTime.Now);
-			return Answer(0, One(R("Result", 0)), vAcc.m_vMAILs);
+			return Answer(0, One(R("Result", 0)), new Row[0]);
 		}
 
 		// v1 game DB, v2 account number: one row per whisper partner with the last message
@@ -402,9 +391,9 @@ namespace TM_GameServer
 						vRows[i]["_clear"] = "1";
 					iResult = fnSave(vAcc, vRows[i]);
 				}
-				vData.Add(Answer(0, One(R("Result", iResult))));
+				vData.Add(Result(iResult));
 			}
-			vAnswer.Add("result", Value(0));
+			TM_JSONCtrl.Set(vAnswer, "result", "0");
 			vAnswer.Add("DATA", vData);
 			return vAnswer;
 		}
@@ -441,7 +430,7 @@ namespace TM_GameServer
 				return -1;
 
 			long lSerial = vRow["v5"].AsLong;
-			if (lSerial <= 0) lSerial = vAcc.m_vCHARs[iSlot] != null ? vAcc.m_vCHARs[iSlot].L("Serial No") : m_vState.NewCharSerial();
+			if (lSerial <= 0) lSerial = vAcc.Char(iSlot)?.L("Serial No") ?? m_vState.NewCharSerial();
 			vAcc.m_vCHARs[iSlot] = R("Slot Index", iSlot, "Class ID", vRow["v6"].Value, "Serial No", lSerial,
 									 "EXP", vRow["v7"].Value, "Gear SET", vRow["v8"].Value, "Chapter ID", vRow["v9"].Value);
 			return 0;
@@ -451,7 +440,7 @@ namespace TM_GameServer
 		int SaveSlotRows(Account vAcc, JSONNode vRow, List<Row> vTable, string[] vKeys, string strGUIDKey)
 		{
 			int iSlot = vRow["v4"].AsInt;
-			if (iSlot < 0 || iSlot >= vAcc.m_vCHARs.Length || vAcc.m_vCHARs[iSlot] == null)
+			if (vAcc.Char(iSlot) == null)
 				return -1;
 
 			if (vRow["_clear"].Value == "1")
@@ -487,7 +476,7 @@ namespace TM_GameServer
 		{
 			Account vAcc = m_vState.Find(c.L(3));
 			int iSlot = c.I(4);
-			if (vAcc == null || iSlot < 0 || iSlot >= vAcc.m_vCHARs.Length || vAcc.m_vCHARs[iSlot] == null)
+			if (vAcc == null || vAcc.Char(iSlot) == null)
 				return Result(-1);
 
 			vAcc.m_btSlotIndex = (byte)iSlot;
@@ -519,10 +508,9 @@ namespace TM_GameServer
 		// v1 game DB, v2 account number: the account's guild (0: none; guilds are not kept yet)
 		JSONNode GuildLoad(Call c)
 		{
-			Account vAcc = m_vState.Find(c.L(2));
-			if (vAcc == null)
+			if (m_vState.Find(c.L(2)) == null)
 				return Answer(-1);
-			return Answer(0, One(R("GuildNo", vAcc.m_iGuildNo, "My Grade", 0, "My DeletedSecond", 0)));
+			return Answer(0, One(R("GuildNo", 0, "My Grade", 0, "My DeletedSecond", 0)));
 		}
 
 		// v1 game DB, v2 platform: server.json "WebDown" rows of the type asked (button images and banners/packages),
@@ -542,16 +530,12 @@ namespace TM_GameServer
 			return Answer(0, vRows);
 		}
 
-		// v1 game DB, v2 account number: the account's running buffs and their seconds left
+		// v1 game DB, v2 account number: the account's running buffs (none: buffs are not kept yet)
 		JSONNode LoadBuff(Call c)
 		{
-			Account vAcc = m_vState.Find(c.L(2));
-			if (vAcc == null)
+			if (m_vState.Find(c.L(2)) == null)
 				return Answer(-1);
-
-			List<Row> vRows = vAcc.m_dicBuffs.Where(kv => kv.Value > DateTime.Now)
-											.Select(kv => R("BuffID", kv.Key, "Second", (int)(kv.Value - DateTime.Now).TotalSeconds)).ToList();
-			return Answer(0, vRows);
+			return Answer(0, new Row[0]);
 		}
 
 		// v1 game DB: the arena champion; no arena season is kept yet, so there is none (Char No 0)
@@ -560,12 +544,10 @@ namespace TM_GameServer
 			return Answer(0, One(R("Char No", 0, "NickName", string.Empty, "GameDB", c.I(1), "Rank Second", 0)));
 		}
 
-		// v1 account number, v2 push token, v3 language
+		// v1 account number, v2 push token, v3 language (no push message is sent: the token is not kept)
 		JSONNode SaveFCM(Call c)
 		{
-			Account vAcc = m_vState.Find(c.L(1));
-			if (vAcc != null) vAcc.m_strFCM = c.S(2);
-			return Result(vAcc == null ? -1 : 0);
+			return Result(m_vState.Find(c.L(1)) == null ? -1 : 0);
 		}
 	}
 }

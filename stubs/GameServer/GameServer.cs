@@ -3,7 +3,6 @@
 // chart tables, localisation, patch files and placeholder asset bundles) and its socket sessions (TM_SOCKET_PORT).
 // Its state lives in memory. GameServer.Start(httpPort, socketPort) runs it in the caller's process; Dispose stops it.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -26,7 +25,7 @@ namespace TM_GameServer
 		readonly GameSocket		m_vSocket;
 		readonly GameApi		m_vApi;
 		readonly string			m_strDataRoot;
-		readonly ConcurrentDictionary<string, Tuple<DateTime, byte[]>> m_dicCharts = new ConcurrentDictionary<string, Tuple<DateTime, byte[]>>();
+		readonly object			m_vChartLock		= new object();
 
 		public GameState	a_vState		{ get; }
 		public int			a_iHttpPort		{ get; }
@@ -119,7 +118,7 @@ namespace TM_GameServer
 		}
 
 		// ------------------------------------------------------------------ data
-		// Charts/<path>.bramerex : the table file 001_Assets/Data/Charts/<path>.json (stage charts under stage/) in the form TM_JSONCtrl.LoadFromWWW reads
+		// Charts/<path>.bramerex : made from the table file 001_Assets/Data/Charts/<path>.json (stage charts under stage/)
 		// patch/<platform root>/v<patch version>/<bundle> : a patch file (one set of bundles for every platform root)
 		// anything else : the file under 001_Assets/Data (first bundles, localisation)
 		byte[] DataFile(string strPath)
@@ -129,7 +128,7 @@ namespace TM_GameServer
 				return null;
 
 			if (vParts[0] == "Charts" && strPath.EndsWith(m_strChartExt))
-				return Chart(strPath);
+				lock (m_vChartLock) return MakeChart(Path.Combine(m_strDataRoot, strPath));
 
 			if (vParts.Length == 4 && vParts[0] == "patch")
 			{
@@ -155,41 +154,25 @@ namespace TM_GameServer
 			return (int)((dt - new DateTime(2017, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMinutes);
 		}
 
-		// values -> Base64 of their text (TM_JSONCtrl.Get), SimpleJSON's SaveToCompressedBase64, then the game's Encryptor
-		// with the file name as password (TM_JSONCtrl.LoadFromDataWWW)
-		byte[] Chart(string strPath)
+		// The chart file in the form TM_JSONCtrl.LoadFromDataWWW reads, written by the game's own TM_JSONCtrl.SaveToDataFile
+		// (each value as TM_JSONCtrl.Set writes it) whenever the table file is newer
+		static byte[] MakeChart(string strChart)
 		{
-			string strFileName = Path.GetFileName(strPath);
-			string strFile = Path.Combine(m_strDataRoot, Path.ChangeExtension(strPath, ".json"));
-			if (!File.Exists(strFile))
+			string strTable = Path.ChangeExtension(strChart, ".json");
+			if (!File.Exists(strTable))
 				return null;
 
-			DateTime dtWrite = File.GetLastWriteTimeUtc(strFile);
-			Tuple<DateTime, byte[]> vCached;
-			if (m_dicCharts.TryGetValue(strPath, out vCached) && vCached.Item1 == dtWrite)
-				return vCached.Item2;
-
-			JSONNode vTable = EncodeValues(JSON.Parse(File.ReadAllText(strFile)));
-			byte[] vBytes = Encryptor.EncryptByteToByte(Encoding.ASCII.GetBytes(vTable.SaveToCompressedBase64()), strFileName);
-			m_dicCharts[strPath] = Tuple.Create(dtWrite, vBytes);
-			return vBytes;
+			if (File.GetLastWriteTimeUtc(strTable) >= File.GetLastWriteTimeUtc(strChart))
+				TM_JSONCtrl.SaveToDataFile(strChart, EncodeValues(JSON.Parse(File.ReadAllText(strTable))));
+			return File.ReadAllBytes(strChart);
 		}
 
 		static JSONNode EncodeValues(JSONNode vNode)
 		{
-			if (vNode is JSONArray)
-			{
-				JSONArray vArray = new JSONArray();
-				foreach (JSONNode v in vNode.Childs) vArray.Add(EncodeValues(v));
-				return vArray;
-			}
-			if (vNode is JSONClass)
-			{
-				JSONClass vClass = new JSONClass();
-				foreach (string strKey in vNode.Keys) vClass.Add(strKey, EncodeValues(vNode[strKey]));
-				return vClass;
-			}
-			return new JSONData(Convert.ToBase64String(Encoding.UTF8.GetBytes(vNode.Value)));
+			foreach (string strKey in vNode.Keys)
+				if (vNode[strKey] is JSONData) TM_JSONCtrl.Set(vNode, strKey, vNode[strKey].Value);
+			foreach (JSONNode v in vNode.Childs) EncodeValues(v);
+			return vNode;
 		}
 	}
 }

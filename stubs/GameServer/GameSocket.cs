@@ -71,33 +71,12 @@ namespace TM_GameServer
 			}
 		}
 
-		// the stream is cut into packets as M4NetLib's CSession does it
+		// the stream is cut into packets by M4NetLib's CSession
 		async Task ReceiveLoop(Conn c)
 		{
-			CPacket vRecv = new CPacket();
-			vRecv.ExpandIoBuffer(ByteHeader.BUFSIZE_CLIENT_MAX);
-			vRecv.Rewind(0);
 			try
 			{
-				while (true)
-				{
-					vRecv.Flush();
-					int iRead = await c.m_vSocket.ReceiveAsync(new ArraySegment<byte>(vRecv.GetBuffer(), vRecv.GetReadBytes(),
-																vRecv.GetBufferSize() - vRecv.GetReadBytes()), SocketFlags.None).ConfigureAwait(false);
-					if (iRead <= 0)
-						break;
-					vRecv.SetReadBytes(iRead);
-
-					int iCheck;
-					while ((iCheck = vRecv.CheckMessage()) == 0)
-					{
-						CPacket p = new CPacket();
-						p.Retrieve(vRecv);
-						lock (m_vConns) OnPacket(c, p);
-					}
-					if (iCheck == 2)
-						break;
-				}
+				await CSession.ReceivePackets(c.m_vSocket, () => new CPacket(), p => { lock (m_vConns) OnPacket(c, p); }).ConfigureAwait(false);
 			}
 			catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }
 			catch (Exception e) { Console.WriteLine("[socket] " + e); }
@@ -137,7 +116,7 @@ namespace TM_GameServer
 			}
 		}
 
-		IEnumerable<Conn> Members(GROUP_TYPE eType, int iGroupID)
+		List<Conn> Members(GROUP_TYPE eType, int iGroupID)
 		{
 			return m_vConns.Where(m => m.m_eType == eType && m.m_iGroupID == iGroupID && iGroupID != 0).ToList();
 		}
@@ -171,7 +150,7 @@ namespace TM_GameServer
 			int iCapacity = eType == GROUP_TYPE.GAME_ROOM ? m_iRoomCapacity : m_iChannelCapacity;
 			for (int iGroup = 1; ; ++iGroup)
 			{
-				List<Conn> vIn = Members(eType, iGroup).ToList();
+				List<Conn> vIn = Members(eType, iGroup);
 				if (vIn.Count < iCapacity && vIn.All(m => m.m_iMapID == iMapID))
 					return iGroup;
 			}
@@ -274,8 +253,7 @@ namespace TM_GameServer
 		// COUNT: every chat channel; guild chat: the guild; otherwise the sender's group (the sender sees it too)
 		void Chat(Conn c, CS_CHAT_REQ r)
 		{
-			IEnumerable<Conn> vTo = r.btGuild != 0 ? m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_GUILD && m.m_iGroupID != 0 &&
-																	 m.m_iGroupID == (m_vConns.FirstOrDefault(g => g.m_eType == GROUP_TYPE.CHAT_GUILD && g.m_lUserID == c.m_lUserID)?.m_iGroupID ?? 0))
+			IEnumerable<Conn> vTo = r.btGuild != 0 ? Members(GROUP_TYPE.CHAT_GUILD, m_vConns.FirstOrDefault(g => g.m_eType == GROUP_TYPE.CHAT_GUILD && g.m_lUserID == c.m_lUserID)?.m_iGroupID ?? 0)
 								  : r.eType == GROUP_TYPE.COUNT ? m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_CHANNEL)
 								  : Members(c.m_eType, c.m_iGroupID);
 			CS_CHAT_ACK a = new CS_CHAT_ACK { eType = r.eType, eShowType = r.eShowType, strName = c.m_strName, strChat = r.strChat, lUnitID = r.lUnitID };

@@ -1,5 +1,5 @@
 // Stand-in for the game's server (not the real server): the state it keeps in memory (accounts, nick names,
-// characters, items, stages, skills, resources, missions, mail, whispers) and its own tables (server.json).
+// characters, items, stages, skills, resources, missions, whispers) and its own tables (server.json).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,15 +22,12 @@ namespace TM_GameServer
 	{
 		public long			m_lSerialNO;
 		public string		m_strAccountID;
-		public int			m_iAccountType;
 		public string		m_strNickName;
 		public string		m_strDeviceID;
 		public long			m_lVerAPI;
 		public long			m_lVerFILE;
 		public byte			m_btSlotIndex	= 3;		// no character chosen yet
 		public byte			m_btIconSize;
-		public int			m_iGuildNo;
-		public string		m_strFCM;
 
 		public Dictionary<int, long>		m_dicResources	= new Dictionary<int, long>();
 		public Dictionary<int, DateTime>	m_dicChargeTime	= new Dictionary<int, DateTime>();
@@ -40,8 +37,9 @@ namespace TM_GameServer
 		public List<Row>					m_vSKILLs		= new List<Row>();
 		public Dictionary<long, Row>		m_dicMISSIONs	= new Dictionary<long, Row>();
 		public List<Row>					m_vMissionUpdates = new List<Row>();	// between tm_mission_update and its commit
-		public List<Row>					m_vMAILs		= new List<Row>();
-		public Dictionary<int, DateTime>	m_dicBuffs		= new Dictionary<int, DateTime>();
+
+		// the character of the slot, null for an empty slot or none
+		public Row Char(int iSlot) { return iSlot >= 0 && iSlot < m_vCHARs.Length ? m_vCHARs[iSlot] : null; }
 	}
 
 	public class Whisper
@@ -74,7 +72,6 @@ namespace TM_GameServer
 		}
 
 		public int		GetConfigINT(string strKey)		{ return m_vConfig[strKey].AsInt; }
-		public string	GetConfig(string strKey)		{ return m_vConfig[strKey].Value; }
 
 		public bool IsServedTrial(int iTrialNO)
 		{
@@ -106,9 +103,9 @@ namespace TM_GameServer
 			return m_dicAccounts.Values.FirstOrDefault(v => string.Equals(v.m_strNickName, strNickName, StringComparison.OrdinalIgnoreCase));
 		}
 
-		public Account CreateAccount(string strAccountID, int iAccountType)
+		public Account CreateAccount(string strAccountID)
 		{
-			Account v = new Account { m_lSerialNO = ++m_lLastAccount, m_strAccountID = strAccountID, m_iAccountType = iAccountType };
+			Account v = new Account { m_lSerialNO = ++m_lLastAccount, m_strAccountID = strAccountID };
 			foreach (KeyValuePair<string, JSONNode> kv in StartResources())
 			{
 				v.m_dicResources[int.Parse(kv.Key)] = kv.Value.AsLong;

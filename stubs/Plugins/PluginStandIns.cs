@@ -38,6 +38,18 @@ public static class PluginStandIns
 		EnsurePump();
 		Queue(vAction);
 	}
+	// A plug-in's message (with its argument, or none) to the object of that name, on the main thread in a later frame.
+	public static void Send(string strOBJ, string strMethod, string strArg)
+	{
+		Post(() =>
+		{
+			GameObject vOBJ = GameObject.Find(strOBJ);
+			if (vOBJ != null)
+			{
+				vOBJ.SendMessage(strMethod, strArg);
+			}
+		});
+	}
 	internal static void EnsurePump()
 	{
 		if (s_vPump == null)

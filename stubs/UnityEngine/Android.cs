@@ -40,10 +40,6 @@ namespace UnityEngine
 		public AndroidJavaClass(string className) : base(className) { }
 
 		/// <summary>Stand-in API: the function that answers for the Java class of this name (method/field name, arguments).</summary>
-		public static void RegisterStandIn(string javaClassName, Func<string, object[], object> call)
-		{
-			if (call == null) s_standIns.Remove(javaClassName);
-			else s_standIns[javaClassName] = call;
-		}
+		public static void RegisterStandIn(string javaClassName, Func<string, object[], object> call) => s_standIns[javaClassName] = call;
 	}
 }

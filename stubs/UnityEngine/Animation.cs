@@ -4,16 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	/// <summary>No controller runs here: no state has a tag.</summary>
 	public struct AnimatorStateInfo
 	{
-		internal int m_hash;
-		public int tagHash => m_hash;
+		public int tagHash => 0;
 	}
 
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
-		int m_state;
 
 		public static int StringToHash(string name)
 		{
@@ -29,11 +28,8 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) => m_params[StringToHash(name)] = value;
 		public void SetFloat(int id, float value) => m_params[id] = value;
 		public float GetFloat(int id) => m_params.TryGetValue(id, out object v) && v is float f ? f : 0f;
-		public void Play(string stateName) => m_state = StringToHash(stateName);
 
-		/// <summary>The state last played (no controller runs here).</summary>
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_hash = m_state };
-		/// <summary>No transitions run here: there is no next state.</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
 	}
 

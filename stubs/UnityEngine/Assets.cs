@@ -34,6 +34,14 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>The same placeholder for the same path and type, as the engine hands out the same asset.</summary>
+		internal static T Cached<T>(Dictionary<(string, Type), Object> loaded, string path) where T : Object
+		{
+			if (!loaded.TryGetValue((path, typeof(T)), out Object o) || !o)
+				loaded[(path, typeof(T))] = o = Make(path, typeof(T));
+			return o as T;
+		}
+
 		/// <summary>A blank asset of the asked type, named after the path (null for a type that cannot be made).</summary>
 		internal static Object Make(string path, Type type)
 		{
@@ -67,13 +75,7 @@ namespace UnityEngine
 		/// <summary>Stand-in API: builds the prefab of this name (the file name, without folder) when it is loaded.</summary>
 		public static void RegisterPrefab(string name, Action<GameObject> build) => Placeholders.s_prefabs[name] = build;
 
-		/// <summary>The same placeholder for the same path and type, as the engine hands out the same asset.</summary>
-		public static T Load<T>(string path) where T : Object
-		{
-			if (!s_loaded.TryGetValue((path, typeof(T)), out Object o) || !o)
-				s_loaded[(path, typeof(T))] = o = Placeholders.Make(path, typeof(T));
-			return o as T;
-		}
+		public static T Load<T>(string path) where T : Object => Placeholders.Cached<T>(s_loaded, path);
 	}
 
 	/// <summary>A placeholder bundle: every asset asked for by name is a blank one.</summary>
@@ -90,13 +92,7 @@ namespace UnityEngine
 			return new AssetBundle(Path.GetFileNameWithoutExtension(path));
 		}
 
-		public T LoadAsset<T>(string assetName) where T : Object
-		{
-			if (m_destroyed) return null;
-			if (!m_assets.TryGetValue((assetName, typeof(T)), out Object o) || !o)
-				m_assets[(assetName, typeof(T))] = o = Placeholders.Make(assetName, typeof(T));
-			return o as T;
-		}
+		public T LoadAsset<T>(string assetName) where T : Object => m_destroyed ? null : Placeholders.Cached<T>(m_assets, assetName);
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{

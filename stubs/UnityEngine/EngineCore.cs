@@ -172,9 +172,14 @@ namespace UnityEngine
 			}
 		}
 
+		static void Disable(Component c)
+		{
+			if (c is Behaviour b && b.m_live) { b.m_live = false; if (b is MonoBehaviour m) Call(m, "OnDisable"); }
+		}
+
 		static void DestroyComponent(Component c)
 		{
-			if (c is Behaviour b && b.m_live) { b.m_live = false; if (b is MonoBehaviour m0) Call(m0, "OnDisable"); }
+			Disable(c);
 			if (c is MonoBehaviour mb)
 			{
 				if (mb.m_awoken) Call(mb, "OnDestroy");
@@ -190,7 +195,7 @@ namespace UnityEngine
 			GameObject[] all = go.SelfAndDescendants(true).ToArray();
 			foreach (GameObject g in all)
 				foreach (Component c in g.m_components.ToArray())
-					if (c is Behaviour b && b.m_live) { b.m_live = false; if (b is MonoBehaviour m) Call(m, "OnDisable"); }
+					Disable(c);
 			foreach (GameObject g in all)
 				foreach (Component c in g.m_components.ToArray())
 					if (c is MonoBehaviour mb)
@@ -271,7 +276,7 @@ namespace UnityEngine
 			=> !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute))
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
-		/// <summary>Fields copied by Instantiate: the engine's own components copy their whole state; scripts their serialized fields.</summary>
+		/// <summary>Fields copied by Instantiate: the engine's own types copy their whole state; the scripts' types their serialized fields.</summary>
 		static FieldInfo[] CopyFieldsOf(Type type)
 		{
 			if (s_copyFields.TryGetValue(type, out FieldInfo[] fs)) return fs;
@@ -285,19 +290,11 @@ namespace UnityEngine
 		internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth = 0)
 		{
 			bool engine = src.GetType().Assembly == s_engineAssembly;
-			foreach (FieldInfo f in src is Component ? CopyFieldsOf(src.GetType()) : PlainFields(src.GetType()))
+			foreach (FieldInfo f in CopyFieldsOf(src.GetType()))
 			{
 				object v = CopyValue(f.GetValue(src), map, depth, engine);
 				if (v != Skip) f.SetValue(dst, v);
 			}
-		}
-
-		static FieldInfo[] PlainFields(Type type)
-		{
-			var list = new List<FieldInfo>();
-			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(Declared)) if (IsSerialized(f)) list.Add(f);
-			return list.ToArray();
 		}
 
 		static object CopyValue(object v, Dictionary<Object, Object> map, int depth, bool engine)
@@ -325,13 +322,17 @@ namespace UnityEngine
 			}
 			if (t.IsDefined(typeof(SerializableAttribute), false) && depth < 8 && !typeof(Delegate).IsAssignableFrom(t))
 			{
-				object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-					? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+				object n = NewInstance(t);
 				CopyFields(v, n, map, depth + 1);
 				return n;
 			}
 			return engine ? v : Skip;
 		}
+
+		/// <summary>A new object of the type, made by its parameterless constructor when it has one (as the serializer does).</summary>
+		static object NewInstance(Type t)
+			=> t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 
 		// ---------------- serialized fields ----------------
 		static readonly Dictionary<Type, FieldInfo[]> s_serialFields = new Dictionary<Type, FieldInfo[]>();
@@ -384,8 +385,7 @@ namespace UnityEngine
 				}
 				else if (!ft.IsValueType && depth < 7)
 				{
-					object n = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-						? Activator.CreateInstance(ft, true) : RuntimeHelpers.GetUninitializedObject(ft);
+					object n = NewInstance(ft);
 					FillSerialized(n, null, depth + 1);
 					f.SetValue(target, n);
 				}

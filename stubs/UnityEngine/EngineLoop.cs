@@ -31,13 +31,6 @@ namespace UnityEngine
 			for (int i = 0; i < n && !QuitRequested; i++) Step();
 		}
 
-		/// <summary>Runs frames for the given real time.</summary>
-		public static void RunSeconds(float s)
-		{
-			double end = Time.s_clock.Elapsed.TotalSeconds + s;
-			while (Time.s_clock.Elapsed.TotalSeconds < end && !QuitRequested) Step();
-		}
-
 		/// <summary>Runs frames until the condition holds (true) or the real time runs out (false).</summary>
 		public static bool RunUntil(Func<bool> cond, float maxSeconds)
 		{

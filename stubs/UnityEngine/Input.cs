@@ -27,12 +27,11 @@ namespace UnityEngine
 
 	public sealed class Camera : Behaviour
 	{
-		public float fieldOfView { get; set; } = 60f;
 		public static Camera main => Object.FindObjectOfType<Camera>();
-		/// <summary>A ray from the camera's position through the screen point (perspective, by fieldOfView).</summary>
+		/// <summary>A ray from the camera's position through the screen point (perspective, a field of view of 60 degrees).</summary>
 		public Ray ScreenPointToRay(Vector3 pos)
 		{
-			float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
+			float h = Mathf.Tan(60f * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			float x = (pos.x / Screen.width * 2f - 1f) * h * aspect, y = (pos.y / Screen.height * 2f - 1f) * h;
 			return new Ray(transform.position, transform.TransformDirection(new Vector3(x, y, 1f)));
 		}

@@ -40,12 +40,9 @@ namespace UnityEngine
 		public override int GetHashCode() => m_instanceId;
 
 		// ---- copies ----
-		public static Object Instantiate(Object original) => EngineCore.Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => EngineCore.Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineCore.Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)EngineCore.Clone(original, null, false, null, null);
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)EngineCore.Clone(original, parent, worldPositionStays, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)EngineCore.Clone(original, null, true, position, rotation);
 
 		// ---- destruction ----
 		/// <summary>Destroys at the end of the frame (or after t seconds).</summary>
@@ -84,7 +81,6 @@ namespace UnityEngine
 		internal bool m_keep;     // DontDestroyOnLoad (on a root)
 		internal bool m_isAsset;  // a loaded asset (prefab): outside every scene, never awake
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset)
 		{
@@ -203,12 +199,9 @@ namespace UnityEngine
 		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
 		public Component GetComponent(string type) => m_gameObject.GetComponent(type);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);

@@ -4,43 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Texture : Object
-	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
+	public class Texture : Object { }
 
+	/// <summary>No pixels are kept: the size it is made with is not read here.</summary>
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 
-		/// <summary>Reads the size of a PNG or JPEG image (pixels are not kept); false when the data is neither.</summary>
+		/// <summary>True for PNG or JPEG data (of 24 bytes at least).</summary>
 		public bool LoadImage(byte[] data)
 		{
 			if (data == null || data.Length < 24) return false;
-			if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-				return true;
-			}
-			if (data[0] == 0xFF && data[1] == 0xD8)
-			{
-				for (int i = 2; i + 9 < data.Length;)
-				{
-					if (data[i] != 0xFF) { i++; continue; }
-					byte marker = data[i + 1];
-					if (marker >= 0xC0 && marker <= 0xC3)
-					{
-						height = (data[i + 5] << 8) | data[i + 6];
-						width = (data[i + 7] << 8) | data[i + 8];
-						return true;
-					}
-					i += 2 + ((data[i + 2] << 8) | data[i + 3]);
-				}
-				return true;
-			}
-			return false;
+			return (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G') || (data[0] == 0xFF && data[1] == 0xD8);
 		}
 	}
 

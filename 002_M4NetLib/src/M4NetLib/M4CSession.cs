@@ -78,36 +78,39 @@ namespace M4NetLib
             }
             Post(RO_EVENT.CONNECT);
 
-            CPacket recv = new CPacket();
-            recv.ExpandIoBuffer(ByteHeader.BUFSIZE_CLIENT_MAX);
-            recv.Rewind(0);
             try {
-                while (true) {
-                    recv.Flush();
-                    int nReadBytes = await m_sock.ReceiveAsync(new ArraySegment<byte>(recv.GetBuffer(),
-                        recv.GetReadBytes(), recv.GetBufferSize() - recv.GetReadBytes()), SocketFlags.None).ConfigureAwait(false);
-                    if (nReadBytes <= 0) {
-                        SetError(SOCK_ERROR.RECV_ZERO);
-                        break;
-                    }
-                    recv.SetReadBytes(nReadBytes);
-
-                    int nCheck;
-                    while ((nCheck = recv.CheckMessage()) == 0) {
-                        CPacket p = new CPacket(this);
-                        p.Retrieve(recv);
-                        OnSessionEvent?.Invoke(p);
-                    }
-                    if (nCheck == 2) { //bad length: the stream can't be read further
-                        SetError(SOCK_ERROR.INVALIDPACKET);
-                        break;
-                    }
-                }
+                SetError(await ReceivePackets(m_sock, () => new CPacket(this), p => OnSessionEvent?.Invoke(p)).ConfigureAwait(false));
             }
             catch {
                 SetError(SOCK_ERROR.RECEIVE);
             }
             Closed();
+        }
+
+        //Cuts what the socket receives into packets until the connection ends: RECV_ZERO when the other side
+        //closes, INVALIDPACKET on a bad length (the stream can't be read further); a failed receive throws
+        public static async Task<SOCK_ERROR> ReceivePackets(Socket sock, Func<CPacket> newPacket, Action<CPacket> onPacket)
+        {
+            CPacket recv = new CPacket();
+            recv.ExpandIoBuffer(ByteHeader.BUFSIZE_CLIENT_MAX);
+            recv.Rewind(0);
+            while (true) {
+                recv.Flush();
+                int nReadBytes = await sock.ReceiveAsync(new ArraySegment<byte>(recv.GetBuffer(),
+                    recv.GetReadBytes(), recv.GetBufferSize() - recv.GetReadBytes()), SocketFlags.None).ConfigureAwait(false);
+                if (nReadBytes <= 0)
+                    return SOCK_ERROR.RECV_ZERO;
+                recv.SetReadBytes(nReadBytes);
+
+                int nCheck;
+                while ((nCheck = recv.CheckMessage()) == 0) {
+                    CPacket p = newPacket();
+                    p.Retrieve(recv);
+                    onPacket(p);
+                }
+                if (nCheck == 2)
+                    return SOCK_ERROR.INVALIDPACKET;
+            }
         }
 
         void Closed()

@@ -8,15 +8,13 @@ using UnityEngine;
 
 namespace CinemaDirector
 {
-	public enum CutsceneState { Inactive, Playing }
-
 	public delegate void CutsceneHandler(object sender, CutsceneEventArgs e);
 
 	public class Cutscene : MonoBehaviour
 	{
 		[SerializeField] private float duration;      // 0: until the last item ends
 
-		private CutsceneState m_eState = CutsceneState.Inactive;
+		private bool m_bPlaying;
 		private float m_fRunningTime;
 		private float m_fDuration;
 		private List<CutsceneItem> m_vItems = new List<CutsceneItem>();
@@ -26,8 +24,6 @@ namespace CinemaDirector
 
 		public event CutsceneHandler CutsceneFinished;
 
-		public CutsceneState State { get { return m_eState; } }
-		public float RunningTime { get { return m_fRunningTime; } }
 		public float Duration
 		{
 			get
@@ -47,7 +43,7 @@ namespace CinemaDirector
 
 		public void Play()
 		{
-			if (m_eState == CutsceneState.Playing)
+			if (m_bPlaying)
 			{
 				return;
 			}
@@ -65,17 +61,17 @@ namespace CinemaDirector
 			}
 			m_fDuration = Duration;
 			m_fRunningTime = 0f;
-			m_eState = CutsceneState.Playing;
+			m_bPlaying = true;
 			Advance(0f);
 		}
 
 		public void Stop()
 		{
-			if (m_eState == CutsceneState.Inactive)
+			if (!m_bPlaying)
 			{
 				return;
 			}
-			m_eState = CutsceneState.Inactive;
+			m_bPlaying = false;
 			m_fRunningTime = 0f;
 			foreach (RevertInfo vInfo in m_vRevertCache)
 			{
@@ -90,13 +86,13 @@ namespace CinemaDirector
 
 		private void Update()
 		{
-			if (m_eState != CutsceneState.Playing)
+			if (!m_bPlaying)
 			{
 				return;
 			}
 			m_fRunningTime = Mathf.Min(m_fRunningTime + Time.deltaTime, m_fDuration);
 			Advance(Time.deltaTime);
-			if (m_eState == CutsceneState.Playing && m_fRunningTime >= m_fDuration)
+			if (m_bPlaying && m_fRunningTime >= m_fDuration)
 			{
 				Stop();
 			}
@@ -107,7 +103,7 @@ namespace CinemaDirector
 		{
 			foreach (CutsceneItem vItem in m_vItems)
 			{
-				if (m_eState != CutsceneState.Playing || m_vDone.Contains(vItem) || vItem == null || m_fRunningTime < vItem.a_fFireTime)
+				if (!m_bPlaying || m_vDone.Contains(vItem) || vItem == null || m_fRunningTime < vItem.a_fFireTime)
 				{
 					continue;
 				}

@@ -15,15 +15,7 @@ namespace CinemaDirector
 	[AttributeUsage(AttributeTargets.Class)]
 	public class CutsceneItemAttribute : Attribute
 	{
-		public CutsceneItemAttribute(string category, string label, params CutsceneItemGenre[] genres)
-		{
-			Category = category;
-			Label = label;
-			Genres = genres;
-		}
-		public string Category { get; private set; }
-		public string Label { get; private set; }
-		public CutsceneItemGenre[] Genres { get; private set; }
+		public CutsceneItemAttribute(string category, string label, params CutsceneItemGenre[] genres) { }
 	}
 
 	// The actor a track group plays its items on.

@@ -1,7 +1,5 @@
 // Stand-in for the Java plug-in com.bramerex.travialib.GoogleAuth (Google sign-in; not its code): it signs the
 // local account in and answers, as the plug-in does, with messages to the account manager's object.
-using UnityEngine;
-
 public static class GoogleAuthStandIn
 {
 	public const string m_strJavaClassName = "com.bramerex.travialib.GoogleAuth";
@@ -17,22 +15,10 @@ public static class GoogleAuthStandIn
 		int iCMD = System.Convert.ToInt32(vArgs[1]);
 		switch (iCMD)
 		{
-			case 0: Answer("onSigninSuccess", PluginStandIns.a_strLocalUser); break;
-			case 1: Answer("onSignout", ""); break;
-			case 2: Answer("onRevoke", ""); break;
+			case 0: PluginStandIns.Send(m_strTargetOBJ, "onSigninSuccess", PluginStandIns.a_strLocalUser); break;
+			case 1: PluginStandIns.Send(m_strTargetOBJ, "onSignout", ""); break;
+			case 2: PluginStandIns.Send(m_strTargetOBJ, "onRevoke", ""); break;
 		}
 		return null;
-	}
-
-	static void Answer(string strMethod, string strArg)
-	{
-		PluginStandIns.Post(() =>
-		{
-			GameObject vOBJ = GameObject.Find(m_strTargetOBJ);
-			if (vOBJ != null)
-			{
-				vOBJ.SendMessage(strMethod, strArg);
-			}
-		});
 	}
 }

@@ -5,11 +5,10 @@ using UnityEngine;
 public class GLink
 {
 	static readonly GLink s_vInstance = new GLink();
-	bool m_bShowWidgetWhenUnloadSDK;
 
 	public static GLink sharedInstance() { return s_vInstance; }
 
-	public void setShowWidgetWhenUnloadSDK(bool bShow) { m_bShowWidgetWhenUnloadSDK = bShow; }
+	public void setShowWidgetWhenUnloadSDK(bool bShow) { }
 	public void stopWidget() { }
 	public void executeHome() { Open("home"); }
 	public void executeNotice() { Open("notice"); }

@@ -11,31 +11,22 @@ public class WebViewObject : MonoBehaviour
 {
 	static readonly HttpClient s_vHttp = new HttpClient();
 
-	Action<string> m_onJS;
 	Action<string> m_onError;
 	Action<string> m_onLoaded;
 	string m_strUserAgent;
-	bool m_bVisible;
-	Vector2 m_vCenter;
-	Vector2 m_vScale;
 	readonly List<string> m_vHistory = new List<string>();
 	int m_iCurrent = -1;
 
 	public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null, Action<string> ld = null, bool enableWKWebView = false)
 	{
-		m_onJS = cb;
 		m_onError = err;
 		m_onLoaded = ld;
 		m_strUserAgent = ua;
 	}
 
-	public void SetCenterPositionWithScale(Vector2 center, Vector2 scale)
-	{
-		m_vCenter = center;
-		m_vScale = scale;
-	}
-
-	public void SetVisibility(bool v) { m_bVisible = v; }
+	// It shows nothing: where and whether it would show is not kept.
+	public void SetCenterPositionWithScale(Vector2 center, Vector2 scale) { }
+	public void SetVisibility(bool v) { }
 
 	public void LoadURL(string url)
 	{

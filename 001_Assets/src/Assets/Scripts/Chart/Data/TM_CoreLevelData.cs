@@ -74,7 +74,6 @@ public class TM_CoreLevelData : TM_ChartData
 	}
 
 
-	public float	a_fLC			{ get { return m_fLC; } }
 	public string	a_strRatingKEY	{ get { return m_strRatingKEY; } }
 	public int		a_iRatingCode	{ get { return m_iRatingCode; } }
 	public int		a_iRatingLevel	{ get { return m_iRatingLevel; } }
