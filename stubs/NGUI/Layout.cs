@@ -2,19 +2,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Lays its children out in cells, row by row (or column by column).
-public class UIGrid : MonoBehaviour
+// What grids and tables share: the children they lay out, sorted, and laying out again when asked.
+public abstract class UILayout : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
 	public delegate void OnReposition();
 
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
-	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
-	public int maxPerLine = 0;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 	public bool hideInactive = true;
 	public OnReposition onReposition;
 	public System.Comparison<Transform> onCustomSort;
@@ -46,13 +40,27 @@ public class UIGrid : MonoBehaviour
 		return list;
 	}
 
+	public abstract void Reposition();
+}
+
+// Lays its children out in cells, row by row (or column by column).
+public class UIGrid : UILayout
+{
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
+	public int maxPerLine = 0;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
 	public Transform GetChild(int index)
 	{
 		List<Transform> list = GetChildList();
 		return index < list.Count ? list[index] : null;
 	}
 
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> list = GetChildList();
@@ -93,47 +101,15 @@ public class UIGrid : MonoBehaviour
 }
 
 // Lays its children out in columns, each cell as big as the widgets of its child.
-public class UITable : MonoBehaviour
+public class UITable : UILayout
 {
 	public enum Direction { Down, Up }
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-	public delegate void OnReposition();
 
 	public int columns = 0;
 	public Direction direction = Direction.Down;
-	public Sorting sorting = Sorting.None;
-	public bool hideInactive = true;
 	public Vector2 padding = Vector2.zero;
-	public OnReposition onReposition;
-	public System.Comparison<Transform> onCustomSort;
 
-	protected bool mReposition;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
-
-	protected virtual void Start()
-	{
-		Reposition();
-		enabled = false;
-	}
-
-	protected virtual void Update()
-	{
-		if (mReposition) Reposition();
-		enabled = false;
-	}
-
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = NGUITools.Children(transform, hideInactive);
-		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-		else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
-		return list;
-	}
-
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> list = GetChildList();
