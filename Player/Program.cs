@@ -23,6 +23,7 @@ public static class Program
 	public static void Main()
 	{
 		PlayerSetup.Register();
+		SceneManager.sceneLoaded += (vScene, eMode) => Console.WriteLine("[scene] " + vScene.name);
 		SceneManager.LoadScene("ui_scene_start");
 
 		// Commands are read on their own thread; the frame loop takes them between frames and keeps running meanwhile.

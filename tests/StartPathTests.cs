@@ -1,7 +1,10 @@
 // The start through the game's own classes, as the Player runs it, against the server stand-in in this
 // process: TM_StartUI -> patch -> log-in -> nick name prompt -> character select -> the town with its sessions;
 // a second start loads the same account without the prompt; a nick name another account holds is asked again.
+// The shipped server serves no trial build: a start stops at the patch screen by the game's own guard, so the
+// tests begin behind it by marking the client's trial number served themselves.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -26,8 +29,9 @@ public class StartPathTests
 		Environment.SetEnvironmentVariable("TM_API_URL", "http://127.0.0.1:" + iHttp + "/api");
 		Environment.SetEnvironmentVariable("TM_DATA_URL", "http://127.0.0.1:" + iHttp + "/data");
 		Environment.SetEnvironmentVariable("TM_LOCAL_USER", "start-path-1");
-		using (TM_GameServer.GameServer.Start(iHttp, iSocket))
+		using (TM_GameServer.GameServer vServer = TM_GameServer.GameServer.Start(iHttp, iSocket))
 		{
+			vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
 			PlayerSetup.Register();
 
 			// first start: the nick name prompt, typed as a user does, then the character select and the town
@@ -52,6 +56,39 @@ public class StartPathTests
 			string strRetry = m_strPopups + "popup_editbox(Clone)/m_vMSG  \"" + Localization.Get("text_key_ui_retry_nick_msg") + "\"";
 			Assert.True(RunUntil(() => Screen().Contains(strRetry)));
 			Assert.Contains(m_strNickInput, Screen());
+		}
+		Directory.Delete(strData, true);
+	}
+
+	[Fact]
+	public void AStartOfABuildTheServerDoesNotServeStopsAtThePatchScreen()
+	{
+		int iHttp = FreePort(), iSocket = FreePort();
+		string strData = Path.Combine(Path.GetTempPath(), "tm_guard_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strData);
+		using (TM_GameServer.GameServer.Start(iHttp, iSocket))
+		{
+			// the Player as a user starts it, in its own process, with nothing marked served
+			ProcessStartInfo vStart = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+			{
+				WorkingDirectory = strData, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			};
+			vStart.Environment["TM_DATA_DIR"] = strData;
+			vStart.Environment["TM_API_URL"] = "http://127.0.0.1:" + iHttp + "/api";
+			vStart.Environment["TM_DATA_URL"] = "http://127.0.0.1:" + iHttp + "/data";
+			using (Process vPlayer = Process.Start(vStart))
+			{
+				var vOut = vPlayer.StandardOutput.ReadToEndAsync();
+				var vError = vPlayer.StandardError.ReadToEndAsync();
+				bool bQuit = vPlayer.WaitForExit(60000);
+				if (!bQuit) vPlayer.Kill(true);
+				Assert.True(bQuit);
+				string strOut = vOut.Result;
+				Assert.Contains("[scene] ui_scene_patch", strOut);
+				Assert.Contains("Application.Quit", strOut);
+				Assert.DoesNotContain("[scene] ui_scene_login", strOut);
+				Assert.Contains("TM_ResMGR.RUOPQWURJFJK79875JKLJ : service stopped", vError.Result);
+			}
 		}
 		Directory.Delete(strData, true);
 	}

@@ -73,13 +73,12 @@ namespace TM_GameServer
 
 		public int		GetConfigINT(string strKey)		{ return m_vConfig[strKey].AsInt; }
 
-		public bool IsServedTrial(int iTrialNO)
-		{
-			foreach (JSONNode v in m_vConfig["TrialNumbers"].Childs)
-				if (v.AsInt == iTrialNO)
-					return true;
-			return false;
-		}
+		// The builds (trial numbers) this server serves: none as shipped, so a started build stops at the patch
+		// screen by its own guard. Only a caller in the server's process (a test) marks one served.
+		readonly HashSet<int>	m_vServedTrials	= new HashSet<int>();
+
+		public void ServeTrial(int iTrialNO)		{ lock (this) m_vServedTrials.Add(iTrialNO); }
+		public bool IsServedTrial(int iTrialNO)	{ return m_vServedTrials.Contains(iTrialNO); }
 
 		public bool IsVersionServed(int iMain, int iSub)
 		{

@@ -898,9 +898,9 @@ public class TM_ResMGR : TM_SimpleMGR
 			StopGame();
 	}
 
-	protected void StopGame()
+	protected void StopGame([System.Runtime.CompilerServices.CallerMemberName] string strGuard = "")
 	{
-		TM_Log.Error(this, "service stopped : " + m_iGuard);
+		Debug.LogError("TM_ResMGR." + strGuard + " : service stopped (guard " + m_iGuard + ")");
 
 		Time.timeScale = 0f;
 		Application.Quit();
