@@ -1,0 +1,195 @@
+// The game as the Player joins it, for the tests: one server stand-in in the test process for every test (the
+// client reads its addresses and data folder once), behind the trial guard (the tests mark the client's trial
+// number served through the server's own state), the way into the town for an account, the screen, and a second
+// Player in its own process for the jobs between two players.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using M4NetCommon;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public static class TestGame
+{
+	public const string m_strPopups = "/ui_scene_login/m_vPopupUIs/";
+	public const string m_strNickInput = m_strPopups + "popup_editbox(Clone)/m_vInput";
+	public const string m_strNickOK = m_strPopups + "popup_editbox(Clone)/m_vButton";
+
+	static TM_GameServer.GameServer s_vServer;
+	public static string a_strDataDir { get; private set; }
+
+	// The server (started on first use, the trial number marked served) and the engine with the Player's setup.
+	public static TM_GameServer.GameServer a_vServer
+	{
+		get
+		{
+			if (s_vServer == null)
+			{
+				int iHttp = FreePort(), iSocket = FreePort();
+				a_strDataDir = Path.Combine(Path.GetTempPath(), "tm_test_" + Guid.NewGuid().ToString("N"));
+				Environment.SetEnvironmentVariable("TM_DATA_DIR", a_strDataDir);
+				Environment.SetEnvironmentVariable("TM_API_URL", "http://127.0.0.1:" + iHttp + "/api");
+				Environment.SetEnvironmentVariable("TM_DATA_URL", "http://127.0.0.1:" + iHttp + "/data");
+				// started off the test's synchronization context, which would wait for the server's accept loop to end
+				s_vServer = System.Threading.Tasks.Task.Run(() => TM_GameServer.GameServer.Start(iHttp, iSocket)).Result;
+				s_vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
+				PlayerSetup.Register();
+			}
+			return s_vServer;
+		}
+	}
+
+	// Stops the server when the tests that share it are done.
+	[CollectionDefinition("CSession")]
+	public class Collection : ICollectionFixture<Collection>, IDisposable
+	{
+		public void Dispose() => s_vServer?.Dispose();
+	}
+
+	// Loads the first scene as the Player does, signed in as the account, and runs it until the log-in screen is up.
+	public static void Start(string strUser)
+	{
+		_ = a_vServer;
+		Environment.SetEnvironmentVariable("TM_LOCAL_USER", strUser);
+		SceneManager.LoadScene("ui_scene_start");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_LoginUI>() != null));
+	}
+
+	// Starts as the account and goes into the town as a user does: the nick name typed when asked, the character
+	// chosen on the character select; returns when the town's sessions are logged in.
+	public static void EnterTown(string strUser, string strNick)
+	{
+		Start(strUser);
+		Assert.True(RunUntil(() =>
+		{
+			if (Screen().Contains(m_strNickInput))
+			{
+				Program.Execute("type " + m_strNickInput + " " + strNick);
+				Program.Execute("touch " + m_strNickOK);
+			}
+			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			return InTown();
+		}));
+		EngineLoop.RunFrames(5);
+	}
+
+	// The town with its sessions logged in (the game room and the chat channel; the guild session only connects
+	// for a guild member, the code counts it ready otherwise).
+	public static bool InTown()
+	{
+		return UnityEngine.Object.FindObjectOfType<TM_SquareUI>() != null && Ready(GROUP_TYPE.GAME_ROOM) && Ready(GROUP_TYPE.CHAT_CHANNEL) && Ready(GROUP_TYPE.CHAT_GUILD);
+	}
+
+	static bool Ready(GROUP_TYPE eType)
+	{
+		TM_Session vHost = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(eType);
+		return vHost.IsReady() && (eType == GROUP_TYPE.CHAT_GUILD || vHost.a_bConnect);
+	}
+
+	public static string Screen() => Program.Execute("ui");
+
+	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does.
+	public static bool RunUntil(Func<bool> vCondition, float fSeconds = 120f)
+	{
+		string strSignIn = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_login_init") + "\"";
+		return EngineLoop.RunUntil(() =>
+		{
+			if (Screen().Contains(strSignIn)) Program.Execute("touch " + m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+			return vCondition();
+		}, fSeconds);
+	}
+
+	public static int FreePort()
+	{
+		TcpListener vListener = new TcpListener(IPAddress.Loopback, 0);
+		vListener.Start();
+		int iPort = ((IPEndPoint)vListener.LocalEndpoint).Port;
+		vListener.Stop();
+		return iPort;
+	}
+
+	// The Player as a user starts it, in its own process and data folder, against the given server addresses.
+	public static Process StartPlayer(string strUser, int iHttpPort)
+	{
+		string strData = Path.Combine(Path.GetTempPath(), "tm_player_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strData);
+		ProcessStartInfo vStart = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+		{
+			WorkingDirectory = strData, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+		};
+		vStart.Environment["TM_DATA_DIR"] = strData;
+		vStart.Environment["TM_LOCAL_USER"] = strUser;
+		vStart.Environment["TM_API_URL"] = "http://127.0.0.1:" + iHttpPort + "/api";
+		vStart.Environment["TM_DATA_URL"] = "http://127.0.0.1:" + iHttpPort + "/data";
+		return Process.Start(vStart);
+	}
+}
+
+// A second Player for the jobs between two players: its own process, signed in as another account, against the
+// tests' server; commands are typed into it and its screen read back.
+public sealed class OtherPlayer : IDisposable
+{
+	readonly Process m_vProcess;
+	readonly BlockingCollection<string> m_vLines = new BlockingCollection<string>();
+
+	public OtherPlayer(string strUser)
+	{
+		m_vProcess = TestGame.StartPlayer(strUser, TestGame.a_vServer.a_iHttpPort);
+		m_vProcess.OutputDataReceived += (s, e) => { if (e.Data != null) m_vLines.Add(e.Data); };
+		m_vProcess.BeginOutputReadLine();
+		m_vProcess.BeginErrorReadLine();
+	}
+
+	public void Send(string strCommand) => m_vProcess.StandardInput.WriteLine(strCommand);
+
+	// The screen as "ui" prints it (an unknown command after it answers with the command list, which ends it).
+	public string Screen()
+	{
+		Send("ui");
+		Send("?");
+		System.Text.StringBuilder vScreen = new System.Text.StringBuilder();
+		while (m_vLines.TryTake(out string strLine, 30000) && !strLine.StartsWith("commands:"))
+			vScreen.AppendLine(strLine);
+		return vScreen.ToString();
+	}
+
+	// Reads the screen until the condition holds.
+	public bool WaitFor(Func<string, bool> vCondition, float fSeconds = 60f)
+	{
+		Stopwatch vClock = Stopwatch.StartNew();
+		while (vClock.Elapsed.TotalSeconds < fSeconds)
+		{
+			if (vCondition(Screen())) return true;
+			System.Threading.Thread.Sleep(200);
+		}
+		return false;
+	}
+
+	// Into the town as a user does: the sign-in box, the nick name prompt, the character select.
+	public void EnterTown(string strNick)
+	{
+		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0";
+		Assert.True(WaitFor(strScreen =>
+		{
+			if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) Send("touch " + strSignIn);
+			else if (strScreen.Contains(TestGame.m_strNickInput)) { Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
+			else if (strScreen.Contains("/ui_scene_character/")) Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			return strScreen.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strNick + "\"");
+		}, 120f));
+	}
+
+	public void Dispose()
+	{
+		if (!m_vProcess.HasExited)
+		{
+			try { Send("quit"); } catch (IOException) { }
+			if (!m_vProcess.WaitForExit(10000)) m_vProcess.Kill(true);
+		}
+		m_vProcess.Dispose();
+	}
+}
