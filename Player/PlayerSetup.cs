@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterPlay();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -110,11 +111,6 @@ public static class PlayerSetup
 			}
 			Set(vBox, "m_vButtonGroup", vGroups);
 		});
-		// The characters of the class chart's models.
-		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
-		{
-			Resources.RegisterPrefab(strModel, vOBJ => vOBJ.AddComponent<TM_CharacterCtrl>());
-		}
 		// The touch pad of the field screens.
 		Resources.RegisterPrefab("in_game_stick", vOBJ => vOBJ.AddComponent<TM_JoystickCtrl>());
 		// Text input box: message, input field and OK button.

@@ -1,16 +1,16 @@
-// Stand-in for the Unity engine: Animator, Animation, AnimationCurve (they hold parameters and the played state) (not Unity's code).
+// Stand-in for the Unity engine: Animator, Animation, AnimationCurve (they hold parameters and the played state; the Animator's controller run is in AnimatorController.cs) (not Unity's code).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>No controller runs here: no state has a tag.</summary>
 	public struct AnimatorStateInfo
 	{
-		public int tagHash => 0;
+		internal int m_tagHash;
+		public int tagHash => m_tagHash;
 	}
 
-	public class Animator : Behaviour
+	public partial class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
 
@@ -29,8 +29,8 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) => m_params[id] = value;
 		public float GetFloat(int id) => m_params.TryGetValue(id, out object v) && v is float f ? f : 0f;
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => StateInfo(m_state);
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => StateInfo(null);
 	}
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }

@@ -408,6 +408,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_live && !mb.m_started && !mb.m_destroyed) { mb.m_started = true; Call(mb, "Start"); }
 
+			BoxCollider.SimulateContacts();
+
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_live && mb.m_started && !mb.m_destroyed) Call(mb, "Update");
 
@@ -415,6 +417,8 @@ namespace UnityEngine
 
 			foreach (Coroutine co in s_coroutines.ToArray())
 				if (!co.m_done && co.Ready(false)) co.Advance();
+
+			Animator.UpdateAll(Time.deltaTime);
 
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_live && mb.m_started && !mb.m_destroyed) Call(mb, "LateUpdate");

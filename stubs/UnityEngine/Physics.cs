@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: colliders, Rigidbody and Physics (no simulation: values are held, rays hit nothing) (not Unity's code).
+// Stand-in for the Unity engine: colliders, Rigidbody and Physics (values are held, rays hit nothing; box trigger contacts are in PhysicsContacts.cs) (not Unity's code).
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -9,7 +9,7 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
 	}
 
-	public class BoxCollider : Collider { }
+	public partial class BoxCollider : Collider { }
 
 	public class CapsuleCollider : Collider { }
 

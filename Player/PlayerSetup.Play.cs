@@ -1,0 +1,118 @@
+// The models a stage puts on the field: each is its unit component on a blank body with the parts the code reaches
+// through the prefab (the collider host that names the unit, a body collider that takes hits, a weapon collider that
+// the attack clips switch on) and the placeholder animator controller: the code's state tags and timings, no art.
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterPlay()
+	{
+		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
+		{
+			Resources.RegisterPrefab(strModel, vOBJ => Unit(vOBJ.AddComponent<TM_CharacterCtrl>()));
+		}
+		Resources.RegisterPrefab("mon_goblin", vOBJ => Unit(vOBJ.AddComponent<TM_MonsterCtrl>()));
+		RegisterPlayStage();
+	}
+
+	// The stage screen the fight runs in: no lobby menu, the game panel with the arrays its start reads, the stick's five buttons.
+	static void RegisterPlayStage()
+	{
+		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
+		{
+			Scene(strStage, "TM_PlayUI", NoMenu);
+		}
+		Resources.RegisterPrefab("in_game_panel", vOBJ =>
+		{
+			Component vPanel = vOBJ.AddComponent(Game("TM_GamePanelCtrl"));
+			Fill(vPanel, "m_vCurrentGainItemLabel", vOBJ, new[] { "gain0", "gain1" });
+			Fill(vPanel, "m_vFixLocations", vOBJ, new[] { "fix0", "fix1" });
+			Fill(vPanel, "m_vTPS", vOBJ, new[] { "perfect", "good", "notbad" });
+			Fill(vPanel, "m_vAutoPlay", vOBJ, new[] { "auto0", "auto1", "auto2" });
+			((GameObject[])Get(vPanel, "m_vAutoPlay"))[1].AddComponent<TM_AutoPlayButtonType>();
+			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
+			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
+		});
+		Resources.RegisterPrefab("in_game_stick", vOBJ =>
+		{
+			TM_JoystickCtrl vStick = vOBJ.AddComponent<TM_JoystickCtrl>();
+			foreach (TM_JoyButtonCtrl vButton in (TM_JoyButtonCtrl[])Fill(vStick, "m_vButton", vOBJ, new[] { "Attack", "Skill1", "Skill2", "Skill3", "Skill4" }))
+			{
+				Set(vButton, "m_strKeyName", vButton.name);
+			}
+			Fill(vStick, "m_vJoyPads", vOBJ, new[] { "pad0", "pad1" });
+		});
+	}
+
+	// The placeholder controller of every model: the layer-0 states tagged with TM_AnimatableUnit's state codes,
+	// entered from any state when m_iAnimState holds the code; the timed ones go back to idle at their end, die goes
+	// to dead; the attack and skill clips switch the weapon on and off.
+	static readonly RuntimeAnimatorController m_vUnitController = new RuntimeAnimatorController
+	{
+		states = new[]
+		{
+			State(TM_AnimatableUnit.m_iAnimIdle, 0f, null),
+			State(TM_MoveableUnit.m_iAnimMove, 0f, null),
+			State(TM_MoveableUnit.m_iAnimDash, 0f, null),
+			State(TM_MoveableUnit.m_iAnimDodge, 0.5f, "0"),
+			State(TM_AnimatableUnit.m_iAnimSpawn, 0.5f, "0"),
+			State(TM_AnimatableUnit.m_iAnimAttack, 0.8f, "0", Event("EnableWeapon", 0.3f, 0), Event("DisableWeapon", 0.5f)),
+			State(TM_AnimatableUnit.m_iAnimGrab, 1f, "0"),
+			State(TM_AnimatableUnit.m_iAnimSkill, 1.2f, "0", Event("EnableWeapon", 0.4f, 0), Event("DisableWeapon", 0.8f)),
+			State(TM_AnimatableUnit.m_iAnimHit, 0.4f, "0"),
+			State(TM_AnimatableUnit.m_iAnimDoHit, 0.4f, "0"),
+			State(TM_AnimatableUnit.m_iAnimPowerHit, 0.6f, "0"),
+			State(TM_AnimatableUnit.m_iAnimDoPowerHit, 0.6f, "0"),
+			State(TM_AnimatableUnit.m_iAnimGrabHit, 1f, "0"),
+			State(TM_AnimatableUnit.m_iAnimDie, 1f, "410"),
+			State(TM_MoveableUnit.m_iAnimFall, 1f, "0"),
+			State(TM_AnimatableUnit.m_iAnimDead, 0f, null),
+			State(TM_AnimatableUnit.m_iAnimCancel, 0.3f, "0"),
+		}
+	};
+
+	static AnimatorState State(int iCode, float fLength, string strExit, params AnimationEvent[] vEvents) => new AnimatorState
+	{
+		name = iCode.ToString(), tag = iCode.ToString(), length = fLength, exitState = strExit,
+		anyStateParameter = iCode == TM_AnimatableUnit.m_iAnimDead ? null : "m_iAnimState", anyStateValue = iCode, events = vEvents
+	};
+
+	static AnimationEvent Event(string strName, float fTime, int? iParam = null)
+		=> new AnimationEvent { functionName = strName, time = fTime, intParameter = iParam ?? 0, hasIntParameter = iParam.HasValue };
+
+	// A unit model: the controller, the collider host naming the unit, a body collider (1 x 2 x 1) and a weapon
+	// collider reaching 2 ahead, switched off until a clip switches it on.
+	static void Unit(TM_UnitBase vUnit)
+	{
+		vUnit.GetComponent<Animator>().runtimeAnimatorController = m_vUnitController;
+		TM_ColliderHostCtrl vHost = (TM_ColliderHostCtrl)Get(vUnit, "m_vColliderHost");
+		Wire(vHost, "m_vHostUnit", vUnit);
+		HitBox(vUnit.gameObject, "body", vHost, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
+		TM_ColliderCtrl vWeapon = HitBox(vUnit.gameObject, "weapon", vHost, new Vector3(0f, 1f, 1f), new Vector3(1.5f, 2f, 2f));
+		vWeapon.a_bIsWeapon = true;
+		Set(vWeapon, "m_iHitAnimState", TM_AnimatableUnit.m_iAnimHit);
+		vWeapon.EnableCollider(false);
+		Set(vUnit, "m_vWeapons", new[] { vWeapon });
+	}
+
+	static TM_ColliderCtrl HitBox(GameObject vParent, string strName, TM_ColliderHostCtrl vHost, Vector3 vCenter, Vector3 vSize)
+	{
+		GameObject vOBJ = Child(vParent, strName);
+		BoxCollider vBox = vOBJ.AddComponent<BoxCollider>();
+		vBox.isTrigger = true;
+		vBox.center = vCenter;
+		vBox.size = vSize;
+		TM_ColliderCtrl vCtrl = vOBJ.AddComponent<TM_ColliderCtrl>();
+		Wire(vCtrl, "m_vColliderHost", vHost);
+		Wire(vCtrl, "m_vMissileCtrl", null);
+		return vCtrl;
+	}
+
+	// Sets a reference field in place of the blank child the engine filled it with.
+	static void Wire(Component vCTRL, string strField, Component vValue)
+	{
+		if (Get(vCTRL, strField) is Component vFilled && vFilled.gameObject.name == strField) UnityEngine.Object.DestroyImmediate(vFilled.gameObject);
+		Set(vCTRL, strField, vValue);
+	}
+}
