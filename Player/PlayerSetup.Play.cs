@@ -46,15 +46,15 @@ public static partial class PlayerSetup
 	}
 
 	// The placeholder controller of every model: the layer-0 states tagged with TM_AnimatableUnit's state codes,
-	// entered from any state when m_iAnimState holds the code; the timed ones go back to idle at their end, die goes
+	// entered from any state when m_iAnimState holds the code (walk and dash from idle by m_iMoveState); the timed ones go back to idle at their end, die goes
 	// to dead; the attack and skill clips switch the weapon on and off.
 	static readonly RuntimeAnimatorController m_vUnitController = new RuntimeAnimatorController
 	{
 		states = new[]
 		{
 			State(TM_AnimatableUnit.m_iAnimIdle, 0f, null),
-			State(TM_MoveableUnit.m_iAnimMove, 0f, null),
-			State(TM_MoveableUnit.m_iAnimDash, 0f, null),
+			Move(TM_MoveableUnit.m_iAnimMove),
+			Move(TM_MoveableUnit.m_iAnimDash),
 			State(TM_MoveableUnit.m_iAnimDodge, 0.5f, "0"),
 			State(TM_AnimatableUnit.m_iAnimSpawn, 0.5f, "0"),
 			State(TM_AnimatableUnit.m_iAnimAttack, 0.8f, "0", Event("EnableWeapon", 0.3f, 0), Event("DisableWeapon", 0.5f)),
@@ -78,18 +78,26 @@ public static partial class PlayerSetup
 		anyStateParameter = iCode == TM_AnimatableUnit.m_iAnimDead ? null : "m_iAnimState", anyStateValue = iCode, events = vEvents
 	};
 
+	// Idle to walk or dash while m_iMoveState holds its code, back to idle when it is 0.
+	static AnimatorState Move(int iCode) => new AnimatorState
+	{
+		name = iCode.ToString(), tag = iCode.ToString(), anyStateParameter = "m_iMoveState", anyStateValue = iCode, fromState = "0",
+		exitState = "0", exitParameter = "m_iMoveState", exitValue = 0
+	};
+
 	static AnimationEvent Event(string strName, float fTime, int? iParam = null)
 		=> new AnimationEvent { functionName = strName, time = fTime, intParameter = iParam ?? 0, hasIntParameter = iParam.HasValue };
 
-	// A unit model: the controller, the collider host naming the unit, a body collider (1 x 2 x 1) and a weapon
-	// collider reaching 2 ahead, switched off until a clip switches it on.
+	// A unit model: the controller, its immortal effect off, the collider host naming the unit, a body collider (1 x 2 x 1) and a weapon
+	// collider reaching 2.5 ahead, switched off until a clip switches it on.
 	static void Unit(TM_UnitBase vUnit)
 	{
 		vUnit.GetComponent<Animator>().runtimeAnimatorController = m_vUnitController;
+		((GameObject)Get(vUnit, "m_vImmotalFX")).SetActive(false);
 		TM_ColliderHostCtrl vHost = (TM_ColliderHostCtrl)Get(vUnit, "m_vColliderHost");
 		Wire(vHost, "m_vHostUnit", vUnit);
 		HitBox(vUnit.gameObject, "body", vHost, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
-		TM_ColliderCtrl vWeapon = HitBox(vUnit.gameObject, "weapon", vHost, new Vector3(0f, 1f, 1f), new Vector3(1.5f, 2f, 2f));
+		TM_ColliderCtrl vWeapon = HitBox(vUnit.gameObject, "weapon", vHost, new Vector3(0f, 1f, 1.25f), new Vector3(2f, 2f, 2.5f));
 		vWeapon.a_bIsWeapon = true;
 		Set(vWeapon, "m_iHitAnimState", TM_AnimatableUnit.m_iAnimHit);
 		vWeapon.EnableCollider(false);

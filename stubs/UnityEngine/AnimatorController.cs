@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: animator controllers and their run (not Unity's code). A controller is a list of
-// layer-0 states: each has a tag, a clip length, an Any State transition taken when an int parameter equals a value
-// (never into the state it is in), an exit-time transition to another state, and clip events sent to the object's
-// scripts as their time passes. Transitions take no time, so no next state is ever reported.
+// layer-0 states: each has a tag, a clip length, a transition into it taken when an int parameter equals a value (from
+// any state, never into the state it is in, or from one named state), a transition out of it at exit time or when an
+// int parameter equals a value, and clip events sent to the object's scripts as their time passes. Transitions take no time, so no next state is ever reported.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,8 +23,12 @@ namespace UnityEngine
 		/// <summary>Any State → this state when the int parameter holds this value (no parameter: no such transition).</summary>
 		public string anyStateParameter;
 		public int anyStateValue;
-		/// <summary>The state entered at exit time (null: stays).</summary>
+		/// <summary>The one state the transition into this one starts from (null: Any State).</summary>
+		public string fromState;
+		/// <summary>The state entered at exit time, or when the exit parameter holds the exit value (null: stays).</summary>
 		public string exitState;
+		public string exitParameter;
+		public int exitValue;
 		public AnimationEvent[] events = new AnimationEvent[0];
 	}
 
@@ -72,8 +76,8 @@ namespace UnityEngine
 					else EngineCore.Message(gameObject, e.functionName, null, SendMessageOptions.DontRequireReceiver);
 				}
 			foreach (AnimatorState s in m_controller.states)
-				if (s != m_state && s.anyStateParameter != null && GetInteger(s.anyStateParameter) == s.anyStateValue) { Enter(s); return; }
-			if (m_state.exitState != null && m_state.length > 0f && m_stateTime >= m_state.length)
+				if (s != m_state && s.anyStateParameter != null && (s.fromState == null || s.fromState == m_state.name) && GetInteger(s.anyStateParameter) == s.anyStateValue) { Enter(s); return; }
+			if (m_state.exitState != null && (m_state.exitParameter != null ? GetInteger(m_state.exitParameter) == m_state.exitValue : m_state.length > 0f && m_stateTime >= m_state.length))
 				Enter(System.Array.Find(m_controller.states, s => s.name == m_state.exitState));
 		}
 

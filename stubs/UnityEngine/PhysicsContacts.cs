@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: trigger contacts (not Unity's code). Each frame, before Update, the enabled box
-// colliders of active objects are tested in pairs where one is a trigger: their world boxes (the transform's position
-// and scale, no rotation) overlapping starts a contact (OnTriggerEnter on both objects' scripts, with the other
+// colliders of active objects are tested in pairs where one is a trigger: their world boxes (the center placed by the
+// transform, the size scaled, axis-aligned) overlapping starts a contact (OnTriggerEnter on both objects' scripts, with the other
 // collider), a held one sends OnTriggerStay, and a parted or disabled one OnTriggerExit.
 using System.Collections.Generic;
 
@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		public BoxCollider() { s_all.Add(this); }
 
-		public Bounds bounds => new Bounds(transform.position + Vector3.Scale(center, transform.lossyScale), Vector3.Scale(size, transform.lossyScale));
+		public Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
 
 		bool Live => !m_destroyed && enabled && gameObject.activeInHierarchy;
 
