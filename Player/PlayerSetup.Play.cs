@@ -33,6 +33,7 @@ public static partial class PlayerSetup
 			((GameObject[])Get(vPanel, "m_vAutoPlay"))[1].AddComponent<TM_AutoPlayButtonType>();
 			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
 			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
+			Fill(vPanel, "m_vGainResource", vOBJ, Names(vPanel.GetType().GetNestedType("TM_GainType", m_eFlags)));
 		});
 		Resources.RegisterPrefab("in_game_stick", vOBJ =>
 		{
