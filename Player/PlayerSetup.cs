@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterInventory();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -72,7 +73,7 @@ public static class PlayerSetup
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 		});
 		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
-		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
+		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
 		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);

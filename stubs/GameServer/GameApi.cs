@@ -13,7 +13,7 @@ using SimpleJSON;
 
 namespace TM_GameServer
 {
-	public class GameApi
+	public partial class GameApi
 	{
 		readonly GameState	m_vState;
 		readonly GameServer	m_vServer;
@@ -63,6 +63,7 @@ namespace TM_GameServer
 				{ "tm_load_arena_champion",		ArenaChampion },
 				{ "tm_fcm",						SaveFCM },
 			};
+			AddInventoryAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -286,7 +287,8 @@ namespace TM_GameServer
 
 			List<Row> vResources = vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
 				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
-			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).ToList();
+			GrantSpareItems(vAcc);
+			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).Select(v => WithInven(vAcc, v)).ToList();
 			return Answer(0, One(R("Table Type", 2)), vResources, One(R("Table Type", 3)), vCHARs,
 						  One(R("Table Type", 4)), vAcc.m_vITEMs, One(R("Table Type", 5)), vAcc.m_vSTAGEs,
 						  One(R("Table Type", 6)), vAcc.m_vSKILLs, One(R("Table Type", 7)), vAcc.m_dicMISSIONs.Values);

@@ -1,0 +1,236 @@
+// Stand-in for the game's server (not the real server): the item calls of the inventory (equip, sell, grow,
+// lock, inventory expansion), computed from the account's items and resources and the shipped charts (item,
+// grade, core level), and the spare items a new character's account owns.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public partial class GameApi
+	{
+		const int m_iGold = 1, m_iOdin = 2;
+		// the inventory's steps: the first size, the slots one step adds, the odin it costs and the last size
+		const int m_iInvenFirst = 50, m_iInvenStep = 10, m_iInvenStepOdin = 50, m_iInvenLast = 80;
+
+		void AddInventoryAPIs()
+		{
+			m_dicAPIs.Add("tm_item_equip", ItemEquip);
+			m_dicAPIs.Add("tm_item_sell", ItemSell);
+			m_dicAPIs.Add("tm_item_grow", ItemGrow);
+			m_dicAPIs.Add("tm_item_lock", ItemLock);
+			m_dicAPIs.Add("tm_inven_levelup", InvenLevelup);
+		}
+
+		// ------------------------------------------------------------------ charts
+		static Dictionary<string, Dictionary<int, JSONNode>> s_dicCharts;
+
+		// a chart row by its iID (null: none); the tables as the data folder ships them
+		static JSONNode ChartRow(string strChart, int iID)
+		{
+			if (s_dicCharts == null)
+			{
+				s_dicCharts = new Dictionary<string, Dictionary<int, JSONNode>>();
+				foreach (string strFile in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts"), "*.json"))
+				{
+					JSONNode vFile = JSON.Parse(File.ReadAllText(strFile));
+					foreach (string strKey in vFile.Keys)
+						s_dicCharts[strKey] = vFile[strKey].Childs.ToDictionary(v => v["iID"].AsInt, v => v);
+				}
+			}
+			return s_dicCharts[strChart].TryGetValue(iID, out JSONNode vRow) ? vRow : null;
+		}
+
+		static float F(JSONNode vRow, string strKey, float fDefault) { return vRow[strKey] == null ? fDefault : vRow[strKey].AsFloat; }
+		static int I(Row v, string strKey) { return (int)v.L(strKey); }
+
+		// TM_ItemBase.GetItemCoreLevel: grade core level + item core level + grade increase per upgrade (reinforce adds none)
+		static int CoreLevel(Row vItem, bool bItemCore)
+		{
+			JSONNode vGrade = ChartRow("TM_ITEM_GRADE_CHART", I(vItem, "Grade") + 1);
+			int iItemCore = bItemCore ? ChartRow("TM_ITEM_CHART", I(vItem, "Item ID"))["iCoreLevel"].AsInt : 1;
+			int iLevel = (int)(vGrade["iCoreLevel"].AsInt + iItemCore + F(vGrade, "fCoreINC", 0f) * (I(vItem, "Upgrade") - 1));
+			return Math.Max(1, Math.Min(iLevel, s_dicCharts["TM_CORE_LEVEL_CHART"].Count));
+		}
+
+		static float CostRate(Row vItem) { return F(ChartRow("TM_ITEM_CHART", I(vItem, "Item ID")), "fCostRate", 1f); }
+
+		// ------------------------------------------------------------------ account rows
+		Row Item(Account vAcc, long lGUID) { return vAcc.m_vITEMs.FirstOrDefault(v => v.L("GUID") == lGUID && v["Slot Index"] == Text(vAcc.m_btSlotIndex)); }
+		static bool IsEquipped(Row vItem) { return Enumerable.Range(0, 3).Any(i => vItem.L("Gear SET" + i) == 1); }
+		static Row Resource(Account vAcc, int iType) { return R("Type", iType, "Count", vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0, "MaxTime", DateTime.Now); }
+		static long Count(Account vAcc, int iType) { return vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0; }
+
+		// the update calls' account check: v2 device, v3 account number
+		Account UpdateAccount(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			return vAcc != null && IsOwnDevice(vAcc, c.S(2)) && vAcc.Char(vAcc.m_btSlotIndex) != null ? vAcc : null;
+		}
+
+		// A character's account owns, besides its start items, spare ones of its class: three weapons, one of them
+		// near its next level, an armor, and a hero weapon (given once, when the data of a character is first loaded).
+		void GrantSpareItems(Account vAcc)
+		{
+			for (int iSlot = 0; iSlot < vAcc.m_vCHARs.Length && !vAcc.m_bSpareItems; iSlot++)
+			{
+				Row vChar = vAcc.Char(iSlot);
+				if (vChar == null) continue;
+				vAcc.m_bSpareItems = true;
+				JSONNode vClass = ChartRow("TM_CLASS_CHART", I(vChar, "Class ID"));
+				int iWeapon = vClass["iPart0"].AsInt, iArmor = vClass["iPart1"].AsInt;
+				foreach (int[] v in new[] { new[] { iWeapon, 0, 190 }, new[] { iWeapon, 0, 0 }, new[] { iWeapon, 0, 0 }, new[] { iArmor, 0, 0 }, new[] { iWeapon, 3, 0 } })
+					vAcc.m_vITEMs.Add(R("Slot Index", iSlot, "GUID", m_vState.NewItemGUID(), "Item ID", v[0], "EXP", v[2], "Grade", v[1], "Upgrade", 1,
+										"Transcendence", 0, "Reinforce", 0, "Lock", 0, "Gear SET0", 0, "Gear SET1", 0, "Gear SET2", 0,
+										"OptionID0", 0, "OptionID1", 0, "OptionID2", 0, "OptionRateID0", 0, "OptionRateID1", 0, "OptionRateID2", 0));
+			}
+		}
+
+		// the character row with its inventory size, the odin of the next step and the slots it adds (0, 0 at the last size)
+		static Row WithInven(Account vAcc, Row vChar)
+		{
+			int iMax = vAcc.m_dicInvenMAX.TryGetValue(vChar.L("Serial No"), out int i) ? i : m_iInvenFirst;
+			bool bLast = iMax >= m_iInvenLast;
+			Row v = new Row(vChar);
+			v["Inven MAX"] = Text(iMax);
+			v["Inven Need Odin"] = Text(bLast ? 0 : m_iInvenStepOdin);
+			v["Inven Next Count"] = Text(bLast ? 0 : m_iInvenStep);
+			return v;
+		}
+
+		// ------------------------------------------------------------------ calls
+		// v5 gear set, v6 release all, v7 item to equip (0: none), v8 item to release: the equipped item of the same part is released
+		JSONNode ItemEquip(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			if (vAcc == null)
+				return Result(-1);
+
+			string strSET = "Gear SET" + c.I(5);
+			Row vEquip = Item(vAcc, c.L(7));
+			Row vRelease = Item(vAcc, c.L(8));
+			List<Row> vChanged = new List<Row>();
+			if (c.I(6) == 1)
+			{
+				foreach (Row v in vAcc.m_vITEMs.Where(v => v["Slot Index"] == Text(vAcc.m_btSlotIndex) && v.L(strSET) == 1)) { v[strSET] = "0"; vChanged.Add(v); }
+			}
+			else if (vEquip != null)
+			{
+				int iPart = ChartRow("TM_ITEM_CHART", I(vEquip, "Item ID"))["btEquipPartID"].AsInt;
+				vRelease = vAcc.m_vITEMs.FirstOrDefault(v => v["Slot Index"] == vEquip["Slot Index"] && v.L(strSET) == 1 && ChartRow("TM_ITEM_CHART", I(v, "Item ID"))["btEquipPartID"].AsInt == iPart);
+			}
+			else if (c.L(7) != 0 || vRelease == null)
+				return Result(-1);
+
+			if (vRelease != null) { vRelease[strSET] = "0"; vChanged.Add(vRelease); }
+			if (vEquip != null) { vEquip[strSET] = "1"; vChanged.Add(vEquip); }
+			long lReleased = vRelease != null ? vRelease.L("GUID") : vChanged.Select(v => v.L("GUID")).FirstOrDefault();
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)), vChanged.Distinct(), One(R("Result", lReleased != 0 ? 1 : 0, "Release GUID", lReleased)));
+		}
+
+		// v1 game DB, v2 escaped JSON array, one row per ten items: v2 device, v3 account number, v5 count, v6..v15 items.
+		// An equipped or locked item is not sold (-3); each sold item brings its core level's sale price.
+		JSONNode ItemSell(Call c)
+		{
+			JSONNode vRows = JSON.Parse(WebUtility.UrlDecode(c.S(2)));
+			JSONClass vAnswer = new JSONClass();
+			JSONArray vData = new JSONArray();
+			for (int i = 0; vRows != null && i < vRows.Count; ++i)
+			{
+				Account vAcc = m_vState.Find(vRows[i]["v3"].AsLong);
+				if (vAcc == null || !IsOwnDevice(vAcc, vRows[i]["v2"].Value))
+				{
+					vData.Add(Result(-1));
+					continue;
+				}
+				List<Row> vSold = Enumerable.Range(6, Math.Min(vRows[i]["v5"].AsInt, 10)).Select(n => Item(vAcc, vRows[i]["v" + n].AsLong)).ToList();
+				if (vSold.Any(v => v == null || IsEquipped(v) || v.L("Lock") == 1))
+				{
+					vData.Add(Result(-3));
+					continue;
+				}
+				long lGold = vSold.Sum(v => (long)(ChartRow("TM_CORE_LEVEL_CHART", CoreLevel(v, true))["iSalePrice"].AsInt * CostRate(v)));
+				vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) + lGold;
+				vAcc.m_vITEMs.RemoveAll(vSold.Contains);
+				vData.Add(Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)), vSold.Select(v => R("GUID", v["GUID"]))));
+			}
+			TM_JSONCtrl.Set(vAnswer, "result", "0");
+			vAnswer.Add("DATA", vData);
+			return vAnswer;
+		}
+
+		// v5 fast (odin), v7 the item, v8 material count, v9.. materials: the grade's level-up cost per material in gold
+		// (-19 short) or odin (-18 short); EXP by the materials' core levels, levels while it reaches the core level's total
+		JSONNode ItemGrow(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vItem = vAcc == null ? null : Item(vAcc, c.L(7));
+			List<Row> vMATs = vItem == null ? null : Enumerable.Range(9, Math.Min(c.I(8), 10)).Select(n => Item(vAcc, c.L(n))).ToList();
+			if (vMATs == null || vMATs.Count == 0 || vMATs.Any(v => v == null || v == vItem || IsEquipped(v) || v.L("Lock") == 1))
+				return Result(-1);
+
+			bool bCash = c.I(5) == 1;
+			JSONNode vGrade = ChartRow("TM_ITEM_GRADE_CHART", I(vItem, "Grade") + 1);
+			long lCost = vMATs.Sum(v => (long)(vGrade[bCash ? "iCashLevelupCost" : "iLevelupCost"].AsInt * CostRate(v)));
+			int iType = bCash ? m_iOdin : m_iGold;
+			if (Count(vAcc, iType) < lCost)
+				return Result(bCash ? -18 : -19);
+
+			vAcc.m_dicResources[iType] = Count(vAcc, iType) - lCost;
+			long lEXP = vItem.L("EXP") + vMATs.Sum(v => ChartRow("TM_CORE_LEVEL_CHART", CoreLevel(v, true))["lMatEXP"].AsLong);
+			int iMax = 20 + 2 * I(vItem, "Transcendence");
+			long lTotal = ChartRow("TM_CORE_LEVEL_CHART", CoreLevel(vItem, false))["lTotalEXP"].AsLong;
+			while (lTotal <= lEXP && I(vItem, "Upgrade") < iMax)
+			{
+				vItem["Upgrade"] = Text(I(vItem, "Upgrade") + 1);
+				lEXP -= lTotal;
+				lTotal = ChartRow("TM_CORE_LEVEL_CHART", CoreLevel(vItem, false))["lTotalEXP"].AsLong;
+			}
+			vItem["EXP"] = Text(I(vItem, "Upgrade") >= iMax ? 0 : lEXP);
+			vAcc.m_vITEMs.RemoveAll(vMATs.Contains);
+			return Answer(0, One(R("Result", 0)), new[] { Resource(vAcc, m_iGold), Resource(vAcc, m_iOdin) }, One(vItem), vMATs.Select(v => R("GUID", v["GUID"])));
+		}
+
+		// v4 the item: its lock turns over
+		JSONNode ItemLock(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vItem = vAcc == null ? null : Item(vAcc, c.L(4));
+			if (vItem == null)
+				return Result(-1);
+
+			vItem["Lock"] = Text(vItem.L("Lock") == 1 ? 0 : 1);
+			return Answer(0, One(R("Result", 0)), One(vItem));
+		}
+
+		// v4 the character: one step more slots for its odin; -10 at the last size, -20 short of odin
+		JSONNode InvenLevelup(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vChar = vAcc?.m_vCHARs.FirstOrDefault(v => v != null && v.L("Serial No") == c.L(4));
+			if (vChar == null)
+				return Result(-1);
+
+			Row vInven = WithInven(vAcc, vChar);
+			if (vInven.L("Inven Next Count") == 0)
+				return Result(-10);
+			if (Count(vAcc, m_iOdin) < vInven.L("Inven Need Odin"))
+				return Result(-20);
+
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - vInven.L("Inven Need Odin");
+			vAcc.m_dicInvenMAX[vChar.L("Serial No")] = (int)(vInven.L("Inven MAX") + vInven.L("Inven Next Count"));
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iOdin)), One(WithInven(vAcc, vChar)));
+		}
+	}
+
+	public partial class Account
+	{
+		public bool						m_bSpareItems;
+		public Dictionary<long, int>	m_dicInvenMAX	= new Dictionary<long, int>();	// character number: its inventory size
+	}
+}
