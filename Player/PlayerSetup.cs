@@ -17,6 +17,7 @@ public static partial class PlayerSetup
 		RegisterScenes();
 		RegisterPrefabs();
 		RegisterPlay();
+		RegisterInventory();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -73,7 +74,7 @@ public static partial class PlayerSetup
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 		});
 		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
-		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
+		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
 		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
