@@ -64,6 +64,7 @@ public static class TestGame
 	public static void EnterTown(string strUser, string strNick)
 	{
 		Start(strUser);
+		TM_CharacterUI vChosen = null;	// chosen once, as a touch does (the wait box holds further touches)
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -71,8 +72,11 @@ public static class TestGame
 				Program.Execute("type " + m_strNickInput + " " + strNick);
 				Program.Execute("touch " + m_strNickOK);
 			}
-			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && vSelect != vChosen)
+			{
+				vChosen = vSelect;
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			}
 			return InTown();
 		}));
 		EngineLoop.RunFrames(5);

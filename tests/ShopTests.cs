@@ -1,0 +1,149 @@
+// The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
+// with gold or odin (the server takes the price and adds the goods), a real-money item refused by the unpaid
+// billing plug-in, and the town's mystery box; then the shortage refusals.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("CSession")]
+public class ShopTests
+{
+	const string m_strShop = "/ui_scene_shop/";
+	const string m_strItem = m_strShop + "m_vGrid/ui_shop_item(Clone)";
+	const string m_strBox = m_strShop + "m_vPopupUIs/popup_msgbox(Clone)/";
+	const string m_strTownBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+
+	static bool Shows(string strText) => TestGame.Screen().Contains(strText);
+
+	static long Resource(string strUser, TM_ResourceType eType)
+	{
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID(strUser);
+		return vAcc.m_dicResources.TryGetValue((int)eType, out long l) ? l : 0L;
+	}
+
+	// the shown cell of that name touched (the cells share one object name)
+	static void Touch(string strName)
+	{
+		foreach (TM_ShopItemCtrl vCell in UnityEngine.Object.FindObjectsOfType<TM_ShopItemCtrl>())
+			if (vCell.GetComponentsInChildren<UILabel>()[0].text == strName) UICamera.Notify(vCell.gameObject, "OnClick", null);
+	}
+
+	// an item of the shown tab touched and its purchase confirmed
+	static void Buy(string strName)
+	{
+		Touch(strName);
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Buy this item?\"")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+	}
+
+	static void CloseBox(string strButtons)
+	{
+		Program.Execute("touch " + m_strBox + strButtons);
+		Assert.True(TestGame.RunUntil(() => !Shows(m_strBox)));
+	}
+
+	[Fact]
+	public void TopMenuOpensTheShopTab_AnItemBoughtWithOdinIsAdded()
+	{
+		TestGame.EnterTown("shop-1", "ShopBuyer");
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"10 Adventure Points\"")));
+		Assert.Contains(m_strItem + "/m_vPrice  \" 3\"", TestGame.Screen());
+		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
+
+		Buy("10 Adventure Points");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"You got 10 Adventure Points. (Points to enter stages)\"")));
+		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"7\"", TestGame.Screen());
+		Assert.Equal(7, Resource("shop-1", TM_ResourceType.odin));
+		CloseBox("OneButton/btn0");
+
+		// another tab: the boosts, priced in gold and odin
+		Program.Execute("touch " + m_strShop + "tab_boost");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
+		Assert.Contains(m_strItem + "/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
+	}
+
+	[Fact]
+	public void RealMoneyItemIsListedWithTheStorePrice_TheUnpaidPurchaseIsRefusedAndGrantsNothing()
+	{
+		TestGame.EnterTown("shop-2", "ShopCash");
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"50 Odin\"")));
+		Assert.Contains(m_strItem + "/m_vPrice  \"\\ 550\"", TestGame.Screen());
+
+		Buy("50 Odin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		CloseBox("OneButton/btn0");
+		TestGame.RunUntil(() => false, 1f);
+		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
+		Assert.Equal(10, Resource("shop-2", TM_ResourceType.odin));
+	}
+
+	[Fact]
+	public void NotEnoughGoldOrOdin_TheItemIsRefusedWithTheShortageMessage()
+	{
+		TestGame.EnterTown("shop-3", "ShopPoor");
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"10 Adventure Points\"")));
+		for (int i = 0; i < 3; i++)
+		{
+			Buy("10 Adventure Points");
+			Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"You got")));
+			CloseBox("OneButton/btn0");
+		}
+		// 1 odin left for a price of 3: the code's own refusal, offering the odin tab
+		Touch("10 Adventure Points");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Not enough Odin. Buy Odin in the shop?\"")));
+		Assert.Equal(1, Resource("shop-3", TM_ResourceType.odin));
+		CloseBox("TwoButton/btn1");
+
+		// gold boosts at 500 gold: 1000 gold buys two
+		Program.Execute("touch " + m_strShop + "tab_boost");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
+		for (int i = 0; i < 2; i++)
+		{
+			Buy("Gold Boost x1");
+			Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"You got Gold Boost x1.")));
+			CloseBox("OneButton/btn0");
+		}
+		Touch("Gold Boost x1");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Not enough gold.\"")));
+		Assert.Equal(0, Resource("shop-3", TM_ResourceType.gold));
+		Assert.Equal(2, Resource("shop-3", TM_ResourceType.gold_boost));
+	}
+
+	[Fact]
+	public void MysteryBoxInTheTownTakesOdinAndAddsTheReward_WithoutOdinItIsRefused()
+	{
+		const string strPopup = "/ui_castle_town01/m_vPopupUIs/popup_mystery_box(Clone)/";
+		TestGame.EnterTown("shop-4", "ShopLucky");
+		for (int i = 0; i < 2; i++)
+		{
+			long lBefore = Rewards("shop-4");
+			Program.Execute("call TM_SquareUI.OnClickItemChest");
+			Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Open the mystery box for 5 Odin?\"")));
+			Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
+			// the four cards and the final one, the odin left after the price
+			Assert.True(TestGame.RunUntil(() => Shows(strPopup + "Odin  \"" + (5 - 5 * i) + "\"")));
+			Assert.Equal(5 - 5 * i, Resource("shop-4", TM_ResourceType.odin));
+			Assert.Contains(strPopup + "placefinal/m_vFinalOBJ(Clone)/m_vMaterialItemLabel  \"" + (Rewards("shop-4") - lBefore) + "\"", TestGame.Screen());
+			Assert.True(Rewards("shop-4") > lBefore);
+			Program.Execute("touch " + strPopup + "close");
+			Assert.True(TestGame.RunUntil(() => !Shows(strPopup)));
+		}
+		// no key and no odin: the code's refusal before any call
+		Program.Execute("call TM_SquareUI.OnClickItemChest");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Open the mystery box for 5 Odin?\"")));
+		Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Not enough Odin. Buy Odin in the shop?\"")));
+		Assert.True(TestGame.RunUntil(() => !Shows(strPopup)));
+	}
+
+	// the mystery box's rewards the account holds (halcons, magic stone, ingots)
+	static long Rewards(string strUser)
+	{
+		long l = 0;
+		for (TM_ResourceType e = TM_ResourceType.thunder_halcon; e <= TM_ResourceType.mithril_ingot; e++) l += Resource(strUser, e);
+		return l;
+	}
+}
