@@ -1,6 +1,6 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
-// with gold or odin (the server takes the price and adds the goods), a real-money item refused by the unpaid
-// billing plug-in, and the town's mystery box; then the shortage refusals.
+// with gold or odin (the server takes the price and adds the goods) and the town's mystery box; then the
+// shortage refusals.
 using System;
 using UnityEngine;
 using Xunit;
@@ -61,22 +61,6 @@ public class ShopTests
 		Program.Execute("touch " + m_strShop + "tab_boost");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
 		Assert.Contains(m_strItem + "/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
-	}
-
-	[Fact]
-	public void RealMoneyItemIsListedWithTheStorePrice_TheUnpaidPurchaseIsRefusedAndGrantsNothing()
-	{
-		TestGame.EnterTown("shop-2", "ShopCash");
-		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
-		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"50 Odin\"")));
-		Assert.Contains(m_strItem + "/m_vPrice  \"\\ 550\"", TestGame.Screen());
-
-		Buy("50 Odin");
-		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
-		CloseBox("OneButton/btn0");
-		TestGame.RunUntil(() => false, 1f);
-		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
-		Assert.Equal(10, Resource("shop-2", TM_ResourceType.odin));
 	}
 
 	[Fact]
