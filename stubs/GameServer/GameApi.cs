@@ -64,6 +64,7 @@ namespace TM_GameServer
 				{ "tm_fcm",						SaveFCM },
 			};
 			AddInventoryAPIs();
+			AddShopAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer
