@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterStage();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -70,16 +71,12 @@ public static class PlayerSetup
 			TopMenu(vUI, TM_MenuStyle.Lobby);
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
+			StageButton(vUI);
 		});
-		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
 		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
 		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
-		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
-		{
-			Scene(strStage, "TM_PlayUI");
-		}
 	}
 
 	// The prefabs whose parts the code reaches through their root component.
@@ -115,8 +112,6 @@ public static class PlayerSetup
 		{
 			Resources.RegisterPrefab(strModel, vOBJ => vOBJ.AddComponent<TM_CharacterCtrl>());
 		}
-		// The touch pad of the field screens.
-		Resources.RegisterPrefab("in_game_stick", vOBJ => vOBJ.AddComponent<TM_JoystickCtrl>());
 		// Text input box: message, input field and OK button.
 		Resources.RegisterPrefab("popup_editbox", vOBJ =>
 		{

@@ -624,7 +624,7 @@ public class TM_StagePrepareCtrl : TM_Component
 	/// </summary>
 	private void ResetExploreButton()
 	{
-		for (E_ExploreButtonType eTYPE = E_ExploreButtonType.Explore_Continuing;
+		for (E_ExploreButtonType eTYPE = E_ExploreButtonType.Explore_Basic;
 			 eTYPE < E_ExploreButtonType.count; ++eTYPE)
 		{
 			TM_ExploreButtonCtrl vCtrl = GetExploreButton(eTYPE);

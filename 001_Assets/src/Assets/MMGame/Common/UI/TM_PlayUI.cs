@@ -1637,7 +1637,7 @@ public class TM_PlayUI : TM_UIBaseMMO
     {
         if (vSKILLs == null || !m_vNetstick.CanUSE()) return;
 
-        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.count; ++i)
+        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.skill_end; ++i)
         {
             m_vNetstick.ResetSKILL(i, vSKILLs[(int)i], bCheckTutorial);
         }
@@ -1652,7 +1652,7 @@ public class TM_PlayUI : TM_UIBaseMMO
     {
         if (vSKILLs == null || !m_vNetstick.CanUSE()) return;
 
-        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.count; ++i)
+        for (TM_SkillSLOT i = 0; i < TM_SkillSLOT.skill_end; ++i)
         {
             m_vNetstick.ResetTutorialPad(type, i, vSKILLs[(int)i]);
         }

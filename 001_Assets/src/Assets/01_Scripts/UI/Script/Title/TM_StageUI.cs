@@ -659,6 +659,7 @@ public class TM_StageUI : TM_UIBase
 			return;
 		}
 
+		TM_ResMGR.a_inst.a_iCurrentStageID = iStageID;
 		m_vPrepareWindow.Enable(true, m_vCHAR, m_vStageDB);
 		m_vPrepareWindow.SetBoostItem(bActive);
 		m_vPrepareWindow.SetStageMsgBox();

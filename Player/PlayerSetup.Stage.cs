@@ -1,0 +1,157 @@
+// The campaign's scenes and prefabs: the town's stage button, the stage select with its prepare window and the
+// chapter's stage set, and the stage scenes.
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterStage()
+	{
+		Scene("ui_scene_stage", "TM_StageUI", StageScene);
+		RegisterStagePlay();
+		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
+		{
+			Scene(strStage, "TM_PlayUI", NoMenu);
+		}
+		// The chapter's stage set: a button per stage that shows its stars and opens its prepare window.
+		Resources.RegisterPrefab("stageset_chapter1", vOBJ =>
+		{
+			TM_StageBtnSetCtrl vSet = vOBJ.AddComponent<TM_StageBtnSetCtrl>();
+			vSet.a_vBtnSet = Array.ConvertAll(new[] { 1001, 1002, 1003 }, iStage =>
+			{
+				GameObject vBtn = Child(vOBJ, "stage_" + iStage);
+				TM_StageCtrl vCtrl = vBtn.AddComponent<TM_StageCtrl>();
+				vCtrl.a_iStageID = iStage;
+				Fill(vCtrl, "m_vClearRankingMarkSet", vBtn, Names(typeof(TM_StageCtrl).GetNestedType("TM_Rank_Level", m_eFlags)));
+				UIEventTrigger vTrigger = Button(vBtn, out _);
+				vTrigger.onClick.Add(new EventDelegate(vCtrl, "DoDisableStageBtnSet"));
+				vTrigger.onClick.Add(new EventDelegate(vCtrl, "DoSTAGE"));
+				return vBtn;
+			});
+		});
+	}
+
+	// The stage scene's prefabs: the game panel, the touch pad with its attack and skill buttons, the result window.
+	static void RegisterStagePlay()
+	{
+		// A cutscene without items: it ends on the next frame, and its controller's finish goes on.
+		Resources.RegisterPrefab("cutscene_blank", vOBJ => vOBJ.AddComponent<CinemaDirector.Cutscene>());
+		Resources.RegisterPrefab("in_game_panel", vOBJ =>
+		{
+			TM_GamePanelCtrl vPanel = vOBJ.AddComponent<TM_GamePanelCtrl>();
+			Fill(vPanel, "m_vCurrentGainItemLabel", vOBJ, new[] { "gain_gold", "gain_exp" });
+			Fill(vPanel, "m_vFixLocations", vOBJ, new[] { "fix0", "fix1" });
+			Fill(vPanel, "m_vTPS", vOBJ, new[] { "tps0", "tps1", "tps2" });
+			GameObject[] vAuto = (GameObject[])Fill(vPanel, "m_vAutoPlay", vOBJ, new[] { "auto0", "auto1", "auto2" });
+			vAuto[1].AddComponent<TM_AutoPlayButtonType>();
+			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
+			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
+			GameObject vPause = (GameObject)Get(vPanel, "m_vPauseButton");
+			Button(vPause, out _).onClick.Add(new EventDelegate(vPanel, "OpenPopupPause"));
+			Cutscene((TM_CutsceneCtrl)Get(vPanel, "m_vCutsceneCtrl"), vPanel, "PopupGamePause");
+		});
+		Resources.RegisterPrefab("in_game_stick", vOBJ =>
+		{
+			TM_JoystickCtrl vStick = vOBJ.AddComponent<TM_JoystickCtrl>();
+			foreach (TM_JoyButtonCtrl vButton in (TM_JoyButtonCtrl[])Fill(vStick, "m_vButton", vOBJ, new[] { "Attack", "Skill1", "Skill2", "Skill3", "Skill4" }))
+			{
+				Set(vButton, "m_strKeyName", vButton.name);
+				Set(vButton, "m_vCollider", vButton.gameObject.AddComponent<BoxCollider2D>());
+			}
+			Fill(vStick, "m_vJoyPads", vOBJ, new[] { "pad0", "pad1" });
+		});
+		Resources.RegisterPrefab("result_window", vOBJ =>
+		{
+			TM_ResultCtrl vResult = vOBJ.AddComponent<TM_ResultCtrl>();
+			Type t = typeof(TM_ResultCtrl);
+			GameObject[] vSuccess = (GameObject[])Fill(vResult, "m_vSuccessGroups", vOBJ, Prefix("success_", Names(t.GetNestedType("eSuccessGroups", m_eFlags))));
+			GameObject[] vDeath = (GameObject[])Fill(vResult, "m_vDeathGroups", vOBJ, Prefix("death_", Names(t.GetNestedType("eDeathGroups", m_eFlags))));
+			GameObject[] vFail = (GameObject[])Fill(vResult, "m_vFailGroups", vOBJ, Prefix("fail_", Names(t.GetNestedType("eFailGroups", m_eFlags))));
+			GameObject[] vPause = (GameObject[])Fill(vResult, "m_vPauseGroups", vOBJ, Prefix("pause_", Names(t.GetNestedType("ePauseGroups", m_eFlags))));
+			Fill(vResult, "m_vLabels", vOBJ, Names(t.GetNestedType("eLabelGroups", m_eFlags)));
+			Fill(vResult, "m_vRankPerTweenPlayer", vOBJ, new[] { "rank_perfect", "rank_good", "rank_notbad" });
+			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });
+			Fill(vResult, "m_vGoldExpTweenScale", vOBJ, new[] { "tween_gold", "tween_exp" });
+			TM_SceneLoader vExit = (TM_SceneLoader)Get(vResult, "m_vExitSceneLoader");
+			vExit.a_strTargetScene = "ui_scene_stage";
+			TM_ResultMenuCtrl vMenu = (TM_ResultMenuCtrl)Get(vResult, "m_vResultMenuCtrl");
+			Fill(vMenu, "m_vLabel", vMenu.gameObject, new[] { "label0", "label1" });
+			Fill(vMenu, "m_vSprite", vMenu.gameObject, new[] { "sprite0", "sprite1" });
+			Cutscene((TM_CutsceneCtrl)Get(vResult, "m_vCutsceneCtrl"), vResult, "CloseReslutWindow");
+			// the buttons: back to the stage select, the next stage, revive, give up, quit and resume
+			ResultButton(vSuccess[0], vResult, "OnFinishStage", vExit);
+			ResultButton(vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), "btt_next_stage_enable")], vResult, "DoNext", vExit);
+			ResultButton(vFail[0], vResult, "OnFinishStage", vExit);
+			ResultButton(vDeath[1], vResult, "OnRevival", null);
+			ResultButton(vDeath[4], vResult, "OnGiveUp", vDeath[4]);
+			ResultButton(vPause[0], vResult, "OnExit", null);
+			ResultButton(vPause[2], vResult, "Resume", null);
+		});
+	}
+
+	static void ResultButton(GameObject vButton, TM_ResultCtrl vResult, string strMethod, UnityEngine.Object vArg)
+	{
+		EventDelegate vCall = new EventDelegate(vResult, strMethod);
+		if (vArg != null) vCall.parameters[0].obj = vArg;
+		Button(vButton, out _).onClick.Add(vCall);
+	}
+
+	// The controller's cutscene (one without items) and what its finish calls.
+	static void Cutscene(TM_CutsceneCtrl vCtrl, MonoBehaviour vTarget, string strOnFinish)
+	{
+		Set(vCtrl, "m_vCutsceneOBJ", Resources.Load<GameObject>("cutscene_blank"));
+		Set(vCtrl, "m_vOnFinish", new[] { new EventDelegate(vTarget, strOnFinish) });
+	}
+
+	// The town's stage button: saves the account and loads the stage select.
+	static void StageButton(Component vUI)
+	{
+		GameObject vButton = Child(vUI.gameObject, "btn_stage");
+		TM_SceneLoader vLoader = vButton.AddComponent<TM_SceneLoader>();
+		vLoader.a_strTargetScene = "ui_scene_stage";
+		Button(vButton, out _).onClick.Add(new EventDelegate(vLoader, "SaveAccountAndLoadScene"));
+	}
+
+	// The stage select: its top menu under the root UI, no chapter tweens (the moves finish at once), the back
+	// loader, and the prepare window's parts.
+	static void StageScene(Component vUI)
+	{
+		TopMenu(vUI, TM_MenuStyle.StageSelect);
+		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
+		vMenu.transform.SetParent(((GameObject)Get(vUI, "m_vRootUI")).transform, false);
+		foreach (string strTween in new[] { "m_vEnterPrevCtrl", "m_vExitPrevCtrl", "m_vEnterNextCtrl", "m_vExitNextCtrl", "m_vEnterCtrl", "m_vExitCtrl", "m_vStageSetCtrl", "m_vMoveCtrl" })
+		{
+			UnityEngine.Object.DestroyImmediate(((Component)Get(vUI, strTween)).gameObject);
+			Set(vUI, strTween, null);
+		}
+		((TM_SceneLoader)Get(vUI, "m_vBackLoader")).a_strTargetScene = "ui_castle_town01";
+
+		TM_StagePrepareCtrl vPrepare = (TM_StagePrepareCtrl)Get(vUI, "m_vPrepareWindow");
+		GameObject vWindow = vPrepare.gameObject;
+		UnityEngine.Object.DestroyImmediate(((Component)Get(vPrepare, "m_vTopMenuCtrl")).gameObject);
+		Set(vPrepare, "m_vTopMenuCtrl", vMenu);
+		Fill(vPrepare, "m_vPrepareWindowLabels", vWindow, Names(typeof(TM_StagePrepareCtrl).GetNestedType("E_PrepareWIndowFormatLabels", m_eFlags)));
+		TM_BoostCtrl[] vBoosts = (TM_BoostCtrl[])Fill(vPrepare, "m_vBoostItems", vWindow, Prefix("boost_", Names(typeof(TM_StagePrepareCtrl.E_BoostItem))));
+		for (int i = 0; i < vBoosts.Length; i++)
+		{
+			Set(vBoosts[i], "m_vBoostType", (TM_BoostType)i);
+			((GameObject)Get(vBoosts[i], "m_vBoostSelectMark")).SetActive(false);
+			Button(vBoosts[i].gameObject, out _).onClick.Add(new EventDelegate(vBoosts[i], "Reserve"));
+		}
+		TM_ConsumItemCtrl[] vConsums = (TM_ConsumItemCtrl[])Fill(vPrepare, "m_vConsumItems", vWindow, Prefix("consum_", Names(typeof(TM_StagePrepareCtrl.E_ConsumItems))));
+		foreach (TM_ConsumItemCtrl vConsum in vConsums)
+		{
+			Set(vConsum, "m_iPay", 100);
+			Button(vConsum.gameObject, out _).onClick.Add(new EventDelegate(vConsum, "Reserve"));
+		}
+		TM_ExploreButtonCtrl[] vExplores = (TM_ExploreButtonCtrl[])Fill(vPrepare, "m_vExploreButtons", vWindow, Names(typeof(E_ExploreButtonType)));
+		Set(vExplores[1], "m_eButtonType", E_ExploreButtonType.Explore_Continuing);
+		Button(vExplores[0].gameObject, out _).onClick.Add(new EventDelegate(vExplores[0], "StarExplore"));
+		Button(vExplores[1].gameObject, out _).onClick.Add(new EventDelegate(vExplores[1], "ConsecutivelyExplore"));
+		Fill(vPrepare, "m_vWarningTweens", vWindow, new[] { "warn_rating", "warn_ap", "warn_dp", "warn_hp" });
+		Set(vPrepare, "m_vRatingCompareColors", new[] { Color.white, Color.red, Color.blue });
+		Fill(vPrepare, "m_vStageStartLock", vWindow, new[] { "start_lock" });
+		TM_SuppressResultCtrl vSuppress = (TM_SuppressResultCtrl)Get(vPrepare, "m_vSuppressResult");
+		Set(vSuppress, "m_vViewPanel", Child(vSuppress.gameObject, "view").AddComponent<UIPanel>());
+	}
+}

@@ -1,0 +1,158 @@
+// Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
+// adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
+// clear time against the stage's times, pays the chart's gold and EXP, counts the stage and checks the result
+// flag the client encodes; a revival takes odin. Everything is read from the shipped charts.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public partial class GameApi
+	{
+		// resource types (TM_ResourceType)
+		const int m_iGold = 1, m_iOdin = 2, m_iAdvPoint = 301;
+		static readonly int[] m_vBoostTypes = { 201, 202, 203 };
+		static readonly string[] m_vRankKeys = { "Perfect", "Good", "NotBad", "Failed" };
+		readonly Random m_vRandom = new Random();
+
+		void AddStageAPIs()
+		{
+			m_dicAPIs.Add("tm_stage_start", StageStart);
+			m_dicAPIs.Add("tm_stage_result", StageResult);
+			m_dicAPIs.Add("tm_character_revival", CharacterRevival);
+		}
+
+		// a row of a shipped chart table
+		static JSONNode ChartRow(string strFile, string strTable, int iID)
+		{
+			JSONNode vChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", strFile)));
+			return vChart[strTable].Childs.FirstOrDefault(v => v["iID"].AsInt == iID);
+		}
+
+		List<Row> Resources(Account vAcc)
+		{
+			return vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
+				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
+		}
+
+		long Resource(Account vAcc, int iType) { return vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0L; }
+
+		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6-v8 gold/EXP/item boost, v9 sweep tickets,
+		// v10-v12 gold for the HP/AP/DP consumables, v13 tutorial: -30 too few adventure points, -40 too little gold
+		JSONNode StageStart(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", c.I(5));
+			if (vChar == null || vStage == null)
+				return Result(-1);
+
+			long lAdvPoint = c.I(13) == 1 ? 0 : vStage["lUseAdventurePoint"].AsLong;
+			long lGold = c.L(10) + c.L(11) + c.L(12);
+			if (Resource(vAcc, m_iAdvPoint) < lAdvPoint)
+				return Result(-30);
+			if (Resource(vAcc, m_iGold) < lGold)
+				return Result(-40);
+
+			vAcc.m_dicResources[m_iAdvPoint] = Resource(vAcc, m_iAdvPoint) - lAdvPoint;
+			vAcc.m_dicResources[m_iGold] = Resource(vAcc, m_iGold) - lGold;
+			int[] vUsed = new int[m_vBoostTypes.Length];
+			for (int i = 0; i < m_vBoostTypes.Length; ++i)
+			{
+				if (c.I(6 + i) == 1 && Resource(vAcc, m_vBoostTypes[i]) > 0)
+				{
+					vAcc.m_dicResources[m_vBoostTypes[i]] = Resource(vAcc, m_vBoostTypes[i]) - 1;
+					vUsed[i] = 1;
+				}
+			}
+
+			// the drop grades of each clear time (Perfect, Good, NotBad)
+			List<Row> vGrades = new List<Row>();
+			for (int iTime = 0; iTime < 3; ++iTime)
+				for (int i = 0; i < vStage["iDropMAX"].AsInt; ++i)
+					vGrades.Add(R("Time Index", iTime, "Item Grade", m_vRandom.Next(vStage["iDropGradeMIN"].AsInt, vStage["iDropGradeMAX"].AsInt + 1)));
+
+			return Answer(0, One(R("Result", 0, "lEXP", vChar.L("EXP"))), Resources(vAcc), vGrades,
+						  One(R("Used Gold Boost", vUsed[0], "Used Exp Boost", vUsed[1], "Used Item Boost", vUsed[2])), new Row[0]);
+		}
+
+		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6 success, v7 seconds, v8 gold, v9 EXP,
+		// v10-v12 reward rates, v13 repeat count, v14 tutorial, v15 potions used, v16 the encoded result flag
+		// (-255: the flag does not match the result)
+		JSONNode StageResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
+			int iStage = c.I(5), iRepeat = Math.Max(1, c.I(13));
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", iStage);
+			if (vChar == null || vStage == null)
+				return Result(-1);
+
+			// the flag: stage + repeat + seconds + the character's EXP + its gear's, xor the device's hash
+			long lFlag = c.L(16) ^ BitConverter.ToInt64(MD5.HashData(Encoding.UTF8.GetBytes(c.S(2))), 0);
+			if (lFlag - (iStage + c.L(13) + c.L(7) + vChar.L("EXP")) < 0)
+				return Result(-255);
+
+			// the rank by the clear time against the stage's times; the reward by the chart's reward rate of that rank
+			int iRank = 3;
+			if (c.I(6) == 1)
+				for (iRank = 0; iRank < 2 && c.L(7) >= vStage["fTime" + iRank].AsFloat; ++iRank) { }
+			float fRate = iRank < 3 ? ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102)["fParam" + iRank].AsFloat * vStage["fRewardRate"].AsFloat : 0f;
+			long lGold = (long)(vStage["lGold"].AsLong * fRate) * iRepeat, lEXP = (long)(vStage["lEXP"].AsLong * fRate) * iRepeat;
+
+			int iLevel = Level(vChar.L("EXP"));
+			vAcc.m_dicResources[m_iGold] = Resource(vAcc, m_iGold) + lGold;
+			vChar["EXP"] = Text(vChar.L("EXP") + lEXP);
+
+			string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture);
+			Row vRow = vAcc.m_vSTAGEs.FirstOrDefault(v => v["Slot Index"] == strSlot && v.L("Stage ID") == iStage);
+			if (vRow == null)
+			{
+				vRow = R("Slot Index", strSlot, "Stage ID", iStage, "Perfect", 0, "Good", 0, "NotBad", 0, "Failed", 0);
+				vAcc.m_vSTAGEs.Add(vRow);
+			}
+			vRow[m_vRankKeys[iRank]] = Text(vRow.L(m_vRankKeys[iRank]) + iRepeat);
+			if (iRank < 3) vRow["Last Clear"] = Text(DateTime.Now);
+
+			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(R("EXP", vChar.L("EXP"))), One(vRow),
+						  One(R("Levelup Mail", Level(vChar.L("EXP")) - iLevel)));
+		}
+
+		// the level of the EXP by the level chart (each row's lEXP is that level's share)
+		static int Level(long lEXP)
+		{
+			JSONNode vChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_class_chart.json")));
+			long lTotal = 0;
+			foreach (JSONNode v in vChart["TM_LEVEL_CHART"].Childs)
+			{
+				lTotal += v["lEXP"].AsLong;
+				if (lEXP < lTotal) return v["iID"].AsInt;
+			}
+			return vChart["TM_LEVEL_CHART"].Count;
+		}
+
+		// v1 game DB, v2 device id, v3 account, v4 odin: -18 too little odin
+		JSONNode CharacterRevival(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			if (Resource(vAcc, m_iOdin) < c.L(4))
+				return Result(-18);
+
+			vAcc.m_dicResources[m_iOdin] = Resource(vAcc, m_iOdin) - c.L(4);
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
+		}
+	}
+}
