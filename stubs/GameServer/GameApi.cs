@@ -65,6 +65,7 @@ namespace TM_GameServer
 			};
 			AddInventoryAPIs();
 			AddShopAPIs();
+			AddStageAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer
