@@ -90,15 +90,29 @@ public static class Program
 		return vOut.ToString();
 	}
 
-	static string PathOf(Transform t) => t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
+	// A name that an earlier active sibling also has is told apart by its number among them: "name#2", "name#3"...
+	static string PathOf(Transform t)
+	{
+		if (t.parent == null) return "/" + t.name;
+		int iSame = 0;
+		for (int i = 0; !ReferenceEquals(t.parent.GetChild(i), t); i++)
+			if (t.parent.GetChild(i).name == t.name && t.parent.GetChild(i).gameObject.activeSelf) iSame++;
+		return PathOf(t.parent) + "/" + t.name + (iSame > 0 ? "#" + (iSame + 1) : "");
+	}
 
-	// The active object at the path ("/root/child/..."): at each step the active child of that name.
+	// The active object at the path ("/root/child/..."): at each step the active child of that name ("name#n": the n-th).
 	static GameObject Find(string strPath)
 	{
 		string[] vNames = strPath.Split('/', StringSplitOptions.RemoveEmptyEntries);
 		Transform t = vNames.Length == 0 ? null : UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(r => r.parent == null && r.name == vNames[0]);
 		for (int i = 1; i < vNames.Length && t != null; i++)
-			t = t.Cast<Transform>().FirstOrDefault(c => c.name == vNames[i] && c.gameObject.activeSelf);
+		{
+			string strName = vNames[i];
+			int iHash = strName.LastIndexOf('#'), iNth;
+			if (iHash <= 0 || !int.TryParse(strName.Substring(iHash + 1), out iNth)) iNth = 1;
+			else strName = strName.Substring(0, iHash);
+			t = t.Cast<Transform>().Where(c => c.name == strName && c.gameObject.activeSelf).Skip(iNth - 1).FirstOrDefault();
+		}
 		return t != null ? t.gameObject : throw new ArgumentException("no active object at " + strPath);
 	}
 

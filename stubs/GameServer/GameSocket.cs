@@ -221,6 +221,14 @@ namespace TM_GameServer
 			else
 				a.nGroup = r.nGroup > 0 ? r.nGroup : PickGroup(c.m_eType, r.nMapID);
 
+			// a full group is refused
+			if (Members(c.m_eType, a.nGroup).Count(m => m != c) >= (c.m_eType == GROUP_TYPE.GAME_ROOM ? m_iRoomCapacity : m_iChannelCapacity))
+			{
+				a.btResult = 1;
+				Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, a);
+				return;
+			}
+
 			if (c.m_eType == GROUP_TYPE.GAME_ROOM)
 			{
 				a.strIP = GameServer.m_strHost;
@@ -235,17 +243,18 @@ namespace TM_GameServer
 			Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, a);
 		}
 
-		// the rooms of the session's map, their head counts and whether there is room left
+		// the rooms of the session's map up to one past the last taken (a free one to change to), their head counts and whether there is room left
 		void RoomList(Conn c)
 		{
 			CS_GAMEROOMLIST_ACK a = new CS_GAMEROOMLIST_ACK { iMapID = c.m_iMapID };
-			foreach (IGrouping<int, Conn> g in m_vConns.Where(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_iGroupID != 0 && m.m_iMapID == c.m_iMapID)
-													   .GroupBy(m => m.m_iGroupID).OrderBy(g => g.Key))
+			List<Conn> vRoomed = m_vConns.Where(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_iGroupID != 0 && m.m_iMapID == c.m_iMapID).ToList();
+			for (int iGroup = 1; iGroup <= vRoomed.Select(m => m.m_iGroupID).DefaultIfEmpty(0).Max() + 1; ++iGroup)
 			{
-				a.lstGroup.Add(g.Key);
-				a.lstTeam1.Add(g.Count());
+				int iCount = vRoomed.Count(m => m.m_iGroupID == iGroup);
+				a.lstGroup.Add(iGroup);
+				a.lstTeam1.Add(iCount);
 				a.lstTeam2.Add(0);
-				a.lstCanEnter.Add(g.Count() < m_iRoomCapacity);
+				a.lstCanEnter.Add(iCount < m_iRoomCapacity);
 			}
 			Send(c, (short)CS_PROTOCOL.CS_GAMEROOMLIST_ACK, a);
 		}
@@ -272,7 +281,7 @@ namespace TM_GameServer
 		}
 
 		// CS_BROADCASTING (sub = a CC_* event): to the others of the group, or only to the target its pre-data names;
-		// a chat line (CC_CHAT) goes back to its sender too
+		// a chat line (CC_CHAT) and a run-to (CC_RUN_TO, which the sender's own unit runs on) go back to their sender too
 		void Broadcast(Conn c, CPacket p)
 		{
 			long lTarget = 0;
@@ -281,7 +290,7 @@ namespace TM_GameServer
 				List<object> vPre = p.ReadPreData();
 				if (vPre != null && vPre.Count == 1 && vPre[0] is long) lTarget = (long)vPre[0];
 			}
-			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT;
+			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO;
 			Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => lTarget > 0 ? m.m_lUserID == lTarget : (bEcho || m != c)));
 		}
 	}

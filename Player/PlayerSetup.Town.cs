@@ -1,0 +1,79 @@
+// The town with other players, its shortcuts, channels, chat and another player's profile: the prefabs these open
+// and the wirings the town scene holds for them.
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterTown()
+	{
+		// The name plate over each character, with the guild mark and its frame; it goes with its character.
+		Resources.RegisterPrefab("in_game_dynamic_gauge_base", vOBJ =>
+		{
+			Component vGauge = vOBJ.AddComponent(Game("TM_DynamicGaugeCtrl"));
+			Fill(vGauge, "m_vGuildSymbol", vOBJ, new[] { "mark", "frame" });
+			Set(vGauge, "m_vDeleteDelegate", new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "Destroy"));
+		});
+		// The content shortcuts: the list, and an item with its reward icon per content, touched to go there.
+		Resources.RegisterPrefab("popup_contents_move", vOBJ => vOBJ.AddComponent(Game("TM_ContentsMoveCtrl")));
+		Resources.RegisterPrefab("ui_contents_item", vOBJ =>
+		{
+			MonoBehaviour vItem = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ContentsMoveItemCtrl"));
+			foreach (GameObject vIcon in (GameObject[])Fill(vItem, "m_vRewardIcon", vOBJ, Prefix("reward", new[] { "0", "1", "2", "3", "4", "5", "6", "7" })))
+				vIcon.SetActive(false);
+			Touch(vOBJ, vItem, "OnClickMoveContents");
+		});
+		// The prepare popups of the town's NPCs.
+		string[] vNPCs = { "subjugate_prepare_popup", "battlefield_prepare_popup", "day_dungeon_prepare_popup", "tower_of_kaya_prepare_popup", "raid_prepare_popup", "arena_prepare_popup" };
+		string[] vRoots = { "TM_SubjugatePrepareCtrl", "TM_BattlefieldPrepareCtrl", "TM_DayDungeonCtrl", "TM_KayaPrepareCtrl", "TM_RaidPrepareCtrl", "TM_ArenaPrepareCtrl" };
+		for (int i = 0; i < vNPCs.Length; i++)
+		{
+			string strRoot = vRoots[i];
+			Resources.RegisterPrefab(vNPCs[i], vOBJ => vOBJ.AddComponent(Game(strRoot)));
+		}
+		// The channel list: its OK button changes to the chosen channel (the town is loaded again there); a channel item is touched to choose it.
+		Resources.RegisterPrefab("popup_channel_list", vOBJ =>
+		{
+			MonoBehaviour vList = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ChannelChangeCtrl"));
+			GameObject vOK = Child(vOBJ, "ok");
+			EventDelegate vChange = Touch(vOK, vList, "OnChangeChannel");
+			vChange.parameters[0] = new EventDelegate.Parameter(vOK.AddComponent<TM_SceneLoader>(), null);
+			Touch(Child(vOBJ, "close"), vList, "OnDestroyCTRL");
+		});
+		Resources.RegisterPrefab("ui_channel_item", vOBJ =>
+		{
+			MonoBehaviour vItem = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ChannelItemCtrl"));
+			Fill(vItem, "m_vItemLabels", vOBJ, new[] { "channel_number" });
+			Touch(vOBJ, vItem, "OnSelectITEM");
+		});
+	}
+
+	static void WireTown(Component vUI)
+	{
+		// Name plates for the characters (TM_UnitType.Char).
+		Set(vUI, "m_useDynamicGauge", new[] { false, false, true });
+		// The town's NPCs, in the order of TM_ContentsMoveNPCType, each at its place.
+		string[] vNPCs = Names(vUI.GetType().GetNestedType("TM_ContentsMoveNPCType", m_eFlags));
+		UnityEngine.Object[] vUnits = new UnityEngine.Object[vNPCs.Length];
+		for (int i = 0; i < vNPCs.Length; i++)
+		{
+			vUnits[i] = Child(vUI.gameObject, "npc_" + vNPCs[i]).AddComponent<TM_AnimatableUnit>();
+			((Component)vUnits[i]).transform.position = new Vector3(-20f + 6f * i, 0f, 15f);
+		}
+		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
+		// The top menu's channel: touched, it opens the channel list.
+		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
+		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");
+		// The reload of the town after a channel change.
+		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
+	}
+
+	// A touch area on the object that runs the method.
+	static EventDelegate Touch(GameObject vOBJ, MonoBehaviour vTarget, string strMethod)
+	{
+		vOBJ.AddComponent<BoxCollider2D>();
+		EventDelegate vCall = new EventDelegate(vTarget, strMethod);
+		vOBJ.AddComponent<UIEventTrigger>().onClick.Add(vCall);
+		return vCall;
+	}
+}
