@@ -20,6 +20,7 @@ public static partial class PlayerSetup
 		RegisterInventory();
 		RegisterShop();
 		RegisterStage();
+		RegisterTown();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -75,6 +76,7 @@ public static partial class PlayerSetup
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 			StageButton(vUI);
+			WireTown(vUI);
 		});
 		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
@@ -119,7 +121,7 @@ public static partial class PlayerSetup
 		// The characters of the class chart's models.
 		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
 		{
-			Resources.RegisterPrefab(strModel, vOBJ => vOBJ.AddComponent<TM_CharacterCtrl>());
+			Resources.RegisterPrefab(strModel, vOBJ => Set(vOBJ.AddComponent<TM_CharacterCtrl>(), "m_vDynamicGaugeObject", null));
 		}
 		// Text input box: message, input field and OK button.
 		Resources.RegisterPrefab("popup_editbox", vOBJ =>
