@@ -10,40 +10,10 @@ public static partial class PlayerSetup
 	{
 		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
 		{
-			Resources.RegisterPrefab(strModel, vOBJ => Unit(vOBJ.AddComponent<TM_CharacterCtrl>()));
+			// the name plate comes from the field's gauge prefab, not from a pre-made object
+			Resources.RegisterPrefab(strModel, vOBJ => { TM_CharacterCtrl vChar = vOBJ.AddComponent<TM_CharacterCtrl>(); Set(vChar, "m_vDynamicGaugeObject", null); Unit(vChar); });
 		}
 		Resources.RegisterPrefab("mon_goblin", vOBJ => Unit(vOBJ.AddComponent<TM_MonsterCtrl>()));
-		RegisterPlayStage();
-	}
-
-	// The stage screen the fight runs in: no lobby menu, the game panel with the arrays its start reads, the stick's five buttons.
-	static void RegisterPlayStage()
-	{
-		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
-		{
-			Scene(strStage, "TM_PlayUI", NoMenu);
-		}
-		Resources.RegisterPrefab("in_game_panel", vOBJ =>
-		{
-			Component vPanel = vOBJ.AddComponent(Game("TM_GamePanelCtrl"));
-			Fill(vPanel, "m_vCurrentGainItemLabel", vOBJ, new[] { "gain0", "gain1" });
-			Fill(vPanel, "m_vFixLocations", vOBJ, new[] { "fix0", "fix1" });
-			Fill(vPanel, "m_vTPS", vOBJ, new[] { "perfect", "good", "notbad" });
-			Fill(vPanel, "m_vAutoPlay", vOBJ, new[] { "auto0", "auto1", "auto2" });
-			((GameObject[])Get(vPanel, "m_vAutoPlay"))[1].AddComponent<TM_AutoPlayButtonType>();
-			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
-			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
-			Fill(vPanel, "m_vGainResource", vOBJ, Names(vPanel.GetType().GetNestedType("TM_GainType", m_eFlags)));
-		});
-		Resources.RegisterPrefab("in_game_stick", vOBJ =>
-		{
-			TM_JoystickCtrl vStick = vOBJ.AddComponent<TM_JoystickCtrl>();
-			foreach (TM_JoyButtonCtrl vButton in (TM_JoyButtonCtrl[])Fill(vStick, "m_vButton", vOBJ, new[] { "Attack", "Skill1", "Skill2", "Skill3", "Skill4" }))
-			{
-				Set(vButton, "m_strKeyName", vButton.name);
-			}
-			Fill(vStick, "m_vJoyPads", vOBJ, new[] { "pad0", "pad1" });
-		});
 	}
 
 	// The placeholder controller of every model: the layer-0 states tagged with TM_AnimatableUnit's state codes,

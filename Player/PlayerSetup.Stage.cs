@@ -46,6 +46,7 @@ public static partial class PlayerSetup
 			vAuto[1].AddComponent<TM_AutoPlayButtonType>();
 			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
 			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
+			Fill(vPanel, "m_vGainResource", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_GainType", m_eFlags)));
 			GameObject vPause = (GameObject)Get(vPanel, "m_vPauseButton");
 			Button(vPause, out _).onClick.Add(new EventDelegate(vPanel, "OpenPopupPause"));
 			Cutscene((TM_CutsceneCtrl)Get(vPanel, "m_vCutsceneCtrl"), vPanel, "PopupGamePause");

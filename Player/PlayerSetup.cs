@@ -78,11 +78,7 @@ public static partial class PlayerSetup
 			StageButton(vUI);
 			WireTown(vUI);
 		});
-		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
-		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
-		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
-		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });
 		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
@@ -116,13 +112,6 @@ public static partial class PlayerSetup
 			}
 			Set(vBox, "m_vButtonGroup", vGroups);
 		});
-		// The touch pad of the field screens.
-		Resources.RegisterPrefab("in_game_stick", vOBJ => vOBJ.AddComponent<TM_JoystickCtrl>());
-		// The characters of the class chart's models.
-		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
-		{
-			Resources.RegisterPrefab(strModel, vOBJ => Set(vOBJ.AddComponent<TM_CharacterCtrl>(), "m_vDynamicGaugeObject", null));
-		}
 		// Text input box: message, input field and OK button.
 		Resources.RegisterPrefab("popup_editbox", vOBJ =>
 		{

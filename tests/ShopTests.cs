@@ -60,7 +60,7 @@ public class ShopTests
 		// another tab: the boosts, priced in gold and odin
 		Program.Execute("touch " + m_strShop + "tab_boost");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
-		Assert.Contains(m_strItem + "/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
+		Assert.Contains(m_strItem + "#2/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
 	}
 
 	[Fact]

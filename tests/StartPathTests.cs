@@ -28,14 +28,17 @@ public class StartPathTests
 		TestGame.Start("start-path-1");
 		AssertTown("StartHero", true);
 
-		// another account asking for the same nick name: the prompt again, with the code's retry message
-		TestGame.Start("start-path-2");
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(TestGame.m_strNickInput)));
-		Program.Execute("type " + TestGame.m_strNickInput + " StartHero");
-		Program.Execute("touch " + TestGame.m_strNickOK);
-		string strRetry = TestGame.m_strPopups + "popup_editbox(Clone)/m_vMSG  \"" + Localization.Get("text_key_ui_retry_nick_msg") + "\"";
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strRetry)));
-		Assert.Contains(TestGame.m_strNickInput, TestGame.Screen());
+		// another account asking for the same nick name (a Player of its own): the prompt again, with the code's retry message
+		using (OtherPlayer vOther = new OtherPlayer("start-path-2"))
+		{
+			string strRetry = TestGame.m_strPopups + "popup_editbox(Clone)/m_vMSG  \"" + Localization.Get("text_key_ui_retry_nick_msg") + "\"";
+			Assert.True(vOther.WaitFor(strScreen =>
+			{
+				if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) vOther.Send("touch " + TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+				else if (strScreen.Contains(TestGame.m_strNickInput) && !strScreen.Contains(strRetry)) { vOther.Send("type " + TestGame.m_strNickInput + " StartHero"); vOther.Send("touch " + TestGame.m_strNickOK); }
+				return strScreen.Contains(strRetry) && strScreen.Contains(TestGame.m_strNickInput);
+			}, 120f));
+		}
 	}
 
 	// The town with its sessions logged in; the top menu shows name, level and gold.

@@ -53,6 +53,8 @@ public static class TestGame
 	// Loads the first scene as the Player does, signed in as the account, and runs it until the log-in screen is up.
 	public static void Start(string strUser)
 	{
+		// the game runs on the test's thread as on the Player's: with no synchronization context of the test runner's
+		System.Threading.SynchronizationContext.SetSynchronizationContext(null);
 		_ = a_vServer;
 		Environment.SetEnvironmentVariable("TM_LOCAL_USER", strUser);
 		if (strUser != PlayerPrefs.GetString("Account ID", strUser))	// another account signed in last: this one signs in anew
@@ -70,7 +72,6 @@ public static class TestGame
 	{
 		Start(strUser);
 		TM_CharacterUI vChosen = null;	// chosen once, as a touch does (the wait box holds further touches)
-		bool bChosen = false;	// the character is chosen once, as a user touches start once
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -81,7 +82,6 @@ public static class TestGame
 			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && vSelect != vChosen)
 			{
 				vChosen = vSelect;
-			if (!bChosen && UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && (bChosen = true))
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
 			}
 			return InTown();

@@ -17,10 +17,9 @@ namespace TM_GameServer
 	public partial class GameApi
 	{
 		// resource types (TM_ResourceType)
-		const int m_iGold = 1, m_iOdin = 2, m_iAdvPoint = 301;
+		const int m_iAdvPoint = 301;
 		static readonly int[] m_vBoostTypes = { 201, 202, 203 };
 		static readonly string[] m_vRankKeys = { "Perfect", "Good", "NotBad", "Failed" };
-		readonly Random m_vRandom = new Random();
 
 		void AddStageAPIs()
 		{
@@ -42,8 +41,6 @@ namespace TM_GameServer
 				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
 		}
 
-		long Resource(Account vAcc, int iType) { return vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0L; }
-
 		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6-v8 gold/EXP/item boost, v9 sweep tickets,
 		// v10-v12 gold for the HP/AP/DP consumables, v13 tutorial: -30 too few adventure points, -40 too little gold
 		JSONNode StageStart(Call c)
@@ -58,19 +55,19 @@ namespace TM_GameServer
 
 			long lAdvPoint = c.I(13) == 1 ? 0 : vStage["lUseAdventurePoint"].AsLong;
 			long lGold = c.L(10) + c.L(11) + c.L(12);
-			if (Resource(vAcc, m_iAdvPoint) < lAdvPoint)
+			if (Count(vAcc, m_iAdvPoint) < lAdvPoint)
 				return Result(-30);
-			if (Resource(vAcc, m_iGold) < lGold)
+			if (Count(vAcc, m_iGold) < lGold)
 				return Result(-40);
 
-			vAcc.m_dicResources[m_iAdvPoint] = Resource(vAcc, m_iAdvPoint) - lAdvPoint;
-			vAcc.m_dicResources[m_iGold] = Resource(vAcc, m_iGold) - lGold;
+			vAcc.m_dicResources[m_iAdvPoint] = Count(vAcc, m_iAdvPoint) - lAdvPoint;
+			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) - lGold;
 			int[] vUsed = new int[m_vBoostTypes.Length];
 			for (int i = 0; i < m_vBoostTypes.Length; ++i)
 			{
-				if (c.I(6 + i) == 1 && Resource(vAcc, m_vBoostTypes[i]) > 0)
+				if (c.I(6 + i) == 1 && Count(vAcc, m_vBoostTypes[i]) > 0)
 				{
-					vAcc.m_dicResources[m_vBoostTypes[i]] = Resource(vAcc, m_vBoostTypes[i]) - 1;
+					vAcc.m_dicResources[m_vBoostTypes[i]] = Count(vAcc, m_vBoostTypes[i]) - 1;
 					vUsed[i] = 1;
 				}
 			}
@@ -112,7 +109,7 @@ namespace TM_GameServer
 			long lGold = (long)(vStage["lGold"].AsLong * fRate) * iRepeat, lEXP = (long)(vStage["lEXP"].AsLong * fRate) * iRepeat;
 
 			int iLevel = Level(vChar.L("EXP"));
-			vAcc.m_dicResources[m_iGold] = Resource(vAcc, m_iGold) + lGold;
+			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) + lGold;
 			vChar["EXP"] = Text(vChar.L("EXP") + lEXP);
 
 			string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture);
@@ -148,10 +145,10 @@ namespace TM_GameServer
 			Account vAcc = m_vState.Find(c.L(3));
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
 				return Result(vAcc == null ? -1 : -2);
-			if (Resource(vAcc, m_iOdin) < c.L(4))
+			if (Count(vAcc, m_iOdin) < c.L(4))
 				return Result(-18);
 
-			vAcc.m_dicResources[m_iOdin] = Resource(vAcc, m_iOdin) - c.L(4);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - c.L(4);
 			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 	}
