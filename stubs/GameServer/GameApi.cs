@@ -287,8 +287,7 @@ namespace TM_GameServer
 			if (vAcc == null)
 				return Answer(-1);
 
-			List<Row> vResources = vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
-				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
+			List<Row> vResources = Resources(vAcc);
 			GrantSpareItems(vAcc);
 			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).Select(v => WithInven(vAcc, v)).ToList();
 			return Answer(0, One(R("Table Type", 2)), vResources, One(R("Table Type", 3)), vCHARs,
