@@ -34,8 +34,9 @@ public static class TestGame
 				Environment.SetEnvironmentVariable("TM_DATA_DIR", a_strDataDir);
 				Environment.SetEnvironmentVariable("TM_API_URL", "http://127.0.0.1:" + iHttp + "/api");
 				Environment.SetEnvironmentVariable("TM_DATA_URL", "http://127.0.0.1:" + iHttp + "/data");
-				// started off the test's synchronization context, which would wait for the server's accept loop to end
-				s_vServer = System.Threading.Tasks.Task.Run(() => TM_GameServer.GameServer.Start(iHttp, iSocket)).Result;
+				// started with no synchronization context of the test runner's, which would wait for the server's accept loop to end
+				System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+				s_vServer = TM_GameServer.GameServer.Start(iHttp, iSocket);
 				s_vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
 				PlayerSetup.Register();
 			}
