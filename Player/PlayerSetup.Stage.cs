@@ -22,7 +22,12 @@ public static partial class PlayerSetup
 				GameObject vBtn = Child(vOBJ, "stage_" + iStage);
 				TM_StageCtrl vCtrl = vBtn.AddComponent<TM_StageCtrl>();
 				vCtrl.a_iStageID = iStage;
-				Fill(vCtrl, "m_vClearRankingMarkSet", vBtn, Names(typeof(TM_StageCtrl).GetNestedType("TM_Rank_Level", m_eFlags)));
+				// a star per rank reached, shown once the stage is cleared
+				foreach (GameObject vStar in (GameObject[])Fill(vCtrl, "m_vClearRankingMarkSet", vBtn, Names(typeof(TM_StageCtrl).GetNestedType("TM_Rank_Level", m_eFlags))))
+				{
+					vStar.AddComponent<UISprite>().spriteName = "icon_star";
+					vStar.SetActive(false);
+				}
 				UIEventTrigger vTrigger = Button(vBtn, out _);
 				vTrigger.onClick.Add(new EventDelegate(vCtrl, "DoDisableStageBtnSet"));
 				vTrigger.onClick.Add(new EventDelegate(vCtrl, "DoSTAGE"));
@@ -69,6 +74,8 @@ public static partial class PlayerSetup
 			GameObject[] vDeath = (GameObject[])Fill(vResult, "m_vDeathGroups", vOBJ, Prefix("death_", Names(t.GetNestedType("eDeathGroups", m_eFlags))));
 			GameObject[] vFail = (GameObject[])Fill(vResult, "m_vFailGroups", vOBJ, Prefix("fail_", Names(t.GetNestedType("eFailGroups", m_eFlags))));
 			GameObject[] vPause = (GameObject[])Fill(vResult, "m_vPauseGroups", vOBJ, Prefix("pause_", Names(t.GetNestedType("ePauseGroups", m_eFlags))));
+			foreach (string strRank in new[] { "perfect", "good", "notbad" })
+				vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), strRank)].AddComponent<UISprite>().spriteName = "result_rank_" + strRank;
 			Fill(vResult, "m_vLabels", vOBJ, Names(t.GetNestedType("eLabelGroups", m_eFlags)));
 			Fill(vResult, "m_vRankPerTweenPlayer", vOBJ, new[] { "rank_perfect", "rank_good", "rank_notbad" });
 			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });

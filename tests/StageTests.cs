@@ -40,6 +40,40 @@ public class StageTests
 		Assert.Equal(29L, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.adv_point));
 	}
 
+	// Stage 1001 played with the attack button until its monsters fall and the exit trigger ends it: the result
+	// window's rank, gold and EXP; back on the stage select the stage's stars and the top menu's new gold.
+	[Fact]
+	public void TheFirstStageIsPlayedToItsResult_TheStageSelectShowsItsStarsAndTheNewGold()
+	{
+		OpenPrepare("stage-4", "StageFour", 1001);
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+
+		const string strResult = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
+		const string strAttack = "/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack";
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "success_btt_go_lobby");
+		}, 40));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strResult + "success_perfect  [result_rank_perfect]", strScreen);
+		Assert.Contains(strResult + "gold  \"180\"", strScreen);
+		Assert.Contains(strResult + "exp  \"90\"", strScreen);
+
+		Program.Execute("touch " + strResult + "success_btt_go_lobby");
+		string strButton = m_strStage + "m_vChapterParent/stageset_chapter1(Clone)/stage_1001/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strButton + "Perfect  [icon_star]"), 30));
+		strScreen = TestGame.Screen();
+		Assert.Contains(strButton + "NotBad  [icon_star]", strScreen);
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vGoldText  \"1,180\"", strScreen);
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vProgressBar/m_vAmountUI  \"90 %\"", strScreen);
+		Assert.Equal(1, Account("stage-4").m_vSTAGEs.Count);
+	}
+
 	[Fact]
 	public void AStageStartIsRefused_BeforeThePreviousStageIsCleared_AndWithoutAdventurePoints()
 	{

@@ -1,7 +1,7 @@
 // Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
 // adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
-// clear time against the stage's times, pays the chart's gold and EXP, counts the stage and checks the result
-// flag the client encodes; a revival takes odin. Everything is read from the shipped charts.
+// clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops,
+// counts the stage and checks the result flag the client encodes; a revival takes odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,12 +101,28 @@ namespace TM_GameServer
 			if (lFlag - (iStage + c.L(13) + c.L(7) + vChar.L("EXP")) < 0)
 				return Result(-255);
 
-			// the rank by the clear time against the stage's times; the reward by the chart's reward rate of that rank
+			// the rank by the clear time against the stage's times; the reward as the game counts it: the stage's gold and
+			// EXP at the rank's reward rate, and the drops of the stage's units (a clear has felled them all) raised by
+			// the rank's rate above NotBad's
 			int iRank = 3;
 			if (c.I(6) == 1)
 				for (iRank = 0; iRank < 2 && c.L(7) >= vStage["fTime" + iRank].AsFloat; ++iRank) { }
-			float fRate = iRank < 3 ? ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102)["fParam" + iRank].AsFloat * vStage["fRewardRate"].AsFloat : 0f;
-			long lGold = (long)(vStage["lGold"].AsLong * fRate) * iRepeat, lEXP = (long)(vStage["lEXP"].AsLong * fRate) * iRepeat;
+			JSONNode vRates = ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102);
+			long lGold = 0, lEXP = 0;
+			if (iRank < 3)
+			{
+				float fRate = vRates["fParam" + iRank].AsFloat, fExtra = iRank < 2 ? fRate - vRates["fParam2"].AsFloat : 0f;
+				JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+				long lDropGold = 0, lDropEXP = 0;
+				foreach (JSONNode vSpawn in vUnits["TM_SPAWN_CHART"].Childs)
+				{
+					JSONNode vUnit = vUnits["TM_UNIT_CHART"].Childs.First(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt);
+					lDropGold += vUnit["lDropGold"].AsLong;
+					lDropEXP += vUnit["lDropEXP"].AsLong;
+				}
+				lGold = ((long)(vStage["lGold"].AsLong * fRate) + lDropGold + (long)(fExtra * lDropGold)) * iRepeat;
+				lEXP = ((long)(vStage["lEXP"].AsLong * fRate) + lDropEXP + (long)(fExtra * lDropEXP)) * iRepeat;
+			}
 
 			int iLevel = Level(vChar.L("EXP"));
 			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) + lGold;
