@@ -74,6 +74,38 @@ public class StageTests
 		Assert.Equal(1, Account("stage-4").m_vSTAGEs.Count);
 	}
 
+	// Into stage 1001 from its prepare window, and its character's HP let down to 1: the goblins finish it and the
+	// death window offers the revival.
+	static void DieInTheFirstStage(string strUser, string strNick)
+	{
+		OpenPrepare(strUser, strNick, 1001);
+		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack/"), 30));
+		Object.FindObjectOfType<TM_CharacterCtrl>().a_iHP = 1;
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "revival_cost_enable  \"10\""), 30));
+	}
+
+	const string m_strDeath = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
+
+	// The revival takes the stage's 10 odin and brings the character back at full HP; with the odin gone on the
+	// server, the server refuses it and the game says so.
+	[Fact]
+	public void ADeathIsRevivedWithOdin_AndRefusedWithoutEnoughOdin()
+	{
+		DieInTheFirstStage("stage-5", "StageFive");
+		Program.Execute("touch " + m_strDeath + "death_btt_revival_enable");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vGameUIs/in_game_panel(Clone)/m_vCharHP/m_vValueUI  \"241\""), 10));
+		Assert.DoesNotContain(m_strDeath, TestGame.Screen());
+		Assert.Equal(0, Account("stage-5").m_dicResources[(int)TM_ResourceType.odin]);
+
+		DieInTheFirstStage("stage-6", "StageSix");
+		Account("stage-6").m_dicResources[(int)TM_ResourceType.odin] = 5;
+		Program.Execute("touch " + m_strDeath + "death_btt_revival_enable");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""), 10));
+		Assert.Contains(m_strDeath + "death_btt_revival_enable", TestGame.Screen());
+		Assert.Equal(5, Account("stage-6").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
 	[Fact]
 	public void AStageStartIsRefused_BeforeThePreviousStageIsCleared_AndWithoutAdventurePoints()
 	{
