@@ -1,5 +1,6 @@
 // The campaign as the Player joins it: from the town's stage button to the stage select, a stage's prepare
 // window and its start into the stage; the prepare window's refusals.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -104,6 +105,27 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""), 10));
 		Assert.Contains(m_strDeath + "death_btt_revival_enable", TestGame.Screen());
 		Assert.Equal(5, Account("stage-6").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
+	// The pause button, then Quit: the game asks first; on Quit the stage counts as failed and the stage select
+	// comes back without stars.
+	[Fact]
+	public void APausedStageIsQuitAfterTheQuestion_BackOnTheStageSelect()
+	{
+		OpenPrepare("stage-7", "StageSeven", 1001);
+		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack/"), 30));
+		Program.Execute("touch /ui_stage_1001/m_vGameUIs/in_game_panel(Clone)/m_vPauseButton");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "pause_btt_exit"), 10));
+		Program.Execute("touch " + m_strDeath + "pause_btt_exit");
+		const string strBox = "/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_pause_exit") + "\""), 10));
+
+		Program.Execute("touch " + strBox + "TwoButton/btn1");
+		string strButton = m_strStage + "m_vChapterParent/stageset_chapter1(Clone)/stage_1001/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strButton), 30));
+		Assert.DoesNotContain(strButton + "NotBad  [icon_star]", TestGame.Screen());
+		Assert.Equal(1, Account("stage-7").m_vSTAGEs.Single().L("Failed"));
 	}
 
 	[Fact]
