@@ -9,6 +9,20 @@ public static partial class PlayerSetup
 	{
 		Scene("ui_scene_stage", "TM_StageUI", StageScene);
 		RegisterStagePlay();
+		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
+		// pages show an NPC portrait and go on with the next button.
+		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
+		{
+			Wire(vOBJ.AddComponent(Game("TM_TutorialCtrl")), "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
+		});
+		Resources.RegisterPrefab("popup_Message_ctrl", vOBJ =>
+		{
+			TM_MessageCtrl vMSG = vOBJ.AddComponent<TM_MessageCtrl>();
+			Wire(vMSG, "m_vGameObjCtrl", vOBJ.AddComponent<TM_GameObjCtrl>());
+			GameObject[] vNPCs = (GameObject[])Fill(vMSG, "m_vNPCs", vOBJ, new[] { "npc0" });
+			vNPCs[0].AddComponent<UISprite>().spriteName = "npc_portrait_0";
+			Button(Child(vOBJ, "btn_next"), out _).onClick.Add(new EventDelegate(vMSG, "DoNext"));
+		});
 		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
 		{
 			Scene(strStage, "TM_PlayUI", NoMenu);

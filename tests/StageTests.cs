@@ -128,6 +128,24 @@ public class StageTests
 		Assert.Equal(1, Account("stage-7").m_vSTAGEs.Single().L("Failed"));
 	}
 
+	// The town visit of a new account opens the first tutorial's message pages: its title, text and NPC; the next
+	// button turns the pages, and after the last one the tutorial closes.
+	[Fact]
+	public void TheFirstTownVisitOpensTheFirstTutorialsMessagePages()
+	{
+		TestGame.EnterTown("stage-8", "StageEight");
+		const string strPage = "/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl(Clone)/";
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strPage + "m_lblTitle  \"" + Localization.Get("text_key_tutorial_title_1") + "\"", strScreen);
+		Assert.Contains(strPage + "m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_1") + "\"", strScreen);
+		Assert.Contains(strPage + "npc0  [npc_portrait_0]", strScreen);
+
+		Program.Execute("touch " + strPage + "btn_next");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strPage + "m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_2") + "\""), 5));
+		Program.Execute("touch " + strPage + "btn_next");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl") && !TestGame.Screen().Contains("ui_tutorial_base"), 5));
+	}
+
 	[Fact]
 	public void AStageStartIsRefused_BeforeThePreviousStageIsCleared_AndWithoutAdventurePoints()
 	{

@@ -44,7 +44,7 @@ public class TM_TutorialData : TM_ChartData
 
         m_strGroupName = TM_JSONCtrl.Get(vNode, "strGroupName");
 
-        m_eRequiredT = (TM_TutorialTYPE)TM_JSONCtrl.GetBYTE(vNode, "btRequiredT", (byte)0);
+        m_eRequiredT = (TM_TutorialTYPE)TM_JSONCtrl.GetBYTE(vNode, "btRequiredT", (byte)TM_TutorialTYPE.None);
         m_eTutorialType = (TM_TutorialTYPE)TM_JSONCtrl.GetBYTE(vNode, "btTutorialType", (byte)0);
     }
 

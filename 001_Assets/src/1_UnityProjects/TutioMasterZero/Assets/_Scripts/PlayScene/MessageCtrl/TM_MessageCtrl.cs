@@ -127,11 +127,11 @@ public class TM_MessageCtrl : TM_PauseCtrl
 
     private void ResetTitle(string strTitleKEY)
     {
-        ResetFormatKEY(m_lblTitle, "text_key_ui_format_val", new object[] { strTitleKEY });
+        ResetFormatKEY(m_lblTitle, "text_key_ui_format_val", new object[] { Localization.Get(strTitleKEY) });
     }
     private void ResetExplanationLabel(string strExplanationKEY)
     {
-        ResetFormatKEY(m_lblExplanation, "text_key_ui_format_val", new object[] { strExplanationKEY });
+        ResetFormatKEY(m_lblExplanation, "text_key_ui_format_val", new object[] { Localization.Get(strExplanationKEY) });
     }
 
     private void ResetExplanationObject(GameObject vObject)
