@@ -129,7 +129,7 @@ public class StageTests
 	}
 
 	// The town visit of a new account opens the first tutorial's message pages: its title, text and NPC; the next
-	// button turns the pages, and after the last one the tutorial closes.
+	// button turns the pages, and after the last one the tutorial closes; the next visit remembers them read.
 	[Fact]
 	public void TheFirstTownVisitOpensTheFirstTutorialsMessagePages()
 	{
@@ -144,6 +144,10 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strPage + "m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_2") + "\""), 5));
 		Program.Execute("touch " + strPage + "btn_next");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl") && !TestGame.Screen().Contains("ui_tutorial_base"), 5));
+
+		// the pages read are remembered: the next visit does not open them again
+		TestGame.EnterTown("stage-8", "StageEight");
+		Assert.DoesNotContain("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl", TestGame.Screen());
 	}
 
 	[Fact]
