@@ -9,6 +9,17 @@ public static partial class PlayerSetup
 	{
 		Scene("ui_scene_stage", "TM_StageUI", StageScene);
 		RegisterStagePlay();
+		// The totals of an auto-exploration: a label per drop grade at its place, the close button.
+		Resources.RegisterPrefab("popup_continuity_result_info", vOBJ =>
+		{
+			TM_ContinuityExploreResultCtrl vCtrl = vOBJ.AddComponent<TM_ContinuityExploreResultCtrl>();
+			string[] vGrades = Array.ConvertAll(new int[8], i => "grade");
+			foreach (UILabel vGrade in (UILabel[])Fill(vCtrl, "m_vResultGradeLabel", vOBJ, vGrades)) vGrade.gameObject.SetActive(false);
+			Fill(vCtrl, "m_vResultGradeTransform", vOBJ, Prefix("place_", vGrades));
+			UIEventTrigger vClose = Button((GameObject)Get(vCtrl, "m_vBottomButton"), out _);
+			vClose.onClick.Add(new EventDelegate(vCtrl, "ResetResultData"));
+			vClose.onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
+		});
 		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
 		// pages show an NPC portrait and go on with the next button.
 		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
@@ -108,6 +119,7 @@ public static partial class PlayerSetup
 			ResultButton(vDeath[4], vResult, "OnGiveUp", vDeath[4]);
 			ResultButton(vPause[0], vResult, "OnExit", null);
 			ResultButton(vPause[2], vResult, "Resume", null);
+			ResultButton(Child((GameObject)Get(vResult, "m_vConsecutivelyObject"), "btn_cancel"), vResult, "AskCancelConsecutivelyExplore", null);
 		});
 	}
 
@@ -150,6 +162,7 @@ public static partial class PlayerSetup
 
 		TM_StagePrepareCtrl vPrepare = (TM_StagePrepareCtrl)Get(vUI, "m_vPrepareWindow");
 		GameObject vWindow = vPrepare.gameObject;
+		vWindow.transform.SetParent(((GameObject)Get(vUI, "m_vRootUI")).transform, false);
 		UnityEngine.Object.DestroyImmediate(((Component)Get(vPrepare, "m_vTopMenuCtrl")).gameObject);
 		Set(vPrepare, "m_vTopMenuCtrl", vMenu);
 		Fill(vPrepare, "m_vPrepareWindowLabels", vWindow, Names(typeof(TM_StagePrepareCtrl).GetNestedType("E_PrepareWIndowFormatLabels", m_eFlags)));

@@ -8,7 +8,7 @@ using Xunit;
 public class StageTests
 {
 	const string m_strStage = "/ui_scene_stage/";
-	const string m_strPrepare = m_strStage + "m_vPrepareWindow/";
+	const string m_strPrepare = m_strStage + "m_vRootUI/m_vPrepareWindow/";
 	const string m_strMessage = m_strStage + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"";
 
 	// The town's stage button, then the chapter's stage button: the prepare window of that stage.
@@ -53,6 +53,8 @@ public class StageTests
 
 		const string strResult = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
 		const string strAttack = "/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strAttack + "/"), 30));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
 		int iFrame = 0;
 		Assert.True(TestGame.RunUntil(() =>
 		{
@@ -82,6 +84,7 @@ public class StageTests
 		OpenPrepare(strUser, strNick, 1001);
 		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack/"), 30));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
 		Object.FindObjectOfType<TM_CharacterCtrl>().a_iHP = 1;
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "revival_cost_enable  \"10\""), 30));
 	}
@@ -148,6 +151,30 @@ public class StageTests
 		// the pages read are remembered: the next visit does not open them again
 		TestGame.EnterTown("stage-8", "StageEight");
 		Assert.DoesNotContain("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl", TestGame.Screen());
+	}
+
+	// Auto-exploration: the stage is played by itself and started again from the stage select, an adventure point
+	// each time, until it is stopped in a result window; the stage select then shows the totals.
+	[Fact]
+	public void AutoExplorationRepeatsTheStageUntilStopped_ThenShowsItsTotals()
+	{
+		OpenPrepare("stage-9", "StageNine", 1001);
+		Program.Execute("touch " + m_strPrepare + "Explore_Continuing");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vConsecutivelyTimeLabel  \"" + string.Format(Localization.Get("text_key_seconds"), 1)), 40));
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vAPText  \"29\"", TestGame.Screen());
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "m_vConsecutivelyObject/btn_cancel"), 40));
+		Assert.Equal(28, Account("stage-9").m_dicResources[(int)TM_ResourceType.adv_point]);
+
+		Program.Execute("touch " + m_strDeath + "m_vConsecutivelyObject/btn_cancel");
+		const string strBox = "/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_ask_cancel_consecutively") + "\""), 5));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
+		Program.Execute("touch " + m_strDeath + "success_btt_go_lobby");
+		const string strTotals = m_strStage + "m_vPopupUIs/popup_continuity_result_info(Clone)/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strTotals + "m_vResultGoldLabel  \"Gold +"), 30));
+		Assert.Contains(strTotals + "m_vResultExpLabel  \"EXP +", TestGame.Screen());
+		Assert.Equal(2, Account("stage-9").m_vSTAGEs.Single().L("Perfect"));
 	}
 
 	[Fact]
