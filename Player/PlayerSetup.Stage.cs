@@ -1,5 +1,5 @@
 // The campaign's scenes and prefabs: the town's stage button, the stage select with its prepare window and the
-// chapter's stage set, and the stage scenes.
+// chapter's stage set, the stage scenes, the auto-exploration totals, and the tutorial with its message pages.
 using System;
 using UnityEngine;
 
