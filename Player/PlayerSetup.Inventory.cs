@@ -49,10 +49,20 @@ public static partial class PlayerSetup
 		GameObject[] vPopups = (GameObject[])Fill(vUI, "m_vPopupDetail", vRoot, Names(vUI.GetType().GetNestedType("TM_PopupDetailType", m_eFlags)));
 		string[] vPopupTypes = { "TM_CharacterInfoCtrl", "TM_DetailinfoCtrl", "TM_DetailinfoCtrl", "TM_MineralInfoCtrl", "TM_ItemResultCtrl", "TM_ItemResultCtrl" };
 		for (int i = 0; i < vPopups.Length; i++) { vPopups[i].AddComponent(Game(vPopupTypes[i])); vPopups[i].SetActive(false); }
-		foreach (GameObject vItem in (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags))))
-			vItem.AddComponent<TM_ItemCtrl>();
+		// the item and compare popups: each shows its item, and its buttons equip, release all, sell and lock that item
+		GameObject[] vDetails = (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags)));
+		for (int i = 0; i < vDetails.Length; i++)
+		{
+			vDetails[i].AddComponent<TM_ItemCtrl>();
+			vDetails[i].transform.SetParent(vPopups[i + 1].transform, false);
+			MonoBehaviour vInfo = (MonoBehaviour)vPopups[i + 1].GetComponent(Game("TM_DetailinfoCtrl"));
+			foreach ((string strButton, MonoBehaviour vTarget, string strMethod) in new[] { ("m_vEquipButton", (MonoBehaviour)vUI, "OnEquipPopup"),
+				("m_vAllReleaseButton", (MonoBehaviour)vUI, "OnAllReleasePopup"), ("m_vSellButton", (MonoBehaviour)vUI, "OnItemSell"), ("m_vLockButton", vInfo, "OnLock") })
+				Touch((GameObject)Get(vInfo, strButton), vTarget, strMethod).parameters[0].obj = vDetails[i];
+		}
 		string[] vParts = Names(typeof(TM_EquipPart));
-		Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts));
+		foreach (GameObject vSlot in (GameObject[])Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts)))
+			Touch(vSlot, (MonoBehaviour)vUI, "OnEquipSlotDetail").parameters[0].obj = vSlot;
 		foreach (GameObject vItem in (GameObject[])Fill(vUI, "m_vEquipItem", vRoot, Prefix("equip_", vParts)))
 			vItem.AddComponent<TM_ItemCtrl>();
 		Fill(vUI, "m_vEquipSlotRarity", vRoot, Prefix("rarity_", vParts));

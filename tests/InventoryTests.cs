@@ -30,4 +30,20 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "characterinfo/m_vLevel  \"Lv. 1\"", strScreen);
 		Assert.Contains(m_strScene + "equip_weapon/m_vItemName  \"" + Localization.Get("text_key_item_1001") + "\"", strScreen);
 	}
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
+
+	[Fact]
+	public void AnItemTouchedIsEquippedAndUnequippedFromItsPopup()
+	{
+		OpenInventory("inv-equip", "InvEquip");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Assert.Contains(m_strScene + "item/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
+		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
+		Program.Execute("touch " + m_strScene + "slot_weapon");
+		Assert.Contains(m_strScene + "compare/m_vEquipButtonText  \"Unequip\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "compare/m_vEquipButton");
+		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"20\""));
+	}
 }
