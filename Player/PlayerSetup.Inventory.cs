@@ -49,7 +49,7 @@ public static partial class PlayerSetup
 		GameObject[] vPopups = (GameObject[])Fill(vUI, "m_vPopupDetail", vRoot, Names(vUI.GetType().GetNestedType("TM_PopupDetailType", m_eFlags)));
 		string[] vPopupTypes = { "TM_CharacterInfoCtrl", "TM_DetailinfoCtrl", "TM_DetailinfoCtrl", "TM_MineralInfoCtrl", "TM_ItemResultCtrl", "TM_ItemResultCtrl" };
 		for (int i = 0; i < vPopups.Length; i++) { vPopups[i].AddComponent(Game(vPopupTypes[i])); vPopups[i].SetActive(false); }
-		// the item and compare popups: each shows its item, and its buttons equip, release all, sell and lock that item
+		// the item and compare popups: each shows its item, and its buttons (each with its text) equip, release all, sell and lock that item
 		GameObject[] vDetails = (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags)));
 		for (int i = 0; i < vDetails.Length; i++)
 		{
@@ -58,7 +58,11 @@ public static partial class PlayerSetup
 			MonoBehaviour vInfo = (MonoBehaviour)vPopups[i + 1].GetComponent(Game("TM_DetailinfoCtrl"));
 			foreach ((string strButton, MonoBehaviour vTarget, string strMethod) in new[] { ("m_vEquipButton", (MonoBehaviour)vUI, "OnEquipPopup"),
 				("m_vAllReleaseButton", (MonoBehaviour)vUI, "OnAllReleasePopup"), ("m_vSellButton", (MonoBehaviour)vUI, "OnItemSell"), ("m_vLockButton", vInfo, "OnLock") })
-				Touch((GameObject)Get(vInfo, strButton), vTarget, strMethod).parameters[0].obj = vDetails[i];
+			{
+				GameObject vButton = (GameObject)Get(vInfo, strButton);
+				Touch(vButton, vTarget, strMethod).parameters[0].obj = vDetails[i];
+				((Component)Get(vInfo, strButton + "Text")).transform.SetParent(vButton.transform, false);
+			}
 		}
 		string[] vParts = Names(typeof(TM_EquipPart));
 		foreach (GameObject vSlot in (GameObject[])Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts)))

@@ -38,12 +38,51 @@ public class InventoryTests
 	{
 		OpenInventory("inv-equip", "InvEquip");
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
-		Assert.Contains(m_strScene + "item/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "item/m_vEquipButton/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
 		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
 		Program.Execute("touch " + m_strScene + "slot_weapon");
-		Assert.Contains(m_strScene + "compare/m_vEquipButtonText  \"Unequip\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "compare/m_vEquipButton/m_vEquipButtonText  \"Unequip\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "compare/m_vEquipButton");
 		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"20\""));
+	}
+
+	const string m_strBox = m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/";
+
+	[Fact]
+	public void AnItemSoldBringsItsSalePrice()
+	{
+		OpenInventory("inv-sell", "InvSell");
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/m_vSellButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Sell this item for 50 gold?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
+		Assert.True(Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
+		Assert.True(Shows(m_strScene + "m_vItemCount  \"6/50\""));
+	}
+
+	// A locked item and an equipped one offer no sale; unlocked, the item can be sold again.
+	[Fact]
+	public void LockedAndEquippedItemsAreNotForSale()
+	{
+		OpenInventory("inv-lock", "InvLock");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "item/m_vLockButton/m_vLockButtonText  \"Unlock\"", strScreen);
+		Assert.DoesNotContain(m_strScene + "item/m_vSellButton/", strScreen);
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "slot_weapon");
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "compare/m_vEquipButton/m_vEquipButtonText  \"Unequip\"", strScreen);
+		Assert.DoesNotContain(m_strScene + "compare/m_vSellButton/", strScreen);
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is unlocked.\""));
+		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
 	}
 }
