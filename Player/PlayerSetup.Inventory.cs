@@ -38,7 +38,26 @@ public static partial class PlayerSetup
 		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckBoxLabels", vTabs[7], Numbered("grade", 8));
 		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckMarks", vTabs[7], Numbered("mark", 8));
 		Component vGrow = vTabs[2].GetComponent(Game("TM_GrowItemCtrl"));
+		// the grow tab: its item, the auto-register grade boxes, and ten material slots, each with its flying icon and background
+		((GameObject)Get(vGrow, "m_vItemUI")).AddComponent<TM_ItemCtrl>();
 		Fill(vGrow, "m_vPopupAutoRegCheckLabel", vTabs[2], Numbered("autoreg", 8));
+		Fill(vGrow, "m_vPopupAutoRegCheckMark", vTabs[2], Numbered("automark", 8));
+		Fill(vGrow, "m_vPopupAutoRegCheckBox", vTabs[2], Numbered("autobox", 8));
+		Fill(vGrow, "m_vPopupAutoRegGradeObj", vTabs[2], Numbered("autograde", 8));
+		GameObject[] vSlots = (GameObject[])Fill(vGrow, "m_vGrowSlotSet", vTabs[2], Numbered("slot", 10));
+		foreach (GameObject vSlot in vSlots) vSlot.AddComponent<UIWidget>();
+		Fill(vGrow, "m_vGrowSlotBG", vTabs[2], Numbered("slotbg", 10));
+		Fill(vGrow, "m_vGrowSlotICON", vTabs[2], Numbered("sloticon", 10));
+		Fill(vGrow, "m_vGrowItemUpgrade", vTabs[2], Numbered("slotupgrade", 10));
+		Fill(vGrow, "m_vGrowItemSet", vTabs[2], Numbered("slotitem", 10));
+		foreach (string strSet in new[] { "m_vGrowTweenICONSet", "m_vGrowTweenBGSet" })
+			foreach (GameObject vTween in (GameObject[])Fill(vGrow, strSet, vTabs[2], Numbered(strSet.Substring(11), 10)))
+			{
+				vTween.AddComponent<TweenPosition>().enabled = false;
+				vTween.AddComponent<TweenScale>().enabled = false;
+				vTween.AddComponent<TweenAlpha>().enabled = false;
+			}
+		Touch(Child(vTabs[2], "start"), (MonoBehaviour)vUI, "OnItemGrowthStartBtnClick");
 		Fill(vUI, "m_vItemListGrid", vRoot, Names(typeof(TM_InventoryIconType)));
 		Set(vUI, "m_vItemListPanel", Child(vRoot, "m_vItemListPanel").AddComponent<UIPanel>());
 		string[] vItemTabs = Names(typeof(TM_ItemTabType));
@@ -63,6 +82,11 @@ public static partial class PlayerSetup
 				Touch(vButton, vTarget, strMethod).parameters[0].obj = vDetails[i];
 				((Component)Get(vInfo, strButton + "Text")).transform.SetParent(vButton.transform, false);
 			}
+			// the smith's buttons, one per TM_SmithType, each opening its tab for that item
+			string[] vSmiths = { "OnGrowItem", "OnMixItem", "OnAdvancement", "OnTranscend", "OnReinforce" };
+			UISprite[] vSmithBtns = (UISprite[])Fill(vInfo, "m_vSmithBtnSet", vPopups[i + 1], Names(vInfo.GetType().GetNestedType("TM_SmithType", m_eFlags)));
+			for (int n = 0; n < vSmiths.Length; n++)
+				Touch(vSmithBtns[n].gameObject, (MonoBehaviour)vUI, vSmiths[n]).parameters[0].obj = vDetails[i];
 		}
 		string[] vParts = Names(typeof(TM_EquipPart));
 		foreach (GameObject vSlot in (GameObject[])Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts)))

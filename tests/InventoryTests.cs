@@ -85,4 +85,51 @@ public class InventoryTests
 		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is unlocked.\""));
 		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
 	}
+
+	// The grow tab with its list of the three materials (the item itself and the equipped one are left out).
+	static bool InGrowTab() => TestGame.RunUntil(() =>
+	{
+		string strScreen = TestGame.Screen();
+		return strScreen.Contains(m_strScene + "grow/m_vGrowListCount") && strScreen.Contains(m_strScene + "big/ui_item(Clone)#3/") && !strScreen.Contains(m_strScene + "big/ui_item(Clone)#4/");
+	}, 30);
+
+	// The item near its next level grows with two materials past it: the grade's cost per material is taken.
+	[Fact]
+	public void AnItemGrowsWithTwoMaterialsPastItsNextLevel()
+	{
+		OpenInventory("inv-grow", "InvGrow");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Program.Execute("touch " + m_strScene + "item/grow");
+		Assert.True(InGrowTab());
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 1\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"95%\"", strScreen);
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"200\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "grow/start");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"800\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 2\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"15%\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vGrowListCount  \"(0/10)\"", strScreen);
+	}
+
+	// The hero item's grade prices each material above the gold the account holds for three.
+	[Fact]
+	public void AGrowBeyondTheGoldIsRefused()
+	{
+		OpenInventory("inv-grow-gold", "InvGrowGold");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/grow");
+		Assert.True(InGrowTab());
+		foreach (string strMAT in new[] { "ui_item(Clone)", "ui_item(Clone)#2", "ui_item(Clone)#3" }) Program.Execute("touch " + m_strScene + "big/" + strMAT);
+		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"1,200\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "grow/start");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+	}
 }
