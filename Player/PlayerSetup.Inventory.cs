@@ -59,6 +59,7 @@ public static partial class PlayerSetup
 			}
 		Touch(Child(vTabs[2], "start"), (MonoBehaviour)vUI, "OnItemGrowthStartBtnClick");
 		Fill(vUI, "m_vItemListGrid", vRoot, Names(typeof(TM_InventoryIconType)));
+		Touch(Child(vRoot, "btn_inven_levelup"), (MonoBehaviour)vUI, "OnInventoryLevelup");
 		Set(vUI, "m_vItemListPanel", Child(vRoot, "m_vItemListPanel").AddComponent<UIPanel>());
 		string[] vItemTabs = Names(typeof(TM_ItemTabType));
 		foreach (GameObject vTab in (GameObject[])Fill(vUI, "m_vItemTabList", vRoot, Prefix("tab_", vItemTabs)))

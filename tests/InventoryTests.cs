@@ -132,4 +132,20 @@ public class InventoryTests
 		Assert.True(Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
 	}
+
+	// A step of slots for its odin; the next step, with the odin spent, is refused.
+	[Fact]
+	public void TheInventoryGrowsByAStepForItsOdin()
+	{
+		OpenInventory("inv-expand", "InvExpand");
+		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
+		Assert.True(Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Not enough odin. Go to the shop?\""));
+		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
+	}
 }

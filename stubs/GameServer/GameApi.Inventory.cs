@@ -16,7 +16,7 @@ namespace TM_GameServer
 	{
 		const int m_iGold = 1, m_iOdin = 2;
 		// the inventory's steps: the first size, the slots one step adds, the odin it costs and the last size
-		const int m_iInvenFirst = 50, m_iInvenStep = 10, m_iInvenStepOdin = 50, m_iInvenLast = 80;
+		const int m_iInvenFirst = 50, m_iInvenStep = 10, m_iInvenStepOdin = 10, m_iInvenLast = 80;
 
 		void AddInventoryAPIs()
 		{

@@ -1207,7 +1207,7 @@ internal class TM_InventoryUI : TM_UIBaseEx
 			return;
 		}
 		
-		if( IsLowOdin(0) )
+		if( IsLowOdin( a_vCharacterDB.a_iInvenNeedOdin ) )
 		{
 			OnPopupLowOdin();
 			return;
