@@ -145,7 +145,7 @@ public class InventoryTests
 		Assert.True(Shows(m_strScene + "m_vItemCount  \"7/60\""));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Not enough odin. Go to the shop?\""));
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
 		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
 	}
 }
