@@ -174,7 +174,7 @@ public static partial class PlayerSetup
 		});
 	}
 
-	// The top menu in the given style: its menu objects (the back button a sprite), their new-marks, the
+	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory), their new-marks, the
 	// current-screen marks with the shortcut touch areas, and the places of the shortcuts; the channel shows its number.
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
 	{
@@ -184,6 +184,7 @@ public static partial class PlayerSetup
 		GameObject[] vMenuOBJs = (GameObject[])Fill(vMenu, "m_vMenuGameObjects", vMenu.gameObject, vOBJs);
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back].AddComponent<UISprite>();
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel].AddComponent<UILabel>();
+		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Inventory], (MonoBehaviour)vUI, "OpenInventory");
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));
 		string[] vMarks = { "Inven", "Skill", "Shop" };
 		Fill(vMenu, "m_vCurrentSceneMark", vMenu.gameObject, Prefix("mark_", vMarks));

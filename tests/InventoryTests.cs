@@ -12,11 +12,11 @@ public class InventoryTests
 
 	static bool IsOpen() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == "TM_InventoryUI" && m.enabled);
 
-	// From the town into the inventory, as the top menu's button does.
+	// From the town into the inventory by the top menu's button.
 	static string OpenInventory(string strUser, string strNick)
 	{
 		TestGame.EnterTown(strUser, strNick);
-		Program.Execute("call TM_SquareUI.OpenInventory");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Inventory");
 		Assert.True(TestGame.RunUntil(() => IsOpen() && System.Text.RegularExpressions.Regex.IsMatch(TestGame.Screen(), "m_vItemCount  \"[0-9]"), 30));
 		return TestGame.Screen();
 	}
