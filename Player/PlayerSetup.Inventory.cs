@@ -38,8 +38,28 @@ public static partial class PlayerSetup
 		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckBoxLabels", vTabs[7], Numbered("grade", 8));
 		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckMarks", vTabs[7], Numbered("mark", 8));
 		Component vGrow = vTabs[2].GetComponent(Game("TM_GrowItemCtrl"));
+		// the grow tab: its item, the auto-register grade boxes, and ten material slots, each with its flying icon and background
+		((GameObject)Get(vGrow, "m_vItemUI")).AddComponent<TM_ItemCtrl>();
 		Fill(vGrow, "m_vPopupAutoRegCheckLabel", vTabs[2], Numbered("autoreg", 8));
+		Fill(vGrow, "m_vPopupAutoRegCheckMark", vTabs[2], Numbered("automark", 8));
+		Fill(vGrow, "m_vPopupAutoRegCheckBox", vTabs[2], Numbered("autobox", 8));
+		Fill(vGrow, "m_vPopupAutoRegGradeObj", vTabs[2], Numbered("autograde", 8));
+		GameObject[] vSlots = (GameObject[])Fill(vGrow, "m_vGrowSlotSet", vTabs[2], Numbered("slot", 10));
+		foreach (GameObject vSlot in vSlots) vSlot.AddComponent<UIWidget>();
+		Fill(vGrow, "m_vGrowSlotBG", vTabs[2], Numbered("slotbg", 10));
+		Fill(vGrow, "m_vGrowSlotICON", vTabs[2], Numbered("sloticon", 10));
+		Fill(vGrow, "m_vGrowItemUpgrade", vTabs[2], Numbered("slotupgrade", 10));
+		Fill(vGrow, "m_vGrowItemSet", vTabs[2], Numbered("slotitem", 10));
+		foreach (string strSet in new[] { "m_vGrowTweenICONSet", "m_vGrowTweenBGSet" })
+			foreach (GameObject vTween in (GameObject[])Fill(vGrow, strSet, vTabs[2], Numbered(strSet.Substring(11), 10)))
+			{
+				vTween.AddComponent<TweenPosition>().enabled = false;
+				vTween.AddComponent<TweenScale>().enabled = false;
+				vTween.AddComponent<TweenAlpha>().enabled = false;
+			}
+		Touch(Child(vTabs[2], "start"), (MonoBehaviour)vUI, "OnItemGrowthStartBtnClick");
 		Fill(vUI, "m_vItemListGrid", vRoot, Names(typeof(TM_InventoryIconType)));
+		Touch(Child(vRoot, "btn_inven_levelup"), (MonoBehaviour)vUI, "OnInventoryLevelup");
 		Set(vUI, "m_vItemListPanel", Child(vRoot, "m_vItemListPanel").AddComponent<UIPanel>());
 		string[] vItemTabs = Names(typeof(TM_ItemTabType));
 		foreach (GameObject vTab in (GameObject[])Fill(vUI, "m_vItemTabList", vRoot, Prefix("tab_", vItemTabs)))
@@ -49,10 +69,29 @@ public static partial class PlayerSetup
 		GameObject[] vPopups = (GameObject[])Fill(vUI, "m_vPopupDetail", vRoot, Names(vUI.GetType().GetNestedType("TM_PopupDetailType", m_eFlags)));
 		string[] vPopupTypes = { "TM_CharacterInfoCtrl", "TM_DetailinfoCtrl", "TM_DetailinfoCtrl", "TM_MineralInfoCtrl", "TM_ItemResultCtrl", "TM_ItemResultCtrl" };
 		for (int i = 0; i < vPopups.Length; i++) { vPopups[i].AddComponent(Game(vPopupTypes[i])); vPopups[i].SetActive(false); }
-		foreach (GameObject vItem in (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags))))
-			vItem.AddComponent<TM_ItemCtrl>();
+		// the item and compare popups: each shows its item, and its buttons (each with its text) equip, release all, sell and lock that item
+		GameObject[] vDetails = (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags)));
+		for (int i = 0; i < vDetails.Length; i++)
+		{
+			vDetails[i].AddComponent<TM_ItemCtrl>();
+			vDetails[i].transform.SetParent(vPopups[i + 1].transform, false);
+			MonoBehaviour vInfo = (MonoBehaviour)vPopups[i + 1].GetComponent(Game("TM_DetailinfoCtrl"));
+			foreach ((string strButton, MonoBehaviour vTarget, string strMethod) in new[] { ("m_vEquipButton", (MonoBehaviour)vUI, "OnEquipPopup"),
+				("m_vAllReleaseButton", (MonoBehaviour)vUI, "OnAllReleasePopup"), ("m_vSellButton", (MonoBehaviour)vUI, "OnItemSell"), ("m_vLockButton", vInfo, "OnLock") })
+			{
+				GameObject vButton = (GameObject)Get(vInfo, strButton);
+				Touch(vButton, vTarget, strMethod).parameters[0].obj = vDetails[i];
+				((Component)Get(vInfo, strButton + "Text")).transform.SetParent(vButton.transform, false);
+			}
+			// the smith's buttons, one per TM_SmithType, each opening its tab for that item
+			string[] vSmiths = { "OnGrowItem", "OnMixItem", "OnAdvancement", "OnTranscend", "OnReinforce" };
+			UISprite[] vSmithBtns = (UISprite[])Fill(vInfo, "m_vSmithBtnSet", vPopups[i + 1], Names(vInfo.GetType().GetNestedType("TM_SmithType", m_eFlags)));
+			for (int n = 0; n < vSmiths.Length; n++)
+				Touch(vSmithBtns[n].gameObject, (MonoBehaviour)vUI, vSmiths[n]).parameters[0].obj = vDetails[i];
+		}
 		string[] vParts = Names(typeof(TM_EquipPart));
-		Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts));
+		foreach (GameObject vSlot in (GameObject[])Fill(vUI, "m_vEquipSlot", vRoot, Prefix("slot_", vParts)))
+			Touch(vSlot, (MonoBehaviour)vUI, "OnEquipSlotDetail").parameters[0].obj = vSlot;
 		foreach (GameObject vItem in (GameObject[])Fill(vUI, "m_vEquipItem", vRoot, Prefix("equip_", vParts)))
 			vItem.AddComponent<TM_ItemCtrl>();
 		Fill(vUI, "m_vEquipSlotRarity", vRoot, Prefix("rarity_", vParts));
