@@ -6,6 +6,8 @@ public static partial class PlayerSetup
 {
 	static void RegisterShop()
 	{
+		// The billing store prices the products the game's shop rows sell for real money.
+		GoogleIAPStandIn.m_fnPrice = strSKU => TM_ShopMGR.a_inst.GetShopItem(strSKU)?.a_vShopData.a_iPriceValue.ToString();
 		// Shop item cell: its button buys the cell's item; boosts show their icon on the card set's child.
 		Resources.RegisterPrefab("ui_shop_item", vOBJ =>
 		{

@@ -97,6 +97,21 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ARealMoneyItemIsListedAtTheStorePrice_UnpaidItIsRefusedAndNothingIsAdded()
+	{
+		TestGame.EnterTown("shop-5", "ShopCash");
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"50 Odin\"")));
+		Assert.Contains(m_strItem + "/m_vPrice  \"\\ 550\"", TestGame.Screen());
+
+		Buy("50 Odin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		CloseBox("OneButton/btn0");
+		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
+		Assert.Equal(10, Resource("shop-5", TM_ResourceType.odin));
+	}
+
+	[Fact]
 	public void MysteryBoxInTheTownTakesOdinAndAddsTheReward_WithoutOdinItIsRefused()
 	{
 		const string strPopup = "/ui_castle_town01/m_vPopupUIs/popup_mystery_box(Clone)/";
