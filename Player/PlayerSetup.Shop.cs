@@ -1,4 +1,5 @@
-// The shop's scene and prefabs: the shop's tabs and panels, its item cell, and the town's mystery box popup.
+// The shop's scene and prefabs: the shop's tabs and panels, its item cell, the town's mystery box popup and the item
+// atlas reached from the town.
 using System;
 using UnityEngine;
 
@@ -18,6 +19,8 @@ public static partial class PlayerSetup
 			vOBJ.AddComponent<UIEventTrigger>().onClick.Add(vClick);
 			Child(((UISprite)Get(vItem, "m_vCardSet")).gameObject, "icon").AddComponent<UISprite>();
 		});
+		// The item atlas: the scene that the town's atlas button names.
+		Scene("ui_scene_item_atlas", "TM_ItemAtlasUI", vUI => { TopMenu(vUI, TM_MenuStyle.Book); Atlas(vUI); });
 		// Mystery box: five places (four cards and the final one) with their item templates (each with its resource
 		// marks, thunder halcon to thorium ingot), the labels (key, odin, price), the steps run without tweens (each
 		// fake, then the final card) and the close button.
@@ -56,5 +59,43 @@ public static partial class PlayerSetup
 			Set(vUI, strPanel, Child(vUI.gameObject, strPanel).AddComponent<UIPanel>());
 		Set(vUI, "m_iBannerWidth", 600);
 		Set(vUI, "m_fRefreshTime", 5f);
+	}
+
+	// The town's item atlas button: its scene loader and the atlas type (0 basic) passed to the handler.
+	static void AtlasButton(Component vUI)
+	{
+		GameObject vButton = Child(vUI.gameObject, "item_atlas");
+		TM_SceneLoader vLoader = vButton.AddComponent<TM_SceneLoader>();
+		vLoader.a_strTargetScene = "ui_scene_item_atlas";
+		EventDelegate vCall = Touch(vButton, (MonoBehaviour)vUI, "OnClickInsertItemAtlas");
+		vCall.parameters[0].obj = vLoader;
+		vCall.parameters[1].obj = vButton.AddComponent<TM_IndexCtrl>();
+	}
+
+	// The atlas scene: the type parts, the class arrows and places, the ten worn items with their grade colours and
+	// the chemistry line's part marks, the chemistry and stat labels, and the element marks with their colours.
+	static void Atlas(Component vUI)
+	{
+		Fill(vUI, "m_vAtlasTypeObj", vUI.gameObject, Names(typeof(TM_AtlasType)));
+		Fill(vUI, "m_vCharacterSelectButton", vUI.gameObject, new[] { "class_left", "class_right" });
+		Transform[] vSlots = (Transform[])Fill(vUI, "m_vCharSLOTs", vUI.gameObject, Numbered("slot", 3));
+		Set(vUI, "m_vCharacterVisible", Array.ConvertAll(vSlots, t => t.gameObject));
+		Fill(vUI, "m_vItemCtrl", vUI.gameObject, Numbered("item", 10));
+		Fill(vUI, "m_vGradeColorSprite", vUI.gameObject, Numbered("grade", 10));
+		Component vLines = (Component)Get(vUI, "m_vChemiLine");
+		Fill(vLines, "m_vItemColorSet", vLines.gameObject, Numbered("part", 10));
+		Fill(vUI, "m_vGradeLocalize", vUI.gameObject, new[] { "grade_name" });
+		Fill(vUI, "m_vChemistryName", vUI.gameObject, Numbered("chemi_name", 4));
+		Fill(vUI, "m_vChemistryValue", vUI.gameObject, Numbered("chemi_value", 4));
+		Fill(vUI, "m_vEquipStateName", vUI.gameObject, Numbered("stat_name", 6));
+		Fill(vUI, "m_vEquipStateValue", vUI.gameObject, Numbered("stat_value", 6));
+		string[] vElements = { "fire", "ice", "thunder", "poison", "dark" };
+		foreach (string strField in new[] { "m_vElementNameIcon", "m_vElementValueIcon" })
+			foreach (GameObject vIcon in (GameObject[])Fill(vUI, strField, vUI.gameObject, Prefix(strField + "_", vElements)))
+				vIcon.AddComponent<UISprite>();
+		Set(vUI, "m_vElementColor", new Color32[] { new Color32(255, 0, 0, 255), new Color32(0, 128, 255, 255), new Color32(255, 255, 0, 255), new Color32(0, 255, 0, 255), new Color32(128, 0, 255, 255) });
+		Set(vUI, "m_vArrow", new GameObject[0]);
+		Set(vUI, "m_vHideSetting", new GameObject[0]);
+		Labels(vUI.gameObject);
 	}
 }

@@ -77,6 +77,7 @@ public static partial class PlayerSetup
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 			StageButton(vUI);
 			WireTown(vUI);
+			AtlasButton(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

@@ -1,5 +1,5 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
-// with gold or odin (the server takes the price and adds the goods) and the town's mystery box; then the
+// with gold or odin (the server takes the price and adds the goods), the town's mystery box and item atlas; then the
 // shortage refusals.
 using System;
 using UnityEngine;
@@ -136,6 +136,30 @@ public class ShopTests
 		Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Not enough Odin. Buy Odin in the shop?\"")));
 		Assert.True(TestGame.RunUntil(() => !Shows(strPopup)));
+	}
+
+	[Fact]
+	public void TheTownsAtlasButtonShowsTheClassWearingTheSetOfTheItemChart()
+	{
+		const string strAtlas = "/ui_scene_item_atlas/";
+		TestGame.EnterTown("shop-6", "ShopBook");
+		Program.Execute("touch /ui_castle_town01/item_atlas");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vSelectGroupLocalize  \"Flame Guard\"")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strAtlas + "m_vCharacterClassName  \"Berserker\"", strScreen);
+		Assert.Contains(strAtlas + "m_vSelectSetLocalize  \"Fire set\"", strScreen);
+		// the ten parts of set 0 of group 101 (fire), at the atlas's grade and level, and the stats they add to the class
+		for (int i = 0; i < 10; i++)
+		{
+			Assert.Contains(strAtlas + "item" + i + "/m_vItemElementIcon  [element_fire]", strScreen);
+			if (i < 7) Assert.Contains(strAtlas + "item" + i + "/m_vItemIcon/small" + i + "(Clone)  [icon_item_" + (1101 + i) + "]", strScreen);	// the accessories have no icon set
+		}
+		Assert.Contains(strAtlas + "m_vLevelLabel  \"Lv. 20\"", strScreen);
+		Assert.Contains(strAtlas + "grade_name  \"Legendary\"", strScreen);
+		Assert.Contains(strAtlas + "stat_name0  \"Attack\"", strScreen);
+		Assert.Contains(strAtlas + "stat_value0  \"160\"", strScreen);
+		Assert.Contains(strAtlas + "stat_name2  \"HP\"", strScreen);
+		Assert.Contains(strAtlas + "stat_value2  \"960\"", strScreen);
 	}
 
 	// the mystery box's rewards the account holds (halcons, magic stone, ingots)
