@@ -61,6 +61,9 @@ public class ShopTests
 		Program.Execute("touch " + m_strShop + "tab_boost");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
 		Assert.Contains(m_strItem + "#2/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
+		// the top menu's upgrade stone button in the shop turns to that tab
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopUpgradeStone");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Fire Halcon\"")));
 	}
 
 	[Fact]
