@@ -19,6 +19,12 @@ public static partial class PlayerSetup
 			vOBJ.AddComponent<UIEventTrigger>().onClick.Add(vClick);
 			Child(((UISprite)Get(vItem, "m_vCardSet")).gameObject, "icon").AddComponent<UISprite>();
 		});
+		// The result of a gear purchase: its grid of items and the OK button.
+		Resources.RegisterPrefab("popup_shop_result", vOBJ =>
+		{
+			TM_ShopResultItemCtrl vResult = vOBJ.AddComponent<TM_ShopResultItemCtrl>();
+			Button(Child(vOBJ, "ok"), out _).onClick.Add(new EventDelegate(vResult, "OnClose"));
+		});
 		// The item atlas: the scene that the town's atlas button names.
 		Scene("ui_scene_item_atlas", "TM_ItemAtlasUI", vUI => { TopMenu(vUI, TM_MenuStyle.Book); Atlas(vUI); });
 		// Mystery box: five places (four cards and the final one) with their item templates (each with its resource
@@ -43,7 +49,7 @@ public static partial class PlayerSetup
 	}
 
 	// The shop scene: a selected mark per tab with its tab button, the scrolled panels (the root's own UIPanel keeps
-	// them from being filled), and the banner width and turn time that the scene holds.
+	// them from being filled), the list hidden behind a result, and the banner width and turn time that the scene holds.
 	static void Shop(Component vUI)
 	{
 		string[] vTabs = new string[(int)TM_ShopTabType.count];
@@ -57,6 +63,7 @@ public static partial class PlayerSetup
 		}
 		foreach (string strPanel in new[] { "m_vListPanel", "m_vBannerListPanel", "m_vFriendListPanel", "m_vPackageListPanel" })
 			Set(vUI, strPanel, Child(vUI.gameObject, strPanel).AddComponent<UIPanel>());
+		Set(vUI, "m_vHideMenu", new[] { ((Component)Get(vUI, "m_vGrid")).gameObject });
 		Set(vUI, "m_iBannerWidth", 600);
 		Set(vUI, "m_fRefreshTime", 5f);
 	}

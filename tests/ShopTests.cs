@@ -43,7 +43,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TopMenuOpensTheShopTab_AnItemBoughtWithOdinIsAdded()
+	public void TopMenuOpensTheShopTabs_ItemsBoughtWithOdinOrGoldAreAdded()
 	{
 		TestGame.EnterTown("shop-1", "ShopBuyer");
 		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
@@ -61,6 +61,18 @@ public class ShopTests
 		Program.Execute("touch " + m_strShop + "tab_boost");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
 		Assert.Contains(m_strItem + "#2/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
+		// the gear tab: gold taken, a piece of the class's gear added and shown in the result popup
+		Program.Execute("touch " + m_strShop + "tab_gear");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Gear\"")));
+		Buy("1 Gear");
+		const string strResult = m_strShop + "m_vPopupUIs/popup_shop_result(Clone)/";
+		Assert.True(TestGame.RunUntil(() => Shows(strResult + "m_vItemGrid/ui_item(Clone)/m_vItemName  \"Berserker's ")));
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("shop-1");
+		Assert.NotNull(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetItem(vAcc.m_vITEMs[vAcc.m_vITEMs.Count - 1].L("GUID")));
+		Assert.Equal(700, Resource("shop-1", TM_ResourceType.gold));
+		Program.Execute("touch " + strResult + "ok");
+		Assert.True(TestGame.RunUntil(() => !Shows(strResult)));
+
 		// the top menu's upgrade stone button in the shop turns to that tab
 		Program.Execute("call TM_TopMenuCtrl.OnOpenShopUpgradeStone");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Fire Halcon\"")));

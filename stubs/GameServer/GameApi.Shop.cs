@@ -62,16 +62,37 @@ namespace TM_GameServer
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)) || vRow == null)
 				return Result(-1);
 
+			bool bGear = vRow["GoodsType"].AsInt == (int)TM_ShopGoodsType.item;
 			int iGoods = (int)TM_ResourceData.GetResourceType((TM_ShopGoodsType)vRow["GoodsType"].AsInt);
-			if (iGoods == (int)TM_ResourceType.count)
+			if (iGoods == (int)TM_ResourceType.count && !bGear)
 				return Result(-1);
 			int iResult = Pay(vAcc, vRow);
 			if (iResult != 0)
 				return Result(iResult);
 
-			AddResource(vAcc, iGoods, vRow["Count"].AsInt + vRow["iBonusCount"].AsInt);
 			int iPriceRes = m_vPriceResource[vRow["PriceType"].AsInt];
+			if (bGear)
+				return Answer(0, One(R("Result", 0)), One(ResourceRow(vAcc, iPriceRes)), new Row[0], ShopGears(vAcc, c.I(5), vRow["Count"].AsInt), new Row[0]);
+			AddResource(vAcc, iGoods, vRow["Count"].AsInt + vRow["iBonusCount"].AsInt);
 			return Answer(0, One(R("Result", 0)), new[] { ResourceRow(vAcc, iPriceRes), ResourceRow(vAcc, iGoods) }, new Row[0], new Row[0], new Row[0]);
+		}
+
+		// gear of the shop: that many items of the item chart that the class wears (TM_ChartData.CheckClassCode), each
+		// at a rolled grade, kept on the chosen character's slot
+		List<Row> ShopGears(Account vAcc, int iClassCode, int iCount)
+		{
+			ChartRow("TM_ITEM_CHART", 0);
+			List<JSONNode> vGEARs = s_dicCharts["TM_ITEM_CHART"].Values.Where(v => v["btType"].AsInt == (int)TM_ItemType.gear && (iClassCode & v["iClassCode"].AsInt) == iClassCode).ToList();
+			List<Row> vITEMs = new List<Row>();
+			for (int i = 0; i < iCount; i++)
+			{
+				Row vItem = R("Slot Index", vAcc.m_btSlotIndex, "GUID", m_vState.NewItemGUID(), "Item ID", vGEARs[m_vRandom.Next(vGEARs.Count)]["iID"].AsInt, "EXP", 0,
+							  "Grade", m_vRandom.Next(3), "Upgrade", 1, "Transcendence", 0, "Reinforce", 0, "Lock", 0, "Gear SET0", 0, "Gear SET1", 0, "Gear SET2", 0,
+							  "OptionID0", 0, "OptionID1", 0, "OptionID2", 0, "OptionRateID0", 0, "OptionRateID1", 0, "OptionRateID2", 0);
+				vAcc.m_vITEMs.Add(vItem);
+				vITEMs.Add(vItem);
+			}
+			return vITEMs;
 		}
 
 		// v1 game DB, v2 character serial, v3 shop ID (301001 by key, 301002 by odin): the price taken, three fakes and
