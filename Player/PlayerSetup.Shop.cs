@@ -68,19 +68,25 @@ public static partial class PlayerSetup
 		Set(vUI, "m_fRefreshTime", 5f);
 	}
 
-	// The town's item atlas button: its scene loader and the atlas type (0 basic) passed to the handler.
+	// The town's item atlas and set package buttons: the scene loader and the atlas type passed to the handler.
 	static void AtlasButton(Component vUI)
 	{
-		GameObject vButton = Child(vUI.gameObject, "item_atlas");
-		TM_SceneLoader vLoader = vButton.AddComponent<TM_SceneLoader>();
-		vLoader.a_strTargetScene = "ui_scene_item_atlas";
-		EventDelegate vCall = Touch(vButton, (MonoBehaviour)vUI, "OnClickInsertItemAtlas");
-		vCall.parameters[0].obj = vLoader;
-		vCall.parameters[1].obj = vButton.AddComponent<TM_IndexCtrl>();
+		foreach (TM_AtlasType eType in new[] { TM_AtlasType.basic, TM_AtlasType.package })
+		{
+			GameObject vButton = Child(vUI.gameObject, eType == TM_AtlasType.basic ? "item_atlas" : "set_package");
+			TM_SceneLoader vLoader = vButton.AddComponent<TM_SceneLoader>();
+			vLoader.a_strTargetScene = "ui_scene_item_atlas";
+			EventDelegate vCall = Touch(vButton, (MonoBehaviour)vUI, "OnClickInsertItemAtlas");
+			vCall.parameters[0].obj = vLoader;
+			TM_IndexCtrl vIndex = vButton.AddComponent<TM_IndexCtrl>();
+			vIndex.a_iIndex = (int)eType;
+			vCall.parameters[1].obj = vIndex;
+		}
 	}
 
 	// The atlas scene: the type parts, the class arrows and places, the ten worn items with their grade colours and
-	// the chemistry line's part marks, the chemistry and stat labels, and the element marks with their colours.
+	// the chemistry line's part marks, the chemistry and stat labels, the element marks with their colours, and the
+	// set package's buy button.
 	static void Atlas(Component vUI)
 	{
 		Fill(vUI, "m_vAtlasTypeObj", vUI.gameObject, Names(typeof(TM_AtlasType)));
@@ -101,6 +107,7 @@ public static partial class PlayerSetup
 			foreach (GameObject vIcon in (GameObject[])Fill(vUI, strField, vUI.gameObject, Prefix(strField + "_", vElements)))
 				vIcon.AddComponent<UISprite>();
 		Set(vUI, "m_vElementColor", new Color32[] { new Color32(255, 0, 0, 255), new Color32(0, 128, 255, 255), new Color32(255, 255, 0, 255), new Color32(0, 255, 0, 255), new Color32(128, 0, 255, 255) });
+		Touch((GameObject)Get(vUI, "m_vBuyBtn"), (MonoBehaviour)vUI, "OnClickChemiPackage");
 		Set(vUI, "m_vArrow", new GameObject[0]);
 		Set(vUI, "m_vHideSetting", new GameObject[0]);
 		Labels(vUI.gameObject);

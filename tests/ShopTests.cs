@@ -177,6 +177,24 @@ public class ShopTests
 		Assert.Contains(strAtlas + "stat_value2  \"960\"", strScreen);
 	}
 
+	[Fact]
+	public void TheTownsSetPackageButtonPricesTheSetAtTheStorePrice_UnpaidTheSetIsRefused()
+	{
+		const string strAtlas = "/ui_scene_item_atlas/";
+		TestGame.EnterTown("shop-7", "ShopSets");
+		long lItems = TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count;
+		Program.Execute("touch /ui_castle_town01/set_package");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vChemiPackageCostLabel  \"\\ 330\"")));
+		Assert.Contains(strAtlas + "m_vChemiPackageLabel  \"A full Flame Guard set of Weapons\"", TestGame.Screen());
+		Assert.Contains(strAtlas + "grade_name  \"Heroic\"", TestGame.Screen());
+
+		Program.Execute("touch " + strAtlas + "m_vBuyBtn");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"Buy this item?\"")));
+		Program.Execute("touch " + strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		Assert.Equal(lItems, TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count);
+	}
+
 	// the mystery box's rewards the account holds (halcons, magic stone, ingots)
 	static long Rewards(string strUser)
 	{

@@ -498,6 +498,7 @@ public class TM_GlobalChartMGR : TM_ChartMGR
 		Dictionary<int, TM_ChartData> dicDATA = vDB.GetDIC();
 		if(dicDATA == null)	return;
 
+		TM_ItemGroupData.a_dicCategoryDATA.Clear();
 		foreach(int iID in dicDATA.Keys)
 		{
 			TM_ItemGroupData vGROUP = this.GetData<TM_ItemGroupData>(TM_ChartType.ItemGroup, iID);
