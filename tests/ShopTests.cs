@@ -1,6 +1,6 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
-// with gold or odin (the server takes the price and adds the goods), the town's mystery box and item atlas; then the
-// shortage refusals.
+// with gold or odin (the server takes the price and adds the goods), the town's mystery box, item atlas and set
+// packages; then the shortage and unpaid refusals.
 using System;
 using UnityEngine;
 using Xunit;
