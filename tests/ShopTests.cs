@@ -1,6 +1,6 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
-// with gold or odin (the server takes the price and adds the goods) and the town's mystery box; then the
-// shortage refusals.
+// with gold or odin (the server takes the price and adds the goods), the town's mystery box, item atlas and set
+// packages; then the shortage and unpaid refusals.
 using System;
 using UnityEngine;
 using Xunit;
@@ -43,7 +43,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TopMenuOpensTheShopTab_AnItemBoughtWithOdinIsAdded()
+	public void TopMenuOpensTheShopTabs_ItemsBoughtWithOdinOrGoldAreAdded()
 	{
 		TestGame.EnterTown("shop-1", "ShopBuyer");
 		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
@@ -61,6 +61,21 @@ public class ShopTests
 		Program.Execute("touch " + m_strShop + "tab_boost");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"Gold Boost x1\"")));
 		Assert.Contains(m_strItem + "#2/m_vNameLabel  \"EXP Boost x1\"", TestGame.Screen());
+		// the gear tab: gold taken, a piece of the class's gear added and shown in the result popup
+		Program.Execute("touch " + m_strShop + "tab_gear");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Gear\"")));
+		Buy("1 Gear");
+		const string strResult = m_strShop + "m_vPopupUIs/popup_shop_result(Clone)/";
+		Assert.True(TestGame.RunUntil(() => Shows(strResult + "m_vItemGrid/ui_item(Clone)/m_vItemName  \"Berserker's ")));
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("shop-1");
+		Assert.NotNull(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetItem(vAcc.m_vITEMs[vAcc.m_vITEMs.Count - 1].L("GUID")));
+		Assert.Equal(700, Resource("shop-1", TM_ResourceType.gold));
+		Program.Execute("touch " + strResult + "ok");
+		Assert.True(TestGame.RunUntil(() => !Shows(strResult)));
+
+		// the top menu's upgrade stone button in the shop turns to that tab
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopUpgradeStone");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Fire Halcon\"")));
 	}
 
 	[Fact]
@@ -97,6 +112,21 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void ARealMoneyItemIsListedAtTheStorePrice_UnpaidItIsRefusedAndNothingIsAdded()
+	{
+		TestGame.EnterTown("shop-5", "ShopCash");
+		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"50 Odin\"")));
+		Assert.Contains(m_strItem + "/m_vPrice  \"\\ 550\"", TestGame.Screen());
+
+		Buy("50 Odin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		CloseBox("OneButton/btn0");
+		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
+		Assert.Equal(10, Resource("shop-5", TM_ResourceType.odin));
+	}
+
+	[Fact]
 	public void MysteryBoxInTheTownTakesOdinAndAddsTheReward_WithoutOdinItIsRefused()
 	{
 		const string strPopup = "/ui_castle_town01/m_vPopupUIs/popup_mystery_box(Clone)/";
@@ -121,6 +151,48 @@ public class ShopTests
 		Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Not enough Odin. Buy Odin in the shop?\"")));
 		Assert.True(TestGame.RunUntil(() => !Shows(strPopup)));
+	}
+
+	[Fact]
+	public void TheTownsAtlasButtonShowsTheClassWearingTheSetOfTheItemChart()
+	{
+		const string strAtlas = "/ui_scene_item_atlas/";
+		TestGame.EnterTown("shop-6", "ShopBook");
+		Program.Execute("touch /ui_castle_town01/item_atlas");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vSelectGroupLocalize  \"Flame Guard\"")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strAtlas + "m_vCharacterClassName  \"Berserker\"", strScreen);
+		Assert.Contains(strAtlas + "m_vSelectSetLocalize  \"Fire set\"", strScreen);
+		// the ten parts of set 0 of group 101 (fire), at the atlas's grade and level, and the stats they add to the class
+		for (int i = 0; i < 10; i++)
+		{
+			Assert.Contains(strAtlas + "item" + i + "/m_vItemElementIcon  [element_fire]", strScreen);
+			if (i < 7) Assert.Contains(strAtlas + "item" + i + "/m_vItemIcon/small" + i + "(Clone)  [icon_item_" + (1101 + i) + "]", strScreen);	// the accessories have no icon set
+		}
+		Assert.Contains(strAtlas + "m_vLevelLabel  \"Lv. 20\"", strScreen);
+		Assert.Contains(strAtlas + "grade_name  \"Ancient\"", strScreen);
+		Assert.Contains(strAtlas + "stat_name0  \"Attack\"", strScreen);
+		Assert.Contains(strAtlas + "stat_value0  \"160\"", strScreen);
+		Assert.Contains(strAtlas + "stat_name2  \"HP\"", strScreen);
+		Assert.Contains(strAtlas + "stat_value2  \"960\"", strScreen);
+	}
+
+	[Fact]
+	public void TheTownsSetPackageButtonPricesTheSetAtTheStorePrice_UnpaidTheSetIsRefused()
+	{
+		const string strAtlas = "/ui_scene_item_atlas/";
+		TestGame.EnterTown("shop-7", "ShopSets");
+		long lItems = TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count;
+		Program.Execute("touch /ui_castle_town01/set_package");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vChemiPackageCostLabel  \"\\ 330\"")));
+		Assert.Contains(strAtlas + "m_vChemiPackageLabel  \"A full Flame Guard set of Weapons\"", TestGame.Screen());
+		Assert.Contains(strAtlas + "grade_name  \"Hero\"", TestGame.Screen());
+
+		Program.Execute("touch " + strAtlas + "m_vBuyBtn");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"Buy this item?\"")));
+		Program.Execute("touch " + strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		Assert.Equal(lItems, TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count);
 	}
 
 	// the mystery box's rewards the account holds (halcons, magic stone, ingots)
