@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterMissions();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -189,6 +190,7 @@ public static class PlayerSetup
 		GameObject[] vMenuOBJs = (GameObject[])Fill(vMenu, "m_vMenuGameObjects", vMenu.gameObject, vOBJs);
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back].AddComponent<UISprite>();
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel].AddComponent<UILabel>();
+		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Achieve].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vMenu, "OnOpenMissionPopup"));
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));
 		string[] vMarks = { "Inven", "Skill", "Shop" };
 		Fill(vMenu, "m_vCurrentSceneMark", vMenu.gameObject, Prefix("mark_", vMarks));

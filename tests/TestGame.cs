@@ -60,10 +60,12 @@ public static class TestGame
 	}
 
 	// Starts as the account and goes into the town as a user does: the nick name typed when asked, the character
-	// chosen on the character select; returns when the town's sessions are logged in.
-	public static void EnterTown(string strUser, string strNick)
+	// chosen on the character select; returns when the town's sessions are logged in (and the day's attendance
+	// book, if it opened, has given its reward and is closed, unless kept open).
+	public static void EnterTown(string strUser, string strNick, bool bKeepAttendance = false)
 	{
 		Start(strUser);
+		bool bChosen = false;
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -71,12 +73,25 @@ public static class TestGame
 				Program.Execute("type " + m_strNickInput + " " + strNick);
 				Program.Execute("touch " + m_strNickOK);
 			}
-			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			if (!bChosen && UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			{
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
+				bChosen = true;
+			}
 			return InTown();
 		}));
 		EngineLoop.RunFrames(5);
+		if (!bKeepAttendance && Screen().Contains(m_strAttendance))
+		{
+			Assert.True(RunUntil(() => Screen().Contains(m_strTownOK)));
+			Program.Execute("touch " + m_strTownOK);
+			Program.Execute("touch " + m_strAttendance + "close");
+			EngineLoop.RunFrames(2);
+		}
 	}
+
+	public const string m_strAttendance = "/ui_castle_town01/m_vPopupUIs/popup_attend(Clone)/";
+	public const string m_strTownOK = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0";
 
 	// The town with its sessions logged in (the game room and the chat channel; the guild session only connects
 	// for a guild member, the code counts it ready otherwise).
@@ -181,6 +196,12 @@ public sealed class OtherPlayer : IDisposable
 			else if (strScreen.Contains("/ui_scene_character/")) Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
 			return strScreen.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strNick + "\"");
 		}, 120f));
+		if (Screen().Contains(TestGame.m_strAttendance))
+		{
+			Assert.True(WaitFor(strScreen => strScreen.Contains(TestGame.m_strTownOK)));
+			Send("touch " + TestGame.m_strTownOK);
+			Send("touch " + TestGame.m_strAttendance + "close");
+		}
 	}
 
 	public void Dispose()

@@ -13,7 +13,7 @@ using SimpleJSON;
 
 namespace TM_GameServer
 {
-	public class GameApi
+	public partial class GameApi
 	{
 		readonly GameState	m_vState;
 		readonly GameServer	m_vServer;
@@ -63,6 +63,7 @@ namespace TM_GameServer
 				{ "tm_load_arena_champion",		ArenaChampion },
 				{ "tm_fcm",						SaveFCM },
 			};
+			AddMissionsAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer

@@ -1,0 +1,100 @@
+// The prefabs of the missions, attendance, rankings, buffs, settings and web page screens: their root components
+// with the arrays, list-item templates and button wirings the prefabs hold.
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterMissions()
+	{
+		// The archive: its new-marks and the buttons to the daily missions, the achievements and the challenge missions.
+		Resources.RegisterPrefab("popup_archive", vOBJ =>
+		{
+			TM_ArchivePopupCtrl vArchive = vOBJ.AddComponent<TM_ArchivePopupCtrl>();
+			Fill(vArchive, "m_vNewObjects", vOBJ, new[] { "new_mission", "new_archive", "new_challenge" });
+			foreach (string strButton in new[] { "OnOpenMissionPopup", "OnOpenArchivePopup", "OnOpenChallengeMissionPopup", "OnDestroyPopup" })
+				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vArchive, strButton));
+		});
+		// The mission list: a tab per mission type (daily, weekly, monthly, loop) with its selected and new marks; closes itself.
+		Resources.RegisterPrefab("popup_mission", vOBJ =>
+		{
+			TM_MissionInfoCtrl vInfo = vOBJ.AddComponent<TM_MissionInfoCtrl>();
+			string[] vTabs = { "daily", "weekly", "monthly", "loop" };
+			foreach (GameObject vTab in (GameObject[])Fill(vInfo, "m_vTabList", vOBJ, Prefix("tab_", vTabs)))
+				Button(vTab, out _).onClick.Add(With(new EventDelegate(vInfo, "OnTabSelect"), vTab));
+			Fill(vInfo, "m_vTabSelectList", vOBJ, Prefix("select_", vTabs));
+			Fill(vInfo, "m_vTabNewList", vOBJ, Prefix("new_", vTabs));
+			Drop(vInfo, "m_vMission");
+			Close(vOBJ);
+		});
+		// A mission row: the progress in its own group, the reward icons per atlas, the move and receive buttons.
+		Resources.RegisterPrefab("ui_mission", vOBJ =>
+		{
+			TM_MissionCtrl vRow = vOBJ.AddComponent<TM_MissionCtrl>();
+			Drop(vRow, "m_vAttendDay", "m_vAdvLoopTitle", "m_vQuestionIMG", "m_vTodayIMG", "m_vButtonLocalize", "m_vProgressBar");
+			((UILocalize)Get(vRow, "m_vTitle")).gameObject.AddComponent<UILabel>();
+			((UILocalize)Get(vRow, "m_vContents")).gameObject.AddComponent<UILabel>();
+			UILabel vProgress = (UILabel)Get(vRow, "m_vProgress");
+			vProgress.transform.SetParent(Child(vOBJ, "progress").transform, false);
+			Fill(vRow, "m_vRewardIMG", vOBJ, new[] { "reward_interface", "reward_element", "reward_item" });
+			Button((GameObject)Get(vRow, "m_vMoveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnMoveButtonClick"), vOBJ));
+			Button((GameObject)Get(vRow, "m_vReceiveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnReceiveButtonClick"), vOBJ));
+		});
+		// The attendance book: 28 days, each with its day number, reward and marks; the opening tween goes on to today's
+		// reward (the day's complete mark tweens, then receives it); closes itself.
+		Resources.RegisterPrefab("popup_attend", vOBJ =>
+		{
+			TM_MissionInfoCtrl vInfo = vOBJ.AddComponent<TM_MissionInfoCtrl>();
+			GameObject[] vDays = new GameObject[TM_MissionMGR.m_iATTEND_END_ID - TM_MissionMGR.m_iATTEND_START_ID + 1];
+			for (int i = 0; i < vDays.Length; i++)
+			{
+				vDays[i] = Child(vOBJ, "day" + (i + 1));
+				TM_MissionCtrl vDay = vDays[i].AddComponent<TM_MissionCtrl>();
+				Drop(vDay, "m_vCategoryIMG", "m_vTitle", "m_vContents", "m_vRemain", "m_vAdvLoopTitle", "m_vProgress", "m_vProgressBar",
+					 "m_vMoveBTN", "m_vReceiveBTN", "m_vQuestionIMG", "m_vButtonLocalize");
+				Fill(vDay, "m_vRewardIMG", vDays[i], new[] { "reward_interface", "reward_element", "reward_item" });
+				((GameObject)Get(vDay, "m_vTodayIMG")).AddComponent<UISprite>();
+				GameObject vCompleteBTN = (GameObject)Get(vDay, "m_vCompleteBTN");
+				vCompleteBTN.AddComponent<UISprite>();
+				TweenScale vComplete = vCompleteBTN.AddComponent<TweenScale>();
+				vComplete.enabled = false;
+				vComplete.duration = 0.5f;
+				vComplete.onFinished.Add(new EventDelegate(vInfo, "OnCompleteTweenFinished"));
+			}
+			Set(vInfo, "m_vAttendList", vDays);
+			Drop(vInfo, "m_vTitle", "m_vMission");
+			TweenScale vOpen = vOBJ.AddComponent<TweenScale>();
+			vOpen.duration = 0.5f;
+			vOpen.onFinished.Add(new EventDelegate(vInfo, "OnCompleteTween"));
+			Close(vOBJ);
+		});
+	}
+
+	// A close button that destroys the popup.
+	static void Close(GameObject vOBJ)
+	{
+		Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
+	}
+
+	// The delegate with its argument (an object of the prefab).
+	static EventDelegate With(EventDelegate vDelegate, object vArg)
+	{
+		vDelegate.parameters[0] = new EventDelegate.Parameter(vArg);
+		return vDelegate;
+	}
+
+	// Parts the prefab does not have: the child made for the field goes, the field stays empty.
+	static void Drop(Component vUI, params string[] vFields)
+	{
+		foreach (string strField in vFields)
+		{
+			Drop(Get(vUI, strField));
+			Set(vUI, strField, null);
+		}
+	}
+
+	static void Drop(object vPart)
+	{
+		UnityEngine.Object.DestroyImmediate(vPart is Component vComp ? vComp.gameObject : (GameObject)vPart);
+	}
+}

@@ -1,0 +1,55 @@
+// Missions and attendance from the town: the attendance book of the day's first entry, the mission lists of the
+// top menu's achieve button and the rewards the server grants or refuses.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("CSession")]
+public class MissionsTests
+{
+	const string m_strPopups = "/ui_castle_town01/m_vPopupUIs/";
+	const string m_strMessage = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  ";
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30f);
+
+	// The first entry of the day opens the book on day 1 (today), whose reward is received: 100 gold.
+	// The day is given once: a later entry the same day opens no book.
+	[Fact]
+	public void AttendanceGivesTodaysReward()
+	{
+		TestGame.EnterTown("mis-att", "misatt", true);
+		string strBook = TestGame.m_strAttendance;
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strBook + "day1/m_vAttendDay  \"1\"", strScreen);
+		Assert.Contains(strBook + "day1/m_vRewardVALUE  \"100\"", strScreen);
+		Assert.Contains(strBook + "day1/m_vTodayIMG", strScreen);
+		Assert.Contains(strBook + "day2/m_vAttendDay  \"2\"", strScreen);
+		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+		Assert.Contains(strBook + "day1/m_vCompleteBTN", TestGame.Screen());
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Program.Execute("touch " + strBook + "close");
+		EngineLoop.RunFrames(2);
+		Assert.DoesNotContain(strBook, TestGame.Screen());
+
+		TestGame.EnterTown("mis-att", "misatt", true);
+		Assert.DoesNotContain(strBook, TestGame.Screen());
+	}
+
+	// Achieve -> archive -> achievements: the loop missions with their progress and rewards.
+	[Fact]
+	public void MissionListShowsProgressAndRewards()
+	{
+		TestGame.EnterTown("mis-1", "mis1");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+		Assert.True(Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
+		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
+		Assert.True(Shows(m_strPopups + "popup_mission(Clone)/"));
+		string strScreen = TestGame.Screen();
+		EngineLoop.RunFrames(1);
+		Assert.DoesNotContain("popup_archive(Clone)", TestGame.Screen());
+		Assert.Contains("/progress/m_vProgress  \"0 / 3\"", strScreen);
+		Assert.Contains("/progress/m_vProgress  \"0 / 20\"", strScreen);
+		Assert.Contains("/reward_interface  [icon_resource_gold]", strScreen);
+		Assert.Contains("/m_vRewardVALUE  \"200\"", strScreen);
+	}
+}
