@@ -12,7 +12,7 @@ public class MissionsTests
 
 	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30f);
 
-	// The first entry of the day opens the book on day 1 (today), whose reward is received: 100 gold.
+	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions.
 	// The day is given once: a later entry the same day opens no book.
 	[Fact]
 	public void AttendanceGivesTodaysReward()
@@ -21,10 +21,10 @@ public class MissionsTests
 		string strBook = TestGame.m_strAttendance;
 		string strScreen = TestGame.Screen();
 		Assert.Contains(strBook + "day1/m_vAttendDay  \"1\"", strScreen);
-		Assert.Contains(strBook + "day1/m_vRewardVALUE  \"100\"", strScreen);
+		Assert.Contains(strBook + "day1/m_vRewardVALUE  \"3\"", strScreen);
 		Assert.Contains(strBook + "day1/m_vTodayIMG", strScreen);
 		Assert.Contains(strBook + "day2/m_vAttendDay  \"2\"", strScreen);
-		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_item"), Localization.Get("text_key_hp_potion"), 3) + "\""));
 		Assert.Contains(strBook + "day1/m_vCompleteBTN", TestGame.Screen());
 		Program.Execute("touch " + TestGame.m_strTownOK);
 		Program.Execute("touch " + strBook + "close");

@@ -34,8 +34,9 @@ public static class TestGame
 				Environment.SetEnvironmentVariable("TM_DATA_DIR", a_strDataDir);
 				Environment.SetEnvironmentVariable("TM_API_URL", "http://127.0.0.1:" + iHttp + "/api");
 				Environment.SetEnvironmentVariable("TM_DATA_URL", "http://127.0.0.1:" + iHttp + "/data");
-				// started off the test's synchronization context, which would wait for the server's accept loop to end
-				s_vServer = System.Threading.Tasks.Task.Run(() => TM_GameServer.GameServer.Start(iHttp, iSocket)).Result;
+				// started with no synchronization context of the test runner's, which would wait for the server's accept loop to end
+				System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+				s_vServer = TM_GameServer.GameServer.Start(iHttp, iSocket);
 				s_vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
 				PlayerSetup.Register();
 			}
@@ -53,8 +54,15 @@ public static class TestGame
 	// Loads the first scene as the Player does, signed in as the account, and runs it until the log-in screen is up.
 	public static void Start(string strUser)
 	{
+		// the game runs on the test's thread as on the Player's: with no synchronization context of the test runner's
+		System.Threading.SynchronizationContext.SetSynchronizationContext(null);
 		_ = a_vServer;
 		Environment.SetEnvironmentVariable("TM_LOCAL_USER", strUser);
+		if (strUser != PlayerPrefs.GetString("Account ID", strUser))	// another account signed in last: this one signs in anew
+		{
+			PlayerPrefs.SetString("Account ID", SystemInfo.deviceUniqueIdentifier);
+			PlayerPrefs.SetInt("Account Type", (int)TM_AccountType.device);
+		}
 		SceneManager.LoadScene("ui_scene_start");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_LoginUI>() != null));
 	}
@@ -65,7 +73,7 @@ public static class TestGame
 	public static void EnterTown(string strUser, string strNick, bool bKeepAttendance = false)
 	{
 		Start(strUser);
-		bool bChosen = false;
+		TM_CharacterUI vChosen = null;	// chosen once, as a touch does (the wait box holds further touches)
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -73,10 +81,10 @@ public static class TestGame
 				Program.Execute("type " + m_strNickInput + " " + strNick);
 				Program.Execute("touch " + m_strNickOK);
 			}
-			if (!bChosen && UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && vSelect != vChosen)
 			{
+				vChosen = vSelect;
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
-				bChosen = true;
 			}
 			return InTown();
 		}));
@@ -189,11 +197,16 @@ public sealed class OtherPlayer : IDisposable
 	public void EnterTown(string strNick)
 	{
 		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0";
+		bool bChosen = false;	// chosen once, as a touch does (again only when the choice was not yet active)
 		Assert.True(WaitFor(strScreen =>
 		{
 			if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) Send("touch " + strSignIn);
 			else if (strScreen.Contains(TestGame.m_strNickInput)) { Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
-			else if (strScreen.Contains("/ui_scene_character/")) Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			else if (strScreen.Contains("/ui_scene_character/") && (!bChosen || strScreen.Contains("! call TM_CharacterUI")))
+			{
+				Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+				bChosen = true;
+			}
 			return strScreen.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strNick + "\"");
 		}, 120f));
 		if (Screen().Contains(TestGame.m_strAttendance))

@@ -2,7 +2,6 @@
 // from the shipped mission chart and the account's kept missions.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 using SimpleJSON;
@@ -23,17 +22,6 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_mission_getreward", MissionGetReward);
 		}
 
-		static JSONNode ChartTable(string strChart, string strTable)
-		{
-			return JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", strChart + ".json")))[strTable];
-		}
-
-		List<Row> ResourceRows(Account vAcc)
-		{
-			return vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
-				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
-		}
-
 		// v1 game DB, v2 device id, v3 account number, v4 client ticks, v5 mission GUID, v6 character number:
 		// a finished, unrewarded mission gives its chart reward; an attendance day stamps the next day from today
 		JSONNode MissionGetReward(Call c)
@@ -46,7 +34,7 @@ namespace TM_GameServer
 				return Result(m_iNotRewardable);
 
 			int iMissionID = (int)vMission.L("Mission ID");
-			JSONNode vData = ChartTable("tm_mission_chart", "TM_MISSION_CHART").Childs.FirstOrDefault(v => v["iID"].AsInt == iMissionID);
+			JSONNode vData = ChartRow("TM_MISSION_CHART", iMissionID);
 			if (vData == null)
 				return Result(m_iNotRewardable);
 
@@ -61,14 +49,14 @@ namespace TM_GameServer
 
 			// the next day is the attendance mission linked to this one
 			List<Row> vMissions = new List<Row> { vMission };
-			JSONNode vNextData = ChartTable("tm_mission_chart", "TM_MISSION_CHART").Childs.FirstOrDefault(v => v["iLinkMission"].AsInt == iMissionID);
+			JSONNode vNextData = s_dicCharts["TM_MISSION_CHART"].Values.FirstOrDefault(v => v["iLinkMission"].AsInt == iMissionID);
 			Row vNext = vNextData == null ? null : vAcc.m_dicMISSIONs.Values.FirstOrDefault(v => v.L("Mission ID") == vNextData["iID"].AsInt);
 			if (iMissionID >= m_iAttendStartID && iMissionID <= m_iAttendEndID && vNext != null)
 			{
 				vNext["CreateTick"] = Text(new DateTime(c.L(4)).Date.Ticks);
 				vMissions.Add(vNext);
 			}
-			return Answer(0, One(R("Result", 0)), ResourceRows(vAcc), vMissions, new Row[0], new Row[0]);
+			return Answer(0, One(R("Result", 0)), Resources(vAcc), vMissions, new Row[0], new Row[0]);
 		}
 	}
 }
