@@ -76,10 +76,10 @@ public static partial class PlayerSetup
 		Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
 	}
 
-	// The delegate with its argument (an object of the prefab).
-	static EventDelegate With(EventDelegate vDelegate, object vArg)
+	// The delegate with its argument (an object of the prefab, kept as the copies' own object).
+	static EventDelegate With(EventDelegate vDelegate, UnityEngine.Object vArg)
 	{
-		vDelegate.parameters[0] = new EventDelegate.Parameter(vArg);
+		vDelegate.parameters[0].obj = vArg;
 		return vDelegate;
 	}
 

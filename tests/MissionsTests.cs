@@ -52,4 +52,32 @@ public class MissionsTests
 		Assert.Contains("/reward_interface  [icon_resource_gold]", strScreen);
 		Assert.Contains("/m_vRewardVALUE  \"200\"", strScreen);
 	}
+
+	// A finished achievement (its progress kept on the server): its row's receive button gives the chart's 200 gold
+	// and the row goes; an unfinished one offers no receive button, only the move to where it is played (the stages).
+	[Fact]
+	public void AFinishedMissionsRewardIsReceived_AnUnfinishedOneOnlyMovesToItsPlay()
+	{
+		TestGame.EnterTown("mis-2", "mis2");
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-2");
+		foreach (TM_GameServer.Row vRow in vAcc.m_dicMISSIONs.Values)
+			if (vRow.L("Mission ID") == 30001) { vRow["Complete"] = "1"; vRow["Progress"] = "3"; }
+		TestGame.EnterTown("mis-2", "mis2");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+		Assert.True(Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
+		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
+		string strRow = m_strPopups + "popup_mission(Clone)/m_vDailyGrid/ui_mission(Clone)/";
+		Assert.True(Shows(strRow + "progress/m_vProgress  \"3 / 3\""));
+		Assert.Contains(strRow + "m_vReceiveBTN", TestGame.Screen());
+		Program.Execute("touch " + strRow + "m_vReceiveBTN");
+		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 200) + "\""));
+		Assert.Equal(1200L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(1200L, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.gold));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+
+		Assert.True(Shows(strRow + "progress/m_vProgress  \"0 / 20\""));
+		Assert.DoesNotContain("m_vReceiveBTN", TestGame.Screen());
+		Program.Execute("touch " + strRow + "m_vMoveBTN");
+		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_StageUI>() != null, 30f));
+	}
 }
