@@ -7,6 +7,7 @@ public static partial class PlayerSetup
 {
 	static void RegisterMissions()
 	{
+		RegisterSettings();
 		// The archive: its new-marks and the buttons to the daily missions, the achievements and the challenge missions.
 		Resources.RegisterPrefab("popup_archive", vOBJ =>
 		{
@@ -68,6 +69,44 @@ public static partial class PlayerSetup
 			vOpen.onFinished.Add(new EventDelegate(vInfo, "OnCompleteTween"));
 			Close(vOBJ);
 		});
+	}
+
+	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;
+	// the potion steps, save and close as buttons.
+	static void RegisterSettings()
+	{
+		Resources.RegisterPrefab("popup_setting", vOBJ =>
+		{
+			TM_SettingCtrl vSetting = vOBJ.AddComponent<TM_SettingCtrl>();
+			string[] vTabs = { "OnGameSetupTab", "OnLanguageSetupTab", "OnGeneralSetupTab" };
+			GameObject[] vGroups = (GameObject[])Fill(vSetting, "m_vGroups", vOBJ, new[] { vTabs[0], vTabs[1], vTabs[2], "page_game", "page_language", "page_general" });
+			for (int i = 0; i < vTabs.Length; i++)
+				Button(vGroups[i], out _).onClick.Add(new EventDelegate(vSetting, vTabs[i]));
+			Setup(Get(vSetting, "m_vGameSetup"), vGroups[3]);
+			Setup(Get(vSetting, "m_vDeviceSetup"), vGroups[3]);
+			Setup(Get(vSetting, "m_vLanguageSetup"), vGroups[4]);
+			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
+			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting" })
+				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
+		});
+	}
+
+	// A setup's controls: one child each with its component; its arrays as long as the setup's labels and languages.
+	static void Setup(object vSetup, GameObject vPage)
+	{
+		foreach (System.Reflection.FieldInfo vField in vSetup.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+		{
+			if (!vField.IsDefined(typeof(SerializeField), false)) continue;
+			Type vType = vField.FieldType.IsArray ? vField.FieldType.GetElementType() : vField.FieldType;
+			int iCount = !vField.FieldType.IsArray ? 1 : vType == typeof(UIToggle) ? ((string[])Get(vSetup, "m_strLanguageName")).Length : 2;
+			Array vArray = Array.CreateInstance(vType, iCount);
+			for (int i = 0; i < iCount; i++)
+			{
+				GameObject vChild = Child(vPage, vField.Name + (vField.FieldType.IsArray ? i.ToString() : ""));
+				vArray.SetValue(vType == typeof(GameObject) ? vChild : (object)vChild.AddComponent(vType), i);
+			}
+			vField.SetValue(vSetup, vField.FieldType.IsArray ? vArray : vArray.GetValue(0));
+		}
 	}
 
 	// A close button that destroys the popup.

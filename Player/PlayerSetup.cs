@@ -74,6 +74,7 @@ public static partial class PlayerSetup
 		Scene("ui_castle_town01", "TM_SquareUI", vUI =>
 		{
 			TopMenu(vUI, TM_MenuStyle.Lobby);
+			((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Option].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate((MonoBehaviour)vUI, "OpenOption"));
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 			StageButton(vUI);

@@ -55,10 +55,10 @@ public class TM_GameSetup : TM_OptionAttribute
 		m_QualityApplys[0].SetActive(false);
 		m_QualityApplys[1].SetActive(true);
 		this.SetSliderValue((float)TM_ResMGR.a_inst.a_SubjugateAutoUsePotion / 100f * 2f, m_SuppressionAutoUsePotionSlider);
-		TM_ResMGR.a_inst.a_SubjugateAutoUsePotion = (int)Math.Ceiling(m_SuppressionAutoUsePotionSlider.value * 100f / 2f);
+		TM_ResMGR.a_inst.a_SubjugateAutoUsePotion = (int)Math.Round(m_SuppressionAutoUsePotionSlider.value * 100f / 2f);
 		m_SuppressionAutoUsePotionLevel.text = TM_ResMGR.a_inst.a_SubjugateAutoUsePotion + "%";
 		this.SetSliderValue((float)TM_ResMGR.a_inst.a_BattleFieldAutoUsePotion / 100f * 2f, m_BattleFieldAutoUsePotionSlider);
-		TM_ResMGR.a_inst.a_BattleFieldAutoUsePotion = (int)Math.Ceiling(m_BattleFieldAutoUsePotionSlider.value * 100f / 2f);
+		TM_ResMGR.a_inst.a_BattleFieldAutoUsePotion = (int)Math.Round(m_BattleFieldAutoUsePotionSlider.value * 100f / 2f);
 		m_BattleFieldAutoUsePotionLevel.text = TM_ResMGR.a_inst.a_BattleFieldAutoUsePotion + "%";
 		m_HelmetHide.Set(TM_ResMGR.a_inst.a_HelmetHide == 0 ? false : true);
 		m_RealTimeDuelInvite.Set(TM_ResMGR.a_inst.a_bRealtimeDuelInvite);
