@@ -72,7 +72,7 @@ public static partial class PlayerSetup
 	}
 
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;
-	// the potion steps, save and close as buttons.
+	// the potion steps, save, close, sign-out and the account's deletion as buttons.
 	static void RegisterSettings()
 	{
 		Resources.RegisterPrefab("popup_setting", vOBJ =>
@@ -86,7 +86,7 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vDeviceSetup"), vGroups[3]);
 			Setup(Get(vSetting, "m_vLanguageSetup"), vGroups[4]);
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
-			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting" })
+			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
 		});
 	}

@@ -34,4 +34,29 @@ public class SettingsTests
 		Assert.True(Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
 		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", TestGame.Screen());
 	}
+
+	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes
+	// it (and its nick name) from the server and goes back to the log-in. In a Player of its own, since the sign-out
+	// ends the sign-in of that Player.
+	[Fact]
+	public void SignOutGoesBackToTheLogIn_DeletingTheAccountRemovesIt()
+	{
+		string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_login_init") + "\"";
+		foreach ((string strButton, string strAsk) in new[] { ("Signout", "text_key_ui_logout_check"), ("LeaveGame", "text_key_confirm_leave_game") })
+		{
+			using (OtherPlayer vOther = new OtherPlayer("set-2"))
+			{
+				vOther.EnterTown("set2");
+				vOther.Send("touch /ui_castle_town01/m_vTopMenu/Option");
+				Assert.True(vOther.WaitFor(s => s.Contains(m_strSetting + strButton)));
+				vOther.Send("touch " + m_strSetting + strButton);
+				Assert.True(vOther.WaitFor(s => s.Contains(strBox + "m_vMessageLabel  \"" + Localization.Get(strAsk) + "\"")));
+				vOther.Send("touch " + strBox + "TwoButton/btn0");
+				Assert.True(vOther.WaitFor(s => s.Contains(strSignIn)));
+			}
+		}
+		Assert.Null(TestGame.a_vServer.a_vState.FindByID("set-2"));
+		Assert.Null(TestGame.a_vServer.a_vState.FindByNick("set2"));
+	}
 }

@@ -20,6 +20,7 @@ namespace TM_GameServer
 		void AddMissionsAPIs()
 		{
 			m_dicAPIs.Add("tm_mission_getreward", MissionGetReward);
+			m_dicAPIs.Add("tm_delete_account", DeleteAccount);
 		}
 
 		// v1 game DB, v2 device id, v3 account number, v4 client ticks, v5 mission GUID, v6 character number:
@@ -57,6 +58,12 @@ namespace TM_GameServer
 				vMissions.Add(vNext);
 			}
 			return Answer(0, One(R("Result", 0)), Resources(vAcc), vMissions, new Row[0], new Row[0]);
+		}
+
+		// v1 account number: the account goes, with its nick name (-2: no such account)
+		JSONNode DeleteAccount(Call c)
+		{
+			return Result(m_vState.m_dicAccounts.Remove(c.L(1)) ? 0 : -2);
 		}
 	}
 }
