@@ -12,11 +12,11 @@ public class InventoryTests
 
 	static bool IsOpen() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == "TM_InventoryUI" && m.enabled);
 
-	// From the town into the inventory, as the top menu's button does.
+	// From the town into the inventory by the top menu's button.
 	static string OpenInventory(string strUser, string strNick)
 	{
 		TestGame.EnterTown(strUser, strNick);
-		Program.Execute("call TM_SquareUI.OpenInventory");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Inventory");
 		Assert.True(TestGame.RunUntil(() => IsOpen() && System.Text.RegularExpressions.Regex.IsMatch(TestGame.Screen(), "m_vItemCount  \"[0-9]"), 30));
 		return TestGame.Screen();
 	}
@@ -29,5 +29,123 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "characterinfo/m_vName  \"InvOpen\"", strScreen);
 		Assert.Contains(m_strScene + "characterinfo/m_vLevel  \"Lv. 1\"", strScreen);
 		Assert.Contains(m_strScene + "equip_weapon/m_vItemName  \"" + Localization.Get("text_key_item_1001") + "\"", strScreen);
+	}
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
+
+	[Fact]
+	public void AnItemTouchedIsEquippedAndUnequippedFromItsPopup()
+	{
+		OpenInventory("inv-equip", "InvEquip");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Assert.Contains(m_strScene + "item/m_vEquipButton/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
+		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
+		Program.Execute("touch " + m_strScene + "slot_weapon");
+		Assert.Contains(m_strScene + "compare/m_vEquipButton/m_vEquipButtonText  \"Unequip\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "compare/m_vEquipButton");
+		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"20\""));
+	}
+
+	const string m_strBox = m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/";
+
+	[Fact]
+	public void AnItemSoldBringsItsSalePrice()
+	{
+		OpenInventory("inv-sell", "InvSell");
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/m_vSellButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Sell this item for 50 gold?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
+		Assert.True(Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
+		Assert.True(Shows(m_strScene + "m_vItemCount  \"6/50\""));
+	}
+
+	// A locked item and an equipped one offer no sale; unlocked, the item can be sold again.
+	[Fact]
+	public void LockedAndEquippedItemsAreNotForSale()
+	{
+		OpenInventory("inv-lock", "InvLock");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "item/m_vLockButton/m_vLockButtonText  \"Unlock\"", strScreen);
+		Assert.DoesNotContain(m_strScene + "item/m_vSellButton/", strScreen);
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "slot_weapon");
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "compare/m_vEquipButton/m_vEquipButtonText  \"Unequip\"", strScreen);
+		Assert.DoesNotContain(m_strScene + "compare/m_vSellButton/", strScreen);
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is unlocked.\""));
+		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
+	}
+
+	// The grow tab with its list of the three materials (the item itself and the equipped one are left out).
+	static bool InGrowTab() => TestGame.RunUntil(() =>
+	{
+		string strScreen = TestGame.Screen();
+		return strScreen.Contains(m_strScene + "grow/m_vGrowListCount") && strScreen.Contains(m_strScene + "big/ui_item(Clone)#3/") && !strScreen.Contains(m_strScene + "big/ui_item(Clone)#4/");
+	}, 30);
+
+	// The item near its next level grows with two materials past it: the grade's cost per material is taken.
+	[Fact]
+	public void AnItemGrowsWithTwoMaterialsPastItsNextLevel()
+	{
+		OpenInventory("inv-grow", "InvGrow");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Program.Execute("touch " + m_strScene + "item/grow");
+		Assert.True(InGrowTab());
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 1\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"95%\"", strScreen);
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"200\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "grow/start");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"800\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 2\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"15%\"", strScreen);
+		Assert.Contains(m_strScene + "grow/m_vGrowListCount  \"(0/10)\"", strScreen);
+	}
+
+	// The hero item's grade prices each material above the gold the account holds for three.
+	[Fact]
+	public void AGrowBeyondTheGoldIsRefused()
+	{
+		OpenInventory("inv-grow-gold", "InvGrowGold");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
+		Program.Execute("touch " + m_strScene + "item/grow");
+		Assert.True(InGrowTab());
+		foreach (string strMAT in new[] { "ui_item(Clone)", "ui_item(Clone)#2", "ui_item(Clone)#3" }) Program.Execute("touch " + m_strScene + "big/" + strMAT);
+		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"1,200\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "grow/start");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+	}
+
+	// A step of slots for its odin; the next step, with the odin spent, is refused.
+	[Fact]
+	public void TheInventoryGrowsByAStepForItsOdin()
+	{
+		OpenInventory("inv-expand", "InvExpand");
+		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
+		Assert.True(Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
+		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
+		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
 	}
 }
