@@ -8,6 +8,9 @@ public static partial class PlayerSetup
 	static void RegisterMissions()
 	{
 		RegisterSettings();
+		// The top menu's buffs: their list, and an icon with its basic and skill atlases.
+		Resources.RegisterPrefab("ui_buff_mgr", vOBJ => vOBJ.AddComponent<TM_BuffMgrCtrl>());
+		Resources.RegisterPrefab("ui_item_buff", vOBJ => Fill(vOBJ.AddComponent<TM_BuffItemCtrl>(), "m_vIconAtlas", vOBJ, new[] { "atlas_basic", "atlas_skill" }));
 		// The archive: its new-marks and the buttons to the daily missions, the achievements and the challenge missions.
 		Resources.RegisterPrefab("popup_archive", vOBJ =>
 		{

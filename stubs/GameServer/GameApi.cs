@@ -534,12 +534,15 @@ namespace TM_GameServer
 			return Answer(0, vRows);
 		}
 
-		// v1 game DB, v2 account number: the account's running buffs (none: buffs are not kept yet)
+		// v1 game DB, v2 account number: the account's buffs with their seconds left (an ended one once more with 0, then gone)
 		JSONNode LoadBuff(Call c)
 		{
-			if (m_vState.Find(c.L(2)) == null)
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
 				return Answer(-1);
-			return Answer(0, new Row[0]);
+			List<Row> vBuffs = vAcc.m_dicBuffs.Select(kv => R("BuffID", kv.Key, "Second", Math.Max(0, (int)Math.Ceiling((kv.Value - DateTime.Now).TotalSeconds)))).ToList();
+			foreach (int iEnded in vAcc.m_dicBuffs.Where(kv => kv.Value <= DateTime.Now).Select(kv => kv.Key).ToList()) vAcc.m_dicBuffs.Remove(iEnded);
+			return Answer(0, vBuffs);
 		}
 
 		// v1 game DB: the arena champion; no arena season is kept yet, so there is none (Char No 0)
