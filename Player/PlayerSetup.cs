@@ -21,6 +21,7 @@ public static partial class PlayerSetup
 		RegisterShop();
 		RegisterStage();
 		RegisterTown();
+		RegisterMissions();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -73,6 +74,7 @@ public static partial class PlayerSetup
 		Scene("ui_castle_town01", "TM_SquareUI", vUI =>
 		{
 			TopMenu(vUI, TM_MenuStyle.Lobby);
+			((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Option].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate((MonoBehaviour)vUI, "OpenOption"));
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
 			StageButton(vUI);
@@ -185,6 +187,7 @@ public static partial class PlayerSetup
 		GameObject[] vMenuOBJs = (GameObject[])Fill(vMenu, "m_vMenuGameObjects", vMenu.gameObject, vOBJs);
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back].AddComponent<UISprite>();
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel].AddComponent<UILabel>();
+		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Achieve].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vMenu, "OnOpenMissionPopup"));
 		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Inventory], (MonoBehaviour)vUI, "OpenInventory");
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));
 		string[] vMarks = { "Inven", "Skill", "Shop" };

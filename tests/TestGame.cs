@@ -68,8 +68,9 @@ public static class TestGame
 	}
 
 	// Starts as the account and goes into the town as a user does: the nick name typed when asked, the character
-	// chosen on the character select; returns when the town's sessions are logged in.
-	public static void EnterTown(string strUser, string strNick)
+	// chosen on the character select; returns when the town's sessions are logged in (and the day's attendance
+	// book, if it opened, has given its reward and is closed, unless kept open).
+	public static void EnterTown(string strUser, string strNick, bool bKeepAttendance = false)
 	{
 		Start(strUser);
 		TM_CharacterUI vChosen = null;	// chosen once, as a touch does (the wait box holds further touches)
@@ -88,7 +89,17 @@ public static class TestGame
 			return InTown();
 		}));
 		EngineLoop.RunFrames(5);
+		if (!bKeepAttendance && Screen().Contains(m_strAttendance))
+		{
+			Assert.True(RunUntil(() => Screen().Contains(m_strTownOK)));
+			Program.Execute("touch " + m_strTownOK);
+			Program.Execute("touch " + m_strAttendance + "close");
+			EngineLoop.RunFrames(2);
+		}
 	}
+
+	public const string m_strAttendance = "/ui_castle_town01/m_vPopupUIs/popup_attend(Clone)/";
+	public const string m_strTownOK = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0";
 
 	// The town with its sessions logged in (the game room and the chat channel; the guild session only connects
 	// for a guild member, the code counts it ready otherwise).
@@ -186,13 +197,24 @@ public sealed class OtherPlayer : IDisposable
 	public void EnterTown(string strNick)
 	{
 		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0";
+		bool bChosen = false;	// chosen once, as a touch does (again only when the choice was not yet active)
 		Assert.True(WaitFor(strScreen =>
 		{
 			if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) Send("touch " + strSignIn);
 			else if (strScreen.Contains(TestGame.m_strNickInput)) { Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
-			else if (strScreen.Contains("/ui_scene_character/")) Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			else if (strScreen.Contains("/ui_scene_character/") && (!bChosen || strScreen.Contains("! call TM_CharacterUI")))
+			{
+				Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+				bChosen = true;
+			}
 			return strScreen.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strNick + "\"");
 		}, 120f));
+		if (Screen().Contains(TestGame.m_strAttendance))
+		{
+			Assert.True(WaitFor(strScreen => strScreen.Contains(TestGame.m_strTownOK)));
+			Send("touch " + TestGame.m_strTownOK);
+			Send("touch " + TestGame.m_strAttendance + "close");
+		}
 	}
 
 	public void Dispose()

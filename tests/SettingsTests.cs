@@ -1,0 +1,62 @@
+// Settings from the town: the top menu's option button opens the settings with the current options; a change is
+// shown, kept in the local config and read back when the settings open again.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("CSession")]
+public class SettingsTests
+{
+	const string m_strSetting = "/ui_castle_town01/m_vPopupUIs/popup_setting(Clone)/";
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30f);
+
+	[Fact]
+	public void TheOptionButtonOpensTheSettings_AChangedPotionUseIsSavedAndReadBack()
+	{
+		TestGame.EnterTown("set-1", "set1");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
+		Assert.True(Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"30%\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strSetting + "page_game/m_QualityLevel  \"High\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_GameSoundVolume  \"100%\"", strScreen);
+
+		// a step up of the battlefield's potion use: shown at once; saved, closed, and read back after a new start
+		Program.Execute("touch " + m_strSetting + "BattleFieldAutoUsePotionIncrease");
+		Assert.True(Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
+		Program.Execute("touch " + m_strSetting + "Save");
+		Program.Execute("touch " + m_strSetting + "OnCloseSetting");
+		EngineLoop.RunFrames(2);
+		Assert.DoesNotContain(m_strSetting, TestGame.Screen());
+
+		TestGame.EnterTown("set-1", "set1");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
+		Assert.True(Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
+		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", TestGame.Screen());
+	}
+
+	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes
+	// it (and its nick name) from the server and goes back to the log-in. In a Player of its own, since the sign-out
+	// ends the sign-in of that Player.
+	[Fact]
+	public void SignOutGoesBackToTheLogIn_DeletingTheAccountRemovesIt()
+	{
+		string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_login_init") + "\"";
+		foreach ((string strButton, string strAsk) in new[] { ("Signout", "text_key_ui_logout_check"), ("LeaveGame", "text_key_confirm_leave_game") })
+		{
+			using (OtherPlayer vOther = new OtherPlayer("set-2"))
+			{
+				vOther.EnterTown("set2");
+				vOther.Send("touch /ui_castle_town01/m_vTopMenu/Option");
+				Assert.True(vOther.WaitFor(s => s.Contains(m_strSetting + strButton)));
+				vOther.Send("touch " + m_strSetting + strButton);
+				Assert.True(vOther.WaitFor(s => s.Contains(strBox + "m_vMessageLabel  \"" + Localization.Get(strAsk) + "\"")));
+				vOther.Send("touch " + strBox + "TwoButton/btn0");
+				Assert.True(vOther.WaitFor(s => s.Contains(strSignIn)));
+			}
+		}
+		Assert.Null(TestGame.a_vServer.a_vState.FindByID("set-2"));
+		Assert.Null(TestGame.a_vServer.a_vState.FindByNick("set2"));
+	}
+}
