@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterMail();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -70,6 +71,7 @@ public static class PlayerSetup
 			TopMenu(vUI, TM_MenuStyle.Lobby);
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
+			MailButtons(vUI);
 		});
 		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
 		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));

@@ -64,6 +64,7 @@ public static class TestGame
 	public static void EnterTown(string strUser, string strNick)
 	{
 		Start(strUser);
+		TM_CharacterUI vChosen = null;	// its start button touched once, as a user does (a second save would outlive the screen)
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -71,8 +72,11 @@ public static class TestGame
 				Program.Execute("type " + m_strNickInput + " " + strNick);
 				Program.Execute("touch " + m_strNickOK);
 			}
-			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && vSelect != vChosen)
+			{
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
+				vChosen = vSelect;
+			}
 			return InTown();
 		}));
 		EngineLoop.RunFrames(5);

@@ -13,7 +13,7 @@ using SimpleJSON;
 
 namespace TM_GameServer
 {
-	public class GameApi
+	public partial class GameApi
 	{
 		readonly GameState	m_vState;
 		readonly GameServer	m_vServer;
@@ -63,6 +63,7 @@ namespace TM_GameServer
 				{ "tm_load_arena_champion",		ArenaChampion },
 				{ "tm_fcm",						SaveFCM },
 			};
+			AddMailApis();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -303,12 +304,12 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), vShop, new Row[0], new Row[0], new Row[0]);
 		}
 
-		// v1 game DB, v2 account number: the account's mail (none is sent yet)
+		// v1 game DB, v2 account number: the account's mail that has not expired
 		JSONNode LoadMail(Call c)
 		{
 			if (m_vState.Find(c.L(2)) == null)
 				return Result(-1);
-			return Answer(0, One(R("Result", 0)), new Row[0]);
+			return Answer(0, One(R("Result", 0)), MailsOf(c.L(2)).Select(MailRow));
 		}
 
 		// v1 game DB, v2 account number: one row per whisper partner with the last message

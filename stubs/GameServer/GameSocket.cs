@@ -85,6 +85,7 @@ namespace TM_GameServer
 			{
 				LeaveGroup(c);
 				m_vConns.Remove(c);
+				if (c.m_eType == GROUP_TYPE.GAME_ROOM) lock (m_vState) m_vState.Find(c.m_lUserID).m_dtLogout = DateTime.Now;
 			}
 			c.m_vSocket.Close();
 		}
@@ -193,6 +194,7 @@ namespace TM_GameServer
 			c.m_lUserID = r.lUserID;
 			c.m_strName = vAcc.m_strNickName ?? r.strName ?? string.Empty;
 			c.m_iMapID = r.nMapID;
+			if (r.eType == GROUP_TYPE.GAME_ROOM) lock (m_vState) vAcc.m_dtLogout = DateTime.MinValue;
 
 			int iGroup = r.nGroupID;
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))

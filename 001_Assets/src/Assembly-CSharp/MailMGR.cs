@@ -106,7 +106,7 @@ public class TM_MailMGR : TM_Manager
                     break;
             }
 
-            if (string.IsNullOrEmpty(strResult))
+            if (string.IsNullOrEmpty(m_strResultMSG))
                 m_strResultMSG += strResult;
             else
                 m_strResultMSG += "\n" + strResult;
@@ -122,7 +122,7 @@ public class TM_MailMGR : TM_Manager
 
             strResult = string.Format(Localization.Get("text_key_ui_format_accpet_item"), Localization.Get(item.a_vItemData.a_strNameKey), 1);
 
-            if (string.IsNullOrEmpty(strResult))
+            if (string.IsNullOrEmpty(m_strResultMSG))
                 m_strResultMSG += strResult;
             else
                 m_strResultMSG += "\n" + strResult;
