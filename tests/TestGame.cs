@@ -34,8 +34,9 @@ public static class TestGame
 				Environment.SetEnvironmentVariable("TM_DATA_DIR", a_strDataDir);
 				Environment.SetEnvironmentVariable("TM_API_URL", "http://127.0.0.1:" + iHttp + "/api");
 				Environment.SetEnvironmentVariable("TM_DATA_URL", "http://127.0.0.1:" + iHttp + "/data");
-				// started off the test's synchronization context, which would wait for the server's accept loop to end
-				s_vServer = System.Threading.Tasks.Task.Run(() => TM_GameServer.GameServer.Start(iHttp, iSocket)).Result;
+				// started with no synchronization context of the test runner's, which would wait for the server's accept loop to end
+				System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+				s_vServer = TM_GameServer.GameServer.Start(iHttp, iSocket);
 				s_vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
 				PlayerSetup.Register();
 			}
@@ -53,8 +54,15 @@ public static class TestGame
 	// Loads the first scene as the Player does, signed in as the account, and runs it until the log-in screen is up.
 	public static void Start(string strUser)
 	{
+		// the game runs on the test's thread as on the Player's: with no synchronization context of the test runner's
+		System.Threading.SynchronizationContext.SetSynchronizationContext(null);
 		_ = a_vServer;
 		Environment.SetEnvironmentVariable("TM_LOCAL_USER", strUser);
+		if (strUser != PlayerPrefs.GetString("Account ID", strUser))	// another account signed in last: this one signs in anew
+		{
+			PlayerPrefs.SetString("Account ID", SystemInfo.deviceUniqueIdentifier);
+			PlayerPrefs.SetInt("Account Type", (int)TM_AccountType.device);
+		}
 		SceneManager.LoadScene("ui_scene_start");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_LoginUI>() != null));
 	}
@@ -64,7 +72,7 @@ public static class TestGame
 	public static void EnterTown(string strUser, string strNick)
 	{
 		Start(strUser);
-		TM_CharacterUI vChosen = null;	// its start button touched once, as a user does (a second save would outlive the screen)
+		TM_CharacterUI vChosen = null;	// chosen once, as a touch does (the wait box holds further touches)
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -74,8 +82,8 @@ public static class TestGame
 			}
 			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && vSelect != vChosen)
 			{
-				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
 				vChosen = vSelect;
+				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
 			}
 			return InTown();
 		}));

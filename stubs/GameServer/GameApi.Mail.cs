@@ -3,7 +3,6 @@
 // mail and friendships, server.json ("FriendMax", "FriendGiftPoint") and the shipped formula chart (send gold).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 
@@ -13,7 +12,7 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		const int	m_iResultGold	= 1, m_iResultOdin = 2, m_iResultFriendship = 3;	// TM_ResourceType
+		const int	m_iFriendship	= 3;												// TM_ResourceType
 		const int	m_iGiftSeconds	= 24 * 3600;										// one gift to a friend a day
 		const int	m_iFeeCollect	= 100, m_iFeePayment = 101, m_iReturnFeeCollect = 102, m_iReturnFeePayment = 103;	// TM_MailType
 		const int	m_iSendGoldFormula = 135;											// TM_StatType.SendGoldInfo + 1
@@ -47,25 +46,10 @@ namespace TM_GameServer
 			return m_vState.m_vMails.Where(v => v.m_lTo == lAccount && v.m_dtExpire > DateTime.Now);
 		}
 
-		List<Row> ResourceRows(Account vAcc)
-		{
-			return vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
-				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
-		}
-
-		long Resource(Account vAcc, int iType) { return vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0L; }
-
-		void AddResource(Account vAcc, int iType, long lCount)
-		{
-			vAcc.m_dicResources[iType] = Resource(vAcc, iType) + lCount;
-			if (!vAcc.m_dicChargeTime.ContainsKey(iType)) vAcc.m_dicChargeTime[iType] = DateTime.Now;
-		}
-
 		// the formula chart's send-gold row: minimum (one step), odin fee per step, maximum
 		float SendGoldValue(int iParam)
 		{
-			string strChart = Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_class_chart.json");
-			JSONNode vRow = JSON.Parse(File.ReadAllText(strChart))["TM_FORMULA_CHART"].Childs.FirstOrDefault(v => v["iID"].AsInt == m_iSendGoldFormula);
+			JSONNode vRow = ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", m_iSendGoldFormula);
 			return vRow == null ? 0f : vRow["fParam" + iParam].AsFloat;
 		}
 
@@ -94,18 +78,18 @@ namespace TM_GameServer
 					continue;
 				}
 				long lFee = vMail.m_iType == m_iFeeCollect ? SendGoldFee(vMail.m_lCount) : 0L;
-				if (lFee > Resource(vAcc, m_iResultOdin))
+				if (lFee > Count(vAcc, m_iOdin))
 				{
-					vData.Add(Answer(0, One(R("Result", -10)), new Row[0], new Row[0], new Row[0], ResourceRows(vAcc)));
+					vData.Add(Answer(0, One(R("Result", -10)), new Row[0], new Row[0], new Row[0], Resources(vAcc)));
 					continue;
 				}
 
-				AddResource(vAcc, m_iResultOdin, -lFee);
+				AddResource(vAcc, m_iOdin, -lFee);
 				if (vMail.m_iResourceID > 0)
 					AddResource(vAcc, vMail.m_iResourceID, vMail.m_lCount);
 				m_vState.m_vMails.Remove(vMail);
 				vData.Add(Answer(0, One(R("Result", 0)), One(R("GUID", vMail.m_lGUID, "Type", vMail.m_iResourceID, "Count", vMail.m_lCount)),
-								 new Row[0], One(R("GUID", vMail.m_lGUID)), ResourceRows(vAcc)));
+								 new Row[0], One(R("GUID", vMail.m_lGUID)), Resources(vAcc)));
 			}
 			TM_JSONCtrl.Set(vAnswer, "result", "0");
 			vAnswer.Add("DATA", vData);
@@ -137,14 +121,14 @@ namespace TM_GameServer
 				if (lMin <= 0 || lCount <= 0 || lCount % lMin != 0 || lCount > lMax || (iType != m_iFeeCollect && iType != m_iFeePayment))
 					return Result(-3);
 				long lFee = iType == m_iFeePayment ? SendGoldFee(lCount) : 0L;
-				if (lCount > Resource(vAcc, m_iResultGold) || lFee > Resource(vAcc, m_iResultOdin))
+				if (lCount > Count(vAcc, m_iGold) || lFee > Count(vAcc, m_iOdin))
 					return Result(-10);
-				AddResource(vAcc, m_iResultGold, -lCount);
-				AddResource(vAcc, m_iResultOdin, -lFee);
+				AddResource(vAcc, m_iGold, -lCount);
+				AddResource(vAcc, m_iOdin, -lFee);
 			}
 			m_vState.AddMail(vTarget.m_lSerialNO, vAcc.m_lSerialNO, iType, WebUtility.UrlDecode(c.S(4)), WebUtility.UrlDecode(c.S(6)),
-							 WebUtility.UrlDecode(c.S(7)), m_iResultGold, 0, lCount);
-			return Answer(0, One(R("Result", 0)), ResourceRows(vAcc));
+							 WebUtility.UrlDecode(c.S(7)), m_iGold, 0, lCount);
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 
 		// v1 game DB, v2 account: the friends gold can be sent to
@@ -277,10 +261,10 @@ namespace TM_GameServer
 			else
 			{
 				vAcc.m_dicFriends[vFriend.m_lSerialNO] = DateTime.Now;
-				AddResource(vAcc, m_iResultFriendship, m_vState.GetConfigINT("FriendGiftPoint"));
-				AddResource(vFriend, m_iResultFriendship, m_vState.GetConfigINT("FriendGiftPoint"));
+				AddResource(vAcc, m_iFriendship, m_vState.GetConfigINT("FriendGiftPoint"));
+				AddResource(vFriend, m_iFriendship, m_vState.GetConfigINT("FriendGiftPoint"));
 			}
-			return Answer(0, One(R("Result", iResult, "Heart Point", Resource(vAcc, m_iResultFriendship))));
+			return Answer(0, One(R("Result", iResult, "Heart Point", Count(vAcc, m_iFriendship))));
 		}
 
 		// v1 game DB, v2 nick name (escaped by the client): the account of that name (Account No 0: none)
