@@ -61,7 +61,7 @@ public class MailTests
 		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() != null));
 	}
 
-	[Fact(Skip = "passes alone; after StartPathTests' last start (left at the nick name prompt) the test host stops")]
+	[Fact]
 	public void AFindsAndAsksB_BAcceptsAndGifts_AListsBAndDeletesB()
 	{
 		LeaveNickPrompt();

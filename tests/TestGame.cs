@@ -105,13 +105,19 @@ public static class TestGame
 
 	public static string Screen() => Program.Execute("ui");
 
-	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does.
+	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does
+	// (once: a second touch in the frame, before the box closes, would sign in twice).
+	static int s_iSignInFrame = -1;
 	public static bool RunUntil(Func<bool> vCondition, float fSeconds = 120f)
 	{
 		string strSignIn = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_login_init") + "\"";
 		return EngineLoop.RunUntil(() =>
 		{
-			if (Screen().Contains(strSignIn)) Program.Execute("touch " + m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+			if (Time.frameCount != s_iSignInFrame && Screen().Contains(strSignIn))
+			{
+				s_iSignInFrame = Time.frameCount;
+				Program.Execute("touch " + m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+			}
 			return vCondition();
 		}, fSeconds);
 	}
