@@ -54,7 +54,7 @@ public static partial class PlayerSetup
 			Tap(Child(vSettingOBJ, "btn_close"), vSetting, "TryCancel");
 
 			// the friends' list and the name search
-			Touch(Child(vSelectOBJ, "btn_search"), vSelect, "TrySearchUser").parameters[0] = new EventDelegate.Parameter((UIInput)Get(vSelect, "m_vSearchInput"), "value");
+			Tap(Child(vSelectOBJ, "btn_search"), vSelect, "TrySearchUser").parameters[0] = new EventDelegate.Parameter((UIInput)Get(vSelect, "m_vSearchInput"), "value");
 			Tap(Child(vSelectOBJ, "btn_close"), vSelect, "TryCancel");
 		});
 		// Receiving sent gold: sender, quantity and fee labels; receive, return and close.
@@ -111,9 +111,11 @@ public static partial class PlayerSetup
 		});
 	}
 
-	// The town's friend button, and the top menu's mail and friend-close objects.
+	// The town's friend button, and the top menu's mail and friend-close objects; the root UI is the town's, holding the
+	// top menu (the code refreshes the top menu's gold and points after a call through it).
 	static void MailButtons(Component vUI)
 	{
+		Set(vUI, "m_vRootUI", vUI.gameObject);
 		Tap(Child(vUI.gameObject, "btn_friend"), (MonoBehaviour)vUI, "OpenFriendScreenButtonSet");
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		GameObject[] vMenuOBJs = (GameObject[])Get(vMenu, "m_vMenuGameObjects");
@@ -122,10 +124,10 @@ public static partial class PlayerSetup
 	}
 
 	// A button (its sprite named after it): a touch on it runs the handler with the given arguments.
-	static void Tap(GameObject vButton, MonoBehaviour vTarget, string strMethod, params object[] vArgs)
+	static EventDelegate Tap(GameObject vButton, MonoBehaviour vTarget, string strMethod, params object[] vArgs)
 	{
 		if (vButton.GetComponent<UIWidget>() == null) vButton.AddComponent<UISprite>().spriteName = vButton.name;
-		Args(Touch(vButton, vTarget, strMethod), vArgs);
+		return Args(Touch(vButton, vTarget, strMethod), vArgs);
 	}
 
 	static EventDelegate Args(EventDelegate vDelegate, params object[] vArgs)

@@ -16,6 +16,11 @@ public class MailTests
 	const string FWait = FInvite + "m_vMakeGameFriendLeftScrollView/m_vMakeGameFriendLeftGrid/ui_friend_item(Clone)/";
 	const string FList = F + "tm_game_friend/m_vGameFriendListScrollView/m_vGameFriendListGrid/ui_friend_item(Clone)/";
 	const string Box = P + "popup_msgbox(Clone)/";
+	const string Letters = P + "popup_letterbox(Clone)/";
+	const string Letter = Letters + "m_vGrid/ui_listitem_letter(Clone)/";
+	const string Send = P + "popup_send_item_to_player(Clone)/";
+	const string Receive = P + "popup_receive_item_to_player(Clone)/";
+	const string Gold = T + "m_vTopMenu/m_vGoldText";
 
 	static void Touch(string strPath) => Program.Execute("touch " + strPath);
 	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";
@@ -29,9 +34,9 @@ public class MailTests
 	static void Gone(string strLine) => Until(s => !s.Contains(strLine), "gone: " + strLine);
 
 	// The message box with the text, closed with its first button.
-	static void Answer(string strKEY)
+	static void Answer(string strKEY, params object[] vArgs)
 	{
-		Shown(Label(Box + "m_vMessageLabel", Localization.Get(strKEY)));
+		Shown(Label(Box + "m_vMessageLabel", string.Format(Localization.Get(strKEY), vArgs)));
 		Touch(Box + (TestGame.Screen().Contains(Box + "TwoButton/") ? "TwoButton/btn0" : "OneButton/btn0"));
 	}
 
@@ -100,5 +105,54 @@ public class MailTests
 		Answer("text_key_delete_ask_ok");
 		Gone(Label(FList + "m_vNickNameLabel", "FriendB"));
 		Shown(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 0"));
+	}
+
+	// The send popup from the letterbox, the name searched and the found player chosen as the target.
+	static void SendTo(string strNick)
+	{
+		Touch(T + "m_vTopMenu/Mail");
+		Shown(Letters + "btn_send");
+		Touch(Letters + "btn_send");
+		Shown(Send + "select/btn_search");
+		Program.Execute("type " + Send + "select/m_vSearchInput " + strNick);
+		Touch(Send + "select/btn_search");
+		Shown(Label(Send + "select/m_vGrid/ui_friend_item(Clone)/m_vNickNameLabel", strNick));
+		Touch(Send + "select/m_vGrid/ui_friend_item(Clone)/m_vSendGoldTargetButton");
+		Shown(Label(Send + "setting/name", strNick));
+	}
+
+	[Fact]
+	public void ASendsGoldToB_BReceivesItFromTheLetterbox()
+	{
+		LeaveNickPrompt();
+		using (OtherPlayer vB = new OtherPlayer("mail-g2"))
+		{
+			vB.EnterTown("GoldB");
+			Enter("mail-g1", "GoldA");
+
+			// A finds B, sets 300 gold in the formula's steps (100 each, an odin a step) and sends it, paying the fee
+			SendTo("GoldB");
+			Touch(Send + "setting/btn_plus");
+			Touch(Send + "setting/btn_plus");
+			Shown(Label(Send + "setting/quantity", "300"));
+			Shown(Label(Send + "setting/fee", "3"));
+			Touch(Send + "setting/btn_send");
+			Answer("text_key_ui_send_gold_msg_01", "GoldB", 300, 3);
+			Shown(Label(Gold, "700"));
+			Shown(Label(T + "m_vTopMenu/m_vOdinText", "7"));
+
+			// B's letterbox holds A's exchange mail; its receipt adds the gold and removes the row
+			vB.Send("touch " + T + "m_vTopMenu/Mail");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(Letters + "m_LetterCountLabel", "1/300"))));
+			vB.Send("touch " + Letters + "Letter_Exchange");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(Letter + "m_vLetterTitle", "GoldA"))));
+			Assert.Contains(Label(Letter + "m_vContentQuantity", "300"), vB.Screen());
+			vB.Send("touch " + Letter + "m_vButtonTrigger");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(Receive + "quantity", "300")) && s.Contains(Label(Receive + "sender", "GoldA"))));
+			vB.Send("touch " + Receive + "btn_receive");
+			Assert.True(vB.WaitFor(s => s.Contains(Box + "TwoButton/btn0")));
+			vB.Send("touch " + Box + "TwoButton/btn0");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(Gold, "1,300")) && s.Contains(Label(Letters + "m_LetterCountLabel", "0/300"))));
+		}
 	}
 }

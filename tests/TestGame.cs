@@ -188,15 +188,17 @@ public sealed class OtherPlayer : IDisposable
 		return false;
 	}
 
-	// Into the town as a user does: the sign-in box, the nick name prompt, the character select.
+	// Into the town as a user does: the sign-in box, the nick name prompt, the character select, each touched once
+	// (a second touch while the screen is still up would start its calls again and leave the first unfinished).
 	public void EnterTown(string strNick)
 	{
 		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0";
+		bool bSigned = false, bNamed = false, bChosen = false;
 		Assert.True(WaitFor(strScreen =>
 		{
-			if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) Send("touch " + strSignIn);
-			else if (strScreen.Contains(TestGame.m_strNickInput)) { Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
-			else if (strScreen.Contains("/ui_scene_character/")) Send("call TM_CharacterUI.UpdateAccountAndLoadScene");
+			if (!bSigned && strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) { bSigned = true; Send("touch " + strSignIn); }
+			else if (!bNamed && strScreen.Contains(TestGame.m_strNickInput)) { bNamed = true; Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
+			else if (!bChosen && strScreen.Contains("/ui_scene_character/")) { bChosen = true; Send("call TM_CharacterUI.UpdateAccountAndLoadScene"); }
 			return strScreen.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strNick + "\"");
 		}, 120f));
 	}
