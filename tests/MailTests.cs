@@ -155,4 +155,87 @@ public class MailTests
 			Assert.True(vB.WaitFor(s => s.Contains(Label(Gold, "1,300")) && s.Contains(Label(Letters + "m_LetterCountLabel", "0/300"))));
 		}
 	}
+
+	[Fact]
+	public void ARewardMailIsClaimedFromTheLetterbox_ItsGoldAddedAndItsRowRemoved()
+	{
+		LeaveNickPrompt();
+		Enter("mail-r1", "Rewarded");
+		// a level-up reward the game sends to the account's mailbox
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		vState.AddMail(vState.FindByID("mail-r1").m_lSerialNO, 0, (int)TM_MailType.event_mail, string.Empty, "Level up", "Level 2 reward", (int)TM_ResourceType.gold, 0, 500);
+
+		Touch(T + "m_vTopMenu/Mail");
+		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
+		Shown(Label(Letter + "m_vContentQuantity", "500"));
+		Touch(Letters + "m_vAllGetButton");
+		Answer("text_key_ui_format_accpet_item", Localization.Get("text_key_resource_gold"), 500);
+		Shown(Label(Gold, "1,500"));
+		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
+		Gone(Letter + "m_vContentQuantity");
+	}
+
+	[Fact]
+	public void ASendIsRefused_ForMoreGoldThanHeld_AnEmptyNameAndTheSendersOwnName()
+	{
+		LeaveNickPrompt();
+		Enter("mail-s2", "GoldTarget");
+		Enter("mail-s1", "GoldShort");
+		SendTo("GoldTarget");
+		for (int i = 0; i < 20; i++)
+			Touch(Send + "setting/btn_plus");
+		Shown(Label(Send + "setting/quantity", "2,000"));
+		Touch(Send + "setting/btn_send");
+		Answer("text_key_ui_send_gold_msg_01", "GoldTarget", 2000, 20);
+		Answer("text_key_ui_gold_shortage");
+		Shown(Label(Gold, "1,000"));
+
+		Touch(Send + "setting/btn_back");
+		Shown(Send + "select/btn_search");
+		Program.Execute("type " + Send + "select/m_vSearchInput GoldShort");
+		Touch(Send + "select/btn_search");
+		Answer("text_key_ui_cant_find_myname");
+		Program.Execute("type " + Send + "select/m_vSearchInput  ");
+		Touch(Send + "select/btn_search");
+		Answer("text_key_ui_send_gold_msg_08");
+	}
+
+	[Fact]
+	public void FriendRefusals_AnEmptyOrOwnNameFound_ARequestTwice_ASecondGiftInADay()
+	{
+		LeaveNickPrompt();
+		Enter("mail-fr2", "RuleB");
+		Enter("mail-fr1", "RuleA");
+		OpenFriends("tab_tm_invite_game_friend");
+		Touch(FInvite + "btn_find");
+		Answer("text_key_ui_newid_msg");
+		Program.Execute("type " + FInvite + "m_vMakeGameFriendInput RuleA");
+		Touch(FInvite + "btn_find");
+		Answer("text_key_ui_cant_find_myname");
+
+		// a request, then the same request again
+		for (int i = 0; i < 2; i++)
+		{
+			Program.Execute("type " + FInvite + "m_vMakeGameFriendInput RuleB");
+			Touch(FInvite + "btn_find");
+			Settle();
+			Shown(Label(FFound + "m_vNickNameLabel", "RuleB"));
+			Touch(FFound + "FRIEND_ADD");
+			Settle();
+		}
+		Answer("text_key_ui_already_send_friend");
+
+		// B accepts and gifts A a point; sending to all friends again the same day is refused
+		Enter("mail-fr2", "RuleB");
+		OpenFriends("tab_tm_invite_game_friend");
+		Shown(Label(FWait + "m_vNickNameLabel", "RuleA"));
+		Touch(FWait + "FRIEND_ACCEPT");
+		Gone(Label(FWait + "m_vNickNameLabel", "RuleA"));
+		Touch(F + "tab_tm_game_friend");
+		Shown(Label(FList + "m_vNickNameLabel", "RuleA"));
+		Touch(FList + "FRIENDSHIP_POINT");
+		Shown(Label(FList + "m_vSendFriendShipDisableButton/m_vSendFriendShipDisableLabel", "23 h"));
+		Touch(F + "tm_game_friend/btn_send_all");
+		Answer("text_key_ui_can_use_send_friendship");
+	}
 }
