@@ -1,6 +1,6 @@
-// The mail, send-gold and friend jobs as the Player joins them: into the town as one account, then another (one game
-// in this process, one account at a time), through the town's friend button, the top menu's mail object and the
-// screens' own buttons, against the server stand-in in this process.
+// The mail, send-gold and friend jobs as the Player joins them: into the town as one account (then another, one
+// account at a time in this process) or with a second Player, through the town's friend button, the top menu's mail
+// object and the screens' own buttons, against the server stand-in in this process.
 using System;
 using UnityEngine;
 using Xunit;
@@ -70,41 +70,43 @@ public class MailTests
 	public void AFindsAndAsksB_BAcceptsAndGifts_AListsBAndDeletesB()
 	{
 		LeaveNickPrompt();
-		Enter("mail-f2", "FriendB");
-		Enter("mail-f1", "FriendA");
+		using (OtherPlayer vB = new OtherPlayer("mail-f2"))
+		{
+			vB.EnterTown("FriendB");
+			Enter("mail-f1", "FriendA");
 
-		// A finds B by name and asks; the request waits among those sent
-		OpenFriends("tab_tm_invite_game_friend");
-		Program.Execute("type " + FInvite + "m_vMakeGameFriendInput FriendB");
-		Touch(FInvite + "btn_find");
-		Settle();	// the found row replaces the recommendations
-		Shown(Label(FFound + "m_vNickNameLabel", "FriendB"));
-		Touch(FFound + "FRIEND_ADD");
-		Gone(Label(FFound + "m_vNickNameLabel", "FriendB"));
-		Touch(FInvite + "tab_send_wait");
-		Shown(Label(FWait + "m_vNickNameLabel", "FriendB"));
+			// A finds B by name and asks; the request waits among those sent
+			OpenFriends("tab_tm_invite_game_friend");
+			Program.Execute("type " + FInvite + "m_vMakeGameFriendInput FriendB");
+			Touch(FInvite + "btn_find");
+			Settle();	// the found row replaces the recommendations
+			Shown(Label(FFound + "m_vNickNameLabel", "FriendB"));
+			Touch(FFound + "FRIEND_ADD");
+			Gone(Label(FFound + "m_vNickNameLabel", "FriendB"));
+			Touch(FInvite + "tab_send_wait");
+			Shown(Label(FWait + "m_vNickNameLabel", "FriendB"));
 
-		// B accepts the request received; A is in B's list, and B gifts a friendship point
-		Enter("mail-f2", "FriendB");
-		OpenFriends("tab_tm_invite_game_friend");
-		Shown(Label(FWait + "m_vNickNameLabel", "FriendA"));
-		Touch(FWait + "FRIEND_ACCEPT");
-		Gone(Label(FWait + "m_vNickNameLabel", "FriendA"));
-		Touch(F + "tab_tm_game_friend");
-		Shown(Label(FList + "m_vNickNameLabel", "FriendA"));
-		Shown(Label(FList + "m_vLevelLabel", "Lv.1"));
-		Shown(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 1"));
-		Touch(FList + "FRIENDSHIP_POINT");
-		Shown(Label(FList + "m_vSendFriendShipDisableButton/m_vSendFriendShipDisableLabel", "23 h"));
+			// B accepts the request received; A is in B's list, and B gifts a friendship point
+			vB.Send("touch " + T + "btn_friend");
+			Assert.True(vB.WaitFor(s => s.Contains(F + "tab_tm_invite_game_friend")));
+			vB.Send("touch " + F + "tab_tm_invite_game_friend");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(FWait + "m_vNickNameLabel", "FriendA"))));
+			vB.Send("touch " + FWait + "FRIEND_ACCEPT");
+			Assert.True(vB.WaitFor(s => !s.Contains(Label(FWait + "m_vNickNameLabel", "FriendA"))));
+			vB.Send("touch " + F + "tab_tm_game_friend");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(FList + "m_vNickNameLabel", "FriendA")) && s.Contains(Label(FList + "m_vLevelLabel", "Lv.1"))
+									 && s.Contains(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 1"))));
+			vB.Send("touch " + FList + "FRIENDSHIP_POINT");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(FList + "m_vSendFriendShipDisableButton/m_vSendFriendShipDisableLabel", "23 h"))));
 
-		// A lists B and deletes B
-		Enter("mail-f1", "FriendA");
-		OpenFriends("tab_tm_game_friend");
-		Shown(Label(FList + "m_vNickNameLabel", "FriendB"));
-		Touch(FList + "FRIEND_DELETE");
-		Answer("text_key_delete_ask_ok");
-		Gone(Label(FList + "m_vNickNameLabel", "FriendB"));
-		Shown(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 0"));
+			// A lists B and deletes B
+			Touch(F + "tab_tm_game_friend");
+			Shown(Label(FList + "m_vNickNameLabel", "FriendB"));
+			Touch(FList + "FRIEND_DELETE");
+			Answer("text_key_delete_ask_ok");
+			Gone(Label(FList + "m_vNickNameLabel", "FriendB"));
+			Shown(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 0"));
+		}
 	}
 
 	// The send popup from the letterbox, the name searched and the found player chosen as the target.
@@ -161,7 +163,7 @@ public class MailTests
 	{
 		LeaveNickPrompt();
 		Enter("mail-r1", "Rewarded");
-		// a level-up reward the game sends to the account's mailbox
+		// a reward in the account's mailbox, as the server's other parts send it (GameState.AddMail)
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 		vState.AddMail(vState.FindByID("mail-r1").m_lSerialNO, 0, (int)TM_MailType.event_mail, string.Empty, "Level up", "Level 2 reward", (int)TM_ResourceType.gold, 0, 500);
 
