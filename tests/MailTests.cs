@@ -240,4 +240,42 @@ public class MailTests
 		Touch(F + "tm_game_friend/btn_send_all");
 		Answer("text_key_ui_can_use_send_friendship");
 	}
+
+	[Fact]
+	public void BReturnsSentGold_AClaimsTheReturnedMail()
+	{
+		LeaveNickPrompt();
+		Enter("mail-rt2", "BackB");
+		Enter("mail-rt1", "BackA");
+		SendTo("BackB");
+		Touch(Send + "setting/btn_plus");
+		Touch(Send + "setting/btn_plus");
+		Touch(Send + "setting/btn_send");
+		Answer("text_key_ui_send_gold_msg_01", "BackB", 300, 3);
+		Shown(Label(Gold, "700"));
+
+		// B returns the exchange mail instead of receiving it
+		Enter("mail-rt2", "BackB");
+		Touch(T + "m_vTopMenu/Mail");
+		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
+		Touch(Letters + "Letter_Exchange");
+		Shown(Label(Letter + "m_vLetterTitle", "BackA"));
+		Touch(Letter + "m_vButtonTrigger");
+		Shown(Receive + "m_vReturnButton");
+		Touch(Receive + "m_vReturnButton");
+		Answer("text_key_ui_send_gold_msg_07");
+		Gone(Receive + "m_vReturnButton");
+		Shown(Label(Gold, "1,000"));
+
+		// A claims the returned gold from its letterbox
+		Enter("mail-rt1", "BackA");
+		Touch(T + "m_vTopMenu/Mail");
+		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
+		Touch(Letters + "Letter_Exchange");
+		Shown(Label(Letter + "m_vLetterTitle", "BackB"));
+		Touch(Letter + "m_vButtonTrigger");
+		Answer("text_key_ui_format_accpet_item", Localization.Get("text_key_resource_gold"), 300);
+		Shown(Label(Gold, "1,000"));
+		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
+	}
 }
