@@ -22,6 +22,7 @@ public static partial class PlayerSetup
 		RegisterStage();
 		RegisterTown();
 		RegisterMissions();
+		RegisterMail();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -80,6 +81,7 @@ public static partial class PlayerSetup
 			StageButton(vUI);
 			WireTown(vUI);
 			AtlasButton(vUI);
+			MailButtons(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

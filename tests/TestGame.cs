@@ -116,13 +116,19 @@ public static class TestGame
 
 	public static string Screen() => Program.Execute("ui");
 
-	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does.
+	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does
+	// (once: a second touch in the frame, before the box closes, would sign in twice).
+	static int s_iSignInFrame = -1;
 	public static bool RunUntil(Func<bool> vCondition, float fSeconds = 120f)
 	{
 		string strSignIn = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_login_init") + "\"";
 		return EngineLoop.RunUntil(() =>
 		{
-			if (Screen().Contains(strSignIn)) Program.Execute("touch " + m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+			if (Time.frameCount != s_iSignInFrame && Screen().Contains(strSignIn))
+			{
+				s_iSignInFrame = Time.frameCount;
+				Program.Execute("touch " + m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0");
+			}
 			return vCondition();
 		}, fSeconds);
 	}
@@ -193,15 +199,16 @@ public sealed class OtherPlayer : IDisposable
 		return false;
 	}
 
-	// Into the town as a user does: the sign-in box, the nick name prompt, the character select.
+	// Into the town as a user does: the sign-in box, the nick name prompt, the character select, each touched once
+	// (a second touch while the screen is still up would start its calls again and leave the first unfinished).
 	public void EnterTown(string strNick)
 	{
 		string strSignIn = TestGame.m_strPopups + "popup_msgbox(Clone)/TwoButton/btn0";
-		bool bChosen = false;	// chosen once, as a touch does (again only when the choice was not yet active)
+		bool bSigned = false, bNamed = false, bChosen = false;	// the choice again only when it was not yet active
 		Assert.True(WaitFor(strScreen =>
 		{
-			if (strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) Send("touch " + strSignIn);
-			else if (strScreen.Contains(TestGame.m_strNickInput)) { Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
+			if (!bSigned && strScreen.Contains(TestGame.m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel")) { bSigned = true; Send("touch " + strSignIn); }
+			else if (!bNamed && strScreen.Contains(TestGame.m_strNickInput)) { bNamed = true; Send("type " + TestGame.m_strNickInput + " " + strNick); Send("touch " + TestGame.m_strNickOK); }
 			else if (strScreen.Contains("/ui_scene_character/") && (!bChosen || strScreen.Contains("! call TM_CharacterUI")))
 			{
 				Send("call TM_CharacterUI.UpdateAccountAndLoadScene");

@@ -67,6 +67,7 @@ namespace TM_GameServer
 			AddShopAPIs();
 			AddStageAPIs();
 			AddMissionsAPIs();
+			AddMailApis();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -307,12 +308,12 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), vShop, new Row[0], new Row[0], new Row[0]);
 		}
 
-		// v1 game DB, v2 account number: the account's mail (none is sent yet)
+		// v1 game DB, v2 account number: the account's mail that has not expired
 		JSONNode LoadMail(Call c)
 		{
 			if (m_vState.Find(c.L(2)) == null)
 				return Result(-1);
-			return Answer(0, One(R("Result", 0)), new Row[0]);
+			return Answer(0, One(R("Result", 0)), MailsOf(c.L(2)).Select(MailRow));
 		}
 
 		// v1 game DB, v2 account number: one row per whisper partner with the last message

@@ -51,7 +51,7 @@ namespace TM_GameServer
 		public DateTime	m_dtTime;
 	}
 
-	public class GameState
+	public partial class GameState
 	{
 		public const string		m_strDateFormat	= "yyyy-MM-ddTHH:mm:ss";
 
