@@ -94,7 +94,7 @@ public class MailTests
 			vB.Send("touch " + FWait + "FRIEND_ACCEPT");
 			Assert.True(vB.WaitFor(s => !s.Contains(Label(FWait + "m_vNickNameLabel", "FriendA"))));
 			vB.Send("touch " + F + "tab_tm_game_friend");
-			Assert.True(vB.WaitFor(s => s.Contains(Label(FList + "m_vNickNameLabel", "FriendA")) && s.Contains(Label(FList + "m_vLevelLabel", "Lv.1"))
+			Assert.True(vB.WaitFor(s => s.Contains(Label(FList + "m_vNickNameLabel", "FriendA")) && s.Contains(Label(FList + "m_vLevelLabel", "Lv. 1"))
 									 && s.Contains(Label(F + "tm_game_friend/m_vGameFriendListFriendCountLabel", "Friends 1"))));
 			vB.Send("touch " + FList + "FRIENDSHIP_POINT");
 			Assert.True(vB.WaitFor(s => s.Contains(Label(FList + "m_vSendFriendShipDisableButton/m_vSendFriendShipDisableLabel", "23 h"))));
@@ -171,7 +171,7 @@ public class MailTests
 		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
 		Shown(Label(Letter + "m_vContentQuantity", "500"));
 		Touch(Letters + "m_vAllGetButton");
-		Answer("text_key_ui_format_accpet_item", Localization.Get("text_key_resource_gold"), 500);
+		Answer("text_key_ui_format_accpet_gold", 500);
 		Shown(Label(Gold, "1,500"));
 		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
 		Gone(Letter + "m_vContentQuantity");
@@ -274,7 +274,7 @@ public class MailTests
 		Touch(Letters + "Letter_Exchange");
 		Shown(Label(Letter + "m_vLetterTitle", "BackB"));
 		Touch(Letter + "m_vButtonTrigger");
-		Answer("text_key_ui_format_accpet_item", Localization.Get("text_key_resource_gold"), 300);
+		Answer("text_key_ui_format_accpet_gold", 300);
 		Shown(Label(Gold, "1,000"));
 		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
 	}

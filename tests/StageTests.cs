@@ -162,7 +162,7 @@ public class StageTests
 		Program.Execute("touch " + m_strPrepare + "Explore_Continuing");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vConsecutivelyTimeLabel  \"" + string.Format(Localization.Get("text_key_seconds"), 1)), 40));
-		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vAPText  \"29\"", TestGame.Screen());
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vAPText  \"29/30\"", TestGame.Screen());
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "m_vConsecutivelyObject/btn_cancel"), 40));
 		Assert.Equal(28, Account("stage-9").m_dicResources[(int)TM_ResourceType.adv_point]);
 
