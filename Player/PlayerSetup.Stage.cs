@@ -66,6 +66,16 @@ public static partial class PlayerSetup
 	{
 		// A cutscene without items: it ends on the next frame, and its controller's finish goes on.
 		Resources.RegisterPrefab("cutscene_blank", vOBJ => vOBJ.AddComponent<CinemaDirector.Cutscene>());
+		// The special model a stage's spawn_special action puts on the field: it plays its cutscene (a second long) as
+		// it wakes and goes when the cutscene ends.
+		Resources.RegisterPrefab("cutscene_call", vOBJ => Set(vOBJ.AddComponent<CinemaDirector.Cutscene>(), "duration", 1f));
+		Resources.RegisterPrefab("cutscene_goblin_call", vOBJ =>
+		{
+			TM_CutsceneCtrl vCtrl = vOBJ.AddComponent<TM_CutsceneCtrl>();
+			Set(vCtrl, "m_vCutsceneOBJ", Resources.Load<GameObject>("cutscene_call"));
+			Set(vCtrl, "m_vOnAwake", new[] { new EventDelegate(vCtrl, "Execute") });
+			Set(vCtrl, "m_vOnFinish", new[] { new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "Destroy") });
+		});
 		Resources.RegisterPrefab("in_game_panel", vOBJ =>
 		{
 			TM_GamePanelCtrl vPanel = vOBJ.AddComponent<TM_GamePanelCtrl>();

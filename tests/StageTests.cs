@@ -39,6 +39,11 @@ public class StageTests
 		Assert.Equal("ui_stage_1001", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(29, Account("stage-1").m_dicResources[(int)TM_ResourceType.adv_point]);
 		Assert.Equal(29L, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.adv_point));
+
+		// the start trigger's spawn_special action: the special model on the field plays its cutscene, then goes
+		System.Func<bool> vSpecial = () => Object.FindObjectsOfType<CinemaDirector.Cutscene>().Any(vCut => vCut.transform.parent.name == "cutscene_goblin_call(Clone)");
+		Assert.True(TestGame.RunUntil(vSpecial, 10));
+		Assert.True(TestGame.RunUntil(() => !Object.FindObjectsOfType<TM_CutsceneCtrl>().Any(vCtrl => vCtrl.name == "cutscene_goblin_call(Clone)"), 10));
 	}
 
 	// Stage 1001 played with the attack button until its monsters fall and the exit trigger ends it: the result
