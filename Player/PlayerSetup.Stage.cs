@@ -21,10 +21,18 @@ public static partial class PlayerSetup
 			vClose.onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
 		});
 		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
-		// pages show an NPC portrait and go on with the next button.
+		// pages show an NPC portrait and go on with the next button. The first tutorial's panel holds the button of its
+		// stage, the campaign's first, which starts it.
 		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
 		{
-			Wire(vOBJ.AddComponent(Game("TM_TutorialCtrl")), "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
+			MonoBehaviour vTutorial = (MonoBehaviour)vOBJ.AddComponent(Game("TM_TutorialCtrl"));
+			Wire(vTutorial, "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
+			GameObject vJoinStage = ((GameObject[])Fill(vTutorial, "m_vTutorial", vOBJ, new[] { "tutorial_join_stage" }))[0];
+			TM_StageCtrl vStage = (TM_StageCtrl)Get(vTutorial, "m_vStageCtrl");
+			vStage.a_iStageID = 1001;
+			vStage.transform.SetParent(vJoinStage.transform, false);
+			Button(vStage.gameObject, out _).onClick.Add(new EventDelegate(vTutorial, "DoStartStage"));
+			vJoinStage.SetActive(false);
 		});
 		Resources.RegisterPrefab("popup_Message_ctrl", vOBJ =>
 		{

@@ -137,9 +137,10 @@ public class StageTests
 	}
 
 	// The town visit of a new account opens the first tutorial's message pages: its title, text and NPC; the next
-	// button turns the pages, and after the last one the tutorial closes; the next visit remembers them read.
+	// button turns the pages, and after the last one the tutorial shows its stage's button, which starts the stage;
+	// the next visit remembers the tutorial done.
 	[Fact]
-	public void TheFirstTownVisitOpensTheFirstTutorialsMessagePages()
+	public void TheFirstTownVisitOpensTheFirstTutorialsPages_ThenItsStageButtonStartsTheStage()
 	{
 		TestGame.EnterTown("stage-8", "StageEight");
 		const string strPage = "/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl(Clone)/";
@@ -151,11 +152,18 @@ public class StageTests
 		Program.Execute("touch " + strPage + "btn_next");
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strPage + "m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_2") + "\""), 5));
 		Program.Execute("touch " + strPage + "btn_next");
-		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl") && !TestGame.Screen().Contains("ui_tutorial_base"), 5));
+		const string strStageButton = "/ui_castle_town01/m_vPopupUIs/ui_tutorial_base(Clone)/tutorial_join_stage/m_vStageCtrl";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strStageButton), 5));
+		Program.Execute("touch " + strStageButton);
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_1001", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(30, Account("stage-8").m_dicResources[(int)TM_ResourceType.adv_point]);	// a tutorial start is free
 
-		// the pages read are remembered: the next visit does not open them again
+		// the tutorial done is remembered: the next visit does not open it again
 		TestGame.EnterTown("stage-8", "StageEight");
-		Assert.DoesNotContain("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl", TestGame.Screen());
+		strScreen = TestGame.Screen();
+		Assert.DoesNotContain("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl", strScreen);
+		Assert.DoesNotContain("ui_tutorial_base", strScreen);
 	}
 
 	// Auto-exploration: the stage is played by itself and started again from the stage select, an adventure point
