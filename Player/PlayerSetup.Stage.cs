@@ -21,15 +21,15 @@ public static partial class PlayerSetup
 			vClose.onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
 		});
 		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
-		// pages show an NPC portrait and go on with the next button. The first tutorial's panel holds the button of its
-		// stage, the campaign's first, which starts it.
+		// pages show an NPC portrait and go on with the next button. The first tutorial's panel holds the button of the
+		// tutorial stage, which starts it.
 		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
 		{
 			MonoBehaviour vTutorial = (MonoBehaviour)vOBJ.AddComponent(Game("TM_TutorialCtrl"));
 			Wire(vTutorial, "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
 			GameObject vJoinStage = ((GameObject[])Fill(vTutorial, "m_vTutorial", vOBJ, new[] { "tutorial_join_stage" }))[0];
 			TM_StageCtrl vStage = (TM_StageCtrl)Get(vTutorial, "m_vStageCtrl");
-			vStage.a_iStageID = 1001;
+			vStage.a_iStageID = 10100;
 			vStage.transform.SetParent(vJoinStage.transform, false);
 			Button(vStage.gameObject, out _).onClick.Add(new EventDelegate(vTutorial, "DoStartStage"));
 			vJoinStage.SetActive(false);
@@ -42,7 +42,7 @@ public static partial class PlayerSetup
 			vNPCs[0].AddComponent<UISprite>().spriteName = "npc_portrait_0";
 			Button(Child(vOBJ, "btn_next"), out _).onClick.Add(new EventDelegate(vMSG, "DoNext"));
 		});
-		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
+		foreach (string strStage in new[] { "ui_stage_10100", "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
 		{
 			Scene(strStage, "TM_PlayUI", NoMenu);
 		}

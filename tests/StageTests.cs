@@ -156,7 +156,9 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strStageButton), 5));
 		Program.Execute("touch " + strStageButton);
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
-		Assert.Equal("ui_stage_1001", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal("ui_stage_10100", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		// the stage's tutorial action: the attack lesson's page
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_10100/m_vPopupUIs/popup_Message_ctrl(Clone)/m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_3") + "\""), 10));
 		Assert.Equal(30, Account("stage-8").m_dicResources[(int)TM_ResourceType.adv_point]);	// a tutorial start is free
 
 		// the tutorial done is remembered: the next visit does not open it again
