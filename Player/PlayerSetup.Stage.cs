@@ -21,10 +21,18 @@ public static partial class PlayerSetup
 			vClose.onClick.Add(new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "DestroyUI"));
 		});
 		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
-		// pages show an NPC portrait and go on with the next button.
+		// pages show an NPC portrait and go on with the next button. The first tutorial's panel holds the button of the
+		// tutorial stage, which starts it.
 		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
 		{
-			Wire(vOBJ.AddComponent(Game("TM_TutorialCtrl")), "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
+			MonoBehaviour vTutorial = (MonoBehaviour)vOBJ.AddComponent(Game("TM_TutorialCtrl"));
+			Wire(vTutorial, "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
+			GameObject vJoinStage = ((GameObject[])Fill(vTutorial, "m_vTutorial", vOBJ, new[] { "tutorial_join_stage" }))[0];
+			TM_StageCtrl vStage = (TM_StageCtrl)Get(vTutorial, "m_vStageCtrl");
+			vStage.a_iStageID = 10100;
+			vStage.transform.SetParent(vJoinStage.transform, false);
+			Button(vStage.gameObject, out _).onClick.Add(new EventDelegate(vTutorial, "DoStartStage"));
+			vJoinStage.SetActive(false);
 		});
 		Resources.RegisterPrefab("popup_Message_ctrl", vOBJ =>
 		{
@@ -34,7 +42,7 @@ public static partial class PlayerSetup
 			vNPCs[0].AddComponent<UISprite>().spriteName = "npc_portrait_0";
 			Button(Child(vOBJ, "btn_next"), out _).onClick.Add(new EventDelegate(vMSG, "DoNext"));
 		});
-		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
+		foreach (string strStage in new[] { "ui_stage_10100", "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
 		{
 			Scene(strStage, "TM_PlayUI", NoMenu);
 		}
@@ -66,6 +74,16 @@ public static partial class PlayerSetup
 	{
 		// A cutscene without items: it ends on the next frame, and its controller's finish goes on.
 		Resources.RegisterPrefab("cutscene_blank", vOBJ => vOBJ.AddComponent<CinemaDirector.Cutscene>());
+		// The special model a stage's spawn_special action puts on the field: it plays its cutscene (a second long) as
+		// it wakes and goes when the cutscene ends.
+		Resources.RegisterPrefab("cutscene_call", vOBJ => Set(vOBJ.AddComponent<CinemaDirector.Cutscene>(), "duration", 1f));
+		Resources.RegisterPrefab("cutscene_goblin_call", vOBJ =>
+		{
+			TM_CutsceneCtrl vCtrl = vOBJ.AddComponent<TM_CutsceneCtrl>();
+			Set(vCtrl, "m_vCutsceneOBJ", Resources.Load<GameObject>("cutscene_call"));
+			Set(vCtrl, "m_vOnAwake", new[] { new EventDelegate(vCtrl, "Execute") });
+			Set(vCtrl, "m_vOnFinish", new[] { new EventDelegate(vOBJ.AddComponent<TM_GameObjCtrl>(), "Destroy") });
+		});
 		Resources.RegisterPrefab("in_game_panel", vOBJ =>
 		{
 			TM_GamePanelCtrl vPanel = vOBJ.AddComponent<TM_GamePanelCtrl>();
