@@ -46,6 +46,30 @@ public static partial class PlayerSetup
 			Fill(vItem, "m_vItemLabels", vOBJ, new[] { "channel_number" });
 			Touch(vOBJ, vItem, "OnSelectITEM");
 		});
+		// The chat: the current input tab, touched, shows the four (area, channel, guild, all: the all tab sends a world
+		// message for odin); the view marks, the send buttons, the channel and area labels; a chat line.
+		Resources.RegisterPrefab("popup_chat", vOBJ =>
+		{
+			TM_ChatCtrl vChat = vOBJ.AddComponent<TM_ChatCtrl>();
+			Set(vChat, "m_iServerMessageCost", 10);
+			string[] vTabs = { "area", "channel", "guild", "all" };
+			UISprite[] vInputs = (UISprite[])Fill(vChat, "m_vFilterButton", vOBJ, Prefix("input_", vTabs));
+			for (int i = 0; i < vTabs.Length; i++)
+			{
+				Touch(vInputs[i].gameObject, vChat, "OnClick" + char.ToUpper(vTabs[i][0]) + vTabs[i].Substring(1) + "InputTabButton");
+				vInputs[i].gameObject.SetActive(false);
+			}
+			Touch(((UISprite)Get(vChat, "m_vCurrentFilterButton")).gameObject, vChat, "OnClickFilterButton");
+			Set(vChat, "m_vInputTabButton", Array.ConvertAll(vInputs, s => s.gameObject));
+			Fill(vChat, "m_vFilterDisableButton", vOBJ, Prefix("input_off_", vTabs));
+			Fill(vChat, "m_vSelectBigButton", vOBJ, Prefix("view_", vTabs));
+			Fill(vChat, "m_vDisableBigButton", vOBJ, Prefix("view_off_", vTabs));
+			Fill(vChat, "m_vChannelChatlabels", vOBJ, new[] { "channel_label", "channel_label_on" });
+			Fill(vChat, "m_vLocalChatLabels", vOBJ, new[] { "area_label", "area_label_on" });
+			Touch((GameObject)Get(vChat, "m_vSendNormalButton"), vChat, "SelectSendNormalMessage");
+			Touch((GameObject)Get(vChat, "m_vSendServerButton"), vChat, "SelectSendServerMessage");
+		});
+		Resources.RegisterPrefab("ui_chat_item", vOBJ => vOBJ.AddComponent<TM_ChatItemCtrl>());
 	}
 
 	static void WireTown(Component vUI)

@@ -36,4 +36,57 @@ public class TownTests
 
 		}
 	}
+
+	const string m_strChat = m_strTown + "m_vPopupUIs/popup_chat(Clone)/";
+
+	static string ChatLine(string strLine) => "/m_vChatItem  \"" + strLine + "\"";
+
+	[Fact]
+	public void AChannelMessageReachesTheOtherPlayersChat_AWorldMessageTakesOdin()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-chat-2"))
+		{
+			vOther.EnterTown("ChatB");
+			vOther.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("town-chat-1", "ChatA");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+
+			Program.Execute("touch " + m_strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + m_strChat + "input_channel");
+			Program.Execute("type " + m_strChat + "m_vChatInput hello");
+			Program.Execute("touch " + m_strChat + "m_vSendNormalButton");
+			Assert.True(vOther.WaitFor(s => s.Contains(ChatLine("[Channel] hello"))));
+
+			// the all tab sends to every channel, for 10 odin
+			Program.Execute("touch " + m_strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + m_strChat + "input_all");
+			Program.Execute("type " + m_strChat + "m_vChatInput hi all");
+			Program.Execute("touch " + m_strChat + "m_vSendServerButton");
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(ChatLine("[World] hi all"))));
+			Assert.True(vOther.WaitFor(s => s.Contains(ChatLine("[World] hi all"))));
+			Assert.Equal(0, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.odin));
+		}
+	}
+
+	// a world message: an empty one is refused, then one past the odin left (10 odin, 10 a message)
+	[Fact]
+	public void AWorldMessageIsRefusedEmptyAndWithoutOdin()
+	{
+		TestGame.EnterTown("town-chat-3", "ChatC");
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		Program.Execute("touch " + m_strChat + "m_vCurrentFilterButton");
+		Program.Execute("touch " + m_strChat + "input_all");
+		string strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/";
+		Program.Execute("touch " + m_strChat + "m_vSendServerButton");
+		Assert.Contains(strBox + "m_vMessageLabel  \"Please enter a message.\"", TestGame.Screen());
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+
+		Program.Execute("type " + m_strChat + "m_vChatInput first");
+		Program.Execute("touch " + m_strChat + "m_vSendServerButton");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(ChatLine("[World] first"))));
+		Program.Execute("type " + m_strChat + "m_vChatInput second");
+		Program.Execute("touch " + m_strChat + "m_vSendServerButton");
+		Assert.Contains(strBox + "m_vMessageLabel  \"Not enough Odin.\"", TestGame.Screen());
+		Assert.Equal(0, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.odin));
+	}
 }
