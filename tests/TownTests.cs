@@ -14,7 +14,7 @@ public class TownTests
 	static string Plate(string strNick) => m_strPlate + strNick + "\"";
 
 	[Fact]
-	public void TwoPlayersInOneChannelSeeEachOthersNamePlate_TheChannelListShowsTheRooms_TheCurrentChannelDoesNothing()
+	public void TwoPlayersInOneChannelSeeEachOthersNamePlate_TheChannelListShowsTheRooms_TheCurrentChannelDoesNothing_AnotherMovesTheSession()
 	{
 		using (OtherPlayer vOther = new OtherPlayer("town-ch-2"))
 		{
@@ -34,6 +34,12 @@ public class TownTests
 			EngineLoop.RunFrames(30);
 			Assert.Equal(1, TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM).a_iGroupID);
 
+			// another channel: the session moves there, the town is loaded again, the other player no longer sees this one
+			Program.Execute("touch " + strList + "m_vWrapContent/ui_channel_item(Clone)#2");
+			Program.Execute("touch " + strList + "ok");
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strTown + "m_vTopMenu/Channel  \"Channel 2\"") && TestGame.InTown()));
+			Assert.Equal(2, TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM).a_iGroupID);
+			Assert.True(vOther.WaitFor(s => !s.Contains(Plate("ChanA"))));
 		}
 	}
 
