@@ -88,6 +88,20 @@ public static partial class PlayerSetup
 		// The top menu's channel: touched, it opens the channel list.
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");
+		// Another player's profile: the town's layers and menus it hides, its particles; the window's character places,
+		// chemistry marks and gear slots; the top menu's actions on the player shown.
+		Fill(vUI, "m_vUserInfoLayer", vUI.gameObject, new[] { "town_layer", "info_layer" });
+		Fill(vUI, "m_vHideMenu", vUI.gameObject, new[] { "hide_menu0", "hide_menu1" });
+		Fill(vUI, "m_vParticleEffect", vUI.gameObject, Prefix("particle_", Names(vUI.GetType().GetNestedType("TM_TownParticleType", m_eFlags))));
+		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
+		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
+		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
+			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
+		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
+		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
+			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
+		Fill(vMenu, "m_vUserAction", vMenu.gameObject, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}

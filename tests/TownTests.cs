@@ -95,4 +95,19 @@ public class TownTests
 		Assert.Contains(strBox + "m_vMessageLabel  \"Not enough Odin.\"", TestGame.Screen());
 		Assert.Equal(0, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.odin));
 	}
+
+	[Fact]
+	public void TheOtherPlayersProfileShowsItsNameAndLevel()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-info-2"))
+		{
+			vOther.EnterTown("InfoB");
+			TestGame.EnterTown("town-info-1", "InfoA");
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(Plate("InfoB"))));
+			// the other's character (the second of the two of one class): its profile, with its name and level on the top menu
+			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"InfoB\"")));
+			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserLevelLabel  \"Lv. 1\"", TestGame.Screen());
+		}
+	}
 }
