@@ -46,6 +46,30 @@ public static partial class PlayerSetup
 			Fill(vItem, "m_vItemLabels", vOBJ, new[] { "channel_number" });
 			Touch(vOBJ, vItem, "OnSelectITEM");
 		});
+		// The chat: the current input tab, touched, shows the four (area, channel, guild, all: the all tab sends a world
+		// message for odin); the view marks, the send buttons, the channel and area labels; a chat line.
+		Resources.RegisterPrefab("popup_chat", vOBJ =>
+		{
+			TM_ChatCtrl vChat = vOBJ.AddComponent<TM_ChatCtrl>();
+			Set(vChat, "m_iServerMessageCost", 10);
+			string[] vTabs = { "area", "channel", "guild", "all" };
+			UISprite[] vInputs = (UISprite[])Fill(vChat, "m_vFilterButton", vOBJ, Prefix("input_", vTabs));
+			for (int i = 0; i < vTabs.Length; i++)
+			{
+				Touch(vInputs[i].gameObject, vChat, "OnClick" + char.ToUpper(vTabs[i][0]) + vTabs[i].Substring(1) + "InputTabButton");
+				vInputs[i].gameObject.SetActive(false);
+			}
+			Touch(((UISprite)Get(vChat, "m_vCurrentFilterButton")).gameObject, vChat, "OnClickFilterButton");
+			Set(vChat, "m_vInputTabButton", Array.ConvertAll(vInputs, s => s.gameObject));
+			Fill(vChat, "m_vFilterDisableButton", vOBJ, Prefix("input_off_", vTabs));
+			Fill(vChat, "m_vSelectBigButton", vOBJ, Prefix("view_", vTabs));
+			Fill(vChat, "m_vDisableBigButton", vOBJ, Prefix("view_off_", vTabs));
+			Fill(vChat, "m_vChannelChatlabels", vOBJ, new[] { "channel_label", "channel_label_on" });
+			Fill(vChat, "m_vLocalChatLabels", vOBJ, new[] { "area_label", "area_label_on" });
+			Touch((GameObject)Get(vChat, "m_vSendNormalButton"), vChat, "SelectSendNormalMessage");
+			Touch((GameObject)Get(vChat, "m_vSendServerButton"), vChat, "SelectSendServerMessage");
+		});
+		Resources.RegisterPrefab("ui_chat_item", vOBJ => vOBJ.AddComponent<TM_ChatItemCtrl>());
 	}
 
 	static void WireTown(Component vUI)
@@ -64,6 +88,20 @@ public static partial class PlayerSetup
 		// The top menu's channel: touched, it opens the channel list.
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");
+		// Another player's profile: the town's layers and menus it hides, its particles; the window's character places,
+		// chemistry marks and gear slots; the top menu's actions on the player shown.
+		Fill(vUI, "m_vUserInfoLayer", vUI.gameObject, new[] { "town_layer", "info_layer" });
+		Fill(vUI, "m_vHideMenu", vUI.gameObject, new[] { "hide_menu0", "hide_menu1" });
+		Fill(vUI, "m_vParticleEffect", vUI.gameObject, Prefix("particle_", Names(vUI.GetType().GetNestedType("TM_TownParticleType", m_eFlags))));
+		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
+		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
+		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
+			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
+		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
+		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
+			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
+		Fill(vMenu, "m_vUserAction", vMenu.gameObject, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}
