@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class PlayerSetup
+public static partial class PlayerSetup
 {
 	public static void Register()
 	{
@@ -16,6 +16,7 @@ public static class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterGuild();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -74,7 +75,7 @@ public static class PlayerSetup
 		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
 		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
-		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
+		Scene("ui_scene_guild", "TM_GuildUI", GuildScene);
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
 		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
 		{

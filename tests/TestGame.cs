@@ -55,6 +55,13 @@ public static class TestGame
 	{
 		_ = a_vServer;
 		Environment.SetEnvironmentVariable("TM_LOCAL_USER", strUser);
+		if (strUser != PlayerPrefs.GetString("Account ID", strUser))	// another account signed in last: this one signs in anew
+		{
+			PlayerPrefs.SetString("Account ID", SystemInfo.deviceUniqueIdentifier);
+			PlayerPrefs.SetInt("Account Type", (int)TM_AccountType.device);
+		}
+		// a start is a new run of the game: no web call of the run before (a test that stopped at a prompt) is still going on
+		typeof(TM_AccountCtrl).GetField("m_bAPIProcess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(TM_GlobalChartMGR.a_inst.a_vAccountCtrl, false);
 		SceneManager.LoadScene("ui_scene_start");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_LoginUI>() != null));
 	}
@@ -64,6 +71,7 @@ public static class TestGame
 	public static void EnterTown(string strUser, string strNick)
 	{
 		Start(strUser);
+		bool bChosen = false;	// the character is chosen once, as a user touches start once
 		Assert.True(RunUntil(() =>
 		{
 			if (Screen().Contains(m_strNickInput))
@@ -71,7 +79,7 @@ public static class TestGame
 				Program.Execute("type " + m_strNickInput + " " + strNick);
 				Program.Execute("touch " + m_strNickOK);
 			}
-			if (UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled)
+			if (!bChosen && UnityEngine.Object.FindObjectOfType<TM_CharacterUI>() is TM_CharacterUI vSelect && vSelect.enabled && (bChosen = true))
 				Program.Execute("call TM_CharacterUI.UpdateAccountAndLoadScene");
 			return InTown();
 		}));

@@ -13,7 +13,7 @@ using SimpleJSON;
 
 namespace TM_GameServer
 {
-	public class GameApi
+	public partial class GameApi
 	{
 		readonly GameState	m_vState;
 		readonly GameServer	m_vServer;
@@ -56,13 +56,13 @@ namespace TM_GameServer
 				{ "tm_character_select",		CharacterSelect },
 				{ "tm_mission_update",			c => SaveRows(c, SaveMission) },
 				{ "tm_commit_update_mission",	CommitMission },
-				{ "tm_guild_load",				GuildLoad },
 				{ "tm_load_button_img",			c => WebDownList(c, "button_img") },
 				{ "tm_load_banner",				c => WebDownList(c, "banner") },
 				{ "tm_load_buff",				LoadBuff },
 				{ "tm_load_arena_champion",		ArenaChampion },
 				{ "tm_fcm",						SaveFCM },
 			};
+			RegisterGuild();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -505,14 +505,6 @@ namespace TM_GameServer
 		}
 
 		// ------------------------------------------------------------------ town
-		// v1 game DB, v2 account number: the account's guild (0: none; guilds are not kept yet)
-		JSONNode GuildLoad(Call c)
-		{
-			if (m_vState.Find(c.L(2)) == null)
-				return Answer(-1);
-			return Answer(0, One(R("GuildNo", 0, "My Grade", 0, "My DeletedSecond", 0)));
-		}
-
 		// v1 game DB, v2 platform: server.json "WebDown" rows of the type asked (button images and banners/packages),
 		// with the localisation file on the button list (TM_SquareUI loads it from there)
 		JSONNode WebDownList(Call c, string strType)

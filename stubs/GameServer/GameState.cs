@@ -18,7 +18,7 @@ namespace TM_GameServer
 		public long L(string strKey) { string s; long l; return TryGetValue(strKey, out s) && long.TryParse(s, out l) ? l : 0L; }
 	}
 
-	public class Account
+	public partial class Account
 	{
 		public long			m_lSerialNO;
 		public string		m_strAccountID;
@@ -51,7 +51,7 @@ namespace TM_GameServer
 		public DateTime	m_dtTime;
 	}
 
-	public class GameState
+	public partial class GameState
 	{
 		public const string		m_strDateFormat	= "yyyy-MM-ddTHH:mm:ss";
 

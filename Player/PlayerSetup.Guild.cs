@@ -1,0 +1,166 @@
+// The guild screen (ui_scene_guild) and the guild prefabs: the views, inner frames, tabs and popup parts that the
+// scene and the prefabs hold, and the buttons whose EventDelegates they wire to the game's handlers.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterGuild()
+	{
+		// A guild in a list: its parts (the rank, symbol and point parts carry their sprite or label) and its buttons.
+		Resources.RegisterPrefab("ui_guild_list_item", vOBJ =>
+		{
+			TM_GuildListItemCtrl vItem = vOBJ.AddComponent<TM_GuildListItemCtrl>();
+			Type eParts = vItem.GetType().GetNestedType("TM_ItemGameObject", m_eFlags);
+			string[] vLabels = Names(vItem.GetType().GetNestedType("TM_GuildItemLabel", m_eFlags));
+			GameObject[] vParts = (GameObject[])Fill(vItem, "m_vItemObjects", vOBJ, Names(eParts));
+			foreach (GameObject vPart in vParts)
+			{
+				if (vPart.name.StartsWith("btn_")) Button(vPart, out _);
+				else if (Array.IndexOf(vLabels, vPart.name) < 0) vPart.AddComponent<UISprite>();
+			}
+			Set(vItem, "m_vItemLabels", Array.ConvertAll(vLabels, n => Array.Find(vParts, p => p.name == n).AddComponent<UILabel>()));
+			string[][] vButtons = { new[] { "btn_request", "OnSignupRequest" }, new[] { "btn_joinnow", "OnJoinNow" }, new[] { "btn_invite", "OnInviteApply" },
+									new[] { "btn_request_cancel", "OnRequestCancel" }, new[] { "btn_information", "OnGuildInfomation" }, new[] { "terget_set", "OnSelectITEM" } };
+			foreach (string[] v in vButtons)
+				Trigger(Array.Find(vParts, p => p.name == v[0]), vItem, v[1]);
+			Trigger(Child(Array.Find(vParts, p => p.name == "btn_invite"), "btn_refuse"), vItem, "OnInviteRefuse");
+		});
+		// A symbol part to choose on the create screen.
+		Resources.RegisterPrefab("ui_guild_symbol_item", vOBJ => Trigger(vOBJ, vOBJ.AddComponent(Game("TM_GuildSymbolItemCtrl")), "OnClickITEM"));
+		Resources.RegisterPrefab("ui_guild_member_item", vOBJ => MemberItem(vOBJ.AddComponent<TM_GuildMemberItemCtrl>()));
+		// A player asking to join or to invite: level, name, login time, and the accept/refuse/invite buttons.
+		Resources.RegisterPrefab("ui_guild_playerlist_item", vOBJ =>
+		{
+			Component vItem = vOBJ.AddComponent(Game("TM_GuildPlayerListItemCtrl"));
+			Fill(vItem, "m_vLabel", vOBJ, Names(vItem.GetType().GetNestedType("TM_Label", m_eFlags)));
+			foreach (GameObject vButton in (GameObject[])Fill(vItem, "m_vCtrlButtonBundle", vOBJ, Names(vItem.GetType().GetNestedType("TM_CtrlButtonBundle", m_eFlags))))
+				Trigger(vButton, vItem, vButton.name.EndsWith("_inactive") ? "OnImpossible" : vButton.name.StartsWith("Accept") ? "OnAccept" : vButton.name.StartsWith("Refuse") ? "OnRefuse" : "OnInvite");
+		});
+		// A notice: type (a localised key), title, writer, time, body, and the delete button.
+		Resources.RegisterPrefab("ui_guild_notice_item", vOBJ =>
+		{
+			Component vItem = vOBJ.AddComponent(Game("TM_GuildNoticeItemCtrl"));
+			UILabel[] vLabels = (UILabel[])Fill(vItem, "m_vLABELs", vOBJ, Names(vItem.GetType().GetNestedType("TM_ItemLabel", m_eFlags)));
+			vLabels[0].gameObject.AddComponent<UILocalize>();
+			Trigger((GameObject)Get(vItem, "m_vCloseBtn"), vItem, "OnDeleteNotice");
+		});
+	}
+
+	// The guild screen: the view without a guild (search, create) and with one (management, notice, territory, ranking
+	// under their tabs), and the parts of the popups it opens.
+	static void GuildScene(Component vUI)
+	{
+		TopMenu(vUI, TM_MenuStyle.Guild);
+		Component[] vViews = Parts(vUI, "m_vGuildBaseViews", vUI.gameObject, "TM_GuildBaseViewJoinNo", "TM_GuildBaseViewJoinOk");
+		Component[] vJoinNo = Parts(vViews[0], "m_vInnerFrames", vViews[0].gameObject, "TM_GuildSearchInnerFrame", "TM_GuildCreateInnerFrame");
+		Component[] vJoinOk = Parts(vViews[1], "m_vInnerFrames", vViews[1].gameObject, "TM_GuildInManagementInnerFrame", "TM_GuildNoticeInnerFrame", "TM_GuildTerritoryInnerFrame", "TM_GuildRankInnerFrame");
+		Fill(vViews[1], "m_vTab", vViews[1].gameObject, Prefix("tab_", Array.ConvertAll(vJoinOk, v => v.name)));
+
+		foreach (Component vFrame in vJoinNo)
+			Button(vViews[0], "tab_" + vFrame.name, vViews[0], "OnInnerFrameChange", vFrame);
+		for (int i = 0; i < vJoinOk.Length; i++)
+			Trigger(((UIToggle[])Get(vViews[1], "m_vTab"))[i].gameObject, vViews[1], "OnInnerFrameChange", vJoinOk[i]);
+		UIInput vSearch = Child(vJoinNo[0].gameObject, "m_vSearchInput").AddComponent<UIInput>();
+		Button(vJoinNo[0], "btn_search", vJoinNo[0], "OnGuildSearch", vSearch);
+		Button(vJoinNo[0], "btn_refresh", vJoinNo[0], "OnListRefresh");
+		Button(vJoinNo[0], "btn_my_requests", vJoinNo[0], "OnSignupRequest");
+		Fill(vJoinNo[1], "m_vCustomTabs", vJoinNo[1].gameObject, Prefix("tab_", Names(typeof(TM_GuildSymbolPartType))));
+		Fill(vJoinNo[1], "m_vSymbol", vJoinNo[1].gameObject, new[] { "mark", "frame" });
+		Fill(vJoinNo[1], "m_vCreateInnerLabels", vJoinNo[1].gameObject, Names(vJoinNo[1].GetType().GetNestedType("TM_CreateInnerLabel", m_eFlags)));
+		GameObject[] vCreate = (GameObject[])Fill(vJoinNo[1], "m_vCreateButton", vJoinNo[1].gameObject, new[] { "btn_create", "btn_create_disabled" });
+		foreach (GameObject vButton in vCreate)
+		{
+			Button(vButton, out _);
+			Trigger(vButton, vJoinNo[1], "OnTryGuildCreate", (UIInput)Get(vJoinNo[1], "m_vInputGuildName"));
+		}
+		foreach (string strPart in new[] { "Region", "Type", "Level" })
+		{
+			Button(vJoinNo[1], "btn_" + strPart.ToLower() + "_prev", vJoinNo[1], "OnRecruit" + strPart + "Prev");
+			Button(vJoinNo[1], "btn_" + strPart.ToLower() + "_next", vJoinNo[1], "OnRecruit" + strPart + "Next");
+		}
+		foreach (GameObject vTab in (GameObject[])Get(vJoinNo[1], "m_vCustomTabs"))
+			Trigger(vTab, vJoinNo[1], "OnChangeCustomTab", vTab);
+
+		Fill(vJoinOk[0], "m_vSymbol", vJoinOk[0].gameObject, new[] { "mark", "frame" });
+		Fill(vJoinOk[0], "m_vInfomationLabels", vJoinOk[0].gameObject, Names(vJoinOk[0].GetType().GetNestedType("TM_InfoInnerLabel", m_eFlags)));
+		Button(vJoinOk[0], "btn_management", vJoinOk[0], "OnGuildManagement");
+		Button(vJoinOk[0], "btn_skill", vJoinOk[0], "OnGuildSkillManagement");
+		Button(vJoinOk[0], "btn_invite", vJoinOk[0], "OnGuildInviteManagement");
+		((GameObject[])Fill(vJoinOk[3], "m_vRankTop3orUnder", vJoinOk[3].gameObject, new[] { "top3", "under" }))[0].AddComponent<UISprite>();
+		Fill(vJoinOk[3], "m_vSymbol", vJoinOk[3].gameObject, new[] { "mark", "frame" });
+		Fill(vJoinOk[3], "m_vLabels", vJoinOk[3].gameObject, Names(vJoinOk[3].GetType().GetNestedType("TM_RankingFrameLabel", m_eFlags)));
+
+		// settings popup: the settings and the join requests tabs
+		Component vSetting = (Component)Get(vUI, "m_vGuildSettingMgrCTRL");
+		Component[] vSettingTabs = Parts(vSetting, "m_vPopupTabView", vSetting.gameObject, "TM_GuildSettingFrame", "TM_GuildRequestFrame");
+		Fill(vSetting, "m_vTabToggle", vSetting.gameObject, new[] { "tab_setting", "tab_request" });
+		foreach (string strField in new[] { "m_vRecruitType", "m_vRecruitLevel", "m_vRecruitRegion", "m_vApplyButton" })
+			Fill(vSettingTabs[0], strField, vSettingTabs[0].gameObject, Prefix(strField.Substring(3), new[] { "_on", "_off" }));
+		Fill(vSettingTabs[0], "m_vLabels", vSettingTabs[0].gameObject, Names(vSettingTabs[0].GetType().GetNestedType("TM_GuildSettinglabel", m_eFlags)));
+
+		Component vSkill = (Component)Get(vUI, "m_vGuildSkillMgrCTRL");
+		Fill(vSkill, "m_vLabels", vSkill.gameObject, Names(vSkill.GetType().GetNestedType("TM_GuildSkillCtrlLabel", m_eFlags)));
+		Fill(vSkill, "m_vOnOffUIs", vSkill.gameObject, new[] { "owner_buttons" });
+		Fill(vSkill, "m_vEtcBuffColliders", vSkill.gameObject, new[] { "etc_buff" });
+
+		Component vMember = (Component)Get(vUI, "m_vGuildMemberMgrCTRL");
+		Fill(vMember, "m_vManagementButtons", vMember.gameObject, Names(vMember.GetType().GetNestedType("TM_GuildMemeberMgrButtons", m_eFlags)));
+		MemberItem((TM_GuildMemberItemCtrl)Get(vMember, "m_vMemberITEM"));
+
+		Component vInfo = (Component)Get(vUI, "m_vGuildInformationMgrCTRL");
+		Fill(vInfo, "m_vLabels", vInfo.gameObject, Names(vInfo.GetType().GetNestedType("TM_InfomationLabels", m_eFlags)));
+		Fill(vInfo, "m_vSymbol", vInfo.gameObject, new[] { "mark", "frame" });
+		ScrollPanels(vUI.gameObject);
+	}
+
+	// Each scroll view clips with the panel on its own object (m_vXxxPanel beside m_vXxxScrollView).
+	static void ScrollPanels(GameObject vRoot)
+	{
+		foreach (MonoBehaviour vPart in vRoot.GetComponentsInChildren<MonoBehaviour>(true))
+			foreach (FieldInfo vField in vPart.GetType().GetFields(m_eFlags))
+			{
+				FieldInfo vScroll = vField.FieldType == typeof(UIPanel) ? vPart.GetType().GetField(vField.Name.Replace("Panel", "ScrollView"), m_eFlags) : null;
+				if (vScroll != null && vField.GetValue(vPart) == null && vScroll.GetValue(vPart) is UIScrollView vView)
+					vField.SetValue(vPart, vView.GetComponent<UIPanel>() ?? vView.gameObject.AddComponent<UIPanel>());
+			}
+	}
+
+	// A guild member's row: labels, ranking marks, territory slot marks and point icons.
+	static void MemberItem(TM_GuildMemberItemCtrl vItem)
+	{
+		Fill(vItem, "m_vMemberLabels", vItem.gameObject, Names(vItem.GetType().GetNestedType("TM_GuildMemberLabel", m_eFlags)));
+		((GameObject[])Fill(vItem, "m_vRankingMode", vItem.gameObject, new[] { "rank_top3", "rank_under", "ranking" }))[0].AddComponent<UISprite>();
+		Fill(vItem, "m_vTerritorySlotActive", vItem.gameObject, Names(vItem.GetType().GetNestedType("TM_TerritorySlotActiveType", m_eFlags)));
+		Fill(vItem, "m_vMemberPointIcon", vItem.gameObject, new[] { "point_territory", "point_plunder" });
+		Trigger(vItem.gameObject, vItem, "OnClickITEM");
+	}
+
+	// An array field filled with one child object per component type, each carrying its component.
+	static Component[] Parts(Component vOwner, string strField, GameObject vParent, params string[] vTypes)
+	{
+		Array vArray = Array.CreateInstance(Field(vOwner, strField).FieldType.GetElementType(), vTypes.Length);
+		for (int i = 0; i < vTypes.Length; i++)
+			vArray.SetValue(Child(vParent, vTypes[i]).AddComponent(Game(vTypes[i])), i);
+		Set(vOwner, strField, vArray);
+		return Array.ConvertAll((object[])vArray, v => (Component)v);
+	}
+
+	// A touch on the object runs the handler.
+	static void Trigger(GameObject vOBJ, Component vTarget, string strMethod, UnityEngine.Object vArgument = null)
+	{
+		if (vOBJ.GetComponent<BoxCollider2D>() == null) vOBJ.AddComponent<BoxCollider2D>();
+		EventDelegate vDelegate = new EventDelegate((MonoBehaviour)vTarget, strMethod);
+		if (vArgument != null) vDelegate.parameters[0].obj = vArgument;
+		(vOBJ.GetComponent<UIEventTrigger>() ?? vOBJ.AddComponent<UIEventTrigger>()).onClick.Add(vDelegate);
+	}
+
+	// A button of the screen: a touch runs the handler (with the argument the scene gives it).
+	static void Button(Component vParent, string strName, Component vTarget, string strMethod, UnityEngine.Object vArgument = null)
+	{
+		GameObject vButton = Child(vParent.gameObject, strName);
+		Button(vButton, out _);
+		Trigger(vButton, vTarget, strMethod, vArgument);
+	}
+}

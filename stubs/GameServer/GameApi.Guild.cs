@@ -1,0 +1,352 @@
+// Stand-in for the game's server (not the real server): the guild calls of the web API (tm_guild_*, the guild notice
+// board), answered from the guilds it keeps and the rules of the shipped guild chart (price, capacity, recruit type,
+// cool-down after leaving, skill points and levels), with the refusal codes the client's handlers show.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public partial class GameApi
+	{
+		// TM_GuildBasicType
+		const int	m_iMaxMember = 1, m_iCreatePrice = 2, m_iCoolTime = 5, m_iNameMin = 6, m_iNameMax = 7, m_iSkillResetPrice = 8, m_iDescriptionMax = 9;
+		const byte	m_btOwner = 255;
+		const int	m_iGold = 1, m_iOdin = 2;
+		const int	m_iNoticePage = 7;
+
+		void RegisterGuild()
+		{
+			m_dicAPIs["tm_guild_load"]				= GuildLoad;
+			m_dicAPIs["tm_guild_recommend"]			= GuildRecommend;
+			m_dicAPIs["tm_guild_search"]			= GuildSearch;
+			m_dicAPIs["tm_guild_load_invite"]		= GuildLoadInvite;
+			m_dicAPIs["tm_guild_save_invite"]		= GuildSaveInvite;
+			m_dicAPIs["tm_guild_create"]			= GuildCreate;
+			m_dicAPIs["tm_guild_load_member"]		= GuildLoadMember;
+			m_dicAPIs["tm_guild_load_charinfo"]		= GuildCharInfo;
+			m_dicAPIs["tm_guild_save_member"]		= GuildSaveMember;
+			m_dicAPIs["tm_guild_load_ask"]			= GuildLoadAsk;
+			m_dicAPIs["tm_guild_load_skill"]		= c => Answer(0, SkillRows(m_vState.FindGuild(c.I(2))));
+			m_dicAPIs["tm_guild_save_information"]	= GuildSaveInformation;
+			m_dicAPIs["tm_guild_load_rank"]			= GuildLoadRank;
+			m_dicAPIs["tm_save_guild_notice_1"]		= GuildSaveNotice;
+			m_dicAPIs["tm_load_guild_notice_1"]		= GuildLoadNotice;
+		}
+
+		static string Unescape(string s) { return WebUtility.UrlDecode(s ?? string.Empty); }
+
+		// a guild as the lists show it (TM_GuildListDATA)
+		Row GuildRow(Guild g)
+		{
+			return R("Guild No", g.m_iGuildNo, "Symbol", g.m_iSymbol, "Honor", g.m_iHonor, "Name", g.m_strName, "Type", 1, "Region", g.m_iRegion,
+					 "Recruit Type", g.m_btRecruitType, "Recruit Level", g.m_btRecruitLevel, "Description", g.m_strDescription,
+					 "Update Time", g.m_dtUpdate, "Create Time", g.m_dtCreate, "Member Count", g.m_vMembers.Count);
+		}
+
+		IEnumerable<Row> SkillRows(Guild g)
+		{
+			if (g == null) return new Row[0];
+			return Enumerable.Range(0, g.m_vSkillLevels.Length).Select(i => R("GuildID", g.m_iGuildNo, "SkillID", i + 1, "Level", g.m_vSkillLevels[i]));
+		}
+
+		Row GoldRow(Account vAcc, int iType)
+		{
+			return R("Type", iType, "Count", vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0, "MaxTime", DateTime.Now);
+		}
+
+		int SecondsSinceLeft(Account vAcc)
+		{
+			return vAcc.m_dtGuildLeft == DateTime.MinValue ? 0 : (int)Math.Min(int.MaxValue, (DateTime.Now - vAcc.m_dtGuildLeft).TotalSeconds);
+		}
+
+		bool InCoolTime(Account vAcc)
+		{
+			return vAcc.m_dtGuildLeft != DateTime.MinValue && (DateTime.Now - vAcc.m_dtGuildLeft).TotalSeconds < m_vState.GuildBasic(m_iCoolTime);
+		}
+
+		// v2 account: GuildNo, my grade, seconds since I left; the guild and its four skills
+		JSONNode GuildLoad(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
+				return Answer(-1);
+			Guild g = m_vState.FindGuild(vAcc.m_iGuildNo);
+			Row vMe = R("GuildNo", g != null ? g.m_iGuildNo : 0, "My Grade", vAcc.m_btGuildGrade, "My DeletedSecond", SecondsSinceLeft(vAcc));
+			if (g == null)
+				return Answer(0, One(vMe));
+			Row vGuild = R("Name", g.m_strName, "Type", 1, "Honor", g.m_iHonor, "SkillPoint", g.m_iSkillPoint, "Symbol", g.m_iSymbol, "Region", g.m_iRegion,
+						   "Recruit Type", g.m_btRecruitType, "Recruit Level", g.m_btRecruitLevel, "Description", g.m_strDescription,
+						   "Update Time", g.m_dtUpdate, "Create Time", g.m_dtCreate, "Terri1", 0, "Terri2", 0);
+			return Answer(0, One(vMe), One(vGuild), SkillRows(g));
+		}
+
+		// v2 account: the guilds that invited me, then the guilds with room that I am not in, the most honoured first
+		JSONNode GuildRecommend(Call c)
+		{
+			long lAcc = c.L(2);
+			int iMax = m_vState.GuildBasic(m_iMaxMember);
+			List<Guild> vAll = m_vState.m_dicGuilds.Values.ToList();
+			IEnumerable<Row> vInvites = vAll.Where(g => g.m_vInvites.Contains(lAcc)).Select(GuildRow);
+			IEnumerable<Row> vOthers = vAll.Where(g => !g.m_vInvites.Contains(lAcc) && !g.m_vMembers.Contains(lAcc) && g.m_vMembers.Count < iMax)
+										   .OrderByDescending(g => g.m_iHonor).ThenBy(g => g.m_iGuildNo).Take(20).Select(GuildRow);
+			return Answer(0, vInvites, vOthers, new Row[0]);
+		}
+
+		// v2 escaped name: the guild of that name (none: an empty table)
+		JSONNode GuildSearch(Call c)
+		{
+			string strName = Unescape(c.S(2)).Trim();
+			return Answer(0, m_vState.m_dicGuilds.Values.Where(g => string.Equals(g.m_strName, strName, StringComparison.OrdinalIgnoreCase)).Select(GuildRow));
+		}
+
+		// v2 account: the guilds I asked to join
+		JSONNode GuildLoadInvite(Call c)
+		{
+			long lAcc = c.L(2);
+			return Answer(0, m_vState.m_dicGuilds.Values.Where(g => g.m_vAsks.Contains(lAcc)).Select(GuildRow));
+		}
+
+		// v2 action (1 ask/join, 4 cancel my ask or refuse an invitation, 5 accept an invitation; by an officer: 3 accept
+		// an ask, 0 refuse it, 2 invite), v3 the asking/invited account, v4 guild. Status 1: the account is a member now.
+		// -103 no such guild, -105 full, -106 already in a guild, -107 left a guild too lately, -110 invitation only,
+		// -1102 no such ask or invitation
+		JSONNode GuildSaveInvite(Call c)
+		{
+			int iAction = c.I(2);
+			Account vAcc = m_vState.Find(c.L(3));
+			Guild g = m_vState.FindGuild(c.I(4));
+			if (vAcc == null || g == null)
+				return GuildResult(-103);
+
+			int iStatus = 0;
+			switch (iAction)
+			{
+			case 1:
+			case 5:
+			case 3:
+				if (vAcc.m_iGuildNo != 0)					return GuildResult(-106);
+				if (g.m_vMembers.Count >= m_vState.GuildBasic(m_iMaxMember))	return GuildResult(-105);
+				if (InCoolTime(vAcc))						return GuildResult(-107);
+				if (iAction == 5 && !g.m_vInvites.Contains(vAcc.m_lSerialNO))	return GuildResult(-1102);
+				if (iAction == 3 && !g.m_vAsks.Contains(vAcc.m_lSerialNO))		return GuildResult(-1102);
+				if (iAction == 1 && g.m_btRecruitType == 2)	return GuildResult(-110);
+				if (iAction == 1 && g.m_btRecruitType == 1)
+				{
+					if (!g.m_vAsks.Contains(vAcc.m_lSerialNO)) g.m_vAsks.Add(vAcc.m_lSerialNO);
+					break;
+				}
+				m_vState.JoinGuild(g, vAcc, 0);
+				iStatus = 1;
+				break;
+			case 4:
+			case 0:
+				g.m_vAsks.Remove(vAcc.m_lSerialNO);
+				g.m_vInvites.Remove(vAcc.m_lSerialNO);
+				break;
+			case 2:
+				if (vAcc.m_iGuildNo != 0)					return GuildResult(-106);
+				if (!g.m_vInvites.Contains(vAcc.m_lSerialNO)) g.m_vInvites.Add(vAcc.m_lSerialNO);
+				break;
+			default:
+				return GuildResult(-1);
+			}
+			return Answer(0, One(R("Result", 0)), One(R("Status", iStatus)));
+		}
+
+		static JSONNode GuildResult(int iResult) { return Answer(0, One(R("Result", iResult))); }
+
+		// v2 account, v3 price (the chart's is taken), v4 escaped name, v5 type, v6 symbol, v7 region, v8 recruit type, v9 level:
+		// -2 not enough gold, -102 name taken, -103 name too short or long, -104 already in a guild, -1103 left a guild too lately
+		JSONNode GuildCreate(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
+				return GuildResult(-1);
+
+			string strName = Unescape(c.S(4)).Trim();
+			int iPrice = m_vState.GuildBasic(m_iCreatePrice);
+			long lGold = vAcc.m_dicResources.TryGetValue(m_iGold, out long l) ? l : 0;
+			if (vAcc.m_iGuildNo != 0)	return GuildResult(-104);
+			if (lGold < iPrice)		return GuildResult(-2);
+			if (InCoolTime(vAcc))		return GuildResult(-1103);
+			if (strName.Length < m_vState.GuildBasic(m_iNameMin) || strName.Length > m_vState.GuildBasic(m_iNameMax))	return GuildResult(-103);
+			if (m_vState.m_dicGuilds.Values.Any(g => string.Equals(g.m_strName, strName, StringComparison.OrdinalIgnoreCase)))	return GuildResult(-102);
+
+			vAcc.m_dicResources[m_iGold] = lGold - iPrice;
+			Guild vGuild = m_vState.NewGuild(strName);
+			vGuild.m_iSymbol = c.I(6);
+			vGuild.m_iRegion = c.I(7);
+			vGuild.m_btRecruitType = (byte)c.I(8);
+			vGuild.m_btRecruitLevel = (byte)c.I(9);
+			m_vState.JoinGuild(vGuild, vAcc, m_btOwner);
+			return Answer(0, One(R("Result", 0)), One(GoldRow(vAcc, m_iGold)));
+		}
+
+		// v2 guild: the members (Login Date: seconds since the account's last log-in is not kept, 0 = now)
+		JSONNode GuildLoadMember(Call c)
+		{
+			Guild g = m_vState.FindGuild(c.I(2));
+			if (g == null)
+				return Answer(0, new Row[0]);
+			return Answer(0, g.m_vMembers.Select(m_vState.Find).Select(a => R("Member ID", a.m_lSerialNO, "Name", a.m_strNickName, "Grade", a.m_btGuildGrade,
+				"Honor", a.m_iGuildHonor, "Game DB", m_iGameDB, "Login Date", 0, "Join Date", 0)));
+		}
+
+		// v2 guild, v3 0 members / 1 the accounts asking to join: the level (EXP) and class of each one's character
+		JSONNode GuildCharInfo(Call c)
+		{
+			Guild g = m_vState.FindGuild(c.I(2));
+			if (g == null)
+				return Answer(0, new Row[0]);
+			return Answer(0, (c.I(3) == 1 ? g.m_vAsks : g.m_vMembers).Select(m_vState.Find).Select(a => CharRow(a, "Member ID", "Exp", "Class ID")));
+		}
+
+		Row CharRow(Account a, string strID, string strExp, string strClass)
+		{
+			Row vChar = a.Char(a.m_btSlotIndex) ?? a.m_vCHARs.FirstOrDefault(v => v != null) ?? new Row();
+			return R(strID, a.m_lSerialNO, strExp, vChar.L("EXP"), strClass, vChar.L("Class ID"));
+		}
+
+		// v2 guild: the accounts asking to join
+		JSONNode GuildLoadAsk(Call c)
+		{
+			Guild g = m_vState.FindGuild(c.I(2));
+			if (g == null)
+				return Answer(0, new Row[0]);
+			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", 0)));
+		}
+
+		// v2 action (1 grade v5, 2 skill v6 up, 3 send v4 away / leave when v4 is the owner's last, 4 skills reset, 5 claim owner), v3 guild, v4 member:
+		// -103 no such guild or member, -110 the owner leaves with members, -1102 no skill point or at the skill's top, -1104 not enough odin
+		JSONNode GuildSaveMember(Call c)
+		{
+			Guild g = m_vState.FindGuild(c.I(3));
+			Account vMember = m_vState.Find(c.L(4));
+			if (g == null || (c.I(2) != 2 && c.I(2) != 4 && (vMember == null || !g.m_vMembers.Contains(vMember.m_lSerialNO))))
+				return GuildResult(-103);
+
+			List<Row> vResources = new List<Row>();
+			switch (c.I(2))
+			{
+			case 1:
+				byte btGrade = (byte)c.I(5);
+				if (btGrade == m_btOwner)
+				{
+					foreach (Account a in g.m_vMembers.Select(m_vState.Find).Where(a => a.m_btGuildGrade == m_btOwner))
+						a.m_btGuildGrade = 200;
+				}
+				vMember.m_btGuildGrade = btGrade;
+				break;
+			case 2:
+				int iSkill = c.I(6) - 1;
+				if (iSkill < 0 || iSkill >= g.m_vSkillLevels.Length)	return GuildResult(-103);
+				JSONNode vSkill = m_vState.GuildChart("TM_GUILD_SKILL_CHART").Childs.First(v => v["iID"].AsInt == iSkill + 1);
+				if (g.m_iSkillPoint < vSkill["iNeedPoint"].AsInt || g.m_vSkillLevels[iSkill] >= vSkill["iMaxLevel"].AsInt)	return GuildResult(-1102);
+				g.m_iSkillPoint -= vSkill["iNeedPoint"].AsInt;
+				g.m_vSkillLevels[iSkill]++;
+				break;
+			case 3:
+				if (vMember.m_btGuildGrade == m_btOwner && g.m_vMembers.Count > 1)	return GuildResult(-110);
+				m_vState.LeaveGuild(g, vMember);
+				break;
+			case 4:
+				Account vOwner = g.m_vMembers.Select(m_vState.Find).First(a => a.m_btGuildGrade == m_btOwner);
+				int iPrice = m_vState.GuildBasic(m_iSkillResetPrice);
+				long lOdin = vOwner.m_dicResources.TryGetValue(m_iOdin, out long l) ? l : 0;
+				if (lOdin < iPrice)	return GuildResult(-1104);
+				vOwner.m_dicResources[m_iOdin] = lOdin - iPrice;
+				JSONNode vChart = m_vState.GuildChart("TM_GUILD_SKILL_CHART");
+				for (int i = 0; i < g.m_vSkillLevels.Length; i++)
+					g.m_iSkillPoint += g.m_vSkillLevels[i] * vChart.Childs.First(v => v["iID"].AsInt == i + 1)["iNeedPoint"].AsInt;
+				Array.Clear(g.m_vSkillLevels, 0, g.m_vSkillLevels.Length);
+				vResources.Add(GoldRow(vOwner, m_iOdin));
+				break;
+			case 5:
+				foreach (Account a in g.m_vMembers.Select(m_vState.Find).Where(a => a.m_btGuildGrade == m_btOwner))
+					a.m_btGuildGrade = 0;
+				vMember.m_btGuildGrade = m_btOwner;
+				break;
+			default:
+				return GuildResult(-1);
+			}
+			return Answer(0, One(R("Result", 0)), vResources, One(R("Skill Point", g.m_iSkillPoint)));
+		}
+
+		// v2 account (an officer who may set the guild), v3 region, v4 recruit type, v5 level, v6 escaped description:
+		// -1 not in a guild or no right to set it, -2 description too long
+		JSONNode GuildSaveInformation(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			if (g == null || !CanDo(vAcc, "btCanGuildSetting"))
+				return GuildResult(-1);
+			string strText = Unescape(c.S(6));
+			if (strText.Length > m_vState.GuildBasic(m_iDescriptionMax))
+				return GuildResult(-2);
+			g.m_iRegion = c.I(3);
+			g.m_btRecruitType = (byte)c.I(4);
+			g.m_btRecruitLevel = (byte)c.I(5);
+			g.m_strDescription = strText;
+			g.m_dtUpdate = DateTime.Now;
+			return GuildResult(0);
+		}
+
+		// the account's grade holds the right (TM_GUILD_POSITION_CHART)
+		bool CanDo(Account vAcc, string strRight)
+		{
+			JSONNode vPosition = m_vState.GuildChart("TM_GUILD_POSITION_CHART").Childs.FirstOrDefault(v => v["btPositionCode"].AsInt == vAcc.m_btGuildGrade);
+			return vPosition != null && vPosition[strRight].AsInt == 1;
+		}
+
+		// v2 account, v3 page: the guilds by honour, 20 a page; my guild's rank and honour, my honour, the member count
+		JSONNode GuildLoadRank(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			List<Guild> vRanked = m_vState.m_dicGuilds.Values.OrderByDescending(g => g.m_iHonor).ThenBy(g => g.m_iGuildNo).ToList();
+			IEnumerable<Row> vPage = vRanked.Skip(Math.Max(0, c.I(3)) * 20).Take(20).Select(g =>
+			{
+				Row v = GuildRow(g);
+				v["Rank"] = Text(vRanked.IndexOf(g) + 1);
+				return v;
+			});
+			Guild vMine = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			return Answer(0, vPage, One(R("Guild Rank", vMine != null ? vRanked.IndexOf(vMine) + 1 : 0, "Guild Honor", vMine?.m_iHonor ?? 0,
+										  "My Honor", vAcc?.m_iGuildHonor ?? 0, "iSecond", 0, "Member Count", vMine?.m_vMembers.Count ?? 0)));
+		}
+
+		// v2 writer, v3 0 write / 1 remove, v4 notice number, v5 0 notice / 1 normal, v6/v7 escaped title and text: the first page
+		JSONNode GuildSaveNotice(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			if (g == null)
+				return Answer(-1);
+			if (c.I(3) == 1)
+				g.m_vNotices.RemoveAll(n => n.m_iSeqNo == c.I(4));
+			else
+				g.m_vNotices.Add(new GuildNotice { m_iSeqNo = m_vState.NewNoticeNo(), m_lAccNo = vAcc.m_lSerialNO, m_btType = (byte)c.I(5), m_strTitle = c.S(6), m_strText = c.S(7) });
+			return Answer(0, NoticePage(g, int.MaxValue));
+		}
+
+		// v2 account, v3 the notices before this number: a page of them, the newest first
+		JSONNode GuildLoadNotice(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			if (g == null)
+				return Answer(0, new Row[0]);
+			return Answer(0, NoticePage(g, c.I(3)));
+		}
+
+		IEnumerable<Row> NoticePage(Guild g, int iBefore)
+		{
+			return g.m_vNotices.Where(n => n.m_iSeqNo < iBefore).OrderByDescending(n => n.m_iSeqNo).Take(m_iNoticePage)
+					.Select(n => R("SeqNo", n.m_iSeqNo, "AccountNo", n.m_lAccNo, "NickName", m_vState.Find(n.m_lAccNo)?.m_strNickName ?? string.Empty, "Type", n.m_btType,
+								   "Title", n.m_strTitle, "Text", n.m_strText, "Second", (int)(DateTime.Now - n.m_dtWrite).TotalSeconds));
+		}
+	}
+}
