@@ -16,6 +16,11 @@ public static partial class PlayerSetup
 		InstallResources();
 		RegisterScenes();
 		RegisterPrefabs();
+		RegisterPlay();
+		RegisterInventory();
+		RegisterShop();
+		RegisterStage();
+		RegisterTown();
 		RegisterGuild();
 	}
 
@@ -71,16 +76,13 @@ public static partial class PlayerSetup
 			TopMenu(vUI, TM_MenuStyle.Lobby);
 			Fill(vUI, "m_vTownWeather", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_WeatherType", m_eFlags)));
 			Fill(vUI, "m_vContentsMove", vUI.gameObject, Names(vUI.GetType().GetNestedType("TM_EventButtonType", m_eFlags)));
+			StageButton(vUI);
+			WireTown(vUI);
 		});
-		Scene("ui_scene_stage", "TM_StageUI", vUI => TopMenu(vUI, TM_MenuStyle.StageSelect));
-		Scene("ui_scene_inventory", "TM_InventoryUI", vUI => TopMenu(vUI, TM_MenuStyle.Inventory));
-		Scene("ui_scene_shop", "TM_ShopUI", vUI => TopMenu(vUI, TM_MenuStyle.Shop));
+		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
+		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });
 		Scene("ui_scene_guild", "TM_GuildUI", GuildScene);
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
-		foreach (string strStage in new[] { "ui_stage_1001", "ui_stage_1002", "ui_stage_1003" })
-		{
-			Scene(strStage, "TM_PlayUI");
-		}
 	}
 
 	// The prefabs whose parts the code reaches through their root component.
@@ -111,13 +113,6 @@ public static partial class PlayerSetup
 			}
 			Set(vBox, "m_vButtonGroup", vGroups);
 		});
-		// The characters of the class chart's models.
-		foreach (string strModel in new[] { "char_berserker", "char_assassin", "char_warlock" })
-		{
-			Resources.RegisterPrefab(strModel, vOBJ => vOBJ.AddComponent<TM_CharacterCtrl>());
-		}
-		// The touch pad of the field screens.
-		Resources.RegisterPrefab("in_game_stick", vOBJ => vOBJ.AddComponent<TM_JoystickCtrl>());
 		// Text input box: message, input field and OK button.
 		Resources.RegisterPrefab("popup_editbox", vOBJ =>
 		{

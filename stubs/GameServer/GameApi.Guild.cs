@@ -15,8 +15,10 @@ namespace TM_GameServer
 		// TM_GuildBasicType
 		const int	m_iMaxMember = 1, m_iCreatePrice = 2, m_iCoolTime = 5, m_iNameMin = 6, m_iNameMax = 7, m_iSkillResetPrice = 8, m_iDescriptionMax = 9;
 		const byte	m_btOwner = 255;
-		const int	m_iGold = 1, m_iOdin = 2;
 		const int	m_iNoticePage = 7;
+
+		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
+		static int GuildBasic(int iType) { return ChartRow("TM_GUILD_BASIC_CHART", iType)["iData"].AsInt; }
 
 		void RegisterGuild()
 		{
@@ -53,11 +55,6 @@ namespace TM_GameServer
 			return Enumerable.Range(0, g.m_vSkillLevels.Length).Select(i => R("GuildID", g.m_iGuildNo, "SkillID", i + 1, "Level", g.m_vSkillLevels[i]));
 		}
 
-		Row GoldRow(Account vAcc, int iType)
-		{
-			return R("Type", iType, "Count", vAcc.m_dicResources.TryGetValue(iType, out long l) ? l : 0, "MaxTime", DateTime.Now);
-		}
-
 		int SecondsSinceLeft(Account vAcc)
 		{
 			return vAcc.m_dtGuildLeft == DateTime.MinValue ? 0 : (int)Math.Min(int.MaxValue, (DateTime.Now - vAcc.m_dtGuildLeft).TotalSeconds);
@@ -65,7 +62,7 @@ namespace TM_GameServer
 
 		bool InCoolTime(Account vAcc)
 		{
-			return vAcc.m_dtGuildLeft != DateTime.MinValue && (DateTime.Now - vAcc.m_dtGuildLeft).TotalSeconds < m_vState.GuildBasic(m_iCoolTime);
+			return vAcc.m_dtGuildLeft != DateTime.MinValue && (DateTime.Now - vAcc.m_dtGuildLeft).TotalSeconds < GuildBasic(m_iCoolTime);
 		}
 
 		// v2 account: GuildNo, my grade, seconds since I left; the guild and its four skills
@@ -88,7 +85,7 @@ namespace TM_GameServer
 		JSONNode GuildRecommend(Call c)
 		{
 			long lAcc = c.L(2);
-			int iMax = m_vState.GuildBasic(m_iMaxMember);
+			int iMax = GuildBasic(m_iMaxMember);
 			List<Guild> vAll = m_vState.m_dicGuilds.Values.ToList();
 			IEnumerable<Row> vInvites = vAll.Where(g => g.m_vInvites.Contains(lAcc)).Select(GuildRow);
 			IEnumerable<Row> vOthers = vAll.Where(g => !g.m_vInvites.Contains(lAcc) && !g.m_vMembers.Contains(lAcc) && g.m_vMembers.Count < iMax)
@@ -129,7 +126,7 @@ namespace TM_GameServer
 			case 5:
 			case 3:
 				if (vAcc.m_iGuildNo != 0)					return GuildResult(-106);
-				if (g.m_vMembers.Count >= m_vState.GuildBasic(m_iMaxMember))	return GuildResult(-105);
+				if (g.m_vMembers.Count >= GuildBasic(m_iMaxMember))	return GuildResult(-105);
 				if (InCoolTime(vAcc))						return GuildResult(-107);
 				if (iAction == 5 && !g.m_vInvites.Contains(vAcc.m_lSerialNO))	return GuildResult(-1102);
 				if (iAction == 3 && !g.m_vAsks.Contains(vAcc.m_lSerialNO))		return GuildResult(-1102);
@@ -168,22 +165,22 @@ namespace TM_GameServer
 				return GuildResult(-1);
 
 			string strName = Unescape(c.S(4)).Trim();
-			int iPrice = m_vState.GuildBasic(m_iCreatePrice);
-			long lGold = vAcc.m_dicResources.TryGetValue(m_iGold, out long l) ? l : 0;
+			int iPrice = GuildBasic(m_iCreatePrice);
+			long lGold = Count(vAcc, m_iGold);
 			if (vAcc.m_iGuildNo != 0)	return GuildResult(-104);
 			if (lGold < iPrice)		return GuildResult(-2);
 			if (InCoolTime(vAcc))		return GuildResult(-1103);
-			if (strName.Length < m_vState.GuildBasic(m_iNameMin) || strName.Length > m_vState.GuildBasic(m_iNameMax))	return GuildResult(-103);
+			if (strName.Length < GuildBasic(m_iNameMin) || strName.Length > GuildBasic(m_iNameMax))	return GuildResult(-103);
 			if (m_vState.m_dicGuilds.Values.Any(g => string.Equals(g.m_strName, strName, StringComparison.OrdinalIgnoreCase)))	return GuildResult(-102);
 
 			vAcc.m_dicResources[m_iGold] = lGold - iPrice;
-			Guild vGuild = m_vState.NewGuild(strName);
+			Guild vGuild = m_vState.NewGuild(strName, GuildBasic(11));
 			vGuild.m_iSymbol = c.I(6);
 			vGuild.m_iRegion = c.I(7);
 			vGuild.m_btRecruitType = (byte)c.I(8);
 			vGuild.m_btRecruitLevel = (byte)c.I(9);
 			m_vState.JoinGuild(vGuild, vAcc, m_btOwner);
-			return Answer(0, One(R("Result", 0)), One(GoldRow(vAcc, m_iGold)));
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)));
 		}
 
 		// v2 guild: the members (Login Date: seconds since the account's last log-in is not kept, 0 = now)
@@ -244,7 +241,7 @@ namespace TM_GameServer
 			case 2:
 				int iSkill = c.I(6) - 1;
 				if (iSkill < 0 || iSkill >= g.m_vSkillLevels.Length)	return GuildResult(-103);
-				JSONNode vSkill = m_vState.GuildChart("TM_GUILD_SKILL_CHART").Childs.First(v => v["iID"].AsInt == iSkill + 1);
+				JSONNode vSkill = ChartRow("TM_GUILD_SKILL_CHART", iSkill + 1);
 				if (g.m_iSkillPoint < vSkill["iNeedPoint"].AsInt || g.m_vSkillLevels[iSkill] >= vSkill["iMaxLevel"].AsInt)	return GuildResult(-1102);
 				g.m_iSkillPoint -= vSkill["iNeedPoint"].AsInt;
 				g.m_vSkillLevels[iSkill]++;
@@ -255,15 +252,14 @@ namespace TM_GameServer
 				break;
 			case 4:
 				Account vOwner = g.m_vMembers.Select(m_vState.Find).First(a => a.m_btGuildGrade == m_btOwner);
-				int iPrice = m_vState.GuildBasic(m_iSkillResetPrice);
-				long lOdin = vOwner.m_dicResources.TryGetValue(m_iOdin, out long l) ? l : 0;
+				int iPrice = GuildBasic(m_iSkillResetPrice);
+				long lOdin = Count(vOwner, m_iOdin);
 				if (lOdin < iPrice)	return GuildResult(-1104);
 				vOwner.m_dicResources[m_iOdin] = lOdin - iPrice;
-				JSONNode vChart = m_vState.GuildChart("TM_GUILD_SKILL_CHART");
 				for (int i = 0; i < g.m_vSkillLevels.Length; i++)
-					g.m_iSkillPoint += g.m_vSkillLevels[i] * vChart.Childs.First(v => v["iID"].AsInt == i + 1)["iNeedPoint"].AsInt;
+					g.m_iSkillPoint += g.m_vSkillLevels[i] * ChartRow("TM_GUILD_SKILL_CHART", i + 1)["iNeedPoint"].AsInt;
 				Array.Clear(g.m_vSkillLevels, 0, g.m_vSkillLevels.Length);
-				vResources.Add(GoldRow(vOwner, m_iOdin));
+				vResources.Add(Resource(vOwner, m_iOdin));
 				break;
 			case 5:
 				foreach (Account a in g.m_vMembers.Select(m_vState.Find).Where(a => a.m_btGuildGrade == m_btOwner))
@@ -285,7 +281,7 @@ namespace TM_GameServer
 			if (g == null || !CanDo(vAcc, "btCanGuildSetting"))
 				return GuildResult(-1);
 			string strText = Unescape(c.S(6));
-			if (strText.Length > m_vState.GuildBasic(m_iDescriptionMax))
+			if (strText.Length > GuildBasic(m_iDescriptionMax))
 				return GuildResult(-2);
 			g.m_iRegion = c.I(3);
 			g.m_btRecruitType = (byte)c.I(4);
@@ -298,7 +294,8 @@ namespace TM_GameServer
 		// the account's grade holds the right (TM_GUILD_POSITION_CHART)
 		bool CanDo(Account vAcc, string strRight)
 		{
-			JSONNode vPosition = m_vState.GuildChart("TM_GUILD_POSITION_CHART").Childs.FirstOrDefault(v => v["btPositionCode"].AsInt == vAcc.m_btGuildGrade);
+			ChartRow("TM_GUILD_POSITION_CHART", 1);
+			JSONNode vPosition = s_dicCharts["TM_GUILD_POSITION_CHART"].Values.FirstOrDefault(v => v["btPositionCode"].AsInt == vAcc.m_btGuildGrade);
 			return vPosition != null && vPosition[strRight].AsInt == 1;
 		}
 

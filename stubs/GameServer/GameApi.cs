@@ -62,6 +62,9 @@ namespace TM_GameServer
 				{ "tm_load_arena_champion",		ArenaChampion },
 				{ "tm_fcm",						SaveFCM },
 			};
+			AddInventoryAPIs();
+			AddShopAPIs();
+			AddStageAPIs();
 			RegisterGuild();
 		}
 
@@ -284,9 +287,9 @@ namespace TM_GameServer
 			if (vAcc == null)
 				return Answer(-1);
 
-			List<Row> vResources = vAcc.m_dicResources.Select(kv => R("Type", kv.Key, "Count", kv.Value,
-				"MaxTime", vAcc.m_dicChargeTime.TryGetValue(kv.Key, out DateTime dt) ? dt : DateTime.Now)).ToList();
-			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).ToList();
+			List<Row> vResources = Resources(vAcc);
+			GrantSpareItems(vAcc);
+			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).Select(v => WithInven(vAcc, v)).ToList();
 			return Answer(0, One(R("Table Type", 2)), vResources, One(R("Table Type", 3)), vCHARs,
 						  One(R("Table Type", 4)), vAcc.m_vITEMs, One(R("Table Type", 5)), vAcc.m_vSTAGEs,
 						  One(R("Table Type", 6)), vAcc.m_vSKILLs, One(R("Table Type", 7)), vAcc.m_dicMISSIONs.Values);

@@ -1,11 +1,8 @@
 // Stand-in for the game's server (not the real server): the guilds it keeps (members and grades, join requests,
-// invitations, notices, skills) and the shipped guild chart it reads their rules from (tm_guild_chart.json).
+// invitations, notices, skills).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-
-using SimpleJSON;
 
 namespace TM_GameServer
 {
@@ -52,21 +49,6 @@ namespace TM_GameServer
 		public readonly Dictionary<int, Guild>	m_dicGuilds	= new Dictionary<int, Guild>();
 		int			m_iLastGuild;
 		int			m_iLastNotice;
-		JSONNode	m_vGuildChart;
-
-		// the guild chart's table, as the client reads it
-		public JSONNode GuildChart(string strTable)
-		{
-			if (m_vGuildChart == null)
-				m_vGuildChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_guild_chart.json")));
-			return m_vGuildChart[strTable];
-		}
-
-		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
-		public int GuildBasic(int iType)
-		{
-			return GuildChart("TM_GUILD_BASIC_CHART").Childs.First(v => v["iID"].AsInt == iType)["iData"].AsInt;
-		}
 
 		public Guild FindGuild(int iGuildNo)
 		{
@@ -74,9 +56,9 @@ namespace TM_GameServer
 			return m_dicGuilds.TryGetValue(iGuildNo, out v) ? v : null;
 		}
 
-		public Guild NewGuild(string strName)
+		public Guild NewGuild(string strName, int iSkillPoint)
 		{
-			Guild v = new Guild { m_iGuildNo = ++m_iLastGuild, m_strName = strName, m_iSkillPoint = GuildBasic(11) };
+			Guild v = new Guild { m_iGuildNo = ++m_iLastGuild, m_strName = strName, m_iSkillPoint = iSkillPoint };
 			m_dicGuilds.Add(v.m_iGuildNo, v);
 			return v;
 		}
