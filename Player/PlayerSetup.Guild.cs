@@ -88,6 +88,8 @@ public static partial class PlayerSetup
 		Button(vJoinOk[0], "btn_management", vJoinOk[0], "OnGuildManagement");
 		Button(vJoinOk[0], "btn_skill", vJoinOk[0], "OnGuildSkillManagement");
 		Button(vJoinOk[0], "btn_invite", vJoinOk[0], "OnGuildInviteManagement");
+		GameObject vEntry = Child(vJoinOk[1].gameObject, "btn_entry");
+		Trigger(vEntry, vJoinOk[1], "OnClickNoticeEntry", vEntry.AddComponent(Game("TM_GameObjCtrl")));
 		((GameObject[])Fill(vJoinOk[3], "m_vRankTop3orUnder", vJoinOk[3].gameObject, new[] { "top3", "under" }))[0].AddComponent<UISprite>();
 		Fill(vJoinOk[3], "m_vSymbol", vJoinOk[3].gameObject, new[] { "mark", "frame" });
 		Fill(vJoinOk[3], "m_vLabels", vJoinOk[3].gameObject, Names(vJoinOk[3].GetType().GetNestedType("TM_RankingFrameLabel", m_eFlags)));
@@ -95,10 +97,13 @@ public static partial class PlayerSetup
 		// settings popup: the settings and the join requests tabs
 		Component vSetting = (Component)Get(vUI, "m_vGuildSettingMgrCTRL");
 		Component[] vSettingTabs = Parts(vSetting, "m_vPopupTabView", vSetting.gameObject, "TM_GuildSettingFrame", "TM_GuildRequestFrame");
-		Fill(vSetting, "m_vTabToggle", vSetting.gameObject, new[] { "tab_setting", "tab_request" });
+		UIToggle[] vSettingToggles = (UIToggle[])Fill(vSetting, "m_vTabToggle", vSetting.gameObject, new[] { "tab_setting", "tab_request" });
+		for (int i = 0; i < vSettingToggles.Length; i++)
+			Trigger(vSettingToggles[i].gameObject, vSetting, "OnTabChagne", vSettingTabs[i]);
 		foreach (string strField in new[] { "m_vRecruitType", "m_vRecruitLevel", "m_vRecruitRegion", "m_vApplyButton" })
 			Fill(vSettingTabs[0], strField, vSettingTabs[0].gameObject, Prefix(strField.Substring(3), new[] { "_on", "_off" }));
-		Fill(vSettingTabs[0], "m_vLabels", vSettingTabs[0].gameObject, Names(vSettingTabs[0].GetType().GetNestedType("TM_GuildSettinglabel", m_eFlags)));
+		UILabel[] vSettingLabels = (UILabel[])Fill(vSettingTabs[0], "m_vLabels", vSettingTabs[0].gameObject, Names(vSettingTabs[0].GetType().GetNestedType("TM_GuildSettinglabel", m_eFlags)));
+		Trigger(vSettingLabels[vSettingLabels.Length - 1].gameObject, vSettingTabs[0], "OnSecedeOrDestroy");
 
 		Component vSkill = (Component)Get(vUI, "m_vGuildSkillMgrCTRL");
 		Fill(vSkill, "m_vLabels", vSkill.gameObject, Names(vSkill.GetType().GetNestedType("TM_GuildSkillCtrlLabel", m_eFlags)));

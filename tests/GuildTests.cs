@@ -1,7 +1,8 @@
-// The guild as the Player joins it: from the town's guild button to the guild screen, with two accounts on the tests' server.
+// The guild as the Player joins it: the town's guild button, the guild screen without a guild (search, create) and
+// with one (management, members, notice board), two accounts on the tests' server for the jobs between players.
 using System;
+using System.Linq;
 using TM_GameServer;
-using UnityEngine;
 using Xunit;
 
 [Collection("CSession")]
@@ -10,42 +11,112 @@ public class GuildTests
 	const string m_strGuild = "/ui_scene_guild/";
 	const string m_strJoinNo = m_strGuild + "TM_GuildBaseViewJoinNo/";
 	const string m_strCreate = m_strJoinNo + "TM_GuildCreateInnerFrame/";
+	const string m_strSearch = m_strJoinNo + "TM_GuildSearchInnerFrame/";
+	const string m_strJoinOk = m_strGuild + "TM_GuildBaseViewJoinOk/";
+	const string m_strManagement = m_strJoinOk + "TM_GuildInManagementInnerFrame/";
+	const string m_strNotice = m_strJoinOk + "TM_GuildNoticeInnerFrame/";
+	const string m_strSetting = m_strGuild + "m_vGuildSettingMgrCTRL/";
+	const string m_strMember = m_strManagement + "m_vGuildMemberListGrid/ui_guild_member_item(Clone)";
+	const string m_strBox = m_strGuild + "m_vPopupUIs/popup_msgbox(Clone)/";
 
-	// Into the town as the account and on to the guild screen by the town's guild button.
+	// The town's guild button: on to the guild screen, its view up.
 	static void OpenGuild(string strUser, string strNick)
 	{
 		TestGame.EnterTown(strUser, strNick);
-		if (strUser == "guild-x") return;
-		// the town's own calls to the server are done (a scene change would cut them off)
-		System.Reflection.FieldInfo vBusy = typeof(TM_AccountCtrl).GetField("m_bAPIProcess", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		bool bIdle = TestGame.RunUntil(() => !(bool)vBusy.GetValue(TM_GlobalChartMGR.a_inst.a_vAccountCtrl), 15);
-		System.IO.File.WriteAllText("/tmp/guild/test_screen.txt", TestGame.Screen() + "\nSTEP " + typeof(TM_AccountCtrl).GetField("m_eSTEP", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(TM_GlobalChartMGR.a_inst.a_vAccountCtrl));
-		Assert.True(bIdle);
-		if (strUser == "guild-x") return;
 		Program.Execute("call TM_SquareUI.OnGotoGuild");
 		Program.Execute("call TM_SquareUI.OpenGuild");
-		bool b = TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_GuildUI>() is TM_GuildUI vUI && vUI.a_vCurrView != null, 30);
-		System.IO.File.WriteAllText("/tmp/guild/test_screen.txt", TestGame.Screen());
-		Assert.True(b);
+		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_GuildUI>() is TM_GuildUI vUI && vUI.a_vCurrView != null, 30));
 	}
 
-	static bool Shows(string strText) => TestGame.Screen().Contains(strText);
-
-	// Skipped: a test that ends in the town (after its calls to the server are done) keeps the test host from
-	// ending (the same with the town alone); it runs to its end and passes its checks.
-	[Fact(Skip = "the test host does not end after a test that reached the town")]
-	public void GuildWithoutOne()
+	// The character has cleared the stage, kept on the server as a stage result keeps it (playing the stage is not
+	// what these tests are about).
+	static void ClearStage(string strNick, int iStage)
 	{
-		OpenGuild("guild-x", "GuildX");
-		System.IO.File.WriteAllText("/tmp/guild/step.txt", "opened");
-		return;
-		var t = new System.Threading.Thread(() => { System.Threading.Thread.Sleep(20000); System.IO.File.AppendAllText("/tmp/guild/step.txt", "\n" + string.Join("\n", System.Diagnostics.Process.GetCurrentProcess().Threads.Count)); }) { IsBackground = true }; t.Start();
-		var vTask = System.Threading.Tasks.Task.Run(() => TestGame.a_vServer.Dispose());
-		System.IO.File.AppendAllText("/tmp/guild/step.txt", " wait=" + vTask.Wait(15000));
-		System.IO.File.AppendAllText("/tmp/guild/step.txt", " disposed");
-		return;
-		Assert.True(TestGame.RunUntil(() => Shows(m_strJoinNo + "TM_GuildSearchInnerFrame/m_vJoinConditionLabel  \"Clear The Road to join a guild.\""), 30));
+		Account vAcc = TestGame.a_vServer.a_vState.m_dicAccounts.Values.First(a => a.m_strNickName == strNick);
+		lock (TestGame.a_vServer.a_vState)
+			vAcc.m_vSTAGEs.Add(new Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = iStage.ToString(), ["Perfect"] = "1", ["Good"] = "0",
+										 ["NotBad"] = "0", ["Failed"] = "0", ["Last Clear"] = DateTime.Now.ToString(GameState.m_strDateFormat) });
+	}
+
+	// An account whose character cleared the stage the guild chart asks for (1001), started anew so its data holds it,
+	// on the guild screen.
+	static void OpenGuildCleared(string strUser, string strNick)
+	{
+		TestGame.EnterTown(strUser, strNick);
+		ClearStage(strNick, 1001);
+		OpenGuild(strUser, strNick);
+	}
+
+	static OtherPlayer OtherCleared(string strUser, string strNick)
+	{
+		using (OtherPlayer vFirst = new OtherPlayer(strUser))
+			vFirst.EnterTown(strNick);
+		ClearStage(strNick, 1001);
+		OtherPlayer vOther = new OtherPlayer(strUser);
+		vOther.EnterTown(strNick);
+		vOther.Send("call TM_SquareUI.OnGotoGuild");
+		vOther.Send("call TM_SquareUI.OpenGuild");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strSearch + "m_vJoinConditionLabel")));
+		return vOther;
+	}
+
+	// The create tab: the recruit type stepped on, the name typed, the create button.
+	static void Create(string strName, int iTypeSteps = 0)
+	{
 		Program.Execute("touch " + m_strJoinNo + "tab_TM_GuildCreateInnerFrame");
-		Assert.True(TestGame.RunUntil(() => Shows(m_strCreate + "Create_Price  \"800\""), 30));
+		for (int i = 0; i < iTypeSteps; i++) Program.Execute("touch " + m_strCreate + "btn_type_next");
+		Program.Execute("type " + m_strCreate + "m_vInputGuildName " + strName);
+		Program.Execute("touch " + m_strCreate + "btn_create");
+	}
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
+	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";
+
+	[Fact]
+	public void CreateAGuild_RefusedUntilTheRoadIsCleared_ThenTheChartsPricePaysForIt()
+	{
+		OpenGuild("guild-c", "Founder");
+		Assert.True(Shows(Label(m_strGuild + "m_vTopMenu/m_vGoldText", "1,000")));
+		Create("Lions");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Clear The Road to create a guild.")));
+
+		ClearStage("Founder", 1001);
+		OpenGuild("guild-c", "Founder");
+		Create("Lions");
+		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(Label(m_strManagement + "guild_name", "Lions"), strScreen);
+		Assert.Contains(Label(m_strMember + "/name", "Founder"), strScreen);
+		Assert.Contains(Label(m_strMember + "/position", "Master"), strScreen);
+
+		// the gold the guild took: the town of the next start shows what is left
+		TestGame.EnterTown("guild-c", "Founder");
+		Assert.True(Shows(Label("/ui_castle_town01/m_vTopMenu/m_vGoldText", "200")));
+	}
+
+	[Fact]
+	public void JoinOnRequest_TheMasterAccepts_BothSeeTheMemberList()
+	{
+		OpenGuildCleared("guild-a", "Alpha");
+		Create("Bears", 1);
+		Assert.True(Shows(Label(m_strManagement + "recruit_type", "Join on request")));
+		using (OtherPlayer vB = OtherCleared("guild-b", "Beta"))
+		{
+			vB.Send("type " + m_strSearch + "m_vSearchInput Bears");
+			vB.Send("touch " + m_strSearch + "btn_search");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/counter", "1/2"))));
+			vB.Send("touch " + m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/btn_request");
+			Assert.True(vB.WaitFor(s => !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/name")));	// the asked guild leaves the list
+
+			Program.Execute("touch " + m_strManagement + "btn_management");
+			Program.Execute("touch " + m_strSetting + "tab_request");
+			string strAsk = m_strSetting + "TM_GuildRequestFrame/m_vGrid/ui_guild_playerlist_item(Clone)/";
+			Assert.True(Shows(Label(strAsk + "Name", "Beta")));
+			Program.Execute("touch " + strAsk + "Accept_active");
+
+			Assert.True(Shows(Label(m_strMember + "#2/name", "Beta")));
+			Assert.True(Shows(Label(m_strManagement + "guild_members", "2/2")));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strManagement + "guild_name", "Bears")) && s.Contains(Label(m_strMember + "#2/position", "Member"))));
+		}
 	}
 }

@@ -7,7 +7,7 @@ using M4NetLib;
 using Xunit;
 
 [Collection("CSession")] // the event callback is static: tests that set it run one at a time
-public class M4NetLibTests
+public class M4NetLibTests : IDisposable
 {
     public class Inner { public int nLevel; public string strName; }
     public class Body
@@ -21,6 +21,10 @@ public class M4NetLibTests
     readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
     readonly BlockingCollection<CPacket> m_events = new BlockingCollection<CPacket>();
     readonly CSessionHost m_host = new CSessionHost();
+    // the game's callback (its network control keeps running between tests) is given back after each test
+    readonly Action<CPacket> m_vGameCallback = (Action<CPacket>)typeof(CSession).GetField("OnSessionEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+    public void Dispose() => CSession.SetEventCallback(m_vGameCallback);
 
     //Connects m_host to the test's listener and returns the listener's end
     NetworkStream Open()

@@ -14,7 +14,7 @@ using M4NetCommon;
 
 namespace TM_GameServer
 {
-	public class GameSocket : IDisposable
+	public partial class GameSocket : IDisposable
 	{
 		class Conn
 		{
@@ -103,6 +103,7 @@ namespace TM_GameServer
 					lock (m_vState) m_vState.DeleteWhispers(c.m_lUserID, BitConverter.ToInt64(p.GetBuffer(), ByteHeader.OFFSET_DATA));
 					break;
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
+				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;

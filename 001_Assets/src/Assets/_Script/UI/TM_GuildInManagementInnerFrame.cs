@@ -98,6 +98,7 @@ public class TM_GuildInManagementInnerFrame : TM_GuildViewInnerFrameBase
 		if( null == m_vParentView.a_vGuildSettingCTRL || null == a_vGuildPersonalInfo ) { return; }
 		TM_GuildPositionData rcPositionData = TM_GuildChartDataMgr.m_dicGuildPositionDATA[a_vGuildPersonalInfo.a_ePosition];
 		bool bDisbandGuild = (m_vGuildMemberListGrid.GetChildList().Count > 1) ? false: true;
+		m_vParentView.a_vGuildSettingCTRL.gameObject.SetActive(true);
 		m_vParentView.a_vGuildSettingCTRL.ResetCTRL(bDisbandGuild, rcPositionData.a_eAuthority);
 	}
 	
