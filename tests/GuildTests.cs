@@ -65,7 +65,7 @@ public class GuildTests
 	{
 		Program.Execute("touch " + m_strJoinNo + "tab_TM_GuildCreateInnerFrame");
 		for (int i = 0; i < iTypeSteps; i++) Program.Execute("touch " + m_strCreate + "btn_type_next");
-		Program.Execute("type " + m_strCreate + "m_vInputGuildName " + strName);
+		if (strName.Length > 0) Program.Execute("type " + m_strCreate + "m_vInputGuildName " + strName);
 		Program.Execute("touch " + m_strCreate + "btn_create");
 	}
 
@@ -95,7 +95,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void JoinOnRequest_TheMasterAccepts_BothSeeTheMemberList()
+	public void JoinOnRequest_TheMasterAccepts_BothSeeTheMemberList_TheMasterCannotLeaveThem()
 	{
 		OpenGuildCleared("guild-a", "Alpha");
 		Create("Bears", 1);
@@ -117,6 +117,61 @@ public class GuildTests
 			Assert.True(Shows(Label(m_strMember + "#2/name", "Beta")));
 			Assert.True(Shows(Label(m_strManagement + "guild_members", "2/2")));
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strManagement + "guild_name", "Bears")) && s.Contains(Label(m_strMember + "#2/position", "Member"))));
+
+			// the master cannot leave while the guild has a member
+			Program.Execute("touch " + m_strManagement + "btn_management");
+			Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Leave the guild")));
+			Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
+			Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+			Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "The master cannot leave while the guild has members.")));
 		}
+	}
+
+	[Fact]
+	public void TheMasterWritesANotice_TheBoardShowsIt_ANoticeWithoutTextIsRefused()
+	{
+		OpenGuildCleared("guild-n", "Scribe");
+		Create("Owls");
+		Assert.True(Shows(Label(m_strManagement + "guild_name", "Owls")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildNoticeInnerFrame");
+		Program.Execute("touch " + m_strNotice + "btn_entry");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Write a title and a text.")));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("type " + m_strNotice + "m_vTitleInput Meeting");
+		Program.Execute("type " + m_strNotice + "m_vBodyInput Tonight at the well");
+		Program.Execute("touch " + m_strNotice + "btn_entry");
+		string strItem = m_strNotice + "m_vNoticeTable/ui_guild_notice_item(Clone)/";
+		Assert.True(Shows(Label(strItem + "title", "Meeting")));
+		Assert.Contains(Label(strItem + "writer", "Scribe"), TestGame.Screen());
+		Assert.Contains(Label(strItem + "body", "Tonight at the well"), TestGame.Screen());
+	}
+
+	[Fact]
+	public void TheLastMemberLeaves_TheGuildEnds_TheScreenGoesBackToTheSearch()
+	{
+		OpenGuildCleared("guild-l", "Leaver");
+		Create("Moles");
+		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		Program.Execute("touch " + m_strManagement + "btn_management");
+		Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Disband the guild")));
+		Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Leave the guild?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strSearch + "m_vJoinConditionLabel"));
+	}
+
+	[Fact]
+	public void AGuildWithoutANameOrWithTooLittleGoldIsRefused()
+	{
+		OpenGuildCleared("guild-r", "Pauper");
+		Create("");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Enter a guild name of 2 to 12 letters.")));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		// the gold is spent elsewhere meanwhile (the screen still shows it): the server refuses
+		Account vAcc = TestGame.a_vServer.a_vState.m_dicAccounts.Values.First(a => a.m_strNickName == "Pauper");
+		lock (TestGame.a_vServer.a_vState) vAcc.m_dicResources[(int)TM_ResourceType.gold] = 500;
+		Create("Rats");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
 	}
 }
