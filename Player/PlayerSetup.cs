@@ -23,6 +23,7 @@ public static partial class PlayerSetup
 		RegisterTown();
 		RegisterMissions();
 		RegisterMail();
+		RegisterGuild();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -85,7 +86,7 @@ public static partial class PlayerSetup
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });
-		Scene("ui_scene_guild", "TM_GuildUI", vUI => TopMenu(vUI, TM_MenuStyle.Guild));
+		Scene("ui_scene_guild", "TM_GuildUI", GuildScene);
 		Scene("ui_scene_load", "TM_LoadUI", NoMenu);
 	}
 

@@ -56,7 +56,6 @@ namespace TM_GameServer
 				{ "tm_character_select",		CharacterSelect },
 				{ "tm_mission_update",			c => SaveRows(c, SaveMission) },
 				{ "tm_commit_update_mission",	CommitMission },
-				{ "tm_guild_load",				GuildLoad },
 				{ "tm_load_button_img",			c => WebDownList(c, "button_img") },
 				{ "tm_load_banner",				c => WebDownList(c, "banner") },
 				{ "tm_load_buff",				LoadBuff },
@@ -68,6 +67,7 @@ namespace TM_GameServer
 			AddStageAPIs();
 			AddMissionsAPIs();
 			AddMailApis();
+			RegisterGuild();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -510,14 +510,6 @@ namespace TM_GameServer
 		}
 
 		// ------------------------------------------------------------------ town
-		// v1 game DB, v2 account number: the account's guild (0: none; guilds are not kept yet)
-		JSONNode GuildLoad(Call c)
-		{
-			if (m_vState.Find(c.L(2)) == null)
-				return Answer(-1);
-			return Answer(0, One(R("GuildNo", 0, "My Grade", 0, "My DeletedSecond", 0)));
-		}
-
 		// v1 game DB, v2 platform: server.json "WebDown" rows of the type asked (button images and banners/packages),
 		// with the localisation file on the button list (TM_SquareUI loads it from there)
 		JSONNode WebDownList(Call c, string strType)

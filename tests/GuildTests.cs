@@ -1,0 +1,177 @@
+// The guild as the Player joins it: the town's guild button, the guild screen without a guild (search, create) and
+// with one (management, members, notice board), two accounts on the tests' server for the jobs between players.
+using System;
+using System.Linq;
+using TM_GameServer;
+using Xunit;
+
+[Collection("CSession")]
+public class GuildTests
+{
+	const string m_strGuild = "/ui_scene_guild/";
+	const string m_strJoinNo = m_strGuild + "TM_GuildBaseViewJoinNo/";
+	const string m_strCreate = m_strJoinNo + "TM_GuildCreateInnerFrame/";
+	const string m_strSearch = m_strJoinNo + "TM_GuildSearchInnerFrame/";
+	const string m_strJoinOk = m_strGuild + "TM_GuildBaseViewJoinOk/";
+	const string m_strManagement = m_strJoinOk + "TM_GuildInManagementInnerFrame/";
+	const string m_strNotice = m_strJoinOk + "TM_GuildNoticeInnerFrame/";
+	const string m_strSetting = m_strGuild + "m_vGuildSettingMgrCTRL/";
+	const string m_strMember = m_strManagement + "m_vGuildMemberListGrid/ui_guild_member_item(Clone)";
+	const string m_strBox = m_strGuild + "m_vPopupUIs/popup_msgbox(Clone)/";
+
+	// The town's guild button: on to the guild screen, its view up.
+	static void OpenGuild(string strUser, string strNick)
+	{
+		TestGame.EnterTown(strUser, strNick);
+		Program.Execute("call TM_SquareUI.OnGotoGuild");
+		Program.Execute("call TM_SquareUI.OpenGuild");
+		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_GuildUI>() is TM_GuildUI vUI && vUI.a_vCurrView != null, 30));
+	}
+
+	// The character has cleared the stage, kept on the server as a stage result keeps it (playing the stage is not
+	// what these tests are about).
+	static void ClearStage(string strNick, int iStage)
+	{
+		Account vAcc = TestGame.a_vServer.a_vState.m_dicAccounts.Values.First(a => a.m_strNickName == strNick);
+		lock (TestGame.a_vServer.a_vState)
+			vAcc.m_vSTAGEs.Add(new Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = iStage.ToString(), ["Perfect"] = "1", ["Good"] = "0",
+										 ["NotBad"] = "0", ["Failed"] = "0", ["Last Clear"] = DateTime.Now.ToString(GameState.m_strDateFormat) });
+	}
+
+	// An account whose character cleared the stage the guild chart asks for (1001), started anew so its data holds it,
+	// on the guild screen.
+	static void OpenGuildCleared(string strUser, string strNick)
+	{
+		TestGame.EnterTown(strUser, strNick);
+		ClearStage(strNick, 1001);
+		OpenGuild(strUser, strNick);
+	}
+
+	static OtherPlayer OtherCleared(string strUser, string strNick)
+	{
+		using (OtherPlayer vFirst = new OtherPlayer(strUser))
+			vFirst.EnterTown(strNick);
+		ClearStage(strNick, 1001);
+		OtherPlayer vOther = new OtherPlayer(strUser);
+		vOther.EnterTown(strNick);
+		vOther.Send("call TM_SquareUI.OnGotoGuild");
+		vOther.Send("call TM_SquareUI.OpenGuild");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strSearch + "m_vJoinConditionLabel")));
+		return vOther;
+	}
+
+	// The create tab: the recruit type stepped on, the name typed, the create button.
+	static void Create(string strName, int iTypeSteps = 0)
+	{
+		Program.Execute("touch " + m_strJoinNo + "tab_TM_GuildCreateInnerFrame");
+		for (int i = 0; i < iTypeSteps; i++) Program.Execute("touch " + m_strCreate + "btn_type_next");
+		if (strName.Length > 0) Program.Execute("type " + m_strCreate + "m_vInputGuildName " + strName);
+		Program.Execute("touch " + m_strCreate + "btn_create");
+	}
+
+	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
+	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";
+
+	[Fact]
+	public void CreateAGuild_RefusedUntilTheRoadIsCleared_ThenTheChartsPricePaysForIt()
+	{
+		OpenGuild("guild-c", "Founder");
+		Assert.True(Shows(Label(m_strGuild + "m_vTopMenu/m_vGoldText", "1,000")));
+		Create("Lions");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Clear The Road to create a guild.")));
+
+		ClearStage("Founder", 1001);
+		OpenGuild("guild-c", "Founder");
+		Create("Lions");
+		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(Label(m_strManagement + "guild_name", "Lions"), strScreen);
+		Assert.Contains(Label(m_strMember + "/name", "Founder"), strScreen);
+		Assert.Contains(Label(m_strMember + "/position", "Master"), strScreen);
+
+		// the gold the guild took: the town of the next start shows what is left
+		TestGame.EnterTown("guild-c", "Founder");
+		Assert.True(Shows(Label("/ui_castle_town01/m_vTopMenu/m_vGoldText", "200")));
+	}
+
+	[Fact]
+	public void JoinOnRequest_TheMasterAccepts_BothSeeTheMemberList_TheMasterCannotLeaveThem()
+	{
+		OpenGuildCleared("guild-a", "Alpha");
+		Create("Bears", 1);
+		Assert.True(Shows(Label(m_strManagement + "recruit_type", "Join on request")));
+		using (OtherPlayer vB = OtherCleared("guild-b", "Beta"))
+		{
+			vB.Send("type " + m_strSearch + "m_vSearchInput Bears");
+			vB.Send("touch " + m_strSearch + "btn_search");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/counter", "1/2"))));
+			vB.Send("touch " + m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/btn_request");
+			Assert.True(vB.WaitFor(s => !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/name")));	// the asked guild leaves the list
+
+			Program.Execute("touch " + m_strManagement + "btn_management");
+			Program.Execute("touch " + m_strSetting + "tab_request");
+			string strAsk = m_strSetting + "TM_GuildRequestFrame/m_vGrid/ui_guild_playerlist_item(Clone)/";
+			Assert.True(Shows(Label(strAsk + "Name", "Beta")));
+			Program.Execute("touch " + strAsk + "Accept_active");
+
+			Assert.True(Shows(Label(m_strMember + "#2/name", "Beta")));
+			Assert.True(Shows(Label(m_strManagement + "guild_members", "2/2")));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strManagement + "guild_name", "Bears")) && s.Contains(Label(m_strMember + "#2/position", "Member"))));
+
+			// the master cannot leave while the guild has a member
+			Program.Execute("touch " + m_strManagement + "btn_management");
+			Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Leave the guild")));
+			Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
+			Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+			Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "The master cannot leave while the guild has members.")));
+		}
+	}
+
+	[Fact]
+	public void TheMasterWritesANotice_TheBoardShowsIt_ANoticeWithoutTextIsRefused()
+	{
+		OpenGuildCleared("guild-n", "Scribe");
+		Create("Owls");
+		Assert.True(Shows(Label(m_strManagement + "guild_name", "Owls")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildNoticeInnerFrame");
+		Program.Execute("touch " + m_strNotice + "btn_entry");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Write a title and a text.")));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("type " + m_strNotice + "m_vTitleInput Meeting");
+		Program.Execute("type " + m_strNotice + "m_vBodyInput Tonight at the well");
+		Program.Execute("touch " + m_strNotice + "btn_entry");
+		string strItem = m_strNotice + "m_vNoticeTable/ui_guild_notice_item(Clone)/";
+		Assert.True(Shows(Label(strItem + "title", "Meeting")));
+		Assert.Contains(Label(strItem + "writer", "Scribe"), TestGame.Screen());
+		Assert.Contains(Label(strItem + "body", "Tonight at the well"), TestGame.Screen());
+	}
+
+	[Fact]
+	public void TheLastMemberLeaves_TheGuildEnds_TheScreenGoesBackToTheSearch()
+	{
+		OpenGuildCleared("guild-l", "Leaver");
+		Create("Moles");
+		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		Program.Execute("touch " + m_strManagement + "btn_management");
+		Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Disband the guild")));
+		Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Leave the guild?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(Shows(m_strSearch + "m_vJoinConditionLabel"));
+	}
+
+	[Fact]
+	public void AGuildWithoutANameOrWithTooLittleGoldIsRefused()
+	{
+		OpenGuildCleared("guild-r", "Pauper");
+		Create("");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Enter a guild name of 2 to 12 letters.")));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		// the gold is spent elsewhere meanwhile (the screen still shows it): the server refuses
+		Account vAcc = TestGame.a_vServer.a_vState.m_dicAccounts.Values.First(a => a.m_strNickName == "Pauper");
+		lock (TestGame.a_vServer.a_vState) vAcc.m_dicResources[(int)TM_ResourceType.gold] = 500;
+		Create("Rats");
+		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
+	}
+}
