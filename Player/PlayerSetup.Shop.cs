@@ -66,6 +66,25 @@ public static partial class PlayerSetup
 		Set(vUI, "m_vHideMenu", new[] { ((Component)Get(vUI, "m_vGrid")).gameObject });
 		Set(vUI, "m_iBannerWidth", 600);
 		Set(vUI, "m_fRefreshTime", 5f);
+		// the package template (hidden): a cell whose touch buys its package
+		UITexture vPackage = (UITexture)Get(vUI, "m_vPackage");
+		EventDelegate vBuy = Touch(vPackage.gameObject, vPackage.gameObject.AddComponent<TM_ShopItemCtrl>(), "OnItemClick");
+		vBuy.parameters[0].obj = vPackage.gameObject;
+		vPackage.gameObject.SetActive(false);
+	}
+
+	// The town's event button: its banner (with a mark) under the button, touched to open the shop at the package the
+	// banner names, and its label.
+	static void EventButton(Component vUI)
+	{
+		GameObject vButton = Child(vUI.gameObject, "event_button");
+		GameObject vBanner = Child(vButton, "banner");
+		Child(vBanner, "mark");
+		Touch(vBanner, (MonoBehaviour)vUI, "OpenShopPackage").parameters[0].obj = vBanner.AddComponent<TM_ShopBannerCtrl>();
+		Set(vUI, "m_vEventBtnTexture", new[] { vBanner.AddComponent<UITexture>() });
+		GameObject vLabel = Child(vButton, "label");
+		Set(vUI, "m_vEventBtnText", new[] { vLabel.AddComponent<UILabel>() });
+		vLabel.AddComponent<UILocalize>();
 	}
 
 	// The town's item atlas and set package buttons: the scene loader and the atlas type passed to the handler.

@@ -80,6 +80,7 @@ public static partial class PlayerSetup
 			StageButton(vUI);
 			WireTown(vUI);
 			AtlasButton(vUI);
+			EventButton(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

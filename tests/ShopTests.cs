@@ -1,6 +1,6 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
 // with gold or odin (the server takes the price and adds the goods), the town's mystery box, item atlas and set
-// packages; then the shortage and unpaid refusals.
+// packages, the town's event button opening the package tab; then the shortage and unpaid refusals.
 using System;
 using UnityEngine;
 using Xunit;
@@ -193,6 +193,18 @@ public class ShopTests
 		Program.Execute("touch " + strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
 		Assert.Equal(lItems, TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count);
+	}
+
+	[Fact]
+	public void TheTownsEventButtonOpensTheShopsPackageTabAtItsPackage()
+	{
+		TestGame.EnterTown("shop-8", "ShopEvents");
+		Assert.True(TestGame.RunUntil(() => Shows("/ui_castle_town01/event_button/label  \"A pack of Odin\"")));
+		Program.Execute("touch /ui_castle_town01/event_button/banner");
+		const string strPackage = m_strShop + "m_vPackageGrid/m_vPackage(Clone)/";
+		Assert.True(TestGame.RunUntil(() => Shows(strPackage + "m_vNameLabel  \"Odin Package (100 Odin)\"")));
+		Assert.Contains(strPackage + "m_vPrice  \"\\ 1,100\"", TestGame.Screen());
+		Assert.DoesNotContain(m_strItem, TestGame.Screen());
 	}
 
 	// the mystery box's rewards the account holds (halcons, magic stone, ingots)
