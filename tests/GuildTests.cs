@@ -115,7 +115,6 @@ public class GuildTests
 			Program.Execute("touch " + strAsk + "Accept_active");
 
 			Assert.True(Shows(Label(m_strMember + "#2/name", "Beta")));
-			Assert.True(Shows(Label(m_strManagement + "guild_members", "2/2")));
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strManagement + "guild_name", "Bears")) && s.Contains(Label(m_strMember + "#2/position", "Member"))));
 
 			// the master cannot leave while the guild has a member

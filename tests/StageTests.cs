@@ -103,7 +103,8 @@ public class StageTests
 	{
 		DieInTheFirstStage("stage-5", "StageFive");
 		Program.Execute("touch " + m_strDeath + "death_btt_revival_enable");
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vGameUIs/in_game_panel(Clone)/m_vCharHP/m_vValueUI  \"241\""), 10));
+		TM_CharacterCtrl vChar = Object.FindObjectOfType<TM_CharacterCtrl>();
+		Assert.True(TestGame.RunUntil(() => vChar.a_iHP == vChar.a_iMaxHP, 10));
 		Assert.DoesNotContain(m_strDeath, TestGame.Screen());
 		Assert.Equal(0, Account("stage-5").m_dicResources[(int)TM_ResourceType.odin]);
 
