@@ -104,8 +104,7 @@ public class StageTests
 		DieInTheFirstStage("stage-5", "StageFive");
 		Program.Execute("touch " + m_strDeath + "death_btt_revival_enable");
 		TM_CharacterCtrl vChar = Object.FindObjectOfType<TM_CharacterCtrl>();
-		Assert.True(TestGame.RunUntil(() => vChar.a_iHP == vChar.a_iMaxHP, 10));
-		Assert.DoesNotContain(m_strDeath, TestGame.Screen());
+		Assert.True(TestGame.RunUntil(() => vChar.a_iHP == vChar.a_iMaxHP && !TestGame.Screen().Contains(m_strDeath), 10));
 		Assert.Equal(0, Account("stage-5").m_dicResources[(int)TM_ResourceType.odin]);
 
 		DieInTheFirstStage("stage-6", "StageSix");
