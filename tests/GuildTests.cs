@@ -69,21 +69,20 @@ public class GuildTests
 		Program.Execute("touch " + m_strCreate + "btn_create");
 	}
 
-	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
 	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";
 
 	[Fact]
 	public void CreateAGuild_RefusedUntilTheRoadIsCleared_ThenTheChartsPricePaysForIt()
 	{
 		OpenGuild("guild-c", "Founder");
-		Assert.True(Shows(Label(m_strGuild + "m_vTopMenu/m_vGoldText", "1,000")));
+		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vTopMenu/m_vGoldText", "1,000")));
 		Create("Lions");
-		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Clear The Road to create a guild.")));
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Clear The Road to create a guild.")));
 
 		ClearStage("Founder", 1001);
 		OpenGuild("guild-c", "Founder");
 		Create("Lions");
-		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_members", "1/2")));
 		string strScreen = TestGame.Screen();
 		Assert.Contains(Label(m_strManagement + "guild_name", "Lions"), strScreen);
 		Assert.Contains(Label(m_strMember + "/name", "Founder"), strScreen);
@@ -91,7 +90,7 @@ public class GuildTests
 
 		// the gold the guild took: the town of the next start shows what is left
 		TestGame.EnterTown("guild-c", "Founder");
-		Assert.True(Shows(Label("/ui_castle_town01/m_vTopMenu/m_vGoldText", "200")));
+		Assert.True(TestGame.Shows(Label("/ui_castle_town01/m_vTopMenu/m_vGoldText", "200")));
 	}
 
 	[Fact]
@@ -99,7 +98,7 @@ public class GuildTests
 	{
 		OpenGuildCleared("guild-a", "Alpha");
 		Create("Bears", 1);
-		Assert.True(Shows(Label(m_strManagement + "recruit_type", "Join on request")));
+		Assert.True(TestGame.Shows(Label(m_strManagement + "recruit_type", "Join on request")));
 		using (OtherPlayer vB = OtherCleared("guild-b", "Beta"))
 		{
 			vB.Send("type " + m_strSearch + "m_vSearchInput Bears");
@@ -111,18 +110,18 @@ public class GuildTests
 			Program.Execute("touch " + m_strManagement + "btn_management");
 			Program.Execute("touch " + m_strSetting + "tab_request");
 			string strAsk = m_strSetting + "TM_GuildRequestFrame/m_vGrid/ui_guild_playerlist_item(Clone)/";
-			Assert.True(Shows(Label(strAsk + "Name", "Beta")));
+			Assert.True(TestGame.Shows(Label(strAsk + "Name", "Beta")));
 			Program.Execute("touch " + strAsk + "Accept_active");
 
-			Assert.True(Shows(Label(m_strMember + "#2/name", "Beta")));
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/name", "Beta")));
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strManagement + "guild_name", "Bears")) && s.Contains(Label(m_strMember + "#2/position", "Member"))));
 
 			// the master cannot leave while the guild has a member
 			Program.Execute("touch " + m_strManagement + "btn_management");
-			Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Leave the guild")));
+			Assert.True(TestGame.Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Leave the guild")));
 			Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
 			Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-			Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "The master cannot leave while the guild has members.")));
+			Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "The master cannot leave while the guild has members.")));
 		}
 	}
 
@@ -131,16 +130,16 @@ public class GuildTests
 	{
 		OpenGuildCleared("guild-n", "Scribe");
 		Create("Owls");
-		Assert.True(Shows(Label(m_strManagement + "guild_name", "Owls")));
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Owls")));
 		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildNoticeInnerFrame");
 		Program.Execute("touch " + m_strNotice + "btn_entry");
-		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Write a title and a text.")));
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Write a title and a text.")));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("type " + m_strNotice + "m_vTitleInput Meeting");
 		Program.Execute("type " + m_strNotice + "m_vBodyInput Tonight at the well");
 		Program.Execute("touch " + m_strNotice + "btn_entry");
 		string strItem = m_strNotice + "m_vNoticeTable/ui_guild_notice_item(Clone)/";
-		Assert.True(Shows(Label(strItem + "title", "Meeting")));
+		Assert.True(TestGame.Shows(Label(strItem + "title", "Meeting")));
 		Assert.Contains(Label(strItem + "writer", "Scribe"), TestGame.Screen());
 		Assert.Contains(Label(strItem + "body", "Tonight at the well"), TestGame.Screen());
 	}
@@ -150,13 +149,13 @@ public class GuildTests
 	{
 		OpenGuildCleared("guild-l", "Leaver");
 		Create("Moles");
-		Assert.True(Shows(Label(m_strManagement + "guild_members", "1/2")));
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_members", "1/2")));
 		Program.Execute("touch " + m_strManagement + "btn_management");
-		Assert.True(Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Disband the guild")));
+		Assert.True(TestGame.Shows(Label(m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy", "Disband the guild")));
 		Program.Execute("touch " + m_strSetting + "TM_GuildSettingFrame/SecedeOrDestroy");
-		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Leave the guild?")));
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Leave the guild?")));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-		Assert.True(Shows(m_strSearch + "m_vJoinConditionLabel"));
+		Assert.True(TestGame.Shows(m_strSearch + "m_vJoinConditionLabel"));
 	}
 
 	[Fact]
@@ -164,13 +163,13 @@ public class GuildTests
 	{
 		OpenGuildCleared("guild-r", "Pauper");
 		Create("");
-		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Enter a guild name of 2 to 12 letters.")));
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Enter a guild name of 2 to 12 letters.")));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 
 		// the gold is spent elsewhere meanwhile (the screen still shows it): the server refuses
 		Account vAcc = TestGame.a_vServer.a_vState.m_dicAccounts.Values.First(a => a.m_strNickName == "Pauper");
 		lock (TestGame.a_vServer.a_vState) vAcc.m_dicResources[(int)TM_ResourceType.gold] = 500;
 		Create("Rats");
-		Assert.True(Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
 	}
 }

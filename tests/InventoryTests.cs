@@ -31,7 +31,6 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "equip_weapon/m_vItemName  \"" + Localization.Get("text_key_item_1001") + "\"", strScreen);
 	}
 
-	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30);
 
 	[Fact]
 	public void AnItemTouchedIsEquippedAndUnequippedFromItsPopup()
@@ -40,11 +39,11 @@ public class InventoryTests
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Assert.Contains(m_strScene + "item/m_vEquipButton/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
-		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
+		Assert.True(TestGame.Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
 		Program.Execute("touch " + m_strScene + "slot_weapon");
 		Assert.Contains(m_strScene + "compare/m_vEquipButton/m_vEquipButtonText  \"Unequip\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "compare/m_vEquipButton");
-		Assert.True(Shows(m_strScene + "characterinfo/m_vAttack  \"20\""));
+		Assert.True(TestGame.Shows(m_strScene + "characterinfo/m_vAttack  \"20\""));
 	}
 
 	const string m_strBox = m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/";
@@ -56,11 +55,11 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Program.Execute("touch " + m_strScene + "item/m_vSellButton");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Sell this item for 50 gold?\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Sell this item for 50 gold?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
-		Assert.True(Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
-		Assert.True(Shows(m_strScene + "m_vItemCount  \"6/50\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"6/50\""));
 	}
 
 	// A locked item and an equipped one offer no sale; unlocked, the item can be sold again.
@@ -71,7 +70,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
 		string strScreen = TestGame.Screen();
 		Assert.Contains(m_strScene + "item/m_vLockButton/m_vLockButtonText  \"Unlock\"", strScreen);
 		Assert.DoesNotContain(m_strScene + "item/m_vSellButton/", strScreen);
@@ -82,7 +81,7 @@ public class InventoryTests
 		Assert.DoesNotContain(m_strScene + "compare/m_vSellButton/", strScreen);
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The item is unlocked.\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is unlocked.\""));
 		Assert.Contains(m_strScene + "item/m_vSellButton/m_vSellButtonText  \"Sell\"", TestGame.Screen());
 	}
 
@@ -109,7 +108,7 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"200\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "grow/start");
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-		Assert.True(Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
+		Assert.True(TestGame.Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
 		strScreen = TestGame.Screen();
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"800\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 2\"", strScreen);
@@ -129,7 +128,7 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "grow/m_vRequireGrowGold  \"1,200\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "grow/start");
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-		Assert.True(Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+		Assert.True(TestGame.Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
 	}
 
@@ -139,13 +138,13 @@ public class InventoryTests
 	{
 		OpenInventory("inv-expand", "InvExpand");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
-		Assert.True(Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"7/60\""));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
-		Assert.True(Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
 		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
 	}
 }

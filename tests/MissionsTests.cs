@@ -10,7 +10,6 @@ public class MissionsTests
 	const string m_strPopups = "/ui_castle_town01/m_vPopupUIs/";
 	const string m_strMessage = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  ";
 
-	static bool Shows(string strText) => TestGame.RunUntil(() => TestGame.Screen().Contains(strText), 30f);
 
 	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions.
 	// The day is given once: a later entry the same day opens no book.
@@ -24,7 +23,7 @@ public class MissionsTests
 		Assert.Contains(strBook + "day1/m_vRewardVALUE  \"3\"", strScreen);
 		Assert.Contains(strBook + "day1/m_vTodayIMG", strScreen);
 		Assert.Contains(strBook + "day2/m_vAttendDay  \"2\"", strScreen);
-		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_item"), Localization.Get("text_key_hp_potion"), 3) + "\""));
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_item"), Localization.Get("text_key_hp_potion"), 3) + "\""));
 		Assert.Contains(strBook + "day1/m_vCompleteBTN", TestGame.Screen());
 		Program.Execute("touch " + TestGame.m_strTownOK);
 		Program.Execute("touch " + strBook + "close");
@@ -41,9 +40,9 @@ public class MissionsTests
 	{
 		TestGame.EnterTown("mis-1", "mis1");
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
-		Assert.True(Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
+		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
 		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
-		Assert.True(Shows(m_strPopups + "popup_mission(Clone)/"));
+		Assert.True(TestGame.Shows(m_strPopups + "popup_mission(Clone)/"));
 		string strScreen = TestGame.Screen();
 		EngineLoop.RunFrames(1);
 		Assert.DoesNotContain("popup_archive(Clone)", TestGame.Screen());
@@ -64,18 +63,18 @@ public class MissionsTests
 			if (vRow.L("Mission ID") == 30001) { vRow["Complete"] = "1"; vRow["Progress"] = "3"; }
 		TestGame.EnterTown("mis-2", "mis2");
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
-		Assert.True(Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
+		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
 		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
 		string strRow = m_strPopups + "popup_mission(Clone)/m_vDailyGrid/ui_mission(Clone)/";
-		Assert.True(Shows(strRow + "progress/m_vProgress  \"3 / 3\""));
+		Assert.True(TestGame.Shows(strRow + "progress/m_vProgress  \"3 / 3\""));
 		Assert.Contains(strRow + "m_vReceiveBTN", TestGame.Screen());
 		Program.Execute("touch " + strRow + "m_vReceiveBTN");
-		Assert.True(Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 200) + "\""));
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 200) + "\""));
 		Assert.Equal(1200L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
 		Assert.Equal(1200L, TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.gold));
 		Program.Execute("touch " + TestGame.m_strTownOK);
 
-		Assert.True(Shows(strRow + "progress/m_vProgress  \"0 / 20\""));
+		Assert.True(TestGame.Shows(strRow + "progress/m_vProgress  \"0 / 20\""));
 		Assert.DoesNotContain("m_vReceiveBTN", TestGame.Screen());
 		Program.Execute("touch " + strRow + "m_vMoveBTN");
 		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_StageUI>() != null, 30f));

@@ -116,6 +116,9 @@ public static class TestGame
 
 	public static string Screen() => Program.Execute("ui");
 
+	// Runs frames until the screen shows the text (half a minute at most).
+	public static bool Shows(string strText) => RunUntil(() => Screen().Contains(strText), 30f);
+
 	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does
 	// (once: a second touch in the frame, before the box closes, would sign in twice).
 	static int s_iSignInFrame = -1;
