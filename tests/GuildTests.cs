@@ -101,9 +101,11 @@ public class GuildTests
 		Assert.True(TestGame.Shows(Label(m_strManagement + "recruit_type", "Join on request")));
 		using (OtherPlayer vB = OtherCleared("guild-b", "Beta"))
 		{
+			// the recommended list first (it holds the new guild), so the search's answer is the last to fill the list
+			Assert.True(vB.WaitFor(s => s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/name")));
 			vB.Send("type " + m_strSearch + "m_vSearchInput Bears");
 			vB.Send("touch " + m_strSearch + "btn_search");
-			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/counter", "1/2"))));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/counter", "1/2")) && !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)#2")));
 			vB.Send("touch " + m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/btn_request");
 			Assert.True(vB.WaitFor(s => !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/name")));	// the asked guild leaves the list
 
