@@ -133,7 +133,7 @@ public class StageTests
 		string strButton = m_strStage + "m_vChapterParent/stageset_chapter1(Clone)/stage_1001/";
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strButton), 30));
 		Assert.DoesNotContain(strButton + "NotBad  [icon_star]", TestGame.Screen());
-		Assert.Equal(1, Account("stage-7").m_vSTAGEs.Single().L("Failed"));
+		Assert.Equal(1, Account("stage-7").m_vSTAGEs.Single(v => v.L("Stage ID") == 1001).L("Failed"));
 	}
 
 	// The town visit of a new account opens the first tutorial's message pages: its title, text and NPC; the next
@@ -169,17 +169,22 @@ public class StageTests
 	}
 
 	// Auto-exploration: the stage is played by itself and started again from the stage select, an adventure point
-	// each time, until it is stopped in a result window; the stage select then shows the totals.
+	// each time, until it is stopped in a result window; the stage select then shows the totals, the gold and EXP
+	// the server paid for the rounds.
 	[Fact]
 	public void AutoExplorationRepeatsTheStageUntilStopped_ThenShowsItsTotals()
 	{
 		OpenPrepare("stage-9", "StageNine", 1001);
+		TM_GameServer.Account vAcc = Account("stage-9");
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold], lEXP = vAcc.Char(vAcc.m_btSlotIndex).L("EXP");
 		Program.Execute("touch " + m_strPrepare + "Explore_Continuing");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vConsecutivelyTimeLabel  \"" + string.Format(Localization.Get("text_key_seconds"), 1)), 40));
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vAPText  \"29/30\"", TestGame.Screen());
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "m_vConsecutivelyObject/btn_cancel"), 40));
 		Assert.Equal(28, Account("stage-9").m_dicResources[(int)TM_ResourceType.adv_point]);
+		// the second round's window shows the gold the server paid for the first, the same clear
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "gold  \"" + (vAcc.m_dicResources[(int)TM_ResourceType.gold] - lGold) + "\""), 5));
 
 		Program.Execute("touch " + m_strDeath + "m_vConsecutivelyObject/btn_cancel");
 		const string strBox = "/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/";
@@ -187,9 +192,10 @@ public class StageTests
 		Program.Execute("touch " + strBox + "TwoButton/btn0");
 		Program.Execute("touch " + m_strDeath + "success_btt_go_lobby");
 		const string strTotals = m_strStage + "m_vPopupUIs/popup_continuity_result_info(Clone)/";
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strTotals + "m_vResultGoldLabel  \"Gold +"), 30));
-		Assert.Contains(strTotals + "m_vResultExpLabel  \"EXP +", TestGame.Screen());
-		Assert.Equal(2, Account("stage-9").m_vSTAGEs.Single().L("Perfect"));
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strTotals + "m_vResultGoldLabel"), 30));
+		Assert.Equal(2, vAcc.m_vSTAGEs.Single(v => v.L("Stage ID") == 1001).L("Perfect"));
+		Assert.Contains(strTotals + "m_vResultGoldLabel  \"" + string.Format(Localization.Get("text_key_ui_format_gain_gold"), vAcc.m_dicResources[(int)TM_ResourceType.gold] - lGold) + "\"", TestGame.Screen());
+		Assert.Contains(strTotals + "m_vResultExpLabel  \"" + string.Format(Localization.Get("text_key_ui_format_gain_exp"), vAcc.Char(vAcc.m_btSlotIndex).L("EXP") - lEXP) + "\"", TestGame.Screen());
 	}
 
 	[Fact]
