@@ -24,6 +24,7 @@ public static partial class PlayerSetup
 		RegisterMissions();
 		RegisterMail();
 		RegisterGuild();
+		RegisterSkill();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -181,7 +182,7 @@ public static partial class PlayerSetup
 		});
 	}
 
-	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory), their new-marks, the
+	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory, the skill button the skill scene), their new-marks, the
 	// current-screen marks with the shortcut touch areas, and the places of the shortcuts; the channel shows its number.
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
 	{
@@ -193,6 +194,7 @@ public static partial class PlayerSetup
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel].AddComponent<UILabel>();
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Achieve].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vMenu, "OnOpenMissionPopup"));
 		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Inventory], (MonoBehaviour)vUI, "OpenInventory");
+		SkillButton(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Skill]);
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));
 		string[] vMarks = { "Inven", "Skill", "Shop" };
 		Fill(vMenu, "m_vCurrentSceneMark", vMenu.gameObject, Prefix("mark_", vMarks));

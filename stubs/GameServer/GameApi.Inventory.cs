@@ -1,6 +1,6 @@
 // Stand-in for the game's server (not the real server): the item calls of the inventory (equip, sell, grow,
-// lock, inventory expansion), computed from the account's items and resources and the shipped charts (item,
-// grade, core level), and the spare items a new character's account owns.
+// lock, inventory expansion) and the skill calls (learn, equip, stat up), computed from the account's items and resources and the shipped charts (item,
+// grade, core level, skill, skill level), and the spare items a new character's account owns.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,6 +25,9 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_item_grow", ItemGrow);
 			m_dicAPIs.Add("tm_item_lock", ItemLock);
 			m_dicAPIs.Add("tm_inven_levelup", InvenLevelup);
+			m_dicAPIs.Add("tm_skill_learn", SkillLearn);
+			m_dicAPIs.Add("tm_skill_equip", SkillEquip);
+			m_dicAPIs.Add("tm_skill_statup", SkillStatup);
 		}
 
 		// ------------------------------------------------------------------ charts
@@ -225,6 +228,84 @@ namespace TM_GameServer
 			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - vInven.L("Inven Need Odin");
 			vAcc.m_dicInvenMAX[vChar.L("Serial No")] = (int)(vInven.L("Inven MAX") + vInven.L("Inven Next Count"));
 			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iOdin)), One(WithInven(vAcc, vChar)));
+		}
+
+		// ------------------------------------------------------------------ skills
+		// the chosen character's row of a skill of its class (made at its first use: learned as the chart says, its stats at level 1)
+		Row Skill(Account vAcc, int iSkill)
+		{
+			JSONNode vData = ChartRow("TM_CHARSKILL_CHART", iSkill);
+			int iClass = 1 << (I(vAcc.Char(vAcc.m_btSlotIndex), "Class ID") - 1);
+			if (vData == null || (vData["iClassCode"].AsInt & iClass) != vData["iClassCode"].AsInt)
+				return null;
+			string strSlot = Text(vAcc.m_btSlotIndex);
+			Row v = vAcc.m_vSKILLs.FirstOrDefault(r => r["Slot Index"] == strSlot && I(r, "Skill ID") == iSkill);
+			if (v == null)
+				vAcc.m_vSKILLs.Add(v = R("Slot Index", strSlot, "Skill ID", iSkill, "Learning", vData["btLearning"].AsInt, "IsEquip", 0, "StatLevel0", 1, "StatLevel1", 1, "StatLevel2", 1));
+			return v;
+		}
+
+		int CharLevel(Account vAcc) { return Level(vAcc.Char(vAcc.m_btSlotIndex).L("EXP")); }
+
+		// takes the cost in gold (cost type 0) or odin (1): false when short
+		static bool Pay(Account vAcc, int iCostType, long lCost)
+		{
+			int iType = iCostType == 1 ? m_iOdin : m_iGold;
+			if (Count(vAcc, iType) < lCost)
+				return false;
+			vAcc.m_dicResources[iType] = Count(vAcc, iType) - lCost;
+			return true;
+		}
+
+		// v5 skill, v6 cost type: its learning cost in gold (from the level it can be learned at) or odin; -19/-18 short
+		JSONNode SkillLearn(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vSkill = vAcc == null ? null : Skill(vAcc, c.I(5));
+			JSONNode vData = ChartRow("TM_CHARSKILL_CHART", c.I(5));
+			if (vSkill == null || vSkill.L("Learning") == 1 || (c.I(6) == 0 && CharLevel(vAcc) < vData["iCanLearnLevel"].AsInt))
+				return Result(-1);
+			if (!Pay(vAcc, c.I(6), vData[c.I(6) == 1 ? "iUseOdinLearn" : "iUseGoldLearn"].AsInt))
+				return Result(c.I(6) == 1 ? -18 : -19);
+
+			vSkill["Learning"] = "1";
+			return Answer(0, One(R("Result", 0)), new[] { Resource(vAcc, m_iGold), Resource(vAcc, m_iOdin) }, One(vSkill));
+		}
+
+		// v5 skill, v6 equip 1/0: a learned skill is equipped in place of the other skills of its group
+		JSONNode SkillEquip(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vSkill = vAcc == null ? null : Skill(vAcc, c.I(5));
+			if (vSkill == null || vSkill.L("Learning") == 0)
+				return Result(-1);
+
+			int iGroup = ChartRow("TM_CHARSKILL_CHART", c.I(5))["btGroup"].AsInt;
+			List<Row> vGroup = s_dicCharts["TM_CHARSKILL_CHART"].Values.Where(v => v["btGroup"].AsInt == iGroup).Select(v => Skill(vAcc, v["iID"].AsInt)).Where(r => r != null).ToList();
+			foreach (Row r in vGroup)
+				r["IsEquip"] = Text(r == vSkill ? c.I(6) : 0);
+			return Answer(0, One(R("Result", 0)), vGroup);
+		}
+
+		// v5 skill, v6 stat, v7 cost type: the next level's cost in gold (once the character has its level) or odin; -21 at the last level
+		JSONNode SkillStatup(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vSkill = vAcc == null ? null : Skill(vAcc, c.I(5));
+			if (vSkill == null || vSkill.L("Learning") == 0 || c.I(6) < 0 || c.I(6) > 2)
+				return Result(-1);
+
+			string strStat = "StatLevel" + c.I(6);
+			JSONNode vNext = s_dicCharts["TM_CHARSKILL_LEVEL_CHART"].Values.FirstOrDefault(v => v["iSkillID"].AsInt == c.I(5) && v["iLevel"].AsInt == I(vSkill, strStat) + 1);
+			if (vNext == null)
+				return Result(-21);
+			if (c.I(7) == 0 && CharLevel(vAcc) < vNext["iNeedCharLevel"].AsInt)
+				return Result(-1);
+			if (!Pay(vAcc, c.I(7), vNext[c.I(7) == 1 ? "iCostOdin" : "iCostGold"].AsInt))
+				return Result(c.I(7) == 1 ? -18 : -19);
+
+			vSkill[strStat] = Text(I(vSkill, strStat) + 1);
+			return Answer(0, One(R("Result", 0)), new[] { Resource(vAcc, m_iGold), Resource(vAcc, m_iOdin) }, One(vSkill));
 		}
 	}
 
