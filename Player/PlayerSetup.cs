@@ -181,8 +181,9 @@ public static partial class PlayerSetup
 		});
 	}
 
-	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory), their new-marks, the
-	// current-screen marks with the shortcut touch areas, and the places of the shortcuts; the channel shows its number.
+	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory, the gold and fame
+	// labels inside the objects that show them), their new-marks, the current-screen marks with the shortcut touch areas, and the places of
+	// the shortcuts; the channel shows its number.
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
 	{
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
@@ -193,6 +194,8 @@ public static partial class PlayerSetup
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel].AddComponent<UILabel>();
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Achieve].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vMenu, "OnOpenMissionPopup"));
 		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Inventory], (MonoBehaviour)vUI, "OpenInventory");
+		((UILabel)Get(vMenu, "m_vGoldText")).transform.SetParent(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Gold].transform, false);
+		((UILabel)Get(vMenu, "m_vFamePointText")).transform.SetParent(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.FamePoint].transform, false);
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));
 		string[] vMarks = { "Inven", "Skill", "Shop" };
 		Fill(vMenu, "m_vCurrentSceneMark", vMenu.gameObject, Prefix("mark_", vMarks));

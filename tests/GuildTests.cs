@@ -75,7 +75,7 @@ public class GuildTests
 	public void CreateAGuild_RefusedUntilTheRoadIsCleared_ThenTheChartsPricePaysForIt()
 	{
 		OpenGuild("guild-c", "Founder");
-		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vTopMenu/m_vGoldText", "1,000")));
+		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vTopMenu/Gold/m_vGoldText", "1,000")));
 		Create("Lions");
 		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Clear The Road to create a guild.")));
 
@@ -90,7 +90,7 @@ public class GuildTests
 
 		// the gold the guild took: the town of the next start shows what is left
 		TestGame.EnterTown("guild-c", "Founder");
-		Assert.True(TestGame.Shows(Label("/ui_castle_town01/m_vTopMenu/m_vGoldText", "200")));
+		Assert.True(TestGame.Shows(Label("/ui_castle_town01/m_vTopMenu/Gold/m_vGoldText", "200")));
 	}
 
 	[Fact]

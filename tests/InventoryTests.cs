@@ -52,13 +52,13 @@ public class InventoryTests
 	public void AnItemSoldBringsItsSalePrice()
 	{
 		OpenInventory("inv-sell", "InvSell");
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Program.Execute("touch " + m_strScene + "item/m_vSellButton");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Sell this item for 50 gold?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
-		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,050\""));
 		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"6/50\""));
 	}
 
@@ -110,7 +110,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
 		strScreen = TestGame.Screen();
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"800\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"800\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 2\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"15%\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vGrowListCount  \"(0/10)\"", strScreen);
@@ -129,7 +129,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strScene + "grow/start");
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows("m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
 	}
 
 	// A step of slots for its odin; the next step, with the odin spent, is refused.

@@ -20,7 +20,7 @@ public class MailTests
 	const string Letter = Letters + "m_vGrid/ui_listitem_letter(Clone)/";
 	const string Send = P + "popup_send_item_to_player(Clone)/";
 	const string Receive = P + "popup_receive_item_to_player(Clone)/";
-	const string Gold = T + "m_vTopMenu/m_vGoldText";
+	const string Gold = T + "m_vTopMenu/Gold/m_vGoldText";
 
 	static void Touch(string strPath) => Program.Execute("touch " + strPath);
 	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";

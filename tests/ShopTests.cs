@@ -12,6 +12,7 @@ public class ShopTests
 	const string m_strItem = m_strShop + "m_vGrid/ui_shop_item(Clone)";
 	const string m_strBox = m_strShop + "m_vPopupUIs/popup_msgbox(Clone)/";
 	const string m_strTownBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+	const string m_strGold = m_strShop + "m_vTopMenu/Gold/m_vGoldText  \"";
 
 	static bool Shows(string strText) => TestGame.Screen().Contains(strText);
 
@@ -64,12 +65,14 @@ public class ShopTests
 		// the gear tab: gold taken, a piece of the class's gear added and shown in the result popup
 		Program.Execute("touch " + m_strShop + "tab_gear");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Gear\"")));
+		Assert.Contains(m_strGold + "1,000\"", TestGame.Screen());
 		Buy("1 Gear");
 		const string strResult = m_strShop + "m_vPopupUIs/popup_shop_result(Clone)/";
 		Assert.True(TestGame.RunUntil(() => Shows(strResult + "m_vItemGrid/ui_item(Clone)/m_vItemName  \"Berserker's ")));
 		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("shop-1");
 		Assert.NotNull(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetItem(vAcc.m_vITEMs[vAcc.m_vITEMs.Count - 1].L("GUID")));
 		Assert.Equal(700, Resource("shop-1", TM_ResourceType.gold));
+		Assert.Contains(m_strGold + "700\"", TestGame.Screen());
 		Program.Execute("touch " + strResult + "ok");
 		Assert.True(TestGame.RunUntil(() => !Shows(strResult)));
 
@@ -109,6 +112,10 @@ public class ShopTests
 		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Not enough gold.\"")));
 		Assert.Equal(0, Resource("shop-3", TM_ResourceType.gold));
 		Assert.Equal(2, Resource("shop-3", TM_ResourceType.gold_boost));
+		// the boost tab shows fame in the top menu; the gold shown again on the gear tab is what is left
+		CloseBox("OneButton/btn0");
+		Program.Execute("touch " + m_strShop + "tab_gear");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strGold + "0\"")));
 	}
 
 	[Fact]

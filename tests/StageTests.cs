@@ -52,7 +52,7 @@ public class StageTests
 	public void TheFirstStageIsPlayedToItsResult_TheStageSelectShowsItsStarsAndTheNewGold()
 	{
 		OpenPrepare("stage-4", "StageFour", 1001);
-		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
 		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 
@@ -77,7 +77,7 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strButton + "Perfect  [icon_star]"), 30));
 		strScreen = TestGame.Screen();
 		Assert.Contains(strButton + "NotBad  [icon_star]", strScreen);
-		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vGoldText  \"1,180\"", strScreen);
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,180\"", strScreen);
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vProgressBar/m_vAmountUI  \"90 %\"", strScreen);
 		Assert.Equal(1, Account("stage-4").m_vSTAGEs.Count);
 	}

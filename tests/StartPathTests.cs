@@ -55,7 +55,7 @@ public class StartPathTests
 		string strScreen = TestGame.Screen();
 		Assert.Contains("/ui_castle_town01/m_vTopMenu/m_vName  \"" + strName + "\"", strScreen);
 		Assert.Contains("/ui_castle_town01/m_vTopMenu/m_vLevel  \"1\"", strScreen);
-		Assert.Contains("/ui_castle_town01/m_vTopMenu/m_vGoldText  \"" + 1000L.ToString("N0") + "\"", strScreen);
+		Assert.Contains("/ui_castle_town01/m_vTopMenu/Gold/m_vGoldText  \"" + 1000L.ToString("N0") + "\"", strScreen);
 	}
 
 	[Fact]

@@ -1120,6 +1120,7 @@ public class TM_TopMenuCtrl : TM_Component
 	{
 		this.GetActiveOBJ(TM_MenuGameObjects.Gold).SetActive(!bActive);
 		this.GetActiveOBJ(TM_MenuGameObjects.FamePoint).SetActive(bActive);
+		this.ResetTopValue();
 	}
 
 	protected virtual GameObject GetNewObject(TM_MenuGameObjects eNewObject)
