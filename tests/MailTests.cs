@@ -158,23 +158,90 @@ public class MailTests
 		}
 	}
 
+	// A stage result that raises the level: the server mails the level's reward, claimed from the letterbox.
 	[Fact]
-	public void ARewardMailIsClaimedFromTheLetterbox_ItsGoldAddedAndItsRowRemoved()
+	public void AStageResultRaisingTheLevelMailsItsReward_ClaimedItsGoldIsAddedAndItsRowRemoved()
 	{
 		LeaveNickPrompt();
 		Enter("mail-r1", "Rewarded");
-		// a reward in the account's mailbox, as the server's other parts send it (GameState.AddMail)
-		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
-		vState.AddMail(vState.FindByID("mail-r1").m_lSerialNO, 0, (int)TM_MailType.event_mail, string.Empty, "Level up", "Level 2 reward", (int)TM_ResourceType.gold, 0, 500);
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mail-r1");
+		vAcc.MainChar()["EXP"] = "50";	// 50 short of level 2
+		Enter("mail-r1", "Rewarded");
+		const string strStage = "/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001";
+		Touch(T + "btn_stage");
+		Shown(strStage);
+		Touch(strStage);
+		Shown("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Continuing");
+		Touch("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Continuing");
+		Assert.True(TestGame.RunUntil(() => vAcc.MainChar().L("EXP") >= 100, 60));
 
+		// back in the town at level 2, the level's reward in the letterbox
+		Enter("mail-r1", "Rewarded");
+		Shown(Label(T + "m_vTopMenu/m_vLevel", "2"));
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold];
 		Touch(T + "m_vTopMenu/Mail");
 		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
+		Shown(Label(Letter + "m_vLetterMsg", Localization.Get("text_key_mail_reward") + "\n" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 500)));
 		Shown(Label(Letter + "m_vContentQuantity", "500"));
 		Touch(Letters + "m_vAllGetButton");
 		Answer("text_key_ui_format_accpet_gold", 500);
-		Shown(Label(Gold, "1,500"));
+		Shown(Label(Gold, (lGold + 500).ToString("N0")));
 		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
 		Gone(Letter + "m_vContentQuantity");
+	}
+
+	// A mail claimed that the server holds in another account's box: refused with the code's error box, nothing paid.
+	[Fact]
+	public void AClaimOfAnotherAccountsMailIsRefused_NothingIsPaid()
+	{
+		LeaveNickPrompt();
+		Enter("mail-o2", "OwnerB");
+		Enter("mail-o1", "OwnerA");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.Mail vMail = vState.AddMail(vState.FindByID("mail-o1").m_lSerialNO, 0, (int)TM_MailType.event_mail, "text_key_mail_reward", string.Empty, string.Empty, (int)TM_ResourceType.gold, 0, 500);
+		Touch(T + "m_vTopMenu/Mail");
+		Shown(Label(Letter + "m_vContentQuantity", "500"));
+		vMail.m_lTo = vState.FindByID("mail-o2").m_lSerialNO;
+
+		Touch(Letters + "m_vAllGetButton");
+		Shown(Label(Box + "m_vMessageLabel", Localization.Get("text_key_error_connect")));
+		Touch(Box + "TwoButton/btn1");
+		Shown(Label(Gold, "1,000"));
+		Assert.Equal(1000, vState.FindByID("mail-o1").m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Contains(vMail, vState.m_vMails);
+	}
+
+	// A request refused: to a friend already, with the account's own list full, with the other's list full (server.json "FriendMax").
+	[Fact]
+	public void AFriendRequestIsRefused_ToAFriend_WithTheOwnListFull_WithTheOthersListFull()
+	{
+		LeaveNickPrompt();
+		Enter("mail-l2", "LimitB");
+		Enter("mail-l1", "LimitA");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.Account vA = vState.FindByID("mail-l1"), vB = vState.FindByID("mail-l2");
+		OpenFriends("tab_tm_invite_game_friend");
+		void Ask(string strKEY)
+		{
+			Program.Execute("type " + FInvite + "m_vMakeGameFriendInput LimitB");
+			Touch(FInvite + "btn_find");
+			Settle();
+			Shown(Label(FFound + "m_vNickNameLabel", "LimitB"));
+			Touch(FFound + "FRIEND_ADD");
+			Answer(strKEY);
+		}
+		void Fill(TM_GameServer.Account v) { for (long l = 1; l <= vState.GetConfigINT("FriendMax"); l++) v.m_dicFriends[-l] = DateTime.MinValue; }
+
+		vA.m_dicFriends[vB.m_lSerialNO] = vB.m_dicFriends[vA.m_lSerialNO] = DateTime.MinValue;
+		Ask("text_key_already_friend");
+		vA.m_dicFriends.Clear();
+		vB.m_dicFriends.Clear();
+		Fill(vA);
+		Ask("text_key_have_limit_friend");
+		vA.m_dicFriends.Clear();
+		Fill(vB);
+		Ask("text_key_target_have_limit_friend");
+		Assert.Empty(vA.m_vInvitesSent);
 	}
 
 	[Fact]

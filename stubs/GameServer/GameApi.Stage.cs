@@ -1,7 +1,7 @@
 // Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
 // adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
 // clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops,
-// counts the stage and checks the result flag the client encodes; a revival takes odin. Everything is read from the shipped charts.
+// counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; a revival takes odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -138,8 +138,13 @@ namespace TM_GameServer
 			vRow[m_vRankKeys[iRank]] = Text(vRow.L(m_vRankKeys[iRank]) + iRepeat);
 			if (iRank < 3) vRow["Last Clear"] = Text(DateTime.Now);
 
+			// each level reached with a row in server.json "LevelReward" mails its reward; the game is told an event mail came
+			int iLevelNow = Level(vChar.L("EXP"));
+			JSONNode[] vRewards = m_vState.m_vConfig["LevelReward"].Childs.Where(v => v["Level"].AsInt > iLevel && v["Level"].AsInt <= iLevelNow).ToArray();
+			foreach (JSONNode vReward in vRewards)
+				m_vState.AddMail(vAcc.m_lSerialNO, 0, (int)TM_MailType.event_mail, "text_key_mail_reward", vReward["Level"].Value, string.Empty, vReward["ID"].AsInt, 0, vReward["Count"].AsLong);
 			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(R("EXP", vChar.L("EXP"))), One(vRow),
-						  One(R("Levelup Mail", Level(vChar.L("EXP")) - iLevel)));
+						  One(R("Levelup Mail", (int)(vRewards.Length > 0 ? TM_MailPreviewMsgType.Event : TM_MailPreviewMsgType.None))));
 		}
 
 		// the level of the EXP by the level chart (each row's lEXP is that level's share)
