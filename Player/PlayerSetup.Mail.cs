@@ -95,7 +95,7 @@ public static partial class PlayerSetup
 				((Component)Get(vScreen, vPair[1])).transform.SetParent(((Component)Get(vScreen, vPair[0])).transform, false);
 		});
 		// A friend row: its menu buttons in TM_FriendButtonType order, the three places they stand, the gift-disabled
-		// button and the send-gold target button.
+		// button, the send-gold target button and the whisper start button.
 		Resources.RegisterPrefab("ui_friend_item", vOBJ =>
 		{
 			TM_FriendItemCtrl vItem = vOBJ.AddComponent<TM_FriendItemCtrl>();
@@ -105,6 +105,9 @@ public static partial class PlayerSetup
 				Tap(vButtons[i], vItem, vHandlers[i]);
 			Fill(vItem, "m_vButtonPosition", vOBJ, new[] { "place0", "place1", "place2" });
 			Tap((GameObject)Get(vItem, "m_vSendGoldTargetButton"), vItem, "OnSendGoldTargetSelect");
+			GameObject vWhisper = (GameObject)Get(vItem, "m_vWhisperStartButton");	// shown on the whisper search's result only
+			Tap(vWhisper, vItem, "OnWhisperStart");
+			vWhisper.SetActive(false);
 			GameObject vGiftDone = (GameObject)Get(vItem, "m_vSendFriendShipDisableButton");
 			((UILabel)Get(vItem, "m_vSendFriendShipDisableLabel")).transform.SetParent(vGiftDone.transform, false);
 			vGiftDone.SetActive(false);

@@ -68,8 +68,19 @@ public static partial class PlayerSetup
 			Fill(vChat, "m_vLocalChatLabels", vOBJ, new[] { "area_label", "area_label_on" });
 			Touch((GameObject)Get(vChat, "m_vSendNormalButton"), vChat, "SelectSendNormalMessage");
 			Touch((GameObject)Get(vChat, "m_vSendServerButton"), vChat, "SelectSendServerMessage");
+			// The whispers: the whisper view lists the rooms, whose new button opens the search of a partner by name (its
+			// result touched opens the room); the whisper send button.
+			Touch(Child(vOBJ, "view_whisper"), vChat, "OnWhisperMode");
+			GameObject vRooms = (GameObject)Get(vChat, "m_vPopupWhisperRoom"), vInvite = (GameObject)Get(vChat, "m_vPopupWhisperInvite");
+			((Component)Get(vChat, "m_vWhisperRoomGrid")).transform.SetParent(vRooms.transform, false);
+			Touch(Child(vRooms, "new"), vInvite.AddComponent<TM_GameObjCtrl>(), "Enable");
+			((Component)Get(vChat, "m_vWhisperInviteTargetInput")).transform.SetParent(vInvite.transform, false);
+			((Component)Get(vChat, "m_vWhisperInviteGrid")).transform.SetParent(vInvite.transform, false);
+			Touch(Child(vInvite, "find"), vChat, "OnFindTarget");
+			Touch((GameObject)Get(vChat, "m_vSendWhisperButton"), vChat, "OnSendWhisper");
 		});
 		Resources.RegisterPrefab("ui_chat_item", vOBJ => vOBJ.AddComponent<TM_ChatItemCtrl>());
+		Resources.RegisterPrefab("ui_whisper_room_item", vOBJ => Touch(vOBJ, vOBJ.AddComponent<TM_WhisperRoomCtrl>(), "OnClick"));
 	}
 
 	static void WireTown(Component vUI)

@@ -110,4 +110,40 @@ public class TownTests
 			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserLevelLabel  \"Lv. 1\"", TestGame.Screen());
 		}
 	}
+
+	// a whisper: the partner is searched by name (an unknown one is refused), its room opened, the line sent; the other
+	// player's chat lists the room, which opens on the stored conversation
+	[Fact]
+	public void AWhisperReachesTheOtherPlayer_AnUnknownNameIsRefused()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-wh-2"))
+		{
+			vOther.EnterTown("WhB");
+			vOther.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("town-wh-1", "WhA");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + m_strChat + "view_whisper");
+			Program.Execute("touch " + m_strChat + "m_vPopupWhisperRoom/new");
+			string strFind = m_strChat + "m_vPopupWhisperInvite/", strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/";
+			Program.Execute("type " + strFind + "m_vWhisperInviteTargetInput Nobody");
+			Program.Execute("touch " + strFind + "find");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"No player of that name.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+
+			Program.Execute("type " + strFind + "m_vWhisperInviteTargetInput WhB");
+			Program.Execute("touch " + strFind + "find");
+			string strFound = strFind + "m_vWhisperInviteGrid/ui_friend_item(Clone)/";
+			Assert.True(TestGame.Shows(strFound + "m_vNickNameLabel  \"WhB\""));
+			Program.Execute("touch " + strFound + "m_vWhisperStartButton");
+			Assert.True(TestGame.Shows(m_strChat + "m_vWhisperTargetLabel  \"Whispering to WhB\""));
+			Program.Execute("type " + m_strChat + "m_vChatInput psst");
+			Program.Execute("touch " + m_strChat + "m_vSendWhisperButton");
+			Assert.True(TestGame.Shows(ChatLine("[Whisper] psst")));
+
+			string strRoom = m_strChat + "m_vPopupWhisperRoom/m_vWhisperRoomGrid/ui_whisper_room_item(Clone)";
+			Assert.True(vOther.WaitFor(s => s.Contains(strRoom + "/m_vNickName  \"WhA\"") && s.Contains(strRoom + "/m_vMessage  \"psst\"")));
+			vOther.Send("touch " + strRoom);
+			Assert.True(vOther.WaitFor(s => s.Contains(m_strChat + "m_vWhisperTargetLabel  \"Whispering to WhA\"") && s.Contains(ChatLine("[Whisper] psst"))));
+		}
+	}
 }
