@@ -112,7 +112,11 @@ public static partial class PlayerSetup
 		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
 		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
 			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
-		Fill(vMenu, "m_vUserAction", vMenu.gameObject, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
+		// (shown with the window's close; its add-friend button asks the player shown as a friend)
+		GameObject vInfoClose = ((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.UserInformationClose];
+		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");
+		GameObject[] vActions = (GameObject[])Fill(vMenu, "m_vUserAction", vInfoClose, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
+		Tap(vActions[(int)TM_DetailInfoUserActionType.AddFriend], (MonoBehaviour)vUI, "FindFriend");
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}

@@ -146,4 +146,36 @@ public class TownTests
 			Assert.True(vOther.WaitFor(s => s.Contains(m_strChat + "m_vWhisperTargetLabel  \"Whispering to WhA\"") && s.Contains(ChatLine("[Whisper] psst"))));
 		}
 	}
+
+	// the add-friend button of the other's profile sends the request, which the other finds among those received; a second
+	// is refused; the button is not on one's own profile
+	[Fact]
+	public void TheOtherPlayersProfileAsksItAsAFriend_NotOnesOwn()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-fr-2"))
+		{
+			vOther.EnterTown("FrB");
+			TestGame.EnterTown("town-fr-1", "FrA");
+			Assert.True(TestGame.Shows(Plate("FrB")));
+			string strClose = m_strTown + "m_vTopMenu/UserInformationClose", strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/";
+			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"FrA\""));
+			Assert.DoesNotContain(strClose + "/AddFriend", TestGame.Screen());
+			Program.Execute("touch " + strClose);
+
+			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"FrB\""));
+			Program.Execute("touch " + strClose + "/AddFriend");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"Friend request sent.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+			Program.Execute("touch " + strClose + "/AddFriend");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"A friend request is already waiting.\""));
+
+			string strFriends = m_strTown + "m_vPopupUIs/popup_friendscreen(Clone)/";
+			vOther.Send("touch " + m_strTown + "btn_friend");
+			Assert.True(vOther.WaitFor(s => s.Contains(strFriends + "tab_tm_invite_game_friend")));
+			vOther.Send("touch " + strFriends + "tab_tm_invite_game_friend");
+			Assert.True(vOther.WaitFor(s => s.Contains(strFriends + "tm_invite_game_friend/m_vMakeGameFriendLeftScrollView/m_vMakeGameFriendLeftGrid/ui_friend_item(Clone)/m_vNickNameLabel  \"FrA\"")));
+		}
+	}
 }
