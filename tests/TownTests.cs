@@ -178,4 +178,25 @@ public class TownTests
 			Assert.True(vOther.WaitFor(s => s.Contains(strFriends + "tm_invite_game_friend/m_vMakeGameFriendLeftScrollView/m_vMakeGameFriendLeftGrid/ui_friend_item(Clone)/m_vNickNameLabel  \"FrA\"")));
 		}
 	}
+
+	// the server ends the sessions: the client's own close path connects them again, back in the same room, where the other
+	// player sees it enter again
+	[Fact]
+	public void SessionsTheServerEndsReconnect_BackInTheirChannel()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-re-2"))
+		{
+			vOther.EnterTown("ReB");
+			TestGame.EnterTown("town-re-1", "ReA");
+			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
+			TM_Session vRoom = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
+			int iGroup = vRoom.a_iGroupID;
+
+			TestGame.a_vServer.a_vSocket.Drop(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO);
+			Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+			Assert.True(TestGame.RunUntil(TestGame.InTown, 30f));
+			Assert.Equal(iGroup, vRoom.a_iGroupID);
+			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
+		}
+	}
 }

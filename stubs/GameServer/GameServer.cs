@@ -28,6 +28,7 @@ namespace TM_GameServer
 		readonly object			m_vChartLock		= new object();
 
 		public GameState	a_vState		{ get; }
+		public GameSocket	a_vSocket		{ get { return m_vSocket; } }
 		public int			a_iHttpPort		{ get; }
 		public int			a_iSocketPort	{ get; }
 		public string		a_strBaseURL	{ get { return "http://" + m_strHost + ":" + a_iHttpPort; } }

@@ -57,6 +57,14 @@ namespace TM_GameServer
 			}
 		}
 
+		// the server ends an account's sessions (as when it goes down for it): each closes, and its client connects again
+		public void Drop(long lUserID)
+		{
+			lock (m_vConns)
+				foreach (Conn c in m_vConns.Where(m => m.m_lUserID == lUserID))
+					c.m_vSocket.Shutdown(SocketShutdown.Both);
+		}
+
 		async void AcceptLoop()
 		{
 			while (!m_bStop)
