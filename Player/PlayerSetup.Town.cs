@@ -21,6 +21,7 @@ public static partial class PlayerSetup
 			MonoBehaviour vItem = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ContentsMoveItemCtrl"));
 			foreach (GameObject vIcon in (GameObject[])Fill(vItem, "m_vRewardIcon", vOBJ, Prefix("reward", new[] { "0", "1", "2", "3", "4", "5", "6", "7" })))
 				vIcon.SetActive(false);
+			((Component)Get(vItem, "m_vStageTitleLabel")).gameObject.AddComponent<UILabel>();
 			Touch(vOBJ, vItem, "OnClickMoveContents");
 		});
 		// The prepare popups of the town's NPCs.
@@ -96,6 +97,8 @@ public static partial class PlayerSetup
 			((Component)vUnits[i]).transform.position = new Vector3(-20f + 6f * i, 0f, 15f);
 		}
 		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
+		// The compass (TM_ContentsObjType.compass_icon): touched, it opens the content shortcuts.
+		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[0], (MonoBehaviour)vUI, "OpenContentsMove");
 		// The top menu's channel: touched, it opens the channel list.
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");

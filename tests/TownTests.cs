@@ -199,4 +199,27 @@ public class TownTests
 			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
 		}
 	}
+
+	// a content shortcut far from its NPC walks the character there; there, it opens the NPC's prepare popup
+	[Fact]
+	public void AContentShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
+	{
+		TestGame.EnterTown("town-cm-1", "CmA");
+		TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+		Vector3 vNPC = vTown.a_vSceneUNITs[5].transform.position;	// the battlefield's
+		Battlefield();
+		Assert.True(TestGame.RunUntil(() => (vNPC - vTown.a_vMainChar.transform.position).sqrMagnitude < 5f, 30f));
+		Assert.DoesNotContain("battlefield_prepare_popup", TestGame.Screen());
+		Battlefield();
+		Assert.True(TestGame.Shows(m_strTown + "battlefield_prepare_popup(Clone)/m_vNpcTalkLabel"));
+	}
+
+	// the battlefield's item of the content shortcuts
+	static void Battlefield()
+	{
+		Program.Execute("call TM_SquareUI.OpenContentsMove");
+		Assert.True(TestGame.Shows("/m_vStageTitleLabel  \"Battlefield\""));
+		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
+		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
+	}
 }
