@@ -21,6 +21,7 @@ public static partial class PlayerSetup
 			MonoBehaviour vItem = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ContentsMoveItemCtrl"));
 			foreach (GameObject vIcon in (GameObject[])Fill(vItem, "m_vRewardIcon", vOBJ, Prefix("reward", new[] { "0", "1", "2", "3", "4", "5", "6", "7" })))
 				vIcon.SetActive(false);
+			((Component)Get(vItem, "m_vStageTitleLabel")).gameObject.AddComponent<UILabel>();
 			Touch(vOBJ, vItem, "OnClickMoveContents");
 		});
 		// The prepare popups of the town's NPCs.
@@ -68,8 +69,19 @@ public static partial class PlayerSetup
 			Fill(vChat, "m_vLocalChatLabels", vOBJ, new[] { "area_label", "area_label_on" });
 			Touch((GameObject)Get(vChat, "m_vSendNormalButton"), vChat, "SelectSendNormalMessage");
 			Touch((GameObject)Get(vChat, "m_vSendServerButton"), vChat, "SelectSendServerMessage");
+			// The whispers: the whisper view lists the rooms, whose new button opens the search of a partner by name (its
+			// result touched opens the room); the whisper send button.
+			Touch(Child(vOBJ, "view_whisper"), vChat, "OnWhisperMode");
+			GameObject vRooms = (GameObject)Get(vChat, "m_vPopupWhisperRoom"), vInvite = (GameObject)Get(vChat, "m_vPopupWhisperInvite");
+			((Component)Get(vChat, "m_vWhisperRoomGrid")).transform.SetParent(vRooms.transform, false);
+			Touch(Child(vRooms, "new"), vInvite.AddComponent<TM_GameObjCtrl>(), "Enable");
+			((Component)Get(vChat, "m_vWhisperInviteTargetInput")).transform.SetParent(vInvite.transform, false);
+			((Component)Get(vChat, "m_vWhisperInviteGrid")).transform.SetParent(vInvite.transform, false);
+			Touch(Child(vInvite, "find"), vChat, "OnFindTarget");
+			Touch((GameObject)Get(vChat, "m_vSendWhisperButton"), vChat, "OnSendWhisper");
 		});
 		Resources.RegisterPrefab("ui_chat_item", vOBJ => vOBJ.AddComponent<TM_ChatItemCtrl>());
+		Resources.RegisterPrefab("ui_whisper_room_item", vOBJ => Touch(vOBJ, vOBJ.AddComponent<TM_WhisperRoomCtrl>(), "OnClick"));
 	}
 
 	static void WireTown(Component vUI)
@@ -85,6 +97,8 @@ public static partial class PlayerSetup
 			((Component)vUnits[i]).transform.position = new Vector3(-20f + 6f * i, 0f, 15f);
 		}
 		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
+		// The compass (TM_ContentsObjType.compass_icon): touched, it opens the content shortcuts.
+		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[0], (MonoBehaviour)vUI, "OpenContentsMove");
 		// The top menu's channel: touched, it opens the channel list.
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");
@@ -101,7 +115,11 @@ public static partial class PlayerSetup
 		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
 		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
 			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
-		Fill(vMenu, "m_vUserAction", vMenu.gameObject, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
+		// (shown with the window's close; its add-friend button asks the player shown as a friend)
+		GameObject vInfoClose = ((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.UserInformationClose];
+		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");
+		GameObject[] vActions = (GameObject[])Fill(vMenu, "m_vUserAction", vInfoClose, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
+		Tap(vActions[(int)TM_DetailInfoUserActionType.AddFriend], (MonoBehaviour)vUI, "FindFriend");
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}

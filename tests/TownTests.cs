@@ -110,4 +110,116 @@ public class TownTests
 			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserLevelLabel  \"Lv. 1\"", TestGame.Screen());
 		}
 	}
+
+	// a whisper: the partner is searched by name (an unknown one is refused), its room opened, the line sent; the other
+	// player's chat lists the room, which opens on the stored conversation
+	[Fact]
+	public void AWhisperReachesTheOtherPlayer_AnUnknownNameIsRefused()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-wh-2"))
+		{
+			vOther.EnterTown("WhB");
+			vOther.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("town-wh-1", "WhA");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + m_strChat + "view_whisper");
+			Program.Execute("touch " + m_strChat + "m_vPopupWhisperRoom/new");
+			string strFind = m_strChat + "m_vPopupWhisperInvite/", strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/";
+			Program.Execute("type " + strFind + "m_vWhisperInviteTargetInput Nobody");
+			Program.Execute("touch " + strFind + "find");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"No player of that name.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+
+			Program.Execute("type " + strFind + "m_vWhisperInviteTargetInput WhB");
+			Program.Execute("touch " + strFind + "find");
+			string strFound = strFind + "m_vWhisperInviteGrid/ui_friend_item(Clone)/";
+			Assert.True(TestGame.Shows(strFound + "m_vNickNameLabel  \"WhB\""));
+			Program.Execute("touch " + strFound + "m_vWhisperStartButton");
+			Assert.True(TestGame.Shows(m_strChat + "m_vWhisperTargetLabel  \"Whispering to WhB\""));
+			Program.Execute("type " + m_strChat + "m_vChatInput psst");
+			Program.Execute("touch " + m_strChat + "m_vSendWhisperButton");
+			Assert.True(TestGame.Shows(ChatLine("[Whisper] psst")));
+
+			string strRoom = m_strChat + "m_vPopupWhisperRoom/m_vWhisperRoomGrid/ui_whisper_room_item(Clone)";
+			Assert.True(vOther.WaitFor(s => s.Contains(strRoom + "/m_vNickName  \"WhA\"") && s.Contains(strRoom + "/m_vMessage  \"psst\"")));
+			vOther.Send("touch " + strRoom);
+			Assert.True(vOther.WaitFor(s => s.Contains(m_strChat + "m_vWhisperTargetLabel  \"Whispering to WhA\"") && s.Contains(ChatLine("[Whisper] psst"))));
+		}
+	}
+
+	// the add-friend button of the other's profile sends the request, which the other finds among those received; a second
+	// is refused; the button is not on one's own profile
+	[Fact]
+	public void TheOtherPlayersProfileAsksItAsAFriend_NotOnesOwn()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-fr-2"))
+		{
+			vOther.EnterTown("FrB");
+			TestGame.EnterTown("town-fr-1", "FrA");
+			Assert.True(TestGame.Shows(Plate("FrB")));
+			string strClose = m_strTown + "m_vTopMenu/UserInformationClose", strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/";
+			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"FrA\""));
+			Assert.DoesNotContain(strClose + "/AddFriend", TestGame.Screen());
+			Program.Execute("touch " + strClose);
+
+			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"FrB\""));
+			Program.Execute("touch " + strClose + "/AddFriend");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"Friend request sent.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+			Program.Execute("touch " + strClose + "/AddFriend");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"A friend request is already waiting.\""));
+
+			string strFriends = m_strTown + "m_vPopupUIs/popup_friendscreen(Clone)/";
+			vOther.Send("touch " + m_strTown + "btn_friend");
+			Assert.True(vOther.WaitFor(s => s.Contains(strFriends + "tab_tm_invite_game_friend")));
+			vOther.Send("touch " + strFriends + "tab_tm_invite_game_friend");
+			Assert.True(vOther.WaitFor(s => s.Contains(strFriends + "tm_invite_game_friend/m_vMakeGameFriendLeftScrollView/m_vMakeGameFriendLeftGrid/ui_friend_item(Clone)/m_vNickNameLabel  \"FrA\"")));
+		}
+	}
+
+	// the server ends the sessions: the client's own close path connects them again, back in the same room, where the other
+	// player sees it enter again
+	[Fact]
+	public void SessionsTheServerEndsReconnect_BackInTheirChannel()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-re-2"))
+		{
+			vOther.EnterTown("ReB");
+			TestGame.EnterTown("town-re-1", "ReA");
+			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
+			TM_Session vRoom = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
+			int iGroup = vRoom.a_iGroupID;
+
+			TestGame.a_vServer.a_vSocket.Drop(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO);
+			Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+			Assert.True(TestGame.RunUntil(TestGame.InTown, 30f));
+			Assert.Equal(iGroup, vRoom.a_iGroupID);
+			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
+		}
+	}
+
+	// a content shortcut far from its NPC walks the character there; there, it opens the NPC's prepare popup
+	[Fact]
+	public void AContentShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
+	{
+		TestGame.EnterTown("town-cm-1", "CmA");
+		TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+		Vector3 vNPC = vTown.a_vSceneUNITs[5].transform.position;	// the battlefield's
+		Battlefield();
+		Assert.True(TestGame.RunUntil(() => (vNPC - vTown.a_vMainChar.transform.position).sqrMagnitude < 5f, 30f));
+		Assert.DoesNotContain("battlefield_prepare_popup", TestGame.Screen());
+		Battlefield();
+		Assert.True(TestGame.Shows(m_strTown + "battlefield_prepare_popup(Clone)/m_vNpcTalkLabel"));
+	}
+
+	// the battlefield's item of the content shortcuts
+	static void Battlefield()
+	{
+		Program.Execute("call TM_SquareUI.OpenContentsMove");
+		Assert.True(TestGame.Shows("/m_vStageTitleLabel  \"Battlefield\""));
+		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
+		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
+	}
 }
