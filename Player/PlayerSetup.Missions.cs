@@ -1,6 +1,7 @@
 // The prefabs of the missions, attendance, rankings, buffs, settings and web page screens: their root components
 // with the arrays, list-item templates and button wirings the prefabs hold.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class PlayerSetup
@@ -8,6 +9,7 @@ public static partial class PlayerSetup
 	static void RegisterMissions()
 	{
 		RegisterSettings();
+		RegisterRankings();
 		// The top menu's buffs: their list, and an icon with its basic and skill atlases.
 		Resources.RegisterPrefab("ui_buff_mgr", vOBJ => vOBJ.AddComponent<TM_BuffMgrCtrl>());
 		Resources.RegisterPrefab("ui_item_buff", vOBJ => Fill(vOBJ.AddComponent<TM_BuffItemCtrl>(), "m_vIconAtlas", vOBJ, new[] { "atlas_basic", "atlas_skill" }));
@@ -72,6 +74,52 @@ public static partial class PlayerSetup
 			vOpen.onFinished.Add(new EventDelegate(vInfo, "OnCompleteTween"));
 			Close(vOBJ);
 		});
+	}
+
+	// The town's ranking button, and the rankings: the category and page buttons, the class and part lists with their
+	// items, my rank and a ranked row (rank, level, nick; class icons, the category marks, the top-3 sprite).
+	static void RankingButton(Component vUI)
+	{
+		Touch(Child(vUI.gameObject, "ranking"), (MonoBehaviour)vUI, "OpenTotalRanking");
+	}
+
+	static void RegisterRankings()
+	{
+		Resources.RegisterPrefab("popup_total_ranking", vOBJ =>
+		{
+			TM_TotalRankingCtrl vRanking = vOBJ.AddComponent<TM_TotalRankingCtrl>();
+			foreach (string strButtons in new[] { "m_vPageChangeButtons", "m_vMainCategoryChangeButtons" })
+				foreach (GameObject vButton in (GameObject[])Fill(vRanking, strButtons, vOBJ, Prefix(strButtons.Substring(3), new[] { "0", "1" })))
+					Button(vButton, out _).onClick.Add(With(new EventDelegate(vRanking, strButtons == "m_vPageChangeButtons" ? "OnChangePage" : "OnChangeMainCategory"), vButton));
+			string[] vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+			foreach ((string strItems, string strList, int iCount) in new[] { ("m_vSubCategoryClassITEMs", "m_vSubCategoryClassList", 4), ("m_vSubCategoryEquipmentITEMs", "m_vSubCategoryEquipmentList", 10) })
+				foreach (GameObject vItem in (GameObject[])Fill(vRanking, strItems, (GameObject)Get(vRanking, strList), Prefix("item", vTen[..iCount])))
+					Button(vItem, out _).onClick.Add(With(new EventDelegate(vRanking, "OnSubCategoryItemSelect"), vItem));
+			Button((GameObject)Get(vRanking, "m_vSubCategoryBtn"), out _).onClick.Add(new EventDelegate(vRanking, "OnSubCategoryOnOff"));
+			Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vRanking, "OnCloseRanking"));
+			RankRow((TM_TotalRankingItemCtrl)Get(vRanking, "m_vMyRankInfo"));
+		});
+		Resources.RegisterPrefab("ui_item_total_ranking", vOBJ =>
+		{
+			TM_TotalRankingItemCtrl vRow = vOBJ.AddComponent<TM_TotalRankingItemCtrl>();
+			RankRow(vRow);
+			Button(vOBJ, out _).onClick.Add(new EventDelegate(vRow, "OnClickCharacterInfo"));
+		});
+	}
+
+	static void RankRow(TM_TotalRankingItemCtrl vRow)
+	{
+		GameObject vOBJ = vRow.gameObject;
+		string[] vThree = { "0", "1", "2" };
+		Fill(vRow, "m_vBasicLabels", vOBJ, new[] { "rank", "level", "nick" });
+		Fill(vRow, "m_vClassICONs", vOBJ, Prefix("class_", Names(typeof(TM_ClassType))[1..]));
+		Fill(vRow, "m_vRankingType", vOBJ, Prefix("type_", Names(typeof(TM_TotalRankMainCategory))));
+		((GameObject[])Fill(vRow, "m_vRankShowType", vOBJ, new[] { "top3", "rank_under" }))[0].AddComponent<UISprite>();
+		Fill(vRow, "m_vItemEquipState", vOBJ, new[] { "equipped", "unequipped" });
+		Fill(vRow, "m_vItemStatNames", vOBJ, Prefix("stat_name", vThree));
+		Fill(vRow, "m_vItemStatValues", vOBJ, Prefix("stat_value", vThree));
+		Fill(vRow, "m_vGuildRankObj", vOBJ, Enumerable.Range(0, 15).Select(i => "guild" + i).ToArray());
+		Set(vRow, "m_vGuildHideObj", new GameObject[0]);
 	}
 
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;

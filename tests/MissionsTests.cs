@@ -79,4 +79,46 @@ public class MissionsTests
 		Program.Execute("touch " + strRow + "m_vMoveBTN");
 		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_StageUI>() != null, 30f));
 	}
+
+	// The town's ranking button: the characters of every account by EXP, 20 a page, with the own rank; the previous
+	// page of the first is refused, the next one goes on with rank 21.
+	[Fact]
+	public void TheRankingListsEveryAccountsCharactersByEXP_WithTheOwnRank()
+	{
+		TestGame.EnterTown("rnk-1", "rnk1");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		for (int i = 0; i < 21; i++)
+		{
+			TM_GameServer.Account vOther = vState.CreateAccount("rnk-o" + i);
+			vOther.m_strNickName = "rnko" + i;
+			vOther.m_vCHARs[0] = new TM_GameServer.Row { ["Class ID"] = "1", ["Serial No"] = vState.NewCharSerial().ToString(), ["EXP"] = (9000 + 100 * i).ToString() };
+		}
+		TM_GameServer.Row vMine = vState.FindByID("rnk-1").Char(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_btSlotIndex);
+		vMine["EXP"] = "10950";		// between rnko19 and rnko20: 2nd
+		Program.Execute("touch /ui_castle_town01/ranking");
+		string strRanking = m_strPopups + "popup_total_ranking(Clone)/";
+		string strRow = strRanking + "m_vRankingGrid/ui_item_total_ranking(Clone)";
+		Assert.True(TestGame.Shows(strRanking + "m_vMyRankInfo/top3  [rank_2]"));
+		EngineLoop.RunFrames(2);
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRanking + "m_vMyRankInfo/nick  \"rnk1\"", strScreen);
+		Assert.Contains(strRow + "/nick  \"rnko20\"", strScreen);
+		Assert.Contains(strRow + "/top3  [rank_1]", strScreen);
+		Assert.Contains(strRow + "#2/nick  \"rnk1\"", strScreen);
+		Assert.Contains(strRow + "#4/rank  \"4\"", strScreen);
+		Assert.Contains(strRow + "#20/nick  \"rnko2\"", strScreen);
+		Assert.DoesNotContain(strRow + "#21", strScreen);
+		Assert.DoesNotContain("Refresh in 00:00:00", strScreen);
+
+		// the own row is not looked at; there is no page before the first; the next page goes on at rank 21
+		Program.Execute("touch " + strRow + "#2");
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + Localization.Get("text_key_ui_filter_my_nickname") + "\""));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Program.Execute("touch " + strRanking + "PageChangeButtons0");
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + Localization.Get("text_key_ui_rank_first_page") + "\""));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Program.Execute("touch " + strRanking + "PageChangeButtons1");
+		Assert.True(TestGame.Shows(strRow + "/nick  \"rnko1\""));
+		Assert.Contains(strRow + "/rank  \"21\"", TestGame.Screen());
+	}
 }

@@ -21,6 +21,7 @@ namespace TM_GameServer
 		{
 			m_dicAPIs.Add("tm_mission_getreward", MissionGetReward);
 			m_dicAPIs.Add("tm_delete_account", DeleteAccount);
+			m_dicAPIs.Add("tm_ranking_character", RankingCharacter);
 		}
 
 		// v1 game DB, v2 device id, v3 account number, v4 client ticks, v5 mission GUID, v6 character number:
@@ -60,10 +61,26 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), Resources(vAcc), vMissions, new Row[0], new Row[0]);
 		}
 
-		// v1 account number: the account goes, with its nick name (-2: no such account)
+		// v1 account number: the account goes, with its nick name (-1: a guild's master, -2: no such account)
 		JSONNode DeleteAccount(Call c)
 		{
+			Account vAcc = m_vState.Find(c.L(1));
+			if (vAcc != null && vAcc.m_iGuildNo != 0 && vAcc.m_btGuildGrade == m_btOwner)
+				return Result(-1);
 			return Result(m_vState.m_dicAccounts.Remove(c.L(1)) ? 0 : -2);
+		}
+
+		const int	m_iRankPage	= 20;	// TM_TotalRankingCtrl.MAXIMUM_ITEM_COUNT
+
+		// v1 game DB, v2 character number, v3 class (0: all), v4 page: the characters of every account by EXP, the
+		// caller's own rank (0: not ranked), the seconds to the next hour's refresh
+		JSONNode RankingCharacter(Call c)
+		{
+			List<Row> vRanks = new List<Row>();
+			foreach (var v in m_vState.m_dicAccounts.Values.SelectMany(a => a.m_vCHARs.Where(r => r != null && (c.I(3) == 0 || r.L("Class ID") == c.I(3))), (a, r) => (a, r)).OrderByDescending(v => v.r.L("EXP")).ThenBy(v => v.r.L("Serial No")))
+				vRanks.Add(R("iRank", vRanks.Count + 1, "strNickName", v.a.m_strNickName, "btClassID", v.r.L("Class ID"), "lEXP", v.r.L("EXP"), "lCharNo", v.r.L("Serial No"), "btGameDB", m_iGameDB));
+			Row vMine = vRanks.FirstOrDefault(v => v.L("lCharNo") == c.L(2)) ?? R("iRank", 0);
+			return Answer(0, One(vMine), vRanks.Skip(c.I(4) * m_iRankPage).Take(m_iRankPage), One(R("iSecond", 3600 - DateTime.Now.Minute * 60 - DateTime.Now.Second)));
 		}
 	}
 }
