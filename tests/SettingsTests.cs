@@ -58,4 +58,21 @@ public class SettingsTests
 		Assert.Null(TestGame.a_vServer.a_vState.FindByID("set-2"));
 		Assert.Null(TestGame.a_vServer.a_vState.FindByNick("set2"));
 	}
+
+	// A guild's master is refused the deletion: the account stays.
+	[Fact]
+	public void AGuildMastersAccountIsNotDeleted()
+	{
+		TestGame.EnterTown("set-3", "set3");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		vState.JoinGuild(vState.NewGuild("set3guild", 0), vState.FindByID("set-3"), 255);
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
+		Assert.True(TestGame.Shows(m_strSetting + "LeaveGame"));
+		Program.Execute("touch " + m_strSetting + "LeaveGame");
+		string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_confirm_leave_game") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_cannot_delete_account_guild_master") + "\""));
+		Assert.NotNull(vState.FindByID("set-3"));
+	}
 }
