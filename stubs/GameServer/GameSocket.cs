@@ -43,6 +43,7 @@ namespace TM_GameServer
 			m_iPort = iPort;
 			m_vListener = new TcpListener(IPAddress.Loopback, iPort);
 			m_vListener.Start();
+			m_vState.a_onHotTime += SendHotTime;
 			AcceptLoop();
 		}
 
@@ -203,6 +204,7 @@ namespace TM_GameServer
 			c.m_iGroupID = iGroup;
 
 			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = 0, lSeqNo = r.lSeqNo });
+			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
 		}
 
 		// to a target's room (party invite), to a given group, or to a free one; a game room logs in again at this server

@@ -1,4 +1,5 @@
-// Stand-in for the game's server (not the real server): an account's running buffs, each with its end.
+// Stand-in for the game's server (not the real server): an account's running buffs, each with its end, and the
+// running events (hot times) with theirs.
 using System;
 using System.Collections.Generic;
 
@@ -7,5 +8,27 @@ namespace TM_GameServer
 	public partial class Account
 	{
 		public Dictionary<int, DateTime>	m_dicBuffs	= new Dictionary<int, DateTime>();	// TM_BuffType -> its end
+	}
+
+	// An event: TM_EventType, its targets (1 stages/daily dungeon, 2 subjugation/territory, 4 battlefield/plunder), its rate in %
+	public class HotTime
+	{
+		public int			m_iID;
+		public byte			m_btType;
+		public byte			m_btTarget;
+		public int			m_iValue;
+		public DateTime		m_dtEnd;
+	}
+
+	public partial class GameState
+	{
+		public readonly List<HotTime>	m_vHotTimes	= new List<HotTime>();
+		public event Action<HotTime>	a_onHotTime;	// the towns are told of an event that starts
+
+		public void StartHotTime(HotTime v)
+		{
+			lock (this) m_vHotTimes.Add(v);
+			a_onHotTime?.Invoke(v);
+		}
 	}
 }
