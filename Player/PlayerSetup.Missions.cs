@@ -13,6 +13,12 @@ public static partial class PlayerSetup
 		// The top menu's buffs: their list, and an icon with its basic and skill atlases.
 		Resources.RegisterPrefab("ui_buff_mgr", vOBJ => vOBJ.AddComponent<TM_BuffMgrCtrl>());
 		Resources.RegisterPrefab("ui_item_buff", vOBJ => Fill(vOBJ.AddComponent<TM_BuffItemCtrl>(), "m_vIconAtlas", vOBJ, new[] { "atlas_basic", "atlas_skill" }));
+		// The gold debuff's time left, and its removal for odin on the asking part.
+		Resources.RegisterPrefab("popup_gold_debuff_display", vOBJ =>
+		{
+			TM_GoldDebuffCtrl vDebuff = vOBJ.AddComponent<TM_GoldDebuffCtrl>();
+			Button(Child((GameObject)Get(vDebuff, "m_vAskScreen"), "delete"), out _).onClick.Add(new EventDelegate(vDebuff, "OnClickDeletePenaltyButton"));
+		});
 		// The archive: its new-marks and the buttons to the daily missions, the achievements and the challenge missions.
 		Resources.RegisterPrefab("popup_archive", vOBJ =>
 		{

@@ -32,4 +32,32 @@ public class BuffsTests
 		Assert.True(TestGame.Shows(strLine));
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("m_vHottimeCtrl"), 30f));
 	}
+
+	// The gold debuff: its icon and its time left in the town; its removal costs the shop's 20 odin: refused with 10,
+	// done with 30 (the icon and the display go, the server keeps 10 odin and no debuff).
+	[Fact]
+	public void TheGoldDebuffIsShown_AndRemovedForOdin()
+	{
+		TestGame.EnterTown("gdb-1", "gdb1");
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("gdb-1");
+		vAcc.m_dicBuffs[(int)TM_BuffType.SubjugateGoldDown] = DateTime.Now.AddMinutes(10);
+		vAcc.m_dicResources[(int)TM_ResourceType.odin] = 10;
+		TestGame.EnterTown("gdb-1", "gdb1");
+		string strIcon = "/ui_castle_town01/m_vTopMenu/BuffUI/ui_buff_mgr(Clone)/m_vBuffMgrGrid/ui_item_buff(Clone)/m_vBuffIcon  [gold_buff_down]";
+		Assert.True(TestGame.Shows(strIcon));
+		string strDisplay = "/ui_castle_town01/m_vGameUIs/popup_gold_debuff_display(Clone)/";
+		Assert.True(TestGame.Shows(strDisplay + "m_vCostLabel  \"20\""));
+		Assert.Contains(strDisplay + "m_vTimeLabel  \"09:5", TestGame.Screen());
+		Program.Execute("touch " + strDisplay + "m_vAskScreen/delete");
+		Assert.True(TestGame.Shows("/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+
+		vAcc.m_dicResources[(int)TM_ResourceType.odin] = 30;
+		TestGame.EnterTown("gdb-1", "gdb1");
+		Assert.True(TestGame.Shows(strDisplay + "m_vCostLabel  \"20\""));
+		Program.Execute("touch " + strDisplay + "m_vAskScreen/delete");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("gold_buff_down") && !TestGame.Screen().Contains(strDisplay), 30f));
+		Assert.Equal(10L, vAcc.m_dicResources[(int)TM_ResourceType.odin]);
+		Assert.Empty(vAcc.m_dicBuffs);
+	}
 }

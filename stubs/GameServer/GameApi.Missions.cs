@@ -13,6 +13,7 @@ namespace TM_GameServer
 		const int	m_iAttendStartID	= 50001;	// TM_MissionMGR.m_iATTEND_START_ID / m_iATTEND_END_ID
 		const int	m_iAttendEndID		= 50028;
 		const int	m_iNotRewardable	= -3;		// an unknown, unfinished or already rewarded mission
+		const int	m_iPenaltyGoods		= 23;		// TM_ShopGoodsType.penalty
 
 		// TM_MissionRewardType -> TM_ResourceType (gold, cash, advpoint, potion, suppress, item, halcon, exp/gold/item boost, fame, random halcon, key)
 		static readonly int[] m_vRewardResources = { 1, 2, 301, 401, 204, 0, 0, 202, 201, 203, 4, 0, 501 };
@@ -22,6 +23,7 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_mission_getreward", MissionGetReward);
 			m_dicAPIs.Add("tm_delete_account", DeleteAccount);
 			m_dicAPIs.Add("tm_ranking_character", RankingCharacter);
+			m_dicAPIs.Add("tm_save_buff", SaveBuff);
 		}
 
 		// v1 game DB, v2 device id, v3 account number, v4 client ticks, v5 mission GUID, v6 character number:
@@ -81,6 +83,28 @@ namespace TM_GameServer
 				vRanks.Add(R("iRank", vRanks.Count + 1, "strNickName", v.a.m_strNickName, "btClassID", v.r.L("Class ID"), "lEXP", v.r.L("EXP"), "lCharNo", v.r.L("Serial No"), "btGameDB", m_iGameDB));
 			Row vMine = vRanks.FirstOrDefault(v => v.L("lCharNo") == c.L(2)) ?? R("iRank", 0);
 			return Answer(0, One(vMine), vRanks.Skip(c.I(4) * m_iRankPage).Take(m_iRankPage), One(R("iSecond", 3600 - DateTime.Now.Minute * 60 - DateTime.Now.Second)));
+		}
+
+		// v1 game DB, v2 account number, v3 TM_BuffState (0 entry, 1 release), v4 TM_BuffType, v5 its seconds (entry):
+		// a released buff (the gold debuff) costs the odin of the shop's penalty goods; answered with the action done
+		// (1 running, 2 removed) and the seconds left (-18: too little odin or no such buff)
+		JSONNode SaveBuff(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
+				return Result(-1);
+
+			int iBuff = c.I(4);
+			if (c.I(3) == 0)
+			{
+				vAcc.m_dicBuffs[iBuff] = DateTime.Now.AddSeconds(c.L(5));
+				return Answer(0, One(R("Result", 0, "Action", 1, "BuffID", iBuff, "Buff Time", c.L(5))));
+			}
+			long lCost = m_vState.m_vConfig["Shop"].Childs.First(v => v["GoodsType"].AsInt == m_iPenaltyGoods)["PriceValue"].AsLong;
+			if (Count(vAcc, m_iOdin) < lCost || !vAcc.m_dicBuffs.Remove(iBuff))
+				return Result(-18);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - lCost;
+			return Answer(0, One(R("Result", 0, "Action", 2, "BuffID", iBuff, "Buff Time", 0)));
 		}
 	}
 }

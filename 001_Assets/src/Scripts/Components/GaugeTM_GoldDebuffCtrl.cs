@@ -36,6 +36,7 @@ public class TM_GoldDebuffCtrl : TM_Component
         {
             m_vPanel.depth      = 39;
         }
+        ResetInfo();
     }
 
     protected override void Update()

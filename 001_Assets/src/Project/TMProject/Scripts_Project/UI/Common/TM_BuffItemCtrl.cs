@@ -38,7 +38,7 @@ public class TM_BuffItemCtrl : TM_Component {
         m_eBuffType = eBuffType;
         m_fBuffRemainTime = fRemainSec;
         switch (m_eBuffType) {
-            case TM_BuffType.SubjugateGoldUp: {
+            case TM_BuffType.SubjugateGoldDown: {
                 if (m_vGoldDebuffDisplayCTRL != null) {
                     m_vGoldDebuffDisplayCTRL.a_fDebuffRemainTime = fRemainSec;
                 } else {
