@@ -145,7 +145,27 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
 			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
+				// the coupon and the customer centre: web pages whose addresses the localisation holds
+			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
+			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");
 		});
+		// The in-app web view: its back, forward and close buttons.
+		Resources.RegisterPrefab("popup_inapp_webview", vOBJ =>
+		{
+			TM_InAppWebViewCtrl vWeb = vOBJ.AddComponent<TM_InAppWebViewCtrl>();
+			string[] vButtons = { "DoBack", "DoForward", "DoCLOSE" };
+			GameObject[] vMoves = (GameObject[])Fill(vWeb, "m_vMovePageButtons", vOBJ, vButtons);
+			for (int i = 0; i < vButtons.Length; i++)
+				Button(vMoves[i], out _).onClick.Add(new EventDelegate(vWeb, vButtons[i]));
+		});
+	}
+
+	// A button with the key of its page's address, handing it to the method.
+	static void UrlButton(GameObject vButton, MonoBehaviour vTarget, string strMethod, string strKEY)
+	{
+		TM_UrlCtrl vURL = vButton.AddComponent<TM_UrlCtrl>();
+		Set(vURL, "m_vUrlKEYs", strKEY);
+		Button(vButton, out _).onClick.Add(With(new EventDelegate(vTarget, strMethod), vURL));
 	}
 
 	// A setup's controls: one child each with its component; its arrays as long as the setup's labels and languages.

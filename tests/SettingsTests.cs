@@ -75,4 +75,53 @@ public class SettingsTests
 		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_cannot_delete_account_guild_master") + "\""));
 		Assert.NotNull(vState.FindByID("set-3"));
 	}
+
+	// The general settings' coupon button opens the coupon page of the server's data address for the account in the web
+	// view; a coupon sent on the page is taken, its goods come as mail, the page closes; sent again, or an unknown one,
+	// the page answers an error and closes with its message.
+	[Fact]
+	public void ACouponIsTakenOnce_AnotherTimeOrAnUnknownOneIsRefused()
+	{
+		TestGame.EnterTown("cpn-1", "cpn1");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		long lAcc = vState.FindByID("cpn-1").m_lSerialNO;
+		string strWeb = "/ui_castle_town01/m_vPopupUIs/popup_inapp_webview(Clone)/";
+		string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  ";
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
+		Assert.True(TestGame.Shows(m_strSetting + "OnGeneralSetupTab"));
+		Program.Execute("touch " + m_strSetting + "OnGeneralSetupTab");
+		foreach ((string strCode, string strAnswer) in new[] { ("welcome", null), ("WELCOME", "HTTP 409"), ("nope", "HTTP 404") })
+		{
+			Program.Execute("touch " + m_strSetting + "page_general/m_CouponButton");
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strWeb + "DoCLOSE") && !TestGame.Screen().Contains(strWeb + "DoBack"), 30f));
+			string strURL = WebPage(0);
+			Assert.StartsWith(TestGame.a_vServer.a_strBaseURL + "/data/coupon?id=cpn-1&", strURL);
+			UnityEngine.Object.FindObjectOfType<WebViewObject>().LoadURL(strURL + "&code=" + strCode);		// the page's form sent
+			if (strAnswer == null)
+			{
+				Assert.True(TestGame.Shows(strWeb + "DoBack"));
+				Program.Execute("touch " + strWeb + "DoCLOSE");
+			}
+			else
+			{
+				Assert.True(TestGame.Shows(strBox + "\"" + strAnswer + "\""));
+				Program.Execute("touch " + TestGame.m_strTownOK);
+			}
+			Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+			Assert.Single(vState.m_vMails, m => m.m_lTo == lAcc && m.m_iType == (int)TM_MailType.coupon && m.m_lCount == 500);
+		}
+		// the customer centre's page, loaded, and closed
+		Program.Execute("touch " + m_strSetting + "page_general/CustomerCenterLink");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strWeb + "DoCLOSE") && !TestGame.Screen().Contains(strWeb + "DoBack"), 30f));
+		Assert.StartsWith(TestGame.a_vServer.a_strBaseURL + "/data/cs?id=cpn-1&", WebPage(0));
+		Program.Execute("touch " + strWeb + "DoCLOSE");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+	}
+
+	// The address of the web view's page in its history.
+	static string WebPage(int iPage)
+	{
+		System.Reflection.FieldInfo vHistory = typeof(WebViewObject).GetField("m_vHistory", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		return ((System.Collections.Generic.List<string>)vHistory.GetValue(UnityEngine.Object.FindObjectOfType<WebViewObject>()))[iPage];
+	}
 }

@@ -1,8 +1,12 @@
 // Stand-in for the game's server (not the real server): mission rewards, with the next attendance day, taken
-// from the shipped mission chart and the account's kept missions.
+// from the shipped mission chart and the account's kept missions; rankings, buffs, the account's deletion; the
+// coupon and customer-centre web pages under its data address.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
+using System.Net;
+using System.Text;
 
 using SimpleJSON;
 
@@ -14,6 +18,7 @@ namespace TM_GameServer
 		const int	m_iAttendEndID		= 50028;
 		const int	m_iNotRewardable	= -3;		// an unknown, unfinished or already rewarded mission
 		const int	m_iPenaltyGoods		= 23;		// TM_ShopGoodsType.penalty
+		const int	m_iCouponMail		= 0;		// TM_MailType.coupon
 
 		// TM_MissionRewardType -> TM_ResourceType (gold, cash, advpoint, potion, suppress, item, halcon, exp/gold/item boost, fame, random halcon, key)
 		static readonly int[] m_vRewardResources = { 1, 2, 301, 401, 204, 0, 0, 202, 201, 203, 4, 0, 501 };
@@ -105,6 +110,42 @@ namespace TM_GameServer
 				return Result(-18);
 			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - lCost;
 			return Answer(0, One(R("Result", 0, "Action", 2, "BuffID", iBuff, "Buff Time", 0)));
+		}
+
+		// ------------------------------------------------------------------ web pages under the data address
+		// coupon?id=<account ID>&type=<account type>&world=<world>: the coupon form, sent back with &code=<coupon>: a coupon
+		// of server.json "Coupons" is taken once by an account, its goods sent as coupon mail (404: no such account or
+		// coupon, 409: taken already); cs?id=...: the customer centre
+		public byte[] WebPage(string strPage, NameValueCollection vQuery, HttpListenerResponse vResponse)
+		{
+			if (strPage != "coupon" && strPage != "cs")
+				return null;
+
+			string strBody;
+			lock (m_vState)
+			{
+				Account vAcc = m_vState.FindByID(vQuery["id"] ?? string.Empty);
+				JSONNode vCoupon = m_vState.m_vConfig["Coupons"].Childs.FirstOrDefault(v => v["Code"].Value == vQuery["code"]?.Trim().ToUpperInvariant());
+				vResponse.StatusCode = vAcc == null || (vQuery["code"] != null && vCoupon == null) ? 404 : 200;
+				if (vResponse.StatusCode == 404)
+					strBody = "There is no such account or coupon.";
+				else if (strPage == "cs")
+					strBody = "Customer centre: write to us about the account " + WebUtility.HtmlEncode(vAcc.m_strAccountID) + ".";
+				else if (vCoupon == null)
+					strBody = "<form method=\"get\">" + string.Concat(vQuery.AllKeys.Select(k => "<input type=\"hidden\" name=\"" + WebUtility.HtmlEncode(k) + "\" value=\"" + WebUtility.HtmlEncode(vQuery[k]) + "\">"))
+							+ "Coupon: <input name=\"code\"> <input type=\"submit\" value=\"Register\"></form>";
+				else if (!vAcc.m_vCoupons.Add(vCoupon["Code"].Value))
+				{
+					vResponse.StatusCode = 409;
+					strBody = "This coupon has been taken already.";
+				}
+				else
+				{
+					m_vState.AddMail(vAcc.m_lSerialNO, 0, m_iCouponMail, string.Empty, vCoupon["Title"].Value, vCoupon["Code"].Value, vCoupon["ResourceID"].AsInt, 0, vCoupon["Count"].AsLong);
+					strBody = "The coupon's goods are in your mailbox.";
+				}
+			}
+			return Encoding.UTF8.GetBytes("<html><body>" + strBody + "</body></html>");
 		}
 	}
 }

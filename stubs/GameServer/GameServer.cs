@@ -19,6 +19,7 @@ namespace TM_GameServer
 		public const string		m_strHost			= "127.0.0.1";
 		public const string		m_strAssetKEY		= "Assets";				// TM_Constant.m_strAssetKEY: the bundles' folder
 		public const string		m_strLocalization	= "Localization.csv";
+		public const string		m_strDataURLMark	= "@DATA_URL@";			// in the localisation file: this server's data address
 		const string			m_strChartExt		= ".bramerex";			// TM_ChartMGR.m_strChartExt
 
 		readonly HttpListener	m_vHttp;
@@ -96,7 +97,7 @@ namespace TM_GameServer
 					vResponse.ContentType = "application/json; charset=utf-8";
 				}
 				else if (strPath.StartsWith("/data/"))
-					vBody = DataFile(Uri.UnescapeDataString(strPath.Substring("/data/".Length)));
+					vBody = m_vApi.WebPage(strPath.Substring("/data/".Length), vContext.Request.QueryString, vResponse) ?? DataFile(Uri.UnescapeDataString(strPath.Substring("/data/".Length)));
 
 				if (vBody == null)
 				{
@@ -138,6 +139,8 @@ namespace TM_GameServer
 			}
 
 			string strFile = Path.Combine(m_strDataRoot, strPath);
+			if (strPath == m_strLocalization)	// the web pages' addresses in it are under this server's data address
+				return Encoding.UTF8.GetBytes(File.ReadAllText(strFile).Replace(m_strDataURLMark, a_strBaseURL + "/data"));
 			return File.Exists(strFile) ? File.ReadAllBytes(strFile) : null;
 		}
 

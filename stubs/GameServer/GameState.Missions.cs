@@ -1,5 +1,5 @@
 // Stand-in for the game's server (not the real server): an account's running buffs, each with its end, and the
-// running events (hot times) with theirs.
+// coupons it has taken; the running events (hot times) with their ends.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,7 @@ namespace TM_GameServer
 	public partial class Account
 	{
 		public Dictionary<int, DateTime>	m_dicBuffs	= new Dictionary<int, DateTime>();	// TM_BuffType -> its end
+		public HashSet<string>				m_vCoupons	= new HashSet<string>();			// the coupons it has taken
 	}
 
 	// An event: TM_EventType, its targets (1 stages/daily dungeon, 2 subjugation/territory, 4 battlefield/plunder), its rate in %
