@@ -111,6 +111,19 @@ public static partial class PlayerSetup
 			RankRow(vRow);
 			Button(vOBJ, out _).onClick.Add(new EventDelegate(vRow, "OnClickCharacterInfo"));
 		});
+		// A ranked item's information: its icon (grade, upgrade, options), name, stats and options; its close button.
+		Resources.RegisterPrefab("popup_item_rank_user_item", vOBJ =>
+		{
+			TM_UserItemInfoCtrl vInfo = vOBJ.AddComponent<TM_UserItemInfoCtrl>();
+			Set(vInfo, "m_vGameObjCtrl", vOBJ.AddComponent<TM_GameObjCtrl>());
+			string[] vFour = { "0", "1", "2", "3" };
+			foreach (string strField in new[] { "m_vStatNames", "m_vStatValues", "m_vStatLocks", "m_vOptionNames", "m_vOptionValues" })
+				Fill(vInfo, strField, vOBJ, Prefix(strField.Substring(3), strField.StartsWith("m_vStat") ? vFour[..3] : vFour));
+			Component vIcon = (Component)Get(vInfo, "m_vItemIconCtrl");
+			Fill(vIcon, "m_vOptionLabel", vIcon.gameObject, Prefix("option", vFour[..3]));
+			Labels(vOBJ);
+			Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vInfo, "Close"));
+		});
 	}
 
 	static void RankRow(TM_TotalRankingItemCtrl vRow)
@@ -126,6 +139,7 @@ public static partial class PlayerSetup
 		Fill(vRow, "m_vItemStatValues", vOBJ, Prefix("stat_value", vThree));
 		Fill(vRow, "m_vGuildRankObj", vOBJ, Enumerable.Range(0, 15).Select(i => "guild" + i).ToArray());
 		Set(vRow, "m_vGuildHideObj", new GameObject[0]);
+		Labels(vOBJ);
 	}
 
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;

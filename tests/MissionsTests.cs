@@ -121,4 +121,39 @@ public class MissionsTests
 		Assert.True(TestGame.Shows(strRow + "/nick  \"rnko1\""));
 		Assert.Contains(strRow + "/rank  \"21\"", TestGame.Screen());
 	}
+
+	// The equipment ranking (the next category): the weapons every character wears, by grade, then upgrade, with the own
+	// weapon; another's row shows its item's information.
+	[Fact]
+	public void TheEquipmentRankingListsTheWornWeaponsByGrade_ARowShowsItsItem()
+	{
+		TestGame.EnterTown("rnk-e", "rnke");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		for (int i = 0; i < 2; i++)
+		{
+			TM_GameServer.Account vOther = vState.CreateAccount("rnk-e" + i);
+			vOther.m_strNickName = "rnke" + i;
+			vOther.m_vCHARs[0] = new TM_GameServer.Row { ["Slot Index"] = "0", ["Class ID"] = "1", ["Serial No"] = vState.NewCharSerial().ToString(), ["EXP"] = "500", ["Gear SET"] = "0" };
+			vOther.m_vITEMs.Add(new TM_GameServer.Row { ["Slot Index"] = "0", ["GUID"] = vState.NewItemGUID().ToString(), ["Item ID"] = "1201", ["Grade"] = "7", ["Upgrade"] = (5 + i).ToString(), ["Gear SET0"] = "1" });
+		}
+		Program.Execute("touch /ui_castle_town01/ranking");
+		string strRanking = m_strPopups + "popup_total_ranking(Clone)/";
+		Assert.True(TestGame.Shows(strRanking + "m_vMyRankInfo/nick  \"rnke\""));
+		Program.Execute("touch " + strRanking + "MainCategoryChangeButtons1");
+		string strRow = strRanking + "m_vRankingGrid/ui_item_total_ranking(Clone)";
+		Assert.True(TestGame.Shows(strRow + "/m_vItemCTRL/m_vItemName  \"Berserker's Blaze Axe\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRanking + "m_vMainCategoryLabel  \"Equipment\"", strScreen);
+		Assert.Contains(strRow + "/nick  \"rnke1\"", strScreen);
+		Assert.Contains(strRow + "#2/nick  \"rnke0\"", strScreen);
+		Assert.Contains(strRanking + "m_vMyRankInfo/m_vItemCTRL/m_vItemName  \"Berserker's Axe\"", strScreen);
+
+		// another's row: its item's information, closed
+		string strInfo = m_strPopups + "popup_item_rank_user_item(Clone)/";
+		Program.Execute("touch " + strRow);
+		Assert.True(TestGame.Shows(strInfo + "m_vItemName  \"Berserker's Blaze Axe\""));
+		Assert.Contains(strInfo + "m_vItemIconCtrl/m_vItemUpgrade  \"6\"", TestGame.Screen());
+		Program.Execute("touch " + strInfo + "close");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strInfo), 10f));
+	}
 }

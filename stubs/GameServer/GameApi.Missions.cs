@@ -28,6 +28,8 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_mission_getreward", MissionGetReward);
 			m_dicAPIs.Add("tm_delete_account", DeleteAccount);
 			m_dicAPIs.Add("tm_ranking_character", RankingCharacter);
+			m_dicAPIs.Add("tm_ranking_equipment", RankingEquipment);
+			m_dicAPIs.Add("tm_iteminfo", ItemInfo);
 			m_dicAPIs.Add("tm_save_buff", SaveBuff);
 		}
 
@@ -79,15 +81,43 @@ namespace TM_GameServer
 
 		const int	m_iRankPage	= 20;	// TM_TotalRankingCtrl.MAXIMUM_ITEM_COUNT
 
-		// v1 game DB, v2 character number, v3 class (0: all), v4 page: the characters of every account by EXP, the
-		// caller's own rank (0: not ranked), the seconds to the next hour's refresh
+		// v1 game DB, v2 character number, v3 class (0: all), v4 page: the characters of every account by EXP
 		JSONNode RankingCharacter(Call c)
 		{
-			List<Row> vRanks = new List<Row>();
-			foreach (var v in m_vState.m_dicAccounts.Values.SelectMany(a => a.m_vCHARs.Where(r => r != null && (c.I(3) == 0 || r.L("Class ID") == c.I(3))), (a, r) => (a, r)).OrderByDescending(v => v.r.L("EXP")).ThenBy(v => v.r.L("Serial No")))
-				vRanks.Add(R("iRank", vRanks.Count + 1, "strNickName", v.a.m_strNickName, "btClassID", v.r.L("Class ID"), "lEXP", v.r.L("EXP"), "lCharNo", v.r.L("Serial No"), "btGameDB", m_iGameDB));
-			Row vMine = vRanks.FirstOrDefault(v => v.L("lCharNo") == c.L(2)) ?? R("iRank", 0);
-			return Answer(0, One(vMine), vRanks.Skip(c.I(4) * m_iRankPage).Take(m_iRankPage), One(R("iSecond", 3600 - DateTime.Now.Minute * 60 - DateTime.Now.Second)));
+			var vRanked = m_vState.m_dicAccounts.Values.SelectMany(a => a.m_vCHARs.Where(r => r != null && (c.I(3) == 0 || r.L("Class ID") == c.I(3))), (a, r) => (a, r))
+													   .OrderByDescending(v => v.r.L("EXP")).ThenBy(v => v.r.L("Serial No"));
+			return RankPage(vRanked.Select(v => R("strNickName", v.a.m_strNickName, "btClassID", v.r.L("Class ID"), "lEXP", v.r.L("EXP"), "lCharNo", v.r.L("Serial No"), "btGameDB", m_iGameDB)),
+							"lCharNo", c.L(2), c.I(4));
+		}
+
+		// v1 game DB, v2 character number, v3 its item worn in the part, v4 part (TM_EquipPart), v5 page: the items the
+		// characters of every account wear in the part, by grade, then upgrade
+		JSONNode RankingEquipment(Call c)
+		{
+			var vRanked = from a in m_vState.m_dicAccounts.Values
+						  from r in a.m_vCHARs.Where(r => r != null)
+						  from v in a.m_vITEMs
+						  where v["Slot Index"] == r["Slot Index"] && v.L("Gear SET" + r.L("Gear SET")) == 1 && ChartRow("TM_ITEM_CHART", (int)v.L("Item ID"))?["btEquipPartID"].AsInt == c.I(4)
+						  orderby v.L("Grade") descending, v.L("Upgrade") descending, v.L("GUID")
+						  select R("strNickName", a.m_strNickName, "btClassID", r.L("Class ID"), "lEXP", r.L("EXP"), "btGameDB", m_iGameDB,
+								   "iItemID", v.L("Item ID"), "btGrade", v.L("Grade"), "btLevel", v.L("Upgrade"), "lItemNo", v.L("GUID"));
+			return RankPage(vRanked, "lItemNo", c.L(3), c.I(5));
+		}
+
+		// v1 game DB, v2 item GUID: the item of whichever account holds it (none: an empty table)
+		JSONNode ItemInfo(Call c)
+		{
+			return Answer(0, m_vState.m_dicAccounts.Values.SelectMany(a => a.m_vITEMs).Where(v => v.L("GUID") == c.L(2)).Take(1));
+		}
+
+		// the ranked rows' page (20 rows), the caller's own row found by its key (rank 0: not ranked), the seconds to the
+		// refresh of the next hour
+		static JSONNode RankPage(IEnumerable<Row> vRanked, string strKey, long lMine, int iPage)
+		{
+			List<Row> vRanks = vRanked.ToList();
+			for (int i = 0; i < vRanks.Count; i++) vRanks[i]["iRank"] = Text(i + 1);
+			Row vMine = vRanks.FirstOrDefault(v => v.L(strKey) == lMine) ?? R("iRank", 0);
+			return Answer(0, One(vMine), vRanks.Skip(iPage * m_iRankPage).Take(m_iRankPage), One(R("iSecond", 3600 - DateTime.Now.Minute * 60 - DateTime.Now.Second)));
 		}
 
 		// v1 game DB, v2 account number, v3 TM_BuffState (0 entry, 1 release), v4 TM_BuffType, v5 its seconds (entry):
