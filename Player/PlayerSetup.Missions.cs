@@ -1,6 +1,7 @@
 // The prefabs of the missions, attendance, rankings, buffs, settings and web page screens: their root components
 // with the arrays, list-item templates and button wirings the prefabs hold.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class PlayerSetup
@@ -8,9 +9,16 @@ public static partial class PlayerSetup
 	static void RegisterMissions()
 	{
 		RegisterSettings();
+		RegisterRankings();
 		// The top menu's buffs: their list, and an icon with its basic and skill atlases.
 		Resources.RegisterPrefab("ui_buff_mgr", vOBJ => vOBJ.AddComponent<TM_BuffMgrCtrl>());
 		Resources.RegisterPrefab("ui_item_buff", vOBJ => Fill(vOBJ.AddComponent<TM_BuffItemCtrl>(), "m_vIconAtlas", vOBJ, new[] { "atlas_basic", "atlas_skill" }));
+		// The gold debuff's time left, and its removal for odin on the asking part.
+		Resources.RegisterPrefab("popup_gold_debuff_display", vOBJ =>
+		{
+			TM_GoldDebuffCtrl vDebuff = vOBJ.AddComponent<TM_GoldDebuffCtrl>();
+			Button(Child((GameObject)Get(vDebuff, "m_vAskScreen"), "delete"), out _).onClick.Add(new EventDelegate(vDebuff, "OnClickDeletePenaltyButton"));
+		});
 		// The archive: its new-marks and the buttons to the daily missions, the achievements and the challenge missions.
 		Resources.RegisterPrefab("popup_archive", vOBJ =>
 		{
@@ -74,6 +82,66 @@ public static partial class PlayerSetup
 		});
 	}
 
+	// The town's ranking button, and the rankings: the category and page buttons, the class and part lists with their
+	// items, my rank and a ranked row (rank, level, nick; class icons, the category marks, the top-3 sprite).
+	static void RankingButton(Component vUI)
+	{
+		Touch(Child(vUI.gameObject, "ranking"), (MonoBehaviour)vUI, "OpenTotalRanking");
+	}
+
+	static void RegisterRankings()
+	{
+		Resources.RegisterPrefab("popup_total_ranking", vOBJ =>
+		{
+			TM_TotalRankingCtrl vRanking = vOBJ.AddComponent<TM_TotalRankingCtrl>();
+			foreach (string strButtons in new[] { "m_vPageChangeButtons", "m_vMainCategoryChangeButtons" })
+				foreach (GameObject vButton in (GameObject[])Fill(vRanking, strButtons, vOBJ, Prefix(strButtons.Substring(3), new[] { "0", "1" })))
+					Button(vButton, out _).onClick.Add(With(new EventDelegate(vRanking, strButtons == "m_vPageChangeButtons" ? "OnChangePage" : "OnChangeMainCategory"), vButton));
+			string[] vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+			foreach ((string strItems, string strList, int iCount) in new[] { ("m_vSubCategoryClassITEMs", "m_vSubCategoryClassList", 4), ("m_vSubCategoryEquipmentITEMs", "m_vSubCategoryEquipmentList", 10) })
+				foreach (GameObject vItem in (GameObject[])Fill(vRanking, strItems, (GameObject)Get(vRanking, strList), Prefix("item", vTen[..iCount])))
+					Button(vItem, out _).onClick.Add(With(new EventDelegate(vRanking, "OnSubCategoryItemSelect"), vItem));
+			Button((GameObject)Get(vRanking, "m_vSubCategoryBtn"), out _).onClick.Add(new EventDelegate(vRanking, "OnSubCategoryOnOff"));
+			Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vRanking, "OnCloseRanking"));
+			RankRow((TM_TotalRankingItemCtrl)Get(vRanking, "m_vMyRankInfo"));
+		});
+		Resources.RegisterPrefab("ui_item_total_ranking", vOBJ =>
+		{
+			TM_TotalRankingItemCtrl vRow = vOBJ.AddComponent<TM_TotalRankingItemCtrl>();
+			RankRow(vRow);
+			Button(vOBJ, out _).onClick.Add(new EventDelegate(vRow, "OnClickCharacterInfo"));
+		});
+		// A ranked item's information: its icon (grade, upgrade, options), name, stats and options; its close button.
+		Resources.RegisterPrefab("popup_item_rank_user_item", vOBJ =>
+		{
+			TM_UserItemInfoCtrl vInfo = vOBJ.AddComponent<TM_UserItemInfoCtrl>();
+			Set(vInfo, "m_vGameObjCtrl", vOBJ.AddComponent<TM_GameObjCtrl>());
+			string[] vFour = { "0", "1", "2", "3" };
+			foreach (string strField in new[] { "m_vStatNames", "m_vStatValues", "m_vStatLocks", "m_vOptionNames", "m_vOptionValues" })
+				Fill(vInfo, strField, vOBJ, Prefix(strField.Substring(3), strField.StartsWith("m_vStat") ? vFour[..3] : vFour));
+			Component vIcon = (Component)Get(vInfo, "m_vItemIconCtrl");
+			Fill(vIcon, "m_vOptionLabel", vIcon.gameObject, Prefix("option", vFour[..3]));
+			Labels(vOBJ);
+			Button(Child(vOBJ, "close"), out _).onClick.Add(new EventDelegate(vInfo, "Close"));
+		});
+	}
+
+	static void RankRow(TM_TotalRankingItemCtrl vRow)
+	{
+		GameObject vOBJ = vRow.gameObject;
+		string[] vThree = { "0", "1", "2" };
+		Fill(vRow, "m_vBasicLabels", vOBJ, new[] { "rank", "level", "nick" });
+		Fill(vRow, "m_vClassICONs", vOBJ, Prefix("class_", Names(typeof(TM_ClassType))[1..]));
+		Fill(vRow, "m_vRankingType", vOBJ, Prefix("type_", Names(typeof(TM_TotalRankMainCategory))));
+		((GameObject[])Fill(vRow, "m_vRankShowType", vOBJ, new[] { "top3", "rank_under" }))[0].AddComponent<UISprite>();
+		Fill(vRow, "m_vItemEquipState", vOBJ, new[] { "equipped", "unequipped" });
+		Fill(vRow, "m_vItemStatNames", vOBJ, Prefix("stat_name", vThree));
+		Fill(vRow, "m_vItemStatValues", vOBJ, Prefix("stat_value", vThree));
+		Fill(vRow, "m_vGuildRankObj", vOBJ, Enumerable.Range(0, 15).Select(i => "guild" + i).ToArray());
+		Set(vRow, "m_vGuildHideObj", new GameObject[0]);
+		Labels(vOBJ);
+	}
+
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;
 	// the potion steps, save, close, sign-out and the account's deletion as buttons.
 	static void RegisterSettings()
@@ -91,7 +159,27 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
 			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
+				// the coupon and the customer centre: web pages whose addresses the localisation holds
+			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
+			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");
 		});
+		// The in-app web view: its back, forward and close buttons.
+		Resources.RegisterPrefab("popup_inapp_webview", vOBJ =>
+		{
+			TM_InAppWebViewCtrl vWeb = vOBJ.AddComponent<TM_InAppWebViewCtrl>();
+			string[] vButtons = { "DoBack", "DoForward", "DoCLOSE" };
+			GameObject[] vMoves = (GameObject[])Fill(vWeb, "m_vMovePageButtons", vOBJ, vButtons);
+			for (int i = 0; i < vButtons.Length; i++)
+				Button(vMoves[i], out _).onClick.Add(new EventDelegate(vWeb, vButtons[i]));
+		});
+	}
+
+	// A button with the key of its page's address, handing it to the method.
+	static void UrlButton(GameObject vButton, MonoBehaviour vTarget, string strMethod, string strKEY)
+	{
+		TM_UrlCtrl vURL = vButton.AddComponent<TM_UrlCtrl>();
+		Set(vURL, "m_vUrlKEYs", strKEY);
+		Button(vButton, out _).onClick.Add(With(new EventDelegate(vTarget, strMethod), vURL));
 	}
 
 	// A setup's controls: one child each with its component; its arrays as long as the setup's labels and languages.
