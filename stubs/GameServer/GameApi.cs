@@ -68,6 +68,7 @@ namespace TM_GameServer
 			AddMissionsAPIs();
 			AddMailApis();
 			RegisterGuild();
+			AddDungeonAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer
@@ -305,7 +306,7 @@ namespace TM_GameServer
 				return Result(-1);
 
 			List<Row> vShop = m_vState.m_vConfig["Shop"].Childs.Select(v => new Row(v.Keys.ToDictionary(k => k, k => v[k].Value))).ToList();
-			return Answer(0, One(R("Result", 0)), vShop, new Row[0], new Row[0], new Row[0]);
+			return Answer(0, One(R("Result", 0)), vShop, new Row[0], ConfigRows("ShopGamble"), ConfigRows("DailyCost"));
 		}
 
 		// v1 game DB, v2 account number: the account's mail that has not expired

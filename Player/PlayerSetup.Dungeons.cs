@@ -1,0 +1,42 @@
+// The dungeons: the daily dungeon's prepare popup (its boss explanations, difficulty marks, rate and element odin
+// labels, the insert button with the stage it loads, the buttons), the dungeon stage scenes, and the result's stones.
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	static void RegisterDungeons()
+	{
+		Resources.RegisterPrefab("day_dungeon_prepare_popup", vOBJ =>
+		{
+			TM_DayDungeonCtrl vCtrl = vOBJ.AddComponent<TM_DayDungeonCtrl>();
+			foreach (string strElement in new[] { "Fire", "Ice", "Thunder", "Poison", "Dark" })
+				Set(vCtrl, "m_str" + strElement + "BossExplainKEYs", new[] { "text_key_boss_" + strElement.ToLower() + "_explain_0", "text_key_boss_" + strElement.ToLower() + "_explain_1" });
+			string[] vLevels = Names(typeof(TM_Difficulty)), vElements = { "0", "1", "2", "3", "4" };
+			Fill(vCtrl, "m_vSelectStageLevelEnable", vOBJ, Prefix("level_on_", vLevels));
+			Fill(vCtrl, "m_vSelectStageLevelDisable", vOBJ, Prefix("level_off_", vLevels));
+			Fill(vCtrl, "m_vElementOdinCount", vOBJ, Prefix("element_odin_", vElements));
+			Fill(vCtrl, "m_vElementOdinSprite", vOBJ, Prefix("element_odin_icon_", vElements));
+			Fill(vCtrl, "m_vElementKeySprite", vOBJ, Prefix("element_key_icon_", vElements));
+			// a rate button per rate (its index the rate), each with its odin label
+			GameObject vRates = (GameObject)Get(vCtrl, "m_vSelectMagnification_Popup");
+			Fill(vCtrl, "m_vRateOdinCount", vRates, Prefix("odin_", new[] { "0", "1", "2", "3" }));
+			for (int i = 1; i <= 3; i++)
+			{
+				GameObject vRate = Child(vRates, "rate" + i);
+				vRate.AddComponent<TM_IndexCtrl>().a_iIndex = i;
+				Touch(vRate, vCtrl, "SelectMagnification").parameters[0].obj = vRate.GetComponent<TM_IndexCtrl>();
+			}
+			vRates.SetActive(false);
+			((GameObject)Get(vCtrl, "m_vSelectElementPopup")).SetActive(false);
+			GameObject vInsert = (GameObject)Get(vCtrl, "m_vInsertButton");
+			vInsert.AddComponent<TM_StageCtrl>();
+			Touch(vInsert, vCtrl, "OnClick_InsertDungeon");
+			Touch((GameObject)Get(vCtrl, "m_vNextButton"), vCtrl, "OnClick_BossExplain");
+			Touch(((UILabel)Get(vCtrl, "m_vSelectMagnificationLabel")).gameObject, vCtrl, "SelectMagnification_Button");
+			Touch(Child(vOBJ, "exit"), vCtrl, "OnClickExit");
+		});
+		Scene("ui_stage_daily", "TM_PlayUI", NoMenu);
+		Resources.RegisterPrefab("ui_material_item_small", vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());
+	}
+}

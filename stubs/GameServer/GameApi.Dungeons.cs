@@ -1,0 +1,117 @@
+// Stand-in for the game's server (not the real server): the dungeons' web calls. A dungeon start takes its key
+// or its odin (the daily cost of the difficulty and rate with the reward row's price) and rolls the reward from
+// the shop's gamble group; the result pays it on a clear and counts the stage. Read from the shipped charts and
+// the server's tables.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public partial class GameApi
+	{
+		// resource types (TM_ResourceType)
+		const int m_iDailyKey = 303;
+
+		void AddDungeonAPIs()
+		{
+			m_dicAPIs.Add("tm_pve_stage_start", PveStageStart);
+			m_dicAPIs.Add("tm_pve_stage_result", PveStageResult);
+		}
+
+		List<Row> ConfigRows(string strKey)
+		{
+			return m_vState.m_vConfig[strKey].Childs.Select(v => new Row(v.Keys.ToDictionary(k => k, k => v[k].Value))).ToList();
+		}
+
+		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6 reward goods type, v7 rate, v8 tutorial:
+		// -30 no key, -50 too little odin
+		JSONNode PveStageStart(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", c.I(5));
+			if (vChar == null || vStage == null)
+				return Result(-1);
+
+			int iRate = Math.Max(1, c.I(7));
+			vAcc.m_vPveRewards.Clear();
+			if (vStage["btType"].AsInt == 3)
+			{
+				// the daily dungeon: today's element at rate 1 by a key, else odin; the stones of the reward row
+				Row vReward = ConfigRows("Shop").FirstOrDefault(v => v.L("TabIndex") == 101 && v.L("GoodsType") == c.L(6) && v.L("Difficult") == vStage["btDifficulty"].AsInt);
+				if (vReward == null)
+					return Result(-1);
+				int iToday = (int)(DateTime.Now - new DateTime(2016, 1, 1)).TotalDays % 5 + 7;
+				if (Count(vAcc, m_iDailyKey) > 0 && iRate == 1 && c.I(6) == iToday)
+					vAcc.m_dicResources[m_iDailyKey] = Count(vAcc, m_iDailyKey) - 1;
+				else
+				{
+					Row vCost = ConfigRows("DailyCost").FirstOrDefault(v => v.L("Difficulty") == vStage["btDifficulty"].AsInt && v.L("Rate") == iRate);
+					long lOdin = (vCost == null ? 0 : vCost.L("Price")) + vReward.L("PriceValue");
+					if (Count(vAcc, m_iOdin) < lOdin)
+						return Result(-50);
+					vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - lOdin;
+				}
+				Row vGamble = ConfigRows("ShopGamble").First(v => v.L("TabIndex") == 101 && v.L("GambleGroupID") == vReward.L("GambleGroupID"));
+				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>(c.I(6), m_vRandom.Next((int)vGamble.L("CountMIN"), (int)vGamble.L("CountMAX") + 1) * iRate));
+			}
+			vAcc.m_iPveStage = c.I(5);
+
+			return Answer(0, One(R("Result", 0, "lEXP", vChar.L("EXP"))), Resources(vAcc), new Row[0],
+						  vAcc.m_vPveRewards.Select(kv => R("GoodsType", kv.Key, "Count", kv.Value)));
+		}
+
+		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6 success, v7 potions used, v8 the check
+		// code (-255: the code does not match, or no start of this stage)
+		JSONNode PveStageResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
+			int iStage = c.I(5);
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", iStage);
+			if (vChar == null || vStage == null || vAcc.m_iPveStage != iStage)
+				return Result(-255);
+			// the check code: MD5 of (stage + the character's EXP with what the stage's units gave in play + its gear's
+			// grade, level and EXP) and the device id
+			string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture), strSet = "Gear SET" + vChar.L("Gear SET");
+			long lFlag = iStage + vChar.L("EXP") + vAcc.m_vITEMs.Where(v => v["Slot Index"] == strSlot && v.L(strSet) == 1).Sum(v => v.L("Grade") + v.L("Upgrade") + v.L("EXP"));
+			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			long lStageEXP = vUnits["TM_SPAWN_CHART"].Childs.Sum(vSpawn => vUnits["TM_UNIT_CHART"].Childs.Where(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt).Sum(v => v["lEXP"].AsLong + v["lDropEXP"].AsLong));
+			bool bCode = false;
+			for (long l = lFlag; l <= lFlag + lStageEXP && !bCode; ++l)
+				bCode = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(l.ToString(CultureInfo.InvariantCulture) + c.S(2)))).ToLowerInvariant() == c.S(8);
+			if (!bCode)
+				return Result(-255);
+
+			bool bClear = c.I(6) == 1;
+			if (bClear)
+				foreach (KeyValuePair<int, int> kv in vAcc.m_vPveRewards)
+					vAcc.m_dicResources[kv.Key + 94] = Count(vAcc, kv.Key + 94) + kv.Value;	// the stones: fire_halcon (101) for UpgradeStone_fire (7) ...
+			vAcc.m_vPveRewards.Clear();
+			vAcc.m_iPveStage = 0;
+
+			Row vRow = vAcc.m_vSTAGEs.FirstOrDefault(v => v["Slot Index"] == strSlot && v.L("Stage ID") == iStage);
+			if (vRow == null)
+			{
+				vRow = R("Slot Index", strSlot, "Stage ID", iStage, "Perfect", 0, "Good", 0, "NotBad", 0, "Failed", 0);
+				vAcc.m_vSTAGEs.Add(vRow);
+			}
+			string strRank = bClear ? "Perfect" : "Failed";
+			vRow[strRank] = Text(vRow.L(strRank) + 1);
+			if (bClear) vRow["Last Clear"] = Text(DateTime.Now);
+
+			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(vRow), new Row[0]);
+		}
+	}
+}

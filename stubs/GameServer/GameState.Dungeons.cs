@@ -1,0 +1,12 @@
+// Stand-in for the game's server (not the real server): what an account holds between a dungeon's start and its
+// result, the rewards rolled at the start (goods type, count) that a clear pays.
+using System.Collections.Generic;
+
+namespace TM_GameServer
+{
+	public partial class Account
+	{
+		public int							m_iPveStage;
+		public List<KeyValuePair<int, int>>	m_vPveRewards	= new List<KeyValuePair<int, int>>();
+	}
+}

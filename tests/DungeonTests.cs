@@ -1,0 +1,81 @@
+// The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
+// to its result and its stones; its refusal without a key and odin.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("CSession")]
+public class DungeonTests
+{
+	const string m_strDaily = "/ui_castle_town01/day_dungeon_prepare_popup(Clone)/";
+
+	static TM_GameServer.Account Account(string strUser) => TestGame.a_vServer.a_vState.FindByID(strUser);
+
+	// The town's daily dungeon NPC: today's boss, its stones and the cost of one key; the key starts the dungeon stage,
+	// played with the attack button to its result, which shows the stones; back in the town (the popup open again)
+	// the server has paid them.
+	[Fact]
+	public void TheDailyDungeonStartsWithAKey_ItsStagePlayedToTheResultPaysItsStones()
+	{
+		TestGame.EnterTown("dungeon-1", "DungeonOne");
+		Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel  \"x1\""));
+		string strScreen = TestGame.Screen();
+		int iElement = (int)(System.DateTime.Now - new System.DateTime(2016, 1, 1)).TotalDays % 5;
+		string strElement = new[] { "Fire", "Ice", "Thunder", "Poison", "Dark" }[iElement];
+		Assert.Contains(m_strDaily + "m_vSelectBossNameLabel  \"" + strElement + " King\"", strScreen);
+		Assert.Contains(m_strDaily + "m_vRewardMagnificationLabel  \"2~4\"", strScreen);
+
+		Program.Execute("touch " + m_strDaily + "m_vInsertButton");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal(0, Account("dungeon-1").m_dicResources[(int)TM_ResourceType.daily_key]);
+
+		const string strResult = "/ui_stage_daily/m_vPopupUIs/result_window(Clone)/";
+		const string strAttack = "/ui_stage_daily/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Assert.True(TestGame.Shows(strAttack + "/"));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "success_btt_go_lobby");
+		}, 40));
+		strScreen = TestGame.Screen();
+		Assert.Contains(strResult + "ui_material_item_small(Clone)/m_vName  \"" + strElement + " Halcon\"", strScreen);
+		string strCount = strScreen.Split('\n').Single(l => l.StartsWith(strResult + "ui_material_item_small(Clone)/m_vCount")).Split('"')[1];
+
+		Program.Execute("touch " + strResult + "success_btt_go_lobby");
+		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel"));
+		Assert.Equal("x" + Account("dungeon-1").m_dicResources[(int)TM_ResourceType.fire_halcon + iElement], strCount);
+		Assert.Equal(1, Account("dungeon-1").m_vSTAGEs.Single().L("Perfect"));
+	}
+
+	const string m_strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+
+	// Without a key the dungeon costs odin (the rate's cost and the reward's price): with too little the game sends to
+	// the odin shop; with enough it asks, then the start takes the odin.
+	[Fact]
+	public void WithoutAKeyTheDailyDungeonCostsOdin_TooLittleOdinSendsToTheShop()
+	{
+		TestGame.EnterTown("dungeon-2", "DungeonTwo");
+		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.daily_key] = 0;
+		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 4;
+		TestGame.EnterTown("dungeon-2", "DungeonTwo");
+		Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel  \"x10\""));
+		Program.Execute("touch " + m_strDaily + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_go_shop") + "\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_scene_shop/"), 30));
+
+		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 10;
+		TestGame.EnterTown("dungeon-2", "DungeonTwo");
+		Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+		Program.Execute("touch " + m_strDaily + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + string.Format(Localization.Get("text_key_ui_daydungeon_ask"), 5, 5, 10) + "\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal(0, Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+}
