@@ -25,6 +25,7 @@ public static partial class PlayerSetup
 		RegisterMail();
 		RegisterGuild();
 		RegisterSkill();
+		RegisterDungeons();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
