@@ -129,6 +129,7 @@ public static partial class PlayerSetup
 			Fill(vMenu, "m_vLabel", vMenu.gameObject, new[] { "label0", "label1" });
 			Fill(vMenu, "m_vSprite", vMenu.gameObject, new[] { "sprite0", "sprite1" });
 			Cutscene((TM_CutsceneCtrl)Get(vResult, "m_vCutsceneCtrl"), vResult, "CloseReslutWindow");
+			ArenaResult(vResult, vOBJ);
 			// the buttons: back to the stage select, the next stage, revive, give up, quit and resume
 			ResultButton(vSuccess[0], vResult, "OnFinishStage", vExit);
 			ResultButton(vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), "btt_next_stage_enable")], vResult, "DoNext", vExit);

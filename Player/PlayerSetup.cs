@@ -24,6 +24,7 @@ public static partial class PlayerSetup
 		RegisterMissions();
 		RegisterMail();
 		RegisterGuild();
+		RegisterArena();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.

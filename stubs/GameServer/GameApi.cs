@@ -68,6 +68,7 @@ namespace TM_GameServer
 			AddMissionsAPIs();
 			AddMailApis();
 			RegisterGuild();
+			AddArenaAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer

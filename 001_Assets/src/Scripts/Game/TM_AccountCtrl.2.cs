@@ -102,7 +102,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		// 유저가 아무도 없었습니다. 대결 신청 UI 초기화가 필요합니다.
 		if (string.IsNullOrEmpty(strNickName) && null != pREQMATCH && null != pCANCEL && 0 == iSerialNum)
 		{
-			pCALLBACK.parameters[0] = new EventDelegate.Parameter(0);
+			pCALLBACK.parameters[0] = new EventDelegate.Parameter(0L);
 			pCALLBACK.parameters[1] = new EventDelegate.Parameter(0);
 			pCALLBACK.parameters[2] = new EventDelegate.Parameter(String.Empty);
 			pCALLBACK.Execute();

@@ -61,7 +61,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
     protected int m_iArenaRanking;                                            // 아레나 랭킹
     protected int m_iArenaPoint;                                              // 보유 아레나 점수
     protected TM_ArenaLeagueType m_eArenaLeague = TM_ArenaLeagueType.None;    // 현재 아레나 리그
-    protected int[] m_iArenaRecord = new int[(int)TM_ArenaMatchType.Count];   // 아레나 승, 무, 패 기록
+    protected int[] m_iArenaRecord = new int[(int)TM_ArenaMatchType.Count + 1];   // 아레나 승, 무, 패 기록 (the arena info: win, loss, streak, best streak)
     protected float m_fArenaRewardRemainTime;                                 // 아레나 남은 시간
     protected TM_ArenaRewardGradeType m_eArenaRewardGrade = TM_ArenaRewardGradeType.Count;       // 아레나 리그 승급보상거
     protected int m_iArenaSerialNo;

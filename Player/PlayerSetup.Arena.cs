@@ -1,0 +1,65 @@
+// The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, and the battlefield
+// prepare popup's invite marks (its Awake shows one of the two as the town starts).
+using System;
+using UnityEngine;
+
+public static partial class PlayerSetup
+{
+	const int m_iArenaStage = 6001;
+
+	static void RegisterArena()
+	{
+		Resources.RegisterPrefab("battlefield_prepare_popup", vOBJ =>
+		{
+			vOBJ.SetActive(false);
+			Component vCtrl = vOBJ.AddComponent(Game("TM_BattlefieldPrepareCtrl"));
+			Fill(vCtrl, "m_vInviteAllow", vOBJ, new[] { "invite_on", "invite_off" });
+			vOBJ.SetActive(true);
+		});
+		// The prepare popup: its labels by TM_ArenaPrepareLabels, the tier marks, reward icons, the start buttons (key,
+		// odin) and the cancel of the wait, the rank tabs; the arena stage it starts.
+		Resources.RegisterPrefab("arena_prepare_popup", vOBJ =>
+		{
+			vOBJ.SetActive(false);
+			MonoBehaviour vCtrl = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ArenaPrepareCtrl"));
+			Type t = vCtrl.GetType();
+			Set(vCtrl, "m_iMapID", m_iArenaStage);
+			Fill(vCtrl, "m_vLabels", vOBJ, Names(t.GetNestedType("TM_ArenaPrepareLabels", m_eFlags)));
+			Fill(vCtrl, "m_vTierIcons", vOBJ, Prefix("tier_", Names(typeof(TM_ArenaLeagueType)).AsSpan(0, 7).ToArray()));
+			Fill(vCtrl, "m_vRewardTypeIcons", vOBJ, new[] { "reward_gold", "reward_odin" });
+			Fill(vCtrl, "m_vFixedRewardIcons", vOBJ, Prefix("fixed_", Names(t.GetNestedType("TM_ArenaRewardIcon", m_eFlags))));
+			Fill(vCtrl, "m_vTabs", vOBJ, new[] { "tab_league", "tab_all" });
+			GameObject[] vButtons = (GameObject[])Fill(vCtrl, "m_vButtons", vOBJ, new[] { "btn_key", "btn_odin", "btn_cancel" });
+			string[] vCalls = { "OnStartUseKEY", "OnStartUseOdin", "CancelArenaMatch" };
+			for (int i = 0; i < vButtons.Length; i++) Button(vButtons[i], out _).onClick.Add(new EventDelegate(vCtrl, vCalls[i]));
+			vButtons[2].SetActive(false);
+			Set(vCtrl, "m_vStartButtonColliders", new[] { vButtons[0].GetComponent<BoxCollider2D>(), vButtons[1].GetComponent<BoxCollider2D>() });
+			((GameObject)Get(vCtrl, "m_vMatchWait")).SetActive(false);
+			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClose");
+			vOBJ.SetActive(true);
+		});
+		// A rank row: rank, nick, score and level labels, a class mark per class, the top-3 sprite and the plain rank.
+		Resources.RegisterPrefab("ui_item_arena_rank", vOBJ =>
+		{
+			MonoBehaviour vItem = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ArenaRankListItemCtrl"));
+			Fill(vItem, "m_vItemLabels", vOBJ, Names(vItem.GetType().GetNestedType("TM_AreanRankLabels", m_eFlags)));
+			Fill(vItem, "m_vItemClassIcons", vOBJ, new[] { "class_berserker", "class_assassin", "class_warlock" });
+			GameObject[] vShow = (GameObject[])Fill(vItem, "m_vRankingShowType", vOBJ, new[] { "top3", "rank" });
+			vShow[0].AddComponent<UISprite>();
+			Touch(Child(vOBJ, "btn_detail"), vItem, "OnClickDetailInfo");
+		});
+		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
+	}
+
+	// The result window's arena groups (each with its label) and the groups the arena result hides.
+	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
+	{
+		Type t = typeof(TM_ResultCtrl);
+		foreach (GameObject vGroup in (GameObject[])Fill(vResult, "m_vArenaGroups", vOBJ, Prefix("arena_", Names(t.GetNestedType("eArenaGroups", m_eFlags)))))
+		{
+			vGroup.AddComponent<UILabel>();
+			vGroup.SetActive(false);
+		}
+		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
+	}
+}

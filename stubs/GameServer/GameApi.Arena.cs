@@ -1,0 +1,172 @@
+// Stand-in for the game's server (not the real server): the 1v1 arena's web calls. A character's record (points,
+// league, wins, losses, win streak) and ranks among every account's chosen character; the start checks the fee
+// (the Arena shop tab's price in keys or odin) and queues the character: paired with another one waiting, or, once
+// the wait is over, with a bot made from another account's character; the payment takes the fee, the result counts
+// the fight of its serial and pays the tab's arena and fame points.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using SimpleJSON;
+
+namespace TM_GameServer
+{
+	public class ArenaRecord
+	{
+		public int	m_iPoint, m_iWin, m_iLoss, m_iStreak, m_iMaxStreak;
+		public int	m_iSerial;			// the fight paid and not yet counted
+		public int	m_iFeeType = -1;	// its fee: 1 key, 0 odin
+	}
+
+	public partial class GameState
+	{
+		public readonly Dictionary<long, ArenaRecord>	m_dicArena		= new Dictionary<long, ArenaRecord>();	// by account
+		public readonly List<long>						m_vArenaQueue	= new List<long>();						// accounts waiting
+		public readonly Dictionary<long, (long, int)>	m_dicArenaMatch	= new Dictionary<long, (long, int)>();	// account: its opponent and serial
+		public int										m_iLastArenaSerial;
+
+		public ArenaRecord Arena(long lAccount) => m_dicArena.TryGetValue(lAccount, out ArenaRecord v) ? v : m_dicArena[lAccount] = new ArenaRecord();
+	}
+
+	public partial class GameApi
+	{
+		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 101, m_iLeaguePoints = 100;
+
+		void AddArenaAPIs()
+		{
+			m_dicAPIs.Add("tm_1vs1arena_info", ArenaInfo);
+			m_dicAPIs.Add("tm_arena_load_charbase", ArenaCharBase);
+			m_dicAPIs.Add("tm_1vs1arena_check_fee", ArenaCheckFee);
+			m_dicAPIs.Add("tm_1vs1arena_waiting", c => ArenaMatch(c.L(2)));
+			m_dicAPIs.Add("tm_1vs1arena_bot", ArenaBot);
+			m_dicAPIs.Add("tm_1vs1arena_cancel", c => { m_vState.m_vArenaQueue.Remove(c.L(2)); return Result(0); });
+			m_dicAPIs.Add("tm_1vs1arena_start_payment", ArenaPayment);
+			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
+		}
+
+		static int League(ArenaRecord v) => Math.Min(6, v.m_iPoint / m_iLeaguePoints);
+
+		// the Arena tab's row of the goods bought with the fee (price type 6 key, 1 odin)
+		JSONNode ArenaShop(int iFeeType, int iGoods) => m_vState.m_vConfig["Shop"].Childs.FirstOrDefault(v =>
+			v["TabIndex"].AsInt == m_iArenaTab && v["PriceType"].AsInt == (iFeeType == 1 ? 6 : 1) && v["GoodsType"].AsInt == iGoods);
+
+		// every account's chosen character, by points
+		List<Account> ArenaRanks() => m_vState.m_dicAccounts.Values.Where(a => a.m_strNickName != null && a.MainChar() != null)
+			.OrderByDescending(a => m_vState.Arena(a.m_lSerialNO).m_iPoint).ThenBy(a => a.m_lSerialNO).ToList();
+
+		Row RankRow(List<Account> vRanks, Account a)
+		{
+			ArenaRecord v = m_vState.Arena(a.m_lSerialNO);
+			return R("Rank", vRanks.IndexOf(a) + 1, "Account No", a.m_lSerialNO, "NickName", a.m_strNickName, "Char No", a.MainChar().L("Serial No"),
+					 "GameDB", m_iGameDB, "Point", v.m_iPoint, "Win", v.m_iWin, "Loss", v.m_iLoss);
+		}
+
+		// v1 game DB, v2 account, v3 character: the record, the league's ranks and all ranks
+		JSONNode ArenaInfo(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
+				return Result(-1);
+			ArenaRecord v = m_vState.Arena(vAcc.m_lSerialNO);
+			List<Account> vRanks = ArenaRanks();
+			int iWeek = (int)(DateTime.Today.AddDays(7 - (int)DateTime.Today.DayOfWeek) - DateTime.Now).TotalSeconds;
+			return Answer(0, One(R("League", League(v), "Point", v.m_iPoint, "Rank", vRanks.IndexOf(vAcc) + 1, "Win", v.m_iWin, "Loss", v.m_iLoss,
+								   "Win CR", v.m_iStreak, "Win MR", v.m_iMaxStreak, "Reward Grade", League(v), "Reward Second", iWeek, "Rank Second", 60)),
+						  vRanks.Where(a => League(m_vState.Arena(a.m_lSerialNO)) == League(v)).Select(a => RankRow(vRanks, a)),
+						  vRanks.Select(a => RankRow(vRanks, a)));
+		}
+
+		// v1 game DB, v2 character
+		JSONNode ArenaCharBase(Call c)
+		{
+			Account a = m_vState.m_dicAccounts.Values.FirstOrDefault(v => v.m_vCHARs.Any(ch => ch != null && ch.L("Serial No") == c.L(2)));
+			Row vChar = a?.m_vCHARs.First(ch => ch != null && ch.L("Serial No") == c.L(2));
+			return Answer(0, a == null ? new Row[0] : One(R("Account No", a.m_lSerialNO, "Char No", c.L(2), "Exp", vChar.L("EXP"), "Class ID", vChar.L("Class ID"))));
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 character, v5 fee type (1 key, 0 odin), v6 tutorial: -19 no key, -18 too little odin;
+		// then the opponent waiting, or none yet (the character waits)
+		JSONNode ArenaCheckFee(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(vAcc == null ? -1 : -2);
+			JSONNode vPrice = ArenaShop(c.I(5), 13);
+			if (Count(vAcc, c.I(5) == 1 ? m_iArenaKey : m_iOdin) < vPrice["PriceValue"].AsInt)
+				return Result(c.I(5) == 1 ? -19 : -18);
+
+			long lOther = m_vState.m_vArenaQueue.FirstOrDefault(l => l != vAcc.m_lSerialNO);
+			m_vState.m_vArenaQueue.Remove(vAcc.m_lSerialNO);
+			if (lOther == 0)
+				m_vState.m_vArenaQueue.Add(vAcc.m_lSerialNO);
+			else
+			{
+				m_vState.m_vArenaQueue.Remove(lOther);
+				int iSerial = ++m_vState.m_iLastArenaSerial;
+				m_vState.m_dicArenaMatch[vAcc.m_lSerialNO] = (lOther, iSerial);
+				m_vState.m_dicArenaMatch[lOther] = (vAcc.m_lSerialNO, iSerial);
+			}
+			return Answer(0, One(R("Result", 0)), One(R("Target No", lOther, "Serial No", lOther == 0 ? 0 : m_vState.m_iLastArenaSerial)));
+		}
+
+		// the opponent the account was paired with, if any
+		JSONNode ArenaMatch(long lAccount)
+		{
+			(long lTarget, int iSerial) = m_vState.m_dicArenaMatch.TryGetValue(lAccount, out var v) ? v : (0L, 0);
+			return Answer(0, One(R("Target No", lTarget, "Serial No", iSerial)));
+		}
+
+		// v1 game DB, v2 account, v3 character: the wait is over; a bot of another account's character (none: serial 0, no nick)
+		JSONNode ArenaBot(Call c)
+		{
+			m_vState.m_vArenaQueue.Remove(c.L(2));
+			if (m_vState.m_dicArenaMatch.ContainsKey(c.L(2)))
+				return ArenaMatch(c.L(2));
+			Account vBot = ArenaRanks().FirstOrDefault(a => a.m_lSerialNO != c.L(2));
+			if (vBot == null)
+				return Answer(0, One(R("Target No", 0, "Serial No", 0, "NickName", string.Empty)));
+			int iSerial = ++m_vState.m_iLastArenaSerial;
+			m_vState.m_dicArenaMatch[c.L(2)] = (0L, iSerial);
+			Row vChar = vBot.MainChar();
+			return Answer(0, One(R("Target No", 0, "Serial No", iSerial, "NickName", vBot.m_strNickName)),
+						  One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)), new Row[0], new Row[0]);
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 character, v5 fee type, v6 serial, v7 tutorial: the fee taken
+		JSONNode ArenaPayment(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)) || !m_vState.m_dicArenaMatch.TryGetValue(vAcc.m_lSerialNO, out var vMatch) || vMatch.Item2 != c.I(6))
+				return Result(-1);
+			int iType = c.I(5) == 1 ? m_iArenaKey : m_iOdin, iPrice = ArenaShop(c.I(5), 13)["PriceValue"].AsInt;
+			if (Count(vAcc, iType) < iPrice)
+				return Result(c.I(5) == 1 ? -19 : -18);
+			vAcc.m_dicResources[iType] = Count(vAcc, iType) - iPrice;
+			m_vState.m_dicArenaMatch.Remove(vAcc.m_lSerialNO);
+			ArenaRecord v = m_vState.Arena(vAcc.m_lSerialNO);
+			v.m_iSerial = c.I(6);
+			v.m_iFeeType = c.I(5);
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
+		}
+
+		// v1 game DB, v2 account, v3 character, v4 serial, v5 win: the paid fight counted; a win pays the fee's arena
+		// points, fame twice (a loss once); the league goes by the points
+		JSONNode ArenaResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			ArenaRecord v = vAcc == null ? null : m_vState.Arena(vAcc.m_lSerialNO);
+			if (v == null || v.m_iSerial == 0 || v.m_iSerial != c.I(4))
+				return Result(-1);
+			bool bWin = c.I(5) == 1;
+			int iGain = bWin ? ArenaShop(v.m_iFeeType, 13)["Count"].AsInt : 0;
+			v.m_iPoint += iGain;
+			v.m_iStreak = bWin ? v.m_iStreak + 1 : 0;
+			v.m_iMaxStreak = Math.Max(v.m_iMaxStreak, v.m_iStreak);
+			if (bWin) ++v.m_iWin; else ++v.m_iLoss;
+			vAcc.m_dicResources[m_iFame] = Count(vAcc, m_iFame) + ArenaShop(v.m_iFeeType, 14)["Count"].AsInt * (bWin ? 2 : 1);
+			v.m_iSerial = 0;
+			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", v.m_iStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
+								   "Point", v.m_iPoint, "Result Win", bWin)), Resources(vAcc));
+		}
+	}
+}
