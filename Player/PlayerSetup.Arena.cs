@@ -36,6 +36,7 @@ public static partial class PlayerSetup
 			Set(vCtrl, "m_vStartButtonColliders", new[] { vButtons[0].GetComponent<BoxCollider2D>(), vButtons[1].GetComponent<BoxCollider2D>() });
 			((GameObject)Get(vCtrl, "m_vMatchWait")).SetActive(false);
 			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClose");
+			Touch(Child(vOBJ, "btn_premium"), vCtrl, "OnClickPremiumBattle");
 			vOBJ.SetActive(true);
 		});
 		// A rank row: rank, nick, score and level labels, a class mark per class, the top-3 sprite and the plain rank.
@@ -51,15 +52,19 @@ public static partial class PlayerSetup
 		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
 	}
 
-	// The result window's arena groups (each with its label) and the groups the arena result hides.
+	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
+	// its title. The groups the arena result hides.
 	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
 	{
 		Type t = typeof(TM_ResultCtrl);
-		foreach (GameObject vGroup in (GameObject[])Fill(vResult, "m_vArenaGroups", vOBJ, Prefix("arena_", Names(t.GetNestedType("eArenaGroups", m_eFlags)))))
-		{
-			vGroup.AddComponent<UILabel>();
-			vGroup.SetActive(false);
-		}
+		GameObject[] vGroups = (GameObject[])Fill(vResult, "m_vArenaGroups", vOBJ, Prefix("arena_", Names(t.GetNestedType("eArenaGroups", m_eFlags))));
+		foreach (GameObject vGroup in vGroups) vGroup.AddComponent<UILabel>();
+		string[] vValues = { "total_get_point_value", "successive_win_score_value", "total_point_value", "successive_value", "runing_time_value", "title_label", "retry_price_value", "successive_win_point_label", "reward_honor_value" };
+		string[] vTitles = { "total_get_point_title", "successive_win_score_title", "total_point_title", "successive_bundle", "running_time_title", "title_set", "btt_retry_arena_enable", "successive_win_point_title", "reward_honor_point_title" };
+		for (int i = 0; i < vValues.Length; i++)
+			Array.Find(vGroups, g => g.name == "arena_" + vValues[i]).transform.SetParent(Array.Find(vGroups, g => g.name == "arena_" + vTitles[i]).transform, false);
+		foreach (GameObject vGroup in vGroups)
+			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
 	}
 }

@@ -27,16 +27,66 @@ public class ArenaTests
 		OpenArena("arena-1", "ArenaOne");
 		string strScreen = TestGame.Screen();
 		Assert.Contains(m_strPopup + "TierName  \"Bronze\"", strScreen);
-		Assert.Contains("/ui_item_arena_rank(Clone)#2/NickName  \"ArenaOne\"", strScreen);
-		Assert.Contains("/ui_item_arena_rank(Clone)#2/Score  \"0 pts 0W 0L\"", strScreen);
+		// the rank rows (every account's character, by points): its own among them
+		string strRow = strScreen.Split('\n').First(l => l.Contains("/NickName  \"ArenaOne\"")).Split("/NickName")[0];
+		Assert.StartsWith(m_strPopup + "m_vArenaRankListParentTransform/ui_item_arena_rank(Clone)", strRow);
+		Assert.Contains(strRow + "/Score  \"0 pts 0W 0L\"", strScreen);
 
 		Program.Execute("touch " + m_strPopup + "btn_key");
 		Assert.True(TestGame.Shows(m_strPopup + "btn_cancel"));
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_arena", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "ArenaOneBot"), 10));
+		// the bot: another account's character, the enemy
+		System.Func<TM_CharacterCtrl> vBot = () => Object.FindObjectsOfType<TM_CharacterCtrl>().FirstOrDefault(c => c.a_eRelationType == TM_RelationType.enemy);
+		Assert.True(TestGame.RunUntil(() => vBot() != null, 10));
+		Assert.NotEqual("ArenaOne", vBot().a_strNickName);
+		Assert.NotNull(TestGame.a_vServer.a_vState.FindByNick(vBot().a_strNickName));
 		Assert.Equal(4, Account("arena-1").m_dicResources[(int)TM_ResourceType.arena_key]);
-		EngineLoop.RunFrames(600);
-		System.Console.WriteLine(TestGame.Screen());
+
+		// the bot let down to 1 HP, the attack button pressed until the result
+		vBot().a_iHP = 1;
+		const string strAttack = "/ui_stage_arena/m_vGameUIs/in_game_stick(Clone)/Attack";
+		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
+		int iFrame = 0;
+		bool bDone = TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "arena_win_text");
+		}, 40);
+		Assert.True(bDone);
+		// the win's points (the key's 10) on top of the 0 held, the fame twice the key's 20
+		string strScreen2 = TestGame.Screen();
+		Assert.Contains(strResult + "arena_successive_win_score_title/arena_successive_win_score_value  \"10\"", strScreen2);
+		Assert.Contains(strResult + "arena_reward_honor_point_title/arena_reward_honor_value  \"40\"", strScreen2);
+		TM_GameServer.ArenaRecord vRecord = TestGame.a_vServer.a_vState.Arena(Account("arena-1").m_lSerialNO);
+		Assert.Equal((10, 1, 0, 1), (vRecord.m_iPoint, vRecord.m_iWin, vRecord.m_iLoss, vRecord.m_iStreak));
+		Assert.Equal(40, Account("arena-1").m_dicResources[(int)TM_ResourceType.fame]);
+	}
+
+	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
+	// the shop. Nothing is taken and the character does not wait.
+	[Fact]
+	public void AStartIsRefused_WithoutAKey_AndWithTooLittleOdin()
+	{
+		OpenArena("arena-2", "ArenaTwo");
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key] = 0;
+		Program.Execute("touch " + m_strPopup + "btn_key");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_need_key") + "\""));
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+
+		Program.Execute("touch " + m_strPopup + "btn_premium");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_premium_battle_warning") + "\""));
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+		Assert.True(TestGame.Shows(m_strPopup + "btn_odin"));
+		Program.Execute("touch " + m_strPopup + "btn_odin");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_go_shop") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn1");
+		Program.Execute("touch " + m_strPopup + "btn_premium");	// back to the key start
+		Assert.True(TestGame.Shows(m_strPopup + "btn_key"));
+
+		Assert.Equal(10, Account("arena-2").m_dicResources[(int)TM_ResourceType.odin]);
+		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
 	}
 }

@@ -30,7 +30,7 @@ namespace TM_GameServer
 
 	public partial class GameApi
 	{
-		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 101, m_iLeaguePoints = 100;
+		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100;
 
 		void AddArenaAPIs()
 		{
@@ -46,7 +46,7 @@ namespace TM_GameServer
 
 		static int League(ArenaRecord v) => Math.Min(6, v.m_iPoint / m_iLeaguePoints);
 
-		// the Arena tab's row of the goods bought with the fee (price type 6 key, 1 odin)
+		// the Arena tab's row (TabIndex 102: the client counts tabs from 1) of the goods bought with the fee (price type 6 key, 1 odin)
 		JSONNode ArenaShop(int iFeeType, int iGoods) => m_vState.m_vConfig["Shop"].Childs.FirstOrDefault(v =>
 			v["TabIndex"].AsInt == m_iArenaTab && v["PriceType"].AsInt == (iFeeType == 1 ? 6 : 1) && v["GoodsType"].AsInt == iGoods);
 
