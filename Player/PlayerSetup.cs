@@ -26,6 +26,7 @@ public static partial class PlayerSetup
 		RegisterGuild();
 		RegisterSkill();
 		RegisterDungeons();
+		RegisterArena();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.

@@ -69,6 +69,7 @@ namespace TM_GameServer
 			AddMailApis();
 			RegisterGuild();
 			AddDungeonAPIs();
+			AddArenaAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer
