@@ -21,7 +21,7 @@ public class SkillTests
 		if (!bLearn) return;
 		Program.Execute("touch " + m_strSlot + "1");
 		Program.Execute("touch " + m_strLearn + "m_GOLDLEARN");
-		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"700\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"700\""));
 	}
 
 	[Fact]
@@ -33,11 +33,11 @@ public class SkillTests
 		string strScreen = TestGame.Screen();
 		Assert.Contains(m_strLearn + "m_GOLDCOST  \"300\"", strScreen);
 		Assert.Contains(m_strPage + "m_vButtonLocalize  \"Learn\"", strScreen);
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", strScreen);
 		Program.Execute("touch " + m_strLearn + "m_GOLDLEARN");
 		Assert.True(TestGame.Shows(m_strPage + "m_vButtonLocalize  \"Level up\""));
 		strScreen = TestGame.Screen();
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"700\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"700\"", strScreen);
 		Assert.Contains(m_strSlot + "1/stat0/m_LEVEL  \"1/3\"", strScreen);
 		Assert.DoesNotContain(m_strSlot + "1/m_SlotLock", strScreen);
 	}
@@ -62,7 +62,7 @@ public class SkillTests
 		Assert.Contains(m_strPage + "m_GOLD  \"200\"", TestGame.Screen());
 		Program.Execute("touch " + m_strPage + "m_ACTIVEGOLD");
 		Assert.True(TestGame.Shows(m_strSlot + "1/stat0/m_LEVEL  \"2/3\""));
-		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"500\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"500\"", TestGame.Screen());
 	}
 
 	// The first skill's next level needs a higher character level: no gold button, only the odin one, which asks first.
