@@ -182,7 +182,7 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vConsecutivelyTimeLabel  \"" + string.Format(Localization.Get("text_key_seconds"), 1)), 40));
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vAPText  \"29/30\"", TestGame.Screen());
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "m_vConsecutivelyObject/btn_cancel"), 40));
-		Assert.Equal(28, Account("stage-9").m_dicResources[(int)TM_ResourceType.adv_point]);
+		Assert.True(TestGame.RunUntil(() => Account("stage-9").m_dicResources[(int)TM_ResourceType.adv_point] == 28, 40));
 		// the second round's window shows the gold the server paid for the first, the same clear
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "gold  \"" + (vAcc.m_dicResources[(int)TM_ResourceType.gold] - lGold) + "\""), 5));
 
