@@ -183,11 +183,13 @@ public static partial class PlayerSetup
 
 	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory, the gold and fame
 	// labels inside the objects that show them), their new-marks, the current-screen marks with the shortcut touch areas, and the places of
-	// the shortcuts; the channel shows its number.
+	// the shortcuts; the channel shows its number. The scene's root UI holds the top menu (the code refreshes the one it finds there after a
+	// call; the stage select holds its menu in its own root UI).
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
 	{
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		vMenu.a_eMenuType = eStyle;
+		if (eStyle != TM_MenuStyle.StageSelect) Set(vUI, "m_vRootUI", vUI.gameObject);
 		string[] vOBJs = Names(typeof(TM_TopMenuCtrl.TM_MenuGameObjects));
 		GameObject[] vMenuOBJs = (GameObject[])Fill(vMenu, "m_vMenuGameObjects", vMenu.gameObject, vOBJs);
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back].AddComponent<UISprite>();

@@ -142,6 +142,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
 		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vOdinText  \"0\"", TestGame.Screen());
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
