@@ -1,6 +1,7 @@
 // The shop as the Player reaches it from the town: the top menu's shop buttons open the catalogue, an item bought
 // with gold or odin (the server takes the price and adds the goods), the town's mystery box, item atlas and set
-// packages, the town's event button opening the package tab; then the shortage and unpaid refusals.
+// packages, the town's event button opening the package tab; then the shortage refusals and the real-money ones
+// (unpaid, or paid with a receipt the server does not know).
 using System;
 using UnityEngine;
 using Xunit;
@@ -35,6 +36,18 @@ public class ShopTests
 		Touch(strName);
 		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Buy this item?\"")));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+	}
+
+	// the touch with the store answering purchases paid (the test's own setting), until the screen shows the text
+	static void Paid(string strTouch, string strShown)
+	{
+		GoogleIAPStandIn.m_bPaid = true;
+		try
+		{
+			Program.Execute("touch " + strTouch);
+			Assert.True(TestGame.RunUntil(() => Shows(strShown)));
+		}
+		finally { GoogleIAPStandIn.m_bPaid = false; }
 	}
 
 	static void CloseBox(string strButtons)
@@ -119,7 +132,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void ARealMoneyItemIsListedAtTheStorePrice_UnpaidItIsRefusedAndNothingIsAdded()
+	public void ARealMoneyItemIsListedAtTheStorePrice_UnpaidOrWithoutAReceiptTheServerKnowsItIsRefused()
 	{
 		TestGame.EnterTown("shop-5", "ShopCash");
 		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
@@ -130,6 +143,12 @@ public class ShopTests
 		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
 		CloseBox("OneButton/btn0");
 		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
+		Assert.Equal(10, Resource("shop-5", TM_ResourceType.odin));
+
+		// paid by the test's own setting: the order goes to the game's server, which holds no receipt of it and refuses it
+		Touch("50 Odin");
+		Assert.True(TestGame.RunUntil(() => Shows(m_strBox + "m_vMessageLabel  \"Buy this item?\"")));
+		Paid(m_strBox + "TwoButton/btn0", m_strBox + "m_vMessageLabel  \"The purchase receipt is not valid.\"");
 		Assert.Equal(10, Resource("shop-5", TM_ResourceType.odin));
 	}
 
@@ -185,7 +204,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheTownsSetPackageButtonPricesTheSetAtTheStorePrice_UnpaidTheSetIsRefused()
+	public void TheTownsSetPackageButtonPricesTheSetAtTheStorePrice_UnpaidOrWithoutAKnownReceiptTheSetIsRefused()
 	{
 		const string strAtlas = "/ui_scene_item_atlas/";
 		TestGame.EnterTown("shop-7", "ShopSets");
@@ -199,6 +218,13 @@ public class ShopTests
 		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"Buy this item?\"")));
 		Program.Execute("touch " + strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"The purchase failed: billing unavailable\"")));
+		Assert.Equal(lItems, TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count);
+
+		// paid by the test's own setting: the server holds no receipt of the order and refuses the set
+		Program.Execute("touch " + strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
+		Program.Execute("touch " + strAtlas + "m_vBuyBtn");
+		Assert.True(TestGame.RunUntil(() => Shows(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"Buy this item?\"")));
+		Paid(strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0", strAtlas + "m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"The purchase receipt is not valid.\"");
 		Assert.Equal(lItems, TestGame.a_vServer.a_vState.FindByID("shop-7").m_vITEMs.Count);
 	}
 

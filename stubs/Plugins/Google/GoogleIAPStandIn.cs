@@ -1,6 +1,7 @@
 // Stand-in for the Java plug-in com.bramerex.travialib.GoogleIAP (Google Play billing; not its code).
 // Nothing is bought: product requests answer the asked products that the store's catalogue prices (the start sets
-// it from the game's shop rows) and purchases answer failed. Answers go as messages to the purchase manager's object.
+// it from the game's shop rows) and purchases answer failed, unless a test has set them paid (an order the game's
+// server has no receipt of). Answers go as messages to the purchase manager's object.
 using System;
 
 public static class GoogleIAPStandIn
@@ -12,6 +13,8 @@ public static class GoogleIAPStandIn
 
 	// the store's catalogue: a product's price in KRW, or null for a product the store does not sell
 	public static Func<string, string> m_fnPrice = strSKU => null;
+	// purchases answered paid: set by a test only
+	public static bool m_bPaid = false;
 
 	// ExecCMD(skus or sku, payload, public key, command)
 	public static object Call(string strMethod, object[] vArgs)
@@ -24,7 +27,10 @@ public static class GoogleIAPStandIn
 		{
 			// answer: "sku=title=currency=price;" for each asked product the store knows
 			case REQUEST_PRODUCT: PluginStandIns.Send(m_strTargetOBJ, "ProductInfoCallback", Products(Convert.ToString(vArgs[0]))); break;
-			case PURCHASE_ITEM: PluginStandIns.Send(m_strTargetOBJ, "PurchaseCallbackFailed", "billing unavailable"); break;
+			case PURCHASE_ITEM:
+				if (m_bPaid) PluginStandIns.Send(m_strTargetOBJ, "PurchaseCallback", "{\"response\":\"0\",\"productId\":\"" + vArgs[0] + "\",\"orderId\":\"order-" + vArgs[0] + "\",\"purchaseToken\":\"token-" + vArgs[0] + "\"}");
+				else PluginStandIns.Send(m_strTargetOBJ, "PurchaseCallbackFailed", "billing unavailable");
+				break;
 		}
 		return null;
 	}
