@@ -211,6 +211,53 @@ public class MailTests
 		Assert.Contains(vMail, vState.m_vMails);
 	}
 
+	// The invite menu's search for the name, and a request to the player found.
+	static void Request(string strNick)
+	{
+		Program.Execute("type " + FInvite + "m_vMakeGameFriendInput " + strNick);
+		Touch(FInvite + "btn_find");
+		Settle();
+		Shown(Label(FFound + "m_vNickNameLabel", strNick));
+		Touch(FFound + "FRIEND_ADD");
+	}
+
+	// A request cancelled by its sender, another refused by its receiver; a friend's detail opens its profile.
+	[Fact]
+	public void ARequestIsCancelledBySenderOrRefusedByReceiver_AFriendsDetailOpensItsProfile()
+	{
+		LeaveNickPrompt();
+		Enter("mail-c2", "CancelB");
+		Enter("mail-c1", "CancelA");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.Account vA = vState.FindByID("mail-c1"), vB = vState.FindByID("mail-c2");
+		OpenFriends("tab_tm_invite_game_friend");
+		Request("CancelB");
+		Touch(FInvite + "tab_send_wait");
+		Shown(Label(FWait + "m_vNickNameLabel", "CancelB"));
+		Touch(FWait + "FRIEND_CANCEL");
+		Answer("text_key_ui_req_cancel_mssage");
+		Gone(Label(FWait + "m_vNickNameLabel", "CancelB"));
+		Assert.Empty(vA.m_vInvitesSent);
+		Request("CancelB");
+		Settle();
+
+		Enter("mail-c2", "CancelB");
+		OpenFriends("tab_tm_invite_game_friend");
+		Shown(Label(FWait + "m_vNickNameLabel", "CancelA"));
+		Touch(FWait + "FRIEND_NEGATIVE");
+		Answer("text_key_negative_ask_ok");
+		Gone(Label(FWait + "m_vNickNameLabel", "CancelA"));
+		Assert.Empty(vA.m_vInvitesSent);
+		Assert.Empty(vB.m_dicFriends);
+
+		// friends (as an accepted request leaves them): B's list opens A's detail in the profile window
+		vA.m_dicFriends[vB.m_lSerialNO] = vB.m_dicFriends[vA.m_lSerialNO] = DateTime.MinValue;
+		Touch(F + "tab_tm_game_friend");
+		Shown(Label(FList + "m_vNickNameLabel", "CancelA"));
+		Touch(FList + "FRIEND_INFO");
+		Shown(Label(T + "m_vTopMenu/m_vUserNameLabel", "CancelA"));
+	}
+
 	// A request refused: to a friend already, with the account's own list full, with the other's list full (server.json "FriendMax").
 	[Fact]
 	public void AFriendRequestIsRefused_ToAFriend_WithTheOwnListFull_WithTheOthersListFull()
@@ -223,11 +270,7 @@ public class MailTests
 		OpenFriends("tab_tm_invite_game_friend");
 		void Ask(string strKEY)
 		{
-			Program.Execute("type " + FInvite + "m_vMakeGameFriendInput LimitB");
-			Touch(FInvite + "btn_find");
-			Settle();
-			Shown(Label(FFound + "m_vNickNameLabel", "LimitB"));
-			Touch(FFound + "FRIEND_ADD");
+			Request("LimitB");
 			Answer(strKEY);
 		}
 		void Fill(TM_GameServer.Account v) { for (long l = 1; l <= vState.GetConfigINT("FriendMax"); l++) v.m_dicFriends[-l] = DateTime.MinValue; }
