@@ -288,7 +288,7 @@ public class MailTests
 	}
 
 	[Fact]
-	public void ASendIsRefused_ForMoreGoldThanHeld_AnEmptyNameAndTheSendersOwnName()
+	public void ASendIsRefused_ForMoreGoldThanHeld_AnEmptyNameAndTheSendersOwnName_AndByTheServer()
 	{
 		LeaveNickPrompt();
 		Enter("mail-s2", "GoldTarget");
@@ -310,6 +310,20 @@ public class MailTests
 		Program.Execute("type " + Send + "select/m_vSearchInput  ");
 		Touch(Send + "select/btn_search");
 		Answer("text_key_ui_send_gold_msg_08");
+
+		// the server holds less gold than the game was last told (spent elsewhere): it refuses the send, which stays unsent
+		Program.Execute("type " + Send + "select/m_vSearchInput GoldTarget");
+		Touch(Send + "select/btn_search");
+		Shown(Label(Send + "select/m_vGrid/ui_friend_item(Clone)/m_vNickNameLabel", "GoldTarget"));
+		Touch(Send + "select/m_vGrid/ui_friend_item(Clone)/m_vSendGoldTargetButton");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		vState.FindByID("mail-s1").m_dicResources[(int)TM_ResourceType.gold] = 50;
+		Shown(Label(Send + "setting/quantity", "100"));
+		Touch(Send + "setting/btn_send");
+		Answer("text_key_ui_send_gold_msg_01", "GoldTarget", 100, 1);
+		Settle();
+		Shown(Send + "setting/btn_send");
+		Assert.DoesNotContain(vState.m_vMails, v => v.m_lTo == vState.FindByID("mail-s2").m_lSerialNO);
 	}
 
 	[Fact]

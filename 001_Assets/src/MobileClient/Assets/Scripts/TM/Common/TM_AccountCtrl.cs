@@ -724,6 +724,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 		int iResult = TM_JSONCtrl.GetINT(vTable0[0], "Result", 0);
 		if (0 != iResult) {
+			m_bAPIResultFail = true;
 			m_eSTEP = STEP.Completed;
 			return;
 		}
