@@ -181,6 +181,7 @@ public class MailTests
 		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold];
 		Touch(T + "m_vTopMenu/Mail");
 		Shown(Label(Letters + "m_LetterCountLabel", "1/300"));
+		Shown(Label(Letter + "m_vLetterTitle", "Game Master"));
 		Shown(Label(Letter + "m_vLetterMsg", Localization.Get("text_key_mail_reward") + "\n" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 500)));
 		Shown(Label(Letter + "m_vContentQuantity", "500"));
 		Touch(Letters + "m_vAllGetButton");
