@@ -31,6 +31,7 @@ public static partial class PlayerSetup
 	{
 		TopMenu(vUI, TM_MenuStyle.Inventory);
 		GameObject vRoot = vUI.gameObject;
+		Set(vUI, "m_vRootUI", vRoot);	// the root UI holds the top menu, whose gold the code refreshes after a call
 		Fill(vUI, "m_vCharSLOTs", vRoot, Numbered("char", 3));
 		GameObject[] vTabs = (GameObject[])Fill(vUI, "m_vInventoryTabList", vRoot, Names(vUI.GetType().GetNestedType("TM_InventoryTabType", m_eFlags)));
 		string[] vTabTypes = { null, "TM_CharacterInfoCtrl", "TM_GrowItemCtrl", "TM_MixItemCtrl", "TM_AdvancementItemCtrl", "TM_TranscendItemCtrl", "TM_ReinforceItemCtrl", "TM_ItemSellCtrl" };
@@ -52,18 +53,27 @@ public static partial class PlayerSetup
 		Fill(vGrow, "m_vGrowItemSet", vTabs[2], Numbered("slotitem", 10));
 		foreach (string strSet in new[] { "m_vGrowTweenICONSet", "m_vGrowTweenBGSet" })
 			foreach (GameObject vTween in (GameObject[])Fill(vGrow, strSet, vTabs[2], Numbered(strSet.Substring(11), 10)))
-			{
-				vTween.AddComponent<TweenPosition>().enabled = false;
-				vTween.AddComponent<TweenScale>().enabled = false;
-				vTween.AddComponent<TweenAlpha>().enabled = false;
-			}
+				Tweens(vTween);
 		Touch(Child(vTabs[2], "start"), (MonoBehaviour)vUI, "OnItemGrowthStartBtnClick");
+		// the mix, advance and transcend tabs: their items, start buttons and the flying material (the mix shows its result when it lands)
+		foreach ((int iTab, string[] vItems, string strButton, string strStart, string strTween) in new[] {
+			(3, new[] { "m_vItemUI", "m_vMatItemUI", "m_vResultItemUI" }, "m_vMixBtn", "OnItemMixStartBtnClick", "m_vMixItem"),
+			(4, new[] { "m_vItemUI" }, "m_vAdvancementBtn", "OnItemAdvancementStartBtnClick", "m_vRequireElementalStoneIMGInfo"),
+			(5, new[] { "m_vItemUI", "m_vMatItemUI" }, "m_vTransBtn", "OnItemTranscendStartBtnClick", "m_vTransMaterialItem") })
+		{
+			Component vTab = vTabs[iTab].GetComponent(Game(vTabTypes[iTab]));
+			foreach (string strItem in vItems) ((GameObject)Get(vTab, strItem)).AddComponent<TM_ItemCtrl>();
+			Touch((GameObject)Get(vTab, strButton), (MonoBehaviour)vUI, strStart);
+			object vTween = Get(vTab, strTween);
+			TweenAlpha vLand = Tweens(vTween as GameObject ?? ((Component)vTween).gameObject);
+			if (iTab == 3) vLand.onFinished.Add(new EventDelegate((MonoBehaviour)vTab, "OnItemMixFinished"));
+		}
 		Fill(vUI, "m_vItemListGrid", vRoot, Names(typeof(TM_InventoryIconType)));
 		Touch(Child(vRoot, "btn_inven_levelup"), (MonoBehaviour)vUI, "OnInventoryLevelup");
 		Set(vUI, "m_vItemListPanel", Child(vRoot, "m_vItemListPanel").AddComponent<UIPanel>());
 		string[] vItemTabs = Names(typeof(TM_ItemTabType));
 		foreach (GameObject vTab in (GameObject[])Fill(vUI, "m_vItemTabList", vRoot, Prefix("tab_", vItemTabs)))
-			vTab.AddComponent<BoxCollider2D>();
+			Touch(vTab, (MonoBehaviour)vUI, "OnEquipTabSelect").parameters[0].obj = vTab;
 		Fill(vUI, "m_vItemTabSelectList", vRoot, Prefix("select_", vItemTabs));
 		Fill(vUI, "m_vItemTabNewList", vRoot, Prefix("new_", vItemTabs));
 		GameObject[] vPopups = (GameObject[])Fill(vUI, "m_vPopupDetail", vRoot, Names(vUI.GetType().GetNestedType("TM_PopupDetailType", m_eFlags)));
@@ -104,6 +114,16 @@ public static partial class PlayerSetup
 		Fill(vUI, "m_vChemiValue", vRoot, Prefix("value_", vChemis));
 		Fill(vUI, "m_vChemiTransform", vRoot, Prefix("place_", vChemis));
 		Labels(vRoot);
+	}
+
+	// An object that flies: its position, scale and alpha tweens, still until played.
+	static TweenAlpha Tweens(GameObject vOBJ)
+	{
+		vOBJ.AddComponent<TweenPosition>().enabled = false;
+		vOBJ.AddComponent<TweenScale>().enabled = false;
+		TweenAlpha vAlpha = vOBJ.AddComponent<TweenAlpha>();
+		vAlpha.enabled = false;
+		return vAlpha;
 	}
 
 	static string[] Numbered(string strPrefix, int iCount)

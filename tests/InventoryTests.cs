@@ -25,7 +25,7 @@ public class InventoryTests
 	public void TheInventoryShowsTheItemCountTheEquippedItemsAndTheCharacter()
 	{
 		string strScreen = OpenInventory("inv-open", "InvOpen");
-		Assert.Contains(m_strScene + "m_vItemCount  \"7/50\"", strScreen);
+		Assert.Contains(m_strScene + "m_vItemCount  \"12/50\"", strScreen);
 		Assert.Contains(m_strScene + "characterinfo/m_vName  \"InvOpen\"", strScreen);
 		Assert.Contains(m_strScene + "characterinfo/m_vLevel  \"Lv. 1\"", strScreen);
 		Assert.Contains(m_strScene + "equip_weapon/m_vItemName  \"" + Localization.Get("text_key_item_1001") + "\"", strScreen);
@@ -59,7 +59,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
 		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/m_vGoldText  \"1,050\""));
-		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"6/50\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"11/50\""));
 	}
 
 	// A locked item and an equipped one offer no sale; unlocked, the item can be sold again.
@@ -141,10 +141,49 @@ public class InventoryTests
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
-		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"12/60\""));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
-		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vItemCount  \"12/60\"", TestGame.Screen());
+	}
+
+	// The armor tab: the equipped armor, a spare one, two at level 20, and the set pieces (a helmet at level 20, two imperishable).
+	static void OpenArmorItem(string strUser, string strNick, int iItem, string strSmith)
+	{
+		OpenInventory(strUser, strNick);
+		Program.Execute("touch " + m_strScene + "tab_armor");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)#7/"));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#" + iItem);
+		if (strSmith != null) Program.Execute("touch " + m_strScene + "item/" + strSmith);
+	}
+
+	// Two armors at level 20 make one of the next grade at level 1 for the grade's mix cost (the equipped and the spare armor stay).
+	[Fact]
+	public void TwoItemsAtLevelTwentyMixIntoOneOfTheNextGrade()
+	{
+		OpenArmorItem("inv-mix", "InvMix", 3, "mix");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strScene + "mix/m_vItemUI/m_vItemUpgrade  \"20\"") && TestGame.Screen().Contains("big/ui_item(Clone)/m_vItemUpgrade  \"20\"")
+			&& !TestGame.Screen().Contains("big/ui_item(Clone)#2/"), 30));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Assert.True(TestGame.Shows(m_strScene + "mix/m_vRequireGold  \"200\""));
+		Program.Execute("touch " + m_strScene + "mix/m_vMixBtn");
+		Assert.True(TestGame.Shows(m_strScene + "mix/m_vMixResultCtrl/m_vItemUI/m_vItemRarity  \"Advanced\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "mix/m_vMixResultCtrl/m_vItemUI/m_vItemUpgrade  \"1\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"800\"", strScreen);
+		Assert.Equal(new[] { "0", "0", "1" }, TestGame.a_vServer.a_vState.FindByID("inv-mix").m_vITEMs.Where(v => v["Item ID"] == "1002").Select(v => v["Grade"]).OrderBy(s => s));
+	}
+
+	[Fact]
+	public void ALockedItemIsNotMixed()
+	{
+		OpenArmorItem("inv-mix-lock", "InvMixLock", 3, null);
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "item/mix");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"A locked item cannot be mixed.\""));
+		Assert.DoesNotContain(m_strScene + "mix/m_vItemUI/", TestGame.Screen());
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's server (not the real server): the item calls of the inventory (equip, sell, grow,
-// lock, inventory expansion) and the skill calls (learn, equip, stat up), computed from the account's items and resources and the shipped charts (item,
+// mix, advance, transcend, lock, inventory expansion) and the skill calls (learn, equip, stat up), computed from the account's items and resources and the shipped charts (item,
 // grade, core level, skill, skill level), and the spare items a new character's account owns.
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,9 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_item_sell", ItemSell);
 			m_dicAPIs.Add("tm_item_grow", ItemGrow);
 			m_dicAPIs.Add("tm_item_lock", ItemLock);
+			m_dicAPIs.Add("tm_item_mix", ItemMix);
+			m_dicAPIs.Add("tm_item_advance", ItemAdvance);
+			m_dicAPIs.Add("tm_item_trans", ItemTrans);
 			m_dicAPIs.Add("tm_inven_levelup", InvenLevelup);
 			m_dicAPIs.Add("tm_skill_learn", SkillLearn);
 			m_dicAPIs.Add("tm_skill_equip", SkillEquip);
@@ -77,7 +80,9 @@ namespace TM_GameServer
 		}
 
 		// A character's account owns, besides its start items, spare ones of its class: three weapons, one of them
-		// near its next level, an armor, and a hero weapon (given once, when the data of a character is first loaded).
+		// near its next level, an armor, and a hero weapon; two armors at the last level to mix, and of its class's
+		// set, a piece at the last level to advance (with the halcon of its element) and two imperishable ones to transcend (given once, when the data
+		// of a character is first loaded).
 		void GrantSpareItems(Account vAcc)
 		{
 			for (int iSlot = 0; iSlot < vAcc.m_vCHARs.Length && !vAcc.m_bSpareItems; iSlot++)
@@ -87,11 +92,26 @@ namespace TM_GameServer
 				vAcc.m_bSpareItems = true;
 				JSONNode vClass = ChartRow("TM_CLASS_CHART", I(vChar, "Class ID"));
 				int iWeapon = vClass["iPart0"].AsInt, iArmor = vClass["iPart1"].AsInt;
-				foreach (int[] v in new[] { new[] { iWeapon, 0, 190 }, new[] { iWeapon, 0, 0 }, new[] { iWeapon, 0, 0 }, new[] { iArmor, 0, 0 }, new[] { iWeapon, 3, 0 } })
-					vAcc.m_vITEMs.Add(R("Slot Index", iSlot, "GUID", m_vState.NewItemGUID(), "Item ID", v[0], "EXP", v[2], "Grade", v[1], "Upgrade", 1,
-										"Transcendence", 0, "Reinforce", 0, "Lock", 0, "Gear SET0", 0, "Gear SET1", 0, "Gear SET2", 0,
-										"OptionID0", 0, "OptionID1", 0, "OptionID2", 0, "OptionRateID0", 0, "OptionRateID1", 0, "OptionRateID2", 0));
+				List<int[]> vGrant = new List<int[]> { new[] { iWeapon, 0, 190, 1 }, new[] { iWeapon, 0, 0, 1 }, new[] { iWeapon, 0, 0, 1 }, new[] { iArmor, 0, 0, 1 }, new[] { iWeapon, 3, 0, 1 },
+														 new[] { iArmor, 0, 0, 20 }, new[] { iArmor, 0, 0, 20 } };
+				int[] vSet = s_dicCharts["TM_ITEM_CHART"].Values.Where(v => v["iSetGroup"].AsInt > 0 && v["btKind"].AsInt >= 2 && v["iClassCode"].AsInt == 1 << (I(vChar, "Class ID") - 1))
+															.Select(v => v["iID"].AsInt).Take(3).ToArray();
+				if (vSet.Length == 3)
+				{
+					vGrant.AddRange(new[] { new[] { vSet[0], 0, 0, 20 }, new[] { vSet[1], 7, 0, 20 }, new[] { vSet[2], 7, 0, 1 } });
+					int iHalcon = 101 + ChartRow("TM_ITEM_CHART", vSet[0])["btElementType"].AsInt;
+					vAcc.m_dicResources[iHalcon] = Count(vAcc, iHalcon) + ChartRow("TM_ITEM_GRADE_CHART", 1)["iGradeupItem"].AsInt;
+				}
+				foreach (int[] v in vGrant)
+					vAcc.m_vITEMs.Add(NewItem(iSlot, v[0], v[1], v[2], v[3]));
 			}
+		}
+
+		Row NewItem(int iSlot, int iItemID, int iGrade, long lEXP, int iUpgrade)
+		{
+			return R("Slot Index", iSlot, "GUID", m_vState.NewItemGUID(), "Item ID", iItemID, "EXP", lEXP, "Grade", iGrade, "Upgrade", iUpgrade,
+					 "Transcendence", 0, "Reinforce", 0, "Lock", 0, "Gear SET0", 0, "Gear SET1", 0, "Gear SET2", 0,
+					 "OptionID0", 0, "OptionID1", 0, "OptionID2", 0, "OptionRateID0", 0, "OptionRateID1", 0, "OptionRateID2", 0);
 		}
 
 		// the character row with its inventory size, the odin of the next step and the slots it adds (0, 0 at the last size)
@@ -197,6 +217,64 @@ namespace TM_GameServer
 			vItem["EXP"] = Text(I(vItem, "Upgrade") >= iMax ? 0 : lEXP);
 			vAcc.m_vITEMs.RemoveAll(vMATs.Contains);
 			return Answer(0, One(R("Result", 0)), new[] { Resource(vAcc, m_iGold), Resource(vAcc, m_iOdin) }, One(vItem), vMATs.Select(v => R("GUID", v["GUID"])));
+		}
+
+		static JSONNode ItemData(Row vItem) { return ChartRow("TM_ITEM_CHART", I(vItem, "Item ID")); }
+		static bool IsFree(Row vItem) { return vItem != null && !IsEquipped(vItem) && vItem.L("Lock") == 0; }
+		static long GradeCost(Row vItem, string strCost) { return (long)(ChartRow("TM_ITEM_GRADE_CHART", I(vItem, "Grade") + 1)[strCost].AsInt * CostRate(vItem)); }
+
+		// v5 the item, v6 the material: two free items of one kind and grade below imperishability, both at level 20 or more,
+		// make one of the next grade at level 1 for the grade's mix cost in gold (-19 short)
+		JSONNode ItemMix(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vItem = vAcc == null ? null : Item(vAcc, c.L(5)), vMAT = vAcc == null ? null : Item(vAcc, c.L(6));
+			if (!IsFree(vItem) || !IsFree(vMAT) || vItem == vMAT || I(vItem, "Upgrade") < 20 || I(vMAT, "Upgrade") < 20 || I(vItem, "Grade") != I(vMAT, "Grade")
+				|| I(vItem, "Grade") >= 7 || ItemData(vItem)["btKind"].AsInt != ItemData(vMAT)["btKind"].AsInt)
+				return Result(-1);
+			if (!Pay(vAcc, 0, GradeCost(vItem, "iMixCost")))
+				return Result(-19);
+
+			Row vNew = NewItem(I(vItem, "Slot Index"), I(vItem, "Item ID"), I(vItem, "Grade") + 1, 0, 1);
+			vAcc.m_vITEMs.RemoveAll(v => v == vItem || v == vMAT);
+			vAcc.m_vITEMs.Add(vNew);
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)), One(vNew), new[] { R("GUID", vItem["GUID"]), R("GUID", vMAT["GUID"]) });
+		}
+
+		// v5 the item: at level 20 or more, below imperishability, of an element: the next grade at level 1 for the grade's
+		// cost in gold (-19 short) and its count of the element's halcon
+		JSONNode ItemAdvance(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vItem = vAcc == null ? null : Item(vAcc, c.L(5));
+			int iHalcon = vItem == null ? 0 : 101 + ItemData(vItem)["btElementType"].AsInt;
+			if (vItem == null || I(vItem, "Upgrade") < 20 || I(vItem, "Grade") >= 7 || iHalcon > 105 || Count(vAcc, iHalcon) < GradeCost(vItem, "iGradeupItem"))
+				return Result(-1);
+			if (!Pay(vAcc, 0, GradeCost(vItem, "iGradeupCost")))
+				return Result(-19);
+
+			vAcc.m_dicResources[iHalcon] = Count(vAcc, iHalcon) - GradeCost(vItem, "iGradeupItem");
+			vItem["Grade"] = Text(I(vItem, "Grade") + 1);
+			vItem["Upgrade"] = "1";
+			vItem["EXP"] = "0";
+			return Answer(0, One(R("Result", 0)), new[] { Resource(vAcc, m_iGold), Resource(vAcc, iHalcon) }, One(vItem));
+		}
+
+		// v5 the item, v6 the material: an imperishable item at its last level takes a free imperishable one of its set
+		// group for one transcendence more (ten at most), for the grade's cost in gold (-19 short)
+		JSONNode ItemTrans(Call c)
+		{
+			Account vAcc = UpdateAccount(c);
+			Row vItem = vAcc == null ? null : Item(vAcc, c.L(5)), vMAT = vAcc == null ? null : Item(vAcc, c.L(6));
+			if (vItem == null || !IsFree(vMAT) || vItem == vMAT || I(vItem, "Grade") < 7 || I(vMAT, "Grade") < 7 || I(vItem, "Transcendence") >= 10
+				|| I(vItem, "Upgrade") < 20 + 2 * I(vItem, "Transcendence") || ItemData(vItem)["iSetGroup"].AsInt != ItemData(vMAT)["iSetGroup"].AsInt)
+				return Result(-1);
+			if (!Pay(vAcc, 0, GradeCost(vItem, "iTranscendCost")))
+				return Result(-19);
+
+			vItem["Transcendence"] = Text(I(vItem, "Transcendence") + 1);
+			vAcc.m_vITEMs.Remove(vMAT);
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)), One(vItem), One(R("GUID", vMAT["GUID"])));
 		}
 
 		// v4 the item: its lock turns over

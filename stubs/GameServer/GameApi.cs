@@ -289,8 +289,8 @@ namespace TM_GameServer
 			if (vAcc == null)
 				return Answer(-1);
 
-			List<Row> vResources = Resources(vAcc);
 			GrantSpareItems(vAcc);
+			List<Row> vResources = Resources(vAcc);
 			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).Select(v => WithInven(vAcc, v)).ToList();
 			return Answer(0, One(R("Table Type", 2)), vResources, One(R("Table Type", 3)), vCHARs,
 						  One(R("Table Type", 4)), vAcc.m_vITEMs, One(R("Table Type", 5)), vAcc.m_vSTAGEs,
