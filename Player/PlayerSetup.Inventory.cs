@@ -79,6 +79,12 @@ public static partial class PlayerSetup
 		GameObject[] vPopups = (GameObject[])Fill(vUI, "m_vPopupDetail", vRoot, Names(vUI.GetType().GetNestedType("TM_PopupDetailType", m_eFlags)));
 		string[] vPopupTypes = { "TM_CharacterInfoCtrl", "TM_DetailinfoCtrl", "TM_DetailinfoCtrl", "TM_MineralInfoCtrl", "TM_ItemResultCtrl", "TM_ItemResultCtrl" };
 		for (int i = 0; i < vPopups.Length; i++) { vPopups[i].AddComponent(Game(vPopupTypes[i])); vPopups[i].SetActive(false); }
+		// the result popups: the item after the smith's work, and the close button that goes back to the inventory
+		for (int i = 4; i < vPopups.Length; i++)
+		{
+			((GameObject)Get(vPopups[i].GetComponent(Game("TM_ItemResultCtrl")), "m_vItemUI")).AddComponent<TM_ItemCtrl>();
+			Touch(Child(vPopups[i], "close"), (MonoBehaviour)vUI, "OnCloseItemResultPopup");
+		}
 		// the item and compare popups: each shows its item, and its buttons (each with its text) equip, release all, sell and lock that item
 		GameObject[] vDetails = (GameObject[])Fill(vUI, "m_vDetailItem", vPopups[1], Names(vUI.GetType().GetNestedType("TM_DetailPopupItemType", m_eFlags)));
 		for (int i = 0; i < vDetails.Length; i++)

@@ -1,6 +1,6 @@
 // The inventory, as the Player reaches it from the town: the inventory button opens the item list (a new character
-// owns its two start items and five spare ones),
-// the equip slots and the character's stats.
+// owns its two start items and ten spare ones),
+// the equip slots and the character's stats; the smith's grow, mix, advance and transcend tabs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -185,5 +185,44 @@ public class InventoryTests
 		Program.Execute("touch " + m_strScene + "item/mix");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"A locked item cannot be mixed.\""));
 		Assert.DoesNotContain(m_strScene + "mix/m_vItemUI/", TestGame.Screen());
+	}
+
+	// The helmet at level 20 takes the grade's gold and a halcon of its element for the next grade; the result shows it at level 1.
+	[Fact]
+	public void AnItemAdvancesToTheNextGradeForGoldAndHalcon()
+	{
+		OpenArmorItem("inv-adv", "InvAdv", 5, "adv");
+		Assert.True(TestGame.Shows(m_strScene + "advancement/m_vRequireGold  \"500\""));
+		Assert.Contains(m_strScene + "advancement/m_vRequireElementalStone  \"1\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "advancement/m_vAdvancementBtn");
+		Assert.True(TestGame.Shows(m_strScene + "result/m_vItemUI/m_vItemRarity  \"Advanced\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "result/m_vItemUI/m_vItemUpgrade  \"1\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"500\"", strScreen);
+		Program.Execute("touch " + m_strScene + "result/close");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)#5/m_vItemRarity  \"Advanced\""));
+	}
+
+	// The imperishable cape at level 20 takes the boots of its set for one transcendence more, for the grade's gold:
+	// refused with a new account's gold, done once the account holds enough.
+	[Fact]
+	public void AnImperishableItemTranscendsWithAnotherOfItsSet()
+	{
+		OpenArmorItem("inv-trans", "InvTrans", 6, "trans");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)/m_vItemName  \"Berserker's Flame Boots\""));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Assert.True(TestGame.Shows(m_strScene + "transcend/m_vRequireGold  \"8,000\""));
+		Program.Execute("touch " + m_strScene + "transcend/m_vTransBtn");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.FindByID("inv-trans").m_dicResources[(int)TM_ResourceType.gold] = 9000;
+		OpenArmorItem("inv-trans", "InvTrans", 6, "trans");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)/m_vItemName  \"Berserker's Flame Boots\""));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "transcend/m_vTransBtn");
+		Assert.True(TestGame.Shows(m_strScene + "transcend#2/m_vItemUI/m_vItemName  \"Berserker's Flame Cape\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Assert.Equal("1", TestGame.a_vServer.a_vState.FindByID("inv-trans").m_vITEMs.Single(v => v["Item ID"] == "1105")["Transcendence"]);
+		Assert.DoesNotContain(TestGame.a_vServer.a_vState.FindByID("inv-trans").m_vITEMs, v => v["Item ID"] == "1107");
 	}
 }

@@ -81,7 +81,7 @@ namespace TM_GameServer
 
 		// A character's account owns, besides its start items, spare ones of its class: three weapons, one of them
 		// near its next level, an armor, and a hero weapon; two armors at the last level to mix, and of its class's
-		// set, a piece at the last level to advance (with the halcon of its element) and two imperishable ones to transcend (given once, when the data
+		// set (helmet, cape, shoes: the armor tab's), a piece at the last level to advance (with the halcon of its element) and two imperishable ones to transcend (given once, when the data
 		// of a character is first loaded).
 		void GrantSpareItems(Account vAcc)
 		{
@@ -94,7 +94,7 @@ namespace TM_GameServer
 				int iWeapon = vClass["iPart0"].AsInt, iArmor = vClass["iPart1"].AsInt;
 				List<int[]> vGrant = new List<int[]> { new[] { iWeapon, 0, 190, 1 }, new[] { iWeapon, 0, 0, 1 }, new[] { iWeapon, 0, 0, 1 }, new[] { iArmor, 0, 0, 1 }, new[] { iWeapon, 3, 0, 1 },
 														 new[] { iArmor, 0, 0, 20 }, new[] { iArmor, 0, 0, 20 } };
-				int[] vSet = s_dicCharts["TM_ITEM_CHART"].Values.Where(v => v["iSetGroup"].AsInt > 0 && v["btKind"].AsInt >= 2 && v["iClassCode"].AsInt == 1 << (I(vChar, "Class ID") - 1))
+				int[] vSet = s_dicCharts["TM_ITEM_CHART"].Values.Where(v => v["iSetGroup"].AsInt > 0 && new[] { 2, 4, 6 }.Contains(v["btKind"].AsInt) && v["iClassCode"].AsInt == 1 << (I(vChar, "Class ID") - 1))
 															.Select(v => v["iID"].AsInt).Take(3).ToArray();
 				if (vSet.Length == 3)
 				{

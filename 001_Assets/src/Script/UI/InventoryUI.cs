@@ -1687,9 +1687,6 @@ internal class TM_InventoryUI : TM_UIBaseEx
 				TM_ChatCtrl.CheckShowoff( M4NetCommon.SHOW_TYPE.Item, M4NetCommon.SHOW_KIND.Level, M4NetCommon.SHOW_ACTION_TYPE.None, (int)vAfterItem.a_eGrade * 1000 + vAfterItem.a_iUpgrade, vAfterItem ); // 아이템 강화
 			if( vItem.a_eGrade != vAfterItem.a_eGrade )
 				TM_ChatCtrl.CheckShowoff( M4NetCommon.SHOW_TYPE.Item, M4NetCommon.SHOW_KIND.Grade, M4NetCommon.SHOW_ACTION_TYPE.Advancement, (int)vAfterItem.a_eGrade, vAfterItem ); // 아이템 진화
-			
-			// json 갱신때문에 두번 호출
-			GetPopupDetail( eType ).SetActive( false );
 		}
 	}
 	
