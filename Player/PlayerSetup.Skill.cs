@@ -19,8 +19,9 @@ public static partial class PlayerSetup
 			// the tab's page: the active skills (the page shows and hides itself)
 			UnityEngine.Object.DestroyImmediate(((Component)Get(vTab, "m_vTabComponent")).gameObject);
 			GameObject vPage = Child(vTab.gameObject, "active");
-			Set(vPage.AddComponent<TM_SkillComponent_Active>(), "m_vGameObjectCtrl", vPage.AddComponent<TM_GameObjCtrl>());
-			TM_SkillComponent_Active vActive = vPage.GetComponent<TM_SkillComponent_Active>();
+			TM_GameObjCtrl vShow = vPage.AddComponent<TM_GameObjCtrl>();
+			TM_SkillComponent_Active vActive = vPage.AddComponent<TM_SkillComponent_Active>();
+			Set(vActive, "m_vGameObjectCtrl", vShow);
 			Set(vTab, "m_vTabComponent", vActive);
 			Fill(vActive, "m_vLearningComponents", vPage, new[] { "before", "after" });
 			SkillTouch((GameObject)Get(vActive, "m_vEquipCompoent"), vActive, "OnEQUIP");
@@ -39,7 +40,7 @@ public static partial class PlayerSetup
 			// the take-down group and its two skills, each slot touched to show it
 			TM_SkillGroupCtrl vGroup = ((TM_SkillGroupCtrl[])Fill((Component)Get(vActive, "m_vSlotItemCtrl"), "m_vSKILLGROUP", ((Component)Get(vActive, "m_vSlotItemCtrl")).gameObject, new[] { "takedown" }))[0];
 			FieldInfo vSlotType = Field(vGroup, "m_vSkillSlotType");
-			vSlotType.SetValue(vGroup, Enum.ToObject(vSlotType.FieldType, (int)TM_SkillGroup.TakeDown));
+			vSlotType.SetValue(vGroup, Enum.Parse(vSlotType.FieldType, "Active_TakeDown"));
 			// the page's learning panel, shown while the touched skill is not learned: its learning level, costs and buttons
 			TM_SKillLearningBefore vLearn = Parts(new TM_SKillLearningBefore(), (GameObject)Get(vActive, "m_vBeforeButton"));
 			SkillTouch((GameObject)Get(vLearn, "m_GOLDLEARN"), vActive, "OnGoldLearning");

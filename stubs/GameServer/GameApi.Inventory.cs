@@ -80,9 +80,9 @@ namespace TM_GameServer
 		}
 
 		// A character's account owns, besides its start items, spare ones of its class: three weapons, one of them
-		// near its next level, an armor, and a hero weapon; two armors at the last level to mix, and of its class's
-		// set (helmet, cape, shoes: the armor tab's), a piece at the last level to advance (with the halcon of its element) and two imperishable ones to transcend (given once, when the data
-		// of a character is first loaded).
+		// near its next level, an armor, and a hero weapon; two armors at the last level to mix; and of its class's
+		// set (helmet, cape, shoes: the armor tab's) a piece at the last level to advance, with the halcon of its
+		// element, and two imperishable ones to transcend (given once, when the data of a character is first loaded).
 		void GrantSpareItems(Account vAcc)
 		{
 			for (int iSlot = 0; iSlot < vAcc.m_vCHARs.Length && !vAcc.m_bSpareItems; iSlot++)
