@@ -42,6 +42,20 @@ public class SkillTests
 		Assert.DoesNotContain(m_strSlot + "1/m_SlotLock", strScreen);
 	}
 
+	// The gold is spent elsewhere meanwhile (the screen still shows it): the server refuses the learning.
+	[Fact]
+	public void ALearningBeyondTheGoldIsRefused()
+	{
+		OpenSkills("skill-gold", "SkillGold", false);
+		Program.Execute("touch " + m_strSlot + "1");
+		Assert.True(TestGame.Shows(m_strLearn + "m_GOLDCOST  \"300\""));
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.FindByID("skill-gold").m_dicResources[(int)TM_ResourceType.gold] = 100;
+		Program.Execute("touch " + m_strLearn + "m_GOLDLEARN");
+		Assert.True(TestGame.Shows("popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+		Assert.Contains(m_strPage + "m_vButtonLocalize  \"Learn\"", TestGame.Screen());
+		Assert.DoesNotContain(TestGame.a_vServer.a_vState.FindByID("skill-gold").m_vSKILLs, r => r["Skill ID"] == "10102" && r["Learning"] == "1");
+	}
+
 	// One skill of a group is equipped: the new one takes the first one's place.
 	[Fact]
 	public void ALearnedSkillIsEquippedInPlaceOfTheOtherOfItsGroup()
