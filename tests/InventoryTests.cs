@@ -175,8 +175,9 @@ public class InventoryTests
 		Assert.Equal(new[] { "0", "0", "1" }, TestGame.a_vServer.a_vState.FindByID("inv-mix").m_vITEMs.Where(v => v["Item ID"] == "1002").Select(v => v["Grade"]).OrderBy(s => s));
 	}
 
+	// A locked item, and an equipped one (the other armor at level 20, equipped), are not mixed.
 	[Fact]
-	public void ALockedItemIsNotMixed()
+	public void LockedAndEquippedItemsAreNotMixed()
 	{
 		OpenArmorItem("inv-mix-lock", "InvMixLock", 3, null);
 		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
@@ -184,6 +185,13 @@ public class InventoryTests
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "item/mix");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"A locked item cannot be mixed.\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#4");
+		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
+		Assert.True(TestGame.Shows(m_strScene + "equip_armor/m_vItemUpgrade  \"20\""));
+		Program.Execute("touch " + m_strScene + "slot_armor");
+		Program.Execute("touch " + m_strScene + "compare/mix");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"An equipped item cannot be mixed.\""));
 		Assert.DoesNotContain(m_strScene + "mix/m_vItemUI/", TestGame.Screen());
 	}
 
