@@ -182,8 +182,9 @@ public static partial class PlayerSetup
 		});
 	}
 
-	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory, the skill button the skill scene), their new-marks, the
-	// current-screen marks with the shortcut touch areas, and the places of the shortcuts; the channel shows its number.
+	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory,
+	// the skill button the skill scene), their new-marks, the current-screen marks with the shortcut touch areas, and the
+	// places of the shortcuts; the channel shows its number.
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
 	{
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
