@@ -1,6 +1,6 @@
 // The inventory, as the Player reaches it from the town: the inventory button opens the item list (a new character
-// owns its two start items and five spare ones),
-// the equip slots and the character's stats.
+// owns its two start items and ten spare ones),
+// the equip slots and the character's stats; the smith's grow, mix, advance and transcend tabs.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,7 +25,7 @@ public class InventoryTests
 	public void TheInventoryShowsTheItemCountTheEquippedItemsAndTheCharacter()
 	{
 		string strScreen = OpenInventory("inv-open", "InvOpen");
-		Assert.Contains(m_strScene + "m_vItemCount  \"7/50\"", strScreen);
+		Assert.Contains(m_strScene + "m_vItemCount  \"12/50\"", strScreen);
 		Assert.Contains(m_strScene + "characterinfo/m_vName  \"InvOpen\"", strScreen);
 		Assert.Contains(m_strScene + "characterinfo/m_vLevel  \"Lv. 1\"", strScreen);
 		Assert.Contains(m_strScene + "equip_weapon/m_vItemName  \"" + Localization.Get("text_key_item_1001") + "\"", strScreen);
@@ -59,7 +59,7 @@ public class InventoryTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
 		Assert.True(TestGame.Shows(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,050\""));
-		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"6/50\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"11/50\""));
 	}
 
 	// A locked item and an equipped one offer no sale; unlocked, the item can be sold again.
@@ -141,11 +141,97 @@ public class InventoryTests
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Add 10 slots to the inventory for 10 odin?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The inventory now holds 60 items.\""));
-		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"7/60\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"12/60\""));
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vOdinText  \"0\"", TestGame.Screen());
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 		Program.Execute("touch " + m_strScene + "btn_inven_levelup");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
-		Assert.Contains(m_strScene + "m_vItemCount  \"7/60\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vItemCount  \"12/60\"", TestGame.Screen());
+	}
+
+	// The armor tab: the equipped armor, a spare one, two at level 20, and the set pieces (a helmet at level 20, two imperishable).
+	static void OpenArmorItem(string strUser, string strNick, int iItem, string strSmith)
+	{
+		OpenInventory(strUser, strNick);
+		Program.Execute("touch " + m_strScene + "tab_armor");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)#7/"));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#" + iItem);
+		if (strSmith != null) Program.Execute("touch " + m_strScene + "item/" + strSmith);
+	}
+
+	// Two armors at level 20 make one of the next grade at level 1 for the grade's mix cost (the equipped and the spare armor stay).
+	[Fact]
+	public void TwoItemsAtLevelTwentyMixIntoOneOfTheNextGrade()
+	{
+		OpenArmorItem("inv-mix", "InvMix", 3, "mix");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strScene + "mix/m_vItemUI/m_vItemUpgrade  \"20\"") && TestGame.Screen().Contains("big/ui_item(Clone)/m_vItemUpgrade  \"20\"")
+			&& !TestGame.Screen().Contains("big/ui_item(Clone)#2/"), 30));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Assert.True(TestGame.Shows(m_strScene + "mix/m_vRequireGold  \"200\""));
+		Program.Execute("touch " + m_strScene + "mix/m_vMixBtn");
+		Assert.True(TestGame.Shows(m_strScene + "mix/m_vMixResultCtrl/m_vItemUI/m_vItemRarity  \"Advanced\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "mix/m_vMixResultCtrl/m_vItemUI/m_vItemUpgrade  \"1\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"800\"", strScreen);
+		Assert.Equal(new[] { "0", "0", "1" }, TestGame.a_vServer.a_vState.FindByID("inv-mix").m_vITEMs.Where(v => v["Item ID"] == "1002").Select(v => v["Grade"]).OrderBy(s => s));
+	}
+
+	// A locked item, and an equipped one (the other armor at level 20, equipped), are not mixed.
+	[Fact]
+	public void LockedAndEquippedItemsAreNotMixed()
+	{
+		OpenArmorItem("inv-mix-lock", "InvMixLock", 3, null);
+		Program.Execute("touch " + m_strScene + "item/m_vLockButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is locked.\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "item/mix");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"A locked item cannot be mixed.\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#4");
+		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
+		Assert.True(TestGame.Shows(m_strScene + "equip_armor/m_vItemUpgrade  \"20\""));
+		Program.Execute("touch " + m_strScene + "slot_armor");
+		Program.Execute("touch " + m_strScene + "compare/mix");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"An equipped item cannot be mixed.\""));
+		Assert.DoesNotContain(m_strScene + "mix/m_vItemUI/", TestGame.Screen());
+	}
+
+	// The helmet at level 20 takes the grade's gold and a halcon of its element for the next grade; the result shows it at level 1.
+	[Fact]
+	public void AnItemAdvancesToTheNextGradeForGoldAndHalcon()
+	{
+		OpenArmorItem("inv-adv", "InvAdv", 5, "adv");
+		Assert.True(TestGame.Shows(m_strScene + "advancement/m_vRequireGold  \"500\""));
+		Assert.Contains(m_strScene + "advancement/m_vRequireElementalStone  \"1\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "advancement/m_vAdvancementBtn");
+		Assert.True(TestGame.Shows(m_strScene + "result/m_vItemUI/m_vItemRarity  \"Advanced\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(m_strScene + "result/m_vItemUI/m_vItemUpgrade  \"1\"", strScreen);
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"500\"", strScreen);
+		Program.Execute("touch " + m_strScene + "result/close");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)#5/m_vItemRarity  \"Advanced\""));
+	}
+
+	// The imperishable cape at level 20 takes the boots of its set for one transcendence more, for the grade's gold:
+	// refused with a new account's gold, done once the account holds enough.
+	[Fact]
+	public void AnImperishableItemTranscendsWithAnotherOfItsSet()
+	{
+		OpenArmorItem("inv-trans", "InvTrans", 6, "trans");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)/m_vItemName  \"Berserker's Flame Boots\""));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Assert.True(TestGame.Shows(m_strScene + "transcend/m_vRequireGold  \"8,000\""));
+		Program.Execute("touch " + m_strScene + "transcend/m_vTransBtn");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_gold_shortage") + "\""));
+
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.FindByID("inv-trans").m_dicResources[(int)TM_ResourceType.gold] = 9000;
+		OpenArmorItem("inv-trans", "InvTrans", 6, "trans");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)/m_vItemName  \"Berserker's Flame Boots\""));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "transcend/m_vTransBtn");
+		Assert.True(TestGame.Shows(m_strScene + "transcend#2/m_vItemUI/m_vItemName  \"Berserker's Flame Cape\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
+		Assert.Equal("1", TestGame.a_vServer.a_vState.FindByID("inv-trans").m_vITEMs.Single(v => v["Item ID"] == "1105")["Transcendence"]);
+		Assert.DoesNotContain(TestGame.a_vServer.a_vState.FindByID("inv-trans").m_vITEMs, v => v["Item ID"] == "1107");
 	}
 }
