@@ -1,5 +1,6 @@
 // The dungeons: the daily dungeon's prepare popup (its boss explanations, difficulty marks, rate and element odin
-// labels, the insert button with the stage it loads, the buttons), the dungeon stage scenes, and the result's stones.
+// labels, the insert button with the stage it loads, the buttons), the dungeon stage scenes, the result's stones, and
+// the sweep of a cleared stage from its prepare window.
 using System;
 using UnityEngine;
 
@@ -38,5 +39,33 @@ public static partial class PlayerSetup
 		});
 		Scene("ui_stage_daily", "TM_PlayUI", NoMenu);
 		Resources.RegisterPrefab("ui_material_item_small", vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());
+		Scene("ui_scene_stage", "TM_StageUI", vUI => { StageScene(vUI); Sweep(vUI); });
+		// A run's row of a sweep's result: its number, EXP, gold and merit.
+		Resources.RegisterPrefab("ui_item_suppress", vOBJ =>
+		{
+			Component vItem = vOBJ.AddComponent(Game("TM_AcquisitionITEM"));
+			Fill(vItem, "m_vValues", vOBJ, Names(vItem.GetType().GetNestedType("E_ValueLabels", m_eFlags)));
+		});
+	}
+
+	// The stage prepare window's sweeps of one and of three runs (with their tickets' label, sprite and touch area) and
+	// the sweep's result window: the prepare window it goes back to, a label per drop grade at its place.
+	static void Sweep(Component vUI)
+	{
+		TM_StagePrepareCtrl vPrepare = (TM_StagePrepareCtrl)Get(vUI, "m_vPrepareWindow");
+		TM_SuppressionCtrl[] vSweeps = (TM_SuppressionCtrl[])Fill(vPrepare, "m_vSuppressionButtons", vPrepare.gameObject, new[] { "sweep_1", "sweep_3" });
+		for (int i = 0; i < vSweeps.Length; i++)
+		{
+			Set(vSweeps[i], "m_lUseTicketQuantity", (long)(i == 0 ? 1 : 3));
+			Wire(vSweeps[i], "m_vSprite", vSweeps[i].gameObject.AddComponent<UISprite>());
+			Touch(vSweeps[i].gameObject, vSweeps[i], "StartSuppression");
+			Wire(vSweeps[i], "m_vCollider", vSweeps[i].GetComponent<BoxCollider2D>());
+		}
+		TM_SuppressResultCtrl vResult = (TM_SuppressResultCtrl)Get(vPrepare, "m_vSuppressResult");
+		Wire(vResult, "m_vPrepareWindow", vPrepare);
+		string[] vGrades = Array.ConvertAll(new int[8], i => "grade");
+		Fill(vResult, "m_vResultGradeLabel", vResult.gameObject, vGrades);
+		Fill(vResult, "m_vResultGradeTransform", vResult.gameObject, Prefix("place_", vGrades));
+		vResult.gameObject.SetActive(false);
 	}
 }

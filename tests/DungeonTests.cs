@@ -1,5 +1,5 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
-// to its result and its stones; its refusal without a key and odin.
+// to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -77,5 +77,57 @@ public class DungeonTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal(0, Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
+	const string m_strPrepare = "/ui_scene_stage/m_vRootUI/m_vPrepareWindow/";
+
+	// Stage 1001 cleared Perfect on the server, the town's stage button, then the stage's button: its prepare window.
+	static void OpenClearedStage(string strUser, string strNick)
+	{
+		TestGame.EnterTown(strUser, strNick);
+		TM_GameServer.Account vAcc = Account(strUser);
+		vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+		vAcc.m_dicResources[(int)TM_ResourceType.gold_boost] = 2;
+		TestGame.EnterTown(strUser, strNick);
+		Program.Execute("touch /ui_castle_town01/btn_stage");
+		string strButton = "/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001";
+		Assert.True(TestGame.Shows(strButton));
+		Program.Execute("touch " + strButton);
+		Assert.True(TestGame.Shows(m_strPrepare + "boost_Gold"));
+	}
+
+	// A sweep of three runs with the gold boost on (two boosts left): a row per run, the first two with the boost's
+	// gold; the gold counted up, the boosts and three tickets used.
+	[Fact]
+	public void AClearedStageIsSweptThreeTimesWithAGoldBoost_ARowPerRunAndTheBoostsAndTicketsUsed()
+	{
+		OpenClearedStage("dungeon-3", "DungeonThree");
+		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"2\"", TestGame.Screen());
+		Assert.Contains(m_strPrepare + "Suppression_count  \"x 5\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPrepare + "boost_Gold");
+		Program.Execute("touch " + m_strPrepare + "sweep_3");
+		const string strRows = m_strPrepare + "m_vSuppressResult/m_vGrid/ui_item_suppress(Clone)";
+		Assert.True(TestGame.Shows(strRows + "#3/RepeatCount  \"Run 3\""));
+		Assert.True(TestGame.Shows(m_strPrepare + "m_vSuppressResult/m_vResultGold  \"Gold +450\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRows + "/Gold  \"100 (+75)\"", strScreen);
+		Assert.Contains(strRows + "#2/Gold  \"100 (+75)\"", strScreen);
+		Assert.Contains(strRows + "#3/Gold  \"100\"", strScreen);
+		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"0\"", strScreen);
+		Assert.Contains(m_strPrepare + "Suppression_count  \"x 2\"", strScreen);
+		Assert.Equal(2, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.suppress_boost]);
+		Assert.Equal(0, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.gold_boost]);
+		Assert.Equal(4, Account("dungeon-3").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+	}
+
+	// Three runs with two tickets left on the server: it refuses the sweep and the game says so.
+	[Fact]
+	public void ASweepIsRefusedWithTooFewTickets()
+	{
+		OpenClearedStage("dungeon-4", "DungeonFour");
+		Account("dungeon-4").m_dicResources[(int)TM_ResourceType.suppress_boost] = 2;
+		Program.Execute("touch " + m_strPrepare + "sweep_3");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_suppressboost_shortage") + "\""));
+		Assert.Equal(1, Account("dungeon-4").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
 	}
 }

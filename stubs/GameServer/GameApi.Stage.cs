@@ -17,7 +17,7 @@ namespace TM_GameServer
 	public partial class GameApi
 	{
 		// resource types (TM_ResourceType)
-		const int m_iAdvPoint = 301;
+		const int m_iAdvPoint = 301, m_iSweepTicket = 204;
 		static readonly int[] m_vBoostTypes = { 201, 202, 203 };
 		static readonly string[] m_vRankKeys = { "Perfect", "Good", "NotBad", "Failed" };
 
@@ -53,7 +53,12 @@ namespace TM_GameServer
 			if (vChar == null || vStage == null)
 				return Result(-1);
 
-			long lAdvPoint = c.I(13) == 1 ? 0 : vStage["lUseAdventurePoint"].AsLong;
+			// a sweep (v9 runs) takes its tickets of a stage cleared Perfect instead of adventure points: -60 too few
+			int iRuns = c.I(9);
+			string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture);
+			if (iRuns > 0 && (Count(vAcc, m_iSweepTicket) < iRuns || !vAcc.m_vSTAGEs.Any(v => v["Slot Index"] == strSlot && v.L("Stage ID") == c.I(5) && v.L("Perfect") > 0)))
+				return Result(-60);
+			long lAdvPoint = c.I(13) == 1 || iRuns > 0 ? 0 : vStage["lUseAdventurePoint"].AsLong;
 			long lGold = c.L(10) + c.L(11) + c.L(12);
 			if (Count(vAcc, m_iAdvPoint) < lAdvPoint)
 				return Result(-30);
@@ -62,19 +67,20 @@ namespace TM_GameServer
 
 			vAcc.m_dicResources[m_iAdvPoint] = Count(vAcc, m_iAdvPoint) - lAdvPoint;
 			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) - lGold;
+			vAcc.m_dicResources[m_iSweepTicket] = Count(vAcc, m_iSweepTicket) - iRuns;
 			int[] vUsed = new int[m_vBoostTypes.Length];
 			for (int i = 0; i < m_vBoostTypes.Length; ++i)
 			{
 				if (c.I(6 + i) == 1 && Count(vAcc, m_vBoostTypes[i]) > 0)
 				{
-					vAcc.m_dicResources[m_vBoostTypes[i]] = Count(vAcc, m_vBoostTypes[i]) - 1;
-					vUsed[i] = 1;
+					vUsed[i] = (int)Math.Min(Math.Max(1, iRuns), Count(vAcc, m_vBoostTypes[i]));	// a boost a run while they last
+					vAcc.m_dicResources[m_vBoostTypes[i]] = Count(vAcc, m_vBoostTypes[i]) - vUsed[i];
 				}
 			}
 
-			// the drop grades of each clear time (Perfect, Good, NotBad)
+			// the drop grades of each clear time (Perfect, Good, NotBad), or of each run of a sweep
 			List<Row> vGrades = new List<Row>();
-			for (int iTime = 0; iTime < 3; ++iTime)
+			for (int iTime = 0; iTime < Math.Max(3, iRuns); ++iTime)
 				for (int i = 0; i < vStage["iDropMAX"].AsInt; ++i)
 					vGrades.Add(R("Time Index", iTime, "Item Grade", m_vRandom.Next(vStage["iDropGradeMIN"].AsInt, vStage["iDropGradeMAX"].AsInt + 1)));
 

@@ -310,7 +310,7 @@ public class TM_SuppressResultCtrl : TM_Component
         //하루에 획득한 아이템 보여주기
         for(int i = 0; i < m_iRepeatCount; ++i)
         {
-            yield return StartCoroutine(AddAcquisitionITEM(i, m_vCHAR.a_vStageITEMs[(byte)i]));
+            yield return StartCoroutine(AddAcquisitionITEM(i, m_vCHAR.a_vStageITEMs.ContainsKey((byte)i) ? m_vCHAR.a_vStageITEMs[(byte)i] : new List<TM_ItemBase>()));
 
             if(m_vScrollView.enabled == false && m_vGrid.GetChildList().Count >= 3)
                 m_vScrollView.enabled = true;
@@ -342,7 +342,7 @@ public class TM_SuppressResultCtrl : TM_Component
         vCtrl.ResetITEM(iRepeatCount, (int)m_vCHAR.a_vStageEXPs[(byte)iRepeatCount], (int)m_vCHAR.a_vStageGOLDs[(byte)iRepeatCount]
             , (int)m_vCHAR.a_vStageBoostEXPs[(byte)iRepeatCount] + (int)m_vCHAR.a_vStageEventEXPs[(byte)iRepeatCount]
             , (int)m_vCHAR.a_vStageBoostGOLDs[(byte)iRepeatCount] + (int)m_vCHAR.a_vStageEventGOLDs[(byte)iRepeatCount]
-            , m_vCHAR.a_vStageITEMs[(byte)iRepeatCount]);
+            , vITEMs);
 
 
         m_vGrid.repositionNow = true;
