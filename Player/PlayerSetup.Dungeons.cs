@@ -1,6 +1,6 @@
 // The dungeons: the daily dungeon's prepare popup (its boss explanations, difficulty marks, rate and element odin
-// labels, the insert button with the stage it loads, the buttons), the dungeon stage scenes, the result's stones, and
-// the sweep of a cleared stage from its prepare window.
+// labels, the insert button with the stage it loads, the buttons), the Tower of Kaya's popup and floors, the dungeon stage
+// scenes, the result's rewards, and the sweep of a cleared stage from its prepare window.
 using System;
 using UnityEngine;
 
@@ -37,8 +37,37 @@ public static partial class PlayerSetup
 			Touch(((UILabel)Get(vCtrl, "m_vSelectMagnificationLabel")).gameObject, vCtrl, "SelectMagnification_Button");
 			Touch(Child(vOBJ, "exit"), vCtrl, "OnClickExit");
 		});
-		Scene("ui_stage_daily", "TM_PlayUI", NoMenu);
-		Resources.RegisterPrefab("ui_material_item_small", vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());
+		// The Tower of Kaya: the NPC's talk, the two rewards, the floor list's panel, the insert button with the stage it
+		// loads; a floor of the list, touched to choose it, with its level, lock, reward icon and the buttons of an open
+		// and a closed floor.
+		Resources.RegisterPrefab("tower_of_kaya_prepare_popup", vOBJ =>
+		{
+			TM_KayaPrepareCtrl vCtrl = vOBJ.AddComponent<TM_KayaPrepareCtrl>();
+			Set(vCtrl, "m_vNpcTalkKEYs", new[] { "text_key_kaya_npc_talk_0" });
+			string[] vRewards = { "first", "second" };
+			Fill(vCtrl, "m_vRewardItemIcon", vOBJ, Prefix("reward_icon_", vRewards));
+			Fill(vCtrl, "m_vRewardItemCount", vOBJ, Prefix("reward_count_", vRewards));
+			Fill(vCtrl, "m_vRewardItemName", vOBJ, Prefix("reward_name_", vRewards));
+			((UIScrollView)Get(vCtrl, "m_vScrollView")).gameObject.AddComponent<UIPanel>();
+			GameObject vInsert = (GameObject)Get(vCtrl, "m_vInsertButton");
+			vInsert.AddComponent<TM_StageCtrl>();
+			Touch(vInsert, vCtrl, "OnClick_InsertDungeon");
+			Touch(Child(vOBJ, "exit"), vCtrl, "OnClickExit");
+		});
+		Resources.RegisterPrefab("ui_kaya_stage_item", vOBJ =>
+		{
+			TM_KayaStageItemCtrl vItem = vOBJ.AddComponent<TM_KayaStageItemCtrl>();
+			Fill(vItem, "m_vButton", vOBJ, new[] { "open", "closed" });
+			((GameObject[])Fill(vItem, "m_vLock", vOBJ, new[] { "lock" }))[0].AddComponent<UISprite>().spriteName = "icon_lock";
+			Fill(vItem, "m_vStageLevel", vOBJ, new[] { "level" });
+			Fill(vItem, "m_vRewardIcon", vOBJ, new[] { "reward" });
+			Fill(vItem, "m_vRewardSprite", vOBJ, new[] { "reward_icon" });
+			Touch(vOBJ, vItem, "OnClickStage");
+		});
+		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya" })
+			Scene(strStage, "TM_PlayUI", NoMenu);
+		foreach (string strItem in new[] { "ui_material_item_small", "ui_material_item_kaya" })
+			Resources.RegisterPrefab(strItem, vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());
 		Scene("ui_scene_stage", "TM_StageUI", vUI => { StageScene(vUI); Sweep(vUI); });
 		// A run's row of a sweep's result: its number, EXP, gold and merit.
 		Resources.RegisterPrefab("ui_item_suppress", vOBJ =>

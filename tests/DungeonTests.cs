@@ -1,5 +1,6 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
-// to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts.
+// to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
+// Tower of Kaya's floors.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -129,5 +130,59 @@ public class DungeonTests
 		Program.Execute("touch " + m_strPrepare + "sweep_3");
 		Assert.True(TestGame.Shows("/ui_scene_stage/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_suppressboost_shortage") + "\""));
 		Assert.Equal(1, Account("dungeon-4").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+	}
+
+	const string m_strKaya = "/ui_castle_town01/tower_of_kaya_prepare_popup(Clone)/";
+
+	// A new account's tower: floor 1 open, the floors above locked; its key starts floor 1, played to its result with
+	// the first clear's odin; back in the town floor 2 is open and counts as the next. Without a key the game asks for
+	// one; with a key, a floor above the next is refused.
+	[Fact]
+	public void TheTowerOfKayasFirstFloorIsPlayedWithAKey_ThenTheSecondFloorOpens()
+	{
+		const string strFloors = m_strKaya + "m_vGrid/ui_kaya_stage_item(Clone)";	// floor 3, then #2 floor 2 and #3 floor 1
+		TestGame.EnterTown("dungeon-5", "DungeonFive");
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strKaya + "m_vStageTopClearFloor  \"Top floor 0\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strFloors + "#2/lock  [icon_lock]", strScreen);
+		Assert.DoesNotContain(strFloors + "#3/lock", strScreen);
+		Assert.Contains(m_strKaya + "reward_count_second  \"5\"", strScreen);
+
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal(0, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
+		const string strResult = "/ui_stage_kaya/m_vPopupUIs/result_window(Clone)/";
+		const string strAttack = "/ui_stage_kaya/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Assert.True(TestGame.Shows(strAttack + "/"));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "success_btt_go_lobby");
+		}, 40));
+		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vName  \"Odin\"", TestGame.Screen());
+		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vCount  \"5\"", TestGame.Screen());
+		Program.Execute("touch " + strResult + "success_btt_go_lobby");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(15, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.odin]);
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strKaya + "m_vStageTopClearFloor  \"Top floor 1\""));
+		strScreen = TestGame.Screen();
+		Assert.DoesNotContain(strFloors + "#2/lock", strScreen);
+		Assert.Contains(strFloors + "/lock  [icon_lock]", strScreen);
+		Assert.Contains(m_strKaya + "reward_count_second  \"10\"", strScreen);	// floor 2's first clear
+
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_need_key") + "\""));
+		Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key] = 1;
+		TestGame.EnterTown("dungeon-5", "DungeonFive");
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Program.Execute("touch " + strFloors);
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_previous_stage_noclear") + "\""));
+		Assert.Equal(1, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
 	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for the game's server (not the real server): the dungeons' web calls. A dungeon start takes its key
+// Stand-in for the game's server (not the real server): the dungeons' web calls. A daily dungeon start takes its key
 // or its odin (the daily cost of the difficulty and rate with the reward row's price) and rolls the reward from
-// the shop's gamble group; the result pays it on a clear and counts the stage. Read from the shipped charts and
+// the shop's gamble group; a Tower of Kaya start takes its key for a floor no higher than the one above the highest
+// cleared, with the floor's reward; the result pays the reward on a clear and counts the stage. Read from the shipped charts and
 // the server's tables.
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,9 @@ namespace TM_GameServer
 	public partial class GameApi
 	{
 		// resource types (TM_ResourceType)
-		const int m_iDailyKey = 303;
+		const int m_iDailyKey = 303, m_iKayaKey = 306;
+		// the resource of a reward's goods type (TM_ShopGoodsType): gold, the five stones, odin
+		static readonly Dictionary<int, int> m_dicGoodsResources = new Dictionary<int, int> { { 6, 1 }, { 7, 101 }, { 8, 102 }, { 9, 103 }, { 10, 104 }, { 11, 105 }, { 15, 2 } };
 
 		void AddDungeonAPIs()
 		{
@@ -31,7 +34,7 @@ namespace TM_GameServer
 		}
 
 		// v1 game DB, v2 device id, v3 account, v4 character, v5 stage, v6 reward goods type, v7 rate, v8 tutorial:
-		// -30 no key, -50 too little odin
+		// -30 no key (or a Kaya floor above the next), -50 too little odin
 		JSONNode PveStageStart(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(3));
@@ -63,6 +66,19 @@ namespace TM_GameServer
 				}
 				Row vGamble = ConfigRows("ShopGamble").First(v => v.L("TabIndex") == 101 && v.L("GambleGroupID") == vReward.L("GambleGroupID"));
 				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>(c.I(6), m_vRandom.Next((int)vGamble.L("CountMIN"), (int)vGamble.L("CountMAX") + 1) * iRate));
+			}
+			else if (vStage["btType"].AsInt == 4)
+			{
+				// the Tower of Kaya: a key, a floor up to the one above the highest cleared; the floor's reward, the first
+				// clear's or a later one's
+				string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture);
+				Func<int, bool> IsCleared = iFloor => vAcc.m_vSTAGEs.Any(v => v["Slot Index"] == strSlot && v.L("Perfect") > 0 && ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", (int)v.L("Stage ID")) is JSONNode vRow && vRow["btType"].AsInt == 4 && vRow["iMission"].AsInt == iFloor);
+				int iFloor = vStage["iMission"].AsInt;
+				if (Count(vAcc, m_iKayaKey) <= 0 || (iFloor > 1 && !IsCleared(iFloor - 1)))
+					return Result(-30);
+				vAcc.m_dicResources[m_iKayaKey] = Count(vAcc, m_iKayaKey) - 1;
+				Row vReward = ConfigRows("Shop").First(v => v.L("TabIndex") == 104 && v.L("Difficult") == iFloor && v.L("Rank") == (IsCleared(iFloor) ? 1 : 0));
+				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>((int)vReward.L("GoodsType"), (int)vReward.L("Count")));
 			}
 			vAcc.m_iPveStage = c.I(5);
 
@@ -97,7 +113,7 @@ namespace TM_GameServer
 			bool bClear = c.I(6) == 1;
 			if (bClear)
 				foreach (KeyValuePair<int, int> kv in vAcc.m_vPveRewards)
-					vAcc.m_dicResources[kv.Key + 94] = Count(vAcc, kv.Key + 94) + kv.Value;	// the stones: fire_halcon (101) for UpgradeStone_fire (7) ...
+					vAcc.m_dicResources[m_dicGoodsResources[kv.Key]] = Count(vAcc, m_dicGoodsResources[kv.Key]) + kv.Value;
 			vAcc.m_vPveRewards.Clear();
 			vAcc.m_iPveStage = 0;
 

@@ -130,7 +130,7 @@ public class TM_KayaPrepareCtrl : TM_SimpleComp
 
             if (vDB == null) continue;
 
-            if (vDB.a_eResult != TM_StageResult.None)
+            if (vDB.a_eResult == TM_StageResult.None)
             {
                 m_iCurrentClear = i;
 
@@ -208,7 +208,7 @@ public class TM_KayaPrepareCtrl : TM_SimpleComp
     {
         TM_StageDB vDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetStageDB(m_vStageList[m_vStageList.Count - 1].a_iID);
         if (vDB == null) return;
-        int stage = (vDB.a_eResult == TM_StageResult.None) ? (m_vStageList.Count) : (m_iCurrentClear);
+        int stage = (vDB.a_eResult != TM_StageResult.None) ? (m_vStageList.Count) : (m_iCurrentClear);
 
         ResetFormatKEY(m_vStageTopClearFloor, "text_key_top_stage_clear", stage);
     }
