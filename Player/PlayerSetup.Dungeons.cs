@@ -1,6 +1,6 @@
 // The dungeons: the daily dungeon's prepare popup (its boss explanations, difficulty marks, rate and element odin
-// labels, the insert button with the stage it loads, the buttons), the Tower of Kaya's popup and floors, the dungeon stage
-// scenes, the result's rewards, and the sweep of a cleared stage from its prepare window.
+// labels, the insert button with the stage it loads, the buttons), the Tower of Kaya's popup and floors, the subjugation's
+// popup and maps, the dungeon stage scenes, the result's rewards, and the sweep of a cleared stage from its prepare window.
 using System;
 using UnityEngine;
 
@@ -64,7 +64,36 @@ public static partial class PlayerSetup
 			Fill(vItem, "m_vRewardSprite", vOBJ, new[] { "reward_icon" });
 			Touch(vOBJ, vItem, "OnClickStage");
 		});
-		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya" })
+		// The subjugation: the NPC's talk, a button per difficulty (open, touched to choose it, in the chosen and the other
+		// colour) and its lock, the labels, the rewards, the occupation marks and the start; a map of the list, touched to
+		// choose it, with its select mark (off until chosen), lock, title and the occupying guild's symbol.
+		Resources.RegisterPrefab("subjugate_prepare_popup", vOBJ =>
+		{
+			TM_SubjugatePrepareCtrl vCtrl = vOBJ.AddComponent<TM_SubjugatePrepareCtrl>();
+			Set(vCtrl, "m_vNpcTalks", new[] { "text_key_subjugate_npc_talk_0" });
+			string[] vLevels = Names(typeof(TM_Difficulty));
+			foreach (GameObject vOpen in (GameObject[])Fill(vCtrl, "m_vDifficultyOpens", vOBJ, Prefix("difficulty_", vLevels)))
+			{
+				vOpen.AddComponent<UISprite>();
+				Touch(vOpen, vCtrl, "OnDifficultySelect").parameters[0].obj = vOpen;
+			}
+			Fill(vCtrl, "m_vDifficultyLocks", vOBJ, Prefix("lock_", vLevels));
+			Set(vCtrl, "m_vColor", new Color32[] { new Color32(255, 255, 255, 255), new Color32(128, 128, 128, 255) });
+			Fill(vCtrl, "m_vLabels", vOBJ, Names(vCtrl.GetType().GetNestedType("TM_SubjugatePrepareLabel", m_eFlags)));
+			Fill(vCtrl, "m_vRewardLabel", vOBJ, new[] { "reward_gold", "reward_exp" });
+			Fill(vCtrl, "m_vTerritoryOccupyState", vOBJ, new[] { "unoccupied", "occupied" });
+			Touch(((TM_StageCtrl)Get(vCtrl, "m_vStageCtrl")).gameObject, vCtrl, "OnStartSubjugate");
+			Touch(Child(vOBJ, "exit"), vCtrl, "CloseSuppressionPrepare");
+		});
+		Resources.RegisterPrefab("ui_item_subjugate", vOBJ =>
+		{
+			TM_SubjugateMapItemCtrl vItem = vOBJ.AddComponent<TM_SubjugateMapItemCtrl>();
+			((GameObject)Get(vItem, "m_vSelectMARK")).SetActive(false);
+			((GameObject)Get(vItem, "m_vLockMark")).AddComponent<UISprite>().spriteName = "icon_lock";
+			Fill(vItem, "m_vSymbol", vOBJ, new[] { "mark", "frame" });
+			Touch(vOBJ, vItem, "OnClickStage");
+		});
+		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya", "ui_stage_subjugate" })
 			Scene(strStage, "TM_PlayUI", NoMenu);
 		foreach (string strItem in new[] { "ui_material_item_small", "ui_material_item_kaya" })
 			Resources.RegisterPrefab(strItem, vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());

@@ -1,6 +1,6 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors.
+// Tower of Kaya's floors. The subjugation's maps.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -184,5 +184,33 @@ public class DungeonTests
 		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_previous_stage_noclear") + "\""));
 		Assert.Equal(1, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
+	}
+
+	const string m_strSubjugate = "/ui_castle_town01/subjugate_prepare_popup(Clone)/";
+
+	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
+	// with the stage's name; once it is cleared the start takes an adventure point and loads the map.
+	[Fact]
+	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenStartsWithAnAdventurePoint()
+	{
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
+		const string strMap = m_strSubjugate + "m_vGrid/ui_item_subjugate(Clone)/";
+		Assert.True(TestGame.Shows(strMap + "m_vItemTITLE  \"Goblin Valley (not occupied)\""));
+		Assert.Contains(strMap + "m_vLockMark  [icon_lock]", TestGame.Screen());
+		Assert.Contains(m_strSubjugate + "reward_gold  \"Gold 100\"", TestGame.Screen());
+		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + string.Format(Localization.Get("text_key_ui_required_stage"), Localization.Get("text_key_stage_1001")) + "\""));
+
+		TM_GameServer.Account vAcc = Account("dungeon-6");
+		vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
+		Assert.True(TestGame.Shows(strMap + "m_vItemTITLE  \"Goblin Valley (not occupied)\""));
+		Assert.DoesNotContain(strMap + "m_vLockMark", TestGame.Screen());
+		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_subjugate", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(29, vAcc.m_dicResources[(int)TM_ResourceType.adv_point]);
 	}
 }

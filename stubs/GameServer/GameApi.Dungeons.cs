@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the dungeons' web calls. A daily dungeon start takes its key
 // or its odin (the daily cost of the difficulty and rate with the reward row's price) and rolls the reward from
 // the shop's gamble group; a Tower of Kaya start takes its key for a floor no higher than the one above the highest
-// cleared, with the floor's reward; the result pays the reward on a clear and counts the stage. Read from the shipped charts and
+// cleared, with the floor's reward; the result pays the reward on a clear and counts the stage. The territories'
+// state that the subjugation's prepare window reads. Read from the shipped charts and
 // the server's tables.
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,19 @@ namespace TM_GameServer
 		{
 			m_dicAPIs.Add("tm_pve_stage_start", PveStageStart);
 			m_dicAPIs.Add("tm_pve_stage_result", PveStageResult);
+			m_dicAPIs.Add("tm_guild_load_territoryinfo", LoadTerritoryInfo);
+		}
+
+		// v1 game DB, v2 account, v3 type: no guild holds a territory here; the seconds to the weekly reset (Monday 0:00)
+		// and the territories of the guild chart, each open
+		JSONNode LoadTerritoryInfo(Call c)
+		{
+			if (m_vState.Find(c.L(2)) == null)
+				return Result(-1);
+			DateTime dtReset = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
+			JSONNode vChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_guild_chart.json")));
+			return Answer(0, new Row[0], new Row[0], One(R("iSecond", (int)(dtReset - DateTime.Now).TotalSeconds)),
+						  vChart["TM_GUILD_TERRITORY_MAP_CHART"].Childs.Select(v => R("Territory", v["iID"].AsInt, "Enable", 1)));
 		}
 
 		List<Row> ConfigRows(string strKey)
