@@ -1,6 +1,7 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
 // Tower of Kaya's floors. The subjugation's maps.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,8 @@ public class DungeonTests
 		Assert.Contains(m_strDaily + "m_vSelectBossNameLabel  \"" + strElement + " King\"", strScreen);
 		Assert.Contains(m_strDaily + "m_vRewardMagnificationLabel  \"2~4\"", strScreen);
 
+		int iStone = (int)TM_ResourceType.fire_halcon + iElement;
+		long lStones = Account("dungeon-1").m_dicResources.GetValueOrDefault(iStone);
 		Program.Execute("touch " + m_strDaily + "m_vInsertButton");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal(0, Account("dungeon-1").m_dicResources[(int)TM_ResourceType.daily_key]);
@@ -48,7 +51,7 @@ public class DungeonTests
 
 		Program.Execute("touch " + strResult + "success_btt_go_lobby");
 		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel"));
-		Assert.Equal("x" + Account("dungeon-1").m_dicResources[(int)TM_ResourceType.fire_halcon + iElement], strCount);
+		Assert.Equal("x" + (Account("dungeon-1").m_dicResources[iStone] - lStones), strCount);
 		Assert.Equal(1, Account("dungeon-1").m_vSTAGEs.Single().L("Perfect"));
 	}
 
