@@ -1,5 +1,7 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
-// to its result and its stones; its refusal without a key and odin.
+// to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
+// Tower of Kaya's floors. The subjugation's maps.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,6 +28,8 @@ public class DungeonTests
 		Assert.Contains(m_strDaily + "m_vSelectBossNameLabel  \"" + strElement + " King\"", strScreen);
 		Assert.Contains(m_strDaily + "m_vRewardMagnificationLabel  \"2~4\"", strScreen);
 
+		int iStone = (int)TM_ResourceType.fire_halcon + iElement;
+		long lStones = Account("dungeon-1").m_dicResources.GetValueOrDefault(iStone);
 		Program.Execute("touch " + m_strDaily + "m_vInsertButton");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal(0, Account("dungeon-1").m_dicResources[(int)TM_ResourceType.daily_key]);
@@ -47,7 +51,7 @@ public class DungeonTests
 
 		Program.Execute("touch " + strResult + "success_btt_go_lobby");
 		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel"));
-		Assert.Equal("x" + Account("dungeon-1").m_dicResources[(int)TM_ResourceType.fire_halcon + iElement], strCount);
+		Assert.Equal("x" + (Account("dungeon-1").m_dicResources[iStone] - lStones), strCount);
 		Assert.Equal(1, Account("dungeon-1").m_vSTAGEs.Single().L("Perfect"));
 	}
 
@@ -77,5 +81,139 @@ public class DungeonTests
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal(0, Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
+	const string m_strPrepare = "/ui_scene_stage/m_vRootUI/m_vPrepareWindow/";
+
+	// Stage 1001 cleared Perfect on the server, the town's stage button, then the stage's button: its prepare window.
+	static void OpenClearedStage(string strUser, string strNick)
+	{
+		TestGame.EnterTown(strUser, strNick);
+		TM_GameServer.Account vAcc = Account(strUser);
+		vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+		vAcc.m_dicResources[(int)TM_ResourceType.gold_boost] = 2;
+		TestGame.EnterTown(strUser, strNick);
+		Program.Execute("touch /ui_castle_town01/btn_stage");
+		string strButton = "/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001";
+		Assert.True(TestGame.Shows(strButton));
+		Program.Execute("touch " + strButton);
+		Assert.True(TestGame.Shows(m_strPrepare + "boost_Gold"));
+	}
+
+	// A sweep of three runs with the gold boost on (two boosts left): a row per run, the first two with the boost's
+	// gold; the gold counted up, the boosts and three tickets used.
+	[Fact]
+	public void AClearedStageIsSweptThreeTimesWithAGoldBoost_ARowPerRunAndTheBoostsAndTicketsUsed()
+	{
+		OpenClearedStage("dungeon-3", "DungeonThree");
+		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"2\"", TestGame.Screen());
+		Assert.Contains(m_strPrepare + "Suppression_count  \"x 5\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPrepare + "boost_Gold");
+		Program.Execute("touch " + m_strPrepare + "sweep_3");
+		const string strRows = m_strPrepare + "m_vSuppressResult/m_vGrid/ui_item_suppress(Clone)";
+		Assert.True(TestGame.Shows(strRows + "#3/RepeatCount  \"Run 3\""));
+		Assert.True(TestGame.Shows(m_strPrepare + "m_vSuppressResult/m_vResultGold  \"Gold +450\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRows + "/Gold  \"100 (+75)\"", strScreen);
+		Assert.Contains(strRows + "#2/Gold  \"100 (+75)\"", strScreen);
+		Assert.Contains(strRows + "#3/Gold  \"100\"", strScreen);
+		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"0\"", strScreen);
+		Assert.Contains(m_strPrepare + "Suppression_count  \"x 2\"", strScreen);
+		Assert.Equal(2, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.suppress_boost]);
+		Assert.Equal(0, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.gold_boost]);
+		Assert.Equal(4, Account("dungeon-3").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+	}
+
+	// Three runs with two tickets left on the server: it refuses the sweep and the game says so.
+	[Fact]
+	public void ASweepIsRefusedWithTooFewTickets()
+	{
+		OpenClearedStage("dungeon-4", "DungeonFour");
+		Account("dungeon-4").m_dicResources[(int)TM_ResourceType.suppress_boost] = 2;
+		Program.Execute("touch " + m_strPrepare + "sweep_3");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_suppressboost_shortage") + "\""));
+		Assert.Equal(1, Account("dungeon-4").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+	}
+
+	const string m_strKaya = "/ui_castle_town01/tower_of_kaya_prepare_popup(Clone)/";
+
+	// A new account's tower: floor 1 open, the floors above locked; its key starts floor 1, played to its result with
+	// the first clear's odin; back in the town floor 2 is open and counts as the next. Without a key the game asks for
+	// one; with a key, a floor above the next is refused.
+	[Fact]
+	public void TheTowerOfKayasFirstFloorIsPlayedWithAKey_ThenTheSecondFloorOpens()
+	{
+		const string strFloors = m_strKaya + "m_vGrid/ui_kaya_stage_item(Clone)";	// floor 3, then #2 floor 2 and #3 floor 1
+		TestGame.EnterTown("dungeon-5", "DungeonFive");
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strKaya + "m_vStageTopClearFloor  \"Top floor 0\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strFloors + "#2/lock  [icon_lock]", strScreen);
+		Assert.DoesNotContain(strFloors + "#3/lock", strScreen);
+		Assert.Contains(m_strKaya + "reward_count_second  \"5\"", strScreen);
+
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal(0, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
+		const string strResult = "/ui_stage_kaya/m_vPopupUIs/result_window(Clone)/";
+		const string strAttack = "/ui_stage_kaya/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Assert.True(TestGame.Shows(strAttack + "/"));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "success_btt_go_lobby");
+		}, 40));
+		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vName  \"Odin\"", TestGame.Screen());
+		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vCount  \"5\"", TestGame.Screen());
+		Program.Execute("touch " + strResult + "success_btt_go_lobby");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(15, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.odin]);
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strKaya + "m_vStageTopClearFloor  \"Top floor 1\""));
+		strScreen = TestGame.Screen();
+		Assert.DoesNotContain(strFloors + "#2/lock", strScreen);
+		Assert.Contains(strFloors + "/lock  [icon_lock]", strScreen);
+		Assert.Contains(m_strKaya + "reward_count_second  \"10\"", strScreen);	// floor 2's first clear
+
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_need_key") + "\""));
+		Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key] = 1;
+		TestGame.EnterTown("dungeon-5", "DungeonFive");
+		Program.Execute("call TM_SquareUI.KayaPrepareBegin");
+		Program.Execute("touch " + strFloors);
+		Program.Execute("touch " + m_strKaya + "m_vInsertButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_previous_stage_noclear") + "\""));
+		Assert.Equal(1, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
+	}
+
+	const string m_strSubjugate = "/ui_castle_town01/subjugate_prepare_popup(Clone)/";
+
+	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
+	// with the stage's name; once it is cleared the start takes an adventure point and loads the map.
+	[Fact]
+	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenStartsWithAnAdventurePoint()
+	{
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
+		const string strMap = m_strSubjugate + "m_vGrid/ui_item_subjugate(Clone)/";
+		Assert.True(TestGame.Shows(strMap + "m_vItemTITLE  \"Goblin Valley (not occupied)\""));
+		Assert.Contains(strMap + "m_vLockMark  [icon_lock]", TestGame.Screen());
+		Assert.Contains(m_strSubjugate + "reward_gold  \"Gold 100\"", TestGame.Screen());
+		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + string.Format(Localization.Get("text_key_ui_required_stage"), Localization.Get("text_key_stage_1001")) + "\""));
+
+		TM_GameServer.Account vAcc = Account("dungeon-6");
+		vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
+		Assert.True(TestGame.Shows(strMap + "m_vItemTITLE  \"Goblin Valley (not occupied)\""));
+		Assert.DoesNotContain(strMap + "m_vLockMark", TestGame.Screen());
+		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_subjugate", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(29, vAcc.m_dicResources[(int)TM_ResourceType.adv_point]);
 	}
 }
