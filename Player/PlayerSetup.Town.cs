@@ -120,6 +120,15 @@ public static partial class PlayerSetup
 		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");
 		GameObject[] vActions = (GameObject[])Fill(vMenu, "m_vUserAction", vInfoClose, new[] { "ArenaInvite", "AddFriend", "DuelPvp" });
 		Tap(vActions[(int)TM_DetailInfoUserActionType.AddFriend], (MonoBehaviour)vUI, "FindFriend");
+		// The touch layer over the town: a touch released there shows the profile of the character under it, seen by the
+		// 3D camera (behind and above the character) through its camera.
+		Component vTouch = (Component)Get(vUI, "m_vUserRaycastCtrl");
+		vTouch.gameObject.AddComponent<BoxCollider2D>();
+		vTouch.gameObject.AddComponent<UIEventTrigger>().onRelease.Add(new EventDelegate((MonoBehaviour)vTouch, "OnRelease"));
+		Component vCamera = (Component)Get(vUI, "m_vCamera3D");
+		vCamera.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+		Set(vCamera, "m_fDistance", 12f);
+		Child(vCamera.gameObject, "camera").AddComponent<Camera>();
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}

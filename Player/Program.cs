@@ -2,6 +2,7 @@
 // loads the first scene and runs the frame loop - and is the player's screen and touch, read from standard input:
 //   ui                        the active labels (text) and sprites (sprite name) on the screen, with their paths
 //   touch <path>              a touch on the object (OnClick); press <path>: OnPress(true), then OnPress(false)
+//                             (press <path> <3D path>: at the screen point where the main camera sees the 3D object)
 //   call <Type.Method> [args] the button a scene wires to that method, run on the active component of that type
 //                             (an argument for an object parameter is the object's path)
 //   type <path> <text>        types the text into the UIInput at the path and submits it
@@ -67,14 +68,16 @@ public static class Program
 		{
 			case "ui": return PrintUI();
 			case "touch": UICamera.Notify(Find(strRest), "OnClick", null); return "";
-			case "press": UICamera.Notify(Find(strRest), "OnPress", true); UICamera.Notify(Find(strRest), "OnPress", false); return "";
+			case "press":
+				if (vPathText.Length > 1) Input.mousePosition = Camera.main.WorldToScreenPoint(Find(vPathText[1]).transform.position);
+				UICamera.Notify(Find(vPathText[0]), "OnPress", true); UICamera.Notify(Find(vPathText[0]), "OnPress", false); return "";
 			case "call": Call(vPathText[0], vPathText.Length > 1 ? vPathText[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]); return "";
 			case "type":
 				UIInput vInput = Find(vPathText[0]).GetComponent<UIInput>() ?? throw new ArgumentException("no UIInput there");
 				vInput.value = vPathText.Length > 1 ? vPathText[1] : "";
 				vInput.Submit();
 				return "";
-			default: return "commands: ui, touch <path>, press <path>, call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit\n";
+			default: return "commands: ui, touch <path>, press <path> [<3D path>], call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit\n";
 		}
 	}
 

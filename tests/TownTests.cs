@@ -222,4 +222,31 @@ public class TownTests
 		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
 		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
 	}
+
+	// the other player walks to an NPC (the content shortcut) and this one sees it there; a touch on it there shows its
+	// profile, one on one's own character nothing
+	[Fact]
+	public void TheOtherPlayerWalksAway_ATouchOnItThereShowsItsProfile()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-tc-2"))
+		{
+			vOther.EnterTown("TcB");
+			TestGame.EnterTown("town-tc-1", "TcA");
+			Assert.True(TestGame.Shows(Plate("TcB")));
+			vOther.Send("call TM_SquareUI.OpenContentsMove");
+			Assert.True(vOther.WaitFor(s => s.Contains("/m_vStageTitleLabel  \"Battlefield\"")));
+			string strLine = vOther.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
+			vOther.Send("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
+			TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+			Transform vB = vTown.a_vDicCHARs.Values.First(c => c != vTown.a_vMainChar).transform;
+			Assert.True(TestGame.RunUntil(() => (vTown.a_vSceneUNITs[5].transform.position - vB.position).sqrMagnitude < 5f, 30f));
+
+			// one's own character is passed over
+			Program.Execute("press " + m_strTown + "m_vUserRaycastCtrl " + m_strTown + "m_vRoot3D/char_berserker(Clone)");
+			EngineLoop.RunFrames(5);
+			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"\"", TestGame.Screen());
+			Program.Execute("press " + m_strTown + "m_vUserRaycastCtrl " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"TcB\""));
+		}
+	}
 }

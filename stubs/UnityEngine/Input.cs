@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Input, Screen, Camera, QualitySettings, LayerMask, SystemInfo - no device here:
-// nothing is pressed or touched, the screen is 1280x720, cameras hold their values (not Unity's code).
+// nothing is pressed or touched (the mouse stands where the Player's console puts a press), the screen is 1280x720,
+// cameras hold their values (not Unity's code).
 namespace UnityEngine
 {
 	public struct Touch
@@ -9,7 +10,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static Vector3 mousePosition => Vector3.zero;
+		public static Vector3 mousePosition { get; set; }
 		public static int touchCount => 0;
 		/// <summary>There are no touches: any index is out of range, as in the engine.</summary>
 		public static Touch GetTouch(int index) => throw new System.ArgumentException("Index out of bounds.");
@@ -34,6 +35,14 @@ namespace UnityEngine
 			float h = Mathf.Tan(60f * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			float x = (pos.x / Screen.width * 2f - 1f) * h * aspect, y = (pos.y / Screen.height * 2f - 1f) * h;
 			return new Ray(transform.position, transform.TransformDirection(new Vector3(x, y, 1f)));
+		}
+
+		/// <summary>The screen point that ScreenPointToRay turns back into a ray through the world point.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			float h = Mathf.Tan(60f * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
+			Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			return new Vector3((v.x / v.z / (h * aspect) + 1f) * 0.5f * Screen.width, (v.y / v.z / h + 1f) * 0.5f * Screen.height, v.z);
 		}
 	}
 

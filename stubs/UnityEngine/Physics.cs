@@ -1,17 +1,38 @@
-// Stand-in for the Unity engine: colliders, Rigidbody and Physics (values are held, rays hit nothing; box trigger contacts are in PhysicsContacts.cs) (not Unity's code).
+// Stand-in for the Unity engine: colliders, Rigidbody and Physics (values are held, rays hit capsule colliders only; box trigger contacts are in PhysicsContacts.cs) (not Unity's code).
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		/// <summary>No physics here: rays hit nothing.</summary>
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+		/// <summary>No physics here: rays hit nothing but a capsule.</summary>
+		public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
 	}
 
 	public partial class BoxCollider : Collider { }
 
-	public class CapsuleCollider : Collider { }
+	/// <summary>An upright capsule (Unity's defaults): a ray hits it when it passes its axis within the radius.</summary>
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+
+		public override bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit { collider = this };
+			Vector3 c = transform.position + center, o = ray.origin - c, d = ray.direction.normalized;
+			float fHalf = Mathf.Max(0f, height * 0.5f - radius);
+			// the nearest points of the ray and the axis segment (y from -fHalf to fHalf), sampled along the segment
+			for (int i = 0; i <= 16; i++)
+			{
+				Vector3 p = new Vector3(0f, -fHalf + fHalf * 2f * i / 16f, 0f) - o;
+				float t = Vector3.Dot(p, d);
+				if (t >= 0f && t <= maxDistance && (p - t * d).sqrMagnitude <= radius * radius) return true;
+			}
+			return false;
+		}
+	}
 
 	public class Collider2D : Behaviour { }
 
