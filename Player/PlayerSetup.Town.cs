@@ -79,6 +79,33 @@ public static partial class PlayerSetup
 			((Component)Get(vChat, "m_vWhisperInviteGrid")).transform.SetParent(vInvite.transform, false);
 			Touch(Child(vInvite, "find"), vChat, "OnFindTarget");
 			Touch((GameObject)Get(vChat, "m_vSendWhisperButton"), vChat, "OnSendWhisper");
+			// The chat channel selector: the channel view's change button opens it; three wheels of the digits 0-9 (hundreds,
+			// tens, units), a digit touched is centred; its OK button changes to the channel the wheels show.
+			GameObject vSelector = (GameObject)Get(vChat, "m_vChannelInputPopupScreen");
+			Touch((GameObject)Get(vChat, "m_vChangeChannelButton"), vChat, "ResetSelectChannel");
+			Touch(((UISprite)Get(vChat, "m_vChannelOkButton")).gameObject, vChat, "SelectChannelInputButton");
+			string[] vWheels = { "hundreds", "tens", "units" };
+			UIWrapContent[] vWraps = new UIWrapContent[3];
+			UICenterOnChild[] vCenters = new UICenterOnChild[3];
+			for (int i = 0; i < vWheels.Length; i++)
+			{
+				GameObject vWheel = Child(vSelector, vWheels[i]);
+				vWheel.AddComponent<UIPanel>();
+				vWheel.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+				GameObject vDigits = Child(vWheel, "digits");
+				vWraps[i] = vDigits.AddComponent<UIWrapContent>();
+				vCenters[i] = vDigits.AddComponent<UICenterOnChild>();
+				for (int n = 0; n < 10; n++)
+				{
+					GameObject vDigit = Child(vDigits, n.ToString());
+					Set(vDigit.AddComponent<TM_ChattingChannelSelectorCtrl>(), "m_btSelectNumber", (byte)n);
+					vDigit.AddComponent<UILabel>().text = n.ToString();
+					Touch(vDigit, vCenters[i], "CenterOn").parameters[0] = new EventDelegate.Parameter(vDigit.transform, null);
+				}
+			}
+			Set(vChat, "m_vWrapContent", vWraps);
+			Set(vChat, "m_vChannelSelectCenter", vCenters);
+			vSelector.SetActive(false);
 		});
 		Resources.RegisterPrefab("ui_chat_item", vOBJ => vOBJ.AddComponent<TM_ChatItemCtrl>());
 		Resources.RegisterPrefab("ui_whisper_room_item", vOBJ => Touch(vOBJ, vOBJ.AddComponent<TM_WhisperRoomCtrl>(), "OnClick"));

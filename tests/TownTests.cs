@@ -249,4 +249,36 @@ public class TownTests
 			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"TcB\""));
 		}
 	}
+
+	// the chat channel selector: the current channel is refused; another, chosen on the wheels, moves the chat there, where
+	// the other player's chat no longer gets its lines
+	[Fact]
+	public void TheChatChannelSelectorMovesTheChat_TheCurrentChannelIsRefused()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-cc-2"))
+		{
+			vOther.EnterTown("CcB");
+			vOther.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("town-cc-1", "CcA");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + m_strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + m_strChat + "input_channel");
+			string strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/", strWheels = m_strChat + "m_vChannelInputPopupScreen/";
+			Program.Execute("touch " + m_strChat + "m_vChangeChannelButton");
+			EngineLoop.RunFrames(3);
+			Program.Execute("touch " + m_strChat + "m_vChannelOkButton");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"You are already in this channel.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+
+			Program.Execute("touch " + m_strChat + "m_vChangeChannelButton");
+			EngineLoop.RunFrames(3);
+			Program.Execute("touch " + strWheels + "units/digits/2");
+			Program.Execute("touch " + m_strChat + "m_vChannelOkButton");
+			Assert.True(TestGame.Shows(m_strChat + "channel_label  \"Channel 2\""));
+			Program.Execute("type " + m_strChat + "m_vChatInput moved");
+			Program.Execute("touch " + m_strChat + "m_vSendNormalButton");
+			Assert.True(TestGame.Shows(ChatLine("[Channel] moved")));
+			Assert.False(vOther.WaitFor(s => s.Contains(ChatLine("[Channel] moved")), 3f));
+		}
+	}
 }
