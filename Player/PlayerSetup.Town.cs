@@ -156,6 +156,8 @@ public static partial class PlayerSetup
 		vCamera.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
 		Set(vCamera, "m_fDistance", 12f);
 		Child(vCamera.gameObject, "camera").AddComponent<Camera>();
+		// The strip that shows the server's announcements.
+		Child(vUI.gameObject, "chat_notice").AddComponent<TM_ChatNoticeCtrl>();
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
 	}

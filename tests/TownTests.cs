@@ -281,4 +281,16 @@ public class TownTests
 			Assert.False(vOther.WaitFor(s => s.Contains(ChatLine("[Channel] moved")), 3f));
 		}
 	}
+
+	// an announcement of the server: shown on the town's notice strip and in the chat
+	[Fact]
+	public void AnAnnouncementIsShownOnTheNoticeStripAndInTheChat()
+	{
+		TestGame.EnterTown("town-an-1", "AnA");
+		TestGame.a_vServer.a_vSocket.Announce("Maintenance at six.");
+		Assert.True(TestGame.Shows(m_strTown + "chat_notice/m_vChatMsgLabel  \"Maintenance at six.\""));
+		Assert.Contains(m_strTown + "chat_notice/m_vChatTitleLabel  \"Notice\"", TestGame.Screen());
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		Assert.True(TestGame.Shows(ChatLine("[Notice] Maintenance at six.")));
+	}
 }

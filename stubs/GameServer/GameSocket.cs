@@ -65,6 +65,14 @@ namespace TM_GameServer
 					c.m_vSocket.Shutdown(SocketShutdown.Both);
 		}
 
+		// an operator's notice: to every chat session, as an announcement
+		public void Announce(string strText)
+		{
+			lock (m_vConns)
+				foreach (Conn m in m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_CHANNEL).ToList())
+					Send(m, (short)CS_PROTOCOL.CS_CHAT_ACK, new CS_CHAT_ACK { eType = GROUP_TYPE.COUNT, eShowType = SHOW_TYPE.Announce, strChat = strText });
+		}
+
 		async void AcceptLoop()
 		{
 			while (!m_bStop)
