@@ -179,10 +179,10 @@ public class TownTests
 		}
 	}
 
-	// the server ends the sessions: the client's own close path connects them again, back in the same room, where the other
-	// player sees it enter again
+	// the socket server goes down: each client tries again until it is back up, then is in its room again, where the other
+	// player sees its character again
 	[Fact]
-	public void SessionsTheServerEndsReconnect_BackInTheirChannel()
+	public void SessionsReconnectWhenTheServerComesBack_BackInTheirRoom()
 	{
 		using (OtherPlayer vOther = new OtherPlayer("town-re-2"))
 		{
@@ -192,8 +192,14 @@ public class TownTests
 			TM_Session vRoom = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
 			int iGroup = vRoom.a_iGroupID;
 
-			TestGame.a_vServer.a_vSocket.Drop(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO);
-			Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+			TestGame.a_vServer.a_vSocket.Down();
+			try
+			{
+				Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+				EngineLoop.RunUntil(() => false, 2f);
+				Assert.False(TestGame.InTown());
+			}
+			finally { TestGame.a_vServer.a_vSocket.Up(); }
 			Assert.True(TestGame.RunUntil(TestGame.InTown, 30f));
 			Assert.Equal(iGroup, vRoom.a_iGroupID);
 			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));

@@ -57,12 +57,20 @@ namespace TM_GameServer
 			}
 		}
 
-		// the server ends an account's sessions (as when it goes down for it): each closes, and its client connects again
-		public void Drop(long lUserID)
+		// the socket server goes down (its sessions end, no connection is taken) until it comes back up
+		public void Down()
 		{
 			lock (m_vConns)
-				foreach (Conn c in m_vConns.Where(m => m.m_lUserID == lUserID))
-					c.m_vSocket.Shutdown(SocketShutdown.Both);
+			{
+				m_vListener.Stop();
+				foreach (Conn c in m_vConns) c.m_vSocket.Shutdown(SocketShutdown.Both);
+			}
+		}
+
+		public void Up()
+		{
+			m_vListener.Start();
+			AcceptLoop();
 		}
 
 		// an operator's notice: to every chat session, as an announcement
