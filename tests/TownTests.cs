@@ -1,5 +1,6 @@
 // The town with another player (a second Player process against the tests' server): each sees the other's character
-// with its name plate, walking and leaving; the content shortcuts; channels; chat; another player's profile.
+// with its name plate, walking and leaving, and again after the server comes back; the content shortcuts; channels;
+// chat, whispers and announcements; another player's profile, touched, and its friend request.
 using System;
 using System.Linq;
 using UnityEngine;
