@@ -1,5 +1,6 @@
 // The town with another player (a second Player process against the tests' server): each sees the other's character
-// with its name plate, walking and leaving; the content shortcuts; channels; chat; another player's profile.
+// with its name plate, walking and leaving, and again after the server comes back; the content shortcuts; channels;
+// chat, whispers and announcements; another player's profile, touched, and its friend request.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -179,10 +180,10 @@ public class TownTests
 		}
 	}
 
-	// the server ends the sessions: the client's own close path connects them again, back in the same room, where the other
-	// player sees it enter again
+	// the socket server goes down: each client tries again until it is back up, then is in its room again, where the other
+	// player sees its character again
 	[Fact]
-	public void SessionsTheServerEndsReconnect_BackInTheirChannel()
+	public void SessionsReconnectWhenTheServerComesBack_BackInTheirRoom()
 	{
 		using (OtherPlayer vOther = new OtherPlayer("town-re-2"))
 		{
@@ -192,8 +193,14 @@ public class TownTests
 			TM_Session vRoom = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
 			int iGroup = vRoom.a_iGroupID;
 
-			TestGame.a_vServer.a_vSocket.Drop(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO);
-			Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+			TestGame.a_vServer.a_vSocket.Down();
+			try
+			{
+				Assert.True(TestGame.RunUntil(() => !vRoom.IsReady(), 10f));
+				EngineLoop.RunUntil(() => false, 2f);
+				Assert.False(TestGame.InTown());
+			}
+			finally { TestGame.a_vServer.a_vSocket.Up(); }
 			Assert.True(TestGame.RunUntil(TestGame.InTown, 30f));
 			Assert.Equal(iGroup, vRoom.a_iGroupID);
 			Assert.True(vOther.WaitFor(s => s.Contains(Plate("ReA"))));
@@ -221,5 +228,76 @@ public class TownTests
 		Assert.True(TestGame.Shows("/m_vStageTitleLabel  \"Battlefield\""));
 		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
 		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
+	}
+
+	// the other player walks to an NPC (the content shortcut) and this one sees it there; a touch on it there shows its
+	// profile, one on one's own character nothing
+	[Fact]
+	public void TheOtherPlayerWalksAway_ATouchOnItThereShowsItsProfile()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-tc-2"))
+		{
+			vOther.EnterTown("TcB");
+			TestGame.EnterTown("town-tc-1", "TcA");
+			Assert.True(TestGame.Shows(Plate("TcB")));
+			vOther.Send("call TM_SquareUI.OpenContentsMove");
+			Assert.True(vOther.WaitFor(s => s.Contains("/m_vStageTitleLabel  \"Battlefield\"")));
+			string strLine = vOther.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
+			vOther.Send("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
+			TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+			Transform vB = vTown.a_vDicCHARs.Values.First(c => c != vTown.a_vMainChar).transform;
+			Assert.True(TestGame.RunUntil(() => (vTown.a_vSceneUNITs[5].transform.position - vB.position).sqrMagnitude < 5f, 30f));
+
+			// one's own character is passed over
+			Program.Execute("press " + m_strTown + "m_vUserRaycastCtrl " + m_strTown + "m_vRoot3D/char_berserker(Clone)");
+			EngineLoop.RunFrames(5);
+			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"\"", TestGame.Screen());
+			Program.Execute("press " + m_strTown + "m_vUserRaycastCtrl " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
+			Assert.True(TestGame.Shows(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"TcB\""));
+		}
+	}
+
+	// the chat channel selector: the current channel is refused; another, chosen on the wheels, moves the chat there, where
+	// the other player's chat no longer gets its lines
+	[Fact]
+	public void TheChatChannelSelectorMovesTheChat_TheCurrentChannelIsRefused()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-cc-2"))
+		{
+			vOther.EnterTown("CcB");
+			vOther.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("town-cc-1", "CcA");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + m_strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + m_strChat + "input_channel");
+			string strBox = m_strTown + "m_vPopupUIs/popup_msgbox(Clone)/", strWheels = m_strChat + "m_vChannelInputPopupScreen/";
+			Program.Execute("touch " + m_strChat + "m_vChangeChannelButton");
+			EngineLoop.RunFrames(3);
+			Program.Execute("touch " + m_strChat + "m_vChannelOkButton");
+			Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"You are already in this channel.\""));
+			Program.Execute("touch " + strBox + "OneButton/btn0");
+
+			Program.Execute("touch " + m_strChat + "m_vChangeChannelButton");
+			EngineLoop.RunFrames(3);
+			Program.Execute("touch " + strWheels + "units/digits/2");
+			Program.Execute("touch " + m_strChat + "m_vChannelOkButton");
+			Assert.True(TestGame.Shows(m_strChat + "channel_label  \"Channel 2\""));
+			Program.Execute("type " + m_strChat + "m_vChatInput moved");
+			Program.Execute("touch " + m_strChat + "m_vSendNormalButton");
+			Assert.True(TestGame.Shows(ChatLine("[Channel] moved")));
+			Assert.False(vOther.WaitFor(s => s.Contains(ChatLine("[Channel] moved")), 3f));
+		}
+	}
+
+	// an announcement of the server: shown on the town's notice strip and in the chat
+	[Fact]
+	public void AnAnnouncementIsShownOnTheNoticeStripAndInTheChat()
+	{
+		TestGame.EnterTown("town-an-1", "AnA");
+		TestGame.a_vServer.a_vSocket.Announce("Maintenance at six.");
+		Assert.True(TestGame.Shows(m_strTown + "chat_notice/m_vChatMsgLabel  \"Maintenance at six.\""));
+		Assert.Contains(m_strTown + "chat_notice/m_vChatTitleLabel  \"Notice\"", TestGame.Screen());
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		Assert.True(TestGame.Shows(ChatLine("[Notice] Maintenance at six.")));
 	}
 }

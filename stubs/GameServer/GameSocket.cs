@@ -58,12 +58,28 @@ namespace TM_GameServer
 			}
 		}
 
-		// the server ends an account's sessions (as when it goes down for it): each closes, and its client connects again
-		public void Drop(long lUserID)
+		// the socket server goes down (its sessions end, no connection is taken) until it comes back up
+		public void Down()
 		{
 			lock (m_vConns)
-				foreach (Conn c in m_vConns.Where(m => m.m_lUserID == lUserID))
-					c.m_vSocket.Shutdown(SocketShutdown.Both);
+			{
+				m_vListener.Stop();
+				foreach (Conn c in m_vConns) c.m_vSocket.Shutdown(SocketShutdown.Both);
+			}
+		}
+
+		public void Up()
+		{
+			m_vListener.Start();
+			AcceptLoop();
+		}
+
+		// an operator's notice: to every chat session, as an announcement
+		public void Announce(string strText)
+		{
+			lock (m_vConns)
+				foreach (Conn m in m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_CHANNEL).ToList())
+					Send(m, (short)CS_PROTOCOL.CS_CHAT_ACK, new CS_CHAT_ACK { eType = GROUP_TYPE.COUNT, eShowType = SHOW_TYPE.Announce, strChat = strText });
 		}
 
 		async void AcceptLoop()
