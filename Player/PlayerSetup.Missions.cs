@@ -137,7 +137,12 @@ public static partial class PlayerSetup
 		Fill(vRow, "m_vItemEquipState", vOBJ, new[] { "equipped", "unequipped" });
 		Fill(vRow, "m_vItemStatNames", vOBJ, Prefix("stat_name", vThree));
 		Fill(vRow, "m_vItemStatValues", vOBJ, Prefix("stat_value", vThree));
-		Fill(vRow, "m_vGuildRankObj", vOBJ, Enumerable.Range(0, 15).Select(i => "guild" + i).ToArray());
+		// a guild's parts: join button and its text, honour gauge and rate, level, mark, frame, honour, name, my guild's and no
+		// guild's marks, my honour, members
+		string[] vGuildParts = { "join", "join_text", "gauge", "rate", "guild4", "guild_level", "mark", "frame", "honor", "name", "mine", "none", "guild12", "my_honor", "members" };
+		GameObject[] vGuild = (GameObject[])Fill(vRow, "m_vGuildRankObj", vOBJ, vGuildParts);
+		foreach (int i in new[] { 0, 2, 6, 7 }) vGuild[i].AddComponent<UISprite>();
+		foreach (int i in new[] { 1, 3, 5, 8, 9, 13, 14 }) vGuild[i].AddComponent<UILabel>();
 		Set(vRow, "m_vGuildHideObj", new GameObject[0]);
 		Labels(vOBJ);
 	}

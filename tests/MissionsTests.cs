@@ -156,4 +156,28 @@ public class MissionsTests
 		Program.Execute("touch " + strInfo + "close");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strInfo), 10f));
 	}
+
+	// The guild ranking (the category before the characters'): the guilds by honour.
+	[Fact]
+	public void TheGuildRankingListsTheGuildsByHonour()
+	{
+		TestGame.EnterTown("rnk-g", "rnkg");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.Guild[] vGuilds = { vState.NewGuild("rnkguild1", 0), vState.NewGuild("rnkguild2", 0) };
+		vGuilds[0].m_iHonor = 900000;
+		vGuilds[1].m_iHonor = 950000;
+		Program.Execute("touch /ui_castle_town01/ranking");
+		string strRanking = m_strPopups + "popup_total_ranking(Clone)/";
+		Assert.True(TestGame.Shows(strRanking + "m_vMyRankInfo/nick  \"rnkg\""));
+		Program.Execute("touch " + strRanking + "MainCategoryChangeButtons0");
+		string strRow = strRanking + "m_vRankingGrid/ui_item_total_ranking(Clone)";
+		Assert.True(TestGame.Shows(strRow + "/name  \"rnkguild2\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRanking + "m_vMainCategoryLabel  \"Guild\"", strScreen);
+		Assert.Contains(strRow + "/honor  \"950,000\"", strScreen);
+		Assert.Contains(strRow + "/members  \"0/2\"", strScreen);
+		Assert.Contains(strRow + "#2/name  \"rnkguild1\"", strScreen);
+		Assert.Contains(strRow + "#2/top3  [rank_2]", strScreen);
+		foreach (TM_GameServer.Guild g in vGuilds) vState.m_dicGuilds.Remove(g.m_iGuildNo);	// no guild of the other tests' lists
+	}
 }
