@@ -100,6 +100,8 @@ public class SettingsTests
 			if (strAnswer == null)
 			{
 				Assert.True(TestGame.Shows(strWeb + "DoBack"));
+				Program.Execute("touch " + strWeb + "DoBack");		// back to the form, whose next page is forward
+				Assert.True(TestGame.Shows(strWeb + "DoForward"));
 				Program.Execute("touch " + strWeb + "DoCLOSE");
 			}
 			else
