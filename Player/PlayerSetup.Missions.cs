@@ -164,7 +164,7 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
 			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
-				// the coupon and the customer centre: web pages whose addresses the localisation holds
+			// the coupon and the customer centre: web pages whose addresses the localisation holds
 			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
 			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");
 		});

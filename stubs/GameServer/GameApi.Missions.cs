@@ -70,12 +70,15 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), Resources(vAcc), vMissions, new Row[0], new Row[0]);
 		}
 
-		// v1 account number: the account goes, with its nick name (-1: a guild's master, -2: no such account)
+		// v1 account number: the account goes, with its nick name, out of its guild (-1: a guild's master, -2: no such account)
 		JSONNode DeleteAccount(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(1));
-			if (vAcc != null && vAcc.m_iGuildNo != 0 && vAcc.m_btGuildGrade == m_btOwner)
+			Guild vGuild = vAcc == null ? null : m_vState.FindGuild(vAcc.m_iGuildNo);
+			if (vGuild != null && vAcc.m_btGuildGrade == m_btOwner)
 				return Result(-1);
+			if (vGuild != null)
+				m_vState.LeaveGuild(vGuild, vAcc);
 			return Result(m_vState.m_dicAccounts.Remove(c.L(1)) ? 0 : -2);
 		}
 
