@@ -1,4 +1,5 @@
-// Buffs in the town's top menu: a running buff kept on the server shows its icon, and goes when its time is over.
+// Buffs in the town's top menu: a running buff kept on the server shows its icon, and goes when its time is over;
+// the gold debuff and its removal; the hot times the server sends, on the town's hot-time line.
 using System;
 using UnityEngine;
 using Xunit;

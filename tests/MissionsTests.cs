@@ -1,6 +1,7 @@
 // Missions and attendance from the town: the attendance book of the day's first entry, the mission lists of the
-// top menu's achieve button and the rewards the server grants or refuses.
+// top menu's achieve button and the rewards the server grants or refuses; the rankings of the town's ranking button.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -81,7 +82,7 @@ public class MissionsTests
 	}
 
 	// The town's ranking button: the characters of every account by EXP, 20 a page, with the own rank; the previous
-	// page of the first is refused, the next one goes on with rank 21.
+	// page of the first is refused, the next one goes on with rank 21; a class shows its characters only.
 	[Fact]
 	public void TheRankingListsEveryAccountsCharactersByEXP_WithTheOwnRank()
 	{
@@ -120,6 +121,14 @@ public class MissionsTests
 		Program.Execute("touch " + strRanking + "PageChangeButtons1");
 		Assert.True(TestGame.Shows(strRow + "/nick  \"rnko1\""));
 		Assert.Contains(strRow + "/rank  \"21\"", TestGame.Screen());
+
+		// by class: the sabers only, the own one first
+		vState.FindByID("rnk-1").m_vCHARs.First(r => r.L("Class ID") == (int)TM_ClassType.saber)["EXP"] = "20000";
+		Program.Execute("touch " + strRanking + "m_vSubCategoryBtn");
+		Program.Execute("touch " + strRanking + "m_vSubCategoryClassList/item2");
+		Assert.True(TestGame.Shows(strRanking + "m_vSubCategoryLabel  \"Saber\""));
+		Assert.True(TestGame.Shows(strRow + "/nick  \"rnk1\""));
+		Assert.DoesNotContain("nick  \"rnko", TestGame.Screen());
 	}
 
 	// The equipment ranking (the next category): the weapons every character wears, by grade, then upgrade, with the own

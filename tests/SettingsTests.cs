@@ -1,5 +1,6 @@
 // Settings from the town: the top menu's option button opens the settings with the current options; a change is
-// shown, kept in the local config and read back when the settings open again.
+// shown, kept in the local config and read back when the settings open again; sign-out, the account's deletion, the
+// coupon and customer-centre pages in the in-app web view.
 using System;
 using UnityEngine;
 using Xunit;
