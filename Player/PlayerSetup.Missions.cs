@@ -137,7 +137,12 @@ public static partial class PlayerSetup
 		Fill(vRow, "m_vItemEquipState", vOBJ, new[] { "equipped", "unequipped" });
 		Fill(vRow, "m_vItemStatNames", vOBJ, Prefix("stat_name", vThree));
 		Fill(vRow, "m_vItemStatValues", vOBJ, Prefix("stat_value", vThree));
-		Fill(vRow, "m_vGuildRankObj", vOBJ, Enumerable.Range(0, 15).Select(i => "guild" + i).ToArray());
+		// a guild's parts: join button and its text, honour gauge and rate, level, mark, frame, honour, name, my guild's and no
+		// guild's marks, my honour, members
+		string[] vGuildParts = { "join", "join_text", "gauge", "rate", "guild4", "guild_level", "mark", "frame", "honor", "name", "mine", "none", "guild12", "my_honor", "members" };
+		GameObject[] vGuild = (GameObject[])Fill(vRow, "m_vGuildRankObj", vOBJ, vGuildParts);
+		foreach (int i in new[] { 0, 2, 6, 7 }) vGuild[i].AddComponent<UISprite>();
+		foreach (int i in new[] { 1, 3, 5, 8, 9, 13, 14 }) vGuild[i].AddComponent<UILabel>();
 		Set(vRow, "m_vGuildHideObj", new GameObject[0]);
 		Labels(vOBJ);
 	}
@@ -159,7 +164,7 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
 			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
-				// the coupon and the customer centre: web pages whose addresses the localisation holds
+			// the coupon and the customer centre: web pages whose addresses the localisation holds
 			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
 			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");
 		});

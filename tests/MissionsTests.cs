@@ -1,6 +1,7 @@
 // Missions and attendance from the town: the attendance book of the day's first entry, the mission lists of the
-// top menu's achieve button and the rewards the server grants or refuses.
+// top menu's achieve button and the rewards the server grants or refuses; the rankings of the town's ranking button.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -81,7 +82,7 @@ public class MissionsTests
 	}
 
 	// The town's ranking button: the characters of every account by EXP, 20 a page, with the own rank; the previous
-	// page of the first is refused, the next one goes on with rank 21.
+	// page of the first is refused, the next one goes on with rank 21; a class shows its characters only.
 	[Fact]
 	public void TheRankingListsEveryAccountsCharactersByEXP_WithTheOwnRank()
 	{
@@ -120,6 +121,14 @@ public class MissionsTests
 		Program.Execute("touch " + strRanking + "PageChangeButtons1");
 		Assert.True(TestGame.Shows(strRow + "/nick  \"rnko1\""));
 		Assert.Contains(strRow + "/rank  \"21\"", TestGame.Screen());
+
+		// by class: the sabers only, the own one first
+		vState.FindByID("rnk-1").m_vCHARs.First(r => r.L("Class ID") == (int)TM_ClassType.saber)["EXP"] = "20000";
+		Program.Execute("touch " + strRanking + "m_vSubCategoryBtn");
+		Program.Execute("touch " + strRanking + "m_vSubCategoryClassList/item2");
+		Assert.True(TestGame.Shows(strRanking + "m_vSubCategoryLabel  \"Saber\""));
+		Assert.True(TestGame.Shows(strRow + "/nick  \"rnk1\""));
+		Assert.DoesNotContain("nick  \"rnko", TestGame.Screen());
 	}
 
 	// The equipment ranking (the next category): the weapons every character wears, by grade, then upgrade, with the own
@@ -155,5 +164,29 @@ public class MissionsTests
 		Assert.Contains(strInfo + "m_vItemIconCtrl/m_vItemUpgrade  \"6\"", TestGame.Screen());
 		Program.Execute("touch " + strInfo + "close");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strInfo), 10f));
+	}
+
+	// The guild ranking (the category before the characters'): the guilds by honour.
+	[Fact]
+	public void TheGuildRankingListsTheGuildsByHonour()
+	{
+		TestGame.EnterTown("rnk-g", "rnkg");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.Guild[] vGuilds = { vState.NewGuild("rnkguild1", 0), vState.NewGuild("rnkguild2", 0) };
+		vGuilds[0].m_iHonor = 900000;
+		vGuilds[1].m_iHonor = 950000;
+		Program.Execute("touch /ui_castle_town01/ranking");
+		string strRanking = m_strPopups + "popup_total_ranking(Clone)/";
+		Assert.True(TestGame.Shows(strRanking + "m_vMyRankInfo/nick  \"rnkg\""));
+		Program.Execute("touch " + strRanking + "MainCategoryChangeButtons0");
+		string strRow = strRanking + "m_vRankingGrid/ui_item_total_ranking(Clone)";
+		Assert.True(TestGame.Shows(strRow + "/name  \"rnkguild2\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strRanking + "m_vMainCategoryLabel  \"Guild\"", strScreen);
+		Assert.Contains(strRow + "/honor  \"950,000\"", strScreen);
+		Assert.Contains(strRow + "/members  \"0/2\"", strScreen);
+		Assert.Contains(strRow + "#2/name  \"rnkguild1\"", strScreen);
+		Assert.Contains(strRow + "#2/top3  [rank_2]", strScreen);
+		foreach (TM_GameServer.Guild g in vGuilds) vState.m_dicGuilds.Remove(g.m_iGuildNo);	// no guild of the other tests' lists
 	}
 }

@@ -1,5 +1,6 @@
 // Settings from the town: the top menu's option button opens the settings with the current options; a change is
-// shown, kept in the local config and read back when the settings open again.
+// shown, kept in the local config and read back when the settings open again; sign-out, the account's deletion, the
+// coupon and customer-centre pages in the in-app web view.
 using System;
 using UnityEngine;
 using Xunit;
@@ -100,6 +101,8 @@ public class SettingsTests
 			if (strAnswer == null)
 			{
 				Assert.True(TestGame.Shows(strWeb + "DoBack"));
+				Program.Execute("touch " + strWeb + "DoBack");		// back to the form, whose next page is forward
+				Assert.True(TestGame.Shows(strWeb + "DoForward"));
 				Program.Execute("touch " + strWeb + "DoCLOSE");
 			}
 			else
