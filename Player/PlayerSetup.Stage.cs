@@ -22,12 +22,27 @@ public static partial class PlayerSetup
 		});
 		// The tutorial's base and its message pages: each closes as a whole (its object controller on the root); the
 		// pages show an NPC portrait and go on with the next button. The first tutorial's panel holds the button of the
-		// tutorial stage, which starts it.
+		// tutorial stage, which starts it. The stage select's panel marks each part its steps explain, one at a time: the
+		// stage button opens the tutorial stage's prepare window and goes on, a touch elsewhere (the main trigger) goes on,
+		// the start button starts the stage.
 		Resources.RegisterPrefab("ui_tutorial_base", vOBJ =>
 		{
 			MonoBehaviour vTutorial = (MonoBehaviour)vOBJ.AddComponent(Game("TM_TutorialCtrl"));
 			Wire(vTutorial, "m_GameObjCTRL", vOBJ.AddComponent<TM_GameObjCtrl>());
-			GameObject vJoinStage = ((GameObject[])Fill(vTutorial, "m_vTutorial", vOBJ, new[] { "tutorial_join_stage" }))[0];
+			GameObject[] vPanels = (GameObject[])Fill(vTutorial, "m_vTutorial", vOBJ, new[] { "tutorial_join_stage", "tutorial_prepare_stage" });
+			GameObject[] vExplains = (GameObject[])Fill(vTutorial, "m_vExplainObjects", vPanels[1], Names(vTutorial.GetType().GetNestedType("TM_ExplainObject", m_eFlags)));
+			foreach (GameObject vExplain in vExplains)
+			{
+				vExplain.AddComponent<UISprite>().spriteName = "tutorial_focus";
+				vExplain.SetActive(vExplain == vExplains[0]);
+			}
+			TM_StageCtrl vPrepareStage = vExplains[0].AddComponent<TM_StageCtrl>();
+			vPrepareStage.a_iStageID = 10100;
+			Touch(vExplains[0], vPrepareStage, "DoSTAGE");
+			vExplains[0].GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vTutorial, "OnNextSTEP"));
+			Touch(vExplains[6], vTutorial, "DoStartStage");
+			vPanels[1].SetActive(false);
+			GameObject vJoinStage = vPanels[0];
 			TM_StageCtrl vStage = (TM_StageCtrl)Get(vTutorial, "m_vStageCtrl");
 			vStage.a_iStageID = 10100;
 			vStage.transform.SetParent(vJoinStage.transform, false);
@@ -106,8 +121,10 @@ public static partial class PlayerSetup
 			{
 				Set(vButton, "m_strKeyName", vButton.name);
 				Set(vButton, "m_vCollider", vButton.gameObject.AddComponent<BoxCollider2D>());
+				Marks(vButton, "m_vLock", "icon_lock", "m_vTutorialFX", "fx_tutorial");
 			}
 			Fill(vStick, "m_vJoyPads", vOBJ, new[] { "pad0", "pad1" });
+			Marks(vStick, "m_vJoystickFX", "fx_tutorial_hand");
 		});
 		Resources.RegisterPrefab("result_window", vOBJ =>
 		{
@@ -139,6 +156,17 @@ public static partial class PlayerSetup
 			ResultButton(vPause[2], vResult, "Resume", null);
 			ResultButton(Child((GameObject)Get(vResult, "m_vConsecutivelyObject"), "btn_cancel"), vResult, "AskCancelConsecutivelyExplore", null);
 		});
+	}
+
+	// The marks a tutorial lesson shows (a lock, a hint effect): a sprite each, hidden until shown.
+	static void Marks(Component vCtrl, params string[] vFieldSprites)
+	{
+		for (int i = 0; i < vFieldSprites.Length; i += 2)
+		{
+			GameObject vMark = (GameObject)Get(vCtrl, vFieldSprites[i]);
+			vMark.AddComponent<UISprite>().spriteName = vFieldSprites[i + 1];
+			vMark.SetActive(false);
+		}
 	}
 
 	static void ResultButton(GameObject vButton, TM_ResultCtrl vResult, string strMethod, UnityEngine.Object vArg)
@@ -177,6 +205,7 @@ public static partial class PlayerSetup
 			Set(vUI, strTween, null);
 		}
 		((TM_SceneLoader)Get(vUI, "m_vBackLoader")).a_strTargetScene = "ui_castle_town01";
+		Fill(vUI, "m_vPrevIconSprite", vUI.gameObject, Array.ConvertAll(new int[12], i => "prev_icon"));	// a chapter's twelve stage icons
 
 		TM_StagePrepareCtrl vPrepare = (TM_StagePrepareCtrl)Get(vUI, "m_vPrepareWindow");
 		GameObject vWindow = vPrepare.gameObject;

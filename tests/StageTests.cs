@@ -142,6 +142,7 @@ public class StageTests
 	[Fact]
 	public void TheFirstTownVisitOpensTheFirstTutorialsPages_ThenItsStageButtonStartsTheStage()
 	{
+		PlayerPrefs.SetInt("Tutorial 0", 0);	// a device that has not done the first tutorial
 		TestGame.EnterTown("stage-8", "StageEight");
 		const string strPage = "/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl(Clone)/";
 		string strScreen = TestGame.Screen();
@@ -157,8 +158,8 @@ public class StageTests
 		Program.Execute("touch " + strStageButton);
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_10100", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
-		// the stage's tutorial action: the attack lesson's page
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_10100/m_vPopupUIs/popup_Message_ctrl(Clone)/m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_3") + "\""), 10));
+		// the stage's start action: the move lesson's page
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_10100/m_vPopupUIs/popup_Message_ctrl(Clone)/m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_4") + "\""), 10));
 		Assert.Equal(30, Account("stage-8").m_dicResources[(int)TM_ResourceType.adv_point]);	// a tutorial start is free
 
 		// the tutorial done is remembered: the next visit does not open it again
@@ -166,6 +167,55 @@ public class StageTests
 		strScreen = TestGame.Screen();
 		Assert.DoesNotContain("/ui_castle_town01/m_vPopupUIs/popup_Message_ctrl", strScreen);
 		Assert.DoesNotContain("ui_tutorial_base", strScreen);
+	}
+
+	// On a device that has done the first tutorial, the stage select's tutorial explains the prepare window step by
+	// step on the tutorial stage, whose start it ends with; in the stage the lessons follow: moving (the stick's hint,
+	// the buttons locked), attacking when the goblins come, the skills (their buttons open) once the first one falls.
+	[Fact]
+	public void TheStageSelectsTutorialExplainsThePrepareWindowAndStartsTheTutorialStage_ItsLessonsFollow()
+	{
+		PlayerPrefs.SetInt("Tutorial 0", 1);
+		PlayerPrefs.SetInt("Tutorial 1", 0);
+		TestGame.EnterTown("stage-10", "StageTen");
+		Program.Execute("touch /ui_castle_town01/btn_stage");
+		const string strTutorial = m_strStage + "m_vPopupUIs/ui_tutorial_base(Clone)/";
+		string[] vExplains = { "stage_button", "stage_prepare_boost", "stage_clear_time", "stage_usagefee", "stage_explore_continuing", "stage_suppression", "stage_start" };
+		for (int i = 0; i < vExplains.Length; i++)
+		{
+			Page(m_strStage, "text_key_tutorial_msg_" + (6 + i), 60);
+			string strExplain = strTutorial + "tutorial_prepare_stage/" + vExplains[i];
+			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strExplain + "  [tutorial_focus]"), 5));
+			if (i == 6) Assert.Contains(m_strPrepare + "m_vStageImage  [stage_img_10100]", TestGame.Screen());	// the tutorial stage's prepare window
+			Program.Execute("touch " + (i == 0 || i == 6 ? strExplain : strTutorial + "m_vMainTrigger"));
+		}
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_10100", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(1, PlayerPrefs.GetInt("Tutorial 1", 0));
+
+		const string strStick = "/ui_stage_10100/m_vGameUIs/in_game_stick(Clone)/";
+		Page("/ui_stage_10100/", "text_key_tutorial_msg_4", 10);
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strStick + "m_vJoystickFX  [fx_tutorial_hand]"), 5));
+		Assert.Contains(strStick + "Skill1/m_vLock  [icon_lock]", TestGame.Screen());
+		Page("/ui_stage_10100/", "text_key_tutorial_msg_3", 20);
+		Assert.Contains(strStick + "Attack/m_vTutorialFX  [fx_tutorial]", TestGame.Screen());
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			if (++iFrame % 15 == 0) Program.Execute("press " + strStick + "Attack");
+			return TestGame.Screen().Contains("popup_Message_ctrl(Clone)/m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_5"));
+		}, 40));
+		Page("/ui_stage_10100/", "text_key_tutorial_msg_5", 5);
+		Assert.Contains(strStick + "Skill1/m_vTutorialFX  [fx_tutorial]", TestGame.Screen());
+		Assert.DoesNotContain(strStick + "Skill1/m_vLock", TestGame.Screen());
+	}
+
+	// The tutorial's message page with the text, turned with its next button.
+	static void Page(string strScene, string strKEY, float fSeconds)
+	{
+		string strPage = strScene + "m_vPopupUIs/popup_Message_ctrl(Clone)/";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strPage + "m_lblExplanation  \"" + Localization.Get(strKEY) + "\""), fSeconds));
+		Program.Execute("touch " + strPage + "btn_next");
 	}
 
 	// Auto-exploration: the stage is played by itself and started again from the stage select, an adventure point
