@@ -14,11 +14,15 @@ public static partial class PlayerSetup
 			Resources.RegisterPrefab(strModel, vOBJ => { TM_CharacterCtrl vChar = vOBJ.AddComponent<TM_CharacterCtrl>(); Set(vChar, "m_vDynamicGaugeObject", null); Unit(vChar); });
 		}
 		Resources.RegisterPrefab("mon_goblin", vOBJ => Unit(vOBJ.AddComponent<TM_MonsterCtrl>()));
+		// The cutscene the skill clip hands to its unit's cutscene controller (a second long), played when the unit lets clip events run it.
+		Resources.RegisterPrefab("cutscene_skill", vOBJ => Set(vOBJ.AddComponent<CinemaDirector.Cutscene>(), "duration", 1f));
+		m_vSkillCutscene.objectReferenceParameter = Resources.Load<GameObject>("cutscene_skill");
 	}
 
 	// The placeholder controller of every model: the layer-0 states tagged with TM_AnimatableUnit's state codes,
 	// entered from any state when m_iAnimState holds the code (walk and dash from idle by m_iMoveState); the timed ones go back to idle at their end, die goes
-	// to dead; the attack and skill clips switch the weapon on and off.
+	// to dead; the attack and skill clips switch the weapon on and off, the skill clip also runs the unit's cutscene.
+	static readonly AnimationEvent m_vSkillCutscene = Event("ExecCutscene", 0.1f);
 	static readonly RuntimeAnimatorController m_vUnitController = new RuntimeAnimatorController
 	{
 		states = new[]
@@ -30,7 +34,7 @@ public static partial class PlayerSetup
 			State(TM_AnimatableUnit.m_iAnimSpawn, 0.5f, "0"),
 			State(TM_AnimatableUnit.m_iAnimAttack, 0.8f, "0", Event("EnableWeapon", 0.3f, 0), Event("DisableWeapon", 0.5f)),
 			State(TM_AnimatableUnit.m_iAnimGrab, 1f, "0"),
-			State(TM_AnimatableUnit.m_iAnimSkill, 1.2f, "0", Event("EnableWeapon", 0.4f, 0), Event("DisableWeapon", 0.8f)),
+			State(TM_AnimatableUnit.m_iAnimSkill, 1.2f, "0", m_vSkillCutscene, Event("EnableWeapon", 0.4f, 0), Event("DisableWeapon", 0.8f)),
 			State(TM_AnimatableUnit.m_iAnimHit, 0.4f, "0"),
 			State(TM_AnimatableUnit.m_iAnimDoHit, 0.4f, "0"),
 			State(TM_AnimatableUnit.m_iAnimPowerHit, 0.6f, "0"),

@@ -210,6 +210,27 @@ public class StageTests
 		Assert.DoesNotContain(strStick + "Skill1/m_vLock", TestGame.Screen());
 	}
 
+	// The first skill's button: the character plays the skill, whose clip runs the character's own cutscene till its end.
+	[Fact]
+	public void ASkillButtonPlaysTheCharactersSkill_ItsClipRunsTheCharactersCutscene()
+	{
+		OpenPrepare("stage-11", "StageEleven", 1001);
+		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
+		const string strSkill = "/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Skill1";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strSkill + "/"), 30));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
+		TM_CharacterCtrl vChar = Object.FindObjectOfType<TM_CharacterCtrl>();
+		System.Func<bool> vCutscene = () => Object.FindObjectsOfType<CinemaDirector.Cutscene>().Any(vCut => vCut.transform.parent == vChar.transform);
+		int iFrame = 0;	// pressed till the character, done with its entrance, takes it
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			if (++iFrame % 15 == 0) Program.Execute("press " + strSkill);
+			return vCutscene();
+		}, 10));
+		Assert.Equal(10101, vChar.a_vActiveSkill.GetSKILLID());	// the berserker's first skill
+		Assert.True(TestGame.RunUntil(() => !vCutscene(), 5));
+	}
+
 	// The tutorial's message page with the text, turned with its next button.
 	static void Page(string strScene, string strKEY, float fSeconds)
 	{

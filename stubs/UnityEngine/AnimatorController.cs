@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: animator controllers and their run (not Unity's code). A controller is a list of
 // layer-0 states: each has a tag, a clip length, a transition into it taken when an int parameter equals a value (from
 // any state, never into the state it is in, or from one named state), a transition out of it at exit time or when an
-// int parameter equals a value, and clip events sent to the object's scripts as their time passes. Transitions take no time, so no next state is ever reported.
+// int parameter equals a value, and clip events sent to the object's scripts as their time passes (with their int or object parameter). Transitions take no time, so no next state is ever reported.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +12,7 @@ namespace UnityEngine
 		public float time;
 		public int intParameter;
 		public bool hasIntParameter;
+		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimatorState
@@ -73,7 +74,7 @@ namespace UnityEngine
 				if (e.time >= from && e.time < m_stateTime && m_state == state && !m_destroyed)
 				{
 					if (e.hasIntParameter) EngineCore.Message(gameObject, e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
-					else EngineCore.Message(gameObject, e.functionName, null, SendMessageOptions.DontRequireReceiver);
+					else EngineCore.Message(gameObject, e.functionName, e.objectReferenceParameter, SendMessageOptions.DontRequireReceiver);
 				}
 			foreach (AnimatorState s in m_controller.states)
 				if (s != m_state && s.anyStateParameter != null && (s.fromState == null || s.fromState == m_state.name) && GetInteger(s.anyStateParameter) == s.anyStateValue) { Enter(s); return; }
