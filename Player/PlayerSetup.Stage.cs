@@ -110,6 +110,11 @@ public static partial class PlayerSetup
 			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
 			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
 			Fill(vPanel, "m_vGainResource", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_GainType", m_eFlags)));
+			// the chat preview: the last three chat lines, a name and a message each, in its view
+			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");
+			Fill(vChat, "m_vChatLabel", vChat.gameObject, new[] { "name0", "name1", "name2" });
+			Fill(vChat, "m_vChatMsg", vChat.gameObject, new[] { "msg0", "msg1", "msg2" });
+			Set(vChat, "m_vPanel", Child(vChat.gameObject, "view").AddComponent<UIPanel>());
 			GameObject vPause = (GameObject)Get(vPanel, "m_vPauseButton");
 			Button(vPause, out _).onClick.Add(new EventDelegate(vPanel, "OpenPopupPause"));
 			Cutscene((TM_CutsceneCtrl)Get(vPanel, "m_vCutsceneCtrl"), vPanel, "PopupGamePause");

@@ -175,7 +175,7 @@ public class StageTests
 	[Fact]
 	public void TheStageSelectsTutorialExplainsThePrepareWindowAndStartsTheTutorialStage_ItsLessonsFollow()
 	{
-		PlayerPrefs.SetInt("Tutorial 0", 1);
+		PlayerPrefs.SetInt("Tutorial 0", 1);	// the device's first tutorial done, the stage select's not
 		PlayerPrefs.SetInt("Tutorial 1", 0);
 		TestGame.EnterTown("stage-10", "StageTen");
 		Program.Execute("touch /ui_castle_town01/btn_stage");
