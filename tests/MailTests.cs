@@ -174,6 +174,12 @@ public class MailTests
 		Shown("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Continuing");
 		Touch("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Continuing");
 		Assert.True(TestGame.RunUntil(() => vAcc.MainChar().L("EXP") >= 100, 60));
+		// the exploration stopped in its result window, so that no later stage select starts it again
+		Shown("/ui_stage_1001/m_vPopupUIs/result_window(Clone)/m_vConsecutivelyObject/btn_cancel");
+		Touch("/ui_stage_1001/m_vPopupUIs/result_window(Clone)/m_vConsecutivelyObject/btn_cancel");
+		Touch("/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
+		Touch("/ui_stage_1001/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		Shown("/ui_scene_stage/m_vPopupUIs/popup_continuity_result_info(Clone)/m_vResultGoldLabel");
 
 		// back in the town at level 2, the level's reward in the letterbox
 		Enter("mail-r1", "Rewarded");
