@@ -77,6 +77,12 @@ public class SkillTests
 		Program.Execute("touch " + m_strPage + "m_ACTIVEGOLD");
 		Assert.True(TestGame.Shows(m_strSlot + "1/stat0/m_LEVEL  \"2/3\""));
 		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"500\"", TestGame.Screen());
+		// The stat reaches its last level elsewhere meanwhile: the server refuses a level beyond it.
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.FindByID("skill-up").m_vSKILLs.Single(r => r["Skill ID"] == "10102")["StatLevel0"] = "3";
+		Program.Execute("touch " + m_strPage + "m_ACTIVEODIN");
+		Program.Execute("touch " + m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
+		Assert.True(TestGame.Shows("popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_max_level_info") + "\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
 	}
 
 	// The first skill's next level needs a higher character level: no gold button, only the odin one, which asks first.
@@ -94,5 +100,11 @@ public class SkillTests
 		Program.Execute("touch " + m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strSlot + "0/stat0/m_LEVEL  \"2/3\""));
 		Assert.Contains(m_strScene + "m_vTopMenu/m_vOdinText  \"8\"", TestGame.Screen());
+		// The odin is spent elsewhere meanwhile: the server refuses the next level's 3, and the screen offers the shop.
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.FindByID("skill-level").m_dicResources[(int)TM_ResourceType.odin] = 2;
+		Program.Execute("touch " + m_strPage + "m_ACTIVEODIN");
+		Program.Execute("touch " + m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/TwoButton/btn0");
+		Assert.True(TestGame.Shows("popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_odin_shortage") + "\""));
+		Assert.Contains(m_strSlot + "0/stat0/m_LEVEL  \"2/3\"", TestGame.Screen());
 	}
 }
