@@ -1,5 +1,5 @@
-// The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, and the battlefield
-// prepare popup's invite marks (its Awake shows one of the two as the town starts).
+// The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, the champion's statue and
+// its window, and the battlefield prepare popup's invite marks (its Awake shows one of the two as the town starts).
 using System;
 using UnityEngine;
 
@@ -50,6 +50,21 @@ public static partial class PlayerSetup
 			Touch(Child(vOBJ, "btn_detail"), vItem, "OnClickDetailInfo");
 		});
 		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
+		// The champion's statue: the class's model; its window: the two views, the take (can) and the warning (cannot)
+		// buttons, the increment and refresh labels, the close.
+		foreach (string strModel in new[] { "sculpture_berserker", "sculpture_assassin", "sculpture_warlock" })
+			Resources.RegisterPrefab(strModel, vOBJ => { TM_CharacterCtrl vChar = vOBJ.AddComponent<TM_CharacterCtrl>(); Set(vChar, "m_vDynamicGaugeObject", null); Unit(vChar); });
+		Resources.RegisterPrefab("popup_sculpture_explan", vOBJ =>
+		{
+			TM_SculptureExplanCtrl vCtrl = vOBJ.AddComponent<TM_SculptureExplanCtrl>();
+			Fill(vCtrl, "m_vViews", vOBJ, new[] { "view_basic", "view_hall_of_honor" });
+			GameObject[] vButtons = (GameObject[])Fill(vCtrl, "m_vButtons", vOBJ, new[] { "btn_can", "btn_cant" });
+			Button(vButtons[0], out _).onClick.Add(new EventDelegate(vCtrl, "DoApplyBuff"));
+			Button(vButtons[1], out _).onClick.Add(new EventDelegate(vCtrl, "DoApplyBuffFail"));
+			vButtons[1].SetActive(false);
+			Fill(vCtrl, "m_vLabels", vOBJ, new[] { "increment", "refresh" });
+			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnCloseCTRL");
+		});
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with

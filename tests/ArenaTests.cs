@@ -89,4 +89,33 @@ public class ArenaTests
 		Assert.Equal(10, Account("arena-2").m_dicResources[(int)TM_ResourceType.odin]);
 		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
 	}
+
+	// The arena's first with points stands as the town's statue with its nick; its window (opened as a touch on the
+	// statue opens it) gives the blessing, a damage buff shown in the top menu, once per the reset time: opened again,
+	// it offers only the warning.
+	[Fact]
+	public void TheChampionsStatueShowsItsNick_ItsWindowGivesTheBuffOncePerResetTime()
+	{
+		TestGame.EnterTown("arena-champ", "ArenaChamp");
+		TestGame.a_vServer.a_vState.Arena(Account("arena-champ").m_lSerialNO).m_iPoint = 1000;
+		TestGame.EnterTown("arena-3", "ArenaThree");
+		Assert.True(TestGame.Shows("/in_game_dynamic_gauge_base(Clone)#2/m_vNameLabel  \"ArenaChamp\""));
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_ChampionSculptureCtrl>().GetComponentInChildren<TM_CharacterCtrl>() != null, 5));
+
+		const string strWindow = "/ui_castle_town01/m_vPopupUIs/popup_sculpture_explan(Clone)/";
+		System.Action vTouchStatue = () => TM_UIBase.a_vCurrentUI.OnOpenSculptureExplanCTRL(new EventDelegate(Object.FindObjectOfType<TM_ChampionSculptureCtrl>(), "TryCallAPI"));
+		vTouchStatue();
+		Assert.True(TestGame.Shows(strWindow + "increment  \"Damage +10%\""));
+		Program.Execute("touch " + strWindow + "btn_can");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/BuffUI/ui_buff_mgr(Clone)/m_vBuffMgrGrid/ui_item_buff(Clone)/m_vBuffIcon  [passiv_A_05]"));
+		Assert.True(Account("arena-3").m_dicBuffs.ContainsKey((int)TM_BuffType.DamageUp));
+
+		Program.Execute("touch " + strWindow + "btn_close");
+		vTouchStatue();
+		Assert.True(TestGame.Shows(strWindow + "refresh  \"Again in 00:59:5"));
+		Assert.Contains(strWindow + "btn_cant", TestGame.Screen());
+		Assert.DoesNotContain(strWindow + "btn_can/", TestGame.Screen());
+		Program.Execute("touch " + strWindow + "btn_cant");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_arena_sculpture_buff_warning") + "\""));
+	}
 }

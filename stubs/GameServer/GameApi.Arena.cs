@@ -18,6 +18,11 @@ namespace TM_GameServer
 		public int	m_iFeeType = -1;	// its fee: 1 key, 0 odin
 	}
 
+	public partial class Account
+	{
+		public DateTime	m_dtSculptureBuff = DateTime.MinValue;	// the champion statue's buff can be taken again from then
+	}
+
 	public partial class GameState
 	{
 		public readonly Dictionary<long, ArenaRecord>	m_dicArena		= new Dictionary<long, ArenaRecord>();	// by account
@@ -42,6 +47,9 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_1vs1arena_cancel", c => { m_vState.m_vArenaQueue.Remove(c.L(2)); return Result(0); });
 			m_dicAPIs.Add("tm_1vs1arena_start_payment", ArenaPayment);
 			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
+			m_dicAPIs.Add("tm_load_arena_champion_info", ArenaChampionInfo);
+			m_dicAPIs.Add("tm_save_sculpture_buff", SculptureBuff);
+			m_dicAPIs.Add("tm_save_buff", SaveBuff);
 		}
 
 		static int League(ArenaRecord v) => Math.Min(6, v.m_iPoint / m_iLeaguePoints);
@@ -167,6 +175,46 @@ namespace TM_GameServer
 			v.m_iSerial = 0;
 			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", v.m_iStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
 								   "Point", v.m_iPoint, "Result Win", bWin)), Resources(vAcc));
+		}
+
+		// the champion: the first of the ranks once it holds points (none: Char No 0)
+		Account ArenaChampion() => ArenaRanks().FirstOrDefault(a => m_vState.Arena(a.m_lSerialNO).m_iPoint > 0);
+
+		// v1 game DB, v2 character: the champion's class, EXP and gear (what its character wears, else what it holds)
+		JSONNode ArenaChampionInfo(Call c)
+		{
+			Account a = ArenaChampion();
+			Row vChar = a?.MainChar();
+			if (vChar == null || vChar.L("Serial No") != c.L(2))
+				return Result(-1);
+			List<Row> vGear = a.m_vITEMs.Where(v => v["Slot Index"] == vChar["Slot Index"]).ToList();
+			if (vGear.Any(IsEquipped)) vGear = vGear.Where(IsEquipped).ToList();
+			return Answer(0, One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)),
+						  vGear.Select(v => R("ITEM ID", v.L("Item ID"), "ITEM GRADE", v.L("Grade"), "ITEM LEVEL", v.L("Upgrade"), "OPTION 1", v.L("OptionID0"), "OPTION 2", v.L("OptionID1"),
+											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))));
+		}
+
+		// v1 game DB, v2 account, v3 character, v4 shop ID (the statue's buff row): once per the row's reset time (minutes);
+		// the row's next time back
+		JSONNode SculptureBuff(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			JSONNode vRow = ShopRow(c.I(4));
+			if (vAcc == null || vRow == null || vAcc.m_dtSculptureBuff > DateTime.Now)
+				return Result(-1);
+			vAcc.m_dtSculptureBuff = DateTime.Now.AddMinutes(vRow["ResetTime"].AsInt);
+			return Answer(0, One(R("Result", 0)), One(R("ID", c.I(4), "EnableTime", vAcc.m_dtSculptureBuff)));
+		}
+
+		// v1 game DB, v2 account, v3 action (0 entry, 1 release), v4 buff, v5 seconds: the buff kept until its end (tm_load_buff shows it)
+		JSONNode SaveBuff(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
+				return Result(-1);
+			if (c.I(3) == 0) vAcc.m_dicBuffs[c.I(4)] = DateTime.Now.AddSeconds(c.I(5));
+			else vAcc.m_dicBuffs.Remove(c.I(4));
+			return Answer(0, One(R("Result", 0, "Action", c.I(3) == 0 ? 1 : 0, "BuffID", c.I(4), "Buff Time", c.I(5))));
 		}
 	}
 }

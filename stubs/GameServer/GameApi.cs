@@ -539,10 +539,11 @@ namespace TM_GameServer
 			return Answer(0, vBuffs);
 		}
 
-		// v1 game DB: the arena champion; no arena season is kept yet, so there is none (Char No 0)
+		// v1 game DB: the arena champion (GameApi.Arena.cs; none: Char No 0) and the seconds to its next look
 		JSONNode ArenaChampion(Call c)
 		{
-			return Answer(0, One(R("Char No", 0, "NickName", string.Empty, "GameDB", c.I(1), "Rank Second", 0)));
+			Account a = ArenaChampion();
+			return Answer(0, One(R("Char No", a?.MainChar().L("Serial No") ?? 0, "NickName", a?.m_strNickName ?? string.Empty, "GameDB", c.I(1), "Rank Second", 60)));
 		}
 
 		// v1 account number, v2 push token, v3 language (no push message is sent: the token is not kept)

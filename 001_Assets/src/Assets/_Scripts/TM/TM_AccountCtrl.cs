@@ -539,6 +539,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
         // 성공했을 경우 shop inst 갱신.
         TM_ShopMGR.a_inst.LoadShopInst(vRESULT["table1"]);
+        m_eSTEP = STEP.Next;
     }
 
     protected virtual void OnAPI_MYSTERY_LOAD_REWARD(SimpleJSON.JSONNode vRESULT, bool bERROR, string strERROR)
