@@ -118,4 +118,28 @@ public class ArenaTests
 		Program.Execute("touch " + strWindow + "btn_cant");
 		Assert.True(TestGame.Shows("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_arena_sculpture_buff_warning") + "\""));
 	}
+
+	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
+	// their key and load the arena stage.
+	[Fact]
+	public void TwoPlayersStartingAreMatched_BothPayAndLoadTheArena()
+	{
+		TestGame.EnterTown("arena-4", "ArenaFour");
+		using OtherPlayer vOther = new OtherPlayer("arena-5");
+		vOther.EnterTown("ArenaFive");
+		vOther.Send("call TM_SquareUI.ArenaPrepareBegin");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RecordValue  \"0W 0L\"")));
+		Program.Execute("call TM_SquareUI.ArenaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strPopup + "RecordValue  \"0W 0L\""));
+		vOther.Send("touch " + m_strPopup + "btn_key");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "btn_cancel")));
+		Program.Execute("touch " + m_strPopup + "btn_key");
+
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_arena", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_arena")));
+		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
+	}
 }

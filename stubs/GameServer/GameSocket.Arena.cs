@@ -1,0 +1,22 @@
+// Stand-in for the game's server (not the real server): the 1v1 arena's socket messages. A CS_PVP_REQ names the
+// opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay; otherwise
+// the sender gets 1.
+using System.Linq;
+
+using M4NetCommon;
+
+namespace TM_GameServer
+{
+	public partial class GameSocket
+	{
+		void Pvp(Conn c, CS_PVP_REQ r)
+		{
+			bool bPaired;
+			lock (m_vState) bPaired = m_vState.m_dicArenaMatch.TryGetValue(r.lTargetID, out var v) && v == (c.m_lUserID, r.iArenaSerialNo);
+			Conn vTarget = m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == r.lTargetID);
+			CS_PVP_ACK a = new CS_PVP_ACK { btResult = (byte)(bPaired && vTarget != null ? 0 : 1), iArenaSerialNo = r.iArenaSerialNo };
+			Send(c, (short)CS_PROTOCOL.CS_PVP_ACK, a);
+			if (a.btResult == 0) Send(vTarget, (short)CS_PROTOCOL.CS_PVP_ACK, a);
+		}
+	}
+}
