@@ -1,5 +1,6 @@
 // The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, the champion's statue and
-// its window, and the battlefield prepare popup's invite marks (its Awake shows one of the two as the town starts).
+// its window, the town's real-time duel invitation, and the battlefield prepare popup's invite marks (its Awake shows
+// one of the two as the town starts).
 using System;
 using UnityEngine;
 
@@ -81,5 +82,19 @@ public static partial class PlayerSetup
 		foreach (GameObject vGroup in vGroups)
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
+	}
+
+	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index).
+	static void RTDuelInvite(Component vUI)
+	{
+		GameObject vMSG = (GameObject)Get(vUI, "m_vRTDuelInviteMSG");
+		vMSG.SetActive(false);
+		UIEventTrigger[] vEvents = (UIEventTrigger[])Fill(vUI, "m_vRTDuelInviteEvent", vMSG, new[] { "accept", "decline" });
+		foreach (UIEventTrigger vEvent in vEvents)
+		{
+			vEvent.gameObject.AddComponent<BoxCollider2D>();
+			vEvent.gameObject.AddComponent<UISprite>();
+			vEvent.onClick.Add(new EventDelegate(vEvent.gameObject.AddComponent<TM_RTDuelAcceptCtrl>(), "SendAction"));
+		}
 	}
 }

@@ -85,6 +85,7 @@ public static partial class PlayerSetup
 			AtlasButton(vUI);
 			MailButtons(vUI);
 			EventButton(vUI);
+			RTDuelInvite(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

@@ -142,4 +142,25 @@ public class ArenaTests
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
 	}
+
+	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the
+	// other sees the invitation with the inviter's nick and declines it; both are told the duel was declined.
+	[Fact]
+	public void ADuelInvitationIsSeenByTheOtherPlayer_ItsDeclineReachesTheInviter()
+	{
+		TestGame.EnterTown("duel-1", "DuelOne");
+		using OtherPlayer vOther = new OtherPlayer("duel-2");
+		vOther.EnterTown("DuelTwo");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo"), 30));
+		Assert.True(vOther.WaitFor(s => s.Contains("/m_vNameLabel  \"DuelOne\"")));
+
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_realtime_duel_waiting") + "\""));
+		Assert.True(TestGame.Shows(strBox + "m_vRTDuelTimeLabel  \""));
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelnviteMSGLabel  \"DuelOne challenges you to a duel.\"")));
+		vOther.Send("touch /ui_castle_town01/m_vRTDuelInviteMSG/decline");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_realtime_deny") + "\""));
+		Assert.DoesNotContain(Localization.Get("text_key_realtime_duel_waiting"), TestGame.Screen());
+	}
 }

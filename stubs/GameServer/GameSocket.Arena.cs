@@ -1,6 +1,7 @@
 // Stand-in for the game's server (not the real server): the 1v1 arena's socket messages. A CS_PVP_REQ names the
 // opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay; otherwise
-// the sender gets 1.
+// the sender gets 1. A real-time duel invitation goes to the invited's game room (CS_RTDUEL_INVITE_ACK); an answer
+// (the invited's, or the inviter's own "no" when its wait is over) goes as CS_RTDUEL_ANSWER_ACK to both.
 using System.Linq;
 
 using M4NetCommon;
@@ -17,6 +18,26 @@ namespace TM_GameServer
 			CS_PVP_ACK a = new CS_PVP_ACK { btResult = (byte)(bPaired && vTarget != null ? 0 : 1), iArenaSerialNo = r.iArenaSerialNo };
 			Send(c, (short)CS_PROTOCOL.CS_PVP_ACK, a);
 			if (a.btResult == 0) Send(vTarget, (short)CS_PROTOCOL.CS_PVP_ACK, a);
+		}
+
+		Conn Room(long lUserID) => m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == lUserID && m.m_iGroupID != 0);
+
+		// the invited not in a game room: a "no" at once
+		void RTDuelInvite(Conn c, CS_RTDUEL_INVITE_REQ r)
+		{
+			Conn vTarget = Room(r.lTargetID);
+			if (vTarget == null)
+				Send(c, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, new CS_RTDUEL_ANSWER_ACK { btResult = 1 });
+			else
+				Send(vTarget, (short)CS_PROTOCOL.CS_RTDUEL_INVITE_ACK, new CS_RTDUEL_INVITE_ACK { lInvitorID = c.m_lUserID });
+		}
+
+		void RTDuelAnswer(Conn c, CS_RTDUEL_ANSWER_REQ r)
+		{
+			CS_RTDUEL_ANSWER_ACK a = new CS_RTDUEL_ANSWER_ACK { btResult = r.btResult };
+			Send(c, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
+			Conn vOther = Room(r.lInvitorID);
+			if (vOther != null && vOther != c) Send(vOther, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
 		}
 	}
 }

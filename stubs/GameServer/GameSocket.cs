@@ -106,6 +106,8 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
 				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
 				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
+				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;

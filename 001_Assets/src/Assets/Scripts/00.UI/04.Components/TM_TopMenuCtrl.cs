@@ -1165,10 +1165,8 @@ public class TM_TopMenuCtrl : TM_Component
 			Localization.Get("text_key_realtime_duel_waiting"), new string[] { "text_key_ui_ok" }, null, true);
 
 		TM_TimerCtrl vTimerCtrl = m_vRTDuelMessageBox.GetComponent<TM_TimerCtrl>();
-		if(null == vTimerCtrl)
-			return;
-
-		vTimerCtrl.enabled = false;
+		if(null != vTimerCtrl)
+			vTimerCtrl.enabled = false;
 		m_fRTDuelWaittingTime = 0.0f;
 
 		TM_SquareUI vSquareUIBase = TM_UIBase.a_vCurrentUI as TM_SquareUI;
