@@ -51,6 +51,7 @@ public static partial class PlayerSetup
 			Touch(Child(vOBJ, "btn_detail"), vItem, "OnClickDetailInfo");
 		});
 		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
+		Scene("ui_stage_duel", "TM_PlayUI", NoMenu);
 		// The champion's statue: the class's model; its window: the two views, the take (can) and the warning (cannot)
 		// buttons, the increment and refresh labels, the close.
 		foreach (string strModel in new[] { "sculpture_berserker", "sculpture_assassin", "sculpture_warlock" })
@@ -84,9 +85,11 @@ public static partial class PlayerSetup
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
 	}
 
-	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index).
+	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index);
+	// the duel stage that the top menu's duel action holds (an accepted duel loads it).
 	static void RTDuelInvite(Component vUI)
 	{
+		((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vUserAction"))[2].AddComponent<TM_StageCtrl>().a_iStageID = 10030100;
 		GameObject vMSG = (GameObject)Get(vUI, "m_vRTDuelInviteMSG");
 		vMSG.SetActive(false);
 		UIEventTrigger[] vEvents = (UIEventTrigger[])Fill(vUI, "m_vRTDuelInviteEvent", vMSG, new[] { "accept", "decline" });

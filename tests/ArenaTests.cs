@@ -144,9 +144,10 @@ public class ArenaTests
 	}
 
 	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the
-	// other sees the invitation with the inviter's nick and declines it; both are told the duel was declined.
+	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
+	// both load the duel stage.
 	[Fact]
-	public void ADuelInvitationIsSeenByTheOtherPlayer_ItsDeclineReachesTheInviter()
+	public void ADuelInvitationIsDeclinedOnce_AndAcceptedOnce_ThenBothLoadTheDuelStage()
 	{
 		TestGame.EnterTown("duel-1", "DuelOne");
 		using OtherPlayer vOther = new OtherPlayer("duel-2");
@@ -162,5 +163,15 @@ public class ArenaTests
 		vOther.Send("touch /ui_castle_town01/m_vRTDuelInviteMSG/decline");
 		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_realtime_deny") + "\""));
 		Assert.DoesNotContain(Localization.Get("text_key_realtime_duel_waiting"), TestGame.Screen());
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+		vOther.Send("touch " + strBox + "OneButton/btn0");
+
+		// invited again and accepted: both load the duel stage
+		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelInviteMSG/accept")));
+		vOther.Send("touch /ui_castle_town01/m_vRTDuelInviteMSG/accept");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_duel")));
 	}
 }
