@@ -50,8 +50,9 @@ public static partial class PlayerSetup
 			vShow[0].AddComponent<UISprite>();
 			Touch(Child(vOBJ, "btn_detail"), vItem, "OnClickDetailInfo");
 		});
-		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
-		Scene("ui_stage_duel", "TM_PlayUI", NoMenu);
+		// the arena and duel stages: name plates over the characters (TM_UnitType.Char)
+		foreach (string strStage in new[] { "ui_stage_arena", "ui_stage_duel" })
+			Scene(strStage, "TM_PlayUI", vUI => { NoMenu(vUI); Set(vUI, "m_useDynamicGauge", new[] { false, false, true }); });
 		// The champion's statue: the class's model; its window: the two views, the take (can) and the warning (cannot)
 		// buttons, the increment and refresh labels, the close.
 		foreach (string strModel in new[] { "sculpture_berserker", "sculpture_assassin", "sculpture_warlock" })

@@ -1,6 +1,6 @@
 // Stand-in for the game's server (not the real server): the 1v1 arena's socket messages. A CS_PVP_REQ names the
-// opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay; otherwise
-// the sender gets 1. A real-time duel invitation goes to the invited's game room (CS_RTDUEL_INVITE_ACK); an answer
+// opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay, and a new
+// group of the arena map to log in to (CS_CHANGEGROUP_ACK); otherwise the sender gets 1. A real-time duel invitation goes to the invited's game room (CS_RTDUEL_INVITE_ACK); an answer
 // (the invited's, or the inviter's own "no" when its wait is over) goes as CS_RTDUEL_ANSWER_ACK to both.
 using System.Linq;
 
@@ -17,7 +17,13 @@ namespace TM_GameServer
 			Conn vTarget = m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == r.lTargetID);
 			CS_PVP_ACK a = new CS_PVP_ACK { btResult = (byte)(bPaired && vTarget != null ? 0 : 1), iArenaSerialNo = r.iArenaSerialNo };
 			Send(c, (short)CS_PROTOCOL.CS_PVP_ACK, a);
-			if (a.btResult == 0) Send(vTarget, (short)CS_PROTOCOL.CS_PVP_ACK, a);
+			if (a.btResult != 0)
+				return;
+			// both go to a new group of the arena map: their game rooms log in there again
+			Send(vTarget, (short)CS_PROTOCOL.CS_PVP_ACK, a);
+			CS_CHANGEGROUP_ACK g = new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = ++m_iLastDungeon, nMapID = r.nMapID, strIP = GameServer.m_strHost, nPort = m_iPort };
+			Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
+			Send(vTarget, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
 		}
 
 		Conn Room(long lUserID) => m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == lUserID && m.m_iGroupID != 0);

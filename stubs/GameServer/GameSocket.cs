@@ -105,6 +105,9 @@ namespace TM_GameServer
 					break;
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
 				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
+				case (short)CS_PROTOCOL.CS_OBJACT_LIST_REQ:		// the objects' actions again: none are kept here
+					Send(c, (short)CS_PROTOCOL.CS_OBJACT_LIST_ACK, new CS_OBJACT_LIST_ACK());
+					break;
 				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
@@ -204,8 +207,9 @@ namespace TM_GameServer
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
+			byte btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 ? (Members(r.eType, iGroup).Count - 1) % 2 : 0);	// a dungeon's teams in turn
 
-			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = 0, lSeqNo = r.lSeqNo });
+			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = btTeam, lSeqNo = r.lSeqNo });
 		}
 
 		// to a target's room (party invite), to a given group, or to a free one; a game room logs in again at this server
@@ -287,7 +291,8 @@ namespace TM_GameServer
 		}
 
 		// CS_BROADCASTING (sub = a CC_* event): to the others of the group, or only to the target its pre-data names;
-		// a chat line (CC_CHAT) and a run-to (CC_RUN_TO, which the sender's own unit runs on) go back to their sender too
+		// a chat line (CC_CHAT), a run-to (CC_RUN_TO, which the sender's own unit runs on) and an arena give-up (which ends
+		// the sender's fight too) go back to their sender too
 		void Broadcast(Conn c, CPacket p)
 		{
 			long lTarget = 0;
@@ -296,7 +301,7 @@ namespace TM_GameServer
 				List<object> vPre = p.ReadPreData();
 				if (vPre != null && vPre.Count == 1 && vPre[0] is long) lTarget = (long)vPre[0];
 			}
-			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO;
+			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO || p.GetSubData() == (short)CC_PROTOCOL.CC_ARENAGIVEUP;
 			Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => lTarget > 0 ? m.m_lUserID == lTarget : (bEcho || m != c)));
 		}
 	}
