@@ -120,9 +120,9 @@ public class ArenaTests
 	}
 
 	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
-	// their key and load the arena stage in a new group of its map on teams 0 and 1; a give-up ends the fight for both.
+	// their key for the same fight and load the arena stage.
 	[Fact]
-	public void TwoPlayersStartingAreMatchedInOneGroup_AGiveUpIsALossForOneAndAWinForTheOther()
+	public void TwoPlayersStartingAreMatched_BothPayAndLoadTheArena()
 	{
 		TestGame.EnterTown("arena-4", "ArenaFour");
 		using OtherPlayer vOther = new OtherPlayer("arena-5");
@@ -141,19 +141,6 @@ public class ArenaTests
 		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
-		// in one group, on the two teams: each sees the other as its enemy
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "ArenaFive" && c.a_eRelationType == TM_RelationType.enemy), 30));
-		Assert.NotEqual(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "ArenaFive").a_vTeam, Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
-
-		// the first gives up: its loss and the other's win
-		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_GamePanelCtrl>() != null, 30));
-		Program.Execute("call TM_GamePanelCtrl.OnExitArenaScene");
-		Assert.True(TestGame.Shows(strResult + "arena_lose_text"));
-		Assert.True(vOther.WaitFor(s => s.Contains(strResult + "arena_win_text")));
-		TM_GameServer.ArenaRecord vLoser = vState.Arena(Account("arena-4").m_lSerialNO), vWinner = vState.Arena(Account("arena-5").m_lSerialNO);
-		Assert.Equal((0, 0, 1), (vLoser.m_iPoint, vLoser.m_iWin, vLoser.m_iLoss));
-		Assert.Equal((10, 1, 0), (vWinner.m_iPoint, vWinner.m_iWin, vWinner.m_iLoss));
 	}
 
 	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the

@@ -24,6 +24,7 @@ namespace TM_GameServer
 			public string		m_strName	= string.Empty;
 			public int			m_iGroupID;							// 0: in no group
 			public int			m_iMapID;
+			public byte			m_btTeam;
 		}
 
 		const int	m_iRoomCapacity		= 30;		// characters in one town room
@@ -207,9 +208,11 @@ namespace TM_GameServer
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
-			byte btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 ? (Members(r.eType, iGroup).Count - 1) % 2 : 0);	// a dungeon's teams in turn
+			// a dungeon's login joins the team with fewer of the others in it
+			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
+			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1) ? 1 : 0);
 
-			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = btTeam, lSeqNo = r.lSeqNo });
+			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = c.m_btTeam, lSeqNo = r.lSeqNo });
 		}
 
 		// to a target's room (party invite), to a given group, or to a free one; a game room logs in again at this server
