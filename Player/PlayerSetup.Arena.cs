@@ -1,5 +1,6 @@
-// The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, and the battlefield
-// prepare popup's invite marks (its Awake shows one of the two as the town starts).
+// The 1v1 arena's prepare popup with its rank rows, the arena stage and its result groups, the champion's statue and
+// its window, the town's real-time duel invitation, and the battlefield prepare popup's invite marks (its Awake shows
+// one of the two as the town starts).
 using System;
 using UnityEngine;
 
@@ -49,7 +50,24 @@ public static partial class PlayerSetup
 			vShow[0].AddComponent<UISprite>();
 			Touch(Child(vOBJ, "btn_detail"), vItem, "OnClickDetailInfo");
 		});
-		Scene("ui_stage_arena", "TM_PlayUI", NoMenu);
+		// the arena and duel stages: name plates over the characters (TM_UnitType.Char)
+		foreach (string strStage in new[] { "ui_stage_arena", "ui_stage_duel" })
+			Scene(strStage, "TM_PlayUI", vUI => { NoMenu(vUI); Set(vUI, "m_useDynamicGauge", new[] { false, false, true }); });
+		// The champion's statue: the class's model; its window: the two views, the take (can) and the warning (cannot)
+		// buttons, the increment and refresh labels, the close.
+		foreach (string strModel in new[] { "sculpture_berserker", "sculpture_assassin", "sculpture_warlock" })
+			Resources.RegisterPrefab(strModel, vOBJ => { TM_CharacterCtrl vChar = vOBJ.AddComponent<TM_CharacterCtrl>(); Set(vChar, "m_vDynamicGaugeObject", null); Unit(vChar); });
+		Resources.RegisterPrefab("popup_sculpture_explan", vOBJ =>
+		{
+			TM_SculptureExplanCtrl vCtrl = vOBJ.AddComponent<TM_SculptureExplanCtrl>();
+			Fill(vCtrl, "m_vViews", vOBJ, new[] { "view_basic", "view_hall_of_honor" });
+			GameObject[] vButtons = (GameObject[])Fill(vCtrl, "m_vButtons", vOBJ, new[] { "btn_can", "btn_cant" });
+			Button(vButtons[0], out _).onClick.Add(new EventDelegate(vCtrl, "DoApplyBuff"));
+			Button(vButtons[1], out _).onClick.Add(new EventDelegate(vCtrl, "DoApplyBuffFail"));
+			vButtons[1].SetActive(false);
+			Fill(vCtrl, "m_vLabels", vOBJ, new[] { "increment", "refresh" });
+			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnCloseCTRL");
+		});
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
@@ -66,5 +84,21 @@ public static partial class PlayerSetup
 		foreach (GameObject vGroup in vGroups)
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
+	}
+
+	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index);
+	// the duel stage that the top menu's duel action holds (an accepted duel loads it).
+	static void RTDuelInvite(Component vUI)
+	{
+		((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vUserAction"))[2].AddComponent<TM_StageCtrl>().a_iStageID = 10030100;
+		GameObject vMSG = (GameObject)Get(vUI, "m_vRTDuelInviteMSG");
+		vMSG.SetActive(false);
+		UIEventTrigger[] vEvents = (UIEventTrigger[])Fill(vUI, "m_vRTDuelInviteEvent", vMSG, new[] { "accept", "decline" });
+		foreach (UIEventTrigger vEvent in vEvents)
+		{
+			vEvent.gameObject.AddComponent<BoxCollider2D>();
+			vEvent.gameObject.AddComponent<UISprite>();
+			vEvent.onClick.Add(new EventDelegate(vEvent.gameObject.AddComponent<TM_RTDuelAcceptCtrl>(), "SendAction"));
+		}
 	}
 }

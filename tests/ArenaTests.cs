@@ -89,4 +89,89 @@ public class ArenaTests
 		Assert.Equal(10, Account("arena-2").m_dicResources[(int)TM_ResourceType.odin]);
 		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
 	}
+
+	// The arena's first with points stands as the town's statue with its nick; its window (opened as a touch on the
+	// statue opens it) gives the blessing, a damage buff shown in the top menu, once per the reset time: opened again,
+	// it offers only the warning.
+	[Fact]
+	public void TheChampionsStatueShowsItsNick_ItsWindowGivesTheBuffOncePerResetTime()
+	{
+		TestGame.EnterTown("arena-champ", "ArenaChamp");
+		TestGame.a_vServer.a_vState.Arena(Account("arena-champ").m_lSerialNO).m_iPoint = 1000;
+		TestGame.EnterTown("arena-3", "ArenaThree");
+		Assert.True(TestGame.Shows("/in_game_dynamic_gauge_base(Clone)#2/m_vNameLabel  \"ArenaChamp\""));
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_ChampionSculptureCtrl>().GetComponentInChildren<TM_CharacterCtrl>() != null, 5));
+
+		const string strWindow = "/ui_castle_town01/m_vPopupUIs/popup_sculpture_explan(Clone)/";
+		System.Action vTouchStatue = () => TM_UIBase.a_vCurrentUI.OnOpenSculptureExplanCTRL(new EventDelegate(Object.FindObjectOfType<TM_ChampionSculptureCtrl>(), "TryCallAPI"));
+		vTouchStatue();
+		Assert.True(TestGame.Shows(strWindow + "increment  \"Damage +10%\""));
+		Program.Execute("touch " + strWindow + "btn_can");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/BuffUI/ui_buff_mgr(Clone)/m_vBuffMgrGrid/ui_item_buff(Clone)/m_vBuffIcon  [passiv_A_05]"));
+		Assert.True(Account("arena-3").m_dicBuffs.ContainsKey((int)TM_BuffType.DamageUp));
+
+		Program.Execute("touch " + strWindow + "btn_close");
+		vTouchStatue();
+		Assert.True(TestGame.Shows(strWindow + "refresh  \"Again in 00:59:5"));
+		Assert.Contains(strWindow + "btn_cant", TestGame.Screen());
+		Assert.DoesNotContain(strWindow + "btn_can/", TestGame.Screen());
+		Program.Execute("touch " + strWindow + "btn_cant");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_arena_sculpture_buff_warning") + "\""));
+	}
+
+	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
+	// their key for the same fight and load the arena stage.
+	[Fact]
+	public void TwoPlayersStartingAreMatched_BothPayAndLoadTheArena()
+	{
+		TestGame.EnterTown("arena-4", "ArenaFour");
+		using OtherPlayer vOther = new OtherPlayer("arena-5");
+		vOther.EnterTown("ArenaFive");
+		vOther.Send("call TM_SquareUI.ArenaPrepareBegin");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RecordValue  \"0W 0L\"")));
+		Program.Execute("call TM_SquareUI.ArenaPrepareBegin");
+		Assert.True(TestGame.Shows(m_strPopup + "RecordValue  \"0W 0L\""));
+		vOther.Send("touch " + m_strPopup + "btn_key");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "btn_cancel")));
+		Program.Execute("touch " + m_strPopup + "btn_key");
+
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_arena", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_arena")));
+		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
+	}
+
+	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the
+	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
+	// both load the duel stage.
+	[Fact]
+	public void ADuelInvitationIsDeclinedOnce_AndAcceptedOnce_ThenBothLoadTheDuelStage()
+	{
+		TestGame.EnterTown("duel-1", "DuelOne");
+		using OtherPlayer vOther = new OtherPlayer("duel-2");
+		vOther.EnterTown("DuelTwo");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo"), 30));
+		Assert.True(vOther.WaitFor(s => s.Contains("/m_vNameLabel  \"DuelOne\"")));
+
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_realtime_duel_waiting") + "\""));
+		Assert.True(TestGame.Shows(strBox + "m_vRTDuelTimeLabel  \""));
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelnviteMSGLabel  \"DuelOne challenges you to a duel.\"")));
+		vOther.Send("touch /ui_castle_town01/m_vRTDuelInviteMSG/decline");
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_realtime_deny") + "\""));
+		Assert.DoesNotContain(Localization.Get("text_key_realtime_duel_waiting"), TestGame.Screen());
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+		vOther.Send("touch " + strBox + "OneButton/btn0");
+
+		// invited again and accepted: both load the duel stage
+		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelInviteMSG/accept")));
+		vOther.Send("touch /ui_castle_town01/m_vRTDuelInviteMSG/accept");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_duel")));
+	}
 }

@@ -24,6 +24,7 @@ namespace TM_GameServer
 			public string		m_strName	= string.Empty;
 			public int			m_iGroupID;							// 0: in no group
 			public int			m_iMapID;
+			public byte			m_btTeam;
 		}
 
 		const int	m_iRoomCapacity		= 30;		// characters in one town room
@@ -130,6 +131,12 @@ namespace TM_GameServer
 					break;
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
 				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
+				case (short)CS_PROTOCOL.CS_OBJACT_LIST_REQ:		// the objects' actions again: none are kept here
+					Send(c, (short)CS_PROTOCOL.CS_OBJACT_LIST_ACK, new CS_OBJACT_LIST_ACK());
+					break;
+				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
+				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
@@ -226,8 +233,11 @@ namespace TM_GameServer
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
+			// a dungeon's login joins the team with fewer of the others in it
+			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
+			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1) ? 1 : 0);
 
-			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = 0, lSeqNo = r.lSeqNo });
+			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = c.m_btTeam, lSeqNo = r.lSeqNo });
 			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
 		}
 
@@ -310,7 +320,8 @@ namespace TM_GameServer
 		}
 
 		// CS_BROADCASTING (sub = a CC_* event): to the others of the group, or only to the target its pre-data names;
-		// a chat line (CC_CHAT) and a run-to (CC_RUN_TO, which the sender's own unit runs on) go back to their sender too
+		// a chat line (CC_CHAT), a run-to (CC_RUN_TO, which the sender's own unit runs on) and an arena give-up (which ends
+		// the sender's fight too) go back to their sender too
 		void Broadcast(Conn c, CPacket p)
 		{
 			long lTarget = 0;
@@ -319,7 +330,7 @@ namespace TM_GameServer
 				List<object> vPre = p.ReadPreData();
 				if (vPre != null && vPre.Count == 1 && vPre[0] is long) lTarget = (long)vPre[0];
 			}
-			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO;
+			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO || p.GetSubData() == (short)CC_PROTOCOL.CC_ARENAGIVEUP;
 			Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => lTarget > 0 ? m.m_lUserID == lTarget : (bEcho || m != c)));
 		}
 	}
