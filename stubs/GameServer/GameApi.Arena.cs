@@ -49,7 +49,6 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
 			m_dicAPIs.Add("tm_load_arena_champion_info", ArenaChampionInfo);
 			m_dicAPIs.Add("tm_save_sculpture_buff", SculptureBuff);
-			m_dicAPIs.Add("tm_save_buff", SaveBuff);
 		}
 
 		static int League(ArenaRecord v) => Math.Min(6, v.m_iPoint / m_iLeaguePoints);
@@ -204,17 +203,6 @@ namespace TM_GameServer
 				return Result(-1);
 			vAcc.m_dtSculptureBuff = DateTime.Now.AddMinutes(vRow["ResetTime"].AsInt);
 			return Answer(0, One(R("Result", 0)), One(R("ID", c.I(4), "EnableTime", vAcc.m_dtSculptureBuff)));
-		}
-
-		// v1 game DB, v2 account, v3 action (0 entry, 1 release), v4 buff, v5 seconds: the buff kept until its end (tm_load_buff shows it)
-		JSONNode SaveBuff(Call c)
-		{
-			Account vAcc = m_vState.Find(c.L(2));
-			if (vAcc == null)
-				return Result(-1);
-			if (c.I(3) == 0) vAcc.m_dicBuffs[c.I(4)] = DateTime.Now.AddSeconds(c.I(5));
-			else vAcc.m_dicBuffs.Remove(c.I(4));
-			return Answer(0, One(R("Result", 0, "Action", c.I(3) == 0 ? 1 : 0, "BuffID", c.I(4), "Buff Time", c.I(5))));
 		}
 	}
 }
