@@ -110,6 +110,9 @@ public static partial class PlayerSetup
 			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
 			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
 			Fill(vPanel, "m_vGainResource", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_GainType", m_eFlags)));
+			// the player list buttons and the auto potion's on and off buttons (subjugation, battlefield)
+			Fill(vPanel, "m_vPlayerListButtons", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_PlayerlistType", m_eFlags)));
+			Fill(vPanel, "m_vAutoUsePotionButton", vOBJ, Prefix("potion_", Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_AutoUsePotion", m_eFlags))));
 			// the chat preview: the last three chat lines, a name and a message each, in its view
 			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");
 			Fill(vChat, "m_vChatLabel", vChat.gameObject, new[] { "name0", "name1", "name2" });

@@ -192,7 +192,7 @@ public class DungeonTests
 	const string m_strSubjugate = "/ui_castle_town01/subjugate_prepare_popup(Clone)/";
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
-	// with the stage's name; once it is cleared the start takes an adventure point and loads the map.
+	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, its play screen set up.
 	[Fact]
 	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenStartsWithAnAdventurePoint()
 	{
@@ -215,5 +215,6 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_subjugate", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(29, vAcc.m_dicResources[(int)TM_ResourceType.adv_point]);
+		Assert.True(TestGame.Shows("/ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vCharLevel  \"Lv. 1\""));
 	}
 }
