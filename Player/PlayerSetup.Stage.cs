@@ -148,6 +148,7 @@ public static partial class PlayerSetup
 			Fill(vResult, "m_vRankPerTweenPlayer", vOBJ, new[] { "rank_perfect", "rank_good", "rank_notbad" });
 			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });
 			Fill(vResult, "m_vGoldExpTweenScale", vOBJ, new[] { "tween_gold", "tween_exp" });
+			Fill(vResult, "m_vSubjugateCountLabel", vOBJ, new[] { "subjugate_kills" });	// a subjugation's monsters felled
 			TM_SceneLoader vExit = (TM_SceneLoader)Get(vResult, "m_vExitSceneLoader");
 			vExit.a_strTargetScene = "ui_scene_stage";
 			TM_ResultMenuCtrl vMenu = (TM_ResultMenuCtrl)Get(vResult, "m_vResultMenuCtrl");

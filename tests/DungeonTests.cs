@@ -1,6 +1,6 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps.
+// Tower of Kaya's floors. The subjugation's maps, played and left.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -192,9 +192,10 @@ public class DungeonTests
 	const string m_strSubjugate = "/ui_castle_town01/subjugate_prepare_popup(Clone)/";
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
-	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, its play screen set up.
+	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, played until a
+	// monster's gold and left from the pause window, the server holding what it paid.
 	[Fact]
-	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenStartsWithAnAdventurePoint()
+	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenIsPlayedAndLeftWithItsGoldSaved()
 	{
 		TestGame.EnterTown("dungeon-6", "DungeonSix");
 		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
@@ -216,5 +217,24 @@ public class DungeonTests
 		Assert.Equal("ui_stage_subjugate", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(29, vAcc.m_dicResources[(int)TM_ResourceType.adv_point]);
 		Assert.True(TestGame.Shows("/ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vCharLevel  \"Lv. 1\""));
+		// played until a monster's gold, then left from the pause window: the server holds the map's gold and EXP
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold], lEXP = vAcc.Char(vAcc.m_btSlotIndex).L("EXP");
+		TM_CharacterDB vChar = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB();
+		const string strAttack = "/ui_stage_subjugate/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			if (++iFrame % 15 == 0) Program.Execute("press " + strAttack);
+			return vChar.GetTotalStageGold() > 0;
+		}, 40));
+		Program.Execute("touch /ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vPauseButton");
+		const string strPause = "/ui_stage_subjugate/m_vPopupUIs/result_window(Clone)/";
+		Assert.True(TestGame.Shows(strPause + "gold  \"" + vChar.GetTotalStageGold() + "\""));
+		long lStageGold = vChar.GetTotalStageGold(), lStageEXP = vChar.GetTotalStageExp();
+		Program.Execute("touch " + strPause + "pause_btt_exit");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(lGold + lStageGold, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(lEXP + lStageEXP, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
 	}
 }

@@ -2,8 +2,8 @@
 // or its odin (the daily cost of the difficulty and rate with the reward row's price) and rolls the reward from
 // the shop's gamble group; a Tower of Kaya start takes its key for a floor no higher than the one above the highest
 // cleared, with the floor's reward; the result pays the reward on a clear and counts the stage. The territories'
-// state that the subjugation's prepare window reads. Read from the shipped charts and
-// the server's tables.
+// state that the subjugation's prepare window reads; a subjugation's gold, EXP and drops saved as it is played and
+// on leaving, held to the stage's limits. Read from the shipped charts and the server's tables.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +28,53 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_pve_stage_start", PveStageStart);
 			m_dicAPIs.Add("tm_pve_stage_result", PveStageResult);
 			m_dicAPIs.Add("tm_guild_load_territoryinfo", LoadTerritoryInfo);
+			m_dicAPIs.Add("tm_save_stageresource_result", SaveStageResourceResult);
+		}
+
+		// v1 game DB, v2 account, v3 character, v4 the character's EXP and v5 the gold with the stage's (both whole):
+		// what the stage added is saved as the socket's saves are
+		JSONNode SaveStageResourceResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			Row vChar = vAcc?.Char(vAcc.m_btSlotIndex);
+			if (vChar == null)
+				return Result(-1);
+			SaveStage(vAcc, vAcc.m_iSaveStage, c.L(5) - (Count(vAcc, m_iGold) - vAcc.m_lStageGold), c.L(4) - (vChar.L("EXP") - vAcc.m_lStageEXP));
+			return Answer(0, One(R("Result", 0)), One(R("Levelup Mail", 0)));
+		}
+
+		// the stage's gold and EXP so far, each held to the stage's limit (its own and its units' drops); what is above
+		// the last save goes to the account
+		internal static void SaveStage(Account vAcc, int iStage, long lGold, long lEXP)
+		{
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", iStage);
+			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
+			if (vStage == null || iStage != vAcc.m_iSaveStage)
+				return;
+			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			long lGoldMAX = vStage["lGoldinfo"].AsLong, lEXPMAX = vStage["lEXPinfo"].AsLong;
+			foreach (JSONNode vSpawn in vUnits["TM_SPAWN_CHART"].Childs)
+			{
+				JSONNode vUnit = vUnits["TM_UNIT_CHART"].Childs.First(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt);
+				lGoldMAX += vUnit["lDropGold"].AsLong;
+				lEXPMAX += vUnit["lDropEXP"].AsLong;
+			}
+			lGold = Math.Clamp(lGold, vAcc.m_lStageGold, lGoldMAX);
+			lEXP = Math.Clamp(lEXP, vAcc.m_lStageEXP, lEXPMAX);
+			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) + lGold - vAcc.m_lStageGold;
+			vChar["EXP"] = Text(vChar.L("EXP") + lEXP - vAcc.m_lStageEXP);
+			vAcc.m_lStageGold = lGold;
+			vAcc.m_lStageEXP = lEXP;
+		}
+
+		// an item dropped in play, as the game rolled it, to the inventory
+		internal static Row StageItem(Account vAcc, long lGUID, M4NetCommon.CS_SAVESTAGEITEM_REQ r)
+		{
+			Row vItem = R("Slot Index", vAcc.m_btSlotIndex, "GUID", lGUID, "Item ID", r.iItemID, "EXP", r.lExp, "Grade", r.btGrade, "Upgrade", r.btLevel,
+						  "Transcendence", r.btTranscend, "Reinforce", r.btReinforce, "Lock", 0, "Gear SET0", 0, "Gear SET1", 0, "Gear SET2", 0,
+						  "OptionID0", r.iOption1, "OptionID1", r.iOption2, "OptionID2", r.iOption3, "OptionRateID0", r.fOptionRate1, "OptionRateID1", r.fOptionRate2, "OptionRateID2", r.fOptionRate3);
+			vAcc.m_vITEMs.Add(vItem);
+			return vItem;
 		}
 
 		// v1 game DB, v2 account, v3 type: no guild holds a territory here; the seconds to the weekly reset (Monday 0:00)

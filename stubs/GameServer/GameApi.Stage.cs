@@ -68,6 +68,8 @@ namespace TM_GameServer
 			vAcc.m_dicResources[m_iAdvPoint] = Count(vAcc, m_iAdvPoint) - lAdvPoint;
 			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) - lGold;
 			vAcc.m_dicResources[m_iSweepTicket] = Count(vAcc, m_iSweepTicket) - iRuns;
+			vAcc.m_iSaveStage = c.I(5);
+			vAcc.m_lStageGold = vAcc.m_lStageEXP = 0;
 			int[] vUsed = new int[m_vBoostTypes.Length];
 			for (int i = 0; i < m_vBoostTypes.Length; ++i)
 			{

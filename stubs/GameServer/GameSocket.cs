@@ -136,6 +136,8 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_SHOWOFF:				// back to the whole channel (or the group) under the same number
 					Relay(c, p, c.m_eType == GROUP_TYPE.CHAT_CHANNEL ? m_vConns.Where(m => m.m_eType == c.m_eType) : Members(c.m_eType, c.m_iGroupID));
 					break;
+				case (short)CS_PROTOCOL.CS_SAVESTAGERESOURCE_REQ:	SaveStageResource(c, p.Read(new CS_SAVESTAGERESOURCE_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_SAVESTAGEITEM_REQ:		SaveStageItem(c, p.Read(new CS_SAVESTAGEITEM_REQ()));			break;
 				case (short)PacketID.Alive:						Send(c, (short)CS_PROTOCOL.CS_HEARTBEAT_ACK, new CS_HEARTBEAT_ACK());	break;
 				default:
 					Console.WriteLine("[socket] not served by this stand-in: packet " + p.GetID() + " from " + c.m_eType + " " + c.m_lUserID);
