@@ -1,6 +1,6 @@
 // The dungeons: the daily dungeon's prepare popup (its boss explanations, difficulty marks, rate and element odin
 // labels, the insert button with the stage it loads, the buttons), the Tower of Kaya's popup and floors, the subjugation's
-// popup and maps, the dungeon stage scenes, the result's rewards, and the sweep of a cleared stage from its prepare window.
+// popup and maps, the raid's popup, difficulties and reward tickets, the dungeon stage scenes, the result's rewards, and the sweep of a cleared stage from its prepare window.
 using System;
 using UnityEngine;
 
@@ -92,6 +92,42 @@ public static partial class PlayerSetup
 			((GameObject)Get(vItem, "m_vLockMark")).AddComponent<UISprite>().spriteName = "icon_lock";
 			Fill(vItem, "m_vSymbol", vOBJ, new[] { "mark", "frame" });
 			Touch(vOBJ, vItem, "OnClickStage");
+		});
+		// The raid: the explanation, the friend list and three party slots that point back at the popup (the slot's
+		// index, its full and empty state, name and rating; touched for the friend list), the start and the exit; a
+		// difficulty (unselected and selected state, name, recommended rating; touched to choose it); a reward ticket (its
+		// rating and quantity, its select mark off until chosen; touched to choose it).
+		Resources.RegisterPrefab("raid_prepare_popup", vOBJ =>
+		{
+			TM_RaidPrepareCtrl vCtrl = vOBJ.AddComponent<TM_RaidPrepareCtrl>();
+			Set(vCtrl, "m_strRaidExplainKEYs", new[] { "text_key_raid_explain_0" });
+			Wire((Component)Get(vCtrl, "m_vFriendListCTRL"), "m_vParent", vCtrl);
+			TM_RaidInviteSlotCtrl[] vSlots = (TM_RaidInviteSlotCtrl[])Fill(vCtrl, "m_vSLOTs", vOBJ, Names(typeof(TM_RaidSlotInfo)));
+			for (int i = 0; i < vSlots.Length; i++)
+			{
+				Set(vSlots[i], "m_eSLOTINDEX", (TM_RaidSlotInfo)i);
+				Wire(vSlots[i], "m_vParentCTRL", vCtrl);
+				Fill(vSlots[i], "m_vSlotState", vSlots[i].gameObject, new[] { "full", "empty" });
+				Fill(vSlots[i], "m_vLabels", vSlots[i].gameObject, new[] { "nickname", "rating" });
+				Touch(vSlots[i].gameObject, vCtrl, "DoPopupFriendList").parameters[0].obj = vSlots[i];
+			}
+			Touch(((TM_StageCtrl)Get(vCtrl, "m_vStageCTRL")).gameObject, vCtrl, "TryStartRaid");
+			Touch(Child(vOBJ, "exit"), vCtrl, "DoCloseRaidPrepare");
+		});
+		Resources.RegisterPrefab("ui_item_raid_difficulty", vOBJ =>
+		{
+			TM_RaidDifficultyItemCtrl vItem = vOBJ.AddComponent<TM_RaidDifficultyItemCtrl>();
+			Fill(vItem, "m_vItemStates", vOBJ, new[] { "off", "on" });
+			Fill(vItem, "m_vItemNames", vOBJ, new[] { "name_off", "name_on" });
+			Fill(vItem, "m_vItemRcommValues", vOBJ, new[] { "rating_off", "rating_on" });
+			Touch(vOBJ, vItem, "DoSelectResponse").parameters[0].obj = vOBJ;
+		});
+		Resources.RegisterPrefab("ui_item_raid_reward", vOBJ =>
+		{
+			TM_RaidRewardSlotCtrl vItem = vOBJ.AddComponent<TM_RaidRewardSlotCtrl>();
+			Fill(vItem, "m_vLABELs", vOBJ, new[] { "rating", "quantity" });
+			((GameObject)Get(vItem, "m_vSelectTween")).SetActive(false);
+			Touch(vOBJ, vItem, "TrySelectReward");
 		});
 		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya", "ui_stage_subjugate" })
 			Scene(strStage, "TM_PlayUI", NoMenu);

@@ -1,6 +1,6 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps, played and left.
+// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -236,5 +236,32 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 		Assert.Equal(lGold + lStageGold, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
 		Assert.Equal(lEXP + lStageEXP, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
+	}
+
+	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
+
+	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
+	// difficulty's grade, slot 1 the player and two empty slots. The start wants a ticket, then every slot filled.
+	[Fact]
+	public void TheRaidsPopupShowsItsDifficultiesAndTickets_TheStartWantsATicketAndAFullParty()
+	{
+		TestGame.EnterTown("dungeon-7", "DungeonSeven");
+		Program.Execute("call TM_SquareUI.RaidPrepareBegin");
+		const string strLevels = m_strRaid + "m_vRaidDifficultyGrid/ui_item_raid_difficulty(Clone)", strTickets = m_strRaid + "m_vRaidRewardGrid/ui_item_raid_reward(Clone)";
+		Assert.True(TestGame.Shows(m_strRaid + "slot1/nickname  \"DungeonSeven\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strLevels + "#2/rating_on", strScreen);
+		Assert.Contains(strTickets + "#4/rating  \"Grade C\"", strScreen);
+		Assert.Contains(m_strRaid + "slot2/nickname  \"\"", strScreen);
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_item_raid") + "\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		Program.Execute("touch " + strLevels + "#2");
+		Assert.True(TestGame.Shows(strTickets + "#4/rating  \"Grade B\""));
+		Assert.Contains(strTickets + "#4/quantity  \"x2\"", TestGame.Screen());
+		Program.Execute("touch " + strTickets);
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_insert_raid") + "\""));
 	}
 }
