@@ -95,13 +95,15 @@ public static partial class PlayerSetup
 		});
 		// The raid: the explanation, the friend list and three party slots that point back at the popup (the slot's
 		// index, its full and empty state, name and rating; touched for the friend list), the start and the exit; a
-		// difficulty (unselected and selected state, name, recommended rating; touched to choose it); a reward ticket (its
+		// friend of the list, touched to take it along; a difficulty (unselected and selected state, name, recommended rating; touched to choose it); a reward ticket (its
 		// rating and quantity, its select mark off until chosen; touched to choose it).
 		Resources.RegisterPrefab("raid_prepare_popup", vOBJ =>
 		{
 			TM_RaidPrepareCtrl vCtrl = vOBJ.AddComponent<TM_RaidPrepareCtrl>();
 			Set(vCtrl, "m_strRaidExplainKEYs", new[] { "text_key_raid_explain_0" });
-			Wire((Component)Get(vCtrl, "m_vFriendListCTRL"), "m_vParent", vCtrl);
+			Component vFriends = (Component)Get(vCtrl, "m_vFriendListCTRL");
+			Wire(vFriends, "m_vParent", vCtrl);
+			vFriends.gameObject.SetActive(false);
 			TM_RaidInviteSlotCtrl[] vSlots = (TM_RaidInviteSlotCtrl[])Fill(vCtrl, "m_vSLOTs", vOBJ, Names(typeof(TM_RaidSlotInfo)));
 			for (int i = 0; i < vSlots.Length; i++)
 			{
@@ -114,6 +116,7 @@ public static partial class PlayerSetup
 			Touch(((TM_StageCtrl)Get(vCtrl, "m_vStageCTRL")).gameObject, vCtrl, "TryStartRaid");
 			Touch(Child(vOBJ, "exit"), vCtrl, "DoCloseRaidPrepare");
 		});
+		Resources.RegisterPrefab("ui_raid_friend_item", vOBJ => Touch(vOBJ, vOBJ.AddComponent<TM_RaidFriendItemCtrl>(), "OnClickInviteFriend"));
 		Resources.RegisterPrefab("ui_item_raid_difficulty", vOBJ =>
 		{
 			TM_RaidDifficultyItemCtrl vItem = vOBJ.AddComponent<TM_RaidDifficultyItemCtrl>();
@@ -129,7 +132,7 @@ public static partial class PlayerSetup
 			((GameObject)Get(vItem, "m_vSelectTween")).SetActive(false);
 			Touch(vOBJ, vItem, "TrySelectReward");
 		});
-		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya", "ui_stage_subjugate" })
+		foreach (string strStage in new[] { "ui_stage_daily", "ui_stage_kaya", "ui_stage_subjugate", "ui_stage_raid" })
 			Scene(strStage, "TM_PlayUI", NoMenu);
 		foreach (string strItem in new[] { "ui_material_item_small", "ui_material_item_kaya" })
 			Resources.RegisterPrefab(strItem, vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());

@@ -241,9 +241,10 @@ public class DungeonTests
 	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
 
 	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
-	// difficulty's grade, slot 1 the player and two empty slots. The start wants a ticket, then every slot filled.
+	// difficulty's grade, slot 1 the player and two empty slots, filled with helpers from the friend list. The start
+	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid.
 	[Fact]
-	public void TheRaidsPopupShowsItsDifficultiesAndTickets_TheStartWantsATicketAndAFullParty()
+	public void TheRaidsPartyIsFilledWithHelpers_TheStartWantsATicketAndAFullPartyThenTakesAKey()
 	{
 		TestGame.EnterTown("dungeon-7", "DungeonSeven");
 		Program.Execute("call TM_SquareUI.RaidPrepareBegin");
@@ -263,5 +264,23 @@ public class DungeonTests
 		Program.Execute("touch " + strTickets);
 		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_insert_raid") + "\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		// the two empty slots filled from the friend list's helpers (after the player's other characters)
+		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)";
+		foreach (string strSlot in new[] { "slot2", "slot3" })
+		{
+			Program.Execute("touch " + m_strRaid + strSlot);
+			string strHelper = strFriends + (strSlot == "slot2" ? "#3" : "#4");
+			Assert.True(TestGame.Shows(strHelper + "/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
+			string strName = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strHelper + "/m_vNickNameLabel")).Split('"')[1];
+			Program.Execute("touch " + strHelper);
+			Assert.True(TestGame.Shows(m_strRaid + strSlot + "/nickname  \"" + strName + "\""));
+		}
+		long lKeys = Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key];
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
 	}
 }

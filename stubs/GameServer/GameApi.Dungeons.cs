@@ -19,7 +19,7 @@ namespace TM_GameServer
 	public partial class GameApi
 	{
 		// resource types (TM_ResourceType)
-		const int m_iDailyKey = 303, m_iKayaKey = 306;
+		const int m_iDailyKey = 303, m_iKayaKey = 306, m_iRaidKey = 305;
 		// the resource of a reward's goods type (TM_ShopGoodsType): gold, the five stones, odin
 		static readonly Dictionary<int, int> m_dicGoodsResources = new Dictionary<int, int> { { 6, 1 }, { 7, 101 }, { 8, 102 }, { 9, 103 }, { 10, 104 }, { 11, 105 }, { 15, 2 } };
 
@@ -140,6 +140,13 @@ namespace TM_GameServer
 				vAcc.m_dicResources[m_iKayaKey] = Count(vAcc, m_iKayaKey) - 1;
 				Row vReward = ConfigRows("Shop").First(v => v.L("TabIndex") == 104 && v.L("Difficult") == iFloor && v.L("Rank") == (IsCleared(iFloor) ? 1 : 0));
 				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>((int)vReward.L("GoodsType"), (int)vReward.L("Count")));
+			}
+			else if (vStage["btType"].AsInt == 5)
+			{
+				// the raid: a key
+				if (Count(vAcc, m_iRaidKey) <= 0)
+					return Result(-30);
+				vAcc.m_dicResources[m_iRaidKey] = Count(vAcc, m_iRaidKey) - 1;
 			}
 			vAcc.m_iPveStage = c.I(5);
 
