@@ -282,5 +282,6 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
+		Assert.True(TestGame.Shows("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/damage_host  \"DungeonSeven\""));
 	}
 }
