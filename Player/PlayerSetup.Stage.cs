@@ -110,6 +110,12 @@ public static partial class PlayerSetup
 			Fill(vPanel, "m_vBackButtonObj", vOBJ, new[] { "back0", "back1" });
 			Fill(vPanel, "m_vCharacterIcons", vOBJ, new[] { "icon0", "icon1", "icon2" });
 			Fill(vPanel, "m_vGainResource", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_GainType", m_eFlags)));
+			// the player list buttons and the auto potion's on and off buttons (subjugation, battlefield)
+			Fill(vPanel, "m_vPlayerListButtons", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_PlayerlistType", m_eFlags)));
+			Fill(vPanel, "m_vAutoUsePotionButton", vOBJ, Prefix("potion_", Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_AutoUsePotion", m_eFlags))));
+			// a raid's two bots and the damage bar's names (the host's, then the bots')
+			Fill(vPanel, "m_vBotInfo", vOBJ, new[] { "bot0", "bot1" });
+			Fill(vPanel, "m_vDamageBarCharName", vOBJ, new[] { "damage_host", "damage_bot0", "damage_bot1" });
 			// the chat preview: the last three chat lines, a name and a message each, in its view
 			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");
 			Fill(vChat, "m_vChatLabel", vChat.gameObject, new[] { "name0", "name1", "name2" });
@@ -145,6 +151,7 @@ public static partial class PlayerSetup
 			Fill(vResult, "m_vRankPerTweenPlayer", vOBJ, new[] { "rank_perfect", "rank_good", "rank_notbad" });
 			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });
 			Fill(vResult, "m_vGoldExpTweenScale", vOBJ, new[] { "tween_gold", "tween_exp" });
+			Fill(vResult, "m_vSubjugateCountLabel", vOBJ, new[] { "subjugate_kills" });	// a subjugation's monsters felled
 			TM_SceneLoader vExit = (TM_SceneLoader)Get(vResult, "m_vExitSceneLoader");
 			vExit.a_strTargetScene = "ui_scene_stage";
 			TM_ResultMenuCtrl vMenu = (TM_ResultMenuCtrl)Get(vResult, "m_vResultMenuCtrl");

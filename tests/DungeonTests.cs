@@ -1,6 +1,6 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps.
+// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -192,9 +192,10 @@ public class DungeonTests
 	const string m_strSubjugate = "/ui_castle_town01/subjugate_prepare_popup(Clone)/";
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
-	// with the stage's name; once it is cleared the start takes an adventure point and loads the map.
+	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, played until a
+	// monster's gold and left from the pause window, the server holding what it paid.
 	[Fact]
-	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenStartsWithAnAdventurePoint()
+	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenIsPlayedAndLeftWithItsGoldSaved()
 	{
 		TestGame.EnterTown("dungeon-6", "DungeonSix");
 		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
@@ -215,5 +216,72 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_subjugate", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(29, vAcc.m_dicResources[(int)TM_ResourceType.adv_point]);
+		Assert.True(TestGame.Shows("/ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vCharLevel  \"Lv. 1\""));
+		// played until a monster's gold, then left from the pause window: the server holds the map's gold and EXP
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold], lEXP = vAcc.Char(vAcc.m_btSlotIndex).L("EXP");
+		TM_CharacterDB vChar = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB();
+		const string strAttack = "/ui_stage_subjugate/m_vGameUIs/in_game_stick(Clone)/Attack";
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			if (++iFrame % 15 == 0) Program.Execute("press " + strAttack);
+			return vChar.GetTotalStageGold() > 0;
+		}, 40));
+		Program.Execute("touch /ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vPauseButton");
+		const string strPause = "/ui_stage_subjugate/m_vPopupUIs/result_window(Clone)/";
+		Assert.True(TestGame.Shows(strPause + "gold  \"" + vChar.GetTotalStageGold() + "\""));
+		long lStageGold = vChar.GetTotalStageGold(), lStageEXP = vChar.GetTotalStageExp();
+		Program.Execute("touch " + strPause + "pause_btt_exit");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(lGold + lStageGold, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(lEXP + lStageEXP, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
+	}
+
+	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
+
+	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
+	// difficulty's grade, slot 1 the player and two empty slots, filled with helpers from the friend list. The start
+	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid.
+	[Fact]
+	public void TheRaidsPartyIsFilledWithHelpers_TheStartWantsATicketAndAFullPartyThenTakesAKey()
+	{
+		TestGame.EnterTown("dungeon-7", "DungeonSeven");
+		Program.Execute("call TM_SquareUI.RaidPrepareBegin");
+		const string strLevels = m_strRaid + "m_vRaidDifficultyGrid/ui_item_raid_difficulty(Clone)", strTickets = m_strRaid + "m_vRaidRewardGrid/ui_item_raid_reward(Clone)";
+		Assert.True(TestGame.Shows(m_strRaid + "slot1/nickname  \"DungeonSeven\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strLevels + "#2/rating_on", strScreen);
+		Assert.Contains(strTickets + "#4/rating  \"Grade C\"", strScreen);
+		Assert.Contains(m_strRaid + "slot2/nickname  \"\"", strScreen);
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_item_raid") + "\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		Program.Execute("touch " + strLevels + "#2");
+		Assert.True(TestGame.Shows(strTickets + "#4/rating  \"Grade B\""));
+		Assert.Contains(strTickets + "#4/quantity  \"x2\"", TestGame.Screen());
+		Program.Execute("touch " + strTickets);
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_insert_raid") + "\""));
+		Program.Execute("touch " + m_strBox + "OneButton/btn0");
+
+		// the two empty slots filled from the friend list's helpers (after the player's other characters)
+		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)";
+		foreach (string strSlot in new[] { "slot2", "slot3" })
+		{
+			Program.Execute("touch " + m_strRaid + strSlot);
+			string strHelper = strFriends + (strSlot == "slot2" ? "#3" : "#4");
+			Assert.True(TestGame.Shows(strHelper + "/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
+			string strName = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strHelper + "/m_vNickNameLabel")).Split('"')[1];
+			Program.Execute("touch " + strHelper);
+			Assert.True(TestGame.Shows(m_strRaid + strSlot + "/nickname  \"" + strName + "\""));
+		}
+		long lKeys = Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key];
+		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
+		Assert.True(TestGame.Shows("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/damage_host  \"DungeonSeven\""));
 	}
 }
