@@ -111,7 +111,11 @@ public static partial class PlayerSetup
 		Fill(vSkill, "m_vEtcBuffColliders", vSkill.gameObject, new[] { "etc_buff" });
 
 		Component vMember = (Component)Get(vUI, "m_vGuildMemberMgrCTRL");
-		Fill(vMember, "m_vManagementButtons", vMember.gameObject, Names(vMember.GetType().GetNestedType("TM_GuildMemeberMgrButtons", m_eFlags)));
+		foreach (GameObject vButton in (GameObject[])Fill(vMember, "m_vManagementButtons", vMember.gameObject, Names(vMember.GetType().GetNestedType("TM_GuildMemeberMgrButtons", m_eFlags))))
+		{
+			Button(vButton, out _);
+			if (!vButton.name.EndsWith("_InActive")) Trigger(vButton, vMember, "On" + vButton.name.Split('_')[0]);	// OnBan, OnDemotion, OnPromotion, OnMandate
+		}
 		MemberItem((TM_GuildMemberItemCtrl)Get(vMember, "m_vMemberITEM"));
 
 		Component vInfo = (Component)Get(vUI, "m_vGuildInformationMgrCTRL");

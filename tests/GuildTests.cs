@@ -174,4 +174,39 @@ public class GuildTests
 		Create("Rats");
 		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
 	}
+
+	[Fact]
+	public void TheMasterPromotesAMember_BothSeeTheGrade_AMemberMayNotSendAwayOrPromote()
+	{
+		OpenGuildCleared("guild-g", "Chief");
+		Create("Wolves");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Wolves")));
+		// the member joined meanwhile (joining is another test's path), kept on the server as the join keeps it
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vOther = new OtherPlayer("guild-h"))
+			vOther.EnterTown("Helper");
+		lock (vState) vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Wolves"), vState.FindByID("guild-h"), 0);
+		OpenGuild("guild-g", "Chief");
+		using (OtherPlayer vB = new OtherPlayer("guild-h"))
+		{
+			vB.EnterTown("Helper");
+			vB.Send("call TM_SquareUI.OnGotoGuild");
+			vB.Send("call TM_SquareUI.OpenGuild");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Member"))));
+
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/name", "Helper")));
+			Program.Execute("touch " + m_strMember + "#2");
+			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active");
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Elder")));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Elder"))));
+
+			// the elder on the master's row: no sending away, no promotion
+			vB.Send("touch " + m_strMember);
+			Assert.True(vB.WaitFor(s => s.Contains(m_strGuild + "m_vGuildMemberMgrCTRL/Ban_InActive")));
+			string strB = vB.Screen();
+			Assert.Contains(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_InActive", strB);
+			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Ban_Active", strB);
+			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active", strB);
+		}
+	}
 }
