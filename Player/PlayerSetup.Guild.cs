@@ -107,8 +107,11 @@ public static partial class PlayerSetup
 
 		Component vSkill = (Component)Get(vUI, "m_vGuildSkillMgrCTRL");
 		Fill(vSkill, "m_vLabels", vSkill.gameObject, Names(vSkill.GetType().GetNestedType("TM_GuildSkillCtrlLabel", m_eFlags)));
-		Fill(vSkill, "m_vOnOffUIs", vSkill.gameObject, new[] { "owner_buttons" });
-		Fill(vSkill, "m_vEtcBuffColliders", vSkill.gameObject, new[] { "etc_buff" });
+		GameObject vOwnerButtons = ((GameObject[])Fill(vSkill, "m_vOnOffUIs", vSkill.gameObject, new[] { "owner_buttons" }))[0];
+		Button(Child(vOwnerButtons, "btn_reset"), out _).onClick.Add(new EventDelegate((MonoBehaviour)vSkill, "OnResetETCbuff"));
+		// the raise buttons of the sub weapon, armour and accessory skills (the master's only)
+		foreach (BoxCollider2D vUp in (BoxCollider2D[])Fill(vSkill, "m_vEtcBuffColliders", vSkill.gameObject, new[] { "SubWeaponBuff", "ArmorBuff", "AccessoryBuff" }))
+			Trigger(vUp.gameObject, vSkill, "OnUpgrade" + vUp.name);
 
 		Component vMember = (Component)Get(vUI, "m_vGuildMemberMgrCTRL");
 		foreach (GameObject vButton in (GameObject[])Fill(vMember, "m_vManagementButtons", vMember.gameObject, Names(vMember.GetType().GetNestedType("TM_GuildMemeberMgrButtons", m_eFlags))))

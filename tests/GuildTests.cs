@@ -209,4 +209,32 @@ public class GuildTests
 			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active", strB);
 		}
 	}
+
+	[Fact]
+	public void TheMasterRaisesAGuildSkill_ThePointIsSpent_TheResetGivesItBackForOdin()
+	{
+		TestGame.EnterTown("guild-s", "Sage");
+		ClearStage("Sage", 1001);
+		Account vAcc = TestGame.a_vServer.a_vState.FindByID("guild-s");
+		lock (TestGame.a_vServer.a_vState) vAcc.m_dicResources[(int)TM_ResourceType.odin] = 80;
+		OpenGuild("guild-s", "Sage");
+		Create("Foxes");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Foxes")));
+		const string strSkill = m_strGuild + "m_vGuildSkillMgrCTRL/";
+		Program.Execute("touch " + m_strManagement + "btn_skill");
+		Assert.True(TestGame.Shows(Label(strSkill + "SkillPoint", "3")));
+		Program.Execute("touch " + strSkill + "SubWeaponBuff");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Spend 1 skill point on Sub weapon: from +0% to +2%?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(strSkill + "SubWeaponBuffLevel", "Lv. 1")));
+		Assert.Contains(Label(strSkill + "SkillPoint", "2"), TestGame.Screen());
+		Assert.Contains(Label(strSkill + "SubWeaponBuffPercentApplied", "+2%"), TestGame.Screen());
+
+		Program.Execute("touch " + strSkill + "owner_buttons/btn_reset");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Reset the guild skills for 50 odin?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(strSkill + "SubWeaponBuffLevel", "Lv. 0")));
+		Assert.Contains(Label(strSkill + "SkillPoint", "3"), TestGame.Screen());
+		Assert.Equal(30, vAcc.m_dicResources[(int)TM_ResourceType.odin]);
+	}
 }

@@ -51,7 +51,7 @@ public class TM_ShowoffData : TM_ChartData
 			
 			for(int i=0; i<m_vShowoffData.Length; i++)
 			{
-				m_vShowoffData[i] = new List<TM_ShowoffData>[11];
+				m_vShowoffData[i] = new List<TM_ShowoffData>[(int)SHOW_KIND.Count];
 				
 				for(int j=0; j<m_vShowoffData[i].Length; j++)
 				{

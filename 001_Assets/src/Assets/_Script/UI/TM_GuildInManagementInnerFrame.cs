@@ -108,6 +108,7 @@ public class TM_GuildInManagementInnerFrame : TM_GuildViewInnerFrameBase
 	public void OnGuildSkillManagement()
 	{
 		if( null == m_vParentView.a_vGuildSkillCTRL ) { return; }
+		m_vParentView.a_vGuildSkillCTRL.gameObject.SetActive(true);
 		m_vParentView.a_vGuildSkillCTRL.ResetCTRL();
 	}
 	
