@@ -237,4 +237,33 @@ public class GuildTests
 		Assert.Contains(Label(strSkill + "SkillPoint", "3"), TestGame.Screen());
 		Assert.Equal(30, vAcc.m_dicResources[(int)TM_ResourceType.odin]);
 	}
+
+	[Fact]
+	public void AGuildMessageReachesTheOtherMembersChat()
+	{
+		// two members of a guild, kept on the server as a join keeps them, each starting in the town
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vFirst = new OtherPlayer("guild-t2"))
+			vFirst.EnterTown("Talker2");
+		TestGame.EnterTown("guild-t1", "Talker1");
+		lock (vState)
+		{
+			Guild g = vState.NewGuild("Crows", 0);
+			vState.JoinGuild(g, vState.FindByID("guild-t1"), 255);
+			vState.JoinGuild(g, vState.FindByID("guild-t2"), 0);
+		}
+		const string strChat = "/ui_castle_town01/m_vPopupUIs/popup_chat(Clone)/";
+		using (OtherPlayer vB = new OtherPlayer("guild-t2"))
+		{
+			vB.EnterTown("Talker2");
+			vB.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("guild-t1", "Talker1");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + strChat + "input_guild");
+			Program.Execute("type " + strChat + "m_vChatInput hello crows");
+			Program.Execute("touch " + strChat + "m_vSendNormalButton");
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vChatItem  \"[Guild] hello crows\"")));
+		}
+	}
 }
