@@ -38,6 +38,21 @@ public static partial class PlayerSetup
 			foreach (GameObject vButton in (GameObject[])Fill(vItem, "m_vCtrlButtonBundle", vOBJ, Names(vItem.GetType().GetNestedType("TM_CtrlButtonBundle", m_eFlags))))
 				Trigger(vButton, vItem, vButton.name.EndsWith("_inactive") ? "OnImpossible" : vButton.name.StartsWith("Accept") ? "OnAccept" : vButton.name.StartsWith("Refuse") ? "OnRefuse" : "OnInvite");
 		});
+		// A territory area (the occupied list and the top list): the map name, occupier, symbol and points in the active
+		// and the inactive look, the selection marks, the master's target button and the target mark.
+		foreach (string strArea in new[] { "ui_guild_territory_area_item", "ui_guild_territory_area_item2" })
+			Resources.RegisterPrefab(strArea, vOBJ =>
+			{
+				Component vItem = vOBJ.AddComponent(Game("TM_GuildTerritoryAreaItemCtrl"));
+				Set(vItem, "m_vTitleKEYs", Array.ConvertAll(new[] { "title", "title_off" }, n => { GameObject v = Child(vOBJ, n); v.AddComponent<UILabel>(); return v.AddComponent<UILocalize>(); }));
+				Fill(vItem, "m_vSelect", vOBJ, new[] { "select", "select_off" });
+				Fill(vItem, "m_vOccupyGuildName", vOBJ, new[] { "occupier", "occupier_off" });
+				Fill(vItem, "m_vSymbol", vOBJ, Names(vItem.GetType().GetNestedType("TM_SymbolByState", m_eFlags)));
+				Fill(vItem, "m_vTerriPoint", vOBJ, new[] { "point", "point_off" });
+				GameObject[] vTargets = (GameObject[])Fill(vItem, "m_vTargets", vOBJ, new[] { "btn_target", "target" });
+				Trigger(vTargets[0], vItem, "OnClickTarget");
+				Trigger(vOBJ, vItem, "OnClickITEM");
+			});
 		// A notice: type (a localised key), title, writer, time, body, and the delete button.
 		Resources.RegisterPrefab("ui_guild_notice_item", vOBJ =>
 		{
@@ -93,6 +108,22 @@ public static partial class PlayerSetup
 		((GameObject[])Fill(vJoinOk[3], "m_vRankTop3orUnder", vJoinOk[3].gameObject, new[] { "top3", "under" }))[0].AddComponent<UISprite>();
 		Fill(vJoinOk[3], "m_vSymbol", vJoinOk[3].gameObject, new[] { "mark", "frame" });
 		Fill(vJoinOk[3], "m_vLabels", vJoinOk[3].gameObject, Names(vJoinOk[3].GetType().GetNestedType("TM_RankingFrameLabel", m_eFlags)));
+
+		// the battle tab: its territory and plunder views, the start and defence buttons (the disabled pair while no war is
+		// on), the four bot slots, the war state title and the area category with its arrows
+		Component vBattle = vJoinOk[2];
+		Fill(vBattle, "m_vInnerViews", vBattle.gameObject, new[] { "territory_view", "plunder_view" });
+		GameObject[] vStart = (GameObject[])Fill(vBattle, "m_vButtons", vBattle.gameObject, new[] { "btn_start_off", "btn_defence_off", "btn_start", "btn_defence" });
+		foreach (GameObject vButton in vStart) Button(vButton, out _);
+		Trigger(vStart[2], vBattle, "OnStartButton");
+		Trigger(vStart[3], vBattle, "OnDefenceButton");
+		foreach (TM_GuildMemberItemCtrl vBot in (TM_GuildMemberItemCtrl[])Fill(vBattle, "m_vTerritoryBotSlots", vBattle.gameObject, new[] { "bot1", "bot2", "bot3", "bot4" }))
+			MemberItem(vBot);
+		foreach (string strTitle in new[] { "m_vWarStateTitle", "m_vAreaCategory" })
+			((Component)Get(vBattle, strTitle)).gameObject.AddComponent<UILabel>();
+		Button(vBattle, "btn_category_prev", vBattle, "DoPrevAreaCategory");
+		Button(vBattle, "btn_category_next", vBattle, "DoNextAreaCategory");
+		Button(vBattle, "btn_state", vBattle, "OnTerritoryState");
 
 		// settings popup: the settings and the join requests tabs
 		Component vSetting = (Component)Get(vUI, "m_vGuildSettingMgrCTRL");

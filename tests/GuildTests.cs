@@ -266,4 +266,21 @@ public class GuildTests
 			Assert.True(vB.WaitFor(s => s.Contains("/m_vChatItem  \"[Guild] hello crows\"")));
 		}
 	}
+
+	[Fact]
+	public void TheBattleTab_ShowsTheAreasAndTheWarState()
+	{
+		OpenGuildCleared("guild-w", "Warden");
+		Create("Hawks");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Hawks")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+		const string strArea = strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+		Assert.True(TestGame.Shows(Label(strArea + "title", "Goblin Valley")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(Label(strArea + "occupier", "not occupied"), strScreen);
+		Assert.Contains(Label(strBattle + "m_vWarStateTitle", "Plunder"), strScreen);		// no war on: the plunder view, the start buttons disabled
+		Assert.Contains(strBattle + "btn_start_off/label", strScreen);
+		Assert.DoesNotContain(strBattle + "btn_start/label", strScreen);
+	}
 }

@@ -37,6 +37,7 @@ namespace TM_GameServer
 			m_dicAPIs["tm_guild_load_rank"]			= GuildLoadRank;
 			m_dicAPIs["tm_save_guild_notice_1"]		= GuildSaveNotice;
 			m_dicAPIs["tm_load_guild_notice_1"]		= GuildLoadNotice;
+			m_dicAPIs["tm_guild_load_territoryrank"]	= GuildTerritoryRank;
 		}
 
 		static string Unescape(string s) { return WebUtility.UrlDecode(s ?? string.Empty); }
@@ -313,6 +314,14 @@ namespace TM_GameServer
 			Guild vMine = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
 			return Answer(0, vPage, One(R("Guild Rank", vMine != null ? vRanked.IndexOf(vMine) + 1 : 0, "Guild Honor", vMine?.m_iHonor ?? 0,
 										  "My Honor", vAcc?.m_iGuildHonor ?? 0, "iSecond", 0, "Member Count", vMine?.m_vMembers.Count ?? 0)));
+		}
+
+		// v2 account, v3 territory, v4 page (-1 the recommended rivals): the page, the guilds by their points in the territory
+		// (no guild holds points here), the seconds to the weekly reset
+		JSONNode GuildTerritoryRank(Call c)
+		{
+			JSONNode vInfo = LoadTerritoryInfo(c);
+			return Answer(0, One(R("Page", Math.Max(0, c.I(4)))), new Row[0], One(R("iSecond", vInfo["table2"][0]["iSecond"].AsInt)));
 		}
 
 		// v2 writer, v3 0 write / 1 remove, v4 notice number, v5 0 notice / 1 normal, v6/v7 escaped title and text: the first page
