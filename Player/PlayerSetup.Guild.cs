@@ -119,6 +119,7 @@ public static partial class PlayerSetup
 		Trigger(vStart[3], vBattle, "OnDefenceButton");
 		foreach (TM_GuildMemberItemCtrl vBot in (TM_GuildMemberItemCtrl[])Fill(vBattle, "m_vTerritoryBotSlots", vBattle.gameObject, new[] { "bot1", "bot2", "bot3", "bot4" }))
 			MemberItem(vBot);
+		MemberItem((TM_GuildMemberItemCtrl)Get(vBattle, "m_vTerritorySlot"));
 		foreach (string strTitle in new[] { "m_vWarStateTitle", "m_vAreaCategory" })
 			((Component)Get(vBattle, strTitle)).gameObject.AddComponent<UILabel>();
 		Button(vBattle, "btn_category_prev", vBattle, "DoPrevAreaCategory");
@@ -156,6 +157,18 @@ public static partial class PlayerSetup
 		Fill(vInfo, "m_vLabels", vInfo.gameObject, Names(vInfo.GetType().GetNestedType("TM_InfomationLabels", m_eFlags)));
 		Fill(vInfo, "m_vSymbol", vInfo.gameObject, new[] { "mark", "frame" });
 		ScrollPanels(vUI.gameObject);
+	}
+
+	// The town's plunder button: the war's (on to the guild's battle tab) and the ended war's (its result), each with the
+	// plunder NPC of the scene (none here: the handler then does nothing); hidden until the server tells of a war.
+	static void PlunderButtons(Component vUI)
+	{
+		foreach (GameObject vButton in (GameObject[])Fill(vUI, "m_vPlunderBtn", vUI.gameObject, new[] { "btn_plunder", "btn_plunder_end" }))
+		{
+			Button(vButton, out _);
+			Trigger(vButton, vUI, "OnClickPlunderEnd");
+			vButton.SetActive(false);
+		}
 	}
 
 	// Each scroll view clips with the panel on its own object (m_vXxxPanel beside m_vXxxScrollView).

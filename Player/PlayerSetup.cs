@@ -88,6 +88,7 @@ public static partial class PlayerSetup
 			MailButtons(vUI);
 			EventButton(vUI);
 			RankingButton(vUI);
+			PlunderButtons(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

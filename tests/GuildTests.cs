@@ -283,4 +283,29 @@ public class GuildTests
 		Assert.Contains(strBattle + "btn_start_off/label", strScreen);
 		Assert.DoesNotContain(strBattle + "btn_start/label", strScreen);
 	}
+
+	[Fact]
+	public void TheServersTerritoryWar_TheTownsPlunderButtonAndTheBattleTabsStartButtonShow()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			lock (vState) { vState.m_btWarState = 1; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			OpenGuildCleared("guild-v", "Veteran");
+			Create("Bulls");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Bulls")));
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vWarStateTitle", "Guild Territory")));
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vTerritorySlot/name", "Veteran")));	// the member's own slot for the battle
+			TestGame.EnterTown("guild-v", "Veteran");
+			Assert.Contains("/ui_castle_town01/btn_plunder/label", TestGame.Screen());
+		}
+		finally
+		{
+			lock (vState) vState.m_btWarState = 0;
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
 }

@@ -229,6 +229,7 @@ namespace TM_GameServer
 
 			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = 0, lSeqNo = r.lSeqNo });
 			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
+			if (r.eType == GROUP_TYPE.CHAT_CHANNEL) SendWarState(c);
 		}
 
 		// to a target's room (party invite), to a given group, or to a free one; a game room logs in again at this server

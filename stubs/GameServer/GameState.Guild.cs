@@ -47,6 +47,8 @@ namespace TM_GameServer
 	public partial class GameState
 	{
 		public readonly Dictionary<int, Guild>	m_dicGuilds	= new Dictionary<int, Guild>();
+		public byte			m_btWarState;						// the guild war on now (TM_GuildWarState: 0 none, 1 territory, 2 plunder)
+		public TimeSpan		m_tWarStart, m_tWarEnd;				// its hours of the day
 		int			m_iLastGuild;
 		int			m_iLastNotice;
 
