@@ -199,6 +199,8 @@ public class GuildTests
 			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active");
 			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Elder")));
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Elder"))));
+			vB.Send("call TM_GuildUI.OpenChattingCTRL");		// the guild's notice in the member's chat
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vChatItem  \"[News] Helper is now Elder.\"")));
 
 			// the elder on the master's row: no sending away, no promotion
 			vB.Send("touch " + m_strMember);
