@@ -176,7 +176,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void TheMasterPromotesAMember_BothSeeTheGrade_AMemberMayNotSendAwayOrPromote()
+	public void TheMasterPromotesAMember_BothSeeTheGrade_AMemberMayNotSendAwayOrPromote_TheMasterSendsItAway()
 	{
 		OpenGuildCleared("guild-g", "Chief");
 		Create("Wolves");
@@ -209,6 +209,12 @@ public class GuildTests
 			Assert.Contains(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_InActive", strB);
 			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Ban_Active", strB);
 			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active", strB);
+
+			// the master sends the member away: the member's screen goes back to the search
+			Program.Execute("touch " + m_strMember + "#2");
+			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Ban_Active");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_members", "1/2")));
+			Assert.True(vB.WaitFor(s => s.Contains(m_strSearch + "m_vJoinConditionLabel")));
 		}
 	}
 

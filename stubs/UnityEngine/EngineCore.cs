@@ -423,6 +423,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_live && mb.m_started && !mb.m_destroyed) Call(mb, "LateUpdate");
 
+			FlushDestroyQueue();	// the objects destroyed in the frame are gone by its end, as the engine renders after destroying them
 			foreach (Coroutine co in s_coroutines.ToArray())
 				if (!co.m_done && co.Ready(true)) co.Advance();
 
