@@ -89,6 +89,7 @@ public static partial class PlayerSetup
 			EventButton(vUI);
 			RankingButton(vUI);
 			RTDuelInvite(vUI);
+			PlunderButtons(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);
 		Scene("ui_scene_shop", "TM_ShopUI", vUI => { TopMenu(vUI, TM_MenuStyle.Shop); Shop(vUI); });

@@ -174,4 +174,146 @@ public class GuildTests
 		Create("Rats");
 		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Not enough gold.")));
 	}
+
+	[Fact]
+	public void TheMasterPromotesAMember_BothSeeTheGrade_AMemberMayNotSendAwayOrPromote_TheMasterSendsItAway()
+	{
+		OpenGuildCleared("guild-g", "Chief");
+		Create("Wolves");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Wolves")));
+		// the member joined meanwhile (joining is another test's path), kept on the server as the join keeps it
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vOther = new OtherPlayer("guild-h"))
+			vOther.EnterTown("Helper");
+		lock (vState) vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Wolves"), vState.FindByID("guild-h"), 0);
+		OpenGuild("guild-g", "Chief");
+		using (OtherPlayer vB = new OtherPlayer("guild-h"))
+		{
+			vB.EnterTown("Helper");
+			vB.Send("call TM_SquareUI.OnGotoGuild");
+			vB.Send("call TM_SquareUI.OpenGuild");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Member"))));
+
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/name", "Helper")));
+			Program.Execute("touch " + m_strMember + "#2");
+			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active");
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Elder")));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Elder"))));
+			vB.Send("call TM_GuildUI.OpenChattingCTRL");		// the guild's notice in the member's chat
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vChatItem  \"[News] Helper is now Elder.\"")));
+
+			// the elder on the master's row: no sending away, no promotion
+			vB.Send("touch " + m_strMember);
+			Assert.True(vB.WaitFor(s => s.Contains(m_strGuild + "m_vGuildMemberMgrCTRL/Ban_InActive")));
+			string strB = vB.Screen();
+			Assert.Contains(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_InActive", strB);
+			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Ban_Active", strB);
+			Assert.DoesNotContain(m_strGuild + "m_vGuildMemberMgrCTRL/Promotion_Active", strB);
+
+			// the master sends the member away: the member's screen goes back to the search
+			Program.Execute("touch " + m_strMember + "#2");
+			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Ban_Active");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_members", "1/2")));
+			Assert.True(vB.WaitFor(s => s.Contains(m_strSearch + "m_vJoinConditionLabel")));
+		}
+	}
+
+	[Fact]
+	public void TheMasterRaisesAGuildSkill_ThePointIsSpent_TheResetGivesItBackForOdin()
+	{
+		TestGame.EnterTown("guild-s", "Sage");
+		ClearStage("Sage", 1001);
+		Account vAcc = TestGame.a_vServer.a_vState.FindByID("guild-s");
+		lock (TestGame.a_vServer.a_vState) vAcc.m_dicResources[(int)TM_ResourceType.odin] = 80;
+		OpenGuild("guild-s", "Sage");
+		Create("Foxes");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Foxes")));
+		const string strSkill = m_strGuild + "m_vGuildSkillMgrCTRL/";
+		Program.Execute("touch " + m_strManagement + "btn_skill");
+		Assert.True(TestGame.Shows(Label(strSkill + "SkillPoint", "3")));
+		Program.Execute("touch " + strSkill + "SubWeaponBuff");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Spend 1 skill point on Sub weapon: from +0% to +2%?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(strSkill + "SubWeaponBuffLevel", "Lv. 1")));
+		Assert.Contains(Label(strSkill + "SkillPoint", "2"), TestGame.Screen());
+		Assert.Contains(Label(strSkill + "SubWeaponBuffPercentApplied", "+2%"), TestGame.Screen());
+
+		Program.Execute("touch " + strSkill + "owner_buttons/btn_reset");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "Reset the guild skills for 50 odin?")));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(strSkill + "SubWeaponBuffLevel", "Lv. 0")));
+		Assert.Contains(Label(strSkill + "SkillPoint", "3"), TestGame.Screen());
+		Assert.Equal(30, vAcc.m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
+	[Fact]
+	public void AGuildMessageReachesTheOtherMembersChat()
+	{
+		// two members of a guild, kept on the server as a join keeps them, each starting in the town
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vFirst = new OtherPlayer("guild-t2"))
+			vFirst.EnterTown("Talker2");
+		TestGame.EnterTown("guild-t1", "Talker1");
+		lock (vState)
+		{
+			Guild g = vState.NewGuild("Crows", 0);
+			vState.JoinGuild(g, vState.FindByID("guild-t1"), 255);
+			vState.JoinGuild(g, vState.FindByID("guild-t2"), 0);
+		}
+		const string strChat = "/ui_castle_town01/m_vPopupUIs/popup_chat(Clone)/";
+		using (OtherPlayer vB = new OtherPlayer("guild-t2"))
+		{
+			vB.EnterTown("Talker2");
+			vB.Send("call TM_SquareUI.OnClickChatButton");
+			TestGame.EnterTown("guild-t1", "Talker1");
+			Program.Execute("call TM_SquareUI.OnClickChatButton");
+			Program.Execute("touch " + strChat + "m_vCurrentFilterButton");
+			Program.Execute("touch " + strChat + "input_guild");
+			Program.Execute("type " + strChat + "m_vChatInput hello crows");
+			Program.Execute("touch " + strChat + "m_vSendNormalButton");
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vChatItem  \"[Guild] hello crows\"")));
+		}
+	}
+
+	[Fact]
+	public void TheBattleTab_ShowsTheAreasAndTheWarState()
+	{
+		OpenGuildCleared("guild-w", "Warden");
+		Create("Hawks");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Hawks")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+		const string strArea = strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+		Assert.True(TestGame.Shows(Label(strArea + "title", "Goblin Valley")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(Label(strArea + "occupier", "not occupied"), strScreen);
+		Assert.Contains(Label(strBattle + "m_vWarStateTitle", "Plunder"), strScreen);		// no war on: the plunder view, the start buttons disabled
+		Assert.Contains(strBattle + "btn_start_off/label", strScreen);
+		Assert.DoesNotContain(strBattle + "btn_start/label", strScreen);
+	}
+
+	[Fact]
+	public void TheServersTerritoryWar_TheTownsPlunderButtonAndTheBattleTabsStartButtonShow()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			lock (vState) { vState.m_btWarState = 1; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			OpenGuildCleared("guild-v", "Veteran");
+			Create("Bulls");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Bulls")));
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vWarStateTitle", "Guild Territory")));
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vTerritorySlot/name", "Veteran")));	// the member's own slot for the battle
+			TestGame.EnterTown("guild-v", "Veteran");
+			Assert.Contains("/ui_castle_town01/btn_plunder/label", TestGame.Screen());
+		}
+		finally
+		{
+			lock (vState) vState.m_btWarState = 0;
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
 }
