@@ -35,16 +35,7 @@ public class DungeonTests
 		Assert.Equal(0, Account("dungeon-1").m_dicResources[(int)TM_ResourceType.daily_key]);
 
 		const string strResult = "/ui_stage_daily/m_vPopupUIs/result_window(Clone)/";
-		const string strAttack = "/ui_stage_daily/m_vGameUIs/in_game_stick(Clone)/Attack";
-		Assert.True(TestGame.Shows(strAttack + "/"));
-		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
-		int iFrame = 0;
-		Assert.True(TestGame.RunUntil(() =>
-		{
-			string strNow = TestGame.Screen();
-			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
-			return strNow.Contains(strResult + "success_btt_go_lobby");
-		}, 40));
+		Assert.True(TestGame.PlayToResult("ui_stage_daily"));
 		strScreen = TestGame.Screen();
 		Assert.Contains(strResult + "ui_material_item_small(Clone)/m_vName  \"" + strElement + " Halcon\"", strScreen);
 		string strCount = strScreen.Split('\n').Single(l => l.StartsWith(strResult + "ui_material_item_small(Clone)/m_vCount")).Split('"')[1];
@@ -156,16 +147,7 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal(0, Account("dungeon-5").m_dicResources[(int)TM_ResourceType.kaya_key]);
 		const string strResult = "/ui_stage_kaya/m_vPopupUIs/result_window(Clone)/";
-		const string strAttack = "/ui_stage_kaya/m_vGameUIs/in_game_stick(Clone)/Attack";
-		Assert.True(TestGame.Shows(strAttack + "/"));
-		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
-		int iFrame = 0;
-		Assert.True(TestGame.RunUntil(() =>
-		{
-			string strNow = TestGame.Screen();
-			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
-			return strNow.Contains(strResult + "success_btt_go_lobby");
-		}, 40));
+		Assert.True(TestGame.PlayToResult("ui_stage_kaya"));
 		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vName  \"Odin\"", TestGame.Screen());
 		Assert.Contains(strResult + "m_vItemGrid/ui_material_item_kaya(Clone)/m_vCount  \"5\"", TestGame.Screen());
 		Program.Execute("touch " + strResult + "success_btt_go_lobby");

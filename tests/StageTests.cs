@@ -57,16 +57,7 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 
 		const string strResult = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
-		const string strAttack = "/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)/Attack";
-		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strAttack + "/"), 30));
-		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
-		int iFrame = 0;
-		Assert.True(TestGame.RunUntil(() =>
-		{
-			string strNow = TestGame.Screen();
-			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
-			return strNow.Contains(strResult + "success_btt_go_lobby");
-		}, 40));
+		Assert.True(TestGame.PlayToResult("ui_stage_1001"));
 		string strScreen = TestGame.Screen();
 		Assert.Contains(strResult + "success_perfect  [result_rank_perfect]", strScreen);
 		Assert.Contains(strResult + "gold  \"180\"", strScreen);

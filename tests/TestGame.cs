@@ -119,6 +119,22 @@ public static class TestGame
 	// Runs frames until the screen shows the text (half a minute at most).
 	public static bool Shows(string strText) => RunUntil(() => Screen().Contains(strText), 30f);
 
+	// The stage played as a user plays it: its attack button up, the auto play off, Attack pressed until the result
+	// window offers the way back to the lobby.
+	public static bool PlayToResult(string strStage)
+	{
+		string strResult = "/" + strStage + "/m_vPopupUIs/result_window(Clone)/", strAttack = "/" + strStage + "/m_vGameUIs/in_game_stick(Clone)/Attack";
+		if (!RunUntil(() => Screen().Contains(strAttack + "/"), 30f)) return false;
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
+		int iFrame = 0;
+		return RunUntil(() =>
+		{
+			string strNow = Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + "success_btt_go_lobby");
+		}, 40f);
+	}
+
 	// Runs frames until the condition holds; the sign-in box of a device account is answered "Continue", as a user does
 	// (once: a second touch in the frame, before the box closes, would sign in twice).
 	static int s_iSignInFrame = -1;
