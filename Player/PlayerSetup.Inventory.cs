@@ -18,6 +18,7 @@ public static partial class PlayerSetup
 				Labels(vOBJ);
 			});
 		}
+		RegisterMaterialsBox();
 		// The icon set: one sprite per icon type, big and small.
 		Resources.RegisterPrefab("ui_item_icon", vOBJ =>
 		{
@@ -25,6 +26,26 @@ public static partial class PlayerSetup
 			Fill(vIcon, "m_vIconDefaultSet", vOBJ, Numbered("big", 16));
 			Fill(vIcon, "m_vIconSmallSet", vOBJ, Numbered("small", 16));
 		});
+	}
+
+	// The town's materials box button, and the box: its tabs (all, minerals, boosts, others), close, and a row of it.
+	static void MaterialsBoxButton(Component vUI)
+	{
+		Touch(Child(vUI.gameObject, "materialsbox"), (MonoBehaviour)vUI, "OpenMaterialsBoxPopup");
+	}
+
+	static void RegisterMaterialsBox()
+	{
+		Resources.RegisterPrefab("popup_materialsbox", vOBJ =>
+		{
+			TM_MaterialBoxCtrl vBox = vOBJ.AddComponent<TM_MaterialBoxCtrl>();
+			string[] vTabs = Names(typeof(TM_MaterialType));
+			foreach (GameObject vTab in (GameObject[])Fill(vBox, "m_vTabObjs", vOBJ, Prefix("tab_", vTabs)))
+				Touch(vTab, vBox, "RestTabs").parameters[0].obj = vTab;
+			Fill(vBox, "m_vTabSelectObjs", vOBJ, Prefix("select_", vTabs));
+			Touch(Child(vOBJ, "close"), vBox, "OnCloseMaterialBox");
+		});
+		Resources.RegisterPrefab("ui_material_item", vOBJ => vOBJ.AddComponent<TM_MaterialBoxItemCtrl>());
 	}
 
 	static void Inventory(Component vUI)
@@ -37,7 +58,14 @@ public static partial class PlayerSetup
 		string[] vTabTypes = { null, "TM_CharacterInfoCtrl", "TM_GrowItemCtrl", "TM_MixItemCtrl", "TM_AdvancementItemCtrl", "TM_TranscendItemCtrl", "TM_ReinforceItemCtrl", "TM_ItemSellCtrl" };
 		for (int i = 1; i < vTabs.Length; i++) vTabs[i].AddComponent(Game(vTabTypes[i]));
 		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckBoxLabels", vTabs[7], Numbered("grade", 8));
-		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckMarks", vTabs[7], Numbered("mark", 8));
+		// sell all: its button, the grade boxes that pick the tab's items of a grade, the sell and cancel buttons
+		MonoBehaviour vSell = (MonoBehaviour)vTabs[7].GetComponent(Game("TM_ItemSellCtrl"));
+		Fill(vSell, "m_vCheckMarks", vTabs[7], Numbered("mark", 8));
+		foreach (GameObject vBox in (GameObject[])Fill(vSell, "m_vCheckBoxs", vTabs[7], Numbered("box", 8)))
+			Touch(vBox, vSell, "OnCheckBoxClick").parameters[0].obj = vBox;
+		Touch(Child(vTabs[7], "sell"), vSell, "OnSellAllItem");
+		Touch(Child(vTabs[7], "cancel"), vSell, "OnSellItemCancel");
+		Touch(Child(vRoot, "btn_sell_all"), (MonoBehaviour)vUI, "OnItemSellAll");
 		Component vGrow = vTabs[2].GetComponent(Game("TM_GrowItemCtrl"));
 		// the grow tab: its item, the auto-register grade boxes, and ten material slots, each with its flying icon and background
 		((GameObject)Get(vGrow, "m_vItemUI")).AddComponent<TM_ItemCtrl>();
@@ -55,6 +83,7 @@ public static partial class PlayerSetup
 			foreach (GameObject vTween in (GameObject[])Fill(vGrow, strSet, vTabs[2], Numbered(strSet.Substring(11), 10)))
 				Tweens(vTween);
 		Touch(Child(vTabs[2], "start"), (MonoBehaviour)vUI, "OnItemGrowthStartBtnClick");
+		Touch(Child(vTabs[2], "fast"), (MonoBehaviour)vUI, "OnFastGrowth");
 		// the mix, advance and transcend tabs: their items, start buttons and the flying material (the mix shows its result when it lands)
 		foreach ((int iTab, string[] vItems, string strButton, string strStart, string strTween) in new[] {
 			(3, new[] { "m_vItemUI", "m_vMatItemUI", "m_vResultItemUI" }, "m_vMixBtn", "OnItemMixStartBtnClick", "m_vMixItem"),
@@ -99,6 +128,9 @@ public static partial class PlayerSetup
 				Touch(vButton, vTarget, strMethod).parameters[0].obj = vDetails[i];
 				((Component)Get(vInfo, strButton + "Text")).transform.SetParent(vButton.transform, false);
 			}
+			// the stats, each with its mark of the equipped item's compared (up or down)
+			foreach ((string strField, string strName) in new[] { ("m_vItemStatTypeName", "stat_name"), ("m_vItemStat", "stat"), ("m_vItemStatCompareImg", "stat_compare") })
+				Fill(vInfo, strField, vPopups[i + 1], Numbered(strName, 3));
 			// the smith's buttons, one per TM_SmithType, each opening its tab for that item
 			string[] vSmiths = { "OnGrowItem", "OnMixItem", "OnAdvancement", "OnTranscend", "OnReinforce" };
 			UISprite[] vSmithBtns = (UISprite[])Fill(vInfo, "m_vSmithBtnSet", vPopups[i + 1], Names(vInfo.GetType().GetNestedType("TM_SmithType", m_eFlags)));

@@ -88,6 +88,7 @@ public static partial class PlayerSetup
 			MailButtons(vUI);
 			EventButton(vUI);
 			RankingButton(vUI);
+			MaterialsBoxButton(vUI);
 			RTDuelInvite(vUI);
 			PlunderButtons(vUI);
 		});

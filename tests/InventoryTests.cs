@@ -38,6 +38,8 @@ public class InventoryTests
 		OpenInventory("inv-equip", "InvEquip");
 		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#5");
 		Assert.Contains(m_strScene + "item/m_vEquipButton/m_vEquipButtonText  \"Equip\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "item/stat_compare0  [icon_up]", TestGame.Screen());	// the compare popup beside it shows the equipped weapon's lower attack
+		Assert.Contains(m_strScene + "compare/stat0  \"10\"", TestGame.Screen());
 		Program.Execute("touch " + m_strScene + "item/m_vEquipButton");
 		Assert.True(TestGame.Shows(m_strScene + "characterinfo/m_vAttack  \"32\""));
 		Program.Execute("touch " + m_strScene + "slot_weapon");
@@ -47,6 +49,35 @@ public class InventoryTests
 	}
 
 	const string m_strBox = m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/";
+
+	[Fact]
+	public void ReleaseAllEmptiesEveryEquipSlot()
+	{
+		OpenInventory("inv-release", "InvRelease");
+		Program.Execute("touch " + m_strScene + "slot_weapon");
+		Program.Execute("touch " + m_strScene + "compare/m_vAllReleaseButton");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Release every equipped item?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(m_strScene + "characterinfo/m_vDefense  \"12\""));
+		Assert.Contains(m_strScene + "characterinfo/m_vAttack  \"20\"", TestGame.Screen());
+		Assert.DoesNotContain("equip_armor/m_vItemName", TestGame.Screen());
+	}
+
+	// Sell all: the Normal grade's box picks the weapon tab's three spare Normal weapons, sold together for their sum.
+	[Fact]
+	public void SellAllSellsTheItemsOfAGradeForTheirSum()
+	{
+		OpenInventory("inv-sellall", "InvSellAll");
+		Program.Execute("touch " + m_strScene + "btn_sell_all");
+		Assert.True(TestGame.Shows(m_strScene + "sell_all/m_vSellItemCount  \"0\""));
+		Program.Execute("touch " + m_strScene + "sell_all/box0");
+		Assert.Contains(m_strScene + "sell_all/m_vTotalPrice  \"60\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "sell_all/sell");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"The item is sold.\""));
+		Assert.True(TestGame.Shows(m_strScene + "m_vItemCount  \"9/50\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,060\"", TestGame.Screen());
+	}
 
 	[Fact]
 	public void AnItemSoldBringsItsSalePrice()
@@ -114,6 +145,41 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "grow/m_vItemLVText  \"Lv. 2\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vItemEXPText  \"15%\"", strScreen);
 		Assert.Contains(m_strScene + "grow/m_vGrowListCount  \"(0/10)\"", strScreen);
+	}
+
+	// The fast grow takes the grade's odin per material instead of gold.
+	[Fact]
+	public void AFastGrowTakesOdinInsteadOfGold()
+	{
+		OpenInventory("inv-fast", "InvFast");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Program.Execute("touch " + m_strScene + "item/grow");
+		Assert.True(InGrowTab());
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#2");
+		Assert.Contains(m_strScene + "grow/m_vRequireGrowCash  \"2\"", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "grow/fast");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Grow with odin instead of gold?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Grow the item with these materials?\""));
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(m_strScene + "grow/m_vItemUI/m_vItemUpgrade  \"2\""));
+		Assert.Contains(m_strScene + "m_vTopMenu/m_vOdinText  \"8\"", TestGame.Screen());
+		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
+	}
+
+	// The town's materials box lists the account's halcon, keys and potions; its mineral tab the halcon only.
+	[Fact]
+	public void TheMaterialsBoxListsTheAccountsMaterials()
+	{
+		TestGame.EnterTown("inv-box", "InvBox");
+		Program.Execute("touch /ui_castle_town01/materialsbox");
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_materialsbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\""));
+		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)#2/m_vName  \"Daily dungeon key\"", TestGame.Screen());
+		Program.Execute("touch " + strBox + "tab_mineral");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strBox + "m_vGrid/ui_material_item(Clone)#2/"), 10));
+		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\"", TestGame.Screen());
 	}
 
 	// The hero item's grade prices each material above the gold the account holds for three.

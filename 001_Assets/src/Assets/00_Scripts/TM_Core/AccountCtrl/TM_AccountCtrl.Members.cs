@@ -356,6 +356,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		{
 			if (TM_JSONCtrl.GetBYTE(vROW, m_strGearSetKEY + (int)eSET, 0) == 1)
 				vDB.EquipGEAR(vITEM as TM_GearItem, eSET);
+			else if (vITEM is TM_GearItem vGEAR && vDB.IsEquipped(vGEAR, eSET))	// a row whose set no longer holds it (release all)
+				vDB.ReleaseGEAR(vGEAR.a_vItemData.a_eEquipPartID, eSET);
 		}
 	}
 
