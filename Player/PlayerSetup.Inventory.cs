@@ -19,6 +19,15 @@ public static partial class PlayerSetup
 			});
 		}
 		RegisterMaterialsBox();
+		// The better gear popup: the equipped and the gained item, the main stat's title, the option lines, and its equip and next buttons.
+		Resources.RegisterPrefab("popup_shiftitem", vOBJ =>
+		{
+			MonoBehaviour vShift = (MonoBehaviour)vOBJ.AddComponent(Game("TM_ShiftItemCtrl"));
+			((GameObject[])Fill(vShift, "m_vOption", vOBJ, Numbered("option", 2)))[1].AddComponent<UILabel>();
+			Touch(Child(vOBJ, "equip"), vShift, "OnShiftITEM");
+			Touch(Child(vOBJ, "next"), vShift, "DoNextStep");
+			Labels(vOBJ);
+		});
 		// The icon set: one sprite per icon type, big and small.
 		Resources.RegisterPrefab("ui_item_icon", vOBJ =>
 		{
@@ -52,6 +61,8 @@ public static partial class PlayerSetup
 	{
 		TopMenu(vUI, TM_MenuStyle.Inventory);
 		GameObject vRoot = vUI.gameObject;
+		// the top menu's back button goes back to the scene before
+		Touch(((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back], (MonoBehaviour)Get(vUI, "m_vBackLoader"), "GoBACK");
 		Set(vUI, "m_vRootUI", vRoot);	// the root UI holds the top menu, whose gold the code refreshes after a call
 		Fill(vUI, "m_vCharSLOTs", vRoot, Numbered("char", 3));
 		GameObject[] vTabs = (GameObject[])Fill(vUI, "m_vInventoryTabList", vRoot, Names(vUI.GetType().GetNestedType("TM_InventoryTabType", m_eFlags)));

@@ -50,17 +50,33 @@ public class InventoryTests
 
 	const string m_strBox = m_strScene + "m_vPopupUIs/popup_msgbox(Clone)/";
 
+	// Release all empties every slot; an armor mixed then is better than the empty slot: back in the town the better
+	// gear popup offers it, and its equip button equips it.
 	[Fact]
-	public void ReleaseAllEmptiesEveryEquipSlot()
+	public void ReleaseAllEmptiesTheSlotsAndTheTownOffersANewItemAsBetterGear()
 	{
-		OpenInventory("inv-release", "InvRelease");
-		Program.Execute("touch " + m_strScene + "slot_weapon");
+		OpenInventory("inv-shift", "InvShift");
+		Program.Execute("touch " + m_strScene + "slot_armor");
 		Program.Execute("touch " + m_strScene + "compare/m_vAllReleaseButton");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"Release every equipped item?\""));
 		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(m_strScene + "characterinfo/m_vDefense  \"12\""));
 		Assert.Contains(m_strScene + "characterinfo/m_vAttack  \"20\"", TestGame.Screen());
-		Assert.DoesNotContain("equip_armor/m_vItemName", TestGame.Screen());
+		Assert.DoesNotContain("equip_weapon/m_vItemName", TestGame.Screen());
+		Program.Execute("touch " + m_strScene + "tab_armor");
+		Assert.True(TestGame.Shows(m_strScene + "big/ui_item(Clone)#7/"));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)#3");
+		Program.Execute("touch " + m_strScene + "item/mix");
+		Assert.True(TestGame.Shows("big/ui_item(Clone)/m_vItemUpgrade  \"20\""));
+		Program.Execute("touch " + m_strScene + "big/ui_item(Clone)");
+		Program.Execute("touch " + m_strScene + "mix/m_vMixBtn");
+		Assert.True(TestGame.Shows(m_strScene + "mix/m_vMixResultCtrl/m_vItemUI/m_vItemRarity  \"Advanced\""));
+		Program.Execute("touch " + m_strScene + "m_vTopMenu/Back");
+		const string strShift = "/ui_castle_town01/m_vPopupUIs/popup_shiftitem(Clone)/";
+		Assert.True(TestGame.Shows(strShift + "m_vGainItem/m_vItemRarity  \"Advanced\""));
+		Program.Execute("touch " + strShift + "equip");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strShift), 10));
+		Assert.Equal("1", TestGame.a_vServer.a_vState.FindByID("inv-shift").m_vITEMs.Single(v => v["Item ID"] == "1002" && v["Grade"] == "1")["Gear SET0"]);
 	}
 
 	// Sell all: the Normal grade's box picks the weapon tab's three spare Normal weapons, sold together for their sum.

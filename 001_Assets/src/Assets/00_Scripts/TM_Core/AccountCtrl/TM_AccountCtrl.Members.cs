@@ -291,6 +291,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			EquipITEM(vDB, vITEM, vTABLE[i]);
 			vITEM.UpdateSTATs();
 			TM_MissionMGR.a_inst.AddMissionValue(vITEM);
+			TM_ShiftItemMGR.a_inst.AddShiftITEM(vITEM as TM_GearItem);
 		}
 		vDB.UpdateSTATs();
 		return true;
