@@ -3,6 +3,8 @@
 //   ui                        the active labels (text) and sprites (sprite name) on the screen, with their paths
 //   touch <path>              a touch on the object (OnClick); press <path>: OnPress(true), then OnPress(false)
 //                             (press <path> <3D path>: at the screen point where the main camera sees the 3D object)
+//   drag <path> <dx> <dy>     a finger put down on the object (OnPress(true)) and moved by dx, dy (OnDrag); it stays down
+//                             until release <path> (OnPress(false))
 //   call <Type.Method> [args] the button a scene wires to that method, run on the active component of that type
 //                             (an argument for an object parameter is the object's path)
 //   type <path> <text>        types the text into the UIInput at the path and submits it
@@ -71,13 +73,19 @@ public static class Program
 			case "press":
 				if (vPathText.Length > 1) Input.mousePosition = Camera.main.WorldToScreenPoint(Find(vPathText[1]).transform.position);
 				UICamera.Notify(Find(vPathText[0]), "OnPress", true); UICamera.Notify(Find(vPathText[0]), "OnPress", false); return "";
+			case "drag":
+				string[] vDrag = strRest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				UICamera.Notify(Find(vDrag[0]), "OnPress", true);
+				UICamera.Notify(Find(vDrag[0]), "OnDrag", new Vector2(float.Parse(vDrag[1], CultureInfo.InvariantCulture), float.Parse(vDrag[2], CultureInfo.InvariantCulture)));
+				return "";
+			case "release": UICamera.Notify(Find(strRest), "OnPress", false); return "";
 			case "call": Call(vPathText[0], vPathText.Length > 1 ? vPathText[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]); return "";
 			case "type":
 				UIInput vInput = Find(vPathText[0]).GetComponent<UIInput>() ?? throw new ArgumentException("no UIInput there");
 				vInput.value = vPathText.Length > 1 ? vPathText[1] : "";
 				vInput.Submit();
 				return "";
-			default: return "commands: ui, touch <path>, press <path> [<3D path>], call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit\n";
+			default: return "commands: ui, touch <path>, press <path> [<3D path>], drag <path> <dx> <dy>, release <path>, call <Type.Method> [args], type <path> <text>, frames <n>, wait <seconds>, quit\n";
 		}
 	}
 

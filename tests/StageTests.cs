@@ -275,4 +275,26 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strMessage + Localization.Get("text_key_error_advpoint_shortage") + "\""), 10));
 		Assert.Null(Object.FindObjectOfType<TM_PlayUI>());
 	}
+
+	// The joystick dragged up: the character runs forward while the finger stays down, and stops when it is lifted.
+	[Fact]
+	public void TheJoystickWalksTheCharacterWhileHeld()
+	{
+		OpenPrepare("stage-12", "StageTwelve", 1001);
+		Program.Execute("touch " + m_strPrepare + "Explore_Basic");
+		const string strStick = "/ui_stage_1001/m_vGameUIs/in_game_stick(Clone)";
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strStick + "/Attack/"), 30));
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
+		Transform vChar = Object.FindObjectOfType<TM_CharacterCtrl>().transform;
+		EngineLoop.RunUntil(() => false, 2f);	// its entrance played
+		Vector3 vFrom = vChar.position;
+		Program.Execute("drag " + strStick + " 0 50");
+		EngineLoop.RunUntil(() => false, 1f);
+		Assert.True(vChar.position.z - vFrom.z > 2f);
+		Program.Execute("release " + strStick);
+		EngineLoop.RunFrames(2);
+		vFrom = vChar.position;
+		EngineLoop.RunUntil(() => false, 1f);
+		Assert.True((vChar.position - vFrom).magnitude < 0.1f);
+	}
 }

@@ -300,4 +300,34 @@ public class TownTests
 		Program.Execute("call TM_SquareUI.OnClickChatButton");
 		Assert.True(TestGame.Shows(ChatLine("[Notice] Maintenance at six.")));
 	}
+
+	// the joystick held: one's own character runs while the finger is down; the other player's, run by its joystick, is
+	// seen here running and stopping where it was let go
+	[Fact]
+	public void TheJoystickWalksOnesCharacter_TheOtherPlayerSeesItWalkAndStop()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-js-2"))
+		{
+			vOther.EnterTown("JsB");
+			TestGame.EnterTown("town-js-1", "JsA");
+			Assert.True(TestGame.Shows(Plate("JsB")));
+			const string strStick = m_strTown + "m_vGameUIs/in_game_stick(Clone)";
+			TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+			Transform vMine = vTown.a_vMainChar.transform, vB = vTown.a_vDicCHARs.Values.First(c => c != vTown.a_vMainChar).transform;
+			Vector3 vFrom = vMine.position;
+			Program.Execute("drag " + strStick + " 50 0");
+			EngineLoop.RunUntil(() => false, 1f);
+			Program.Execute("release " + strStick);
+			Assert.True((vMine.position - vFrom).magnitude > 2f);
+
+			vFrom = vB.position;
+			vOther.Send("drag " + strStick + " 0 50");
+			Assert.True(TestGame.RunUntil(() => (vB.position - vFrom).magnitude > 2f, 10f));
+			vOther.Send("release " + strStick);
+			EngineLoop.RunUntil(() => false, 2f);	// the release reaches here
+			vFrom = vB.position;
+			EngineLoop.RunUntil(() => false, 1f);
+			Assert.True((vB.position - vFrom).magnitude < 0.1f);
+		}
+	}
 }

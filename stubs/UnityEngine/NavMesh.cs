@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.AI - NavMeshAgent, NavMeshPath, NavMesh (not Unity's code).
 // The ground is taken as flat and walkable everywhere: rays reach their target, positions sample to themselves,
-// paths are straight lines, and an agent walks straight to its destination at its speed, frame by frame.
+// paths are straight lines, and an agent walks straight to its destination at its speed, frame by frame; one with no
+// path that is given a velocity (steered by hand) moves by it for the frame, and stops when it is not given it again.
 using System.Collections.Generic;
 
 namespace UnityEngine.AI
@@ -70,7 +71,13 @@ namespace UnityEngine.AI
 			s_agents.RemoveAll(a => a.m_destroyed);
 			foreach (NavMeshAgent a in s_agents.ToArray())
 			{
-				if (!a.m_hasPath || !a.isOnNavMesh) continue;
+				if (!a.isOnNavMesh) continue;
+				if (!a.m_hasPath)
+				{
+					a.transform.position += a.velocity * dt;
+					a.velocity = Vector3.zero;
+					continue;
+				}
 				Vector3 pos = a.transform.position;
 				Vector3 to = a.m_destination - pos;
 				if (to.magnitude <= 0.001f) { a.m_hasPath = false; a.velocity = Vector3.zero; continue; }
