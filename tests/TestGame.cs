@@ -185,9 +185,9 @@ public sealed class OtherPlayer : IDisposable
 	readonly Process m_vProcess;
 	readonly BlockingCollection<string> m_vLines = new BlockingCollection<string>();
 
-	public OtherPlayer(string strUser)
+	public OtherPlayer(string strUser, int iHttpPort = 0)	// against the tests' server, or the one at the port
 	{
-		m_vProcess = TestGame.StartPlayer(strUser, TestGame.a_vServer.a_iHttpPort);
+		m_vProcess = TestGame.StartPlayer(strUser, iHttpPort != 0 ? iHttpPort : TestGame.a_vServer.a_iHttpPort);
 		m_vProcess.OutputDataReceived += (s, e) => { if (e.Data != null) m_vLines.Add(e.Data); };
 		m_vProcess.BeginOutputReadLine();
 		m_vProcess.BeginErrorReadLine();

@@ -330,4 +330,36 @@ public class TownTests
 			Assert.True((vB.position - vFrom).magnitude < 0.1f);
 		}
 	}
+
+	// the server stopped and started again (a new one on the same ports, going on with the state the stopped one wrote):
+	// the two players' sessions reconnect by themselves and each sees the other again
+	[Fact]
+	public void SessionsReconnectAfterTheServerIsStoppedAndStartedAgain()
+	{
+		int iHttp = TestGame.FreePort(), iSocket = TestGame.FreePort();
+		string strState = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tm_state_" + Guid.NewGuid().ToString("N") + ".json");
+		TM_GameServer.GameServer vServer = TM_GameServer.GameServer.Start(iHttp, iSocket, strState);
+		vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
+		try
+		{
+			using (OtherPlayer vA = new OtherPlayer("town-rs-1", iHttp), vB = new OtherPlayer("town-rs-2", iHttp))
+			{
+				vA.EnterTown("RsA");
+				vB.EnterTown("RsB");
+				Assert.True(vB.WaitFor(s => s.Contains(Plate("RsA"))));
+				vServer.Dispose();
+				vServer = TM_GameServer.GameServer.Start(iHttp, iSocket, strState);
+				vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
+				// the channel list, asked of the new server till it counts both in the room
+				string strList = m_strTown + "m_vPopupUIs/popup_channel_list(Clone)/";
+				Assert.True(vA.WaitFor(s =>
+				{
+					if (s.Contains(strList + "m_vWrapContent/ui_channel_item(Clone)/channel_number  \"Channel 1 [2:0]\"")) return true;
+					vA.Send("touch " + (s.Contains(strList) ? strList + "close" : m_strTown + "m_vTopMenu/Channel"));
+					return false;
+				}));
+			}
+		}
+		finally { vServer.Dispose(); }
+	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's server (not the real server): one program on 127.0.0.1 that answers the client's web API
 // (http://127.0.0.1:<TM_HTTP_PORT>/api), serves the data the client fetches (http://127.0.0.1:<TM_HTTP_PORT>/data:
 // chart tables, localisation, patch files and placeholder asset bundles) and its socket sessions (TM_SOCKET_PORT).
-// Its state lives in memory. GameServer.Start(httpPort, socketPort) runs it in the caller's process; Dispose stops it.
+// Its state lives in memory; given a state file, it is read from it at the start and written to it at the stop, so a
+// restarted server goes on with it. GameServer.Start(httpPort, socketPort[, stateFile]) runs it in the caller's
+// process; Dispose stops it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +28,7 @@ namespace TM_GameServer
 		readonly GameSocket		m_vSocket;
 		readonly GameApi		m_vApi;
 		readonly string			m_strDataRoot;
+		readonly string			m_strStateFile;
 		readonly object			m_vChartLock		= new object();
 
 		public GameState	a_vState		{ get; }
@@ -34,15 +37,16 @@ namespace TM_GameServer
 		public int			a_iSocketPort	{ get; }
 		public string		a_strBaseURL	{ get { return "http://" + m_strHost + ":" + a_iHttpPort; } }
 
-		// ports from the settings TM_HTTP_PORT (18080) and TM_SOCKET_PORT (18081)
+		// ports from the settings TM_HTTP_PORT (18080) and TM_SOCKET_PORT (18081), the state in tm_data/server_state.json
+		// under the working folder
 		public static GameServer Start()
 		{
-			return Start(Setting("TM_HTTP_PORT", 18080), Setting("TM_SOCKET_PORT", 18081));
+			return Start(Setting("TM_HTTP_PORT", 18080), Setting("TM_SOCKET_PORT", 18081), Path.Combine("tm_data", "server_state.json"));
 		}
 
-		public static GameServer Start(int iHttpPort, int iSocketPort)
+		public static GameServer Start(int iHttpPort, int iSocketPort, string strStateFile = null)
 		{
-			return new GameServer(iHttpPort, iSocketPort);
+			return new GameServer(iHttpPort, iSocketPort, strStateFile);
 		}
 
 		static int Setting(string strName, int iDefault)
@@ -51,12 +55,15 @@ namespace TM_GameServer
 			return int.TryParse(Environment.GetEnvironmentVariable(strName), out i) ? i : iDefault;
 		}
 
-		GameServer(int iHttpPort, int iSocketPort)
+		GameServer(int iHttpPort, int iSocketPort, string strStateFile)
 		{
 			a_iHttpPort = iHttpPort;
 			a_iSocketPort = iSocketPort;
 			m_strDataRoot = Path.Combine(AppContext.BaseDirectory, "GameData");
 			a_vState = new GameState(Path.Combine(AppContext.BaseDirectory, "server.json"));
+			m_strStateFile = strStateFile;
+			if (strStateFile != null && File.Exists(strStateFile))
+				a_vState.Load(strStateFile);
 			m_vApi = new GameApi(a_vState, this);
 
 			m_vSocket = new GameSocket(a_vState, iSocketPort);
@@ -70,6 +77,8 @@ namespace TM_GameServer
 		{
 			m_vHttp.Close();
 			m_vSocket.Dispose();
+			if (m_strStateFile != null)
+				a_vState.Save(m_strStateFile);
 		}
 
 		async Task HttpLoop()

@@ -1,9 +1,14 @@
 // Stand-in for the game's server (not the real server): the state it keeps in memory (accounts, nick names,
-// characters, items, stages, skills, resources, missions, whispers) and its own tables (server.json).
+// characters, items, stages, skills, resources, missions, whispers), written to a file and read again across a
+// restart, and its own tables (server.json).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 using SimpleJSON;
 
@@ -119,6 +124,33 @@ namespace TM_GameServer
 			JSONNode vStart = m_vConfig["StartResources"];
 			foreach (string strKey in vStart.Keys)
 				yield return new KeyValuePair<string, JSONNode>(strKey, vStart[strKey]);
+		}
+
+		// The state kept across a restart: every field but the tables of server.json, the builds served (marked again by
+		// a caller in the new process) and the listeners; written as the server stops, read as it starts again.
+		static readonly JsonSerializerOptions s_vKeptForm = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyFields = false, PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate };
+
+		IEnumerable<FieldInfo> KeptFields()
+		{
+			return typeof(GameState).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(f => f.Name != nameof(m_vConfig) && f.Name != nameof(m_vServedTrials) && !typeof(Delegate).IsAssignableFrom(f.FieldType));
+		}
+
+		public void Save(string strPath)
+		{
+			JsonObject vKept = new JsonObject();
+			lock (this)
+				foreach (FieldInfo f in KeptFields())
+					vKept[f.Name] = JsonSerializer.SerializeToNode(f.GetValue(this), f.FieldType, s_vKeptForm);
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(strPath)));
+			File.WriteAllText(strPath, vKept.ToJsonString());
+		}
+
+		public void Load(string strPath)
+		{
+			JsonObject vKept = JsonNode.Parse(File.ReadAllText(strPath)).AsObject();
+			foreach (FieldInfo f in KeptFields())
+				if (vKept[f.Name] != null) f.SetValue(this, vKept[f.Name].Deserialize(f.FieldType, s_vKeptForm));
 		}
 
 		public long NewCharSerial()		{ return ++m_lLastChar; }
