@@ -126,6 +126,17 @@ public static partial class PlayerSetup
 		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
 		// The compass (TM_ContentsObjType.compass_icon): touched, it opens the content shortcuts.
 		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[0], (MonoBehaviour)vUI, "OpenContentsMove");
+		// The marks of the day's missions left on the contents (TM_StageType), hidden till shown, each with the count of
+		// plays left; while one is up the compass is hidden.
+		string[] vTypes = Prefix("mission_mark_", Names(typeof(TM_StageType)));
+		GameObject[] vMarks = (GameObject[])Fill(vUI, "m_vOutlineIcon", vUI.gameObject, vTypes);
+		Set(vUI, "m_vOutlineIconCount", Array.ConvertAll(vMarks, m => Child(m, "count")));
+		Set(vUI, "m_vOutlineIconCountLabel", Array.ConvertAll(vMarks, m => Child(m.transform.Find("count").gameObject, "label").AddComponent<UILabel>()));
+		foreach (GameObject vMark in vMarks)
+		{
+			vMark.AddComponent<UISprite>().spriteName = "mission_mark";
+			vMark.SetActive(false);
+		}
 		// The top menu's channel: touched, it opens the channel list.
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");

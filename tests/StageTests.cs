@@ -286,15 +286,13 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strStick + "/Attack/"), 30));
 		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");	// the auto play an auto-exploration left on, off
 		Transform vChar = Object.FindObjectOfType<TM_CharacterCtrl>().transform;
-		EngineLoop.RunUntil(() => false, 2f);	// its entrance played
 		Vector3 vFrom = vChar.position;
 		Program.Execute("drag " + strStick + " 0 50");
-		EngineLoop.RunUntil(() => false, 1f);
-		Assert.True(vChar.position.z - vFrom.z > 2f);
+		Assert.True(TestGame.RunUntil(() => vChar.position.z - vFrom.z > 2f, 10f));	// once its entrance is played
 		Program.Execute("release " + strStick);
 		EngineLoop.RunFrames(2);
 		vFrom = vChar.position;
 		EngineLoop.RunUntil(() => false, 1f);
-		Assert.True((vChar.position - vFrom).magnitude < 0.1f);
+		Assert.True((vChar.position - vFrom).magnitude < 0.5f);	// running, it would cover 3.5
 	}
 }

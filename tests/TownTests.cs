@@ -207,11 +207,19 @@ public class TownTests
 		}
 	}
 
-	// a content shortcut far from its NPC walks the character there; there, it opens the NPC's prepare popup
+	// the compass is hidden while a mission of the day is left (its content marked with the plays left instead), and shown
+	// once they are done; a content shortcut far from its NPC walks the character there; there, it opens the NPC's popup
 	[Fact]
-	public void AContentShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
+	public void TheCompassShowsOnceTheDaysMissionsAreDone_AShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
 	{
 		TestGame.EnterTown("town-cm-1", "CmA");
+		Assert.Contains(m_strTown + "mission_mark_mission/count/label  \"5\"", TestGame.Screen());
+		Assert.DoesNotContain(m_strTown + "button_1", TestGame.Screen());
+		foreach (TM_GameServer.Row vRow in TestGame.a_vServer.a_vState.FindByID("town-cm-1").m_dicMISSIONs.Values)
+			if (vRow.L("Mission ID") == 10001) { vRow["Complete"] = "1"; vRow["Progress"] = "5"; }
+		TestGame.EnterTown("town-cm-1", "CmA");
+		Assert.DoesNotContain("mission_mark", TestGame.Screen());
+
 		TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
 		Vector3 vNPC = vTown.a_vSceneUNITs[5].transform.position;	// the battlefield's
 		Battlefield();
@@ -221,10 +229,10 @@ public class TownTests
 		Assert.True(TestGame.Shows(m_strTown + "battlefield_prepare_popup(Clone)/m_vNpcTalkLabel"));
 	}
 
-	// the battlefield's item of the content shortcuts
+	// the battlefield's item of the content shortcuts, which the compass opens
 	static void Battlefield()
 	{
-		Program.Execute("call TM_SquareUI.OpenContentsMove");
+		Program.Execute("touch " + m_strTown + "button_1");
 		Assert.True(TestGame.Shows("/m_vStageTitleLabel  \"Battlefield\""));
 		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
 		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
