@@ -130,8 +130,9 @@ public static partial class PlayerSetup
 		// plays left; while one is up the compass is hidden.
 		string[] vTypes = Prefix("mission_mark_", Names(typeof(TM_StageType)));
 		GameObject[] vMarks = (GameObject[])Fill(vUI, "m_vOutlineIcon", vUI.gameObject, vTypes);
-		Set(vUI, "m_vOutlineIconCount", Array.ConvertAll(vMarks, m => Child(m, "count")));
-		Set(vUI, "m_vOutlineIconCountLabel", Array.ConvertAll(vMarks, m => Child(m.transform.Find("count").gameObject, "label").AddComponent<UILabel>()));
+		GameObject[] vCounts = Array.ConvertAll(vMarks, m => Child(m, "count"));
+		Set(vUI, "m_vOutlineIconCount", vCounts);
+		Set(vUI, "m_vOutlineIconCountLabel", Array.ConvertAll(vCounts, c => Child(c, "label").AddComponent<UILabel>()));
 		foreach (GameObject vMark in vMarks)
 		{
 			vMark.AddComponent<UISprite>().spriteName = "mission_mark";

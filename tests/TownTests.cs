@@ -324,9 +324,8 @@ public class TownTests
 			Transform vMine = vTown.a_vMainChar.transform, vB = vTown.a_vDicCHARs.Values.First(c => c != vTown.a_vMainChar).transform;
 			Vector3 vFrom = vMine.position;
 			Program.Execute("drag " + strStick + " 50 0");
-			EngineLoop.RunUntil(() => false, 1f);
+			Assert.True(TestGame.RunUntil(() => (vMine.position - vFrom).magnitude > 2f, 10f));
 			Program.Execute("release " + strStick);
-			Assert.True((vMine.position - vFrom).magnitude > 2f);
 
 			vFrom = vB.position;
 			vOther.Send("drag " + strStick + " 0 50");
