@@ -207,11 +207,19 @@ public class TownTests
 		}
 	}
 
-	// a content shortcut far from its NPC walks the character there; there, it opens the NPC's prepare popup
+	// the compass is hidden while a mission of the day is left (its content marked with the plays left instead), and shown
+	// once they are done; a content shortcut far from its NPC walks the character there; there, it opens the NPC's popup
 	[Fact]
-	public void AContentShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
+	public void TheCompassShowsOnceTheDaysMissionsAreDone_AShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
 	{
 		TestGame.EnterTown("town-cm-1", "CmA");
+		Assert.Contains(m_strTown + "mission_mark_mission/count/label  \"5\"", TestGame.Screen());
+		Assert.DoesNotContain(m_strTown + "button_1", TestGame.Screen());
+		foreach (TM_GameServer.Row vRow in TestGame.a_vServer.a_vState.FindByID("town-cm-1").m_dicMISSIONs.Values)
+			if (vRow.L("Mission ID") == 10001) { vRow["Complete"] = "1"; vRow["Progress"] = "5"; }
+		TestGame.EnterTown("town-cm-1", "CmA");
+		Assert.DoesNotContain("mission_mark", TestGame.Screen());
+
 		TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
 		Vector3 vNPC = vTown.a_vSceneUNITs[5].transform.position;	// the battlefield's
 		Battlefield();
@@ -221,10 +229,10 @@ public class TownTests
 		Assert.True(TestGame.Shows(m_strTown + "battlefield_prepare_popup(Clone)/m_vNpcTalkLabel"));
 	}
 
-	// the battlefield's item of the content shortcuts
+	// the battlefield's item of the content shortcuts, which the compass opens
 	static void Battlefield()
 	{
-		Program.Execute("call TM_SquareUI.OpenContentsMove");
+		Program.Execute("touch " + m_strTown + "button_1");
 		Assert.True(TestGame.Shows("/m_vStageTitleLabel  \"Battlefield\""));
 		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/m_vStageTitleLabel  \"Battlefield\""));
 		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/m_vStageTitleLabel")));
@@ -299,5 +307,66 @@ public class TownTests
 		Assert.Contains(m_strTown + "chat_notice/m_vChatTitleLabel  \"Notice\"", TestGame.Screen());
 		Program.Execute("call TM_SquareUI.OnClickChatButton");
 		Assert.True(TestGame.Shows(ChatLine("[Notice] Maintenance at six.")));
+	}
+
+	// the joystick held: one's own character runs while the finger is down; the other player's, run by its joystick, is
+	// seen here running and stopping where it was let go
+	[Fact]
+	public void TheJoystickWalksOnesCharacter_TheOtherPlayerSeesItWalkAndStop()
+	{
+		using (OtherPlayer vOther = new OtherPlayer("town-js-2"))
+		{
+			vOther.EnterTown("JsB");
+			TestGame.EnterTown("town-js-1", "JsA");
+			Assert.True(TestGame.Shows(Plate("JsB")));
+			const string strStick = m_strTown + "m_vGameUIs/in_game_stick(Clone)";
+			TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+			Transform vMine = vTown.a_vMainChar.transform, vB = vTown.a_vDicCHARs.Values.First(c => c != vTown.a_vMainChar).transform;
+			Vector3 vFrom = vMine.position;
+			Program.Execute("drag " + strStick + " 50 0");
+			Assert.True(TestGame.RunUntil(() => (vMine.position - vFrom).magnitude > 2f, 10f));
+			Program.Execute("release " + strStick);
+
+			vFrom = vB.position;
+			vOther.Send("drag " + strStick + " 0 50");
+			Assert.True(TestGame.RunUntil(() => (vB.position - vFrom).magnitude > 2f, 10f));
+			vOther.Send("release " + strStick);
+			EngineLoop.RunUntil(() => false, 2f);	// the release reaches here
+			vFrom = vB.position;
+			EngineLoop.RunUntil(() => false, 1f);
+			Assert.True((vB.position - vFrom).magnitude < 0.1f);
+		}
+	}
+
+	// the server stopped and started again (a new one on the same ports, going on with the state the stopped one wrote):
+	// the two players' sessions reconnect by themselves and each sees the other again
+	[Fact]
+	public void SessionsReconnectAfterTheServerIsStoppedAndStartedAgain()
+	{
+		int iHttp = TestGame.FreePort(), iSocket = TestGame.FreePort();
+		string strState = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tm_state_" + Guid.NewGuid().ToString("N") + ".json");
+		TM_GameServer.GameServer vServer = TM_GameServer.GameServer.Start(iHttp, iSocket, strState);
+		vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
+		try
+		{
+			using (OtherPlayer vA = new OtherPlayer("town-rs-1", iHttp), vB = new OtherPlayer("town-rs-2", iHttp))
+			{
+				vA.EnterTown("RsA");
+				vB.EnterTown("RsB");
+				Assert.True(vB.WaitFor(s => s.Contains(Plate("RsA"))));
+				vServer.Dispose();
+				vServer = TM_GameServer.GameServer.Start(iHttp, iSocket, strState);
+				vServer.a_vState.ServeTrial(TM_ResMGR.a_iTrialNO);
+				// the channel list, asked of the new server till it counts both in the room
+				string strList = m_strTown + "m_vPopupUIs/popup_channel_list(Clone)/";
+				Assert.True(vA.WaitFor(s =>
+				{
+					if (s.Contains(strList + "m_vWrapContent/ui_channel_item(Clone)/channel_number  \"Channel 1 [2:0]\"")) return true;
+					vA.Send("touch " + (s.Contains(strList) ? strList + "close" : m_strTown + "m_vTopMenu/Channel"));
+					return false;
+				}));
+			}
+		}
+		finally { vServer.Dispose(); }
 	}
 }
