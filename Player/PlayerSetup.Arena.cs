@@ -38,7 +38,21 @@ public static partial class PlayerSetup
 			((GameObject)Get(vCtrl, "m_vMatchWait")).SetActive(false);
 			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClose");
 			Touch(Child(vOBJ, "btn_premium"), vCtrl, "OnClickPremiumBattle");
+			Touch(Child(vOBJ, "btn_weekly_reward"), vCtrl, "OnWeeklyRewarLook");
 			vOBJ.SetActive(true);
+		});
+		// The weekly reward: the league's name, the time left and its ten grades' rewards (each with a gold or odin mark),
+		// the leagues' marks, the close.
+		Resources.RegisterPrefab("popup_arena_reward", vOBJ =>
+		{
+			TM_ArenaRewardCtrl vCtrl = vOBJ.AddComponent<TM_ArenaRewardCtrl>();
+			Fill(vCtrl, "m_vWeeklyRewardCtrlLabels", vOBJ, Names(typeof(TM_ArenaRewardCtrl).GetNestedType("TM_RewardLabels", m_eFlags)));
+			string[] vGrades = new string[10];
+			for (int i = 0; i < vGrades.Length; i++) vGrades[i] = (i + 1).ToString("00");
+			Fill(vCtrl, "m_vBasicRewardGoldICONs", vOBJ, Prefix("gold_", vGrades));
+			Fill(vCtrl, "m_vBasicRewardOdinICONs", vOBJ, Prefix("odin_", vGrades));
+			Fill(vCtrl, "m_vPopupTierSelectedMarks", (GameObject)Get(vCtrl, "m_vPopupTierList"), Prefix("tier_", Names(typeof(TM_ArenaLeagueType)).AsSpan(0, 7).ToArray()));
+			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClickClose");
 		});
 		// A rank row: rank, nick, score and level labels, a class mark per class, the top-3 sprite and the plain rank.
 		Resources.RegisterPrefab("ui_item_arena_rank", vOBJ =>

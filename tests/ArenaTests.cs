@@ -64,6 +64,28 @@ public class ArenaTests
 		Assert.Equal(40, Account("arena-1").m_dicResources[(int)TM_ResourceType.fame]);
 	}
 
+	// The weekly reward: the league's ten grades with their gold or odin; a rank row's detail: that character's profile.
+	[Fact]
+	public void TheWeeklyRewardShowsTheLeaguesGrades_ARankRowsDetailShowsThatCharacter()
+	{
+		OpenArena("arena-6", "ArenaSix");
+		Assert.Contains(m_strPopup + "RewardValue  \"1,000\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPopup + "btn_weekly_reward");
+		const string strReward = "/ui_castle_town01/m_vPopupUIs/popup_arena_reward(Clone)/";
+		Assert.True(TestGame.Shows(strReward + "BasicTitleName  \"Bronze\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strReward + "BasicRewardValue01  \"30\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardValue10  \"1,000\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardName01  \"Odin\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardName10  \"Gold\"", strScreen);
+		Program.Execute("touch " + strReward + "btn_close");
+
+		string strRow = TestGame.Screen().Split('\n').First(l => l.Contains("/NickName  \"ArenaSixBot\"")).Split("/NickName")[0];
+		Program.Execute("touch " + strRow + "/btn_detail");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/m_vUserNameLabel  \"ArenaSixBot\""));
+		Assert.DoesNotContain(m_strPopup, TestGame.Screen());
+	}
+
 	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
 	// the shop. Nothing is taken and the character does not wait.
 	[Fact]
@@ -141,6 +163,19 @@ public class ArenaTests
 		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
+		// in one group, on the two teams: each sees the other as its enemy
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "ArenaFive" && c.a_eRelationType == TM_RelationType.enemy), 30));
+		Assert.NotEqual(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "ArenaFive").a_vTeam, Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+
+		// the first gives up: its loss and the other's win
+		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_GamePanelCtrl>() != null, 30));
+		Program.Execute("call TM_GamePanelCtrl.OnExitArenaScene");
+		Assert.True(TestGame.Shows(strResult + "arena_lose_text"));
+		Assert.True(vOther.WaitFor(s => s.Contains(strResult + "arena_win_text")));
+		TM_GameServer.ArenaRecord vLoser = vState.Arena(Account("arena-4").m_lSerialNO), vWinner = vState.Arena(Account("arena-5").m_lSerialNO);
+		Assert.Equal((0, 0, 1), (vLoser.m_iPoint, vLoser.m_iWin, vLoser.m_iLoss));
+		Assert.Equal((10, 1, 0), (vWinner.m_iPoint, vWinner.m_iWin, vWinner.m_iLoss));
 	}
 
 	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the

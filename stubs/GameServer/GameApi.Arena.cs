@@ -41,6 +41,8 @@ namespace TM_GameServer
 		{
 			m_dicAPIs.Add("tm_1vs1arena_info", ArenaInfo);
 			m_dicAPIs.Add("tm_arena_load_charbase", ArenaCharBase);
+			// v1 game DB, v2 character: what its account's detail shows (its class, EXP, the gear it wears and its skills)
+			m_dicAPIs.Add("tm_arena_load_charpowerinfo", c => FriendDetailInfo(new Call { m_vParams = new[] { null, c.S(1), (CharOwner(c.L(2))?.m_lSerialNO ?? 0).ToString() } }));
 			m_dicAPIs.Add("tm_1vs1arena_check_fee", ArenaCheckFee);
 			m_dicAPIs.Add("tm_1vs1arena_waiting", c => ArenaMatch(c.L(2)));
 			m_dicAPIs.Add("tm_1vs1arena_bot", ArenaBot);
@@ -84,9 +86,11 @@ namespace TM_GameServer
 		}
 
 		// v1 game DB, v2 character
+		Account CharOwner(long lChar) => m_vState.m_dicAccounts.Values.FirstOrDefault(v => v.m_vCHARs.Any(ch => ch != null && ch.L("Serial No") == lChar));
+
 		JSONNode ArenaCharBase(Call c)
 		{
-			Account a = m_vState.m_dicAccounts.Values.FirstOrDefault(v => v.m_vCHARs.Any(ch => ch != null && ch.L("Serial No") == c.L(2)));
+			Account a = CharOwner(c.L(2));
 			Row vChar = a?.m_vCHARs.First(ch => ch != null && ch.L("Serial No") == c.L(2));
 			return Answer(0, a == null ? new Row[0] : One(R("Account No", a.m_lSerialNO, "Char No", c.L(2), "Exp", vChar.L("EXP"), "Class ID", vChar.L("Class ID"))));
 		}

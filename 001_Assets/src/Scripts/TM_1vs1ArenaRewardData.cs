@@ -40,9 +40,10 @@ public class TM_1vs1ArenaRewardData : TM_ChartData
 		if(m_dicArenaWeeklyRewarDATA.ContainsKey(vDATA.a_eLeagueType))
 		{
 			//데이터를 갱신해 준다.
-			if(m_dicArenaWeeklyRewarDATA[vDATA.a_eLeagueType].Contains(vDATA))
+			int iIndex = m_dicArenaWeeklyRewarDATA[vDATA.a_eLeagueType].FindIndex(v => v.a_iID == vDATA.a_iID);
+			if(iIndex >= 0)
 			{
-				m_dicArenaWeeklyRewarDATA[vDATA.a_eLeagueType][vDATA.a_btGrade] = vDATA;
+				m_dicArenaWeeklyRewarDATA[vDATA.a_eLeagueType][iIndex] = vDATA;
 			}
 			else
 			{
