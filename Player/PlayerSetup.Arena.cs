@@ -85,7 +85,7 @@ public static partial class PlayerSetup
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
-	// its title. The groups the arena result hides.
+	// its title; the keep-the-streak button. The groups the arena result hides.
 	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
 	{
 		Type t = typeof(TM_ResultCtrl);
@@ -97,6 +97,7 @@ public static partial class PlayerSetup
 			Array.Find(vGroups, g => g.name == "arena_" + vValues[i]).transform.SetParent(Array.Find(vGroups, g => g.name == "arena_" + vTitles[i]).transform, false);
 		foreach (GameObject vGroup in vGroups)
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
+		Touch(Array.Find(vGroups, g => g.name == "arena_btt_continue_successive_win_enable"), vResult, "OnSuccessiveWinMaintain");
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
 	}
 

@@ -142,9 +142,10 @@ public class ArenaTests
 	}
 
 	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
-	// their key for the same fight and load the arena stage.
+	// their key for the same fight and load the arena stage in one group on the two teams; a give-up is a loss for one,
+	// a win for the other. The loser keeps the streak the loss broke for odin.
 	[Fact]
-	public void TwoPlayersStartingAreMatched_BothPayAndLoadTheArena()
+	public void TwoPlayersStartingAreMatched_AGiveUpIsALossForOneAndAWinForTheOther_TheLoserKeepsItsStreakForOdin()
 	{
 		TestGame.EnterTown("arena-4", "ArenaFour");
 		using OtherPlayer vOther = new OtherPlayer("arena-5");
@@ -170,12 +171,24 @@ public class ArenaTests
 		// the first gives up: its loss and the other's win
 		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_GamePanelCtrl>() != null, 30));
+		vState.Arena(Account("arena-4").m_lSerialNO).m_iStreak = 3;
 		Program.Execute("call TM_GamePanelCtrl.OnExitArenaScene");
 		Assert.True(TestGame.Shows(strResult + "arena_lose_text"));
 		Assert.True(vOther.WaitFor(s => s.Contains(strResult + "arena_win_text")));
 		TM_GameServer.ArenaRecord vLoser = vState.Arena(Account("arena-4").m_lSerialNO), vWinner = vState.Arena(Account("arena-5").m_lSerialNO);
 		Assert.Equal((0, 0, 1), (vLoser.m_iPoint, vLoser.m_iWin, vLoser.m_iLoss));
 		Assert.Equal((10, 1, 0), (vWinner.m_iPoint, vWinner.m_iWin, vWinner.m_iLoss));
+
+		// too little odin first (the start's 10): refused
+		Program.Execute("touch " + strResult + "arena_btt_continue_successive_win_enable");
+		const string strBox = "/ui_stage_arena/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""));
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+		Assert.Equal(0, vLoser.m_iStreak);
+		Account("arena-4").m_dicResources[(int)TM_ResourceType.odin] = 150;
+		Program.Execute("touch " + strResult + "arena_btt_continue_successive_win_enable");
+		Assert.True(TestGame.Shows(strResult + "arena_successive_restore_title  \"3 wins in a row kept\""));
+		Assert.Equal((3, 50), (vLoser.m_iStreak, Account("arena-4").m_dicResources[(int)TM_ResourceType.odin]));
 	}
 
 	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the

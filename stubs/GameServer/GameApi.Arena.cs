@@ -16,6 +16,7 @@ namespace TM_GameServer
 		public int	m_iPoint, m_iWin, m_iLoss, m_iStreak, m_iMaxStreak;
 		public int	m_iSerial;			// the fight paid and not yet counted
 		public int	m_iFeeType = -1;	// its fee: 1 key, 0 odin
+		public int	m_iLostStreak;		// the streak the last loss broke: kept with odin until the next fight is paid
 	}
 
 	public partial class Account
@@ -35,7 +36,7 @@ namespace TM_GameServer
 
 	public partial class GameApi
 	{
-		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100;
+		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100;
 
 		void AddArenaAPIs()
 		{
@@ -49,6 +50,7 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_1vs1arena_cancel", c => { m_vState.m_vArenaQueue.Remove(c.L(2)); return Result(0); });
 			m_dicAPIs.Add("tm_1vs1arena_start_payment", ArenaPayment);
 			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
+			m_dicAPIs.Add("tm_1vs1arena_win_maintain", ArenaWinMaintain);
 			m_dicAPIs.Add("tm_load_arena_champion_info", ArenaChampionInfo);
 			m_dicAPIs.Add("tm_save_sculpture_buff", SculptureBuff);
 		}
@@ -157,11 +159,12 @@ namespace TM_GameServer
 			ArenaRecord v = m_vState.Arena(vAcc.m_lSerialNO);
 			v.m_iSerial = c.I(6);
 			v.m_iFeeType = c.I(5);
+			v.m_iLostStreak = 0;
 			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 
 		// v1 game DB, v2 account, v3 character, v4 serial, v5 win: the paid fight counted; a win pays the fee's arena
-		// points, fame twice (a loss once); the league goes by the points
+		// points, fame twice (a loss once); the league goes by the points; a loss answers the streak it broke
 		JSONNode ArenaResult(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(2));
@@ -171,13 +174,30 @@ namespace TM_GameServer
 			bool bWin = c.I(5) == 1;
 			int iGain = bWin ? ArenaShop(v.m_iFeeType, 13)["Count"].AsInt : 0;
 			v.m_iPoint += iGain;
+			v.m_iLostStreak = bWin ? 0 : v.m_iStreak;
 			v.m_iStreak = bWin ? v.m_iStreak + 1 : 0;
 			v.m_iMaxStreak = Math.Max(v.m_iMaxStreak, v.m_iStreak);
 			if (bWin) ++v.m_iWin; else ++v.m_iLoss;
 			vAcc.m_dicResources[m_iFame] = Count(vAcc, m_iFame) + ArenaShop(v.m_iFeeType, 14)["Count"].AsInt * (bWin ? 2 : 1);
 			v.m_iSerial = 0;
-			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", v.m_iStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
+			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", bWin ? v.m_iStreak : v.m_iLostStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
 								   "Point", v.m_iPoint, "Result Win", bWin)), Resources(vAcc));
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 serial, v5 odin: the streak the last loss broke (of two wins or more) back for
+		// the odin; -18 too little odin
+		JSONNode ArenaWinMaintain(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			ArenaRecord v = vAcc == null || !IsOwnDevice(vAcc, c.S(2)) ? null : m_vState.Arena(vAcc.m_lSerialNO);
+			if (v == null || v.m_iLostStreak < 2)
+				return Result(-1);
+			if (Count(vAcc, m_iOdin) < m_iMaintainOdin)
+				return Result(-18);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - m_iMaintainOdin;
+			v.m_iStreak = v.m_iLostStreak;
+			v.m_iLostStreak = 0;
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 
 		// the champion: the first of the ranks once it holds points (none: Char No 0)
