@@ -87,9 +87,9 @@ public class ArenaTests
 	}
 
 	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
-	// the shop. Nothing is taken and the character does not wait.
+	// the shop. Nothing is taken and the character does not wait. A wait is cancelled.
 	[Fact]
-	public void AStartIsRefused_WithoutAKey_AndWithTooLittleOdin()
+	public void AStartIsRefused_WithoutAKey_AndWithTooLittleOdin_AWaitIsCancelled()
 	{
 		OpenArena("arena-2", "ArenaTwo");
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
@@ -110,6 +110,17 @@ public class ArenaTests
 
 		Assert.Equal(10, Account("arena-2").m_dicResources[(int)TM_ResourceType.odin]);
 		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
+
+		// with a key the start waits; the wait cancelled, the character waits no more and keeps its key
+		Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key] = 1;
+		Program.Execute("touch " + m_strPopup + "btn_key");
+		Assert.True(TestGame.Shows(m_strPopup + "btn_cancel"));
+		Assert.Contains(Account("arena-2").m_lSerialNO, TestGame.a_vServer.a_vState.m_vArenaQueue);
+		Program.Execute("touch " + m_strPopup + "btn_cancel");
+		Assert.True(TestGame.Shows(m_strPopup + "btn_key"));
+		Assert.DoesNotContain(m_strPopup + "btn_cancel", TestGame.Screen());
+		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
+		Assert.Equal(1, Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key]);
 	}
 
 	// The arena's first with points stands as the town's statue with its nick; its window (opened as a touch on the
