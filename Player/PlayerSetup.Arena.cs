@@ -85,7 +85,7 @@ public static partial class PlayerSetup
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
-	// its title; the keep-the-streak button. The groups the arena result hides.
+	// its title; the keep-the-streak button. The groups the arena result hides, those a duel's result hides.
 	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
 	{
 		Type t = typeof(TM_ResultCtrl);
@@ -99,13 +99,21 @@ public static partial class PlayerSetup
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
 		Touch(Array.Find(vGroups, g => g.name == "arena_btt_continue_successive_win_enable"), vResult, "OnSuccessiveWinMaintain");
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
+		Fill(vResult, "m_vDuelPauseGroups", vOBJ, new[] { "duel_off_reward", "duel_off_pause" });
 	}
 
 	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index);
-	// the duel stage that the top menu's duel action holds (an accepted duel loads it).
+	// the top menu's duel actions on a character's profile with the stages they hold: the duel against a bot of that
+	// character, the real-time duel (an accepted one loads it).
 	static void RTDuelInvite(Component vUI)
 	{
-		((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vUserAction"))[2].AddComponent<TM_StageCtrl>().a_iStageID = 10030100;
+		MonoBehaviour vTopMenu = (MonoBehaviour)Get(vUI, "m_vTopMenu");
+		GameObject[] vActions = (GameObject[])Get(vTopMenu, "m_vUserAction");
+		TM_StageCtrl vDuel = vActions[(int)TM_DetailInfoUserActionType.ArenaInvite].AddComponent<TM_StageCtrl>(), vRTDuel = vActions[2].AddComponent<TM_StageCtrl>();
+		vDuel.a_iStageID = 10020100;
+		vRTDuel.a_iStageID = 10030100;
+		Tap(vDuel.gameObject, vTopMenu, "OnTryDuelRequest_PVE", vDuel);
+		Tap(vRTDuel.gameObject, vTopMenu, "OnTryDuelRequest_PVP", vRTDuel);
 		GameObject vMSG = (GameObject)Get(vUI, "m_vRTDuelInviteMSG");
 		vMSG.SetActive(false);
 		UIEventTrigger[] vEvents = (UIEventTrigger[])Fill(vUI, "m_vRTDuelInviteEvent", vMSG, new[] { "accept", "decline" });

@@ -45,16 +45,8 @@ public class ArenaTests
 
 		// the bot let down to 1 HP, the attack button pressed until the result
 		vBot().a_iHP = 1;
-		const string strAttack = "/ui_stage_arena/m_vGameUIs/in_game_stick(Clone)/Attack";
 		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
-		int iFrame = 0;
-		bool bDone = TestGame.RunUntil(() =>
-		{
-			string strNow = TestGame.Screen();
-			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
-			return strNow.Contains(strResult + "arena_win_text");
-		}, 40);
-		Assert.True(bDone);
+		Assert.True(Fight("ui_stage_arena", "arena_win_text"));
 		// the win's points (the key's 10) on top of the 0 held, the fame twice the key's 20
 		string strScreen2 = TestGame.Screen();
 		Assert.Contains(strResult + "arena_successive_win_score_title/arena_successive_win_score_value  \"10\"", strScreen2);
@@ -64,9 +56,10 @@ public class ArenaTests
 		Assert.Equal(40, Account("arena-1").m_dicResources[(int)TM_ResourceType.fame]);
 	}
 
-	// The weekly reward: the league's ten grades with their gold or odin; a rank row's detail: that character's profile.
+	// The weekly reward: the league's ten grades with their gold or odin; a rank row's detail: that character's profile,
+	// where its duel fights a bot of it.
 	[Fact]
-	public void TheWeeklyRewardShowsTheLeaguesGrades_ARankRowsDetailShowsThatCharacter()
+	public void TheWeeklyRewardShowsTheLeaguesGrades_ARankRowsDetailShowsThatCharacter_ItsDuelFightsABotOfIt()
 	{
 		OpenArena("arena-6", "ArenaSix");
 		Assert.Contains(m_strPopup + "RewardValue  \"1,000\"", TestGame.Screen());
@@ -84,6 +77,33 @@ public class ArenaTests
 		Program.Execute("touch " + strRow + "/btn_detail");
 		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/m_vUserNameLabel  \"ArenaSixBot\""));
 		Assert.DoesNotContain(m_strPopup, TestGame.Screen());
+
+		// the profile's duel: against a bot of that character in the duel stage, won as the bot falls
+		string strDuel = TestGame.Screen().Split('\n').First(l => l.Contains("/ArenaInvite  ")).Split("  ")[0];
+		Program.Execute("touch " + strDuel);
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_ask_battle_request") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		System.Func<TM_CharacterCtrl> vBot = () => Object.FindObjectsOfType<TM_CharacterCtrl>().FirstOrDefault(c => c.a_eRelationType == TM_RelationType.enemy);
+		Assert.True(TestGame.RunUntil(() => vBot() != null, 10));
+		Assert.Equal("ArenaSixBot", vBot().a_strNickName);
+		vBot().a_iHP = 1;
+		Assert.True(Fight("ui_stage_duel", "arena_win_text"));
+	}
+
+	// The attack button pressed until the result window shows the group.
+	static bool Fight(string strStage, string strGroup)
+	{
+		string strAttack = "/" + strStage + "/m_vGameUIs/in_game_stick(Clone)/Attack", strResult = "/" + strStage + "/m_vPopupUIs/result_window(Clone)/";
+		int iFrame = 0;
+		return TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + strGroup);
+		}, 40);
 	}
 
 	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
