@@ -222,7 +222,7 @@ public class ArenaTests
 		Assert.Equal((3, 50), (vLoser.m_iStreak, Account("arena-4").m_dicResources[(int)TM_ResourceType.odin]));
 	}
 
-	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the
+	// A real-time duel invitation from one Player in the town to another (the duel action of its profile): the inviter waits with the countdown, the
 	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
 	// both load the duel stage.
 	[Fact]
@@ -234,8 +234,13 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo"), 30));
 		Assert.True(vOther.WaitFor(s => s.Contains("/m_vNameLabel  \"DuelOne\"")));
 
+		// the other's character touched: its profile's real-time duel action, confirmed, invites it
+		((TM_SquareUI)TM_UIBase.a_vCurrentUI).CallUserinfoFunc(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "DuelTwo"));
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/m_vUserNameLabel  \"DuelTwo\""));
+		Program.Execute("touch " + TestGame.Screen().Split('\n').First(l => l.Contains("/DuelPvp  ")).Split("  ")[0]);
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
-		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_realtime_ask") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_realtime_duel_waiting") + "\""));
 		Assert.True(TestGame.Shows(strBox + "m_vRTDuelTimeLabel  \""));
 		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelnviteMSGLabel  \"DuelOne challenges you to a duel.\"")));
