@@ -115,6 +115,10 @@ public static partial class PlayerSetup
 			Fill(vPanel, "m_vAutoUsePotionButton", vOBJ, Prefix("potion_", Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_AutoUsePotion", m_eFlags))));
 			// a raid's two bots and the damage bar's names (the host's, then the bots')
 			Fill(vPanel, "m_vBotInfo", vOBJ, new[] { "bot0", "bot1" });
+			Fill(vPanel, "m_vBotIcon", vOBJ, new[] { "bot0_icon", "bot1_icon" });
+			Fill(vPanel, "m_vBotName", vOBJ, new[] { "bot0_name", "bot1_name" });
+			GameObject[] vRevival = (GameObject[])Fill(vPanel, "m_vBotRivivalButton", vOBJ, new[] { "revival_bot0", "revival_bot1" });	// a fallen bot's, for odin
+			for (int i = 0; i < vRevival.Length; i++) { Tap(vRevival[i], vPanel, "OnClickBot" + (i + 1) + "Resurrection"); vRevival[i].SetActive(false); }
 			Fill(vPanel, "m_vDamageBarCharName", vOBJ, new[] { "damage_host", "damage_bot0", "damage_bot1" });
 			// the chat preview: the last three chat lines, a name and a message each, in its view
 			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");

@@ -222,6 +222,37 @@ public class ArenaTests
 		Assert.Equal((3, 50), (vLoser.m_iStreak, Account("arena-4").m_dicResources[(int)TM_ResourceType.odin]));
 	}
 
+	// A raid's partner bot fallen: its revival button brings it back for odin; with too little odin left the server refuses.
+	[Fact]
+	public void AFallenRaidPartnerIsRevivedForOdin_ThenRefusedWithTooLittle()
+	{
+		TestGame.EnterTown("arena-7", "ArenaSeven");
+		Account("arena-7").m_dicResources[(int)TM_ResourceType.odin] = 150;
+		TestGame.EnterTown("arena-7", "ArenaSeven");
+		// the raid as its party's start loads it: two helpers as the partner bots
+		TM_ResMGR.a_inst.ClearBOTs();
+		foreach (string strNick in new[] { "HelperA", "HelperB" })
+			TM_ResMGR.a_inst.AddBOT(new TM_GearItem[0], new TM_CharSkillBase[0], 0, TM_ClassType.burster, strNick, Vector3.zero, Vector3.zero, TM_RelationType.alliance, 12f);
+		TM_StageCtrl vRaid = new GameObject("raid").AddComponent<TM_StageCtrl>();
+		vRaid.a_iStageID = 5010001;
+		vRaid.LoadScene();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>()?.GetBotChar(0) != null, 30));
+		TM_CharacterCtrl vBot = Object.FindObjectOfType<TM_PlayUI>().GetBotChar(0);
+
+		const string strRevival = "/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/revival_bot0";
+		vBot.a_iHP = 0;
+		Assert.True(TestGame.Shows(strRevival));
+		Program.Execute("touch " + strRevival);
+		Assert.True(TestGame.RunUntil(() => vBot.a_iHP > 0 && !TestGame.Screen().Contains(strRevival), 10));
+		Assert.Equal(50, Account("arena-7").m_dicResources[(int)TM_ResourceType.odin]);
+		// fallen again, with 50 left: refused
+		vBot.a_iHP = 0;
+		Assert.True(TestGame.Shows(strRevival));
+		Program.Execute("touch " + strRevival);
+		Assert.True(TestGame.Shows("/ui_stage_raid/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""));
+		Assert.Equal(50, Account("arena-7").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
 	// A real-time duel invitation from one Player in the town to another (the duel action of its profile): the inviter waits with the countdown, the
 	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
 	// both load the duel stage.

@@ -36,7 +36,7 @@ namespace TM_GameServer
 
 	public partial class GameApi
 	{
-		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100;
+		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100, m_iBotRevivalOdin = 100;
 
 		void AddArenaAPIs()
 		{
@@ -51,6 +51,7 @@ namespace TM_GameServer
 			m_dicAPIs.Add("tm_1vs1arena_start_payment", ArenaPayment);
 			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
 			m_dicAPIs.Add("tm_1vs1arena_win_maintain", ArenaWinMaintain);
+			m_dicAPIs.Add("tm_bot_rivival", BotRevival);
 			m_dicAPIs.Add("tm_load_arena_champion_info", ArenaChampionInfo);
 			m_dicAPIs.Add("tm_save_sculpture_buff", SculptureBuff);
 		}
@@ -197,6 +198,18 @@ namespace TM_GameServer
 			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - m_iMaintainOdin;
 			v.m_iStreak = v.m_iLostStreak;
 			v.m_iLostStreak = 0;
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 odin: a fallen bot partner back up for the odin; -10 too little odin
+		JSONNode BotRevival(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(-1);
+			if (Count(vAcc, m_iOdin) < m_iBotRevivalOdin)
+				return Result(-10);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - m_iBotRevivalOdin;
 			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 

@@ -594,7 +594,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
         {
             case 0:
                 TM_PlayUI vUI = TM_UIBase.a_vCurrentUI as TM_PlayUI;
-                if(vUI == null) return;
+                if(vUI == null) break;
 
                 if(vUI.a_vGamePanel != null)
                     vUI.a_vGamePanel.RivivalBotHP();
@@ -605,7 +605,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
                                                     Localization.Get("text_key_error_odin_shortage"),
                                                     new string[] { "text_key_ui_ok" },
                                                     new EventDelegate[1][]);
-                return;
+                break;
         }
 
         m_eSTEP = STEP.Next;
