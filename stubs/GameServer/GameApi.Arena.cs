@@ -2,7 +2,8 @@
 // league, wins, losses, win streak) and ranks among every account's chosen character; the start checks the fee
 // (the Arena shop tab's price in keys or odin) and queues the character: paired with another one waiting, or, once
 // the wait is over, with a bot made from another account's character; the payment takes the fee, the result counts
-// the fight of its serial and pays the tab's arena and fame points.
+// the fight of its serial and pays the tab's arena and fame points; a loss's broken streak is bought back with odin.
+// A ranked character's detail; a raid's fallen partner bot revived for odin.
 using System;
 using System.Collections.Generic;
 using System.Linq;
