@@ -43,8 +43,7 @@ namespace TM_GameServer
 		{
 			m_dicAPIs.Add("tm_1vs1arena_info", ArenaInfo);
 			m_dicAPIs.Add("tm_arena_load_charbase", ArenaCharBase);
-			// v1 game DB, v2 character: what its account's detail shows (its class, EXP, the gear it wears and its skills)
-			m_dicAPIs.Add("tm_arena_load_charpowerinfo", c => FriendDetailInfo(new Call { m_vParams = new[] { null, c.S(1), (CharOwner(c.L(2))?.m_lSerialNO ?? 0).ToString() } }));
+			m_dicAPIs.Add("tm_arena_load_charpowerinfo", c => CharOwner(c.L(2)) is Account a ? CharInfo(a, a.m_vCHARs.First(ch => ch != null && ch.L("Serial No") == c.L(2))) : Result(-1));	// v1 game DB, v2 character
 			m_dicAPIs.Add("tm_1vs1arena_check_fee", ArenaCheckFee);
 			m_dicAPIs.Add("tm_1vs1arena_waiting", c => ArenaMatch(c.L(2)));
 			m_dicAPIs.Add("tm_1vs1arena_bot", ArenaBot);
@@ -217,18 +216,23 @@ namespace TM_GameServer
 		// the champion: the first of the ranks once it holds points (none: Char No 0)
 		Account ArenaChampion() => ArenaRanks().FirstOrDefault(a => m_vState.Arena(a.m_lSerialNO).m_iPoint > 0);
 
-		// v1 game DB, v2 character: the champion's class, EXP and gear (what its character wears, else what it holds)
+		// v1 game DB, v2 character: the champion's
 		JSONNode ArenaChampionInfo(Call c)
 		{
-			Account a = ArenaChampion();
-			Row vChar = a?.MainChar();
-			if (vChar == null || vChar.L("Serial No") != c.L(2))
-				return Result(-1);
+			Row vChar = ArenaChampion()?.MainChar();
+			return vChar == null || vChar.L("Serial No") != c.L(2) ? Result(-1) : CharInfo(ArenaChampion(), vChar);
+		}
+
+		// a character's class, EXP, gear (what it wears, else what it holds) and skills
+		JSONNode CharInfo(Account a, Row vChar)
+		{
 			List<Row> vGear = a.m_vITEMs.Where(v => v["Slot Index"] == vChar["Slot Index"]).ToList();
 			if (vGear.Any(IsEquipped)) vGear = vGear.Where(IsEquipped).ToList();
 			return Answer(0, One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)),
 						  vGear.Select(v => R("ITEM ID", v.L("Item ID"), "ITEM GRADE", v.L("Grade"), "ITEM LEVEL", v.L("Upgrade"), "OPTION 1", v.L("OptionID0"), "OPTION 2", v.L("OptionID1"),
-											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))));
+											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))),
+						  a.m_vSKILLs.Where(v => v["Slot Index"] == vChar["Slot Index"])
+							.Select(v => R("SKILL ID", v["Skill ID"], "SKILL LEVEL 0", v.L("StatLevel0"), "SKILL LEVEL 1", v.L("StatLevel1"), "SKILL LEVEL 2", v.L("StatLevel2"))));
 		}
 
 		// v1 game DB, v2 account, v3 character, v4 shop ID (the statue's buff row): once per the row's reset time (minutes);
