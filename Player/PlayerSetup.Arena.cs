@@ -38,7 +38,21 @@ public static partial class PlayerSetup
 			((GameObject)Get(vCtrl, "m_vMatchWait")).SetActive(false);
 			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClose");
 			Touch(Child(vOBJ, "btn_premium"), vCtrl, "OnClickPremiumBattle");
+			Touch(Child(vOBJ, "btn_weekly_reward"), vCtrl, "OnWeeklyRewarLook");
 			vOBJ.SetActive(true);
+		});
+		// The weekly reward: the league's name, the time left and its ten grades' rewards (each with a gold or odin mark),
+		// the leagues' marks, the close.
+		Resources.RegisterPrefab("popup_arena_reward", vOBJ =>
+		{
+			TM_ArenaRewardCtrl vCtrl = vOBJ.AddComponent<TM_ArenaRewardCtrl>();
+			Fill(vCtrl, "m_vWeeklyRewardCtrlLabels", vOBJ, Names(typeof(TM_ArenaRewardCtrl).GetNestedType("TM_RewardLabels", m_eFlags)));
+			string[] vGrades = new string[10];
+			for (int i = 0; i < vGrades.Length; i++) vGrades[i] = (i + 1).ToString("00");
+			Fill(vCtrl, "m_vBasicRewardGoldICONs", vOBJ, Prefix("gold_", vGrades));
+			Fill(vCtrl, "m_vBasicRewardOdinICONs", vOBJ, Prefix("odin_", vGrades));
+			Fill(vCtrl, "m_vPopupTierSelectedMarks", (GameObject)Get(vCtrl, "m_vPopupTierList"), Prefix("tier_", Names(typeof(TM_ArenaLeagueType)).AsSpan(0, 7).ToArray()));
+			Touch(Child(vOBJ, "btn_close"), vCtrl, "OnClickClose");
 		});
 		// A rank row: rank, nick, score and level labels, a class mark per class, the top-3 sprite and the plain rank.
 		Resources.RegisterPrefab("ui_item_arena_rank", vOBJ =>
@@ -71,7 +85,7 @@ public static partial class PlayerSetup
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
-	// its title. The groups the arena result hides.
+	// its title; the keep-the-streak button. The groups the arena result hides, those a duel's result hides.
 	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
 	{
 		Type t = typeof(TM_ResultCtrl);
@@ -83,14 +97,23 @@ public static partial class PlayerSetup
 			Array.Find(vGroups, g => g.name == "arena_" + vValues[i]).transform.SetParent(Array.Find(vGroups, g => g.name == "arena_" + vTitles[i]).transform, false);
 		foreach (GameObject vGroup in vGroups)
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
+		Touch(Array.Find(vGroups, g => g.name == "arena_btt_continue_successive_win_enable"), vResult, "OnSuccessiveWinMaintain");
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
+		Fill(vResult, "m_vDuelPauseGroups", vOBJ, new[] { "duel_off_reward", "duel_off_pause" });
 	}
 
 	// The town's real-time duel invitation: hidden until one comes, its accept and decline (each answers with its index);
-	// the duel stage that the top menu's duel action holds (an accepted duel loads it).
+	// the top menu's duel actions on a character's profile with the stages they hold: the duel against a bot of that
+	// character, the real-time duel (an accepted one loads it).
 	static void RTDuelInvite(Component vUI)
 	{
-		((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vUserAction"))[2].AddComponent<TM_StageCtrl>().a_iStageID = 10030100;
+		MonoBehaviour vTopMenu = (MonoBehaviour)Get(vUI, "m_vTopMenu");
+		GameObject[] vActions = (GameObject[])Get(vTopMenu, "m_vUserAction");
+		TM_StageCtrl vDuel = vActions[(int)TM_DetailInfoUserActionType.ArenaInvite].AddComponent<TM_StageCtrl>(), vRTDuel = vActions[2].AddComponent<TM_StageCtrl>();
+		vDuel.a_iStageID = 10020100;
+		vRTDuel.a_iStageID = 10030100;
+		Tap(vDuel.gameObject, vTopMenu, "OnTryDuelRequest_PVE", vDuel);
+		Tap(vRTDuel.gameObject, vTopMenu, "OnTryDuelRequest_PVP", vRTDuel);
 		GameObject vMSG = (GameObject)Get(vUI, "m_vRTDuelInviteMSG");
 		vMSG.SetActive(false);
 		UIEventTrigger[] vEvents = (UIEventTrigger[])Fill(vUI, "m_vRTDuelInviteEvent", vMSG, new[] { "accept", "decline" });

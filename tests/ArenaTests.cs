@@ -45,16 +45,8 @@ public class ArenaTests
 
 		// the bot let down to 1 HP, the attack button pressed until the result
 		vBot().a_iHP = 1;
-		const string strAttack = "/ui_stage_arena/m_vGameUIs/in_game_stick(Clone)/Attack";
 		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
-		int iFrame = 0;
-		bool bDone = TestGame.RunUntil(() =>
-		{
-			string strNow = TestGame.Screen();
-			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
-			return strNow.Contains(strResult + "arena_win_text");
-		}, 40);
-		Assert.True(bDone);
+		Assert.True(Fight("ui_stage_arena", "arena_win_text"));
 		// the win's points (the key's 10) on top of the 0 held, the fame twice the key's 20
 		string strScreen2 = TestGame.Screen();
 		Assert.Contains(strResult + "arena_successive_win_score_title/arena_successive_win_score_value  \"10\"", strScreen2);
@@ -64,10 +56,60 @@ public class ArenaTests
 		Assert.Equal(40, Account("arena-1").m_dicResources[(int)TM_ResourceType.fame]);
 	}
 
-	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
-	// the shop. Nothing is taken and the character does not wait.
+	// The weekly reward: the league's ten grades with their gold or odin; a rank row's detail: that character's profile,
+	// where its duel fights a bot of it.
 	[Fact]
-	public void AStartIsRefused_WithoutAKey_AndWithTooLittleOdin()
+	public void TheWeeklyRewardShowsTheLeaguesGrades_ARankRowsDetailShowsThatCharacter_ItsDuelFightsABotOfIt()
+	{
+		OpenArena("arena-6", "ArenaSix");
+		Assert.Contains(m_strPopup + "RewardValue  \"1,000\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPopup + "btn_weekly_reward");
+		const string strReward = "/ui_castle_town01/m_vPopupUIs/popup_arena_reward(Clone)/";
+		Assert.True(TestGame.Shows(strReward + "BasicTitleName  \"Bronze\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strReward + "BasicRewardValue01  \"30\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardValue10  \"1,000\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardName01  \"Odin\"", strScreen);
+		Assert.Contains(strReward + "BasicRewardName10  \"Gold\"", strScreen);
+		Program.Execute("touch " + strReward + "btn_close");
+
+		string strRow = TestGame.Screen().Split('\n').First(l => l.Contains("/NickName  \"ArenaSixBot\"")).Split("/NickName")[0];
+		Program.Execute("touch " + strRow + "/btn_detail");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/m_vUserNameLabel  \"ArenaSixBot\""));
+		Assert.DoesNotContain(m_strPopup, TestGame.Screen());
+
+		// the profile's duel: against a bot of that character in the duel stage, won as the bot falls
+		string strDuel = TestGame.Screen().Split('\n').First(l => l.Contains("/ArenaInvite  ")).Split("  ")[0];
+		Program.Execute("touch " + strDuel);
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_ask_battle_request") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		System.Func<TM_CharacterCtrl> vBot = () => Object.FindObjectsOfType<TM_CharacterCtrl>().FirstOrDefault(c => c.a_eRelationType == TM_RelationType.enemy);
+		Assert.True(TestGame.RunUntil(() => vBot() != null, 10));
+		Assert.Equal("ArenaSixBot", vBot().a_strNickName);
+		vBot().a_iHP = 1;
+		Assert.True(Fight("ui_stage_duel", "arena_win_text"));
+	}
+
+	// The attack button pressed until the result window shows the group.
+	static bool Fight(string strStage, string strGroup)
+	{
+		string strAttack = "/" + strStage + "/m_vGameUIs/in_game_stick(Clone)/Attack", strResult = "/" + strStage + "/m_vPopupUIs/result_window(Clone)/";
+		int iFrame = 0;
+		return TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/") && !strNow.Contains(strResult)) Program.Execute("press " + strAttack);
+			return strNow.Contains(strResult + strGroup);
+		}, 40);
+	}
+
+	// Without a key the server refuses the start; with the odin start chosen and too little odin the popup sends to
+	// the shop. Nothing is taken and the character does not wait. A wait is cancelled.
+	[Fact]
+	public void AStartIsRefused_WithoutAKey_AndWithTooLittleOdin_AWaitIsCancelled()
 	{
 		OpenArena("arena-2", "ArenaTwo");
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
@@ -88,6 +130,17 @@ public class ArenaTests
 
 		Assert.Equal(10, Account("arena-2").m_dicResources[(int)TM_ResourceType.odin]);
 		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
+
+		// with a key the start waits; the wait cancelled, the character waits no more and keeps its key
+		Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key] = 1;
+		Program.Execute("touch " + m_strPopup + "btn_key");
+		Assert.True(TestGame.Shows(m_strPopup + "btn_cancel"));
+		Assert.Contains(Account("arena-2").m_lSerialNO, TestGame.a_vServer.a_vState.m_vArenaQueue);
+		Program.Execute("touch " + m_strPopup + "btn_cancel");
+		Assert.True(TestGame.Shows(m_strPopup + "btn_key"));
+		Assert.DoesNotContain(m_strPopup + "btn_cancel", TestGame.Screen());
+		Assert.Empty(TestGame.a_vServer.a_vState.m_vArenaQueue);
+		Assert.Equal(1, Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key]);
 	}
 
 	// The arena's first with points stands as the town's statue with its nick; its window (opened as a touch on the
@@ -120,9 +173,10 @@ public class ArenaTests
 	}
 
 	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
-	// their key for the same fight and load the arena stage.
+	// their key for the same fight and load the arena stage in one group on the two teams; a give-up is a loss for one,
+	// a win for the other. The loser keeps the streak the loss broke for odin.
 	[Fact]
-	public void TwoPlayersStartingAreMatched_BothPayAndLoadTheArena()
+	public void TwoPlayersStartingAreMatched_AGiveUpIsALossForOneAndAWinForTheOther_TheLoserKeepsItsStreakForOdin()
 	{
 		TestGame.EnterTown("arena-4", "ArenaFour");
 		using OtherPlayer vOther = new OtherPlayer("arena-5");
@@ -141,9 +195,65 @@ public class ArenaTests
 		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
+		// in one group, on the two teams: each sees the other as its enemy
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "ArenaFive" && c.a_eRelationType == TM_RelationType.enemy), 30));
+		Assert.NotEqual(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "ArenaFive").a_vTeam, Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+
+		// the first gives up: its loss and the other's win
+		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_GamePanelCtrl>() != null, 30));
+		vState.Arena(Account("arena-4").m_lSerialNO).m_iStreak = 3;
+		Program.Execute("call TM_GamePanelCtrl.OnExitArenaScene");
+		Assert.True(TestGame.Shows(strResult + "arena_lose_text"));
+		Assert.True(vOther.WaitFor(s => s.Contains(strResult + "arena_win_text")));
+		TM_GameServer.ArenaRecord vLoser = vState.Arena(Account("arena-4").m_lSerialNO), vWinner = vState.Arena(Account("arena-5").m_lSerialNO);
+		Assert.Equal((0, 0, 1), (vLoser.m_iPoint, vLoser.m_iWin, vLoser.m_iLoss));
+		Assert.Equal((10, 1, 0), (vWinner.m_iPoint, vWinner.m_iWin, vWinner.m_iLoss));
+
+		// too little odin first (the start's 10): refused
+		Program.Execute("touch " + strResult + "arena_btt_continue_successive_win_enable");
+		const string strBox = "/ui_stage_arena/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""));
+		Program.Execute("touch " + strBox + "OneButton/btn0");
+		Assert.Equal(0, vLoser.m_iStreak);
+		Account("arena-4").m_dicResources[(int)TM_ResourceType.odin] = 150;
+		Program.Execute("touch " + strResult + "arena_btt_continue_successive_win_enable");
+		Assert.True(TestGame.Shows(strResult + "arena_successive_restore_title  \"3 wins in a row kept\""));
+		Assert.Equal((3, 50), (vLoser.m_iStreak, Account("arena-4").m_dicResources[(int)TM_ResourceType.odin]));
 	}
 
-	// A real-time duel invitation from one Player in the town to another: the inviter waits with the countdown, the
+	// A raid's partner bot fallen: its revival button brings it back for odin; with too little odin left the server refuses.
+	[Fact]
+	public void AFallenRaidPartnerIsRevivedForOdin_ThenRefusedWithTooLittle()
+	{
+		TestGame.EnterTown("arena-7", "ArenaSeven");
+		Account("arena-7").m_dicResources[(int)TM_ResourceType.odin] = 150;
+		TestGame.EnterTown("arena-7", "ArenaSeven");
+		// the raid as its party's start loads it: two helpers as the partner bots
+		TM_ResMGR.a_inst.ClearBOTs();
+		foreach (string strNick in new[] { "HelperA", "HelperB" })
+			TM_ResMGR.a_inst.AddBOT(new TM_GearItem[0], new TM_CharSkillBase[0], 0, TM_ClassType.burster, strNick, Vector3.zero, Vector3.zero, TM_RelationType.alliance, 12f);
+		TM_StageCtrl vRaid = new GameObject("raid").AddComponent<TM_StageCtrl>();
+		vRaid.a_iStageID = 5010001;
+		vRaid.LoadScene();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>()?.GetBotChar(0) != null, 30));
+		TM_CharacterCtrl vBot = Object.FindObjectOfType<TM_PlayUI>().GetBotChar(0);
+
+		const string strRevival = "/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/revival_bot0";
+		vBot.a_iHP = 0;
+		Assert.True(TestGame.Shows(strRevival));
+		Program.Execute("touch " + strRevival);
+		Assert.True(TestGame.RunUntil(() => vBot.a_iHP > 0 && !TestGame.Screen().Contains(strRevival), 10));
+		Assert.Equal(50, Account("arena-7").m_dicResources[(int)TM_ResourceType.odin]);
+		// fallen again, with 50 left: refused
+		vBot.a_iHP = 0;
+		Assert.True(TestGame.Shows(strRevival));
+		Program.Execute("touch " + strRevival);
+		Assert.True(TestGame.Shows("/ui_stage_raid/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""));
+		Assert.Equal(50, Account("arena-7").m_dicResources[(int)TM_ResourceType.odin]);
+	}
+
+	// A real-time duel invitation from one Player in the town to another (the duel action of its profile): the inviter waits with the countdown, the
 	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
 	// both load the duel stage.
 	[Fact]
@@ -155,8 +265,13 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo"), 30));
 		Assert.True(vOther.WaitFor(s => s.Contains("/m_vNameLabel  \"DuelOne\"")));
 
+		// the other's character touched: its profile's real-time duel action, confirmed, invites it
+		((TM_SquareUI)TM_UIBase.a_vCurrentUI).CallUserinfoFunc(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "DuelTwo"));
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vTopMenu/m_vUserNameLabel  \"DuelTwo\""));
+		Program.Execute("touch " + TestGame.Screen().Split('\n').First(l => l.Contains("/DuelPvp  ")).Split("  ")[0]);
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
-		Program.Execute("call TM_TopMenuCtrl.SendCS_RTDuel_Invite " + Account("duel-2").m_lSerialNO);
+		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_realtime_ask") + "\""));
+		Program.Execute("touch " + strBox + "TwoButton/btn0");
 		Assert.True(TestGame.Shows(strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_realtime_duel_waiting") + "\""));
 		Assert.True(TestGame.Shows(strBox + "m_vRTDuelTimeLabel  \""));
 		Assert.True(vOther.WaitFor(s => s.Contains("/ui_castle_town01/m_vRTDuelnviteMSGLabel  \"DuelOne challenges you to a duel.\"")));

@@ -2,7 +2,8 @@
 // league, wins, losses, win streak) and ranks among every account's chosen character; the start checks the fee
 // (the Arena shop tab's price in keys or odin) and queues the character: paired with another one waiting, or, once
 // the wait is over, with a bot made from another account's character; the payment takes the fee, the result counts
-// the fight of its serial and pays the tab's arena and fame points.
+// the fight of its serial and pays the tab's arena and fame points; a loss's broken streak is bought back with odin.
+// A ranked character's detail; a raid's fallen partner bot revived for odin.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,7 @@ namespace TM_GameServer
 		public int	m_iPoint, m_iWin, m_iLoss, m_iStreak, m_iMaxStreak;
 		public int	m_iSerial;			// the fight paid and not yet counted
 		public int	m_iFeeType = -1;	// its fee: 1 key, 0 odin
+		public int	m_iLostStreak;		// the streak the last loss broke: kept with odin until the next fight is paid
 	}
 
 	public partial class Account
@@ -35,18 +37,21 @@ namespace TM_GameServer
 
 	public partial class GameApi
 	{
-		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100;
+		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100, m_iBotRevivalOdin = 100;
 
 		void AddArenaAPIs()
 		{
 			m_dicAPIs.Add("tm_1vs1arena_info", ArenaInfo);
 			m_dicAPIs.Add("tm_arena_load_charbase", ArenaCharBase);
+			m_dicAPIs.Add("tm_arena_load_charpowerinfo", c => CharOwner(c.L(2)) is Account a ? CharInfo(a, a.m_vCHARs.First(ch => ch != null && ch.L("Serial No") == c.L(2))) : Result(-1));	// v1 game DB, v2 character
 			m_dicAPIs.Add("tm_1vs1arena_check_fee", ArenaCheckFee);
 			m_dicAPIs.Add("tm_1vs1arena_waiting", c => ArenaMatch(c.L(2)));
 			m_dicAPIs.Add("tm_1vs1arena_bot", ArenaBot);
 			m_dicAPIs.Add("tm_1vs1arena_cancel", c => { m_vState.m_vArenaQueue.Remove(c.L(2)); return Result(0); });
 			m_dicAPIs.Add("tm_1vs1arena_start_payment", ArenaPayment);
 			m_dicAPIs.Add("tm_1vs1arena_result", ArenaResult);
+			m_dicAPIs.Add("tm_1vs1arena_win_maintain", ArenaWinMaintain);
+			m_dicAPIs.Add("tm_bot_rivival", BotRevival);
 			m_dicAPIs.Add("tm_load_arena_champion_info", ArenaChampionInfo);
 			m_dicAPIs.Add("tm_save_sculpture_buff", SculptureBuff);
 		}
@@ -84,9 +89,11 @@ namespace TM_GameServer
 		}
 
 		// v1 game DB, v2 character
+		Account CharOwner(long lChar) => m_vState.m_dicAccounts.Values.FirstOrDefault(v => v.m_vCHARs.Any(ch => ch != null && ch.L("Serial No") == lChar));
+
 		JSONNode ArenaCharBase(Call c)
 		{
-			Account a = m_vState.m_dicAccounts.Values.FirstOrDefault(v => v.m_vCHARs.Any(ch => ch != null && ch.L("Serial No") == c.L(2)));
+			Account a = CharOwner(c.L(2));
 			Row vChar = a?.m_vCHARs.First(ch => ch != null && ch.L("Serial No") == c.L(2));
 			return Answer(0, a == null ? new Row[0] : One(R("Account No", a.m_lSerialNO, "Char No", c.L(2), "Exp", vChar.L("EXP"), "Class ID", vChar.L("Class ID"))));
 		}
@@ -153,11 +160,12 @@ namespace TM_GameServer
 			ArenaRecord v = m_vState.Arena(vAcc.m_lSerialNO);
 			v.m_iSerial = c.I(6);
 			v.m_iFeeType = c.I(5);
+			v.m_iLostStreak = 0;
 			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 
 		// v1 game DB, v2 account, v3 character, v4 serial, v5 win: the paid fight counted; a win pays the fee's arena
-		// points, fame twice (a loss once); the league goes by the points
+		// points, fame twice (a loss once); the league goes by the points; a loss answers the streak it broke
 		JSONNode ArenaResult(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(2));
@@ -167,30 +175,64 @@ namespace TM_GameServer
 			bool bWin = c.I(5) == 1;
 			int iGain = bWin ? ArenaShop(v.m_iFeeType, 13)["Count"].AsInt : 0;
 			v.m_iPoint += iGain;
+			v.m_iLostStreak = bWin ? 0 : v.m_iStreak;
 			v.m_iStreak = bWin ? v.m_iStreak + 1 : 0;
 			v.m_iMaxStreak = Math.Max(v.m_iMaxStreak, v.m_iStreak);
 			if (bWin) ++v.m_iWin; else ++v.m_iLoss;
 			vAcc.m_dicResources[m_iFame] = Count(vAcc, m_iFame) + ArenaShop(v.m_iFeeType, 14)["Count"].AsInt * (bWin ? 2 : 1);
 			v.m_iSerial = 0;
-			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", v.m_iStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
+			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", bWin ? v.m_iStreak : v.m_iLostStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
 								   "Point", v.m_iPoint, "Result Win", bWin)), Resources(vAcc));
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 serial, v5 odin: the streak the last loss broke (of two wins or more) back for
+		// the odin; -18 too little odin
+		JSONNode ArenaWinMaintain(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			ArenaRecord v = vAcc == null || !IsOwnDevice(vAcc, c.S(2)) ? null : m_vState.Arena(vAcc.m_lSerialNO);
+			if (v == null || v.m_iLostStreak < 2)
+				return Result(-1);
+			if (Count(vAcc, m_iOdin) < m_iMaintainOdin)
+				return Result(-18);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - m_iMaintainOdin;
+			v.m_iStreak = v.m_iLostStreak;
+			v.m_iLostStreak = 0;
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
+		}
+
+		// v1 game DB, v2 device, v3 account, v4 odin: a fallen bot partner back up for the odin; -10 too little odin
+		JSONNode BotRevival(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(-1);
+			if (Count(vAcc, m_iOdin) < m_iBotRevivalOdin)
+				return Result(-10);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - m_iBotRevivalOdin;
+			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 
 		// the champion: the first of the ranks once it holds points (none: Char No 0)
 		Account ArenaChampion() => ArenaRanks().FirstOrDefault(a => m_vState.Arena(a.m_lSerialNO).m_iPoint > 0);
 
-		// v1 game DB, v2 character: the champion's class, EXP and gear (what its character wears, else what it holds)
+		// v1 game DB, v2 character: the champion's
 		JSONNode ArenaChampionInfo(Call c)
 		{
-			Account a = ArenaChampion();
-			Row vChar = a?.MainChar();
-			if (vChar == null || vChar.L("Serial No") != c.L(2))
-				return Result(-1);
+			Row vChar = ArenaChampion()?.MainChar();
+			return vChar == null || vChar.L("Serial No") != c.L(2) ? Result(-1) : CharInfo(ArenaChampion(), vChar);
+		}
+
+		// a character's class, EXP, gear (what it wears, else what it holds) and skills
+		JSONNode CharInfo(Account a, Row vChar)
+		{
 			List<Row> vGear = a.m_vITEMs.Where(v => v["Slot Index"] == vChar["Slot Index"]).ToList();
 			if (vGear.Any(IsEquipped)) vGear = vGear.Where(IsEquipped).ToList();
 			return Answer(0, One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)),
 						  vGear.Select(v => R("ITEM ID", v.L("Item ID"), "ITEM GRADE", v.L("Grade"), "ITEM LEVEL", v.L("Upgrade"), "OPTION 1", v.L("OptionID0"), "OPTION 2", v.L("OptionID1"),
-											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))));
+											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))),
+						  a.m_vSKILLs.Where(v => v["Slot Index"] == vChar["Slot Index"])
+							.Select(v => R("SKILL ID", v["Skill ID"], "SKILL LEVEL 0", v.L("StatLevel0"), "SKILL LEVEL 1", v.L("StatLevel1"), "SKILL LEVEL 2", v.L("StatLevel2"))));
 		}
 
 		// v1 game DB, v2 account, v3 character, v4 shop ID (the statue's buff row): once per the row's reset time (minutes);
