@@ -219,6 +219,33 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void TheMasterHandsTheGuildOver_TheMemberIsMaster_TheOldMasterMayNoLongerRaiseASkill()
+	{
+		OpenGuildCleared("guild-m", "Elder");
+		Create("Stags");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Stags")));
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vOther = new OtherPlayer("guild-m2"))
+			vOther.EnterTown("Heir");
+		lock (vState) vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Stags"), vState.FindByID("guild-m2"), 0);
+		OpenGuild("guild-m", "Elder");
+		Assert.True(TestGame.Shows(Label(m_strMember + "#2/name", "Heir")));
+		Program.Execute("touch " + m_strMember + "#2");
+		Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Mandate");
+		Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Master")));
+		Assert.Contains(Label(m_strMember + "/position", "Deputy"), TestGame.Screen());
+
+		// master again (as the heir hands it back), the skill screen open; the guild passes on meanwhile: the server refuses the raise
+		lock (vState) { vState.FindByID("guild-m").m_btGuildGrade = 255; vState.FindByID("guild-m2").m_btGuildGrade = 200; }
+		OpenGuild("guild-m", "Elder");
+		Program.Execute("touch " + m_strManagement + "btn_skill");
+		lock (vState) { vState.FindByID("guild-m").m_btGuildGrade = 200; vState.FindByID("guild-m2").m_btGuildGrade = 255; }
+		Program.Execute("touch " + m_strGuild + "m_vGuildSkillMgrCTRL/SubWeaponBuff");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "The guild does not allow that.")));
+	}
+
+	[Fact]
 	public void TheMasterRaisesAGuildSkill_ThePointIsSpent_TheResetGivesItBackForOdin()
 	{
 		TestGame.EnterTown("guild-s", "Sage");

@@ -218,14 +218,17 @@ namespace TM_GameServer
 			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", 0)));
 		}
 
-		// v2 action (1 grade v5, 2 skill v6 up, 3 send v4 away / leave when v4 is the owner's last, 4 skills reset, 5 claim owner), v3 guild, v4 member:
-		// -103 no such guild or member, -110 the owner leaves with members, -1102 no skill point or at the skill's top, -1104 not enough odin
+		// v2 action (1 grade v5, 2 skill v6 up, 3 send v4 away / leave when v4 is the owner's last, 4 skills reset, 5 claim owner), v3 guild, v4 member
+		// (in 2 and 4 the one who asks): -103 no such guild or member, -110 the owner leaves with members or one not the owner sets the skills,
+		// -1102 no skill point or at the skill's top, -1104 not enough odin
 		JSONNode GuildSaveMember(Call c)
 		{
 			Guild g = m_vState.FindGuild(c.I(3));
 			Account vMember = m_vState.Find(c.L(4));
-			if (g == null || (c.I(2) != 2 && c.I(2) != 4 && (vMember == null || !g.m_vMembers.Contains(vMember.m_lSerialNO))))
+			if (g == null || vMember == null || !g.m_vMembers.Contains(vMember.m_lSerialNO))
 				return GuildResult(-103);
+			if ((c.I(2) == 2 || c.I(2) == 4) && vMember.m_btGuildGrade != m_btOwner)
+				return GuildResult(-110);
 
 			List<Row> vResources = new List<Row>();
 			switch (c.I(2))
