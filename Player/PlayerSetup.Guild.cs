@@ -53,6 +53,23 @@ public static partial class PlayerSetup
 				Trigger(vTargets[0], vItem, "OnClickTarget");
 				Trigger(vOBJ, vItem, "OnClickITEM");
 			});
+		// The territory and the plunder stage.
+		foreach (string strStage in new[] { "ui_stage_territory", "ui_stage_plunder" })
+			Scene(strStage, "TM_PlayUI", NoMenu);
+		// A plunder made or suffered: both guilds' symbols and names, the won/lost marks, the revenge button, the board's
+		// colour for a defence and an attack.
+		Resources.RegisterPrefab("ui_guild_plunder_item", vOBJ =>
+		{
+			Component vItem = vOBJ.AddComponent(Game("TM_GuildPlunderItemCtrl"));
+			Fill(vItem, "m_vOurGuildSymbol", vOBJ, new[] { "our_mark", "our_frame" });
+			Fill(vItem, "m_vOtherGuildSymbol", vOBJ, new[] { "other_mark", "other_frame" });
+			Fill(vItem, "m_vResultICONs", vOBJ, new[] { "won", "lost" });
+			Fill(vItem, "m_vGuildName", vOBJ, new[] { "our_name", "other_name" });
+			Set(vItem, "m_vBackboardColor", new Color32[] { new Color32(80, 120, 200, 255), new Color32(200, 80, 80, 255) });
+			GameObject vRevenge = (GameObject)Get(vItem, "m_vShortCutButton");
+			((Component)Get(vItem, "m_vShortCutButtonLabel")).gameObject.AddComponent<UILabel>();
+			Trigger(vRevenge, vItem, "OnRevenge");
+		});
 		// A notice: type (a localised key), title, writer, time, body, and the delete button.
 		Resources.RegisterPrefab("ui_guild_notice_item", vOBJ =>
 		{
@@ -113,10 +130,11 @@ public static partial class PlayerSetup
 		// on), the four bot slots, the war state title and the area category with its arrows
 		Component vBattle = vJoinOk[2];
 		Fill(vBattle, "m_vInnerViews", vBattle.gameObject, new[] { "territory_view", "plunder_view" });
-		GameObject[] vStart = (GameObject[])Fill(vBattle, "m_vButtons", vBattle.gameObject, new[] { "btn_start_off", "btn_defence_off", "btn_start", "btn_defence" });
+		// (the territory war hides the first and the third: its start is the fourth)
+		GameObject[] vStart = (GameObject[])Fill(vBattle, "m_vButtons", vBattle.gameObject, new[] { "btn_defence_off", "btn_start_off", "btn_defence", "btn_start" });
 		foreach (GameObject vButton in vStart) Button(vButton, out _);
-		Trigger(vStart[2], vBattle, "OnStartButton");
-		Trigger(vStart[3], vBattle, "OnDefenceButton");
+		Trigger(vStart[2], vBattle, "OnDefenceButton");
+		Trigger(vStart[3], vBattle, "OnStartButton");
 		foreach (TM_GuildMemberItemCtrl vBot in (TM_GuildMemberItemCtrl[])Fill(vBattle, "m_vTerritoryBotSlots", vBattle.gameObject, new[] { "bot1", "bot2", "bot3", "bot4" }))
 			MemberItem(vBot);
 		MemberItem((TM_GuildMemberItemCtrl)Get(vBattle, "m_vTerritorySlot"));
@@ -152,6 +170,13 @@ public static partial class PlayerSetup
 			if (!vButton.name.EndsWith("_InActive")) Trigger(vButton, vMember, "On" + vButton.name.Split('_')[0]);	// OnBan, OnDemotion, OnPromotion, OnMandate
 		}
 		MemberItem((TM_GuildMemberItemCtrl)Get(vMember, "m_vMemberITEM"));
+
+		// the battle tab's state popup: the members' ranking, the plunder results and the guilds' ranking
+		Component vState = (Component)Get(vUI, "m_vGuildTerritoryStateMgrCTRL");
+		Component[] vStateTabs = Parts(vState, "m_vPopupTabView", vState.gameObject, "TM_GuildTerritoryPersonalRankFrame", "TM_GuildPlunderResultFrame", "TM_GuildTerritoryRank");
+		UIToggle[] vStateToggles = (UIToggle[])Fill(vState, "m_vTabToggle", vState.gameObject, new[] { "tab_member_rank", "tab_plunder_result", "tab_guild_rank" });
+		for (int i = 0; i < vStateToggles.Length; i++)
+			Trigger(vStateToggles[i].gameObject, vState, "OnTabChagne", vStateTabs[i]);
 
 		Component vInfo = (Component)Get(vUI, "m_vGuildInformationMgrCTRL");
 		Fill(vInfo, "m_vLabels", vInfo.gameObject, Names(vInfo.GetType().GetNestedType("TM_InfomationLabels", m_eFlags)));

@@ -343,4 +343,44 @@ public class GuildTests
 			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
 		}
 	}
+
+	[Fact]
+	public void ATerritoryBattle_ItsPointsGoToTheGuild_TheBattleTabShowsItAsOccupier()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			lock (vState) { vState.m_btWarState = 1; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			OpenGuildCleared("guild-tb", "Knight");
+			Create("Lynx");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Lynx")));
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			const string strArea = strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+			Assert.True(TestGame.Shows(Label(strArea + "occupier", "not occupied")));
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));		// the first area chosen
+			Account vAcc = vState.FindByID("guild-tb");
+			long lKeys = vAcc.m_dicResources[(int)TM_ResourceType.Territory_key];
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.PlayToResult("ui_stage_territory"));
+			Program.Execute("touch /ui_stage_territory/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+			// back on the battle tab: the points of the area's goblin boss, the guild the area's top
+			Assert.True(TestGame.Shows(Label(strArea + "occupier", "Lynx")));
+			Assert.Contains(Label(strArea + "point", "10"), TestGame.Screen());
+			Assert.Contains(Label(strBattle + "m_vTerritoryPoint", "Our points: 10"), TestGame.Screen());
+			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);		// the entry took a territory key
+
+			// the keys spent meanwhile: the server refuses the entry
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = 0;
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "You need a key.")));
+		}
+		finally
+		{
+			lock (vState) { vState.m_btWarState = 0; vState.m_dicGuilds.Values.First(g => g.m_strName == "Lynx").m_dicTerritoryPoints.Clear(); }
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
 }

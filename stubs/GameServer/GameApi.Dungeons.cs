@@ -77,15 +77,16 @@ namespace TM_GameServer
 			return vItem;
 		}
 
-		// v1 game DB, v2 account, v3 type: no guild holds a territory here; the seconds to the weekly reset (Monday 0:00)
-		// and the territories of the guild chart, each open
+		// v1 game DB, v2 account, v3 type: the guilds holding the territories and the account's guild's points (GameApi.Guild);
+		// the seconds to the weekly reset (Monday 0:00) and the territories of the guild chart, each open
 		JSONNode LoadTerritoryInfo(Call c)
 		{
-			if (m_vState.Find(c.L(2)) == null)
+			Account vAcc = m_vState.Find(c.L(2));
+			if (vAcc == null)
 				return Result(-1);
 			DateTime dtReset = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
 			JSONNode vChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_guild_chart.json")));
-			return Answer(0, new Row[0], new Row[0], One(R("iSecond", (int)(dtReset - DateTime.Now).TotalSeconds)),
+			return Answer(0, TerritoryOccupiers(), TerritoryPoints(vAcc), One(R("iSecond", (int)(dtReset - DateTime.Now).TotalSeconds)),
 						  vChart["TM_GUILD_TERRITORY_MAP_CHART"].Childs.Select(v => R("Territory", v["iID"].AsInt, "Enable", 1)));
 		}
 

@@ -1,6 +1,8 @@
 // Stand-in for the game's server (not the real server): the guild calls of the web API (tm_guild_*, the guild notice
 // board), answered from the guilds it keeps and the rules of the shipped guild chart (price, capacity, recruit type,
-// cool-down after leaving, skill points and levels), with the refusal codes the client's handlers show.
+// cool-down after leaving, skill points and levels), the territory and plunder war (the entry's key or odin, the points
+// of guilds and members in each territory, the occupiers, targets and plunder results), with the refusal codes the
+// client's handlers show.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +18,7 @@ namespace TM_GameServer
 		const int	m_iMaxMember = 1, m_iCreatePrice = 2, m_iCoolTime = 5, m_iNameMin = 6, m_iNameMax = 7, m_iSkillResetPrice = 8, m_iDescriptionMax = 9;
 		const byte	m_btOwner = 255;
 		const int	m_iNoticePage = 7;
+		const int	m_iTerritoryKey = 307;		// TM_ResourceType.Territory_key
 
 		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
 		static int GuildBasic(int iType) { return ChartRow("TM_GUILD_BASIC_CHART", iType)["iData"].AsInt; }
@@ -38,6 +41,13 @@ namespace TM_GameServer
 			m_dicAPIs["tm_save_guild_notice_1"]		= GuildSaveNotice;
 			m_dicAPIs["tm_load_guild_notice_1"]		= GuildLoadNotice;
 			m_dicAPIs["tm_guild_load_territoryrank"]	= GuildTerritoryRank;
+			m_dicAPIs["tm_guild_load_terrimemberrank"]	= GuildTerriMemberRank;
+			m_dicAPIs["tm_guild_save_recommandterritory"]	= GuildSaveTargets;
+			m_dicAPIs["tm_guild_territory_join"]		= GuildWarEntry;
+			m_dicAPIs["tm_guild_plunder_start"]			= GuildWarEntry;
+			m_dicAPIs["tm_guild_territory_result"]		= GuildTerritoryResult;
+			m_dicAPIs["tm_guild_plunder_result"]		= GuildPlunderResult;
+			m_dicAPIs["tm_guild_load_plunderresult"]	= GuildLoadPlunderResult;
 		}
 
 		static string Unescape(string s) { return WebUtility.UrlDecode(s ?? string.Empty); }
@@ -78,7 +88,7 @@ namespace TM_GameServer
 				return Answer(0, One(vMe));
 			Row vGuild = R("Name", g.m_strName, "Type", 1, "Honor", g.m_iHonor, "SkillPoint", g.m_iSkillPoint, "Symbol", g.m_iSymbol, "Region", g.m_iRegion,
 						   "Recruit Type", g.m_btRecruitType, "Recruit Level", g.m_btRecruitLevel, "Description", g.m_strDescription,
-						   "Update Time", g.m_dtUpdate, "Create Time", g.m_dtCreate, "Terri1", 0, "Terri2", 0);
+						   "Update Time", g.m_dtUpdate, "Create Time", g.m_dtCreate, "Terri1", g.m_vTargets[0], "Terri2", g.m_vTargets[1]);
 			return Answer(0, One(vMe), One(vGuild), SkillRows(g));
 		}
 
@@ -319,12 +329,146 @@ namespace TM_GameServer
 										  "My Honor", vAcc?.m_iGuildHonor ?? 0, "iSecond", 0, "Member Count", vMine?.m_vMembers.Count ?? 0)));
 		}
 
-		// v2 account, v3 territory, v4 page (-1 the recommended rivals): the page, the guilds by their points in the territory
-		// (no guild holds points here), the seconds to the weekly reset
+		// v2 account, v3 territory, v4 page (-1 the rivals nearest above the account's guild): the page, the guilds by their
+		// points in the territory, 20 a page, the seconds to the weekly reset
 		JSONNode GuildTerritoryRank(Call c)
 		{
 			JSONNode vInfo = LoadTerritoryInfo(c);
-			return Answer(0, One(R("Page", Math.Max(0, c.I(4)))), new Row[0], One(R("iSecond", vInfo["table2"][0]["iSecond"].AsInt)));
+			Account vAcc = m_vState.Find(c.L(2));
+			List<Guild> vRanked = m_vState.TerritoryRanking(c.I(3));
+			int iMine = vRanked.FindIndex(g => g.m_iGuildNo == vAcc?.m_iGuildNo);
+			int iPage = c.I(4) < 0 ? Math.Max(0, iMine) / 20 : c.I(4);
+			IEnumerable<Row> vRows = (c.I(4) < 0 ? vRanked.Take(Math.Max(0, iMine)).Reverse().Take(20) : vRanked.Skip(iPage * 20).Take(20)).Select(g =>
+			{
+				Row v = GuildRow(g);
+				v["Rank"] = Text(vRanked.IndexOf(g) + 1);
+				v["Point"] = Text(g.m_dicTerritoryPoints[c.I(3)]);
+				return v;
+			});
+			return Answer(0, One(R("Page", iPage)), vRows, One(R("iSecond", vInfo["table2"][0]["iSecond"].AsInt)));
+		}
+
+		// each territory's occupier: the guild with the most points in it this week
+		IEnumerable<Row> TerritoryOccupiers()
+		{
+			ChartRow("TM_GUILD_TERRITORY_MAP_CHART", 0);		// the charts read
+			return s_dicCharts["TM_GUILD_TERRITORY_MAP_CHART"].Keys.Select(i => new { i, g = m_vState.TerritoryRanking(i).FirstOrDefault() }).Where(v => v.g != null)
+					.Select(v => R("Territory", v.i, "GuildNo", v.g.m_iGuildNo, "GuildName", v.g.m_strName, "GuildSymbol", v.g.m_iSymbol, "Point", v.g.m_dicTerritoryPoints[v.i]));
+		}
+
+		// the account's guild in each territory where it holds points: its points, rank, and the points of the guild above
+		IEnumerable<Row> TerritoryPoints(Account vAcc)
+		{
+			Guild vMine = m_vState.FindGuild(vAcc.m_iGuildNo);
+			if (vMine == null)
+				return new Row[0];
+			return vMine.m_dicTerritoryPoints.Keys.Select(i =>
+			{
+				List<Guild> vRanked = m_vState.TerritoryRanking(i);
+				int iRank = vRanked.IndexOf(vMine);
+				return R("Territory", i, "Point", vMine.m_dicTerritoryPoints[i], "Rank", iRank + 1, "UpperPoint", iRank > 0 ? vRanked[iRank - 1].m_dicTerritoryPoints[i] : 0);
+			});
+		}
+
+		// v2 territory, v3 guild: the guild's members by their points in the territory this week
+		JSONNode GuildTerriMemberRank(Call c)
+		{
+			Guild g = m_vState.FindGuild(c.I(3));
+			if (g == null)
+				return Answer(0, new Row[0]);
+			int iTerritory = c.I(2), iRank = 0;
+			return Answer(0, g.m_vMembers.Select(m_vState.Find).OrderByDescending(a => a.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0).ToList()
+					.Select(a => R("Rank", ++iRank, "AccNo", a.m_lSerialNO, "Name", a.m_strNickName, "Game DB", m_iGameDB,
+								   "Point", a.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0, "Login Date", 0, "Honor", a.m_iGuildHonor, "Grade", a.m_btGuildGrade)));
+		}
+
+		// v2 account, v3/v4 the target territories (-1, -1: the server picks the two held with the fewest points, then the free
+		// ones): the guild's targets. -1 not in a guild or no right to set them
+		JSONNode GuildSaveTargets(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(2));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			if (g == null || (c.I(3) >= 0 && !CanDo(vAcc, "btCanGuildSetting") && vAcc.m_btGuildGrade != m_btOwner))
+				return GuildResult(-1);
+			if (c.I(3) < 0)
+			{
+				ChartRow("TM_GUILD_TERRITORY_MAP_CHART", 0);
+				int[] vPicks = s_dicCharts["TM_GUILD_TERRITORY_MAP_CHART"].Keys
+								.OrderBy(i => m_vState.TerritoryRanking(i).Select(v => v.m_dicTerritoryPoints[i]).DefaultIfEmpty(int.MaxValue).First()).ToArray();
+				g.m_vTargets = new[] { vPicks.ElementAtOrDefault(0), vPicks.ElementAtOrDefault(1) };
+			}
+			else
+				g.m_vTargets = new[] { c.I(3), c.I(4) };
+			return Answer(0, One(R("Result", 0, "Terri1", g.m_vTargets[0], "Terri2", g.m_vTargets[1])));
+		}
+
+		// v3 account, v5 stage, v6 1 odin / 0 territory key (the stage's entry count of it): the war's stage entered.
+		// -101 not enough odin, -102 not enough keys
+		JSONNode GuildWarEntry(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			JSONNode vStage = ChartRow("TM_STAGE_CHART", c.I(5));
+			if (vAcc == null || vStage == null || m_vState.FindGuild(vAcc.m_iGuildNo) == null)
+				return GuildResult(-1);
+			int iType = c.I(6) == 1 ? m_iOdin : m_iTerritoryKey;
+			long lHave = Count(vAcc, iType), lPrice = vStage["lUseAdventurePoint"].AsLong;
+			if (lHave < lPrice)
+				return GuildResult(iType == m_iOdin ? -101 : -102);
+			vAcc.m_dicResources[iType] = lHave - lPrice;
+			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, iType)), new Row[0], new Row[0]);
+		}
+
+		void AddTerritoryPoints(Guild g, Account vAcc, int iTerritory, int iPoint)
+		{
+			g.m_dicTerritoryPoints[iTerritory] = Math.Max(0, (g.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0) + iPoint);
+			if (vAcc != null)
+				vAcc.m_dicTerritoryPoints[iTerritory] = (vAcc.m_dicTerritoryPoints.TryGetValue(iTerritory, out int j) ? j : 0) + iPoint;
+		}
+
+		// v3 account, v5 stage, v6 territory, v7 the points won in the stage: the points go to the account and its guild
+		JSONNode GuildTerritoryResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null;
+			if (g == null || ChartRow("TM_GUILD_TERRITORY_MAP_CHART", c.I(6)) == null)
+				return GuildResult(-1);
+			AddTerritoryPoints(g, vAcc, c.I(6), Math.Max(0, c.I(7)));
+			return Answer(0, One(R("Result", 0)), new Row[0], new Row[0]);
+		}
+
+		// v3 account, v6 the plundered guild (the account's own when it defends), v7 territory, v8 won, v9 points: a won attack
+		// takes the points from the plundered guild's; the plunder is kept for both guilds' results
+		JSONNode GuildPlunderResult(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			Guild g = vAcc != null ? m_vState.FindGuild(vAcc.m_iGuildNo) : null, vTarget = m_vState.FindGuild(c.I(6));
+			int iTerritory = c.I(7), iPoint = Math.Max(0, c.I(9));
+			if (g == null || vTarget == null)
+				return GuildResult(-1);
+			if (vTarget != g)
+			{
+				bool bSuccess = c.I(8) == 1;
+				if (bSuccess)
+				{
+					iPoint = Math.Min(iPoint, vTarget.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0);
+					AddTerritoryPoints(vTarget, null, iTerritory, -iPoint);
+					AddTerritoryPoints(g, vAcc, iTerritory, iPoint);
+				}
+				m_vState.m_vPlunders.Add(new Plunder { m_iTerritory = iTerritory, m_iAttacker = g.m_iGuildNo, m_iDefender = vTarget.m_iGuildNo, m_bSuccess = bSuccess, m_iPoint = bSuccess ? iPoint : 0 });
+			}
+			return Answer(0, One(R("Result", 0)), new Row[0]);
+		}
+
+		// v2 territory, v3 guild: the plunders the guild suffered (the attackers), then those it made (the plundered)
+		JSONNode GuildLoadPlunderResult(Call c)
+		{
+			Func<Plunder, int, Row> fnRow = (p, iOther) =>
+			{
+				Guild o = m_vState.FindGuild(iOther);
+				return R("GuildNo", iOther, "GuildName", o?.m_strName ?? string.Empty, "GuildSymbol", o?.m_iSymbol ?? 0, "Result", p.m_bSuccess ? 1 : 0, "Point", p.m_iPoint);
+			};
+			List<Plunder> vHere = m_vState.m_vPlunders.Where(p => p.m_iTerritory == c.I(2)).ToList();
+			return Answer(0, vHere.Where(p => p.m_iDefender == c.I(3)).Select(p => fnRow(p, p.m_iAttacker)), vHere.Where(p => p.m_iAttacker == c.I(3)).Select(p => fnRow(p, p.m_iDefender)));
 		}
 
 		// v2 writer, v3 0 write / 1 remove, v4 notice number, v5 0 notice / 1 normal, v6/v7 escaped title and text: the first page

@@ -1,5 +1,5 @@
 // Stand-in for the game's server (not the real server): the guilds it keeps (members and grades, join requests,
-// invitations, notices, skills).
+// invitations, notices, skills, the week's points in each territory, targets, plunder results).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,7 @@ namespace TM_GameServer
 		public byte			m_btGuildGrade;
 		public DateTime		m_dtGuildLeft	= DateTime.MinValue;	// the last time the account left a guild
 		public int			m_iGuildHonor;
+		public readonly Dictionary<int, int>	m_dicTerritoryPoints	= new Dictionary<int, int>();	// territory: the member's points this week
 	}
 
 	public class Guild
@@ -32,6 +33,15 @@ namespace TM_GameServer
 		public readonly List<long>			m_vAsks		= new List<long>();		// accounts asking to join
 		public readonly List<long>			m_vInvites	= new List<long>();		// accounts invited
 		public readonly List<GuildNotice>	m_vNotices	= new List<GuildNotice>();
+		public readonly Dictionary<int, int>	m_dicTerritoryPoints	= new Dictionary<int, int>();	// territory: the guild's points this week
+		public int[]		m_vTargets			= new int[2];		// the territories the guild aims at
+	}
+
+	// a plunder: the attacking and the defending guild, the territory, won or lost, the points taken
+	public class Plunder
+	{
+		public int			m_iTerritory, m_iAttacker, m_iDefender, m_iPoint;
+		public bool			m_bSuccess;
 	}
 
 	public class GuildNotice
@@ -47,6 +57,7 @@ namespace TM_GameServer
 	public partial class GameState
 	{
 		public readonly Dictionary<int, Guild>	m_dicGuilds	= new Dictionary<int, Guild>();
+		public readonly List<Plunder>			m_vPlunders	= new List<Plunder>();
 		public byte			m_btWarState;						// the guild war on now (TM_GuildWarState: 0 none, 1 territory, 2 plunder)
 		public TimeSpan		m_tWarStart, m_tWarEnd;				// its hours of the day
 		int			m_iLastGuild;
@@ -82,6 +93,13 @@ namespace TM_GameServer
 			vAcc.m_dtGuildLeft = DateTime.Now;
 			if (vGuild.m_vMembers.Count == 0)
 				m_dicGuilds.Remove(vGuild.m_iGuildNo);
+		}
+
+		// the guilds with points in the territory, the most first
+		public List<Guild> TerritoryRanking(int iTerritory)
+		{
+			return m_dicGuilds.Values.Where(g => g.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) && i > 0)
+					.OrderByDescending(g => g.m_dicTerritoryPoints[iTerritory]).ThenBy(g => g.m_iGuildNo).ToList();
 		}
 
 		public int NewNoticeNo()	{ return ++m_iLastNotice; }

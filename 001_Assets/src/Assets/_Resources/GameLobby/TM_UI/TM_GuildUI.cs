@@ -211,6 +211,7 @@ public class TM_GuildUI : TM_UIBaseEx
     {
         switch (vHOST.a_eType)
         {
+            case M4NetCommon.GROUP_TYPE.GAME_ROOM:
             case M4NetCommon.GROUP_TYPE.CHAT_GUILD:
                 {
                     base.OnSessionLogin(vHOST);
