@@ -383,4 +383,27 @@ public class GuildTests
 			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
 		}
 	}
+
+	[Fact]
+	public void ThePlunderResults_TheBattleTabsStatePopupShowsTheRivalThatPlunderedTheGuild()
+	{
+		OpenGuildCleared("guild-pl", "Raider");
+		Create("Jackals");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Jackals")));
+		GameState vState = TestGame.a_vServer.a_vState;
+		lock (vState)		// a rival's won plunder of the guild in the first territory, kept as a plunder's result keeps it
+			vState.m_vPlunders.Add(new Plunder { m_iTerritory = 1, m_iAttacker = vState.NewGuild("Boars", 0).m_iGuildNo,
+												 m_iDefender = vState.FindByID("guild-pl").m_iGuildNo, m_bSuccess = true, m_iPoint = 12 });
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+		Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
+		Program.Execute("touch " + strBattle + "btn_state");
+		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");
+		const string strItem = m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildPlunderResultFrame/m_vGrid/ui_guild_plunder_item(Clone)/";
+		Assert.True(TestGame.Shows(Label(strItem + "other_name", "Boars")));
+		Assert.Contains(Label(strItem + "our_name", "Jackals"), TestGame.Screen());
+		Assert.Contains(strItem + "won", TestGame.Screen());		// the plunder the rival won
+		Assert.DoesNotContain(strItem + "lost", TestGame.Screen());
+		Assert.Contains(Label(strItem + "m_vShortCutButtonLabel", "Revenge"), TestGame.Screen());
+	}
 }
