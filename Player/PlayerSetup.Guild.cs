@@ -51,6 +51,7 @@ public static partial class PlayerSetup
 				Fill(vItem, "m_vTerriPoint", vOBJ, new[] { "point", "point_off" });
 				GameObject[] vTargets = (GameObject[])Fill(vItem, "m_vTargets", vOBJ, new[] { "btn_target", "target" });
 				Trigger(vTargets[0], vItem, "OnClickTarget");
+				((GameObject)Get(vItem, "m_vTargetMark")).AddComponent<UISprite>();
 				Trigger(vOBJ, vItem, "OnClickITEM");
 			});
 		// The territory and the plunder stage.
@@ -177,6 +178,11 @@ public static partial class PlayerSetup
 		UIToggle[] vStateToggles = (UIToggle[])Fill(vState, "m_vTabToggle", vState.gameObject, new[] { "tab_member_rank", "tab_plunder_result", "tab_guild_rank" });
 		for (int i = 0; i < vStateToggles.Length; i++)
 			Trigger(vStateToggles[i].gameObject, vState, "OnTabChagne", vStateTabs[i]);
+
+		// the master's choice of the war's targets: by the server, or by hand on the areas
+		Component vTargets = (Component)Get(vUI, "m_vGuildTerritoryTargetSettingCTRL");
+		Button(vTargets, "btn_auto", vTargets, "OnTargetSElect_AUTO");
+		Button(vTargets, "btn_self", vTargets, "OnTargetSelect_SELF");
 
 		Component vInfo = (Component)Get(vUI, "m_vGuildInformationMgrCTRL");
 		Fill(vInfo, "m_vLabels", vInfo.gameObject, Names(vInfo.GetType().GetNestedType("TM_InfomationLabels", m_eFlags)));

@@ -406,4 +406,18 @@ public class GuildTests
 		Assert.DoesNotContain(strItem + "lost", TestGame.Screen());
 		Assert.Contains(Label(strItem + "m_vShortCutButtonLabel", "Revenge"), TestGame.Screen());
 	}
+
+	[Fact]
+	public void TheMasterLetsTheServerPickTheTargets_TheAreaShowsItsTargetMark()
+	{
+		OpenGuildCleared("guild-tg", "Marshal");
+		Create("Herons");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Herons")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strArea = m_strJoinOk + "TM_GuildTerritoryInnerFrame/m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+		Assert.True(TestGame.Shows(strArea + "title"));
+		Assert.DoesNotContain(strArea + "m_vTargetMark", TestGame.Screen());
+		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryTargetSettingCTRL/btn_auto");
+		Assert.True(TestGame.Shows(strArea + "m_vTargetMark"));		// the server's pick: the one territory, held by none
+	}
 }
