@@ -420,4 +420,25 @@ public class GuildTests
 		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryTargetSettingCTRL/btn_auto");
 		Assert.True(TestGame.Shows(strArea + "m_vTargetMark"));		// the server's pick: the one territory, held by none
 	}
+
+	[Fact]
+	public void TheWarEnds_TheGuildChatTellsTheEndAndTheTerritoryTheGuildHolds()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		TestGame.EnterTown("guild-e", "Holder");
+		lock (vState)		// a guild with the most points in the first territory, the plunder war on
+		{
+			Guild g = vState.NewGuild("Otters", 0);
+			vState.JoinGuild(g, vState.FindByID("guild-e"), 255);
+			g.m_dicTerritoryPoints[1] = 40;
+			vState.m_btWarState = 2;
+		}
+		TestGame.EnterTown("guild-e", "Holder");
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		TestGame.a_vServer.a_vSocket.EndGuildWar();		// the war's hour is over
+		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] Our guild holds Goblin Valley.\""));
+		Assert.Contains("/m_vChatItem  \"[Guild] The plunder war is over.\"", TestGame.Screen());
+		Assert.Contains("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\"", TestGame.Screen());		// the map's gold for its top guild
+		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
+	}
 }

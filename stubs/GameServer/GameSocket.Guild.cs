@@ -1,7 +1,9 @@
 // Stand-in for the game's server (not the real server): the guild messages of the socket server. A CS_GUILD_REQ (a
 // member joined, left, was sent away, a grade or a guild skill changed) goes as CS_GUILD_ACK to the guild's
 // CHAT_GUILD group, and to the target's chat channel session when the target is not in that group (a new member).
-// The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in.
+// The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
+// end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
+// territories (CS_TERRITORYREWARD_ACK); the week's points start anew.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,6 +23,31 @@ namespace TM_GameServer
 			CS_GUILD_ACK a = new CS_GUILD_ACK { btAction = r.btAction, lTarget = r.lTarget, iValue = r.iValue, strName = r.strName };
 			foreach (Conn m in vTo)
 				Send(m, (short)CS_PROTOCOL.CS_GUILD_ACK, a);
+		}
+
+		public void EndGuildWar()
+		{
+			lock (m_vConns)
+			lock (m_vState)
+			{
+				m_vState.m_btWarState = 0;
+				CS_TERRITORY_ACK a = new CS_TERRITORY_ACK { btBattle = 0, tStart = m_vState.m_tWarStart, tEnd = m_vState.m_tWarEnd, btTheEnd = 2 };
+				List<Conn> vChannels = m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_CHANNEL).ToList();
+				foreach (Conn c in vChannels)
+					Send(c, (short)CS_PROTOCOL.CS_TERRITORY_ACK, a);
+				foreach (Guild g in m_vState.m_dicGuilds.Values.Where(v => v.m_dicTerritoryPoints.Values.Any(i => i > 0)).ToList())
+				{
+					CS_TERRITORYREWARD_ACK r = new CS_TERRITORYREWARD_ACK();
+					foreach (int iTerritory in g.m_dicTerritoryPoints.Keys.Where(i => g.m_dicTerritoryPoints[i] > 0))
+					{
+						r.lstTerritory.Add((byte)iTerritory);
+						r.lstRank.Add(m_vState.TerritoryRanking(iTerritory).IndexOf(g) + 1);
+					}
+					foreach (Conn c in vChannels.Where(m => g.m_vMembers.Contains(m.m_lUserID)))
+						Send(c, (short)CS_PROTOCOL.CS_TERRITORYREWARD_ACK, r);
+				}
+				foreach (Guild g in m_vState.m_dicGuilds.Values) g.m_dicTerritoryPoints.Clear();
+			}
 		}
 
 		// the guild war on now, to a chat channel session as it logs in (while none is on the client keeps its own "none")
