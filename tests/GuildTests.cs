@@ -385,7 +385,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void ThePlunderResults_TheBattleTabsStatePopupShowsTheRivalThatPlunderedTheGuild()
+	public void TheBattleTabsStatePopup_ShowsTheMembersRanking_AndTheRivalThatPlunderedTheGuild()
 	{
 		OpenGuildCleared("guild-pl", "Raider");
 		Create("Jackals");
@@ -397,7 +397,8 @@ public class GuildTests
 		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
 		const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
 		Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
-		Program.Execute("touch " + strBattle + "btn_state");
+		Program.Execute("touch " + strBattle + "btn_state");		// the members' ranking first, then the plunder results
+		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildTerritoryPersonalRankFrame/m_vGrid/ui_guild_member_item(Clone)/name", "Raider")));
 		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");
 		const string strItem = m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildPlunderResultFrame/m_vGrid/ui_guild_plunder_item(Clone)/";
 		Assert.True(TestGame.Shows(Label(strItem + "other_name", "Boars")));
