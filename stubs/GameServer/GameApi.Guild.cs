@@ -329,7 +329,7 @@ namespace TM_GameServer
 										  "My Honor", vAcc?.m_iGuildHonor ?? 0, "iSecond", 0, "Member Count", vMine?.m_vMembers.Count ?? 0)));
 		}
 
-		// v2 account, v3 territory, v4 page (-1 the rivals nearest above the account's guild): the page, the guilds by their
+		// v2 account, v3 territory, v4 page (-1 the rivals nearest above the account's guild, all when it holds no points): the page, the guilds by their
 		// points in the territory, 20 a page, the seconds to the weekly reset
 		JSONNode GuildTerritoryRank(Call c)
 		{
@@ -338,7 +338,7 @@ namespace TM_GameServer
 			List<Guild> vRanked = m_vState.TerritoryRanking(c.I(3));
 			int iMine = vRanked.FindIndex(g => g.m_iGuildNo == vAcc?.m_iGuildNo);
 			int iPage = c.I(4) < 0 ? Math.Max(0, iMine) / 20 : c.I(4);
-			IEnumerable<Row> vRows = (c.I(4) < 0 ? vRanked.Take(Math.Max(0, iMine)).Reverse().Take(20) : vRanked.Skip(iPage * 20).Take(20)).Select(g =>
+			IEnumerable<Row> vRows = (c.I(4) < 0 ? vRanked.Take(iMine < 0 ? vRanked.Count : iMine).Reverse().Take(20) : vRanked.Skip(iPage * 20).Take(20)).Select(g =>
 			{
 				Row v = GuildRow(g);
 				v["Rank"] = Text(vRanked.IndexOf(g) + 1);
