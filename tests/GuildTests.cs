@@ -219,6 +219,33 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void TheMasterHandsTheGuildOver_TheMemberIsMaster_TheOldMasterMayNoLongerRaiseASkill()
+	{
+		OpenGuildCleared("guild-m", "Elder");
+		Create("Stags");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Stags")));
+		GameState vState = TestGame.a_vServer.a_vState;
+		using (OtherPlayer vOther = new OtherPlayer("guild-m2"))
+			vOther.EnterTown("Heir");
+		lock (vState) vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Stags"), vState.FindByID("guild-m2"), 0);
+		OpenGuild("guild-m", "Elder");
+		Assert.True(TestGame.Shows(Label(m_strMember + "#2/name", "Heir")));
+		Program.Execute("touch " + m_strMember + "#2");
+		Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Mandate");
+		Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Master")));
+		Assert.Contains(Label(m_strMember + "/position", "Deputy"), TestGame.Screen());
+
+		// master again (as the heir hands it back), the skill screen open; the guild passes on meanwhile: the server refuses the raise
+		lock (vState) { vState.FindByID("guild-m").m_btGuildGrade = 255; vState.FindByID("guild-m2").m_btGuildGrade = 200; }
+		OpenGuild("guild-m", "Elder");
+		Program.Execute("touch " + m_strManagement + "btn_skill");
+		lock (vState) { vState.FindByID("guild-m").m_btGuildGrade = 200; vState.FindByID("guild-m2").m_btGuildGrade = 255; }
+		Program.Execute("touch " + m_strGuild + "m_vGuildSkillMgrCTRL/SubWeaponBuff");
+		Program.Execute("touch " + m_strBox + "TwoButton/btn0");
+		Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "The guild does not allow that.")));
+	}
+
+	[Fact]
 	public void TheMasterRaisesAGuildSkill_ThePointIsSpent_TheResetGivesItBackForOdin()
 	{
 		TestGame.EnterTown("guild-s", "Sage");
@@ -315,5 +342,104 @@ public class GuildTests
 			lock (vState) vState.m_btWarState = 0;
 			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
 		}
+	}
+
+	[Fact]
+	public void ATerritoryBattle_ItsPointsGoToTheGuild_TheBattleTabShowsItAsOccupier()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			lock (vState) { vState.m_btWarState = 1; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			OpenGuildCleared("guild-tb", "Knight");
+			Create("Lynx");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Lynx")));
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			const string strArea = strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+			Assert.True(TestGame.Shows(Label(strArea + "occupier", "not occupied")));
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));		// the first area chosen
+			Account vAcc = vState.FindByID("guild-tb");
+			long lKeys = vAcc.m_dicResources[(int)TM_ResourceType.Territory_key];
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.PlayToResult("ui_stage_territory"));
+			Program.Execute("touch /ui_stage_territory/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+			// back on the battle tab: the points of the area's goblin boss, the guild the area's top
+			Assert.True(TestGame.Shows(Label(strArea + "occupier", "Lynx")));
+			Assert.Contains(Label(strArea + "point", "10"), TestGame.Screen());
+			Assert.Contains(Label(strBattle + "m_vTerritoryPoint", "Our points: 10"), TestGame.Screen());
+			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);		// the entry took a territory key
+
+			// the keys spent meanwhile: the server refuses the entry
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = 0;
+			Assert.True(TestGame.Shows(strBattle + "btn_start/label"));
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "You need a key.")));
+		}
+		finally
+		{
+			lock (vState) { vState.m_btWarState = 0; vState.m_dicGuilds.Values.First(g => g.m_strName == "Lynx").m_dicTerritoryPoints.Clear(); }
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
+
+	[Fact]
+	public void TheBattleTabsStatePopup_ShowsTheMembersRanking_AndTheRivalThatPlunderedTheGuild()
+	{
+		OpenGuildCleared("guild-pl", "Raider");
+		Create("Jackals");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Jackals")));
+		GameState vState = TestGame.a_vServer.a_vState;
+		lock (vState)		// a rival's won plunder of the guild in the first territory, kept as a plunder's result keeps it
+			vState.m_vPlunders.Add(new Plunder { m_iTerritory = 1, m_iAttacker = vState.NewGuild("Boars", 0).m_iGuildNo,
+												 m_iDefender = vState.FindByID("guild-pl").m_iGuildNo, m_bSuccess = true, m_iPoint = 12 });
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+		Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
+		Program.Execute("touch " + strBattle + "btn_state");		// the members' ranking first, then the plunder results
+		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildTerritoryPersonalRankFrame/m_vGrid/ui_guild_member_item(Clone)/name", "Raider")));
+		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");
+		const string strItem = m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildPlunderResultFrame/m_vGrid/ui_guild_plunder_item(Clone)/";
+		Assert.True(TestGame.Shows(Label(strItem + "other_name", "Boars")));
+		Assert.Contains(Label(strItem + "our_name", "Jackals"), TestGame.Screen());
+		Assert.Contains(strItem + "won", TestGame.Screen());		// the plunder the rival won
+		Assert.DoesNotContain(strItem + "lost", TestGame.Screen());
+		Assert.Contains(Label(strItem + "m_vShortCutButtonLabel", "Revenge"), TestGame.Screen());
+	}
+
+	[Fact]
+	public void TheMasterLetsTheServerPickTheTargets_TheAreaShowsItsTargetMark()
+	{
+		OpenGuildCleared("guild-tg", "Marshal");
+		Create("Herons");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Herons")));
+		Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+		const string strArea = m_strJoinOk + "TM_GuildTerritoryInnerFrame/m_vAreaGrid/ui_guild_territory_area_item2(Clone)/";
+		Assert.True(TestGame.Shows(strArea + "title"));
+		Assert.DoesNotContain(strArea + "m_vTargetMark", TestGame.Screen());
+		Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryTargetSettingCTRL/btn_auto");
+		Assert.True(TestGame.Shows(strArea + "m_vTargetMark"));		// the server's pick: the one territory, held by none
+	}
+
+	[Fact]
+	public void TheWarEnds_TheGuildChatTellsTheEndAndTheTerritoryTheGuildHolds()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		TestGame.EnterTown("guild-e", "Holder");
+		lock (vState)		// a guild with the most points in the first territory, the plunder war on
+		{
+			Guild g = vState.NewGuild("Otters", 0);
+			vState.JoinGuild(g, vState.FindByID("guild-e"), 255);
+			g.m_dicTerritoryPoints[1] = 40;
+			vState.m_btWarState = 2;
+		}
+		TestGame.EnterTown("guild-e", "Holder");
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		TestGame.a_vServer.a_vSocket.EndGuildWar();		// the war's hour is over
+		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] Our guild holds Goblin Valley.\""));
+		Assert.Contains("/m_vChatItem  \"[Guild] The plunder war is over.\"", TestGame.Screen());
+		Assert.Contains("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\"", TestGame.Screen());		// the map's gold for its top guild
+		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
 }
