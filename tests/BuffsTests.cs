@@ -1,6 +1,7 @@
 // Buffs in the town's top menu: a running buff kept on the server shows its icon, and goes when its time is over;
 // the gold debuff and its removal; the hot times the server sends, on the town's hot-time line.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,35 @@ public class BuffsTests
 		TestGame.EnterTown("hot-1", "hot1");
 		Assert.True(TestGame.Shows(strLine));
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("m_vHottimeCtrl"), 30f));
+	}
+
+	// A hot time of 50% more gold and EXP for the stages: a stage played while it runs pays its drops' 20 gold and 10 EXP
+	// half again, on the result window and on the server (180 gold and 90 EXP without it).
+	[Fact]
+	public void AHotTimeRaisesAStagesGoldAndEXP()
+	{
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.HotTime[] vHot = { new TM_GameServer.HotTime { m_iID = 2, m_btType = (byte)TM_EventType.hottime_goldboost, m_btTarget = 1, m_iValue = 50, m_dtEnd = DateTime.Now.AddMinutes(5) },
+			new TM_GameServer.HotTime { m_iID = 3, m_btType = (byte)TM_EventType.hottime_expboost, m_btTarget = 1, m_iValue = 50, m_dtEnd = DateTime.Now.AddMinutes(5) } };
+		foreach (TM_GameServer.HotTime v in vHot) vState.StartHotTime(v);
+		try
+		{
+			TestGame.EnterTown("hot-2", "hot2");
+			Program.Execute("touch /ui_castle_town01/btn_stage");
+			Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001"));
+			Program.Execute("touch /ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001");
+			Assert.True(TestGame.Shows("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic"));
+			Program.Execute("touch /ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic");
+			Assert.True(TestGame.PlayToResult("ui_stage_1001"));
+			string strResult = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
+			Assert.Contains(strResult + "gold  \"190\"", TestGame.Screen());
+			Assert.Contains(strResult + "exp  \"95\"", TestGame.Screen());
+			Program.Execute("touch " + strResult + "success_btt_go_lobby");
+			Assert.True(TestGame.Shows("/ui_scene_stage/m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,190\""));
+			TM_GameServer.Account vAcc = vState.FindByID("hot-2");
+			Assert.Equal(95L, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
+		}
+		finally { lock (vState) vState.m_vHotTimes.RemoveAll(v => vHot.Contains(v)); }
 	}
 
 	// The gold debuff: its icon and its time left in the town; its removal costs the shop's 20 odin: refused with 10,

@@ -121,15 +121,18 @@ namespace TM_GameServer
 			{
 				float fRate = vRates["fParam" + iRank].AsFloat, fExtra = iRank < 2 ? fRate - vRates["fParam2"].AsFloat : 0f;
 				JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
-				long lDropGold = 0, lDropEXP = 0;
+				long lDropGold = 0, lDropEXP = 0, lEventGold = 0;
+				// a running hot time raises each drop by its rate (TM_CharacterDB.EventGold/EventEXP)
+				int iGoldRate = m_vState.HotTimeRate(TM_EventType.hottime_goldboost, vStage["btType"].AsInt), iExpRate = m_vState.HotTimeRate(TM_EventType.hottime_expboost, vStage["btType"].AsInt);
 				foreach (JSONNode vSpawn in vUnits["TM_SPAWN_CHART"].Childs)
 				{
 					JSONNode vUnit = vUnits["TM_UNIT_CHART"].Childs.First(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt);
 					lDropGold += vUnit["lDropGold"].AsLong;
 					lDropEXP += vUnit["lDropEXP"].AsLong;
+					lEventGold += (long)(vUnit["lDropGold"].AsLong * (iGoldRate / 100f));
 				}
-				lGold = ((long)(vStage["lGold"].AsLong * fRate) + lDropGold + (long)(fExtra * lDropGold)) * iRepeat;
-				lEXP = ((long)(vStage["lEXP"].AsLong * fRate) + lDropEXP + (long)(fExtra * lDropEXP)) * iRepeat;
+				lGold = ((long)(vStage["lGold"].AsLong * fRate) + lDropGold + (long)(fExtra * lDropGold) + lEventGold) * iRepeat;
+				lEXP = ((long)(vStage["lEXP"].AsLong * fRate) + lDropEXP + (long)(fExtra * lDropEXP) + (long)(lDropEXP * (iExpRate / 100f))) * iRepeat;
 			}
 
 			int iLevel = Level(vChar.L("EXP"));

@@ -2,6 +2,7 @@
 // coupons it has taken; the running events (hot times) with their ends.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TM_GameServer
 {
@@ -30,6 +31,14 @@ namespace TM_GameServer
 		{
 			lock (this) m_vHotTimes.Add(v);
 			a_onHotTime?.Invoke(v);
+		}
+
+		// the rate in % of the running event of the type whose targets hold the stage's type (as TM_EventDB.IsEvent counts it)
+		public int HotTimeRate(TM_EventType eType, int iStageType)
+		{
+			int[] vTargets = { 1, 2, 4, 1, 0, 0, 0, 2, 4 };
+			lock (this)
+				return m_vHotTimes.FirstOrDefault(v => v.m_dtEnd > DateTime.Now && v.m_btType == (byte)eType && iStageType < vTargets.Length && (v.m_btTarget & vTargets[iStageType]) > 0)?.m_iValue ?? 0;
 		}
 	}
 }
