@@ -148,7 +148,7 @@ public static partial class PlayerSetup
 	}
 
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;
-	// the potion steps, save, close, sign-out and the account's deletion as buttons.
+	// the potion, quality and sound steps, save, close, sign-out and the account's deletion as buttons.
 	static void RegisterSettings()
 	{
 		Resources.RegisterPrefab("popup_setting", vOBJ =>
@@ -162,8 +162,14 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vDeviceSetup"), vGroups[3]);
 			Setup(Get(vSetting, "m_vLanguageSetup"), vGroups[4]);
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
-			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
+			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "GraphicQualityDecrease", "GraphicQualityIncrease",
+												  "GameSoundDecrease", "GameSoundIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
+			// the quality and sound sliders tell their change; the quality's apply button
+			object vGame = Get(vSetting, "m_vGameSetup");
+			((UISlider)Get(vGame, "m_GraphicQualitySlider")).onChange.Add(new EventDelegate(vSetting, "GraphicQualityChange"));
+			((UISlider)Get(vGame, "m_GameSoundSlider")).onChange.Add(new EventDelegate(vSetting, "GameSoundChange"));
+			Button(((GameObject[])Get(vGame, "m_QualityApplys"))[0], out _).onClick.Add(new EventDelegate(vSetting, "GraphicQualityApply"));
 			// the coupon and the customer centre: web pages whose addresses the localisation holds
 			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
 			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");

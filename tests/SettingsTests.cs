@@ -11,8 +11,10 @@ public class SettingsTests
 	const string m_strSetting = "/ui_castle_town01/m_vPopupUIs/popup_setting(Clone)/";
 
 
+	// The potion use, the graphics quality (applied) and the sound, each a step down or up: shown at once; saved, and
+	// read back and applied after a new start.
 	[Fact]
-	public void TheOptionButtonOpensTheSettings_AChangedPotionUseIsSavedAndReadBack()
+	public void TheOptionButtonOpensTheSettings_ChangedOptionsAreSavedAndReadBackAtTheNextStart()
 	{
 		TestGame.EnterTown("set-1", "set1");
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
@@ -24,15 +26,28 @@ public class SettingsTests
 		// a step up of the battlefield's potion use: shown at once; saved, closed, and read back after a new start
 		Program.Execute("touch " + m_strSetting + "BattleFieldAutoUsePotionIncrease");
 		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
+		Program.Execute("touch " + m_strSetting + "GraphicQualityDecrease");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_QualityLevel  \"Medium\""));
+		Program.Execute("touch " + m_strSetting + "page_game/m_QualityApplys0");
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Program.Execute("touch " + m_strSetting + "GameSoundDecrease");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_GameSoundVolume  \"99%\""));
 		Program.Execute("touch " + m_strSetting + "Save");
 		Program.Execute("touch " + m_strSetting + "OnCloseSetting");
 		EngineLoop.RunFrames(2);
 		Assert.DoesNotContain(m_strSetting, TestGame.Screen());
 
+		QualitySettings.SetQualityLevel(2);		// the engine's own quality, as a new start finds it
+		AudioListener.volume = 1f;
 		TestGame.EnterTown("set-1", "set1");
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Assert.Equal(0.99f, AudioListener.volume, 3);
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
 		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
-		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", TestGame.Screen());
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_QualityLevel  \"Medium\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_GameSoundVolume  \"99%\"", strScreen);
 	}
 
 	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TM_OptionAttribute
 {
-	const   float   m_fSliderInterval               = 0.2f;
+	const   float   m_fSliderInterval               = 0.25f;
 	const   float   m_fAutoPotionSliderInterval     = 0.1f;
 
     private float[] m_fSliderValue = new float[] { 0.0f, 0.25f, 0.5f, 0.75f, 1.0f };
