@@ -136,6 +136,27 @@ public class SettingsTests
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
 	}
 
+	// A content's explanation page: the first visit of the daily dungeon on a device opens it in the web view, closed
+	// with its close button; a later visit opens the prepare only.
+	[Fact]
+	public void AContentsFirstVisitOpensItsExplanationPage_ALaterOneDoesNot()
+	{
+		string strWeb = "/ui_castle_town01/m_vPopupUIs/popup_inapp_webview(Clone)/", strPrepare = "/ui_castle_town01/day_dungeon_prepare_popup(Clone)/m_vInsertCostLabel";
+		for (int i = 0; i < 2; i++)
+		{
+			TestGame.EnterTown("exp-1", "exp1");
+			if (i == 0) TM_ResMGR.a_inst.a_CheckDailyExplanation = false;	// a device that has not opened it yet
+			Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+			Assert.True(TestGame.Shows(strPrepare));
+			if (i == 1) break;
+			Assert.True(TestGame.Shows(strWeb + "DoCLOSE"));
+			Assert.Equal(TestGame.a_vServer.a_strBaseURL + "/data/explanation.html", WebPage(0));
+			Program.Execute("touch " + strWeb + "DoCLOSE");
+			Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+		}
+		Assert.DoesNotContain(strWeb, TestGame.Screen());
+	}
+
 	// The address of the web view's page in its history.
 	static string WebPage(int iPage)
 	{
