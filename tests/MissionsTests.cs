@@ -13,9 +13,9 @@ public class MissionsTests
 
 
 	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions.
-	// The day is given once: a later entry the same day opens no book.
+	// The day is given once: a later entry the same day opens no book; the next day's entry gives day 2: 200 gold.
 	[Fact]
-	public void AttendanceGivesTodaysReward()
+	public void AttendanceGivesTodaysReward_TheNextDayTheNextDays()
 	{
 		TestGame.EnterTown("mis-att", "misatt", true);
 		string strBook = TestGame.m_strAttendance;
@@ -33,6 +33,18 @@ public class MissionsTests
 
 		TestGame.EnterTown("mis-att", "misatt", true);
 		Assert.DoesNotContain(strBook, TestGame.Screen());
+
+		// a day later: the day the server stamped for day 2 is yesterday
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-att");
+		TM_GameServer.Row vDay2 = vAcc.m_dicMISSIONs.Values.First(r => r.L("Mission ID") == 50002);
+		vDay2["CreateTick"] = new DateTime(vDay2.L("CreateTick")).AddDays(-1).Ticks.ToString();
+		TestGame.EnterTown("mis-att", "misatt", true);
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 200) + "\""));
+		Assert.Contains(strBook + "day2/m_vCompleteBTN", TestGame.Screen());
+		Assert.Equal(1200L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(1L, vAcc.m_dicMISSIONs.Values.First(r => r.L("Mission ID") == 50002).L("Rewarded"));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Program.Execute("touch " + strBook + "close");
 	}
 
 	// Achieve -> archive -> achievements: the loop missions with their progress and rewards.
