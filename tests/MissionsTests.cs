@@ -65,6 +65,31 @@ public class MissionsTests
 		Assert.Contains("/m_vRewardVALUE  \"200\"", strScreen);
 	}
 
+	// A stage played to its end counts for the achievements: one stage cleared of 3, two monsters of 20, kept on the
+	// server and shown by the list.
+	[Fact]
+	public void APlayedStageCountsForTheMissions()
+	{
+		TestGame.EnterTown("mis-3", "mis3");
+		Program.Execute("touch /ui_castle_town01/btn_stage");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001"));
+		Program.Execute("touch /ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic"));
+		Program.Execute("touch /ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic");
+		Assert.True(TestGame.PlayToResult("ui_stage_1001"));
+		Program.Execute("touch /ui_stage_1001/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001/Perfect"));
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-3");
+		Assert.True(TestGame.RunUntil(() => vAcc.m_dicMISSIONs.Values.Any(r => r.L("Mission ID") == 30001 && r.L("Progress") == 1), 10f));
+
+		TestGame.EnterTown("mis-3", "mis3");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
+		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
+		Assert.True(TestGame.Shows("/progress/m_vProgress  \"1 / 3\""));
+		Assert.Contains("/progress/m_vProgress  \"2 / 20\"", TestGame.Screen());
+	}
+
 	// A finished achievement (its progress kept on the server): its row's receive button gives the chart's 200 gold
 	// and the row goes; an unfinished one offers no receive button, only the move to where it is played (the stages).
 	[Fact]
