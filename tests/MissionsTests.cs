@@ -146,7 +146,12 @@ public class MissionsTests
 		Assert.Contains(strRow + "#4/rank  \"4\"", strScreen);
 		Assert.Contains(strRow + "#20/nick  \"rnko2\"", strScreen);
 		Assert.DoesNotContain(strRow + "#21", strScreen);
-		Assert.DoesNotContain("Refresh in 00:00:00", strScreen);
+		// the refresh of the next hour counts down
+		Func<string> vTimer = () => TestGame.Screen().Split('\n').First(l => l.Contains("m_vRankingRefreshTimerLabel"));
+		string strTimer = vTimer();
+		Assert.Contains("\"Refresh in ", strTimer);
+		Assert.DoesNotContain("Refresh in 00:00:00", strTimer);
+		Assert.True(TestGame.RunUntil(() => vTimer() != strTimer, 3f));
 
 		// the own row is not looked at; there is no page before the first; the next page goes on at rank 21
 		Program.Execute("touch " + strRow + "#2");
