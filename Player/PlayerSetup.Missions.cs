@@ -165,11 +165,13 @@ public static partial class PlayerSetup
 			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "GraphicQualityDecrease", "GraphicQualityIncrease",
 												  "GameSoundDecrease", "GameSoundIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
-			// the quality and sound sliders tell their change; the quality's apply button
+			// the quality and sound sliders tell their change; the quality's apply button; the community widget's option
 			object vGame = Get(vSetting, "m_vGameSetup");
 			((UISlider)Get(vGame, "m_GraphicQualitySlider")).onChange.Add(new EventDelegate(vSetting, "GraphicQualityChange"));
 			((UISlider)Get(vGame, "m_GameSoundSlider")).onChange.Add(new EventDelegate(vSetting, "GameSoundChange"));
 			Button(((GameObject[])Get(vGame, "m_QualityApplys"))[0], out _).onClick.Add(new EventDelegate(vSetting, "GraphicQualityApply"));
+			Button((GameObject)Get(vGame, "m_NaverCafeApp"), out _).onClick.Add(new EventDelegate(vSetting, "ShowNaverCafeApp"));
+			((GameObject)Get(vGame, "m_NaverCafeCheck")).AddComponent<UISprite>();
 			// the coupon and the customer centre: web pages whose addresses the localisation holds
 			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
 			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");

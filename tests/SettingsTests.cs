@@ -11,8 +11,8 @@ public class SettingsTests
 	const string m_strSetting = "/ui_castle_town01/m_vPopupUIs/popup_setting(Clone)/";
 
 
-	// The potion use, the graphics quality (applied) and the sound, each a step down or up: shown at once; saved, and
-	// read back and applied after a new start.
+	// The potion use, the graphics quality (applied) and the sound, each a step down or up, and the community widget's
+	// option: shown at once; saved, and read back and applied after a new start.
 	[Fact]
 	public void TheOptionButtonOpensTheSettings_ChangedOptionsAreSavedAndReadBackAtTheNextStart()
 	{
@@ -32,6 +32,9 @@ public class SettingsTests
 		Assert.Equal(1, QualitySettings.GetQualityLevel());
 		Program.Execute("touch " + m_strSetting + "GameSoundDecrease");
 		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_GameSoundVolume  \"99%\""));
+		Assert.DoesNotContain(m_strSetting + "page_game/m_NaverCafeCheck", TestGame.Screen());
+		Program.Execute("touch " + m_strSetting + "page_game/m_NaverCafeApp");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_NaverCafeCheck"));
 		Program.Execute("touch " + m_strSetting + "Save");
 		Program.Execute("touch " + m_strSetting + "OnCloseSetting");
 		EngineLoop.RunFrames(2);
@@ -48,6 +51,7 @@ public class SettingsTests
 		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", strScreen);
 		Assert.Contains(m_strSetting + "page_game/m_QualityLevel  \"Medium\"", strScreen);
 		Assert.Contains(m_strSetting + "page_game/m_GameSoundVolume  \"99%\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_NaverCafeCheck", strScreen);
 	}
 
 	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes
