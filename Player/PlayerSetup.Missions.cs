@@ -89,6 +89,15 @@ public static partial class PlayerSetup
 		Touch(Child(vUI.gameObject, "ranking"), (MonoBehaviour)vUI, "OpenTotalRanking");
 	}
 
+	// The town's marks of today's unfinished missions: one per stage type, with its count left, hidden until a mission sets it.
+	static void MissionMarks(Component vUI)
+	{
+		string[] vTypes = Names(typeof(TM_StageType));
+		foreach ((string strField, string strPrefix) in new[] { ("m_vOutlineIcon", "outline_"), ("m_vOutlineIconCount", "outline_count_"), ("m_vOutlineIconCountLabel", "outline_label_") })
+			foreach (object vMark in Fill(vUI, strField, vUI.gameObject, Prefix(strPrefix, vTypes)))
+				(vMark as GameObject ?? ((Component)vMark).gameObject).SetActive(false);
+	}
+
 	static void RegisterRankings()
 	{
 		Resources.RegisterPrefab("popup_total_ranking", vOBJ =>

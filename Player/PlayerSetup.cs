@@ -88,6 +88,7 @@ public static partial class PlayerSetup
 			MailButtons(vUI);
 			EventButton(vUI);
 			RankingButton(vUI);
+			MissionMarks(vUI);
 			RTDuelInvite(vUI);
 			PlunderButtons(vUI);
 		});

@@ -65,12 +65,13 @@ public class MissionsTests
 		Assert.Contains("/m_vRewardVALUE  \"200\"", strScreen);
 	}
 
-	// A stage played to its end counts for the achievements: one stage cleared of 3, two monsters of 20, kept on the
-	// server and shown by the list.
+	// A stage played to its end counts for the missions: today's mission (one adventure) is finished and its 100 gold
+	// received; the achievements show one stage cleared of 3 and two monsters of 20, kept on the server.
 	[Fact]
-	public void APlayedStageCountsForTheMissions()
+	public void APlayedStageCountsForTheMissions_TodaysFinishedMissionGivesItsReward()
 	{
 		TestGame.EnterTown("mis-3", "mis3");
+		Assert.Contains("/ui_castle_town01/outline_label_mission  \"1\"", TestGame.Screen());	// the town's mark: one adventure left today
 		Program.Execute("touch /ui_castle_town01/btn_stage");
 		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001"));
 		Program.Execute("touch /ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001");
@@ -83,9 +84,23 @@ public class MissionsTests
 		Assert.True(TestGame.RunUntil(() => vAcc.m_dicMISSIONs.Values.Any(r => r.L("Mission ID") == 30001 && r.L("Progress") == 1), 10f));
 
 		TestGame.EnterTown("mis-3", "mis3");
-		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
-		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup"));
-		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenArchivePopup");
+		Assert.DoesNotContain("outline_label_mission", TestGame.Screen());
+		string strRow = m_strPopups + "popup_mission(Clone)/m_vDailyGrid/ui_mission(Clone)/";
+		foreach (string strList in new[] { "OnOpenMissionPopup", "OnOpenArchivePopup" })
+		{
+			Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+			Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/" + strList));
+			Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/" + strList);
+			if (strList == "OnOpenArchivePopup") break;
+			Assert.True(TestGame.Shows(strRow + "progress/m_vProgress  \"1 / 1\""));
+			Assert.Contains(strRow + "m_vTitle  \"Today's adventure\"", TestGame.Screen());
+			Program.Execute("touch " + strRow + "m_vReceiveBTN");
+			Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+			Assert.Equal(1280L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+			Program.Execute("touch " + TestGame.m_strTownOK);
+			Program.Execute("touch " + m_strPopups + "popup_mission(Clone)/close");
+			Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(m_strPopups + "popup_mission(Clone)"), 10f));
+		}
 		Assert.True(TestGame.Shows("/progress/m_vProgress  \"1 / 3\""));
 		Assert.Contains("/progress/m_vProgress  \"2 / 20\"", TestGame.Screen());
 	}
