@@ -39,18 +39,25 @@ public static partial class PlayerSetup
 			Drop(vInfo, "m_vMission");
 			Close(vOBJ);
 		});
-		// A mission row: the progress in its own group, the reward icons per atlas, the move and receive buttons.
-		Resources.RegisterPrefab("ui_mission", vOBJ =>
+		// A mission row.
+		Resources.RegisterPrefab("ui_mission", vOBJ => MissionRow(vOBJ));
+		// The challenge missions: a chapter's eight missions, the previous and next chapter's arrows; closes itself.
+		Resources.RegisterPrefab("popup_mission_challenge", vOBJ =>
 		{
-			TM_MissionCtrl vRow = vOBJ.AddComponent<TM_MissionCtrl>();
-			Drop(vRow, "m_vAttendDay", "m_vAdvLoopTitle", "m_vQuestionIMG", "m_vTodayIMG", "m_vButtonLocalize", "m_vProgressBar");
-			((UILocalize)Get(vRow, "m_vTitle")).gameObject.AddComponent<UILabel>();
-			((UILocalize)Get(vRow, "m_vContents")).gameObject.AddComponent<UILabel>();
-			UILabel vProgress = (UILabel)Get(vRow, "m_vProgress");
-			vProgress.transform.SetParent(Child(vOBJ, "progress").transform, false);
-			Fill(vRow, "m_vRewardIMG", vOBJ, new[] { "reward_interface", "reward_element", "reward_item" });
-			Button((GameObject)Get(vRow, "m_vMoveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnMoveButtonClick"), vOBJ));
-			Button((GameObject)Get(vRow, "m_vReceiveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnReceiveButtonClick"), vOBJ));
+			TM_MissionInfoCtrl vInfo = vOBJ.AddComponent<TM_MissionInfoCtrl>();
+			GameObject[] vSlots = new GameObject[TM_MissionMGR.m_iCHALLENGE_MISSION_COUNT];
+			for (int i = 0; i < vSlots.Length; i++)
+				MissionRow(vSlots[i] = Child(vOBJ, "mission" + (i + 1)));
+			Set(vInfo, "m_vChallengeMissionList", vSlots);
+			GameObject[] vArrows = (GameObject[])Fill(vInfo, "m_vSelectChallenge", vOBJ, Names(typeof(TM_ChallengeArrow)));
+			for (int i = 0; i < vArrows.Length; i++)
+			{
+				TM_IndexCtrl vIndex = vArrows[i].AddComponent<TM_IndexCtrl>();
+				vIndex.a_iIndex = i;
+				Button(vArrows[i], out _).onClick.Add(With(new EventDelegate(vInfo, "ResetSelectChallengeINFO"), vIndex));
+			}
+			Drop(vInfo, "m_vMission");
+			Close(vOBJ);
 		});
 		// The attendance book: 28 days, each with its day number, reward and marks; the opening tween goes on to today's
 		// reward (the day's complete mark tweens, then receives it); closes itself.
@@ -80,6 +87,20 @@ public static partial class PlayerSetup
 			vOpen.onFinished.Add(new EventDelegate(vInfo, "OnCompleteTween"));
 			Close(vOBJ);
 		});
+	}
+
+	// A mission row: the progress in its own group, the reward icons per atlas, the move and receive buttons.
+	static void MissionRow(GameObject vOBJ)
+	{
+		TM_MissionCtrl vRow = vOBJ.AddComponent<TM_MissionCtrl>();
+		Drop(vRow, "m_vAttendDay", "m_vAdvLoopTitle", "m_vQuestionIMG", "m_vTodayIMG", "m_vButtonLocalize", "m_vProgressBar");
+		((UILocalize)Get(vRow, "m_vTitle")).gameObject.AddComponent<UILabel>();
+		((UILocalize)Get(vRow, "m_vContents")).gameObject.AddComponent<UILabel>();
+		UILabel vProgress = (UILabel)Get(vRow, "m_vProgress");
+		vProgress.transform.SetParent(Child(vOBJ, "progress").transform, false);
+		Fill(vRow, "m_vRewardIMG", vOBJ, new[] { "reward_interface", "reward_element", "reward_item" });
+		Button((GameObject)Get(vRow, "m_vMoveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnMoveButtonClick"), vOBJ));
+		Button((GameObject)Get(vRow, "m_vReceiveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnReceiveButtonClick"), vOBJ));
 	}
 
 	// The town's ranking button, and the rankings: the category and page buttons, the class and part lists with their

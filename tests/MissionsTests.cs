@@ -133,6 +133,36 @@ public class MissionsTests
 		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_StageUI>() != null, 30f));
 	}
 
+	// The challenge missions: the first chapter's eight, one after another (the first finished on the server); its reward
+	// received, the chapter counts one of eight done.
+	[Fact]
+	public void TheChallengeMissionsListAChapter_AFinishedOneGivesItsReward()
+	{
+		TestGame.EnterTown("mis-4", "mis4");
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-4");
+		foreach (TM_GameServer.Row vRow in vAcc.m_dicMISSIONs.Values)
+			if (vRow.L("Mission ID") == 20001) { vRow["Complete"] = "1"; vRow["Progress"] = "1"; }
+		TestGame.EnterTown("mis-4", "mis4");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenChallengeMissionPopup"));
+		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenChallengeMissionPopup");
+		string strPopup = m_strPopups + "popup_mission_challenge(Clone)/";
+		Assert.True(TestGame.Shows(strPopup + "mission1/progress/m_vProgress  \"1 / 1\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strPopup + "m_vTitle  \"Challenge 1 (0/8)\"", strScreen);
+		Assert.Contains(strPopup + "mission8/progress/m_vProgress  \"0 / 8\"", strScreen);
+		Assert.Contains(strPopup + "mission2/m_vMoveBTN", strScreen);
+		Assert.DoesNotContain(strPopup + "mission2/m_vReceiveBTN", strScreen);
+		Assert.DoesNotContain(strPopup + "next", strScreen);		// one chapter only
+
+		Program.Execute("touch " + strPopup + "mission1/m_vReceiveBTN");
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+		Assert.Equal(1100L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Assert.True(TestGame.Shows(strPopup + "m_vTitle  \"Challenge 1 (1/8)\""));
+		Assert.DoesNotContain(strPopup + "mission1/m_vReceiveBTN", TestGame.Screen());
+	}
+
 	// The town's ranking button: the characters of every account by EXP, 20 a page, with the own rank; the previous
 	// page of the first is refused, the next one goes on with rank 21; a class shows its characters only.
 	[Fact]
