@@ -1,6 +1,7 @@
 // Buffs in the town's top menu: a running buff kept on the server shows its icon, and goes when its time is over;
 // the gold debuff and its removal; the hot times the server sends, on the town's hot-time line.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,33 @@ public class BuffsTests
 			Assert.Equal(95L, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
 		}
 		finally { lock (vState) vState.m_vHotTimes.RemoveAll(v => vHot.Contains(v)); }
+	}
+
+	// A hot time of twice the stones for the daily dungeon: the dungeon played while it runs pays its rolled stones
+	// twice, the result showing the hot time's share beside them; the server keeps them all.
+	[Fact]
+	public void AHotTimeRaisesTheDailyDungeonsStones()
+	{
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.HotTime vHot = new TM_GameServer.HotTime { m_iID = 4, m_btType = (byte)TM_EventType.hottime_advancestone, m_btTarget = 1, m_iValue = 100, m_dtEnd = DateTime.Now.AddMinutes(5) };
+		vState.StartHotTime(vHot);
+		try
+		{
+			TestGame.EnterTown("hot-3", "hot3");
+			int iStone = (int)TM_ResourceType.fire_halcon + (int)(DateTime.Now - new DateTime(2016, 1, 1)).TotalDays % 5;	// today's element's
+			long lBefore = vState.FindByID("hot-3").m_dicResources.GetValueOrDefault(iStone);
+			Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+			Assert.True(TestGame.Shows("/ui_castle_town01/day_dungeon_prepare_popup(Clone)/m_vInsertCostLabel  \"x1\""));
+			Program.Execute("touch /ui_castle_town01/day_dungeon_prepare_popup(Clone)/m_vInsertButton");
+			Assert.True(TestGame.PlayToResult("ui_stage_daily"));
+			string strCount = TestGame.Screen().Split('\n').Single(l => l.Contains("/result_window(Clone)/ui_material_item_small(Clone)/m_vCount")).Split('"')[1];
+			int iStones = int.Parse(strCount.Substring(1, strCount.IndexOf(' ') - 1));
+			Assert.Equal("x" + iStones + " (hot time +" + iStones + ")", strCount);		// the rolled stones, and as many again
+			Program.Execute("touch /ui_stage_daily/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+			Assert.True(TestGame.Shows("/ui_castle_town01/day_dungeon_prepare_popup(Clone)/m_vInsertCostLabel"));
+			Assert.Equal(lBefore + 2 * iStones, vState.FindByID("hot-3").m_dicResources[iStone]);
+		}
+		finally { lock (vState) vState.m_vHotTimes.Remove(vHot); }
 	}
 
 	// The gold debuff: its icon and its time left in the town; its removal costs the shop's 20 odin: refused with 10,

@@ -126,7 +126,9 @@ namespace TM_GameServer
 					vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - lOdin;
 				}
 				Row vGamble = ConfigRows("ShopGamble").First(v => v.L("TabIndex") == 101 && v.L("GambleGroupID") == vReward.L("GambleGroupID"));
-				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>(c.I(6), m_vRandom.Next((int)vGamble.L("CountMIN"), (int)vGamble.L("CountMAX") + 1) * iRate));
+				// a running stone hot time raises them by its rate (the result shows its share, TM_ResultCtrl.AddMeterialITEM)
+				int iHotTime = m_vState.HotTimeRate(TM_EventType.hottime_advancestone, vStage["btType"].AsInt);
+				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>(c.I(6), m_vRandom.Next((int)vGamble.L("CountMIN"), (int)vGamble.L("CountMAX") + 1) * iRate * (100 + iHotTime) / 100));
 			}
 			else if (vStage["btType"].AsInt == 4)
 			{
