@@ -1,6 +1,6 @@
 // Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
 // adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
-// clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops,
+// clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops (raised by a running hot time),
 // counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; a revival takes odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
