@@ -39,18 +39,25 @@ public static partial class PlayerSetup
 			Drop(vInfo, "m_vMission");
 			Close(vOBJ);
 		});
-		// A mission row: the progress in its own group, the reward icons per atlas, the move and receive buttons.
-		Resources.RegisterPrefab("ui_mission", vOBJ =>
+		// A mission row.
+		Resources.RegisterPrefab("ui_mission", vOBJ => MissionRow(vOBJ));
+		// The challenge missions: a chapter's eight missions, the previous and next chapter's arrows; closes itself.
+		Resources.RegisterPrefab("popup_mission_challenge", vOBJ =>
 		{
-			TM_MissionCtrl vRow = vOBJ.AddComponent<TM_MissionCtrl>();
-			Drop(vRow, "m_vAttendDay", "m_vAdvLoopTitle", "m_vQuestionIMG", "m_vTodayIMG", "m_vButtonLocalize", "m_vProgressBar");
-			((UILocalize)Get(vRow, "m_vTitle")).gameObject.AddComponent<UILabel>();
-			((UILocalize)Get(vRow, "m_vContents")).gameObject.AddComponent<UILabel>();
-			UILabel vProgress = (UILabel)Get(vRow, "m_vProgress");
-			vProgress.transform.SetParent(Child(vOBJ, "progress").transform, false);
-			Fill(vRow, "m_vRewardIMG", vOBJ, new[] { "reward_interface", "reward_element", "reward_item" });
-			Button((GameObject)Get(vRow, "m_vMoveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnMoveButtonClick"), vOBJ));
-			Button((GameObject)Get(vRow, "m_vReceiveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnReceiveButtonClick"), vOBJ));
+			TM_MissionInfoCtrl vInfo = vOBJ.AddComponent<TM_MissionInfoCtrl>();
+			GameObject[] vSlots = new GameObject[TM_MissionMGR.m_iCHALLENGE_MISSION_COUNT];
+			for (int i = 0; i < vSlots.Length; i++)
+				MissionRow(vSlots[i] = Child(vOBJ, "mission" + (i + 1)));
+			Set(vInfo, "m_vChallengeMissionList", vSlots);
+			GameObject[] vArrows = (GameObject[])Fill(vInfo, "m_vSelectChallenge", vOBJ, Names(typeof(TM_ChallengeArrow)));
+			for (int i = 0; i < vArrows.Length; i++)
+			{
+				TM_IndexCtrl vIndex = vArrows[i].AddComponent<TM_IndexCtrl>();
+				vIndex.a_iIndex = i;
+				Button(vArrows[i], out _).onClick.Add(With(new EventDelegate(vInfo, "ResetSelectChallengeINFO"), vIndex));
+			}
+			Drop(vInfo, "m_vMission");
+			Close(vOBJ);
 		});
 		// The attendance book: 28 days, each with its day number, reward and marks; the opening tween goes on to today's
 		// reward (the day's complete mark tweens, then receives it); closes itself.
@@ -82,6 +89,20 @@ public static partial class PlayerSetup
 		});
 	}
 
+	// A mission row: the progress in its own group, the reward icons per atlas, the move and receive buttons.
+	static void MissionRow(GameObject vOBJ)
+	{
+		TM_MissionCtrl vRow = vOBJ.AddComponent<TM_MissionCtrl>();
+		Drop(vRow, "m_vAttendDay", "m_vAdvLoopTitle", "m_vQuestionIMG", "m_vTodayIMG", "m_vButtonLocalize", "m_vProgressBar");
+		((UILocalize)Get(vRow, "m_vTitle")).gameObject.AddComponent<UILabel>();
+		((UILocalize)Get(vRow, "m_vContents")).gameObject.AddComponent<UILabel>();
+		UILabel vProgress = (UILabel)Get(vRow, "m_vProgress");
+		vProgress.transform.SetParent(Child(vOBJ, "progress").transform, false);
+		Fill(vRow, "m_vRewardIMG", vOBJ, new[] { "reward_interface", "reward_element", "reward_item" });
+		Button((GameObject)Get(vRow, "m_vMoveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnMoveButtonClick"), vOBJ));
+		Button((GameObject)Get(vRow, "m_vReceiveBTN"), out _).onClick.Add(With(new EventDelegate(vRow, "OnReceiveButtonClick"), vOBJ));
+	}
+
 	// The town's ranking button, and the rankings: the category and page buttons, the class and part lists with their
 	// items, my rank and a ranked row (rank, level, nick; class icons, the category marks, the top-3 sprite).
 	static void RankingButton(Component vUI)
@@ -89,6 +110,7 @@ public static partial class PlayerSetup
 		Touch(Child(vUI.gameObject, "ranking"), (MonoBehaviour)vUI, "OpenTotalRanking");
 	}
 
+	// The town's marks of today's unfinished missions: one per stage type, with its count left, hidden until a mission sets it.
 	static void RegisterRankings()
 	{
 		Resources.RegisterPrefab("popup_total_ranking", vOBJ =>
@@ -148,7 +170,7 @@ public static partial class PlayerSetup
 	}
 
 	// The settings: the tabs and pages of the game, language and general setups, each setup's controls on its page;
-	// the potion steps, save, close, sign-out and the account's deletion as buttons.
+	// the potion, quality and sound steps, save, close, sign-out and the account's deletion as buttons.
 	static void RegisterSettings()
 	{
 		Resources.RegisterPrefab("popup_setting", vOBJ =>
@@ -162,8 +184,16 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vDeviceSetup"), vGroups[3]);
 			Setup(Get(vSetting, "m_vLanguageSetup"), vGroups[4]);
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);
-			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
+			foreach (string strButton in new[] { "BattleFieldAutoUsePotionIncrease", "SuppressionAutoUsePotionIncrease", "GraphicQualityDecrease", "GraphicQualityIncrease",
+												  "GameSoundDecrease", "GameSoundIncrease", "Save", "OnCloseSetting", "Signout", "LeaveGame" })
 				Button(Child(vOBJ, strButton), out _).onClick.Add(new EventDelegate(vSetting, strButton));
+			// the quality and sound sliders tell their change; the quality's apply button; the community widget's option
+			object vGame = Get(vSetting, "m_vGameSetup");
+			((UISlider)Get(vGame, "m_GraphicQualitySlider")).onChange.Add(new EventDelegate(vSetting, "GraphicQualityChange"));
+			((UISlider)Get(vGame, "m_GameSoundSlider")).onChange.Add(new EventDelegate(vSetting, "GameSoundChange"));
+			Button(((GameObject[])Get(vGame, "m_QualityApplys"))[0], out _).onClick.Add(new EventDelegate(vSetting, "GraphicQualityApply"));
+			Button((GameObject)Get(vGame, "m_NaverCafeApp"), out _).onClick.Add(new EventDelegate(vSetting, "ShowNaverCafeApp"));
+			((GameObject)Get(vGame, "m_NaverCafeCheck")).AddComponent<UISprite>();
 			// the coupon and the customer centre: web pages whose addresses the localisation holds
 			UrlButton((GameObject)Get(Get(vSetting, "m_vGeneralCheckup"), "m_CouponButton"), vSetting, "CouponRegist", "text_key_url_coupon");
 			UrlButton(Child(vGroups[5], "CustomerCenterLink"), vSetting, "CustomerCenterLink", "text_key_url_cs");

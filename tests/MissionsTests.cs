@@ -13,9 +13,9 @@ public class MissionsTests
 
 
 	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions.
-	// The day is given once: a later entry the same day opens no book.
+	// The day is given once: a later entry the same day opens no book; the next day's entry gives day 2: 200 gold.
 	[Fact]
-	public void AttendanceGivesTodaysReward()
+	public void AttendanceGivesTodaysReward_TheNextDayTheNextDays()
 	{
 		TestGame.EnterTown("mis-att", "misatt", true);
 		string strBook = TestGame.m_strAttendance;
@@ -33,6 +33,18 @@ public class MissionsTests
 
 		TestGame.EnterTown("mis-att", "misatt", true);
 		Assert.DoesNotContain(strBook, TestGame.Screen());
+
+		// a day later: the day the server stamped for day 2 is yesterday
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-att");
+		TM_GameServer.Row vDay2 = vAcc.m_dicMISSIONs.Values.First(r => r.L("Mission ID") == 50002);
+		vDay2["CreateTick"] = new DateTime(vDay2.L("CreateTick")).AddDays(-1).Ticks.ToString();
+		TestGame.EnterTown("mis-att", "misatt", true);
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 200) + "\""));
+		Assert.Contains(strBook + "day2/m_vCompleteBTN", TestGame.Screen());
+		Assert.Equal(1200L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(1L, vAcc.m_dicMISSIONs.Values.First(r => r.L("Mission ID") == 50002).L("Rewarded"));
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Program.Execute("touch " + strBook + "close");
 	}
 
 	// Achieve -> archive -> achievements: the loop missions with their progress and rewards.
@@ -51,6 +63,46 @@ public class MissionsTests
 		Assert.Contains("/progress/m_vProgress  \"0 / 20\"", strScreen);
 		Assert.Contains("/reward_interface  [icon_resource_gold]", strScreen);
 		Assert.Contains("/m_vRewardVALUE  \"200\"", strScreen);
+	}
+
+	// A stage played to its end counts for the missions: today's mission (one adventure) is finished and its 100 gold
+	// received; the achievements show one stage cleared of 3 and two monsters of 20, kept on the server.
+	[Fact]
+	public void APlayedStageCountsForTheMissions_TodaysFinishedMissionGivesItsReward()
+	{
+		TestGame.EnterTown("mis-3", "mis3");
+		Assert.Contains("/ui_castle_town01/outline_label_mission  \"1\"", TestGame.Screen());	// the town's mark: one adventure left today
+		Program.Execute("touch /ui_castle_town01/btn_stage");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001"));
+		Program.Execute("touch /ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic"));
+		Program.Execute("touch /ui_scene_stage/m_vRootUI/m_vPrepareWindow/Explore_Basic");
+		Assert.True(TestGame.PlayToResult("ui_stage_1001"));
+		Program.Execute("touch /ui_stage_1001/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001/Perfect"));
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-3");
+		Assert.True(TestGame.RunUntil(() => vAcc.m_dicMISSIONs.Values.Any(r => r.L("Mission ID") == 30001 && r.L("Progress") == 1), 10f));
+
+		TestGame.EnterTown("mis-3", "mis3");
+		Assert.DoesNotContain("outline_label_mission", TestGame.Screen());
+		string strRow = m_strPopups + "popup_mission(Clone)/m_vDailyGrid/ui_mission(Clone)/";
+		foreach (string strList in new[] { "OnOpenMissionPopup", "OnOpenArchivePopup" })
+		{
+			Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+			Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/" + strList));
+			Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/" + strList);
+			if (strList == "OnOpenArchivePopup") break;
+			Assert.True(TestGame.Shows(strRow + "progress/m_vProgress  \"1 / 1\""));
+			Assert.Contains(strRow + "m_vTitle  \"Today's adventure\"", TestGame.Screen());
+			Program.Execute("touch " + strRow + "m_vReceiveBTN");
+			Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+			Assert.Equal(1280L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+			Program.Execute("touch " + TestGame.m_strTownOK);
+			Program.Execute("touch " + m_strPopups + "popup_mission(Clone)/close");
+			Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(m_strPopups + "popup_mission(Clone)"), 10f));
+		}
+		Assert.True(TestGame.Shows("/progress/m_vProgress  \"1 / 3\""));
+		Assert.Contains("/progress/m_vProgress  \"2 / 20\"", TestGame.Screen());
 	}
 
 	// A finished achievement (its progress kept on the server): its row's receive button gives the chart's 200 gold
@@ -81,6 +133,36 @@ public class MissionsTests
 		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<TM_StageUI>() != null, 30f));
 	}
 
+	// The challenge missions: the first chapter's eight, one after another (the first finished on the server); its reward
+	// received, the chapter counts one of eight done.
+	[Fact]
+	public void TheChallengeMissionsListAChapter_AFinishedOneGivesItsReward()
+	{
+		TestGame.EnterTown("mis-4", "mis4");
+		TM_GameServer.Account vAcc = TestGame.a_vServer.a_vState.FindByID("mis-4");
+		foreach (TM_GameServer.Row vRow in vAcc.m_dicMISSIONs.Values)
+			if (vRow.L("Mission ID") == 20001) { vRow["Complete"] = "1"; vRow["Progress"] = "1"; }
+		TestGame.EnterTown("mis-4", "mis4");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Achieve");
+		Assert.True(TestGame.Shows(m_strPopups + "popup_archive(Clone)/OnOpenChallengeMissionPopup"));
+		Program.Execute("touch " + m_strPopups + "popup_archive(Clone)/OnOpenChallengeMissionPopup");
+		string strPopup = m_strPopups + "popup_mission_challenge(Clone)/";
+		Assert.True(TestGame.Shows(strPopup + "mission1/progress/m_vProgress  \"1 / 1\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strPopup + "m_vTitle  \"Challenge 1 (0/8)\"", strScreen);
+		Assert.Contains(strPopup + "mission8/progress/m_vProgress  \"0 / 8\"", strScreen);
+		Assert.Contains(strPopup + "mission2/m_vMoveBTN", strScreen);
+		Assert.DoesNotContain(strPopup + "mission2/m_vReceiveBTN", strScreen);
+		Assert.DoesNotContain(strPopup + "next", strScreen);		// one chapter only
+
+		Program.Execute("touch " + strPopup + "mission1/m_vReceiveBTN");
+		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 100) + "\""));
+		Assert.Equal(1100L, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Program.Execute("touch " + TestGame.m_strTownOK);
+		Assert.True(TestGame.Shows(strPopup + "m_vTitle  \"Challenge 1 (1/8)\""));
+		Assert.DoesNotContain(strPopup + "mission1/m_vReceiveBTN", TestGame.Screen());
+	}
+
 	// The town's ranking button: the characters of every account by EXP, 20 a page, with the own rank; the previous
 	// page of the first is refused, the next one goes on with rank 21; a class shows its characters only.
 	[Fact]
@@ -109,7 +191,12 @@ public class MissionsTests
 		Assert.Contains(strRow + "#4/rank  \"4\"", strScreen);
 		Assert.Contains(strRow + "#20/nick  \"rnko2\"", strScreen);
 		Assert.DoesNotContain(strRow + "#21", strScreen);
-		Assert.DoesNotContain("Refresh in 00:00:00", strScreen);
+		// the refresh of the next hour counts down
+		Func<string> vTimer = () => TestGame.Screen().Split('\n').First(l => l.Contains("m_vRankingRefreshTimerLabel"));
+		string strTimer = vTimer();
+		Assert.Contains("\"Refresh in ", strTimer);
+		Assert.DoesNotContain("Refresh in 00:00:00", strTimer);
+		Assert.True(TestGame.RunUntil(() => vTimer() != strTimer, 3f));
 
 		// the own row is not looked at; there is no page before the first; the next page goes on at rank 21
 		Program.Execute("touch " + strRow + "#2");

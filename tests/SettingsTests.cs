@@ -11,8 +11,10 @@ public class SettingsTests
 	const string m_strSetting = "/ui_castle_town01/m_vPopupUIs/popup_setting(Clone)/";
 
 
+	// The potion use, the graphics quality (applied) and the sound, each a step down or up, and the community widget's
+	// option: shown at once; saved, and read back and applied after a new start.
 	[Fact]
-	public void TheOptionButtonOpensTheSettings_AChangedPotionUseIsSavedAndReadBack()
+	public void TheOptionButtonOpensTheSettings_ChangedOptionsAreSavedAndReadBackAtTheNextStart()
 	{
 		TestGame.EnterTown("set-1", "set1");
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
@@ -24,15 +26,32 @@ public class SettingsTests
 		// a step up of the battlefield's potion use: shown at once; saved, closed, and read back after a new start
 		Program.Execute("touch " + m_strSetting + "BattleFieldAutoUsePotionIncrease");
 		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
+		Program.Execute("touch " + m_strSetting + "GraphicQualityDecrease");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_QualityLevel  \"Medium\""));
+		Program.Execute("touch " + m_strSetting + "page_game/m_QualityApplys0");
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Program.Execute("touch " + m_strSetting + "GameSoundDecrease");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_GameSoundVolume  \"99%\""));
+		Assert.DoesNotContain(m_strSetting + "page_game/m_NaverCafeCheck", TestGame.Screen());
+		Program.Execute("touch " + m_strSetting + "page_game/m_NaverCafeApp");
+		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_NaverCafeCheck"));
 		Program.Execute("touch " + m_strSetting + "Save");
 		Program.Execute("touch " + m_strSetting + "OnCloseSetting");
 		EngineLoop.RunFrames(2);
 		Assert.DoesNotContain(m_strSetting, TestGame.Screen());
 
+		QualitySettings.SetQualityLevel(2);		// the engine's own quality, as a new start finds it
+		AudioListener.volume = 1f;
 		TestGame.EnterTown("set-1", "set1");
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Assert.Equal(0.99f, AudioListener.volume, 3);
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Option");
 		Assert.True(TestGame.Shows(m_strSetting + "page_game/m_BattleFieldAutoUsePotionLevel  \"35%\""));
-		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", TestGame.Screen());
+		strScreen = TestGame.Screen();
+		Assert.Contains(m_strSetting + "page_game/m_SuppressionAutoUsePotionLevel  \"30%\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_QualityLevel  \"Medium\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_GameSoundVolume  \"99%\"", strScreen);
+		Assert.Contains(m_strSetting + "page_game/m_NaverCafeCheck", strScreen);
 	}
 
 	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes
@@ -119,6 +138,27 @@ public class SettingsTests
 		Assert.StartsWith(TestGame.a_vServer.a_strBaseURL + "/data/cs?id=cpn-1&", WebPage(0));
 		Program.Execute("touch " + strWeb + "DoCLOSE");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+	}
+
+	// A content's explanation page: the first visit of the daily dungeon on a device opens it in the web view, closed
+	// with its close button; a later visit opens the prepare only.
+	[Fact]
+	public void AContentsFirstVisitOpensItsExplanationPage_ALaterOneDoesNot()
+	{
+		string strWeb = "/ui_castle_town01/m_vPopupUIs/popup_inapp_webview(Clone)/", strPrepare = "/ui_castle_town01/day_dungeon_prepare_popup(Clone)/m_vInsertCostLabel";
+		for (int i = 0; i < 2; i++)
+		{
+			TestGame.EnterTown("exp-1", "exp1");
+			if (i == 0) TM_ResMGR.a_inst.a_CheckDailyExplanation = false;	// a device that has not opened it yet
+			Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
+			Assert.True(TestGame.Shows(strPrepare));
+			if (i == 1) break;
+			Assert.True(TestGame.Shows(strWeb + "DoCLOSE"));
+			Assert.Equal(TestGame.a_vServer.a_strBaseURL + "/data/explanation.html", WebPage(0));
+			Program.Execute("touch " + strWeb + "DoCLOSE");
+			Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+		}
+		Assert.DoesNotContain(strWeb, TestGame.Screen());
 	}
 
 	// The address of the web view's page in its history.

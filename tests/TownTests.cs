@@ -213,10 +213,10 @@ public class TownTests
 	public void TheCompassShowsOnceTheDaysMissionsAreDone_AShortcutWalksToItsNPC_ThereItOpensItsPreparePopup()
 	{
 		TestGame.EnterTown("town-cm-1", "CmA");
-		Assert.Contains(m_strTown + "mission_mark_mission/count/label  \"5\"", TestGame.Screen());
+		Assert.Contains(m_strTown + "mission_mark_mission/count/label  \"1\"", TestGame.Screen());
 		Assert.DoesNotContain(m_strTown + "button_1", TestGame.Screen());
 		foreach (TM_GameServer.Row vRow in TestGame.a_vServer.a_vState.FindByID("town-cm-1").m_dicMISSIONs.Values)
-			if (vRow.L("Mission ID") == 10001) { vRow["Complete"] = "1"; vRow["Progress"] = "5"; }
+			if (vRow.L("Mission ID") == 10001) { vRow["Complete"] = "1"; vRow["Progress"] = "1"; }
 		TestGame.EnterTown("town-cm-1", "CmA");
 		Assert.DoesNotContain("mission_mark", TestGame.Screen());
 
