@@ -71,7 +71,7 @@ public class MissionsTests
 	public void APlayedStageCountsForTheMissions_TodaysFinishedMissionGivesItsReward()
 	{
 		TestGame.EnterTown("mis-3", "mis3");
-		Assert.Contains("/ui_castle_town01/outline_label_mission  \"1\"", TestGame.Screen());	// the town's mark: one adventure left today
+		Assert.Contains("/ui_castle_town01/mission_mark_mission/count/label  \"1\"", TestGame.Screen());	// the town's mark: one adventure left today
 		Program.Execute("touch /ui_castle_town01/btn_stage");
 		Assert.True(TestGame.Shows("/ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001"));
 		Program.Execute("touch /ui_scene_stage/m_vChapterParent/stageset_chapter1(Clone)/stage_1001");
@@ -84,7 +84,7 @@ public class MissionsTests
 		Assert.True(TestGame.RunUntil(() => vAcc.m_dicMISSIONs.Values.Any(r => r.L("Mission ID") == 30001 && r.L("Progress") == 1), 10f));
 
 		TestGame.EnterTown("mis-3", "mis3");
-		Assert.DoesNotContain("outline_label_mission", TestGame.Screen());
+		Assert.DoesNotContain("mission_mark_mission", TestGame.Screen());
 		string strRow = m_strPopups + "popup_mission(Clone)/m_vDailyGrid/ui_mission(Clone)/";
 		foreach (string strList in new[] { "OnOpenMissionPopup", "OnOpenArchivePopup" })
 		{
