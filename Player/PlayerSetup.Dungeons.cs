@@ -165,4 +165,22 @@ public static partial class PlayerSetup
 		Fill(vResult, "m_vResultGradeTransform", vResult.gameObject, Prefix("place_", vGrades));
 		vResult.gameObject.SetActive(false);
 	}
+
+	// The raid's play panel: a bot's name, face and revival button, and the damage, share and slider of the host and
+	// each bot.
+	static void RaidPanel(TM_GamePanelCtrl vPanel, GameObject vOBJ)
+	{
+		Fill(vPanel, "m_vBotName", vOBJ, new[] { "bot0_name", "bot1_name" });
+		Fill(vPanel, "m_vBotIcon", vOBJ, new[] { "bot0_icon", "bot1_icon" });
+		Fill(vPanel, "m_vBotRivivalButton", vOBJ, new[] { "bot0_revival", "bot1_revival" });
+		foreach (string strField in new[] { "m_vDamageCalcLabel", "m_vDamageCalcPercentLabel", "m_vDamageSlider" })
+			Fill(vPanel, strField, vOBJ, Prefix(strField.Substring(3) + "_", new[] { "host", "bot0", "bot1" }));
+	}
+
+	// The raid's result: the host's and each bot's face, level, name, share of the damage and its slider.
+	static void RaidResult(TM_ResultCtrl vResult, GameObject vOBJ)
+	{
+		foreach (string strField in new[] { "m_vRaidCharClassIcon", "m_vRaidCharLevelLabel", "m_vRaidCharNickNameLabel", "m_vRaidContributionLabel", "m_vRaidSlider" })
+			Fill(vResult, strField, vOBJ, Prefix(strField.Substring(3) + "_", new[] { "host", "bot0", "bot1" }));
+	}
 }

@@ -116,6 +116,7 @@ public static partial class PlayerSetup
 			// a raid's two bots and the damage bar's names (the host's, then the bots')
 			Fill(vPanel, "m_vBotInfo", vOBJ, new[] { "bot0", "bot1" });
 			Fill(vPanel, "m_vDamageBarCharName", vOBJ, new[] { "damage_host", "damage_bot0", "damage_bot1" });
+			RaidPanel(vPanel, vOBJ);
 			// the chat preview: the last three chat lines, a name and a message each, in its view
 			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");
 			Fill(vChat, "m_vChatLabel", vChat.gameObject, new[] { "name0", "name1", "name2" });
@@ -159,6 +160,7 @@ public static partial class PlayerSetup
 			Fill(vMenu, "m_vSprite", vMenu.gameObject, new[] { "sprite0", "sprite1" });
 			Cutscene((TM_CutsceneCtrl)Get(vResult, "m_vCutsceneCtrl"), vResult, "CloseReslutWindow");
 			ArenaResult(vResult, vOBJ);
+			RaidResult(vResult, vOBJ);
 			// the buttons: back to the stage select, the next stage, revive, give up, quit and resume
 			ResultButton(vSuccess[0], vResult, "OnFinishStage", vExit);
 			ResultButton(vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), "btt_next_stage_enable")], vResult, "DoNext", vExit);

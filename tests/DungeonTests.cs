@@ -224,7 +224,8 @@ public class DungeonTests
 
 	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
 	// difficulty's grade, slot 1 the player and two empty slots, filled with helpers from the friend list. The start
-	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid.
+	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid with the helpers beside the
+	// player; the clear shows the ticket's pieces, paid on leaving.
 	[Fact]
 	public void TheRaidsPartyIsFilledWithHelpers_TheStartWantsATicketAndAFullPartyThenTakesAKey()
 	{
@@ -250,6 +251,7 @@ public class DungeonTests
 
 		// the two empty slots filled from the friend list's helpers (after the player's other characters)
 		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)";
+		List<string> vNames = new List<string>();
 		foreach (string strSlot in new[] { "slot2", "slot3" })
 		{
 			Program.Execute("touch " + m_strRaid + strSlot);
@@ -258,6 +260,7 @@ public class DungeonTests
 			string strName = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strHelper + "/m_vNickNameLabel")).Split('"')[1];
 			Program.Execute("touch " + strHelper);
 			Assert.True(TestGame.Shows(m_strRaid + strSlot + "/nickname  \"" + strName + "\""));
+			vNames.Add(strName);
 		}
 		long lKeys = Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key];
 		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
@@ -265,5 +268,24 @@ public class DungeonTests
 		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
 		Assert.True(TestGame.Shows("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/damage_host  \"DungeonSeven\""));
+		Assert.Contains("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/bot1_name  \"" + vNames[1] + "\"", TestGame.Screen());
+
+		// played with the helpers to the clear: the ticket's two pieces at easy's grade shown, then paid on leaving
+		const string strCards = "/ui_stage_raid/m_vPopupUIs/popup_shop_result(Clone)/", strAttack = "/ui_stage_raid/m_vGameUIs/in_game_stick(Clone)/Attack";
+		int iItems = Account("dungeon-7").m_vITEMs.Count, iFrame = 0;
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/")) Program.Execute("press " + strAttack);
+			return strNow.Contains(strCards + "ok");
+		}, 40));
+		Assert.Contains(strCards + "m_vItemGrid/ui_item(Clone)#2/m_vItemRarity  \"Advanced\"", TestGame.Screen());
+		Program.Execute("touch " + strCards + "ok");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strCards), 10));
+		Assert.Contains("/ui_stage_raid/m_vPopupUIs/result_window(Clone)/RaidCharNickNameLabel_bot0  \"" + vNames[0] + "\"", TestGame.Screen());
+		Program.Execute("touch /ui_stage_raid/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(2, Account("dungeon-7").m_vITEMs.Skip(iItems).Count(v => v.L("Grade") == 1));
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the dungeons' web calls. A daily dungeon start takes its key
 // or its odin (the daily cost of the difficulty and rate with the reward row's price) and rolls the reward from
 // the shop's gamble group; a Tower of Kaya start takes its key for a floor no higher than the one above the highest
-// cleared, with the floor's reward; the result pays the reward on a clear and counts the stage. The territories'
+// cleared, with the floor's reward; a raid start takes its key and rolls the chosen ticket's gear; the result pays
+// the reward on a clear and counts the stage. The territories'
 // state that the subjugation's prepare window reads; a subjugation's gold, EXP and drops saved as it is played and
 // on leaving, held to the stage's limits. Read from the shipped charts and the server's tables.
 using System;
@@ -108,6 +109,8 @@ namespace TM_GameServer
 
 			int iRate = Math.Max(1, c.I(7));
 			vAcc.m_vPveRewards.Clear();
+			vAcc.m_vPveItems.Clear();
+			ChartRow("TM_ITEM_CHART", 0);
 			if (vStage["btType"].AsInt == 3)
 			{
 				// the daily dungeon: today's element at rate 1 by a key, else odin; the stones of the reward row
@@ -143,14 +146,24 @@ namespace TM_GameServer
 			}
 			else if (vStage["btType"].AsInt == 5)
 			{
-				// the raid: a key
+				// the raid: a key; the chosen ticket's reward (its gamble group): as many pieces of its kind (weapon,
+				// armor, sub-weapon, accessory by the parts TM_EquipPart groups so) for the character's class as its
+				// rank, at the grade of its difficulty, paid by a clear
+				Row vTicket = ConfigRows("Shop").FirstOrDefault(v => v.L("TabIndex") == 103 && v.L("GambleGroupID") == c.L(7));
+				if (vTicket == null)
+					return Result(-1);
 				if (Count(vAcc, m_iRaidKey) <= 0)
 					return Result(-30);
 				vAcc.m_dicResources[m_iRaidKey] = Count(vAcc, m_iRaidKey) - 1;
+				int[] vParts = new[] { new[] { 0 }, new[] { 1, 2, 6 }, new[] { 3, 4, 5 }, new[] { 7, 8, 9 } }[vTicket.L("ID") % 103000 / 100];
+				int iClassCode = 1 << ((int)vChar.L("Class ID") - 1);
+				List<JSONNode> vGEARs = s_dicCharts["TM_ITEM_CHART"].Values.Where(v => vParts.Contains(v["btEquipPartID"].AsInt) && (v["iClassCode"].AsInt & iClassCode) != 0).ToList();
+				for (int i = 0; i < vTicket.L("Rank"); i++)
+					vAcc.m_vPveItems.Add(NewItem(vAcc.m_btSlotIndex, vGEARs[m_vRandom.Next(vGEARs.Count)]["iID"].AsInt, (int)vTicket.L("Difficult"), 0, 1));
 			}
 			vAcc.m_iPveStage = c.I(5);
 
-			return Answer(0, One(R("Result", 0, "lEXP", vChar.L("EXP"))), Resources(vAcc), new Row[0],
+			return Answer(0, One(R("Result", 0, "lEXP", vChar.L("EXP"))), Resources(vAcc), vAcc.m_vPveItems,
 						  vAcc.m_vPveRewards.Select(kv => R("GoodsType", kv.Key, "Count", kv.Value)));
 		}
 
@@ -172,6 +185,9 @@ namespace TM_GameServer
 			long lFlag = iStage + vChar.L("EXP") + vAcc.m_vITEMs.Where(v => v["Slot Index"] == strSlot && v.L(strSet) == 1).Sum(v => v.L("Grade") + v.L("Upgrade") + v.L("EXP"));
 			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
 			long lStageEXP = vUnits["TM_SPAWN_CHART"].Childs.Sum(vSpawn => vUnits["TM_UNIT_CHART"].Childs.Where(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt).Sum(v => v["lEXP"].AsLong + v["lDropEXP"].AsLong));
+			// and the stage's own EXP that a clear adds, at the best rank's reward rate (with the units' raised above NotBad's)
+			JSONNode vRates = ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102);
+			lStageEXP += (long)(vStage["lEXP"].AsLong * vRates["fParam0"].AsFloat + (vRates["fParam0"].AsFloat - vRates["fParam2"].AsFloat) * lStageEXP);
 			bool bCode = false;
 			for (long l = lFlag; l <= lFlag + lStageEXP && !bCode; ++l)
 				bCode = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(l.ToString(CultureInfo.InvariantCulture) + c.S(2)))).ToLowerInvariant() == c.S(8);
@@ -182,7 +198,10 @@ namespace TM_GameServer
 			if (bClear)
 				foreach (KeyValuePair<int, int> kv in vAcc.m_vPveRewards)
 					vAcc.m_dicResources[m_dicGoodsResources[kv.Key]] = Count(vAcc, m_dicGoodsResources[kv.Key]) + kv.Value;
+			List<Row> vITEMs = bClear ? vAcc.m_vPveItems.ToList() : new List<Row>();
+			vAcc.m_vITEMs.AddRange(vITEMs);
 			vAcc.m_vPveRewards.Clear();
+			vAcc.m_vPveItems.Clear();
 			vAcc.m_iPveStage = 0;
 
 			Row vRow = vAcc.m_vSTAGEs.FirstOrDefault(v => v["Slot Index"] == strSlot && v.L("Stage ID") == iStage);
@@ -195,7 +214,7 @@ namespace TM_GameServer
 			vRow[strRank] = Text(vRow.L(strRank) + 1);
 			if (bClear) vRow["Last Clear"] = Text(DateTime.Now);
 
-			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(vRow), new Row[0]);
+			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(vRow), vITEMs);
 		}
 	}
 }
