@@ -48,14 +48,14 @@ public class DungeonTests
 
 	const string m_strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
 
-	// Without a key the dungeon costs odin (the rate's cost and the reward's price): with too little the game sends to
-	// the odin shop; with enough it asks, then the start takes the odin.
+	// Without a key the dungeon costs odin (the rate's cost and the reward's price, as shown): with less than both the
+	// game sends to the odin shop; with enough it asks, then the start takes the odin.
 	[Fact]
 	public void WithoutAKeyTheDailyDungeonCostsOdin_TooLittleOdinSendsToTheShop()
 	{
 		TestGame.EnterTown("dungeon-2", "DungeonTwo");
 		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.daily_key] = 0;
-		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 4;
+		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 9;	// the rate's cost (5), not the reward's price with it
 		TestGame.EnterTown("dungeon-2", "DungeonTwo");
 		Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
 		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel  \"x10\""));
@@ -92,7 +92,7 @@ public class DungeonTests
 	}
 
 	// A sweep of three runs with the gold boost on (two boosts left): a row per run, the first two with the boost's
-	// gold; the gold counted up, the boosts and three tickets used.
+	// gold; the gold and EXP counted up, the boosts and three tickets used.
 	[Fact]
 	public void AClearedStageIsSweptThreeTimesWithAGoldBoost_ARowPerRunAndTheBoostsAndTicketsUsed()
 	{
@@ -108,6 +108,7 @@ public class DungeonTests
 		Assert.Contains(strRows + "/Gold  \"100 (+75)\"", strScreen);
 		Assert.Contains(strRows + "#2/Gold  \"100 (+75)\"", strScreen);
 		Assert.Contains(strRows + "#3/Gold  \"100\"", strScreen);
+		Assert.Contains(m_strPrepare + "m_vSuppressResult/m_vResultExp  \"150 EXP\"", strScreen);
 		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"0\"", strScreen);
 		Assert.Contains(m_strPrepare + "Suppression_count  \"x 2\"", strScreen);
 		Assert.Equal(2, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.suppress_boost]);

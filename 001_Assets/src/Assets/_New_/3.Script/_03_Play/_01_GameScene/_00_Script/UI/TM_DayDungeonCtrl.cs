@@ -865,7 +865,7 @@ public class TM_DayDungeonCtrl : TM_SimpleComp
         }
 
         if (TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.daily_key) <= 0 &&
-            TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.odin) < m_iNeedOdinCount)
+            TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(TM_ResourceType.odin) < m_iNeedOdinCount + m_vCurrentReward.a_iPriceValue)
         {
             TM_SquareUI vSquareUI = TM_UIBase.a_vCurrentUI as TM_SquareUI;
            m_vRequestMsgUI = TM_UIBase.a_vCurrentUI.MessageBox(TM_MBType.TwoButton,
