@@ -1,6 +1,7 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup.
+// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup, its party of a helper and a
+// friend, played to its reward.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -224,13 +225,16 @@ public class DungeonTests
 	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
 
 	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
-	// difficulty's grade, slot 1 the player and two empty slots, filled with helpers from the friend list. The start
-	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid with the helpers beside the
-	// player; the clear shows the ticket's pieces, paid on leaving.
+	// difficulty's grade, slot 1 the player and two empty slots, filled from the friend list with a raid helper and a
+	// friend (their character as the server has it). The start wants a ticket, then every slot filled; then it takes a
+	// raid key and loads the raid with the two beside the player; the clear shows the ticket's pieces, paid on leaving.
 	[Fact]
 	public void TheRaidsPartyIsFilledWithHelpers_TheStartWantsATicketAndAFullPartyThenTakesAKey()
 	{
+		TestGame.EnterTown("dungeon-7f", "DungeonFriend");
 		TestGame.EnterTown("dungeon-7", "DungeonSeven");
+		Account("dungeon-7").m_dicFriends[Account("dungeon-7f").m_lSerialNO] = System.DateTime.MinValue;
+		Account("dungeon-7f").m_dicFriends[Account("dungeon-7").m_lSerialNO] = System.DateTime.MinValue;
 		Program.Execute("call TM_SquareUI.RaidPrepareBegin");
 		const string strLevels = m_strRaid + "m_vRaidDifficultyGrid/ui_item_raid_difficulty(Clone)", strTickets = m_strRaid + "m_vRaidRewardGrid/ui_item_raid_reward(Clone)";
 		Assert.True(TestGame.Shows(m_strRaid + "slot1/nickname  \"DungeonSeven\""));
@@ -250,26 +254,26 @@ public class DungeonTests
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_insert_raid") + "\""));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 
-		// the two empty slots filled from the friend list's helpers (after the player's other characters)
-		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)";
-		List<string> vNames = new List<string>();
-		foreach (string strSlot in new[] { "slot2", "slot3" })
-		{
-			Program.Execute("touch " + m_strRaid + strSlot);
-			string strHelper = strFriends + (strSlot == "slot2" ? "#3" : "#4");
-			Assert.True(TestGame.Shows(strHelper + "/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
-			string strName = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strHelper + "/m_vNickNameLabel")).Split('"')[1];
-			Program.Execute("touch " + strHelper);
-			Assert.True(TestGame.Shows(m_strRaid + strSlot + "/nickname  \"" + strName + "\""));
-			vNames.Add(strName);
-		}
+		// the two empty slots filled from the friend list: a raid helper (after the player's other characters), then the
+		// friend (the list again, without the helper taken)
+		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)", strFriend = "/m_vNickNameLabel  \"DungeonFriend\"";
+		Program.Execute("touch " + m_strRaid + "slot2");
+		Assert.True(TestGame.Shows(strFriends + "#3/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
+		string strHelper = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strFriends + "#3/m_vNickNameLabel")).Split('"')[1];
+		Program.Execute("touch " + strFriends + "#3");
+		Assert.True(TestGame.Shows(m_strRaid + "slot2/nickname  \"" + strHelper + "\""));
+		Program.Execute("touch " + m_strRaid + "slot3");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strFriend) && !TestGame.Screen().Contains("/m_vNickNameLabel  \"" + strHelper + "\""), 10));
+		string strRow = TestGame.Screen().Split('\n').Single(l => l.EndsWith(strFriend));
+		Program.Execute("touch " + strRow.Substring(0, strRow.IndexOf(strFriend)));
+		Assert.True(TestGame.Shows(m_strRaid + "slot3/nickname  \"DungeonFriend\""));
 		long lKeys = Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key];
 		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
 		Assert.True(TestGame.Shows("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/damage_host  \"DungeonSeven\""));
-		Assert.Contains("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/bot1_name  \"" + vNames[1] + "\"", TestGame.Screen());
+		Assert.Contains("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/bot1_name  \"DungeonFriend\"", TestGame.Screen());
 
 		// played with the helpers to the clear: the ticket's two pieces at easy's grade shown, then paid on leaving
 		const string strCards = "/ui_stage_raid/m_vPopupUIs/popup_shop_result(Clone)/", strAttack = "/ui_stage_raid/m_vGameUIs/in_game_stick(Clone)/Attack";
@@ -284,7 +288,7 @@ public class DungeonTests
 		Assert.Contains(strCards + "m_vItemGrid/ui_item(Clone)#2/m_vItemRarity  \"Advanced\"", TestGame.Screen());
 		Program.Execute("touch " + strCards + "ok");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strCards), 10));
-		Assert.Contains("/ui_stage_raid/m_vPopupUIs/result_window(Clone)/RaidCharNickNameLabel_bot0  \"" + vNames[0] + "\"", TestGame.Screen());
+		Assert.Contains("/ui_stage_raid/m_vPopupUIs/result_window(Clone)/RaidCharNickNameLabel_bot0  \"" + strHelper + "\"", TestGame.Screen());
 		Program.Execute("touch /ui_stage_raid/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
 		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 		Assert.Equal(2, Account("dungeon-7").m_vITEMs.Skip(iItems).Count(v => v.L("Grade") == 1));
