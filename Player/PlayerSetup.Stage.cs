@@ -120,6 +120,7 @@ public static partial class PlayerSetup
 			GameObject[] vRevival = (GameObject[])Fill(vPanel, "m_vBotRivivalButton", vOBJ, new[] { "revival_bot0", "revival_bot1" });	// a fallen bot's, for odin
 			for (int i = 0; i < vRevival.Length; i++) { Tap(vRevival[i], vPanel, "OnClickBot" + (i + 1) + "Resurrection"); vRevival[i].SetActive(false); }
 			Fill(vPanel, "m_vDamageBarCharName", vOBJ, new[] { "damage_host", "damage_bot0", "damage_bot1" });
+			RaidPanel(vPanel, vOBJ);
 			// the chat preview: the last three chat lines, a name and a message each, in its view
 			TM_ChatPreViewCtrl vChat = (TM_ChatPreViewCtrl)Get(vPanel, "m_vChatPreView");
 			Fill(vChat, "m_vChatLabel", vChat.gameObject, new[] { "name0", "name1", "name2" });
@@ -163,6 +164,7 @@ public static partial class PlayerSetup
 			Fill(vMenu, "m_vSprite", vMenu.gameObject, new[] { "sprite0", "sprite1" });
 			Cutscene((TM_CutsceneCtrl)Get(vResult, "m_vCutsceneCtrl"), vResult, "CloseReslutWindow");
 			ArenaResult(vResult, vOBJ);
+			RaidResult(vResult, vOBJ);
 			// the buttons: back to the stage select, the next stage, revive, give up, quit and resume
 			ResultButton(vSuccess[0], vResult, "OnFinishStage", vExit);
 			ResultButton(vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), "btt_next_stage_enable")], vResult, "DoNext", vExit);

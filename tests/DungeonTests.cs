@@ -1,6 +1,7 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup.
+// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup, its party of a helper and a
+// friend, played to its reward.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -48,14 +49,14 @@ public class DungeonTests
 
 	const string m_strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
 
-	// Without a key the dungeon costs odin (the rate's cost and the reward's price): with too little the game sends to
-	// the odin shop; with enough it asks, then the start takes the odin.
+	// Without a key the dungeon costs odin (the rate's cost and the reward's price, as shown): with less than both the
+	// game sends to the odin shop; with enough it asks, then the start takes the odin.
 	[Fact]
 	public void WithoutAKeyTheDailyDungeonCostsOdin_TooLittleOdinSendsToTheShop()
 	{
 		TestGame.EnterTown("dungeon-2", "DungeonTwo");
 		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.daily_key] = 0;
-		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 4;
+		Account("dungeon-2").m_dicResources[(int)TM_ResourceType.odin] = 9;	// the rate's cost (5), not the reward's price with it
 		TestGame.EnterTown("dungeon-2", "DungeonTwo");
 		Program.Execute("call TM_SquareUI.DayDungeonPrepareBegin");
 		Assert.True(TestGame.Shows(m_strDaily + "m_vInsertCostLabel  \"x10\""));
@@ -92,7 +93,7 @@ public class DungeonTests
 	}
 
 	// A sweep of three runs with the gold boost on (two boosts left): a row per run, the first two with the boost's
-	// gold; the gold counted up, the boosts and three tickets used.
+	// gold; the gold and EXP counted up, the boosts and three tickets used.
 	[Fact]
 	public void AClearedStageIsSweptThreeTimesWithAGoldBoost_ARowPerRunAndTheBoostsAndTicketsUsed()
 	{
@@ -108,6 +109,7 @@ public class DungeonTests
 		Assert.Contains(strRows + "/Gold  \"100 (+75)\"", strScreen);
 		Assert.Contains(strRows + "#2/Gold  \"100 (+75)\"", strScreen);
 		Assert.Contains(strRows + "#3/Gold  \"100\"", strScreen);
+		Assert.Contains(m_strPrepare + "m_vSuppressResult/m_vResultExp  \"150 EXP\"", strScreen);
 		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"0\"", strScreen);
 		Assert.Contains(m_strPrepare + "Suppression_count  \"x 2\"", strScreen);
 		Assert.Equal(2, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.suppress_boost]);
@@ -175,7 +177,7 @@ public class DungeonTests
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
 	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, played until a
-	// monster's gold and left from the pause window, the server holding what it paid.
+	// monster's gold and left from the pause window (its kills counted), the server holding what it paid.
 	[Fact]
 	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenIsPlayedAndLeftWithItsGoldSaved()
 	{
@@ -213,6 +215,7 @@ public class DungeonTests
 		Program.Execute("touch /ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vPauseButton");
 		const string strPause = "/ui_stage_subjugate/m_vPopupUIs/result_window(Clone)/";
 		Assert.True(TestGame.Shows(strPause + "gold  \"" + vChar.GetTotalStageGold() + "\""));
+		Assert.Contains(strPause + "subjugate_kills  \"" + vChar.GetTotalStageGold() / 10 + "\"", TestGame.Screen());	// a goblin's 10 gold each
 		long lStageGold = vChar.GetTotalStageGold(), lStageEXP = vChar.GetTotalStageExp();
 		Program.Execute("touch " + strPause + "pause_btt_exit");
 		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
@@ -223,12 +226,16 @@ public class DungeonTests
 	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
 
 	// The raid's popup: its two difficulties with their recommended ratings, four reward tickets at the chosen
-	// difficulty's grade, slot 1 the player and two empty slots, filled with helpers from the friend list. The start
-	// wants a ticket, then every slot filled; then it takes a raid key and loads the raid.
+	// difficulty's grade, slot 1 the player and two empty slots, filled from the friend list with a raid helper and a
+	// friend (their character as the server has it). The start wants a ticket, then every slot filled; then it takes a
+	// raid key and loads the raid with the two beside the player; the clear shows the ticket's pieces, paid on leaving.
 	[Fact]
 	public void TheRaidsPartyIsFilledWithHelpers_TheStartWantsATicketAndAFullPartyThenTakesAKey()
 	{
+		TestGame.EnterTown("dungeon-7f", "DungeonFriend");
 		TestGame.EnterTown("dungeon-7", "DungeonSeven");
+		Account("dungeon-7").m_dicFriends[Account("dungeon-7f").m_lSerialNO] = System.DateTime.MinValue;
+		Account("dungeon-7f").m_dicFriends[Account("dungeon-7").m_lSerialNO] = System.DateTime.MinValue;
 		Program.Execute("call TM_SquareUI.RaidPrepareBegin");
 		const string strLevels = m_strRaid + "m_vRaidDifficultyGrid/ui_item_raid_difficulty(Clone)", strTickets = m_strRaid + "m_vRaidRewardGrid/ui_item_raid_reward(Clone)";
 		Assert.True(TestGame.Shows(m_strRaid + "slot1/nickname  \"DungeonSeven\""));
@@ -248,22 +255,43 @@ public class DungeonTests
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + Localization.Get("text_key_ui_warning_insert_raid") + "\""));
 		Program.Execute("touch " + m_strBox + "OneButton/btn0");
 
-		// the two empty slots filled from the friend list's helpers (after the player's other characters)
-		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)";
-		foreach (string strSlot in new[] { "slot2", "slot3" })
-		{
-			Program.Execute("touch " + m_strRaid + strSlot);
-			string strHelper = strFriends + (strSlot == "slot2" ? "#3" : "#4");
-			Assert.True(TestGame.Shows(strHelper + "/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
-			string strName = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strHelper + "/m_vNickNameLabel")).Split('"')[1];
-			Program.Execute("touch " + strHelper);
-			Assert.True(TestGame.Shows(m_strRaid + strSlot + "/nickname  \"" + strName + "\""));
-		}
+		// the two empty slots filled from the friend list: a raid helper (after the player's other characters), then the
+		// friend (the list again, without the helper taken)
+		const string strFriends = m_strRaid + "m_vFriendListCTRL/m_vGrid/ui_raid_friend_item(Clone)", strFriend = "/m_vNickNameLabel  \"DungeonFriend\"";
+		Program.Execute("touch " + m_strRaid + "slot2");
+		Assert.True(TestGame.Shows(strFriends + "#3/m_vDivisionLabel  \"" + Localization.Get("text_key_raid_helper") + "\""));
+		string strHelper = TestGame.Screen().Split('\n').Single(l => l.StartsWith(strFriends + "#3/m_vNickNameLabel")).Split('"')[1];
+		Program.Execute("touch " + strFriends + "#3");
+		Assert.True(TestGame.Shows(m_strRaid + "slot2/nickname  \"" + strHelper + "\""));
+		Program.Execute("touch " + m_strRaid + "slot3");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strFriend) && !TestGame.Screen().Contains("/m_vNickNameLabel  \"" + strHelper + "\""), 10));
+		string strRow = TestGame.Screen().Split('\n').Single(l => l.EndsWith(strFriend));
+		Program.Execute("touch " + strRow.Substring(0, strRow.IndexOf(strFriend)));
+		Assert.True(TestGame.Shows(m_strRaid + "slot3/nickname  \"DungeonFriend\""));
 		long lKeys = Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key];
 		Program.Execute("touch " + m_strRaid + "m_vStageCTRL");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_raid", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(lKeys - 1, Account("dungeon-7").m_dicResources[(int)TM_ResourceType.raid_key]);
 		Assert.True(TestGame.Shows("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/damage_host  \"DungeonSeven\""));
+		Assert.Contains("/ui_stage_raid/m_vGameUIs/in_game_panel(Clone)/bot1_name  \"DungeonFriend\"", TestGame.Screen());
+
+		// played with the helpers to the clear: the ticket's two pieces at easy's grade shown, then paid on leaving
+		const string strCards = "/ui_stage_raid/m_vPopupUIs/popup_shop_result(Clone)/", strAttack = "/ui_stage_raid/m_vGameUIs/in_game_stick(Clone)/Attack";
+		int iItems = Account("dungeon-7").m_vITEMs.Count, iFrame = 0;
+		Program.Execute("call TM_GamePanelCtrl.OnSwitchAutoPlay none");
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && strNow.Contains(strAttack + "/")) Program.Execute("press " + strAttack);
+			return strNow.Contains(strCards + "ok");
+		}, 40));
+		Assert.Contains(strCards + "m_vItemGrid/ui_item(Clone)#2/m_vItemRarity  \"Advanced\"", TestGame.Screen());
+		Program.Execute("touch " + strCards + "ok");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strCards), 10));
+		Assert.Contains("/ui_stage_raid/m_vPopupUIs/result_window(Clone)/RaidCharNickNameLabel_bot0  \"" + strHelper + "\"", TestGame.Screen());
+		Program.Execute("touch /ui_stage_raid/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+		Assert.Equal(2, Account("dungeon-7").m_vITEMs.Skip(iItems).Count(v => v.L("Grade") == 1));
 	}
 }
