@@ -177,7 +177,7 @@ public class DungeonTests
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
 	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, played until a
-	// monster's gold and left from the pause window (its kills counted), the server holding what it paid.
+	// monster's gold and left from the pause window, the server holding what it paid.
 	[Fact]
 	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenIsPlayedAndLeftWithItsGoldSaved()
 	{
@@ -215,7 +215,6 @@ public class DungeonTests
 		Program.Execute("touch /ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vPauseButton");
 		const string strPause = "/ui_stage_subjugate/m_vPopupUIs/result_window(Clone)/";
 		Assert.True(TestGame.Shows(strPause + "gold  \"" + vChar.GetTotalStageGold() + "\""));
-		Assert.Contains(strPause + "subjugate_kills  \"" + vChar.GetTotalStageGold() / 10 + "\"", TestGame.Screen());	// a goblin's 10 gold each
 		long lStageGold = vChar.GetTotalStageGold(), lStageEXP = vChar.GetTotalStageExp();
 		Program.Execute("touch " + strPause + "pause_btt_exit");
 		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));

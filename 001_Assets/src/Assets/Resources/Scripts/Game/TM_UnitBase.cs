@@ -1001,7 +1001,6 @@ public class TM_UnitBase : TM_CompBase
 				if(TM_UnitType.None == m_eUnitTYPE && null!=TM_UIBase.a_vCurrentUI)
 				{
 					TM_UIBase.a_vCurrentUI.AddMissionValue(vAttackerUnitBaseDB, TM_MissionConditionType.mon_kill, 1);
-					vAttack.a_vColliderHost.a_vHostUnit.a_iMonsterKILL++;
 				}
 
                 TM_StageData vStageData = TM_GlobalChartMGR.a_inst.GetData<TM_StageData>(TM_ChartType.Stage, TM_ResMGR.a_inst.a_iCurrentStageID);
