@@ -166,13 +166,10 @@ public static partial class PlayerSetup
 		vResult.gameObject.SetActive(false);
 	}
 
-	// The raid's play panel: a bot's name, face and revival button, and the damage, share and slider of the host and
-	// each bot.
+	// The raid's play panel: the damage, share and slider of the host and each bot (the bots' names, faces and revival
+	// buttons are the game panel's).
 	static void RaidPanel(TM_GamePanelCtrl vPanel, GameObject vOBJ)
 	{
-		Fill(vPanel, "m_vBotName", vOBJ, new[] { "bot0_name", "bot1_name" });
-		Fill(vPanel, "m_vBotIcon", vOBJ, new[] { "bot0_icon", "bot1_icon" });
-		Fill(vPanel, "m_vBotRivivalButton", vOBJ, new[] { "bot0_revival", "bot1_revival" });
 		foreach (string strField in new[] { "m_vDamageCalcLabel", "m_vDamageCalcPercentLabel", "m_vDamageSlider" })
 			Fill(vPanel, strField, vOBJ, Prefix(strField.Substring(3) + "_", new[] { "host", "bot0", "bot1" }));
 	}
