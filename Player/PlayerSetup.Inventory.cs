@@ -8,7 +8,7 @@ public static partial class PlayerSetup
 	static void RegisterInventory()
 	{
 		// An item of the lists: its control, a touch area and the touch that shows it (OnItemClick).
-		foreach (string strItem in new[] { "ui_item", "ui_item_small" })
+		foreach (string strItem in new[] { "ui_item", "ui_item_small", "ui_item_dungeon_small" })
 		{
 			Resources.RegisterPrefab(strItem, vOBJ =>
 			{

@@ -246,6 +246,7 @@ public static partial class PlayerSetup
 		Fill(vPrepare, "m_vWarningTweens", vWindow, new[] { "warn_rating", "warn_ap", "warn_dp", "warn_hp" });
 		Set(vPrepare, "m_vRatingCompareColors", new[] { Color.white, Color.red, Color.blue });
 		Fill(vPrepare, "m_vStageStartLock", vWindow, new[] { "start_lock" });
+		Fill(vPrepare, "m_vNPCSprite", vWindow, (string[])Get(vPrepare, "m_strNPCSprite"));	// the NPC shown beside a stage's drops
 		TM_SuppressResultCtrl vSuppress = (TM_SuppressResultCtrl)Get(vPrepare, "m_vSuppressResult");
 		Set(vSuppress, "m_vViewPanel", Child(vSuppress.gameObject, "view").AddComponent<UIPanel>());
 	}

@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
 // adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
 // clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops,
-// counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; a revival takes odin. Everything is read from the shipped charts.
+// counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; the drops the
+// client reports then are checked against the start's grades and the drop groups and handed on by the commit; a revival takes odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,6 +26,8 @@ namespace TM_GameServer
 		{
 			m_dicAPIs.Add("tm_stage_start", StageStart);
 			m_dicAPIs.Add("tm_stage_result", StageResult);
+			m_dicAPIs.Add("tm_stage_result_item", c => SaveRows(c, StageResultItem));
+			m_dicAPIs.Add("tm_stage_result_item_commit", StageResultItemCommit);
 			m_dicAPIs.Add("tm_character_revival", CharacterRevival);
 		}
 
@@ -85,6 +88,10 @@ namespace TM_GameServer
 			for (int iTime = 0; iTime < Math.Max(3, iRuns); ++iTime)
 				for (int i = 0; i < vStage["iDropMAX"].AsInt; ++i)
 					vGrades.Add(R("Time Index", iTime, "Item Grade", m_vRandom.Next(vStage["iDropGradeMIN"].AsInt, vStage["iDropGradeMAX"].AsInt + 1)));
+			// the grades the drops may take: each rolled one, and as often again as the item boost of its run copies a drop
+			int iCopies = 1 + (int)ChartRow("TM_BOOST_CHART", 3)["fRate"].AsFloat;
+			vAcc.m_vDropGrades = vGrades.SelectMany(v => Enumerable.Repeat((int)v.L("Item Grade"), v.L("Time Index") < vUsed[2] ? iCopies : 1)).ToList();
+			vAcc.m_vDropItems.Clear();
 
 			return Answer(0, One(R("Result", 0, "lEXP", vChar.L("EXP"))), Resources(vAcc), vGrades,
 						  One(R("Used Gold Boost", vUsed[0], "Used Exp Boost", vUsed[1], "Used Item Boost", vUsed[2])), new Row[0]);
@@ -153,6 +160,42 @@ namespace TM_GameServer
 				m_vState.AddMail(vAcc.m_lSerialNO, 0, (int)TM_MailType.event_mail, "text_key_mail_reward", vReward["Level"].Value, string.Empty, vReward["ID"].AsInt, 0, vReward["Count"].AsLong);
 			return Answer(0, One(R("Result", 0)), Resources(vAcc), One(R("EXP", vChar.L("EXP"))), One(vRow),
 						  One(R("Levelup Mail", (int)(vRewards.Length > 0 ? TM_MailPreviewMsgType.Event : TM_MailPreviewMsgType.None))));
+		}
+
+		// a drop the client reports after the result (v4 slot, v5 stage, v6 its GUID, v7 item, v8 grade, v9-v14 its options
+		// and their rates): an item of the drop groups of the stage started or of its units, of a grade its start rolled
+		// and no drop took yet, goes into the slot's items until the commit; -3 otherwise (the client goes on without it)
+		int StageResultItem(Account vAcc, JSONNode vRow)
+		{
+			int iSlot = vRow["v4"].AsInt, iItem = vRow["v7"].AsInt, iGrade = vRow["v8"].AsInt;
+			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", vRow["v5"].AsInt);
+			if (vAcc.Char(iSlot) == null || vStage == null || vRow["v5"].AsInt != vAcc.m_iSaveStage || ChartRow("TM_ITEM_CHART", iItem) == null)
+				return -3;
+			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			List<int> vGroups = vUnits["TM_UNIT_CHART"].Childs.Select(v => v["iDropGroup"].AsInt).Append(vStage["iDropGroup"].AsInt).ToList();
+			if (!s_dicCharts["TM_ITEM_EXT_CHART"].Values.Any(v => v["iItemID"].AsInt == iItem && vGroups.Contains(v["iGroupID"].AsInt)) || !vAcc.m_vDropGrades.Remove(iGrade))
+				return -3;
+
+			Row vItem = NewItem(iSlot, iItem, iGrade, 0, 1);
+			for (int i = 0; i < m_iOptionCount; ++i)
+			{
+				vItem["OptionID" + i] = Text(vRow["v" + (9 + i * 2)].AsInt);
+				vItem["OptionRateID" + i] = Text(vRow["v" + (10 + i * 2)].AsFloat);
+			}
+			vAcc.m_vITEMs.Add(vItem);
+			vAcc.m_vDropItems.Add(vItem);
+			return 0;
+		}
+
+		// v1 game DB, v2 device id, v3 account: the drops added since the start, as the slot's item rows
+		JSONNode StageResultItemCommit(Call c)
+		{
+			Account vAcc = m_vState.Find(c.L(3));
+			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
+				return Result(-1);
+			List<Row> vItems = vAcc.m_vDropItems.ToList();
+			vAcc.m_vDropItems.Clear();
+			return Answer(0, One(R("Result", 0)), vItems);
 		}
 
 		// the level of the EXP by the level chart (each row's lEXP is that level's share)
