@@ -48,7 +48,8 @@ public class DropTests
 	}
 
 	// Each goblin drops an item of group 101 (the stage's two at most); the result window lists both, the server keeps
-	// them at the grades the window shows, and the inventory holds them with the server's GUIDs.
+	// them at the grades the window shows, the better-gear popup equips one, and the inventory holds them with the
+	// server's GUIDs.
 	[Fact]
 	public void TheSecondStagesGoblinsDropItems_TheResultListsThemAndTheInventoryHoldsThem()
 	{
@@ -58,6 +59,22 @@ public class DropTests
 		Assert.Equal(2, vListed.Length);
 		Assert.Equal(vListed, vDrops.Select(v => Localization.Get("text_key_item_" + v["Item ID"]) + " " + Localization.Get("text_key_rarity" + (v.L("Grade") + 1))).OrderBy(s => s));
 		Assert.All(vDrops, v => Assert.Contains(v["Item ID"], new[] { "1001", "1002" }));
+
+		// the drops (Advanced or Rare) beat the equipped Normal gear: the stage select offers the first one, and equips it
+		const string strShift = "/ui_scene_stage/m_vPopupUIs/popup_shiftitem(Clone)/";
+		Assert.True(TestGame.Shows(strShift + "m_vGainItem/m_vItemRarity"));
+		Assert.Contains(vListed, v => TestGame.Screen().Contains(strShift + "m_vGainItem/m_vItemRarity  \"" + v.Split(' ').Last() + "\""));
+		Assert.Contains(strShift + "m_vEquipItem/m_vItemRarity  \"" + Localization.Get("text_key_rarity1") + "\"", TestGame.Screen());
+		Program.Execute("touch " + strShift + "btn_equip");
+		Assert.True(TestGame.RunUntil(() => TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().a_vGEARs.Any(g => g != null && vDrops.Any(v => v.L("GUID") == g.a_lGUID)), 10));
+		Assert.Contains(vDrops, v => v["Gear SET0"] == "1");
+		// the next part's offer, if any, passed over
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			if (!TestGame.Screen().Contains(strShift)) return true;
+			Program.Execute("touch " + strShift + "btn_next");
+			return false;
+		}, 10));
 
 		Assert.Equal("14/50", InventoryCount());
 		Assert.All(vDrops, v => Assert.Contains(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().a_vITEMs, i => i.a_lGUID == v.L("GUID")));
