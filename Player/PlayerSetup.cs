@@ -27,6 +27,7 @@ public static partial class PlayerSetup
 		RegisterSkill();
 		RegisterDungeons();
 		RegisterArena();
+		RegisterBattlefield();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
