@@ -113,6 +113,7 @@ public static partial class PlayerSetup
 			// the player list buttons and the auto potion's on and off buttons (subjugation, battlefield)
 			Fill(vPanel, "m_vPlayerListButtons", vOBJ, Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_PlayerlistType", m_eFlags)));
 			Fill(vPanel, "m_vAutoUsePotionButton", vOBJ, Prefix("potion_", Names(typeof(TM_GamePanelCtrl).GetNestedType("TM_AutoUsePotion", m_eFlags))));
+			BattlefieldPanel(vPanel);
 			// a raid's two bots and the damage bar's names (the host's, then the bots')
 			Fill(vPanel, "m_vBotInfo", vOBJ, new[] { "bot0", "bot1" });
 			Fill(vPanel, "m_vDamageBarCharName", vOBJ, new[] { "damage_host", "damage_bot0", "damage_bot1" });

@@ -137,6 +137,10 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_KICKVOTESTART_REQ:	KickVoteStart(c, p.Read(new CS_KICKVOTESTART_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_KICKVOTE_REQ:		KickVoteCast(c, p.Read(new CS_KICKVOTE_REQ()));		break;
+				case (short)CS_PROTOCOL.CS_FRIENDINVITE_REQ:	FriendInvite(c, p.Read(new CS_FRIENDINVITE_REQ()));		break;
+				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
@@ -181,7 +185,7 @@ namespace TM_GameServer
 		int PickGroup(GROUP_TYPE eType, int iMapID)
 		{
 			if (eType == GROUP_TYPE.GAME_ROOM && iMapID != 0)
-				return ++m_iLastDungeon;
+				return BattlefieldGroup(iMapID) is int iGroup && iGroup != 0 ? iGroup : ++m_iLastDungeon;
 
 			int iCapacity = eType == GROUP_TYPE.GAME_ROOM ? m_iRoomCapacity : m_iChannelCapacity;
 			for (int iGroup = 1; ; ++iGroup)
