@@ -47,21 +47,27 @@ public static partial class PlayerSetup
 		Resources.RegisterPrefab("ui_item_field_playerlist", vOBJ =>
 		{
 			TM_FieldPlayerListItemCtrl vItem = vOBJ.AddComponent<TM_FieldPlayerListItemCtrl>();
-			Fill(vItem, "m_vItemLables", vOBJ, Names(typeof(TM_FieldPlayerListItemCtrl).GetNestedType("TM_UserLabel", m_eFlags)));
-			foreach (GameObject vIcon in (GameObject[])Fill(vItem, "m_vCharacterICONs", vOBJ, new[] { "class_berserker", "class_assassin", "class_warlock" }))
+			GameObject[] vBasic = (GameObject[])Fill(vItem, "m_vItemBasic", vOBJ, new[] { "joined", "invite", "friends_back" });
+			GameObject vJoined = vBasic[0];
+			Fill(vItem, "m_vItemLables", vJoined, Names(typeof(TM_FieldPlayerListItemCtrl).GetNestedType("TM_UserLabel", m_eFlags)));
+			((UISprite)Get(vItem, "m_vHPGauge")).transform.SetParent(vJoined.transform, false);
+			foreach (GameObject vIcon in (GameObject[])Fill(vItem, "m_vCharacterICONs", vJoined, new[] { "class_berserker", "class_assassin", "class_warlock" }))
 			{
 				vIcon.AddComponent<UISprite>().spriteName = vIcon.name;
 				vIcon.SetActive(false);
 			}
-			((GameObject[])Fill(vItem, "m_vStateIcon", vOBJ, new[] { "target", "death" }))[1].SetActive(false);
-			GameObject[] vBasic = (GameObject[])Fill(vItem, "m_vItemBasic", vOBJ, new[] { "joined", "invite", "friends_back" });
-			vBasic[1].AddComponent<UISprite>().spriteName = "btn_invite";
-			vBasic[2].AddComponent<UISprite>().spriteName = "btn_back";
-			GameObject[] vFriend = (GameObject[])Fill(vItem, "m_vFriendType", vOBJ, new[] { "btn_invite_friend" });
+			((GameObject[])Fill(vItem, "m_vStateIcon", vJoined, new[] { "target", "death" }))[1].SetActive(false);
+			for (int i = 1; i < vBasic.Length; i++)
+			{
+				vBasic[i].AddComponent<UISprite>().spriteName = "btn_" + vBasic[i].name;
+				vBasic[i].SetActive(false);
+			}
+			GameObject[] vFriend = (GameObject[])Fill(vItem, "m_vFriendType", vJoined, new[] { "btn_invite_friend" });
 			vFriend[0].AddComponent<UISprite>().spriteName = "btn_invite_friend";
 			vFriend[0].SetActive(false);
 			Touch(vFriend[0], vItem, "InviteFriend");
 			GameObject vKick = (GameObject)Get(vItem, "m_vKickButton");
+			vKick.transform.SetParent(vJoined.transform, false);
 			vKick.AddComponent<UISprite>().spriteName = "btn_kick";
 			vKick.SetActive(false);
 			Touch(vKick, vItem, "KickPlayer");

@@ -13,6 +13,37 @@ public class BattlefieldTests
 
 	static TM_GameServer.Account Account(string strUser) => TestGame.a_vServer.a_vState.FindByID(strUser);
 
+	// The account's character has cleared stage 1001 (kept on the server as a stage result keeps it; the data is read
+	// at the next start).
+	static void Cleared(string strUser)
+	{
+		TM_GameServer.Account vAcc = Account(strUser);
+		lock (TestGame.a_vServer.a_vState)
+			vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+	}
+
+	// Both into the town, the other Player started on the easy battlefield first.
+	static OtherPlayer BothOnTheBattlefield(string strUser, string strNick, string strOther, string strOtherNick)
+	{
+		using (OtherPlayer vFirst = new OtherPlayer(strOther))
+			vFirst.EnterTown(strOtherNick);
+		Cleared(strOther);
+		OtherPlayer vOther = new OtherPlayer(strOther);
+		vOther.EnterTown(strOtherNick);
+		vOther.Send("call TM_SquareUI.BattlefieldPrepareBegin");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RewardGold")));
+		vOther.Send("touch " + m_strPopup + "m_vStageCtrl");
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_battlefield")));
+		TestGame.EnterTown(strUser, strNick);
+		Cleared(strUser);
+		TestGame.EnterTown(strUser, strNick);
+		Program.Execute("call TM_SquareUI.BattlefieldPrepareBegin");
+		Assert.True(TestGame.Shows(m_strPopup + "difficulty_easy"));
+		Program.Execute("touch " + m_strPopup + "m_vStageCtrl");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+		return vOther;
+	}
+
 	// The easy battlefield requires stage 1001: not cleared, its lock tells the condition and the start is refused
 	// with the stage's name; nothing is taken. Invites, allowed, are refused by a touch on the mark, which shows so.
 	[Fact]
@@ -40,5 +71,30 @@ public class BattlefieldTests
 		Program.Execute("touch " + m_strPopup + "invite_off");
 		Assert.True(TestGame.Shows(m_strPopup + "invite_on  [icon_check_invite_on]"));
 		Assert.True(TM_ResMGR.a_inst.a_BattleFieldInviteOption);
+	}
+
+	// Started, the battlefield takes an adventure point and puts the second player in the other team of the first's
+	// group: each list shows its team with the count, the other player on the right; the gauge counts the kills.
+	[Fact]
+	public void TwoPlayersStarting_AreInOneBattlefieldOnTwoTeams_ListedWithTheGauge()
+	{
+		using OtherPlayer vOther = BothOnTheBattlefield("bf-2", "BfTwo", "bf-3", "BfThree");
+		Assert.Equal("ui_stage_battlefield", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
+		Assert.Equal(29, Account("bf-2").m_dicResources[(int)TM_ResourceType.adv_point]);
+		const string strPanel = "/ui_stage_battlefield/m_vGameUIs/in_game_panel(Clone)/";
+		Assert.True(TestGame.Shows(strPanel + "Battlefield  [btn_playerlist]"));
+		Assert.Contains(strPanel + "m_vBattleFieldTeamGaugeCtrl/red_buff  \"+10%\"", TestGame.Screen());
+		Program.Execute("touch " + strPanel + "Battlefield");
+		// the second is on the red team: its list left (itself counted, the invite row), the blue one right with the other
+		const string strLists = strPanel + "m_vBattlefieldPlayerListCtrl/";
+		Assert.True(TestGame.Shows(strLists + "m_vLComponentList/m_vTitle  \"Red team\""));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(strLists + "m_vLComponentList/m_vPlayerCount  \"1/4\"", strScreen);
+		Assert.Contains(strLists + "m_vLComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/invite  [btn_invite]", strScreen);
+		Assert.Contains(strLists + "m_vRComponentList/m_vTitle  \"Blue team\"", strScreen);
+		Assert.True(TestGame.Shows(strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfThree\""));
+		Assert.True(vOther.WaitFor(s => s.Contains(strPanel + "Battlefield  [btn_playerlist]")));
+		vOther.Send("touch " + strPanel + "Battlefield");
+		Assert.True(vOther.WaitFor(s => s.Contains(strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfTwo\"")));
 	}
 }

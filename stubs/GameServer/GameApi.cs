@@ -70,6 +70,7 @@ namespace TM_GameServer
 			RegisterGuild();
 			AddDungeonAPIs();
 			AddArenaAPIs();
+			AddBattlefieldAPIs();
 		}
 
 		// ------------------------------------------------------------------ call / answer

@@ -1,5 +1,6 @@
-// Stand-in for the game's server (not the real server): the battlefield's socket messages. A battlefield map's log-in
-// joins a group of that map with room (up to 8, the teams kept even by the log-in). A kick vote (CS_KICKVOTESTART_REQ
+// Stand-in for the game's server (not the real server): the battlefield's socket messages. A battlefield start moves
+// the character's game room to a group of that map with room (up to 8, the teams kept even by the log-in), by
+// CS_CHANGEGROUP_ACK: it logs in there again as the stage loads. A kick vote (CS_KICKVOTESTART_REQ
 // on an ally) goes to the target's team but the target (1: not an ally, or a vote already running); when each has voted
 // (CS_KICKVOTE_REQ), the outcome (more than half for it) goes to the whole group, and a kicked player leaves it. A
 // friend's invitation (CS_FRIENDINVITE_REQ) goes to the friend's game room in the town; CS_FRIENDINSQUARE_REQ is
@@ -29,7 +30,7 @@ namespace TM_GameServer
 
 		static HashSet<int> s_vBattlefields;
 
-		// a group of the battlefield map with room, or none (0)
+		// a group of the battlefield map with room, none (0), or -1 for a map that is no battlefield
 		int BattlefieldGroup(int iMapID)
 		{
 			if (s_vBattlefields == null)
@@ -38,9 +39,21 @@ namespace TM_GameServer
 				s_vBattlefields = new HashSet<int>(vChart["TM_STAGE_CHART"].Childs.Where(v => v["btType"].AsInt == 2).Select(v => v["iID"].AsInt));
 			}
 			if (!s_vBattlefields.Contains(iMapID))
-				return 0;
+				return -1;
 			return m_vConns.Where(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_iMapID == iMapID && m.m_iGroupID != 0).GroupBy(m => m.m_iGroupID)
 						   .Where(g => g.Count() < m_iBattlefieldCapacity).Select(g => g.Key).FirstOrDefault();
+		}
+
+		public void ToBattlefield(long lUserID, int iMapID)
+		{
+			lock (m_vConns)
+			{
+				Conn c = m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == lUserID && m.m_iGroupID != 0);
+				int iGroup = BattlefieldGroup(iMapID);
+				if (c == null || iGroup < 0)
+					return;
+				Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = iGroup != 0 ? iGroup : ++m_iLastDungeon, nMapID = iMapID, strIP = GameServer.m_strHost, nPort = m_iPort });
+			}
 		}
 
 		void KickVoteStart(Conn c, CS_KICKVOTESTART_REQ r)

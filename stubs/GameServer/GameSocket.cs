@@ -185,7 +185,7 @@ namespace TM_GameServer
 		int PickGroup(GROUP_TYPE eType, int iMapID)
 		{
 			if (eType == GROUP_TYPE.GAME_ROOM && iMapID != 0)
-				return BattlefieldGroup(iMapID) is int iGroup && iGroup != 0 ? iGroup : ++m_iLastDungeon;
+				return ++m_iLastDungeon;
 
 			int iCapacity = eType == GROUP_TYPE.GAME_ROOM ? m_iRoomCapacity : m_iChannelCapacity;
 			for (int iGroup = 1; ; ++iGroup)
