@@ -1,7 +1,7 @@
 // The battlefield: the town NPC's prepare popup (the NPC's talk, a button per difficulty, touched to choose it, in the
 // chosen and the other colour, and its lock, the labels, the invite marks, the start with the stage it loads, the
 // exit), the battlefield stage scene (name plates over the characters), the game panel's team lists, team gauge and kick
-// vote, and a row of the lists.
+// vote, a row of the lists, and the town's holder of an accepted invitation.
 using UnityEngine;
 
 public static partial class PlayerSetup
@@ -75,6 +75,13 @@ public static partial class PlayerSetup
 			foreach (string strColors in new[] { "m_vBoardColors", "m_vHPGaugeColors", "m_vFontColors" }) Set(vItem, strColors, vTeams);
 			Touch(vOBJ, vItem, "OnItemClick");
 		});
+	}
+
+	// The town's holder of an accepted battlefield invitation: the stage it loads (or the town it goes back to).
+	static void BattlefieldInvite(Component vUI)
+	{
+		GameObject vAccept = (GameObject)Get(vUI, "m_vAcceptInvite");
+		Wire(vAccept.AddComponent<TM_StageCtrl>(), "m_vLoader", vAccept.AddComponent<TM_SceneLoader>());
 	}
 
 	// The game panel's battlefield parts: the list button, the two team lists (own team left, with its invite row), the

@@ -90,6 +90,7 @@ public static partial class PlayerSetup
 			EventButton(vUI);
 			RankingButton(vUI);
 			RTDuelInvite(vUI);
+			BattlefieldInvite(vUI);
 			PlunderButtons(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);

@@ -22,18 +22,20 @@ public class BattlefieldTests
 			vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
 	}
 
-	// Both into the town, the other Player started on the easy battlefield first.
-	static OtherPlayer BothOnTheBattlefield(string strUser, string strNick, string strOther, string strOtherNick)
+	// Another Player whose character has cleared stage 1001 (its first start makes the account), in the town.
+	static OtherPlayer OtherCleared(string strUser, string strNick)
 	{
-		using (OtherPlayer vFirst = new OtherPlayer(strOther))
-			vFirst.EnterTown(strOtherNick);
-		Cleared(strOther);
-		OtherPlayer vOther = new OtherPlayer(strOther);
-		vOther.EnterTown(strOtherNick);
-		vOther.Send("call TM_SquareUI.BattlefieldPrepareBegin");
-		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RewardGold")));
-		vOther.Send("touch " + m_strPopup + "m_vStageCtrl");
-		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_battlefield")));
+		using (OtherPlayer vFirst = new OtherPlayer(strUser))
+			vFirst.EnterTown(strNick);
+		Cleared(strUser);
+		OtherPlayer vOther = new OtherPlayer(strUser);
+		vOther.EnterTown(strNick);
+		return vOther;
+	}
+
+	// This Player, its character having cleared stage 1001, started from the popup on the easy battlefield.
+	static void StartCleared(string strUser, string strNick)
+	{
 		TestGame.EnterTown(strUser, strNick);
 		Cleared(strUser);
 		TestGame.EnterTown(strUser, strNick);
@@ -41,8 +43,22 @@ public class BattlefieldTests
 		Assert.True(TestGame.Shows(m_strPopup + "difficulty_easy"));
 		Program.Execute("touch " + m_strPopup + "m_vStageCtrl");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+	}
+
+	// Both on the battlefield, the other Player started first.
+	static OtherPlayer BothOnTheBattlefield(string strUser, string strNick, string strOther, string strOtherNick)
+	{
+		OtherPlayer vOther = OtherCleared(strOther, strOtherNick);
+		vOther.Send("call TM_SquareUI.BattlefieldPrepareBegin");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RewardGold")));
+		vOther.Send("touch " + m_strPopup + "m_vStageCtrl");
+		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_battlefield")));
+		StartCleared(strUser, strNick);
 		return vOther;
 	}
+
+	const string m_strPanel = "/ui_stage_battlefield/m_vGameUIs/in_game_panel(Clone)/";
+	const string m_strLists = m_strPanel + "m_vBattlefieldPlayerListCtrl/";
 
 	// The easy battlefield requires stage 1001: not cleared, its lock tells the condition and the start is refused
 	// with the stage's name; nothing is taken. Invites, allowed, are refused by a touch on the mark, which shows so.
@@ -81,20 +97,46 @@ public class BattlefieldTests
 		using OtherPlayer vOther = BothOnTheBattlefield("bf-2", "BfTwo", "bf-3", "BfThree");
 		Assert.Equal("ui_stage_battlefield", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.Equal(29, Account("bf-2").m_dicResources[(int)TM_ResourceType.adv_point]);
-		const string strPanel = "/ui_stage_battlefield/m_vGameUIs/in_game_panel(Clone)/";
-		Assert.True(TestGame.Shows(strPanel + "Battlefield  [btn_playerlist]"));
-		Assert.Contains(strPanel + "m_vBattleFieldTeamGaugeCtrl/red_buff  \"+10%\"", TestGame.Screen());
-		Program.Execute("touch " + strPanel + "Battlefield");
+		Assert.True(TestGame.Shows(m_strPanel + "Battlefield  [btn_playerlist]"));
+		Assert.Contains(m_strPanel + "m_vBattleFieldTeamGaugeCtrl/red_buff  \"+10%\"", TestGame.Screen());
+		Program.Execute("touch " + m_strPanel + "Battlefield");
 		// the second is on the red team: its list left (itself counted, the invite row), the blue one right with the other
-		const string strLists = strPanel + "m_vBattlefieldPlayerListCtrl/";
-		Assert.True(TestGame.Shows(strLists + "m_vLComponentList/m_vTitle  \"Red team\""));
+		Assert.True(TestGame.Shows(m_strLists + "m_vLComponentList/m_vTitle  \"Red team\""));
 		string strScreen = TestGame.Screen();
-		Assert.Contains(strLists + "m_vLComponentList/m_vPlayerCount  \"1/4\"", strScreen);
-		Assert.Contains(strLists + "m_vLComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/invite  [btn_invite]", strScreen);
-		Assert.Contains(strLists + "m_vRComponentList/m_vTitle  \"Blue team\"", strScreen);
-		Assert.True(TestGame.Shows(strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfThree\""));
-		Assert.True(vOther.WaitFor(s => s.Contains(strPanel + "Battlefield  [btn_playerlist]")));
-		vOther.Send("touch " + strPanel + "Battlefield");
-		Assert.True(vOther.WaitFor(s => s.Contains(strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfTwo\"")));
+		Assert.Contains(m_strLists + "m_vLComponentList/m_vPlayerCount  \"1/4\"", strScreen);
+		Assert.Contains(m_strLists + "m_vLComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/invite  [btn_invite]", strScreen);
+		Assert.Contains(m_strLists + "m_vRComponentList/m_vTitle  \"Blue team\"", strScreen);
+		Assert.True(TestGame.Shows(m_strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfThree\""));
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPanel + "Battlefield  [btn_playerlist]")));
+		vOther.Send("touch " + m_strPanel + "Battlefield");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfTwo\"")));
+	}
+
+	// In the battlefield, the invite row of its team's list shows the friends in the town; one invited sees the
+	// invitation in the town, accepts it and joins the battlefield's group, where the team lists show it.
+	[Fact]
+	public void AFriendInTheTownIsInvitedFromTheList_AcceptingItJoinsTheBattlefield()
+	{
+		using OtherPlayer vFriend = OtherCleared("bf-5", "BfFive");
+		StartCleared("bf-4", "BfFour");
+		lock (TestGame.a_vServer.a_vState)
+		{
+			Account("bf-4").m_dicFriends[Account("bf-5").m_lSerialNO] = System.DateTime.MinValue;
+			Account("bf-5").m_dicFriends[Account("bf-4").m_lSerialNO] = System.DateTime.MinValue;
+		}
+		Assert.True(TestGame.Shows(m_strPanel + "Battlefield  [btn_playerlist]"));
+		Program.Execute("touch " + m_strPanel + "Battlefield");
+		string strInvite = m_strLists + "m_vLComponentList/m_vListGrid/ui_item_field_playerlist(Clone)";
+		Assert.True(TestGame.Shows(strInvite + "/invite  [btn_invite]"));
+		Program.Execute("touch " + strInvite);
+		Assert.True(TestGame.Shows("/joined/name  \"BfFive\""));
+		string strLine = TestGame.Screen().Split('\n').First(l => l.Contains("/joined/name  \"BfFive\""));
+		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/joined/name")) + "/joined/btn_invite_friend");
+
+		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
+		Assert.True(vFriend.WaitFor(s => s.Contains(strBox + "m_vMessageLabel  \"BfFour invites you to Battlefield (easy).\"")));
+		vFriend.Send("touch " + strBox + "TwoButton/btn0");
+		Assert.True(vFriend.WaitFor(s => s.Contains("/ui_stage_battlefield/")));
+		Assert.True(TestGame.Shows(m_strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfFive\""));
 	}
 }

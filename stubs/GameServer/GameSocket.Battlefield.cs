@@ -3,7 +3,8 @@
 // CS_CHANGEGROUP_ACK: it logs in there again as the stage loads. A kick vote (CS_KICKVOTESTART_REQ
 // on an ally) goes to the target's team but the target (1: not an ally, or a vote already running); when each has voted
 // (CS_KICKVOTE_REQ), the outcome (more than half for it) goes to the whole group, and a kicked player leaves it. A
-// friend's invitation (CS_FRIENDINVITE_REQ) goes to the friend's game room in the town; CS_FRIENDINSQUARE_REQ is
+// friend's invitation (CS_FRIENDINVITE_REQ) goes to the friend's game room in the town (accepted within a minute, the
+// friend's stage start does not move it again); CS_FRIENDINSQUARE_REQ is
 // answered with the friends listed who are not in the town (they cannot be invited).
 using System;
 using System.Collections.Generic;
@@ -27,6 +28,7 @@ namespace TM_GameServer
 			public int				m_iAgree;
 		}
 		readonly Dictionary<int, KickVote> m_dicKickVotes = new Dictionary<int, KickVote>();
+		readonly Dictionary<long, (int, DateTime)> m_dicInvited = new Dictionary<long, (int, DateTime)>();	// a friend invited: the map, when
 
 		static HashSet<int> s_vBattlefields;
 
@@ -50,7 +52,9 @@ namespace TM_GameServer
 			{
 				Conn c = m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == lUserID && m.m_iGroupID != 0);
 				int iGroup = BattlefieldGroup(iMapID);
-				if (c == null || iGroup < 0)
+				// a friend's accepted invitation has moved it already (its answer, CS_CHANGEGROUP_REQ, named the friend's group)
+				bool bInvited = m_dicInvited.Remove(lUserID, out var vInvite) && vInvite.Item1 == iMapID && (DateTime.Now - vInvite.Item2).TotalSeconds < 60;
+				if (c == null || iGroup < 0 || bInvited)
 					return;
 				Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = iGroup != 0 ? iGroup : ++m_iLastDungeon, nMapID = iMapID, strIP = GameServer.m_strHost, nPort = m_iPort });
 			}
@@ -92,8 +96,10 @@ namespace TM_GameServer
 		void FriendInvite(Conn c, CS_FRIENDINVITE_REQ r)
 		{
 			Conn vFriend = m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == r.lTargetID && m.m_iGroupID != 0 && m.m_iMapID == 0);
-			if (vFriend != null)
-				Send(vFriend, (short)CS_PROTOCOL.CS_FRIENDINVITE_ACK, new CS_FRIENDINVITE_ACK { strName = c.m_strName, nGroupID = r.nGroupID, nMapID = r.nMapID, lFriendID = c.m_lUserID });
+			if (vFriend == null)
+				return;
+			m_dicInvited[r.lTargetID] = (r.nMapID, DateTime.Now);
+			Send(vFriend, (short)CS_PROTOCOL.CS_FRIENDINVITE_ACK, new CS_FRIENDINVITE_ACK { strName = c.m_strName, nGroupID = r.nGroupID, nMapID = r.nMapID, lFriendID = c.m_lUserID });
 		}
 
 		void FriendInSquare(Conn c, CS_FRIENDINSQUARE_REQ r)
