@@ -13,13 +13,14 @@ public class BattlefieldTests
 
 	static TM_GameServer.Account Account(string strUser) => TestGame.a_vServer.a_vState.FindByID(strUser);
 
-	// The account's character has cleared stage 1001 (kept on the server as a stage result keeps it; the data is read
-	// at the next start).
+	// The account's character has cleared stage 1001 and the easy and normal battlefields (kept on the server as a stage
+	// result keeps it; the data is read at the next start).
 	static void Cleared(string strUser)
 	{
 		TM_GameServer.Account vAcc = Account(strUser);
 		lock (TestGame.a_vServer.a_vState)
-			vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = "1001", ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
+			foreach (string strStage in new[] { "1001", "2010001", "2010002" })
+				vAcc.m_vSTAGEs.Add(new TM_GameServer.Row { ["Slot Index"] = vAcc.m_btSlotIndex.ToString(), ["Stage ID"] = strStage, ["Perfect"] = "1", ["Good"] = "0", ["NotBad"] = "0", ["Failed"] = "0" });
 	}
 
 	// Another Player whose character has cleared stage 1001 (its first start makes the account), in the town.
@@ -33,27 +34,36 @@ public class BattlefieldTests
 		return vOther;
 	}
 
-	// This Player, its character having cleared stage 1001, started from the popup on the easy battlefield.
-	static void StartCleared(string strUser, string strNick)
+	// This Player, its character having cleared the stages required, started from the popup on the battlefield of the
+	// difficulty (each test its own, so that each has its own groups).
+	static void StartCleared(string strUser, string strNick, string strDifficulty)
 	{
 		TestGame.EnterTown(strUser, strNick);
 		Cleared(strUser);
 		TestGame.EnterTown(strUser, strNick);
 		Program.Execute("call TM_SquareUI.BattlefieldPrepareBegin");
-		Assert.True(TestGame.Shows(m_strPopup + "difficulty_easy"));
+		Assert.True(TestGame.Shows(m_strPopup + "difficulty_" + strDifficulty));
+		Program.Execute("touch " + m_strPopup + "difficulty_" + strDifficulty);
 		Program.Execute("touch " + m_strPopup + "m_vStageCtrl");
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
+	}
+
+	// Another Player started from the popup on the battlefield of the difficulty.
+	static OtherPlayer Started(OtherPlayer vOther, string strDifficulty)
+	{
+		vOther.Send("call TM_SquareUI.BattlefieldPrepareBegin");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "difficulty_" + strDifficulty)));
+		vOther.Send("touch " + m_strPopup + "difficulty_" + strDifficulty);
+		vOther.Send("touch " + m_strPopup + "m_vStageCtrl");
+		Assert.True(vOther.WaitFor(s => s.Contains(m_strPanel + "Battlefield  [btn_playerlist]")));
+		return vOther;
 	}
 
 	// Both on the battlefield, the other Player started first.
 	static OtherPlayer BothOnTheBattlefield(string strUser, string strNick, string strOther, string strOtherNick)
 	{
-		OtherPlayer vOther = OtherCleared(strOther, strOtherNick);
-		vOther.Send("call TM_SquareUI.BattlefieldPrepareBegin");
-		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RewardGold")));
-		vOther.Send("touch " + m_strPopup + "m_vStageCtrl");
-		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_battlefield")));
-		StartCleared(strUser, strNick);
+		OtherPlayer vOther = Started(OtherCleared(strOther, strOtherNick), "easy");
+		StartCleared(strUser, strNick, "easy");
 		return vOther;
 	}
 
@@ -89,7 +99,7 @@ public class BattlefieldTests
 		Assert.True(TM_ResMGR.a_inst.a_BattleFieldInviteOption);
 	}
 
-	// Started, the battlefield takes an adventure point and puts the second player in the other team of the first's
+	// Started, the easy battlefield takes an adventure point and puts the second player in the other team of the first's
 	// group: each list shows its team with the count, the other player on the right; the gauge counts the kills.
 	[Fact]
 	public void TwoPlayersStarting_AreInOneBattlefieldOnTwoTeams_ListedWithTheGauge()
@@ -118,7 +128,7 @@ public class BattlefieldTests
 	public void AFriendInTheTownIsInvitedFromTheList_AcceptingItJoinsTheBattlefield()
 	{
 		using OtherPlayer vFriend = OtherCleared("bf-5", "BfFive");
-		StartCleared("bf-4", "BfFour");
+		StartCleared("bf-4", "BfFour", "normal");
 		lock (TestGame.a_vServer.a_vState)
 		{
 			Account("bf-4").m_dicFriends[Account("bf-5").m_lSerialNO] = System.DateTime.MinValue;
@@ -134,9 +144,43 @@ public class BattlefieldTests
 		Program.Execute("touch " + strLine.Substring(0, strLine.IndexOf("/joined/name")) + "/joined/btn_invite_friend");
 
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/";
-		Assert.True(vFriend.WaitFor(s => s.Contains(strBox + "m_vMessageLabel  \"BfFour invites you to Battlefield (easy).\"")));
+		Assert.True(vFriend.WaitFor(s => s.Contains(strBox + "m_vMessageLabel  \"BfFour invites you to Battlefield (normal).\"")));
 		vFriend.Send("touch " + strBox + "TwoButton/btn0");
 		Assert.True(vFriend.WaitFor(s => s.Contains("/ui_stage_battlefield/")));
 		Assert.True(TestGame.Shows(m_strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfFive\""));
+	}
+
+	// Three on the battlefield: the first and the third on the blue team. The first, idle for the no-action time, shows
+	// the kick button in the third's list; its vote (the third the only voter): against, the vote fails and says so;
+	// for, the idle ally is sent out of the battlefield back to the town, told so, and leaves the field.
+	[Fact]
+	public void AnIdleAllyIsVotedOut_AVoteAgainstFails()
+	{
+		using OtherPlayer vAlly = Started(OtherCleared("bf-6", "BfSix"), "hard");
+		using OtherPlayer vEnemy = Started(OtherCleared("bf-7", "BfSeven"), "hard");
+		StartCleared("bf-8", "BfEight", "hard");
+		TM_CharacterCtrl vIdle = null;
+		Assert.True(TestGame.RunUntil(() => (vIdle = Object.FindObjectsOfType<TM_CharacterCtrl>().FirstOrDefault(c => c.a_strNickName == "BfSix")) != null, 30));
+		vIdle.a_fNOTATTACKTIME = -1f;
+		Assert.True(TestGame.Shows(m_strPanel + "Battlefield  [btn_playerlist]"));
+		Program.Execute("touch " + m_strPanel + "Battlefield");
+		string strRow = m_strLists + "m_vLComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/";
+		Assert.True(TestGame.Shows(strRow + "name  \"BfSix\""));
+		Assert.True(TestGame.Shows(strRow + "m_vKickButton  [btn_kick]"));
+
+		const string strVote = m_strPanel + "m_vKickVoteCtrl/";
+		Program.Execute("touch " + strRow + "m_vKickButton");
+		Assert.True(TestGame.Shows(strVote + "title  \"Send BfSix away?\""));
+		Program.Execute("touch " + strVote + "no");
+		Assert.True(TestGame.Shows(m_strPanel + "m_vKickFailMessage  \"" + Localization.Get("text_key_ui_kick_vote_fail") + "\""));
+		Assert.DoesNotContain(strVote, TestGame.Screen());
+
+		Program.Execute("touch " + strRow + "m_vKickButton");
+		Assert.True(TestGame.Shows(strVote + "title  \"Send BfSix away?\""));
+		Program.Execute("touch " + strVote + "yes");
+		Assert.True(vAlly.WaitFor(s => s.Contains("/m_vMessageLabel  \"" + Localization.Get("text_key_ui_kick_message") + "\"")));
+		vAlly.Send("touch /ui_stage_battlefield/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
+		Assert.True(vAlly.WaitFor(s => s.Contains("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_success_kick_msg") + "\"")));
+		Assert.True(TestGame.RunUntil(() => !Object.FindObjectOfType<TM_PlayUI>().a_vDicCHARs.Values.Any(c => c.a_strNickName == "BfSix"), 30));
 	}
 }

@@ -2,7 +2,8 @@
 // the character's game room to a group of that map with room (up to 8, the teams kept even by the log-in), by
 // CS_CHANGEGROUP_ACK: it logs in there again as the stage loads. A kick vote (CS_KICKVOTESTART_REQ
 // on an ally) goes to the target's team but the target (1: not an ally, or a vote already running); when each has voted
-// (CS_KICKVOTE_REQ), the outcome (more than half for it) goes to the whole group, and a kicked player leaves it. A
+// (CS_KICKVOTE_REQ), the outcome (more than half for it) goes to the whole group, and a kicked player leaves it: its
+// session is ended, and its log-in again to that group is answered kick_ok. A
 // friend's invitation (CS_FRIENDINVITE_REQ) goes to the friend's game room in the town (accepted within a minute, the
 // friend's stage start does not move it again); CS_FRIENDINSQUARE_REQ is
 // answered with the friends listed who are not in the town (they cannot be invited).
@@ -10,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 
 using M4NetCommon;
 using SimpleJSON;
@@ -28,6 +30,7 @@ namespace TM_GameServer
 			public int				m_iAgree;
 		}
 		readonly Dictionary<int, KickVote> m_dicKickVotes = new Dictionary<int, KickVote>();
+		readonly Dictionary<long, int> m_dicKicked = new Dictionary<long, int>();	// a player voted out: the group
 		readonly Dictionary<long, (int, DateTime)> m_dicInvited = new Dictionary<long, (int, DateTime)>();	// a friend invited: the map, when
 
 		static HashSet<int> s_vBattlefields;
@@ -89,8 +92,20 @@ namespace TM_GameServer
 			foreach (Conn m in Members(GROUP_TYPE.GAME_ROOM, iGroup))
 				Send(m, (short)CS_PROTOCOL.CS_KICKVOTE_ACK, a);
 			Conn vTarget = Members(GROUP_TYPE.GAME_ROOM, iGroup).FirstOrDefault(m => m.m_lUserID == v.m_lTarget);
-			if (a.bAgree && vTarget != null)
-				LeaveGroup(vTarget);
+			if (!a.bAgree || vTarget == null)
+				return;
+			m_dicKicked[v.m_lTarget] = iGroup;
+			LeaveGroup(vTarget);
+			vTarget.m_vSocket.Shutdown(SocketShutdown.Both);
+		}
+
+		// a log-in again of a player voted out of that group: refused (kick_ok), each time
+		bool Kicked(Conn c, CS_LOGIN_REQ r)
+		{
+			if (r.eType != GROUP_TYPE.GAME_ROOM || !m_dicKicked.TryGetValue(r.lUserID, out int iGroup) || iGroup != r.nGroupID)
+				return false;
+			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = (int)CC_LOGIN_RESULT.kick_ok, lUserID = r.lUserID, lSeqNo = r.lSeqNo });
+			return true;
 		}
 
 		void FriendInvite(Conn c, CS_FRIENDINVITE_REQ r)

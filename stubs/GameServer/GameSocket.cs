@@ -213,6 +213,8 @@ namespace TM_GameServer
 		// the character's account must exist; a second log-in of the same account and kind takes the session over
 		void Login(Conn c, CS_LOGIN_REQ r)
 		{
+			if (Kicked(c, r))
+				return;
 			Account vAcc;
 			lock (m_vState) vAcc = m_vState.Find(r.lUserID);
 			if (vAcc == null || r.eType >= GROUP_TYPE.COUNT)
