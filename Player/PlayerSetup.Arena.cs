@@ -10,13 +10,6 @@ public static partial class PlayerSetup
 
 	static void RegisterArena()
 	{
-		Resources.RegisterPrefab("battlefield_prepare_popup", vOBJ =>
-		{
-			vOBJ.SetActive(false);
-			Component vCtrl = vOBJ.AddComponent(Game("TM_BattlefieldPrepareCtrl"));
-			Fill(vCtrl, "m_vInviteAllow", vOBJ, new[] { "invite_on", "invite_off" });
-			vOBJ.SetActive(true);
-		});
 		// The prepare popup: its labels by TM_ArenaPrepareLabels, the tier marks, reward icons, the start buttons (key,
 		// odin) and the cancel of the wait, the rank tabs; the arena stage it starts.
 		Resources.RegisterPrefab("arena_prepare_popup", vOBJ =>

@@ -27,6 +27,7 @@ public static partial class PlayerSetup
 		RegisterSkill();
 		RegisterDungeons();
 		RegisterArena();
+		RegisterBattlefield();
 	}
 
 	// The Resources folder ships inside the game (beside this program); the engine reads it under its data path.
@@ -90,6 +91,7 @@ public static partial class PlayerSetup
 			RankingButton(vUI);
 			MaterialsBoxButton(vUI);
 			RTDuelInvite(vUI);
+			BattlefieldInvite(vUI);
 			PlunderButtons(vUI);
 		});
 		Scene("ui_scene_inventory", "TM_InventoryUI", Inventory);

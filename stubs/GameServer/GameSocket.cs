@@ -137,6 +137,10 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_KICKVOTESTART_REQ:	KickVoteStart(c, p.Read(new CS_KICKVOTESTART_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_KICKVOTE_REQ:		KickVoteCast(c, p.Read(new CS_KICKVOTE_REQ()));		break;
+				case (short)CS_PROTOCOL.CS_FRIENDINVITE_REQ:	FriendInvite(c, p.Read(new CS_FRIENDINVITE_REQ()));		break;
+				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
@@ -209,6 +213,8 @@ namespace TM_GameServer
 		// the character's account must exist; a second log-in of the same account and kind takes the session over
 		void Login(Conn c, CS_LOGIN_REQ r)
 		{
+			if (Kicked(c, r))
+				return;
 			Account vAcc;
 			lock (m_vState) vAcc = m_vState.Find(r.lUserID);
 			if (vAcc == null || r.eType >= GROUP_TYPE.COUNT)
