@@ -192,7 +192,7 @@ public class InventoryTests
 		Program.Execute("touch /ui_castle_town01/materialsbox");
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_materialsbox(Clone)/";
 		Assert.True(TestGame.Shows(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\""));
-		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)#2/m_vName  \"Daily dungeon key\"", TestGame.Screen());
+		Assert.True(TestGame.Shows(strBox + "m_vGrid/ui_material_item(Clone)#2/m_vName  \"Daily dungeon key\""));
 		Program.Execute("touch " + strBox + "tab_mineral");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strBox + "m_vGrid/ui_material_item(Clone)#2/"), 10));
 		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\"", TestGame.Screen());
