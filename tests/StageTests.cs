@@ -70,7 +70,7 @@ public class StageTests
 		Assert.Contains(strButton + "NotBad  [icon_star]", strScreen);
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,180\"", strScreen);
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vProgressBar/m_vAmountUI  \"90 %\"", strScreen);
-		Assert.Equal(1, Account("stage-4").m_vSTAGEs.Count);
+		Assert.Single(Account("stage-4").m_vSTAGEs, v => v.L("Stage ID") == 1001 && v.L("Perfect") > 0);
 	}
 
 	// Into stage 1001 from its prepare window, and its character's HP let down to 1: the goblins finish it and the
