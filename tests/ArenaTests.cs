@@ -172,15 +172,12 @@ public class ArenaTests
 		Assert.True(TestGame.Shows("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_arena_sculpture_buff_warning") + "\""));
 	}
 
-	// Two Players start with a key: the second is paired with the first waiting (CS_PVP_REQ/ACK to both), both pay
-	// their key for the same fight and load the arena stage in one group on the two teams; a give-up is a loss for one,
-	// a win for the other. The loser keeps the streak the loss broke for odin.
-	[Fact]
-	public void TwoPlayersStartingAreMatched_AGiveUpIsALossForOneAndAWinForTheOther_TheLoserKeepsItsStreakForOdin()
+	// Two Players start with a key: the other's Player, waiting first, is paired with this one (CS_PVP_REQ/ACK to both),
+	// both pay their key for the same fight and load the arena stage in one group on the two teams. Answers the other's character.
+	static TM_CharacterCtrl MatchTwo(string strUser, string strNick, OtherPlayer vOther, string strOther, string strOtherNick)
 	{
-		TestGame.EnterTown("arena-4", "ArenaFour");
-		using OtherPlayer vOther = new OtherPlayer("arena-5");
-		vOther.EnterTown("ArenaFive");
+		TestGame.EnterTown(strUser, strNick);
+		vOther.EnterTown(strOtherNick);
 		vOther.Send("call TM_SquareUI.ArenaPrepareBegin");
 		Assert.True(vOther.WaitFor(s => s.Contains(m_strPopup + "RecordValue  \"0W 0L\"")));
 		Program.Execute("call TM_SquareUI.ArenaPrepareBegin");
@@ -192,12 +189,22 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_arena", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_arena")));
-		Assert.Equal((4, 4), (Account("arena-4").m_dicResources[(int)TM_ResourceType.arena_key], Account("arena-5").m_dicResources[(int)TM_ResourceType.arena_key]));
+		Assert.Equal((4, 4), (Account(strUser).m_dicResources[(int)TM_ResourceType.arena_key], Account(strOther).m_dicResources[(int)TM_ResourceType.arena_key]));
 		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
-		Assert.Equal(vState.Arena(Account("arena-4").m_lSerialNO).m_iSerial, vState.Arena(Account("arena-5").m_lSerialNO).m_iSerial);
+		Assert.Equal(vState.Arena(Account(strUser).m_lSerialNO).m_iSerial, vState.Arena(Account(strOther).m_lSerialNO).m_iSerial);
 		// in one group, on the two teams: each sees the other as its enemy
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "ArenaFive" && c.a_eRelationType == TM_RelationType.enemy), 30));
-		Assert.NotEqual(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == "ArenaFive").a_vTeam, Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == strOtherNick && c.a_eRelationType == TM_RelationType.enemy), 30));
+		Assert.NotEqual(Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == strOtherNick).a_vTeam, Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+		return Object.FindObjectsOfType<TM_CharacterCtrl>().First(c => c.a_strNickName == strOtherNick);
+	}
+
+	// A give-up is a loss for one, a win for the other. The loser keeps the streak the loss broke for odin.
+	[Fact]
+	public void TwoPlayersStartingAreMatched_AGiveUpIsALossForOneAndAWinForTheOther_TheLoserKeepsItsStreakForOdin()
+	{
+		using OtherPlayer vOther = new OtherPlayer("arena-5");
+		MatchTwo("arena-4", "ArenaFour", vOther, "arena-5", "ArenaFive");
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
 
 		// the first gives up: its loss and the other's win
 		const string strResult = "/ui_stage_arena/m_vPopupUIs/result_window(Clone)/";
@@ -288,5 +295,23 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_duel")));
+	}
+
+	// Two matched Players fight: each press of the attack button that hits is worked out by the attacker's client on its
+	// copy of the other and goes through the group (CS_DEFENDLIST_REQ/ACK) to both: the other's health falls until it
+	// dies, a win for the one, a loss for the other.
+	[Fact]
+	public void TwoMatchedPlayersFight_TheAttackButtonsHitsLowerTheOthersHealthUntilItDies_AWinForOneALossForTheOther()
+	{
+		using OtherPlayer vOther = new OtherPlayer("arena-9");
+		TM_CharacterCtrl vEnemy = MatchTwo("arena-8", "ArenaEight", vOther, "arena-9", "ArenaNine");
+		Assert.True(vEnemy.a_iHP > 0);
+		Assert.True(Fight("ui_stage_arena", "arena_win_text"));
+		Assert.Equal(0, vEnemy.a_iHP);
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_stage_arena/m_vPopupUIs/result_window(Clone)/arena_lose_text")));
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		TM_GameServer.ArenaRecord vWinner = vState.Arena(Account("arena-8").m_lSerialNO), vLoser = vState.Arena(Account("arena-9").m_lSerialNO);
+		Assert.Equal((10, 1, 0), (vWinner.m_iPoint, vWinner.m_iWin, vWinner.m_iLoss));
+		Assert.Equal((0, 0, 1), (vLoser.m_iPoint, vLoser.m_iWin, vLoser.m_iLoss));
 	}
 }

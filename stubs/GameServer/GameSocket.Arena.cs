@@ -2,6 +2,9 @@
 // opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay, and a new
 // group of the arena map to log in to (CS_CHANGEGROUP_ACK); otherwise the sender gets 1. A real-time duel invitation goes to the invited's game room (CS_RTDUEL_INVITE_ACK); an answer
 // (the invited's, or the inviter's own "no" when its wait is over) goes as CS_RTDUEL_ANSWER_ACK to both.
+// A hit (CS_DEFEND_REQ, or their list at a frame's end) is worked out by the attacker's client on its copy of the
+// target: it goes as CS_DEFEND_ACK (CS_DEFENDLIST_ACK) to the whole group, the sender too, whose copies take it.
+using System.Collections.Generic;
 using System.Linq;
 
 using M4NetCommon;
@@ -44,6 +47,17 @@ namespace TM_GameServer
 			Send(c, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
 			Conn vOther = Room(r.lInvitorID);
 			if (vOther != null && vOther != c) Send(vOther, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
+		}
+
+		void Defend(Conn c, List<CS_DEFEND_REQ> vDefends, bool bList)
+		{
+			CS_DEFENDLIST_ACK a = new CS_DEFENDLIST_ACK();
+			foreach (CS_DEFEND_REQ r in vDefends)
+				a.lstDefend.Add(new CS_DEFEND_ACK { m_bAction = r.m_btAction, m_btAttackTYPE = r.m_btAttackTYPE, m_lAttackHost = r.m_lAttackHost, m_btTargetTYPE = r.m_btTargetTYPE,
+													m_lTargetID = r.m_lTargetID, m_iDamage = r.m_iDamage, m_bDie = r.m_bDie, m_vDT = r.m_vDT, m_vDV = r.m_vDV });
+			foreach (Conn m in Members(c.m_eType, c.m_iGroupID))
+				if (bList) Send(m, (short)CS_PROTOCOL.CS_DEFENDLIST_ACK, a);
+				else Send(m, (short)CS_PROTOCOL.CS_DEFEND_ACK, a.lstDefend[0]);
 		}
 	}
 }

@@ -134,6 +134,8 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_OBJACT_LIST_REQ:		// the objects' actions again: none are kept here
 					Send(c, (short)CS_PROTOCOL.CS_OBJACT_LIST_ACK, new CS_OBJACT_LIST_ACK());
 					break;
+				case (short)CS_PROTOCOL.CS_DEFEND_REQ:			Defend(c, new List<CS_DEFEND_REQ> { p.Read(new CS_DEFEND_REQ()) }, false);	break;
+				case (short)CS_PROTOCOL.CS_DEFENDLIST_REQ:		Defend(c, p.Read(new CS_DEFENDLIST_REQ()).lstDefend, true);			break;
 				case (short)CS_PROTOCOL.CS_PVP_REQ:				Pvp(c, p.Read(new CS_PVP_REQ()));					break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_INVITE_REQ:	RTDuelInvite(c, p.Read(new CS_RTDUEL_INVITE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_REQ:	RTDuelAnswer(c, p.Read(new CS_RTDUEL_ANSWER_REQ()));	break;
@@ -334,6 +336,7 @@ namespace TM_GameServer
 				if (vPre != null && vPre.Count == 1 && vPre[0] is long) lTarget = (long)vPre[0];
 			}
 			bool bEcho = p.GetSubData() == (short)CC_PROTOCOL.CC_CHAT || p.GetSubData() == (short)CC_PROTOCOL.CC_RUN_TO || p.GetSubData() == (short)CC_PROTOCOL.CC_ARENAGIVEUP;
+			bEcho |= p.GetSubData() == (short)CC_PROTOCOL.CC_CHAR_UNIT;	// a character's data: its skill starts on the sender's own unit as it comes back
 			Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => lTarget > 0 ? m.m_lUserID == lTarget : (bEcho || m != c)));
 		}
 	}
