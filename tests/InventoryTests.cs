@@ -192,9 +192,9 @@ public class InventoryTests
 		Program.Execute("touch /ui_castle_town01/materialsbox");
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_materialsbox(Clone)/";
 		Assert.True(TestGame.Shows(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\""));
-		Assert.True(TestGame.Shows(strBox + "m_vGrid/ui_material_item(Clone)#2/m_vName  \"Daily dungeon key\""));
+		Assert.True(TestGame.Shows("/m_vName  \"Daily dungeon key\""));	// after the minerals and boosts the account holds
 		Program.Execute("touch " + strBox + "tab_mineral");
-		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strBox + "m_vGrid/ui_material_item(Clone)#2/"), 10));
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("/m_vName  \"Daily dungeon key\""), 10));
 		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\"", TestGame.Screen());
 	}
 
