@@ -100,7 +100,8 @@ public class BattlefieldTests
 	}
 
 	// Started, the easy battlefield takes an adventure point and puts the second player in the other team of the first's
-	// group: each list shows its team with the count, the other player on the right; the gauge counts the kills.
+	// group: each list shows its team with the count, the other player on the right; the gauge counts the kills:
+	// the second's attacks bring the other down, a kill for the red team on its gauge.
 	[Fact]
 	public void TwoPlayersStarting_AreInOneBattlefieldOnTwoTeams_ListedWithTheGauge()
 	{
@@ -120,6 +121,19 @@ public class BattlefieldTests
 		Assert.True(vOther.WaitFor(s => s.Contains(m_strPanel + "Battlefield  [btn_playerlist]")));
 		vOther.Send("touch " + m_strPanel + "Battlefield");
 		Assert.True(vOther.WaitFor(s => s.Contains(m_strLists + "m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"BfTwo\"")));
+
+		// the second, brought next to the other, attacks until it dies: a kill on the red team's gauge
+		TM_PlayUI vUI = Object.FindObjectOfType<TM_PlayUI>();
+		TM_CharacterCtrl vEnemy = vUI.a_vDicCHARs.Values.First(c => c.a_strNickName == "BfThree");
+		Assert.Contains(m_strPanel + "m_vBattleFieldTeamGaugeCtrl/red_kill  \"0 kills\"", TestGame.Screen());
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			vUI.a_vMainChar.transform.position = vEnemy.transform.position;
+			if (++iFrame % 15 == 0) Program.Execute("press /ui_stage_battlefield/m_vGameUIs/in_game_stick(Clone)/Attack");
+			return TestGame.Screen().Contains(m_strPanel + "m_vBattleFieldTeamGaugeCtrl/red_kill  \"1 kills\"");
+		}, 40));
+		Assert.Equal(0, vEnemy.a_iHP);
 	}
 
 	// In the battlefield, the invite row of its team's list shows the friends in the town; one invited sees the
