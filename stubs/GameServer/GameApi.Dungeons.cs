@@ -52,7 +52,7 @@ namespace TM_GameServer
 			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
 			if (vStage == null || iStage != vAcc.m_iSaveStage)
 				return;
-			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			JSONNode vUnits = StageUnits(vStage);
 			long lGoldMAX = vStage["lGoldinfo"].AsLong, lEXPMAX = vStage["lEXPinfo"].AsLong;
 			foreach (JSONNode vSpawn in vUnits["TM_SPAWN_CHART"].Childs)
 			{
@@ -186,7 +186,7 @@ namespace TM_GameServer
 			// grade, level and EXP) and the device id
 			string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture), strSet = "Gear SET" + vChar.L("Gear SET");
 			long lFlag = iStage + vChar.L("EXP") + vAcc.m_vITEMs.Where(v => v["Slot Index"] == strSlot && v.L(strSet) == 1).Sum(v => v.L("Grade") + v.L("Upgrade") + v.L("EXP"));
-			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			JSONNode vUnits = StageUnits(vStage);
 			long lStageEXP = vUnits["TM_SPAWN_CHART"].Childs.Sum(vSpawn => vUnits["TM_UNIT_CHART"].Childs.Where(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt).Sum(v => v["lEXP"].AsLong + v["lDropEXP"].AsLong));
 			// and the stage's own EXP that a clear adds, at the best rank's reward rate (with the units' raised above NotBad's)
 			JSONNode vRates = ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102);

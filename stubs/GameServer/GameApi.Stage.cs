@@ -127,7 +127,7 @@ namespace TM_GameServer
 			if (iRank < 3)
 			{
 				float fRate = vRates["fParam" + iRank].AsFloat, fExtra = iRank < 2 ? fRate - vRates["fParam2"].AsFloat : 0f;
-				JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+				JSONNode vUnits = StageUnits(vStage);
 				long lDropGold = 0, lDropEXP = 0, lEventGold = 0;
 				// a running hot time raises each drop by its rate (TM_CharacterDB.EventGold/EventEXP)
 				int iGoldRate = m_vState.HotTimeRate(TM_EventType.hottime_goldboost, vStage["btType"].AsInt), iExpRate = m_vState.HotTimeRate(TM_EventType.hottime_expboost, vStage["btType"].AsInt);
@@ -174,7 +174,7 @@ namespace TM_GameServer
 			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", vRow["v5"].AsInt);
 			if (vAcc.Char(iSlot) == null || vStage == null || vRow["v5"].AsInt != vAcc.m_iSaveStage || ChartRow("TM_ITEM_CHART", iItem) == null)
 				return -3;
-			JSONNode vUnits = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
+			JSONNode vUnits = StageUnits(vStage);
 			List<int> vGroups = vUnits["TM_UNIT_CHART"].Childs.Select(v => v["iDropGroup"].AsInt).Append(vStage["iDropGroup"].AsInt).ToList();
 			if (!s_dicCharts["TM_ITEM_EXT_CHART"].Values.Any(v => v["iItemID"].AsInt == iItem && vGroups.Contains(v["iGroupID"].AsInt)) || !vAcc.m_vDropGrades.Remove(iGrade))
 				return -3;
@@ -199,6 +199,12 @@ namespace TM_GameServer
 			List<Row> vItems = vAcc.m_vDropItems.ToList();
 			vAcc.m_vDropItems.Clear();
 			return Answer(0, One(R("Result", 0)), vItems);
+		}
+
+		// the stage's own chart (its units, spawns and triggers) as its row names it
+		static JSONNode StageUnits(JSONNode vStage)
+		{
+			return JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "stage", vStage["strChartPath"] + ".json")));
 		}
 
 		// the level of the EXP by the level chart (each row's lEXP is that level's share)
