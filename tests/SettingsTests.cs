@@ -54,6 +54,27 @@ public class SettingsTests
 		Assert.Contains(m_strSetting + "page_game/m_NaverCafeCheck", strScreen);
 	}
 
+	// The language page: a language chosen shows the texts in it at once; kept in the local config, a new start of the
+	// Player in the same data folder shows them in it from the start.
+	[Fact]
+	public void AChosenLanguageIsShownAtOnceAndAgainAtTheNextStart()
+	{
+		string strData = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tm_player_" + Guid.NewGuid().ToString("N"));
+		string strChannel = "/ui_castle_town01/m_vTopMenu/Channel  \"채널 1\"";
+		using (OtherPlayer vOther = new OtherPlayer("set-4", 0, strData))
+		{
+			vOther.EnterTown("set4");
+			vOther.Send("touch /ui_castle_town01/m_vTopMenu/Option");
+			Assert.True(vOther.WaitFor(s => s.Contains(m_strSetting + "OnLanguageSetupTab")));
+			vOther.Send("touch " + m_strSetting + "OnLanguageSetupTab");
+			Assert.True(vOther.WaitFor(s => s.Contains(m_strSetting + "page_language/m_LanguageType0/label  \"한국어\"")));
+			vOther.Send("touch " + m_strSetting + "page_language/m_LanguageType0");
+			Assert.True(vOther.WaitFor(s => s.Contains(strChannel)));
+		}
+		using (OtherPlayer vOther = new OtherPlayer("set-4", 0, strData))
+			Assert.True(vOther.WaitFor(s => s.Contains(strChannel), 120f));
+	}
+
 	// Sign-out, confirmed, goes back to the log-in, which asks to sign in again; deleting the account, confirmed, removes
 	// it (and its nick name) from the server and goes back to the log-in. In a Player of its own, since the sign-out
 	// ends the sign-in of that Player.

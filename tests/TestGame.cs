@@ -161,10 +161,11 @@ public static class TestGame
 		return iPort;
 	}
 
-	// The Player as a user starts it, in its own process and data folder, against the given server addresses.
-	public static Process StartPlayer(string strUser, int iHttpPort)
+	// The Player as a user starts it, in its own process and data folder (a new one, or the given one of an earlier
+	// start), against the given server addresses.
+	public static Process StartPlayer(string strUser, int iHttpPort, string strData = null)
 	{
-		string strData = Path.Combine(Path.GetTempPath(), "tm_player_" + Guid.NewGuid().ToString("N"));
+		strData ??= Path.Combine(Path.GetTempPath(), "tm_player_" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(strData);
 		ProcessStartInfo vStart = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
 		{
@@ -185,9 +186,9 @@ public sealed class OtherPlayer : IDisposable
 	readonly Process m_vProcess;
 	readonly BlockingCollection<string> m_vLines = new BlockingCollection<string>();
 
-	public OtherPlayer(string strUser, int iHttpPort = 0)	// against the tests' server, or the one at the port
+	public OtherPlayer(string strUser, int iHttpPort = 0, string strData = null)	// against the tests' server, or the one at the port
 	{
-		m_vProcess = TestGame.StartPlayer(strUser, iHttpPort != 0 ? iHttpPort : TestGame.a_vServer.a_iHttpPort);
+		m_vProcess = TestGame.StartPlayer(strUser, iHttpPort != 0 ? iHttpPort : TestGame.a_vServer.a_iHttpPort, strData);
 		m_vProcess.OutputDataReceived += (s, e) => { if (e.Data != null) m_vLines.Add(e.Data); };
 		m_vProcess.BeginOutputReadLine();
 		m_vProcess.BeginErrorReadLine();
