@@ -71,6 +71,7 @@ public static partial class PlayerSetup
 			((Component)Get(vItem, "m_vShortCutButtonLabel")).gameObject.AddComponent<UILabel>();
 			Trigger(vRevenge, vItem, "OnRevenge");
 		});
+		GuildWarManager();
 		// A notice: type (a localised key), title, writer, time, body, and the delete button.
 		Resources.RegisterPrefab("ui_guild_notice_item", vOBJ =>
 		{
@@ -144,6 +145,11 @@ public static partial class PlayerSetup
 		Button(vBattle, "btn_category_prev", vBattle, "DoPrevAreaCategory");
 		Button(vBattle, "btn_category_next", vBattle, "DoNextAreaCategory");
 		Button(vBattle, "btn_state", vBattle, "OnTerritoryState");
+		// the rewards by rank: the holder's gold, the next ranks' fame, the fame past the ranks; closed by hiding it
+		Button(vBattle, "btn_reward", vBattle, "OnTerritoryRewardPreview");
+		Component vReward = (Component)Get(vUI, "m_vGuildTerritoryRewardCTRL");
+		Fill(vReward, "m_vLabels", vReward.gameObject, Names(vReward.GetType().GetNestedType("TM_RewardLabel", m_eFlags)));
+		Button(vReward, "btn_close", vReward.gameObject.AddComponent(Game("TM_GameObjCtrl")), "Disable");
 
 		// settings popup: the settings and the join requests tabs
 		Component vSetting = (Component)Get(vUI, "m_vGuildSettingMgrCTRL");
@@ -200,6 +206,7 @@ public static partial class PlayerSetup
 			Trigger(vButton, vUI, "OnClickPlunderEnd");
 			vButton.SetActive(false);
 		}
+		PlunderShortCut(vUI);
 	}
 
 	// Each scroll view clips with the panel on its own object (m_vXxxPanel beside m_vXxxScrollView).
@@ -249,5 +256,50 @@ public static partial class PlayerSetup
 		GameObject vButton = Child(vParent.gameObject, strName);
 		Button(vButton, out _);
 		Trigger(vButton, vTarget, strMethod, vArgument);
+	}
+
+	// The guild war manager popup (the plunder war's territories, the guilds of the chosen one and the plunders played
+	// now) under its two tabs and page arrows, its guild rows (a ranked guild, a plunder played now) with the entry
+	// button, and the town's chat preview (the last three chat lines) with its short-cut to the popup in the plunder war.
+	static void GuildWarManager()
+	{
+		Resources.RegisterPrefab("popup_guild_war_mgr", vOBJ =>
+		{
+			TM_GuildPlunderMgrCtrl vMgr = vOBJ.AddComponent<TM_GuildPlunderMgrCtrl>();
+			string[][] vButtons = { new[] { "tab_select", "OnClickTabBtn" }, new[] { "tab_ing", "OnClickTabBtn" }, new[] { "btn_prev", "OnClickPageBtn" }, new[] { "btn_next", "OnClickPageBtn" } };
+			for (int i = 0; i < vButtons.Length; i++)
+			{
+				GameObject vButton = Child(vOBJ, vButtons[i][0]);
+				TM_IndexCtrl vIndex = vButton.AddComponent<TM_IndexCtrl>();
+				Set(vIndex, "m_iIndex", i % 2);
+				Button(vButton, out _);
+				Trigger(vButton, vMgr, vButtons[i][1], vIndex);
+			}
+		});
+		foreach (string strItem in new[] { "ui_guild_info_set", "ui_guild_plunder_present_item" })
+			Resources.RegisterPrefab(strItem, vOBJ =>
+			{
+				TM_PlunderRankingItemCtrl vItem = vOBJ.AddComponent<TM_PlunderRankingItemCtrl>();
+				Fill(vItem, "m_vLabel", vOBJ, Names(typeof(TM_PlunderRankingLabelType)));
+				UISprite[] vSprites = (UISprite[])Fill(vItem, "m_vSprite", vOBJ, Names(typeof(TM_PlunderRankingSpriteType)));
+				GameObject vEntry = vSprites[(int)TM_PlunderRankingSpriteType.Insert_enable].gameObject;
+				vEntry.AddComponent<TM_StageCtrl>();
+				Trigger(vEntry, vItem, "OnClickInsertDungeon");
+				Set(vItem, "m_vActiveColor", new Color32[] { new Color32(200, 80, 80, 255), new Color32(255, 255, 255, 255) });
+			});
+	}
+
+	static void PlunderShortCut(Component vTown)
+	{
+		GameObject vOBJ = (GameObject)Get(vTown, "m_vChatPreview");
+		vOBJ.SetActive(false);		// it wakes with its lines
+		TM_ChatPreViewCtrl vChat = vOBJ.AddComponent<TM_ChatPreViewCtrl>();
+		Fill(vChat, "m_vChatLabel", vOBJ, new[] { "name0", "name1", "name2" });
+		Fill(vChat, "m_vChatMsg", vOBJ, new[] { "msg0", "msg1", "msg2" });
+		Set(vChat, "m_vPanel", Child(vOBJ, "view").AddComponent<UIPanel>());
+		GameObject vShortCut = (GameObject)Get(vChat, "m_vPlunderOBJ");
+		Button(vShortCut, out _);
+		Trigger(vShortCut, vChat, "OnPlunderShortCut");
+		vOBJ.SetActive(true);
 	}
 }

@@ -21,6 +21,7 @@ namespace TM_GameServer
 		const int	m_iTerritoryKey = 307;		// TM_ResourceType.Territory_key
 
 		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
+		internal static bool IsPlunderStage(int iStage) { return ChartRow("TM_STAGE_CHART", iStage)?["btType"].AsInt == (int)TM_StageType.plunder; }
 		static int GuildBasic(int iType) { return ChartRow("TM_GUILD_BASIC_CHART", iType)["iData"].AsInt; }
 
 		void RegisterGuild()
@@ -424,6 +425,11 @@ namespace TM_GameServer
 			if (vAcc != null)
 				vAcc.m_dicTerritoryPoints[iTerritory] = (vAcc.m_dicTerritoryPoints.TryGetValue(iTerritory, out int j) ? j : 0) + iPoint;
 		}
+
+		// the gold of the territory's map for its holder at the war's end
+		internal static long TerritoryGold(int iTerritory) { return ChartRow("TM_GUILD_TERRITORY_MAP_CHART", iTerritory)["iGoldMin"].AsLong; }
+		// the fame of a rank below the holder's (none past the chart's ranks)
+		internal static long TerritoryFame(int iRank) { return ChartRow("TM_TERRITORY_REWARD_CHART", iRank)?["fRewardFame"].AsLong ?? 0; }
 
 		// v3 account, v5 stage, v6 territory, v7 the points won in the stage: the points go to the account and its guild
 		JSONNode GuildTerritoryResult(Call c)

@@ -43,6 +43,16 @@ namespace TM_GameServer
 						r.lstTerritory.Add((byte)iTerritory);
 						r.lstRank.Add(m_vState.TerritoryRanking(iTerritory).IndexOf(g) + 1);
 					}
+					// the reward by mail to each member (the game tells of it and of the new mail): the holder's, the map's gold; the
+					// next ranks', the territory reward chart's fame
+					for (int i = 0; i < r.lstRank.Count; i++)
+					{
+						long lFame = r.lstRank[i] == 1 ? 0 : GameApi.TerritoryFame(r.lstRank[i]);
+						if (r.lstRank[i] == 1 || lFame > 0)
+							foreach (long lMember in g.m_vMembers)
+								m_vState.AddMail(lMember, 0, (int)TM_MailType.event_mail, "text_key_mail_reward", string.Empty, string.Empty,
+												 (int)(lFame > 0 ? TM_ResourceType.fame : TM_ResourceType.gold), 0, lFame > 0 ? lFame : GameApi.TerritoryGold(r.lstTerritory[i]));
+					}
 					foreach (Conn c in vChannels.Where(m => g.m_vMembers.Contains(m.m_lUserID)))
 						Send(c, (short)CS_PROTOCOL.CS_TERRITORYREWARD_ACK, r);
 				}
@@ -57,6 +67,23 @@ namespace TM_GameServer
 			lock (m_vState) a = new CS_TERRITORY_ACK { btBattle = m_vState.m_btWarState, tStart = m_vState.m_tWarStart, tEnd = m_vState.m_tWarEnd };
 			if (a.btBattle != 0)
 				Send(c, (short)CS_PROTOCOL.CS_TERRITORY_ACK, a);
+		}
+
+		// the plunders played now (CS_GUILDBATTLEINFO_ACK): each guild plundered in a plunder's map, with its attackers (the
+		// game rooms there at it of other guilds) and its defenders (of its own)
+		void BattleInfo(Conn c)
+		{
+			CS_GUILDBATTLEINFO_ACK a = new CS_GUILDBATTLEINFO_ACK();
+			lock (m_vState)
+				foreach (IGrouping<(int, int), Conn> v in m_vConns.Where(m => m.m_eType == GROUP_TYPE.GAME_ROOM && GameApi.IsPlunderStage(m.m_iMapID)).GroupBy(m => (m.m_iMapID, m.m_iTerriGuildID)))
+				{
+					Guild g = m_vState.FindGuild(v.Key.Item2);
+					if (g == null) continue;
+					int iDefence = v.Count(m => g.m_vMembers.Contains(m.m_lUserID));
+					a.lstGuildNo.Add(g.m_iGuildNo); a.lstGuildName.Add(g.m_strName); a.lstSymbol.Add(g.m_iSymbol); a.lstTerritory.Add(v.Key.Item1);
+					a.lstAtkCount.Add((byte)(v.Count() - iDefence)); a.lstDefCount.Add((byte)iDefence);
+				}
+			Send(c, (short)CS_PROTOCOL.CS_GUILDBATTLEINFO_ACK, a);
 		}
 	}
 }

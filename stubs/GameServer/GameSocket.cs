@@ -25,6 +25,7 @@ namespace TM_GameServer
 			public int			m_iGroupID;							// 0: in no group
 			public int			m_iMapID;
 			public byte			m_btTeam;
+			public int			m_iTerriGuildID;					// a plunder's game room: the plundered guild
 		}
 
 		const int	m_iRoomCapacity		= 30;		// characters in one town room
@@ -143,6 +144,7 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_KICKVOTE_REQ:		KickVoteCast(c, p.Read(new CS_KICKVOTE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINVITE_REQ:	FriendInvite(c, p.Read(new CS_FRIENDINVITE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
+				case (short)CS_PROTOCOL.CS_GUILDBATTLEINFO_REQ:	BattleInfo(c);										break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
@@ -237,6 +239,7 @@ namespace TM_GameServer
 			c.m_lUserID = r.lUserID;
 			c.m_strName = vAcc.m_strNickName ?? r.strName ?? string.Empty;
 			c.m_iMapID = r.nMapID;
+			c.m_iTerriGuildID = r.nTerriGuildID;
 			if (r.eType == GROUP_TYPE.GAME_ROOM) lock (m_vState) vAcc.m_dtLogout = DateTime.MinValue;
 
 			int iGroup = r.nGroupID;

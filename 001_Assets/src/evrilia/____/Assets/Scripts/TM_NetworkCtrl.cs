@@ -904,7 +904,7 @@ public class TM_NetworkCtrl : TM_Component
 
                                 continue;
                             }
-                            vFameInfo.a_strMSG = string.Format(Localization.Get("text_key_ui_format_plunder_reward_fame"), TM_GuildChartDataMgr.m_vGuildRewardDATA[vMSG.lstRank[i]].a_fRewardFame);
+                            vFameInfo.a_strMSG = string.Format(Localization.Get("text_key_ui_format_plunder_reward_fame"), TM_GuildChartDataMgr.m_vGuildRewardDATA[vMSG.lstRank[i] - 1].a_fRewardFame);
                         }
                         TM_ChattingMGR.a_inst.AddChatLog(vFameInfo);
                     }

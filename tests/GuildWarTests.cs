@@ -1,0 +1,141 @@
+// The guild's grades and its war as the Player joins them: the master's demotion of a member, the war manager popup
+// and the territory rewards, shown on the battle tab and mailed at the war's end.
+using System;
+using System.Net.Sockets;
+using M4NetCommon;
+using M4NetLib;
+using TM_GameServer;
+using UnityEngine;
+using Xunit;
+
+[Collection("CSession")]
+public class GuildWarTests
+{
+	const string m_strGuild = "/ui_scene_guild/";
+	const string m_strMember = m_strGuild + "TM_GuildBaseViewJoinOk/TM_GuildInManagementInnerFrame/m_vGuildMemberListGrid/ui_guild_member_item(Clone)";
+
+	static string Label(string strPath, string strText) => strPath + "  \"" + strText + "\"";
+
+	// A guild of the two accounts (the first its master, the second of the grade), kept on the server as joins keep them.
+	static Guild NewGuild(string strName, string strMaster, string strMember, byte btGrade)
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		lock (vState)
+		{
+			Guild g = vState.NewGuild(strName, 0);
+			g.m_iSymbol = 0x01010101;
+			vState.JoinGuild(g, vState.FindByID(strMaster), 255);
+			if (strMember != null) vState.JoinGuild(g, vState.FindByID(strMember), btGrade);
+			return g;
+		}
+	}
+
+	[Fact]
+	public void TheMasterDemotesAnElder_BothSeeTheLowerGrade()
+	{
+		using (OtherPlayer vFirst = new OtherPlayer("war-d2"))
+			vFirst.EnterTown("Demoted");
+		TestGame.EnterTown("war-d1", "Demoter");
+		NewGuild("Larks", "war-d1", "war-d2", 100);
+		using (OtherPlayer vB = new OtherPlayer("war-d2"))
+		{
+			vB.EnterTown("Demoted");
+			vB.Send("call TM_SquareUI.OnGotoGuild");
+			vB.Send("call TM_SquareUI.OpenGuild");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Elder"))));
+			TestGame.EnterTown("war-d1", "Demoter");
+			Program.Execute("call TM_SquareUI.OnGotoGuild");
+			Program.Execute("call TM_SquareUI.OpenGuild");
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Elder")));
+			Program.Execute("touch " + m_strMember + "#2");
+			Program.Execute("touch " + m_strGuild + "m_vGuildMemberMgrCTRL/Demotion_Active");
+			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Member")));
+			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Member"))));
+			Assert.Equal(0, TestGame.a_vServer.a_vState.FindByID("war-d2").m_btGuildGrade);
+		}
+	}
+
+	[Fact]
+	public void APlunderOfTheGuild_TheTownsShortCutOpensTheWarManager_TheGuildsRowCountsTheAttacker()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		TestGame.EnterTown("war-rival", "Rival");
+		TestGame.EnterTown("war-sentry", "Sentry");
+		Guild g = NewGuild("Ravens", "war-sentry", null, 0);
+		try
+		{
+			lock (vState) { g.m_dicTerritoryPoints[1] = 30; vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			TestGame.EnterTown("war-sentry", "Sentry");
+			TestGame.EnterTown("war-sentry", "Sentry");		// its guild known (loaded in the town before) as the war's state comes
+			// a rival's attacker: its game room in the first territory's plunder map, at the guild (as a plunder's entry logs it in)
+			using (TcpClient vRival = new TcpClient(GameServer.m_strHost, TestGame.a_vServer.a_iSocketPort))
+			{
+				CPacket p = new CPacket((short)CS_PROTOCOL.CS_LOGIN_REQ);
+				p.Write(new CS_LOGIN_REQ { eType = GROUP_TYPE.GAME_ROOM, lUserID = vState.FindByID("war-rival").m_lSerialNO, nMapID = 8010001, nTerriGuildID = g.m_iGuildNo });
+				p.SetSize();
+				vRival.GetStream().Write(p.GetBuffer(), 0, p.GetSize());
+				vRival.GetStream().Read(new byte[256], 0, 256);		// logged in
+				Assert.True(TestGame.Shows("/ui_castle_town01/m_vChatPreview/m_vPlunderOBJ"));		// the plunder war's short-cut
+				Program.Execute("touch /ui_castle_town01/m_vChatPreview/m_vPlunderOBJ");
+				const string strRow = "/ui_castle_town01/m_vPopupUIs/popup_guild_war_mgr(Clone)/m_vRightGrid/ui_guild_info_set(Clone)/";
+				Assert.True(TestGame.Shows(Label(strRow + "Member", "Attackers 1 / defenders 0")));
+				Assert.Contains(Label(strRow + "Guild_Name", "Ravens"), TestGame.Screen());
+			}
+		}
+		finally
+		{
+			lock (vState) { vState.m_btWarState = 0; g.m_dicTerritoryPoints.Clear(); }
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
+
+	// The war's end: the holder's members get the map's gold, the second guild's the territory reward chart's fame of its
+	// rank, by mail; a member in the town reads its reward in the guild chat.
+	[Fact]
+	public void TheWarEnds_TheHolderGetsTheMapsGold_TheSecondGuildTheFameOfItsRank_ByMail()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		const string strLetter = "/ui_castle_town01/m_vPopupUIs/popup_letterbox(Clone)/m_vGrid/ui_listitem_letter(Clone)/";
+		using (OtherPlayer vFirst = new OtherPlayer("war-r"))
+			vFirst.EnterTown("Goldkeeper");
+		TestGame.EnterTown("war-s", "Famekeeper");
+		lock (vState)	// the most points in the first territory, and the second most
+		{
+			NewGuild("Geese", "war-r", null, 0).m_dicTerritoryPoints[1] = 25;
+			NewGuild("Swans", "war-s", null, 0).m_dicTerritoryPoints[1] = 10;
+			vState.m_btWarState = 2;
+		}
+		TestGame.EnterTown("war-s", "Famekeeper");
+		Program.Execute("call TM_SquareUI.OnClickChatButton");
+		TestGame.a_vServer.a_vSocket.EndGuildWar();
+		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] The reward: 200 fame.\""));		// the rank's row of the chart
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
+		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "200")));
+		TestGame.EnterTown("war-r", "Goldkeeper");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
+		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "100")));
+	}
+
+	// The battle tab's reward button: the holder's gold (the chosen area's range), the fame of the next ranks and past them.
+	[Fact]
+	public void TheBattleTabsRewardButtonShowsTheRewardsByRank()
+	{
+		TestGame.EnterTown("war-p", "Preview");
+		NewGuild("Herons", "war-p", null, 0);
+		TestGame.EnterTown("war-p", "Preview");
+		Program.Execute("call TM_SquareUI.OnGotoGuildTerritory");
+		Program.Execute("call TM_SquareUI.OpenGuild");
+		const string strBattle = m_strGuild + "TM_GuildBaseViewJoinOk/TM_GuildTerritoryInnerFrame/";
+		Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/"));
+		Program.Execute("touch " + strBattle + "btn_reward");
+		const string strReward = m_strGuild + "m_vGuildTerritoryRewardCTRL/";
+		Assert.True(TestGame.Shows(Label(strReward + "rank1_value", "100 ~ 300")));
+		string strScreen = TestGame.Screen();
+		Assert.Contains(Label(strReward + "rank2_value", "200"), strScreen);
+		Assert.Contains(Label(strReward + "rank4_value", "50"), strScreen);
+		Assert.Contains(Label(strReward + "info", "Guilds outside the ranks with 10 points or more get 100 fame."), strScreen);
+		Program.Execute("touch " + strReward + "btn_close");
+		EngineLoop.RunFrames(2);
+		Assert.DoesNotContain(strReward + "rank1_value", TestGame.Screen());
+	}
+}
