@@ -442,4 +442,35 @@ public class GuildTests
 		Assert.Contains("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\"", TestGame.Screen());		// the map's gold for its top guild
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
+	[Fact]
+	public void APlunderAttack_TheGameRoomMovesToThePlunderStage_TheEntryIsPaid_TheStagePlaysOnTheAttackSide()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			OpenGuildCleared("guild-pa", "Pillager");
+			Create("Magpies");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Magpies")));
+			lock (vState)		// the plunder war on, a rival holding the territory
+			{
+				vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay;
+				vState.NewGuild("Rooks", 0).m_dicTerritoryPoints[1] = 30;
+			}
+			OpenGuild("guild-pa", "Pillager");
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vPlunderGrid/ui_guild_list_item(Clone)/name", "Rooks")));		// the rival chosen
+			long lKeys = vState.FindByID("guild-pa").m_dicResources[(int)TM_ResourceType.Territory_key];
+			Program.Execute("touch " + strBattle + "btn_start");
+			// the game room logs in to the plunder's map, the entry is paid, the stage logs in there again on the attack side
+			Assert.True(TestGame.Shows("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/"));
+			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+			Assert.Equal(lKeys - 1, vState.FindByID("guild-pa").m_dicResources[(int)TM_ResourceType.Territory_key]);
+		}
+		finally
+		{
+			lock (vState) vState.m_btWarState = 0;
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
 }

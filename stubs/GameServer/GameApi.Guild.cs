@@ -21,6 +21,7 @@ namespace TM_GameServer
 		const int	m_iTerritoryKey = 307;		// TM_ResourceType.Territory_key
 
 		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
+		internal static bool IsPlunderStage(int iStage) { return ChartRow("TM_STAGE_CHART", iStage)?["btType"].AsInt == (int)TM_StageType.plunder; }
 		static int GuildBasic(int iType) { return ChartRow("TM_GUILD_BASIC_CHART", iType)["iData"].AsInt; }
 
 		void RegisterGuild()
@@ -415,6 +416,7 @@ namespace TM_GameServer
 			if (lHave < lPrice)
 				return GuildResult(iType == m_iOdin ? -101 : -102);
 			vAcc.m_dicResources[iType] = lHave - lPrice;
+			if (IsPlunderStage(c.I(5))) m_vServer.a_vSocket.MoveToPlunder(vAcc.m_lSerialNO);
 			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, iType)), new Row[0], new Row[0]);
 		}
 

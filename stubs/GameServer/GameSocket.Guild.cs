@@ -3,9 +3,11 @@
 // CHAT_GUILD group, and to the target's chat channel session when the target is not in that group (a new member).
 // The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
 // end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
-// territories (CS_TERRITORYREWARD_ACK); the week's points start anew.
+// territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A paid plunder entry moves the game room to its
+// plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there.
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 using M4NetCommon;
 
@@ -23,6 +25,20 @@ namespace TM_GameServer
 			CS_GUILD_ACK a = new CS_GUILD_ACK { btAction = r.btAction, lTarget = r.lTarget, iValue = r.iValue, strName = r.strName };
 			foreach (Conn m in vTo)
 				Send(m, (short)CS_PROTOCOL.CS_GUILD_ACK, a);
+		}
+
+		// a plunder's entry paid: the account's game room, in its plunder group, logs in there again from the stage (as a group change)
+		public void MoveToPlunder(long lUserID)
+		{
+			Task.Run(() =>
+			{
+				lock (m_vConns)
+				{
+					Conn c = Room(lUserID);
+					if (c != null && GameApi.IsPlunderStage(c.m_iMapID))
+						Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = c.m_iGroupID, nMapID = c.m_iMapID, strIP = GameServer.m_strHost, nPort = m_iPort });
+				}
+			});
 		}
 
 		public void EndGuildWar()

@@ -243,9 +243,10 @@ namespace TM_GameServer
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
-			// a dungeon's login joins the team with fewer of the others in it
+			// a dungeon's login joins the team with fewer of the others in it; a plunder's first comer takes the attack (team 1)
 			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
-			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1) ? 1 : 0);
+			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && (vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1)
+								|| vOthers.Count == 0 && GameApi.IsPlunderStage(r.nMapID)) ? 1 : 0);
 
 			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = c.m_btTeam, lSeqNo = r.lSeqNo });
 			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
