@@ -443,7 +443,7 @@ public class GuildTests
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
 	[Fact]
-	public void APlunderAttack_TheGameRoomMovesToThePlunderStage_TheEntryIsPaid_TheStagePlaysOnTheAttackSide()
+	public void APlunderAttack_RefusedWithoutAKey_ThenTheGameRoomMovesToThePlunderStage_TheEntryIsPaid_TheStagePlaysOnTheAttackSide()
 	{
 		GameState vState = TestGame.a_vServer.a_vState;
 		try
@@ -460,12 +460,19 @@ public class GuildTests
 			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
 			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
 			Assert.True(TestGame.Shows(Label(strBattle + "m_vPlunderGrid/ui_guild_list_item(Clone)/name", "Rooks")));		// the rival chosen
-			long lKeys = vState.FindByID("guild-pa").m_dicResources[(int)TM_ResourceType.Territory_key];
+			Account vAcc = vState.FindByID("guild-pa");
+			long lKeys = vAcc.m_dicResources[(int)TM_ResourceType.Territory_key];
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = 0;		// the keys spent meanwhile: the server refuses
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "You need a key.")));
+			Program.Execute("touch " + m_strBox + "OneButton/btn0");
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = lKeys;
+			Assert.True(TestGame.RunUntil(() => TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM) is TM_Session vRoom && vRoom.a_bReady && vRoom.a_iMapID == 0, 20));	// back in the town's room
 			Program.Execute("touch " + strBattle + "btn_start");
 			// the game room logs in to the plunder's map, the entry is paid, the stage logs in there again on the attack side
 			Assert.True(TestGame.Shows("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/"));
 			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
-			Assert.Equal(lKeys - 1, vState.FindByID("guild-pa").m_dicResources[(int)TM_ResourceType.Territory_key]);
+			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);
 		}
 		finally
 		{

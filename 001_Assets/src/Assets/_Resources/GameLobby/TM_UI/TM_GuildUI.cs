@@ -230,6 +230,7 @@ public class TM_GuildUI : TM_UIBaseEx
                     if (m_OnConnected != null)
                     {
                         m_OnConnected.Execute();
+                        m_OnConnected = null;
                     }
                 }
                 break;
