@@ -443,7 +443,7 @@ public class GuildTests
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
 	[Fact]
-	public void APlunderAttack_RefusedWithoutAKey_ThenTheGameRoomMovesToThePlunderStage_TheEntryIsPaid_TheStagePlaysOnTheAttackSide()
+	public void APlunderAttack_RefusedWithoutAKey_ThenPaidAndPlayedOnTheAttackSide_TheObjectDestroyed_TheRivalsPointsTakenAndListed()
 	{
 		GameState vState = TestGame.a_vServer.a_vState;
 		try
@@ -473,10 +473,31 @@ public class GuildTests
 			Assert.True(TestGame.Shows("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/"));
 			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
 			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);
+			// the goblin boss, the plunder's object, destroyed: the end from the server, the attacker's points on the result
+			Assert.True(TestGame.PlayToResult("ui_stage_plunder"));
+			const string strResult = "/ui_stage_plunder/m_vPopupUIs/result_window(Clone)/";
+			Assert.Contains(Label(strResult + "exp", "50"), TestGame.Screen());
+			Assert.Contains(Label(strResult + "gold", "20"), TestGame.Screen());		// the guild's EXP of a won plunder
+			Program.Execute("touch " + strResult + "success_btt_go_lobby");
+			Assert.True(TestGame.Shows("/ui_castle_town01/btn_stage"));
+			Guild vOwn = vState.FindGuild(vAcc.m_iGuildNo), vRival = vState.m_dicGuilds.Values.First(g => g.m_strName == "Rooks");
+			lock (vState)		// the rival's 30 points, all it had, taken
+			{
+				Assert.Equal(30, vOwn.m_dicTerritoryPoints[1]);
+				Assert.Equal(0, vRival.m_dicTerritoryPoints[1]);
+			}
+			OpenGuild("guild-pa", "Pillager");		// the state popup's plunder results list it
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
+			Program.Execute("touch " + strBattle + "btn_state");
+			Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");
+			const string strItem = m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildPlunderResultFrame/m_vGrid/ui_guild_plunder_item(Clone)/";
+			Assert.True(TestGame.Shows(Label(strItem + "other_name", "Rooks")));
+			Assert.Contains(strItem + "won", TestGame.Screen());
 		}
 		finally
 		{
-			lock (vState) vState.m_btWarState = 0;
+			lock (vState) { vState.m_btWarState = 0; foreach (Guild g in vState.m_dicGuilds.Values.Where(g => g.m_strName == "Magpies" || g.m_strName == "Rooks")) g.m_dicTerritoryPoints.Clear(); }
 			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
 		}
 	}

@@ -4,7 +4,8 @@
 // The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
 // end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
 // territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A paid plunder entry moves the game room to its
-// plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there.
+// plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there; its object destroyed (CS_TERRITORYEND_REQ),
+// the end goes to the group (CS_TERRITORYEND_ACK).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -39,6 +40,14 @@ namespace TM_GameServer
 						Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = c.m_iGroupID, nMapID = c.m_iMapID, strIP = GameServer.m_strHost, nPort = m_iPort });
 				}
 			});
+		}
+
+		// a plunder's object destroyed: the end goes to the whole plunder group, the sender too
+		void TerritoryEnd(Conn c, CS_TERRITORYEND_REQ r)
+		{
+			CS_TERRITORYEND_ACK a = new CS_TERRITORYEND_ACK { nGroupID = c.m_iGroupID, nTerriGuildID = r.nTerriGuildID, lAttacker = r.lAttacker, lDefender = r.lDefender };
+			foreach (Conn m in Members(GROUP_TYPE.GAME_ROOM, c.m_iGroupID))
+				Send(m, (short)CS_PROTOCOL.CS_TERRITORYEND_ACK, a);
 		}
 
 		public void EndGuildWar()

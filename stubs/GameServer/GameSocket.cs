@@ -131,6 +131,7 @@ namespace TM_GameServer
 					break;
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
 				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
+				case (short)CS_PROTOCOL.CS_TERRITORYEND_REQ:	TerritoryEnd(c, p.Read(new CS_TERRITORYEND_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACT_LIST_REQ:		// the objects' actions again: none are kept here
 					Send(c, (short)CS_PROTOCOL.CS_OBJACT_LIST_ACK, new CS_OBJACT_LIST_ACK());
 					break;
@@ -143,8 +144,8 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_KICKVOTE_REQ:		KickVoteCast(c, p.Read(new CS_KICKVOTE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINVITE_REQ:	FriendInvite(c, p.Read(new CS_FRIENDINVITE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
-				case (short)CS_PROTOCOL.CS_OBJACTION:
-				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
+				case (short)CS_PROTOCOL.CS_OBJACTION:			// the stage's objects (triggers, actions, units): the sender's own act on them as they come back
+				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:		Relay(c, p, Members(c.m_eType, c.m_iGroupID));						break;
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
 				case (short)CS_PROTOCOL.CS_SHOWOFF:				// back to the whole channel (or the group) under the same number
 					Relay(c, p, c.m_eType == GROUP_TYPE.CHAT_CHANNEL ? m_vConns.Where(m => m.m_eType == c.m_eType) : Members(c.m_eType, c.m_iGroupID));
