@@ -486,8 +486,8 @@ public class GuildTests
 				Assert.Equal(30, vOwn.m_dicTerritoryPoints[1]);
 				Assert.Equal(0, vRival.m_dicTerritoryPoints[1]);
 			}
-			OpenGuild("guild-pa", "Pillager");		// the state popup's plunder results list it
-			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			Program.Execute("call TM_SquareUI.OnGotoGuildTerritory");		// the guild's battle tab from the town: the state popup's plunder results list it
+			Program.Execute("call TM_SquareUI.OpenGuild");
 			Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
 			Program.Execute("touch " + strBattle + "btn_state");
 			Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");

@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the socket server that TM_NetworkCtrl's sessions
 // (GAME_ROOM, CHAT_CHANNEL, CHAT_GUILD) talk to, in M4NetLib packets (CPacket, the M4NetCommon message classes).
 // A session logs in to a group (a town or dungeon room, a chat channel, a guild); chat, whispers and the events that
-// a client broadcasts (its character entering, moving, acting) reach the other sessions of its group.
+// a client broadcasts (its character entering, moving, acting) reach the other sessions of its group; the stage's
+// objects' actions (triggers, actions, units) reach the whole group, the sender too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,7 +145,7 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_KICKVOTE_REQ:		KickVoteCast(c, p.Read(new CS_KICKVOTE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINVITE_REQ:	FriendInvite(c, p.Read(new CS_FRIENDINVITE_REQ()));		break;
 				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
-				case (short)CS_PROTOCOL.CS_OBJACTION:			// the stage's objects (triggers, actions, units): the sender's own act on them as they come back
+				case (short)CS_PROTOCOL.CS_OBJACTION:
 				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:		Relay(c, p, Members(c.m_eType, c.m_iGroupID));						break;
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
 				case (short)CS_PROTOCOL.CS_SHOWOFF:				// back to the whole channel (or the group) under the same number

@@ -207,11 +207,7 @@ public class TM_GuildUI : TM_UIBaseEx
         // the town's game room still logged in: it logs in again to the plunder's map, as a group change moves it
         TM_Session vHOST = TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
         if (vHOST != null && vHOST.a_bReady)
-        {
-            BeginNetworkWaitUI();
             vHOST.SetErrorSelf();
-            return;
-        }
 
         InitGameSession();
     }
