@@ -443,7 +443,7 @@ public class GuildTests
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
 	[Fact]
-	public void APlunderAttack_RefusedWithoutAKey_ThenPaidAndPlayedOnTheAttackSide_TheObjectDestroyed_TheRivalsPointsTakenAndListed()
+	public void APlunderAttack_RefusedWithoutAKey_ThenPaidAndPlayedInTheDefendersRoom_TheObjectDestroyed_TheRivalsPointsTakenAndListed()
 	{
 		GameState vState = TestGame.a_vServer.a_vState;
 		try
@@ -451,10 +451,14 @@ public class GuildTests
 			OpenGuildCleared("guild-pa", "Pillager");
 			Create("Magpies");
 			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Magpies")));
-			lock (vState)		// the plunder war on, a rival holding the territory
+			using (OtherPlayer vFirst = new OtherPlayer("guild-pd"))
+				vFirst.EnterTown("Warder");
+			lock (vState)		// the plunder war on, a rival holding the territory, its member to defend it
 			{
 				vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay;
-				vState.NewGuild("Rooks", 0).m_dicTerritoryPoints[1] = 30;
+				Guild vRooks = vState.NewGuild("Rooks", 0);
+				vRooks.m_dicTerritoryPoints[1] = 30;
+				vState.JoinGuild(vRooks, vState.FindByID("guild-pd"), 0);
 			}
 			OpenGuild("guild-pa", "Pillager");
 			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
@@ -468,23 +472,36 @@ public class GuildTests
 			Program.Execute("touch " + m_strBox + "OneButton/btn0");
 			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = lKeys;
 			Assert.True(TestGame.RunUntil(() => TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM) is TM_Session vRoom && vRoom.a_bReady && vRoom.a_iMapID == 0, 20));	// back in the town's room
+			using OtherPlayer vB = new OtherPlayer("guild-pd");		// the rival's member defends its territory first
+			vB.EnterTown("Warder");
+			vB.Send("call TM_SquareUI.OnGotoGuildTerritory");
+			vB.Send("call TM_SquareUI.OpenGuild");
+			Assert.True(vB.WaitFor(s => s.Contains(strBattle + "btn_defence/") && s.Contains(Label(strBattle + "m_vTerritoryPoint", "Our points: 30"))));
+			vB.Send("touch " + strBattle + "btn_defence");
+			Assert.True(vB.WaitFor(s => s.Contains("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/")));
 			Program.Execute("touch " + strBattle + "btn_start");
-			// the game room logs in to the plunder's map, the entry is paid, the stage logs in there again on the attack side
+			// the game room logs in to the plunder's map, the entry is paid, the stage logs in there again on the attack side,
+			// in the defender's room: each sees the other on the other team
 			Assert.True(TestGame.Shows("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/"));
 			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+			Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "Warder" && c.a_vTeam == 0), 30));
+			vB.Send("touch /ui_stage_plunder/m_vGameUIs/in_game_panel(Clone)/Battlefield");
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"Pillager\"")));
 			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);
 			// the goblin boss, the plunder's object, destroyed: the end from the server, the attacker's points on the result
 			Assert.True(TestGame.PlayToResult("ui_stage_plunder"));
 			const string strResult = "/ui_stage_plunder/m_vPopupUIs/result_window(Clone)/";
 			Assert.Contains(Label(strResult + "exp", "50"), TestGame.Screen());
 			Assert.Contains(Label(strResult + "gold", "20"), TestGame.Screen());		// the guild's EXP of a won plunder
+			Assert.True(vB.WaitFor(s => s.Contains(Label(strResult + "fail_btt_go_lobby/label", "Guild lobby"))));		// the defence lost
 			Program.Execute("touch " + strResult + "success_btt_go_lobby");
 			Assert.True(TestGame.Shows("/ui_castle_town01/btn_stage"));
 			Guild vOwn = vState.FindGuild(vAcc.m_iGuildNo), vRival = vState.m_dicGuilds.Values.First(g => g.m_strName == "Rooks");
-			lock (vState)		// the rival's 30 points, all it had, taken
+			lock (vState)		// the rival's 30 points, all it had, taken; the plunder kept once for both (the defender's own result adds none)
 			{
 				Assert.Equal(30, vOwn.m_dicTerritoryPoints[1]);
 				Assert.Equal(0, vRival.m_dicTerritoryPoints[1]);
+				Assert.Single(vState.m_vPlunders, p => p.m_iDefender == vRival.m_iGuildNo);
 			}
 			Program.Execute("call TM_SquareUI.OnGotoGuildTerritory");		// the guild's battle tab from the town: the state popup's plunder results list it
 			Program.Execute("call TM_SquareUI.OpenGuild");

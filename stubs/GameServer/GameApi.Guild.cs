@@ -403,8 +403,8 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0, "Terri1", g.m_vTargets[0], "Terri2", g.m_vTargets[1])));
 		}
 
-		// v3 account, v5 stage, v6 1 odin / 0 territory key (the stage's entry count of it): the war's stage entered.
-		// -101 not enough odin, -102 not enough keys
+		// v3 account, v5 stage, v6 1 odin / 0 territory key (the stage's entry count of it), v7 a plunder's 1 attack / 0 defence:
+		// the war's stage entered. -101 not enough odin, -102 not enough keys
 		JSONNode GuildWarEntry(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(3));
@@ -416,7 +416,7 @@ namespace TM_GameServer
 			if (lHave < lPrice)
 				return GuildResult(iType == m_iOdin ? -101 : -102);
 			vAcc.m_dicResources[iType] = lHave - lPrice;
-			if (IsPlunderStage(c.I(5))) m_vServer.a_vSocket.MoveToPlunder(vAcc.m_lSerialNO);
+			if (IsPlunderStage(c.I(5))) m_vServer.a_vSocket.MoveToPlunder(vAcc.m_lSerialNO, c.I(7) == 1);
 			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, iType)), new Row[0], new Row[0]);
 		}
 

@@ -3,9 +3,10 @@
 // CHAT_GUILD group, and to the target's chat channel session when the target is not in that group (a new member).
 // The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
 // end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
-// territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A paid plunder entry moves the game room to its
-// plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there; its object destroyed (CS_TERRITORYEND_REQ),
-// the end goes to the group (CS_TERRITORYEND_ACK).
+// territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A plunder map's game rooms with the same plundered
+// guild share a group, the attack on team 1 and the defence on team 0 as their paid entries chose; the entry moves the
+// game room to its plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there; its object destroyed
+// (CS_TERRITORYEND_REQ), the end goes to the group (CS_TERRITORYEND_ACK).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -28,9 +29,20 @@ namespace TM_GameServer
 				Send(m, (short)CS_PROTOCOL.CS_GUILD_ACK, a);
 		}
 
-		// a plunder's entry paid: the account's game room, in its plunder group, logs in there again from the stage (as a group change)
-		public void MoveToPlunder(long lUserID)
+		readonly Dictionary<long, bool>	m_dicPlunderAttack	= new Dictionary<long, bool>();		// the side of each account's last paid plunder entry
+
+		// a plunder map's game room: the group of the plunder's other logins (the same plundered guild), else the one asked for
+		int PlunderGroup(Conn c, int iGroup)
 		{
+			Conn vSide = GameApi.IsPlunderStage(c.m_iMapID) ? m_vConns.FirstOrDefault(m => m.m_lUserID != c.m_lUserID && m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_iGroupID != 0
+																				&& m.m_iMapID == c.m_iMapID && m.m_iTerriGuildID == c.m_iTerriGuildID) : null;
+			return vSide?.m_iGroupID ?? iGroup;
+		}
+
+		// a plunder's entry paid on its side: the account's game room, in its plunder group, logs in there again from the stage (as a group change)
+		public void MoveToPlunder(long lUserID, bool bAttack)
+		{
+			lock (m_vConns) m_dicPlunderAttack[lUserID] = bAttack;
 			Task.Run(() =>
 			{
 				lock (m_vConns)

@@ -26,6 +26,7 @@ namespace TM_GameServer
 			public int			m_iGroupID;							// 0: in no group
 			public int			m_iMapID;
 			public byte			m_btTeam;
+			public int			m_iTerriGuildID;					// a plunder's: the plundered guild
 		}
 
 		const int	m_iRoomCapacity		= 30;		// characters in one town room
@@ -239,16 +240,18 @@ namespace TM_GameServer
 			c.m_lUserID = r.lUserID;
 			c.m_strName = vAcc.m_strNickName ?? r.strName ?? string.Empty;
 			c.m_iMapID = r.nMapID;
+			c.m_iTerriGuildID = r.nTerriGuildID;
 			if (r.eType == GROUP_TYPE.GAME_ROOM) lock (m_vState) vAcc.m_dtLogout = DateTime.MinValue;
 
-			int iGroup = r.nGroupID;
+			int iGroup = r.eType == GROUP_TYPE.GAME_ROOM ? PlunderGroup(c, r.nGroupID) : r.nGroupID;
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
-			// a dungeon's login joins the team with fewer of the others in it; a plunder's first comer takes the attack (team 1)
+			// a dungeon's login joins the team with fewer of the others in it; a plunder's the side of its paid entry (attack: team 1)
 			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
-			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && (vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1)
-								|| vOthers.Count == 0 && GameApi.IsPlunderStage(r.nMapID)) ? 1 : 0);
+			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && (vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1)) ? 1 : 0);
+			if (r.eType == GROUP_TYPE.GAME_ROOM && GameApi.IsPlunderStage(r.nMapID) && m_dicPlunderAttack.TryGetValue(r.lUserID, out bool bAttack))
+				c.m_btTeam = (byte)(bAttack ? 1 : 0);
 
 			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = c.m_btTeam, lSeqNo = r.lSeqNo });
 			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
