@@ -26,7 +26,7 @@ namespace TM_GameServer
 			public int			m_iGroupID;							// 0: in no group
 			public int			m_iMapID;
 			public byte			m_btTeam;
-			public int			m_iTerriGuildID;					// a plunder's: the plundered guild
+			public int			m_iTerriGuildID;					// a plunder's game room: the plundered guild
 		}
 
 		const int	m_iRoomCapacity		= 30;		// characters in one town room
@@ -249,7 +249,7 @@ namespace TM_GameServer
 			c.m_iGroupID = iGroup;
 			// a dungeon's login joins the team with fewer of the others in it; a plunder's the side of its paid entry (attack: team 1)
 			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
-			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && (vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1)) ? 1 : 0);
+			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1) ? 1 : 0);
 			if (r.eType == GROUP_TYPE.GAME_ROOM && GameApi.IsPlunderStage(r.nMapID) && m_dicPlunderAttack.TryGetValue(r.lUserID, out bool bAttack))
 				c.m_btTeam = (byte)(bAttack ? 1 : 0);
 
