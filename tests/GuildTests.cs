@@ -442,4 +442,80 @@ public class GuildTests
 		Assert.Contains("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\"", TestGame.Screen());		// the map's gold for its top guild
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
+	[Fact]
+	public void APlunderAttack_RefusedWithoutAKey_ThenPaidAndPlayedInTheDefendersRoom_TheObjectDestroyed_TheRivalsPointsTakenAndListed()
+	{
+		GameState vState = TestGame.a_vServer.a_vState;
+		try
+		{
+			OpenGuildCleared("guild-pa", "Pillager");
+			Create("Magpies");
+			Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Magpies")));
+			using (OtherPlayer vFirst = new OtherPlayer("guild-pd"))
+				vFirst.EnterTown("Warder");
+			lock (vState)		// the plunder war on, a rival holding the territory, its member to defend it
+			{
+				vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay;
+				Guild vRooks = vState.NewGuild("Rooks", 0);
+				vRooks.m_dicTerritoryPoints[1] = 30;
+				vState.JoinGuild(vRooks, vState.FindByID("guild-pd"), 0);
+			}
+			OpenGuild("guild-pa", "Pillager");
+			Program.Execute("touch " + m_strJoinOk + "tab_TM_GuildTerritoryInnerFrame");
+			const string strBattle = m_strJoinOk + "TM_GuildTerritoryInnerFrame/";
+			Assert.True(TestGame.Shows(Label(strBattle + "m_vPlunderGrid/ui_guild_list_item(Clone)/name", "Rooks")));		// the rival chosen
+			Account vAcc = vState.FindByID("guild-pa");
+			long lKeys = vAcc.m_dicResources[(int)TM_ResourceType.Territory_key];
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = 0;		// the keys spent meanwhile: the server refuses
+			Program.Execute("touch " + strBattle + "btn_start");
+			Assert.True(TestGame.Shows(Label(m_strBox + "m_vMessageLabel", "You need a key.")));
+			Program.Execute("touch " + m_strBox + "OneButton/btn0");
+			lock (vState) vAcc.m_dicResources[(int)TM_ResourceType.Territory_key] = lKeys;
+			Assert.True(TestGame.RunUntil(() => TM_ResMGR.a_inst.a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM) is TM_Session vRoom && vRoom.a_bReady && vRoom.a_iMapID == 0, 20));	// back in the town's room
+			using OtherPlayer vB = new OtherPlayer("guild-pd");		// the rival's member defends its territory first
+			vB.EnterTown("Warder");
+			vB.Send("call TM_SquareUI.OnGotoGuildTerritory");
+			vB.Send("call TM_SquareUI.OpenGuild");
+			Assert.True(vB.WaitFor(s => s.Contains(strBattle + "btn_defence/") && s.Contains(Label(strBattle + "m_vTerritoryPoint", "Our points: 30"))));
+			vB.Send("touch " + strBattle + "btn_defence");
+			Assert.True(vB.WaitFor(s => s.Contains("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/")));
+			Program.Execute("touch " + strBattle + "btn_start");
+			// the game room logs in to the plunder's map, the entry is paid, the stage logs in there again on the attack side,
+			// in the defender's room: each sees the other on the other team
+			Assert.True(TestGame.Shows("/ui_stage_plunder/m_vGameUIs/in_game_stick(Clone)/Attack/"));
+			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TM_PlayUI>().a_vMainChar.a_vTeam);
+			Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "Warder" && c.a_vTeam == 0), 30));
+			vB.Send("touch /ui_stage_plunder/m_vGameUIs/in_game_panel(Clone)/Battlefield");
+			Assert.True(vB.WaitFor(s => s.Contains("/m_vRComponentList/m_vListGrid/ui_item_field_playerlist(Clone)/joined/name  \"Pillager\"")));
+			Assert.Equal(lKeys - 1, vAcc.m_dicResources[(int)TM_ResourceType.Territory_key]);
+			// the goblin boss, the plunder's object, destroyed: the end from the server, the attacker's points on the result
+			Assert.True(TestGame.PlayToResult("ui_stage_plunder"));
+			const string strResult = "/ui_stage_plunder/m_vPopupUIs/result_window(Clone)/";
+			Assert.Contains(Label(strResult + "exp", "50"), TestGame.Screen());
+			Assert.Contains(Label(strResult + "gold", "20"), TestGame.Screen());		// the guild's EXP of a won plunder
+			Assert.True(vB.WaitFor(s => s.Contains(Label(strResult + "fail_btt_go_lobby/label", "Guild lobby"))));		// the defence lost
+			Program.Execute("touch " + strResult + "success_btt_go_lobby");
+			Assert.True(TestGame.Shows("/ui_castle_town01/btn_stage"));
+			Guild vOwn = vState.FindGuild(vAcc.m_iGuildNo), vRival = vState.m_dicGuilds.Values.First(g => g.m_strName == "Rooks");
+			lock (vState)		// the rival's 30 points, all it had, taken; the plunder kept once for both (the defender's own result adds none)
+			{
+				Assert.Equal(30, vOwn.m_dicTerritoryPoints[1]);
+				Assert.Equal(0, vRival.m_dicTerritoryPoints[1]);
+				Assert.Single(vState.m_vPlunders, p => p.m_iDefender == vRival.m_iGuildNo);
+			}
+			Program.Execute("call TM_SquareUI.OnGotoGuildTerritory");		// the guild's battle tab from the town: the state popup's plunder results list it
+			Program.Execute("call TM_SquareUI.OpenGuild");
+			Assert.True(TestGame.Shows(strBattle + "m_vAreaGrid/ui_guild_territory_area_item2(Clone)/title"));
+			Program.Execute("touch " + strBattle + "btn_state");
+			Program.Execute("touch " + m_strGuild + "m_vGuildTerritoryStateMgrCTRL/tab_plunder_result");
+			const string strItem = m_strGuild + "m_vGuildTerritoryStateMgrCTRL/TM_GuildPlunderResultFrame/m_vGrid/ui_guild_plunder_item(Clone)/";
+			Assert.True(TestGame.Shows(Label(strItem + "other_name", "Rooks")));
+			Assert.Contains(strItem + "won", TestGame.Screen());
+		}
+		finally
+		{
+			lock (vState) { vState.m_btWarState = 0; foreach (Guild g in vState.m_dicGuilds.Values.Where(g => g.m_strName == "Magpies" || g.m_strName == "Rooks")) g.m_dicTerritoryPoints.Clear(); }
+			TM_AccountCtrl.a_eWarState = TM_GuildWarState.Nothing;
+		}
+	}
 }

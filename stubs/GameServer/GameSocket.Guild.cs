@@ -3,9 +3,13 @@
 // CHAT_GUILD group, and to the target's chat channel session when the target is not in that group (a new member).
 // The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
 // end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
-// territories (CS_TERRITORYREWARD_ACK); the week's points start anew.
+// territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A plunder map's game rooms with the same plundered
+// guild share a group, the attack on team 1 and the defence on team 0 as their paid entries chose; the entry moves the
+// game room to its plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there; its object destroyed
+// (CS_TERRITORYEND_REQ), the end goes to the group (CS_TERRITORYEND_ACK).
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 using M4NetCommon;
 
@@ -23,6 +27,39 @@ namespace TM_GameServer
 			CS_GUILD_ACK a = new CS_GUILD_ACK { btAction = r.btAction, lTarget = r.lTarget, iValue = r.iValue, strName = r.strName };
 			foreach (Conn m in vTo)
 				Send(m, (short)CS_PROTOCOL.CS_GUILD_ACK, a);
+		}
+
+		readonly Dictionary<long, bool>	m_dicPlunderAttack	= new Dictionary<long, bool>();		// the side of each account's last paid plunder entry
+
+		// a plunder map's game room: the group of the plunder's other logins (the same plundered guild), else the one asked for
+		int PlunderGroup(Conn c, int iGroup)
+		{
+			Conn vSide = GameApi.IsPlunderStage(c.m_iMapID) ? m_vConns.FirstOrDefault(m => m.m_lUserID != c.m_lUserID && m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_iGroupID != 0
+																				&& m.m_iMapID == c.m_iMapID && m.m_iTerriGuildID == c.m_iTerriGuildID) : null;
+			return vSide?.m_iGroupID ?? iGroup;
+		}
+
+		// a plunder's entry paid on its side: the account's game room, in its plunder group, logs in there again from the stage (as a group change)
+		public void MoveToPlunder(long lUserID, bool bAttack)
+		{
+			lock (m_vConns) m_dicPlunderAttack[lUserID] = bAttack;
+			Task.Run(() =>
+			{
+				lock (m_vConns)
+				{
+					Conn c = Room(lUserID);
+					if (c != null && GameApi.IsPlunderStage(c.m_iMapID))
+						Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = c.m_iGroupID, nMapID = c.m_iMapID, strIP = GameServer.m_strHost, nPort = m_iPort });
+				}
+			});
+		}
+
+		// a plunder's object destroyed: the end goes to the whole plunder group, the sender too
+		void TerritoryEnd(Conn c, CS_TERRITORYEND_REQ r)
+		{
+			CS_TERRITORYEND_ACK a = new CS_TERRITORYEND_ACK { nGroupID = c.m_iGroupID, nTerriGuildID = r.nTerriGuildID, lAttacker = r.lAttacker, lDefender = r.lDefender };
+			foreach (Conn m in Members(GROUP_TYPE.GAME_ROOM, c.m_iGroupID))
+				Send(m, (short)CS_PROTOCOL.CS_TERRITORYEND_ACK, a);
 		}
 
 		public void EndGuildWar()

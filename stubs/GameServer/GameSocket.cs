@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the socket server that TM_NetworkCtrl's sessions
 // (GAME_ROOM, CHAT_CHANNEL, CHAT_GUILD) talk to, in M4NetLib packets (CPacket, the M4NetCommon message classes).
 // A session logs in to a group (a town or dungeon room, a chat channel, a guild); chat, whispers and the events that
-// a client broadcasts (its character entering, moving, acting) reach the other sessions of its group.
+// a client broadcasts (its character entering, moving, acting) reach the other sessions of its group; the stage's
+// objects' actions (triggers, actions, units) reach the whole group, the sender too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -132,6 +133,7 @@ namespace TM_GameServer
 					break;
 				case (short)CS_PROTOCOL.CS_BROADCASTING:		Broadcast(c, p);									break;
 				case (short)CS_PROTOCOL.CS_GUILD_REQ:			Guild(c, p.Read(new CS_GUILD_REQ()));				break;
+				case (short)CS_PROTOCOL.CS_TERRITORYEND_REQ:	TerritoryEnd(c, p.Read(new CS_TERRITORYEND_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_OBJACT_LIST_REQ:		// the objects' actions again: none are kept here
 					Send(c, (short)CS_PROTOCOL.CS_OBJACT_LIST_ACK, new CS_OBJACT_LIST_ACK());
 					break;
@@ -146,7 +148,7 @@ namespace TM_GameServer
 				case (short)CS_PROTOCOL.CS_FRIENDINSQUARE_REQ:	FriendInSquare(c, p.Read(new CS_FRIENDINSQUARE_REQ()));	break;
 				case (short)CS_PROTOCOL.CS_GUILDBATTLEINFO_REQ:	BattleInfo(c);										break;
 				case (short)CS_PROTOCOL.CS_OBJACTION:
-				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:
+				case (short)CS_PROTOCOL.CS_OBJACTIONLIST:		Relay(c, p, Members(c.m_eType, c.m_iGroupID));						break;
 				case (short)CS_PROTOCOL.CS_PLAYKEY:				Relay(c, p, Members(c.m_eType, c.m_iGroupID).Where(m => m != c));	break;
 				case (short)CS_PROTOCOL.CS_SHOWOFF:				// back to the whole channel (or the group) under the same number
 					Relay(c, p, c.m_eType == GROUP_TYPE.CHAT_CHANNEL ? m_vConns.Where(m => m.m_eType == c.m_eType) : Members(c.m_eType, c.m_iGroupID));
@@ -242,13 +244,15 @@ namespace TM_GameServer
 			c.m_iTerriGuildID = r.nTerriGuildID;
 			if (r.eType == GROUP_TYPE.GAME_ROOM) lock (m_vState) vAcc.m_dtLogout = DateTime.MinValue;
 
-			int iGroup = r.nGroupID;
+			int iGroup = r.eType == GROUP_TYPE.GAME_ROOM ? PlunderGroup(c, r.nGroupID) : r.nGroupID;
 			if (r.eType != GROUP_TYPE.CHAT_GUILD && (iGroup <= 0 || Members(r.eType, iGroup).Any(m => m.m_iMapID != r.nMapID)))
 				iGroup = PickGroup(r.eType, r.nMapID);
 			c.m_iGroupID = iGroup;
-			// a dungeon's login joins the team with fewer of the others in it
+			// a dungeon's login joins the team with fewer of the others in it; a plunder's the side of its paid entry (attack: team 1)
 			List<Conn> vOthers = Members(r.eType, iGroup).Where(m => m.m_lUserID != c.m_lUserID).ToList();
 			c.m_btTeam = (byte)(r.eType == GROUP_TYPE.GAME_ROOM && r.nMapID != 0 && vOthers.Count(m => m.m_btTeam == 0) > vOthers.Count(m => m.m_btTeam == 1) ? 1 : 0);
+			if (r.eType == GROUP_TYPE.GAME_ROOM && GameApi.IsPlunderStage(r.nMapID) && m_dicPlunderAttack.TryGetValue(r.lUserID, out bool bAttack))
+				c.m_btTeam = (byte)(bAttack ? 1 : 0);
 
 			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = 0, lUserID = r.lUserID, nGroupID = iGroup, btTeam = c.m_btTeam, lSeqNo = r.lSeqNo });
 			if (r.eType == GROUP_TYPE.GAME_ROOM) SendHotTimes(c);
