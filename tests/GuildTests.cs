@@ -437,9 +437,9 @@ public class GuildTests
 		TestGame.EnterTown("guild-e", "Holder");
 		Program.Execute("call TM_SquareUI.OnClickChatButton");
 		TestGame.a_vServer.a_vSocket.EndGuildWar();		// the war's hour is over
-		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] Our guild holds Goblin Valley.\""));
+		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\""));		// the map's gold for its top guild
+		Assert.Contains("/m_vChatItem  \"[Guild] Our guild holds Goblin Valley.\"", TestGame.Screen());
 		Assert.Contains("/m_vChatItem  \"[Guild] The plunder war is over.\"", TestGame.Screen());
-		Assert.Contains("/m_vChatItem  \"[Guild] The holder's reward: 100 gold.\"", TestGame.Screen());		// the map's gold for its top guild
 		Assert.Equal(TM_GuildWarState.Nothing, TM_AccountCtrl.a_eWarState);
 	}
 	[Fact]

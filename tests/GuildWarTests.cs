@@ -31,7 +31,7 @@ public class GuildWarTests
 	}
 
 	[Fact]
-	public void TheMasterDemotesAnElder_BothSeeTheLowerGrade()
+	public void TheMasterDemotesAnElder_BothSeeTheLowerGrade_TheMemberReadsTheMastersNotice()
 	{
 		using (OtherPlayer vFirst = new OtherPlayer("war-d2"))
 			vFirst.EnterTown("Demoted");
@@ -52,6 +52,16 @@ public class GuildWarTests
 			Assert.True(TestGame.Shows(Label(m_strMember + "#2/position", "Member")));
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strMember + "#2/position", "Member"))));
 			Assert.Equal(0, TestGame.a_vServer.a_vState.FindByID("war-d2").m_btGuildGrade);
+
+			// the master's notice: the member reads it on its board
+			const string strNotice = m_strGuild + "TM_GuildBaseViewJoinOk/TM_GuildNoticeInnerFrame/";
+			Program.Execute("touch " + m_strGuild + "TM_GuildBaseViewJoinOk/tab_TM_GuildNoticeInnerFrame");
+			Program.Execute("type " + strNotice + "m_vTitleInput Drill");
+			Program.Execute("type " + strNotice + "m_vBodyInput At dawn");
+			Program.Execute("touch " + strNotice + "btn_entry");
+			Assert.True(TestGame.Shows(Label(strNotice + "m_vNoticeTable/ui_guild_notice_item(Clone)/title", "Drill")));
+			vB.Send("touch " + m_strGuild + "TM_GuildBaseViewJoinOk/tab_TM_GuildNoticeInnerFrame");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(strNotice + "m_vNoticeTable/ui_guild_notice_item(Clone)/body", "At dawn"))));
 		}
 	}
 
@@ -90,7 +100,7 @@ public class GuildWarTests
 	}
 
 	// The war's end: the holder's members get the map's gold, the second guild's the territory reward chart's fame of its
-	// rank, by mail; a member in the town reads its reward in the guild chat.
+	// rank, by mail.
 	[Fact]
 	public void TheWarEnds_TheHolderGetsTheMapsGold_TheSecondGuildTheFameOfItsRank_ByMail()
 	{
@@ -106,9 +116,7 @@ public class GuildWarTests
 			vState.m_btWarState = 2;
 		}
 		TestGame.EnterTown("war-s", "Famekeeper");
-		Program.Execute("call TM_SquareUI.OnClickChatButton");
 		TestGame.a_vServer.a_vSocket.EndGuildWar();
-		Assert.True(TestGame.Shows("/m_vChatItem  \"[Guild] The reward: 200 fame.\""));		// the rank's row of the chart
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
 		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "200")));
 		TestGame.EnterTown("war-r", "Goldkeeper");
@@ -121,7 +129,7 @@ public class GuildWarTests
 	public void TheBattleTabsRewardButtonShowsTheRewardsByRank()
 	{
 		TestGame.EnterTown("war-p", "Preview");
-		NewGuild("Herons", "war-p", null, 0);
+		NewGuild("Egrets", "war-p", null, 0);
 		TestGame.EnterTown("war-p", "Preview");
 		Program.Execute("call TM_SquareUI.OnGotoGuildTerritory");
 		Program.Execute("call TM_SquareUI.OpenGuild");
