@@ -185,10 +185,11 @@ public static partial class PlayerSetup
 			Setup(Get(vSetting, "m_vLanguageSetup"), vGroups[4]);
 			// the languages: one chosen at a time, each named, the choice handed to the setting
 			UIToggle[] vLanguages = (UIToggle[])Get(Get(vSetting, "m_vLanguageSetup"), "m_LanguageType");
+			string[] vLanguageNames = (string[])Get(Get(vSetting, "m_vLanguageSetup"), "m_strLanguageName");
 			for (int i = 0; i < vLanguages.Length; i++)
 			{
 				vLanguages[i].group = 1;
-				Child(vLanguages[i].gameObject, "label").AddComponent<UILabel>().text = ((string[])Get(Get(vSetting, "m_vLanguageSetup"), "m_strLanguageName"))[i];
+				Child(vLanguages[i].gameObject, "label").AddComponent<UILabel>().text = vLanguageNames[i];
 				vLanguages[i].onChange.Add(new EventDelegate(vSetting, "ChangeLanguage"));
 			}
 			Setup(Get(vSetting, "m_vGeneralCheckup"), vGroups[5]);

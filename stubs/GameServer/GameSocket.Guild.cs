@@ -84,11 +84,12 @@ namespace TM_GameServer
 					// next ranks', the territory reward chart's fame
 					for (int i = 0; i < r.lstRank.Count; i++)
 					{
-						long lFame = r.lstRank[i] == 1 ? 0 : GameApi.TerritoryFame(r.lstRank[i]);
-						if (r.lstRank[i] == 1 || lFame > 0)
+						bool bHolder = r.lstRank[i] == 1;
+						long lCount = bHolder ? GameApi.TerritoryGold(r.lstTerritory[i]) : GameApi.TerritoryFame(r.lstRank[i]);
+						if (bHolder || lCount > 0)
 							foreach (long lMember in g.m_vMembers)
 								m_vState.AddMail(lMember, 0, (int)TM_MailType.event_mail, "text_key_mail_reward", string.Empty, string.Empty,
-												 (int)(lFame > 0 ? TM_ResourceType.fame : TM_ResourceType.gold), 0, lFame > 0 ? lFame : GameApi.TerritoryGold(r.lstTerritory[i]));
+												 (int)(bHolder ? TM_ResourceType.gold : TM_ResourceType.fame), 0, lCount);
 					}
 					foreach (Conn c in vChannels.Where(m => g.m_vMembers.Contains(m.m_lUserID)))
 						Send(c, (short)CS_PROTOCOL.CS_TERRITORYREWARD_ACK, r);
