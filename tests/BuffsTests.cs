@@ -34,6 +34,11 @@ public class BuffsTests
 		TestGame.EnterTown("hot-1", "hot1");
 		Assert.True(TestGame.Shows(strLine));
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("m_vHottimeCtrl"), 30f));
+		// the clock starts the event of a table's row (as server.json's "HotTimes") due at the time
+		TM_GameServer.GameState vState = TestGame.a_vServer.a_vState;
+		vState.HotTimeClock(SimpleJSON.JSON.Parse("[{ \"ID\": 5, \"Type\": 101, \"Target\": 1, \"Value\": 50, \"Start\": \"00:00\", \"Minutes\": 1440 }]"), DateTime.Now);
+		try { Assert.True(TestGame.Shows(strLine)); }
+		finally { lock (vState) vState.m_vHotTimes.RemoveAll(v => v.m_iID == 5); }
 	}
 
 	// A hot time of 50% more gold and EXP for the stages: a stage played while it runs pays its drops' 20 gold and 10 EXP

@@ -99,11 +99,13 @@ public class GuildWarTests
 		}
 	}
 
-	// The war's end: the holder's members get the map's gold, the second guild's the territory reward chart's fame of its
-	// rank, by mail.
+	// The war's hours by the clock (a table as server.json's "GuildWar"): at its hour the plunder war goes to the towns; past
+	// its end the war ends: the holder's members get the map's gold, the second guild's the territory reward chart's fame of
+	// its rank, by mail.
 	[Fact]
 	public void TheWarEnds_TheHolderGetsTheMapsGold_TheSecondGuildTheFameOfItsRank_ByMail()
 	{
+		SimpleJSON.JSONNode vWar = SimpleJSON.JSON.Parse("[{ \"State\": 2, \"Start\": \"10:00\", \"End\": \"20:00\" }]");
 		GameState vState = TestGame.a_vServer.a_vState;
 		const string strLetter = "/ui_castle_town01/m_vPopupUIs/popup_letterbox(Clone)/m_vGrid/ui_listitem_letter(Clone)/";
 		using (OtherPlayer vFirst = new OtherPlayer("war-r"))
@@ -113,10 +115,11 @@ public class GuildWarTests
 		{
 			NewGuild("Geese", "war-r", null, 0).m_dicTerritoryPoints[1] = 25;
 			NewGuild("Swans", "war-s", null, 0).m_dicTerritoryPoints[1] = 10;
-			vState.m_btWarState = 2;
 		}
 		TestGame.EnterTown("war-s", "Famekeeper");
-		TestGame.a_vServer.a_vSocket.EndGuildWar();
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, new TimeSpan(12, 0, 0));
+		Assert.True(TestGame.RunUntil(() => TM_AccountCtrl.a_eWarState == TM_GuildWarState.Plunder));
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, new TimeSpan(20, 0, 0));
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
 		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "200")));
 		TestGame.EnterTown("war-r", "Goldkeeper");

@@ -297,12 +297,12 @@ public class TownTests
 		}
 	}
 
-	// an announcement of the server: shown on the town's notice strip and in the chat
+	// an operator's announcement on the server: shown on the town's notice strip and in the chat
 	[Fact]
 	public void AnAnnouncementIsShownOnTheNoticeStripAndInTheChat()
 	{
 		TestGame.EnterTown("town-an-1", "AnA");
-		TestGame.a_vServer.a_vSocket.Announce("Maintenance at six.");
+		TM_GameServer.Program.Command(TestGame.a_vServer, "announce Maintenance at six.");		// typed on the server's console
 		Assert.True(TestGame.Shows(m_strTown + "chat_notice/m_vChatMsgLabel  \"Maintenance at six.\""));
 		Assert.Contains(m_strTown + "chat_notice/m_vChatTitleLabel  \"Notice\"", TestGame.Screen());
 		Program.Execute("call TM_SquareUI.OnClickChatButton");

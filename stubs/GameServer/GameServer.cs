@@ -3,7 +3,8 @@
 // chart tables, localisation, patch files and placeholder asset bundles) and its socket sessions (TM_SOCKET_PORT).
 // Its state lives in memory; given a state file, it is read from it at the start and written to it at the stop, so a
 // restarted server goes on with it. GameServer.Start(httpPort, socketPort[, stateFile]) runs it in the caller's
-// process; Dispose stops it.
+// process; Dispose stops it. RunClock starts and ends the events of its tables by the clock (the console program's server;
+// a test's server runs none of them but those the test starts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,6 +72,24 @@ namespace TM_GameServer
 			m_vHttp.Prefixes.Add(a_strBaseURL + "/");
 			m_vHttp.Start();
 			Task.Run(HttpLoop);
+		}
+
+		// every second: the hot times of server.json's "HotTimes" due start, the guild war takes the state of its "GuildWar" hours
+		public void RunClock()
+		{
+			Task.Run(async () =>
+			{
+				while (m_vHttp.IsListening)
+				{
+					try
+					{
+						a_vState.HotTimeClock(a_vState.m_vConfig["HotTimes"], DateTime.Now);
+						m_vSocket.WarClock(a_vState.m_vConfig["GuildWar"], DateTime.Now.TimeOfDay);
+					}
+					catch (Exception e) { Console.WriteLine("[clock] " + e.Message); return; }
+					await Task.Delay(1000).ConfigureAwait(false);
+				}
+			});
 		}
 
 		public void Dispose()

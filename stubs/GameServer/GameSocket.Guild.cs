@@ -1,17 +1,20 @@
 // Stand-in for the game's server (not the real server): the guild messages of the socket server. A CS_GUILD_REQ (a
 // member joined, left, was sent away, a grade or a guild skill changed) goes as CS_GUILD_ACK to the guild's
 // CHAT_GUILD group, and to the target's chat channel session when the target is not in that group (a new member).
-// The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in; at the war's end the state with its
+// The guild war state (CS_TERRITORY_ACK) goes to a chat channel session as it logs in, and to every one as the clock changes
+// it (the war's hours of a table); at the war's end the state with its
 // end mark goes to every chat channel session, and to each member of a guild with points its guild's rank in each of those
 // territories (CS_TERRITORYREWARD_ACK); the week's points start anew. A plunder map's game rooms with the same plundered
 // guild share a group, the attack on team 1 and the defence on team 0 as their paid entries chose; the entry moves the
 // game room to its plunder group again (CS_CHANGEGROUP_ACK), so that the stage logs in there; its object destroyed
 // (CS_TERRITORYEND_REQ), the end goes to the group (CS_TERRITORYEND_ACK).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
 using M4NetCommon;
+using SimpleJSON;
 
 namespace TM_GameServer
 {
@@ -95,6 +98,26 @@ namespace TM_GameServer
 						Send(c, (short)CS_PROTOCOL.CS_TERRITORYREWARD_ACK, r);
 				}
 				foreach (Guild g in m_vState.m_dicGuilds.Values) g.m_dicTerritoryPoints.Clear();
+			}
+		}
+
+		// the clock: the guild war takes the state of the table's row (server.json "GuildWar": State, and its "Start" and "End"
+		// hour:minute of the day) whose hours hold the time, to every chat channel session; past them all the war ends
+		public void WarClock(JSONNode vTable, TimeSpan tNow)
+		{
+			JSONNode vRow = vTable.Childs.FirstOrDefault(v => TimeSpan.Parse(v["Start"]) <= tNow && tNow < TimeSpan.Parse(v["End"]));
+			lock (m_vConns)
+			lock (m_vState)
+			{
+				if (vRow == null && m_vState.m_btWarState != 0)
+					EndGuildWar();
+				if (vRow == null || vRow["State"].AsInt == m_vState.m_btWarState)
+					return;
+				m_vState.m_btWarState = (byte)vRow["State"].AsInt;
+				m_vState.m_tWarStart = TimeSpan.Parse(vRow["Start"]);
+				m_vState.m_tWarEnd = TimeSpan.Parse(vRow["End"]);
+				foreach (Conn c in m_vConns.Where(m => m.m_eType == GROUP_TYPE.CHAT_CHANNEL))
+					SendWarState(c);
 			}
 		}
 
