@@ -87,8 +87,8 @@ public class StageTests
 
 	const string m_strDeath = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
 
-	// The revival takes the stage's 10 odin and brings the character back at full HP; with the odin gone on the
-	// server, the server refuses it and the game says so.
+	// The revival takes the stage's 10 odin and brings the character back at full HP, and it plays on to the stage's
+	// result; with the odin gone on the server, the server refuses it and the game says so.
 	[Fact]
 	public void ADeathIsRevivedWithOdin_AndRefusedWithoutEnoughOdin()
 	{
@@ -97,6 +97,7 @@ public class StageTests
 		TM_CharacterCtrl vChar = Object.FindObjectOfType<TM_CharacterCtrl>();
 		Assert.True(TestGame.RunUntil(() => vChar.a_iHP == vChar.a_iMaxHP && !TestGame.Screen().Contains(m_strDeath), 10));
 		Assert.Equal(0, Account("stage-5").m_dicResources[(int)TM_ResourceType.odin]);
+		Assert.True(TestGame.PlayToResult("ui_stage_1001"));	// the revived character fights on
 
 		DieInTheFirstStage("stage-6", "StageSix");
 		Account("stage-6").m_dicResources[(int)TM_ResourceType.odin] = 5;

@@ -82,6 +82,8 @@ namespace UnityEngine
 				Enter(System.Array.Find(m_controller.states, s => s.name == m_state.exitState));
 		}
 
+		internal void Reset() { m_params.Clear(); m_state = null; }
+
 		void Enter(AnimatorState s)
 		{
 			m_state = s;

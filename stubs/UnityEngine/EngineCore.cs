@@ -124,6 +124,7 @@ namespace UnityEngine
 			if (should == b.m_live) return;
 			b.m_live = should;
 			if (b is MonoBehaviour mb) Call(mb, should ? "OnEnable" : "OnDisable");
+			else if (!should && b is Animator a) a.Reset();	// as Unity: back to the default state and parameters when enabled again
 		}
 
 		internal static void ActivationChanged(GameObject go)
