@@ -62,7 +62,7 @@ namespace M4NetLib
 
         internal void Connect(string strIP, int nPort)
         {
-            _ = Run(strIP, nPort);
+            _ = Task.Run(() => Run(strIP, nPort));
         }
 
         //Connects, then receives until the connection ends; runs on network threads
