@@ -61,8 +61,6 @@ public static partial class PlayerSetup
 	{
 		TopMenu(vUI, TM_MenuStyle.Inventory);
 		GameObject vRoot = vUI.gameObject;
-		// the top menu's back button goes back to the scene before
-		Touch(((GameObject[])Get(Get(vUI, "m_vTopMenu"), "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back], (MonoBehaviour)Get(vUI, "m_vBackLoader"), "GoBACK");
 		Set(vUI, "m_vRootUI", vRoot);	// the root UI holds the top menu, whose gold the code refreshes after a call
 		Fill(vUI, "m_vCharSLOTs", vRoot, Numbered("char", 3));
 		GameObject[] vTabs = (GameObject[])Fill(vUI, "m_vInventoryTabList", vRoot, Names(vUI.GetType().GetNestedType("TM_InventoryTabType", m_eFlags)));

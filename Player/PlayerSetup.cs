@@ -191,7 +191,8 @@ public static partial class PlayerSetup
 	}
 
 	// The top menu in the given style: its menu objects (the back button a sprite, the inventory button opening the inventory, the skill button
-	// the skill scene, the gold and fame labels inside the objects that show them), their new-marks, the current-screen marks with the
+	// the skill scene, the shop, life and odin buttons the shop at their tab, the back button the scene's back loader as the scene's back key
+	// uses it, the gold and fame labels inside the objects that show them), their new-marks, the current-screen marks with the
 	// shortcut touch areas, and the places of the shortcuts; the channel shows its number. The scene's root UI holds the top menu (the code
 	// refreshes the one it finds there after a call; the stage select holds its menu in its own root UI).
 	static void TopMenu(Component vUI, TM_MenuStyle eStyle)
@@ -206,6 +207,10 @@ public static partial class PlayerSetup
 		vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Achieve].AddComponent<UIEventTrigger>().onClick.Add(new EventDelegate(vMenu, "OnOpenMissionPopup"));
 		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Inventory], (MonoBehaviour)vUI, "OpenInventory");
 		SkillButton(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Skill]);
+		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Shop], vMenu, "OnOpenShopUpgradeStone");
+		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Life], vMenu, "OnOpenShopLife");
+		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Odin], vMenu, "OnOpenShopOdin");
+		Touch(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Back], (MonoBehaviour)Get(vUI, "m_vBackLoader"), eStyle == TM_MenuStyle.Shop ? "GoPREV" : eStyle == TM_MenuStyle.StageSelect ? "LoadScene" : "GoBACK");
 		((UILabel)Get(vMenu, "m_vGoldText")).transform.SetParent(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Gold].transform, false);
 		((UILabel)Get(vMenu, "m_vFamePointText")).transform.SetParent(vMenuOBJs[(int)TM_TopMenuCtrl.TM_MenuGameObjects.FamePoint].transform, false);
 		Fill(vMenu, "m_vNewObjects", vMenu.gameObject, Prefix("new_", vOBJs));

@@ -60,7 +60,7 @@ public class ShopTests
 	public void TopMenuOpensTheShopTabs_ItemsBoughtWithOdinOrGoldAreAdded()
 	{
 		TestGame.EnterTown("shop-1", "ShopBuyer");
-		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Life");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"10 Adventure Points\"")));
 		Assert.Contains(m_strItem + "/m_vPrice  \" 3\"", TestGame.Screen());
 		Assert.Contains(m_strShop + "m_vTopMenu/m_vOdinText  \"10\"", TestGame.Screen());
@@ -89,16 +89,18 @@ public class ShopTests
 		Program.Execute("touch " + strResult + "ok");
 		Assert.True(TestGame.RunUntil(() => !Shows(strResult)));
 
-		// the top menu's upgrade stone button in the shop turns to that tab
-		Program.Execute("call TM_TopMenuCtrl.OnOpenShopUpgradeStone");
+		// the top menu's upgrade stone button in the shop turns to that tab; its back button goes back to the town
+		Program.Execute("touch " + m_strShop + "m_vTopMenu/Shop");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"1 Fire Halcon\"")));
+		Program.Execute("touch " + m_strShop + "m_vTopMenu/Back");
+		Assert.True(TestGame.RunUntil(TestGame.InTown));
 	}
 
 	[Fact]
 	public void NotEnoughGoldOrOdin_TheItemIsRefusedWithTheShortageMessage()
 	{
 		TestGame.EnterTown("shop-3", "ShopPoor");
-		Program.Execute("call TM_TopMenuCtrl.OnOpenShopLife");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Life");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"10 Adventure Points\"")));
 		for (int i = 0; i < 3; i++)
 		{
@@ -135,7 +137,7 @@ public class ShopTests
 	public void ARealMoneyItemIsListedAtTheStorePrice_UnpaidOrWithoutAReceiptTheServerKnowsItIsRefused()
 	{
 		TestGame.EnterTown("shop-5", "ShopCash");
-		Program.Execute("call TM_TopMenuCtrl.OnOpenShopOdin");
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Odin");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strItem + "/m_vNameLabel  \"50 Odin\"")));
 		Assert.Contains(m_strItem + "/m_vPrice  \"\\ 550\"", TestGame.Screen());
 

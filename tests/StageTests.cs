@@ -107,7 +107,7 @@ public class StageTests
 	}
 
 	// The pause button, then Quit: the game asks first; on Quit the stage counts as failed and the stage select
-	// comes back without stars.
+	// comes back without stars. Its back button goes to the town.
 	[Fact]
 	public void APausedStageIsQuitAfterTheQuestion_BackOnTheStageSelect()
 	{
@@ -125,6 +125,8 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(strButton), 30));
 		Assert.DoesNotContain(strButton + "NotBad  [icon_star]", TestGame.Screen());
 		Assert.Equal(1, Account("stage-7").m_vSTAGEs.Single(v => v.L("Stage ID") == 1001).L("Failed"));
+		Program.Execute("touch " + m_strStage + "m_vRootUI/m_vTopMenu/Back");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 	}
 
 	// The town visit of a new account opens the first tutorial's message pages: its title, text and NPC; the next
