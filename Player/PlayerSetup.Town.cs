@@ -126,6 +126,7 @@ public static partial class PlayerSetup
 		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
 		// The compass (TM_ContentsObjType.compass_icon): touched, it opens the content shortcuts.
 		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[0], (MonoBehaviour)vUI, "OpenContentsMove");
+		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[2], (MonoBehaviour)vUI, "OnClickItemChest");	// the chest (item_chest): the mystery box
 		// The marks of the day's missions left on the contents (TM_StageType), hidden till shown, each with the count of
 		// plays left; while one is up the compass is hidden.
 		string[] vTypes = Prefix("mission_mark_", Names(typeof(TM_StageType)));

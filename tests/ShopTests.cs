@@ -162,7 +162,7 @@ public class ShopTests
 		for (int i = 0; i < 2; i++)
 		{
 			long lBefore = Rewards("shop-4");
-			Program.Execute("call TM_SquareUI.OnClickItemChest");
+			Program.Execute("touch /ui_castle_town01/button_3");	// the town's chest
 			Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Open the mystery box for 5 Odin?\"")));
 			Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
 			// the four cards and the final one, the odin left after the price
@@ -174,7 +174,7 @@ public class ShopTests
 			Assert.True(TestGame.RunUntil(() => !Shows(strPopup)));
 		}
 		// no key and no odin: the code's refusal before any call
-		Program.Execute("call TM_SquareUI.OnClickItemChest");
+		Program.Execute("touch /ui_castle_town01/button_3");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Open the mystery box for 5 Odin?\"")));
 		Program.Execute("touch " + m_strTownBox + "TwoButton/btn0");
 		Assert.True(TestGame.RunUntil(() => Shows(m_strTownBox + "m_vMessageLabel  \"Not enough Odin. Buy Odin in the shop?\"")));
