@@ -72,6 +72,13 @@ public static partial class PlayerSetup
 			Trigger(vRevenge, vItem, "OnRevenge");
 		});
 		GuildWarManager();
+		// The ended war's result (the town's plunder button): a row per territory, its name, its holder and the holder's symbol.
+		Resources.RegisterPrefab("popup_plunder_result", vOBJ => vOBJ.AddComponent<TM_PlunderResultCtrl>());
+		Resources.RegisterPrefab("ui_item_plunder_result", vOBJ =>
+		{
+			Fill(vOBJ.AddComponent<TM_PlunderResultItemCtrl>(), "m_vSymbol", vOBJ, new[] { "mark", "frame" });
+			Labels(vOBJ);
+		});
 		// A notice: type (a localised key), title, writer, time, body, and the delete button.
 		Resources.RegisterPrefab("ui_guild_notice_item", vOBJ =>
 		{
@@ -197,13 +204,13 @@ public static partial class PlayerSetup
 	}
 
 	// The town's plunder button: the war's (on to the guild's battle tab) and the ended war's (its result), each with the
-	// plunder NPC of the scene (none here: the handler then does nothing); hidden until the server tells of a war.
+	// plunder NPC of the scene (the guild's, TM_ContentsMoveNPCType.guild); hidden until the server tells of a war.
 	static void PlunderButtons(Component vUI)
 	{
 		foreach (GameObject vButton in (GameObject[])Fill(vUI, "m_vPlunderBtn", vUI.gameObject, new[] { "btn_plunder", "btn_plunder_end" }))
 		{
 			Button(vButton, out _);
-			Trigger(vButton, vUI, "OnClickPlunderEnd");
+			Trigger(vButton, vUI, "OnClickPlunderEnd", ((TM_UnitBase[])Get(vUI, "m_vSceneUNITs"))[2]);
 			vButton.SetActive(false);
 		}
 		PlunderShortCut(vUI);

@@ -90,6 +90,15 @@ public class GuildWarTests
 				const string strRow = "/ui_castle_town01/m_vPopupUIs/popup_guild_war_mgr(Clone)/m_vRightGrid/ui_guild_info_set(Clone)/";
 				Assert.True(TestGame.Shows(Label(strRow + "Member", "Attackers 1 / defenders 0")));
 				Assert.Contains(Label(strRow + "Guild_Name", "Ravens"), TestGame.Screen());
+				// the town's plunder button (in the war's last hour, its end button): the character walks to the guild's NPC,
+				// the guild to open at its battle tab
+				TM_SquareUI vTown = UnityEngine.Object.FindObjectOfType<TM_SquareUI>();
+				Func<float> vToNPC = () => (vTown.a_vSceneUNITs[2].transform.position - vTown.a_vMainChar.transform.position).sqrMagnitude;
+				Assert.True(vToNPC() > 5f);
+				Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+				Program.Execute("touch /ui_castle_town01/btn_plunder_end");
+				Assert.True(TestGame.RunUntil(() => vToNPC() < 5f, 30f));
+				Assert.Equal(TM_GuildInnerFrameKind.Battle, TM_GuildChartDataMgr.m_eShowInnerFrame);
 			}
 		}
 		finally
@@ -100,7 +109,8 @@ public class GuildWarTests
 	}
 
 	// The war's end: the holder's members get the map's gold, the second guild's the territory reward chart's fame of its
-	// rank, by mail.
+	// rank, by mail; the town's plunder button shows the war's result, each territory with its holder (none, the week's
+	// points started anew).
 	[Fact]
 	public void TheWarEnds_TheHolderGetsTheMapsGold_TheSecondGuildTheFameOfItsRank_ByMail()
 	{
@@ -114,9 +124,15 @@ public class GuildWarTests
 			NewGuild("Geese", "war-r", null, 0).m_dicTerritoryPoints[1] = 25;
 			NewGuild("Swans", "war-s", null, 0).m_dicTerritoryPoints[1] = 10;
 			vState.m_btWarState = 2;
+			vState.m_tWarEnd = DateTime.Now.AddMinutes(-1).TimeOfDay;
 		}
 		TestGame.EnterTown("war-s", "Famekeeper");
 		TestGame.a_vServer.a_vSocket.EndGuildWar();
+		Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+		Program.Execute("touch /ui_castle_town01/btn_plunder_end");
+		const string strResult = "/ui_castle_town01/m_vPopupUIs/popup_plunder_result(Clone)/m_vGrid/ui_item_plunder_result(Clone)/";
+		Assert.True(TestGame.Shows(Label(strResult + "m_vStageName", "Goblin Valley")));
+		Assert.Contains(Label(strResult + "m_vOccupyGuildName", "not occupied"), TestGame.Screen());
 		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
 		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "200")));
 		TestGame.EnterTown("war-r", "Goldkeeper");
