@@ -78,7 +78,8 @@ public static partial class PlayerSetup
 	}
 
 	// The result window's arena groups (each with its label), hidden until the result shows them; a value shows with
-	// its title; the keep-the-streak button. The groups the arena result hides, those a duel's result hides.
+	// its title; the keep-the-streak, exit (back to the town) and retry (the arena stage again) buttons. The groups the
+	// arena result hides, those a duel's result hides.
 	static void ArenaResult(TM_ResultCtrl vResult, GameObject vOBJ)
 	{
 		Type t = typeof(TM_ResultCtrl);
@@ -91,6 +92,8 @@ public static partial class PlayerSetup
 		foreach (GameObject vGroup in vGroups)
 			if (vGroup.transform.parent == vOBJ.transform) vGroup.SetActive(false);
 		Touch(Array.Find(vGroups, g => g.name == "arena_btt_continue_successive_win_enable"), vResult, "OnSuccessiveWinMaintain");
+		Touch(Array.Find(vGroups, g => g.name == "arena_btt_exit"), vResult, "ReturnTown");
+		Touch(Array.Find(vGroups, g => g.name == "arena_btt_retry_arena_enable"), vResult, "RetryArena").parameters[0].obj = (TM_StageCtrl)Get(vResult, "m_vRetryArenaStageCtrl");
 		Fill(vResult, "m_vArenaInActiveGroups", vOBJ, Prefix("arena_off_", Names(t.GetNestedType("eArenaInActiveGroup", m_eFlags))));
 		Fill(vResult, "m_vDuelPauseGroups", vOBJ, new[] { "duel_off_reward", "duel_off_pause" });
 	}

@@ -54,6 +54,14 @@ public class ArenaTests
 		TM_GameServer.ArenaRecord vRecord = TestGame.a_vServer.a_vState.Arena(Account("arena-1").m_lSerialNO);
 		Assert.Equal((10, 1, 0, 1), (vRecord.m_iPoint, vRecord.m_iWin, vRecord.m_iLoss, vRecord.m_iStreak));
 		Assert.Equal(40, Account("arena-1").m_dicResources[(int)TM_ResourceType.fame]);
+
+		// the retry: another key for the arena stage again, against a bot; its result's exit goes back to the town
+		Program.Execute("touch " + strResult + "arena_btt_retry_arena_enable");
+		Assert.True(TestGame.RunUntil(() => Account("arena-1").m_dicResources[(int)TM_ResourceType.arena_key] == 3 && vBot() != null && !TestGame.Screen().Contains(strResult), 30));
+		vBot().a_iHP = 1;
+		Assert.True(Fight("ui_stage_arena", "arena_win_text"));
+		Program.Execute("touch " + strResult + "arena_btt_exit");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 	}
 
 	// The weekly reward: the league's ten grades with their gold or odin; a rank row's detail: that character's profile,
