@@ -93,11 +93,13 @@ public class DungeonTests
 	}
 
 	// A sweep of three runs with the gold boost on (two boosts left): a row per run, the first two with the boost's
-	// gold; the gold and EXP counted up, the boosts and three tickets used.
+	// gold; the gold and EXP counted up and paid as shown, the boosts and three tickets used.
 	[Fact]
 	public void AClearedStageIsSweptThreeTimesWithAGoldBoost_ARowPerRunAndTheBoostsAndTicketsUsed()
 	{
 		OpenClearedStage("dungeon-3", "DungeonThree");
+		TM_GameServer.Account vAcc = Account("dungeon-3");
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold], lEXP = vAcc.Char(vAcc.m_btSlotIndex).L("EXP");
 		Assert.Contains(m_strPrepare + "boost_Gold/m_vBoostQuantitys  \"2\"", TestGame.Screen());
 		Assert.Contains(m_strPrepare + "Suppression_count  \"x 5\"", TestGame.Screen());
 		Program.Execute("touch " + m_strPrepare + "boost_Gold");
@@ -115,17 +117,31 @@ public class DungeonTests
 		Assert.Equal(2, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.suppress_boost]);
 		Assert.Equal(0, Account("dungeon-3").m_dicResources[(int)TM_ResourceType.gold_boost]);
 		Assert.Equal(4, Account("dungeon-3").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+		Assert.Equal(lGold + 450, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(lEXP + 150, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
 	}
 
-	// Three runs with two tickets left on the server: it refuses the sweep and the game says so.
+	// Three runs with two tickets left on the server: it refuses the sweep and the game says so. One run with the
+	// gold boost goes: its gold and EXP counted up and paid as shown.
 	[Fact]
-	public void ASweepIsRefusedWithTooFewTickets()
+	public void ASweepIsRefusedWithTooFewTickets_OneRunGoesAndPaysAsShown()
 	{
 		OpenClearedStage("dungeon-4", "DungeonFour");
-		Account("dungeon-4").m_dicResources[(int)TM_ResourceType.suppress_boost] = 2;
+		TM_GameServer.Account vAcc = Account("dungeon-4");
+		vAcc.m_dicResources[(int)TM_ResourceType.suppress_boost] = 2;
 		Program.Execute("touch " + m_strPrepare + "sweep_3");
 		Assert.True(TestGame.Shows("/ui_scene_stage/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_suppressboost_shortage") + "\""));
 		Assert.Equal(1, Account("dungeon-4").m_vSTAGEs.Single(v => v["Stage ID"] == "1001").L("Perfect"));
+
+		long lGold = vAcc.m_dicResources[(int)TM_ResourceType.gold], lEXP = vAcc.Char(vAcc.m_btSlotIndex).L("EXP");
+		Program.Execute("touch /ui_scene_stage/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
+		EngineLoop.RunFrames(5);	// the refused start's call ends
+		Program.Execute("touch " + m_strPrepare + "boost_Gold");
+		Program.Execute("touch " + m_strPrepare + "sweep_1");
+		Assert.True(TestGame.Shows(m_strPrepare + "m_vSuppressResult/m_vResultGold  \"Gold +175\""));
+		Assert.Contains(m_strPrepare + "m_vSuppressResult/m_vResultExp  \"50 EXP\"", TestGame.Screen());
+		Assert.Equal(lGold + 175, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(lEXP + 50, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
 	}
 
 	const string m_strKaya = "/ui_castle_town01/tower_of_kaya_prepare_popup(Clone)/";

@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the campaign's web calls. A stage start takes the
 // adventure points, the consumables' gold and the boosts and rolls the drop grades; a stage result ranks the
 // clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops (raised by a running hot time),
-// counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; the drops the
+// counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; a sweep's result
+// pays each run its start kept as the sweep window counts it, with the boosts its start took; the drops the
 // client reports then are checked against the start's grades and the drop groups and handed on by the commit; a revival takes odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
@@ -72,6 +73,7 @@ namespace TM_GameServer
 			vAcc.m_dicResources[m_iGold] = Count(vAcc, m_iGold) - lGold;
 			vAcc.m_dicResources[m_iSweepTicket] = Count(vAcc, m_iSweepTicket) - iRuns;
 			vAcc.m_iSaveStage = c.I(5);
+			vAcc.m_iSweepRuns = iRuns;
 			vAcc.m_lStageGold = vAcc.m_lStageEXP = 0;
 			int[] vUsed = new int[m_vBoostTypes.Length];
 			for (int i = 0; i < m_vBoostTypes.Length; ++i)
@@ -82,6 +84,7 @@ namespace TM_GameServer
 					vAcc.m_dicResources[m_vBoostTypes[i]] = Count(vAcc, m_vBoostTypes[i]) - vUsed[i];
 				}
 			}
+			vAcc.m_vUsedBoosts = vUsed;
 
 			// the drop grades of each clear time (Perfect, Good, NotBad), or of each run of a sweep
 			List<Row> vGrades = new List<Row>();
@@ -106,7 +109,7 @@ namespace TM_GameServer
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
 				return Result(vAcc == null ? -1 : -2);
 			Row vChar = vAcc.Char(vAcc.m_btSlotIndex);
-			int iStage = c.I(5), iRepeat = Math.Max(1, c.I(13));
+			int iStage = c.I(5), iRepeat = Math.Max(1, vAcc.m_iSweepRuns);	// a sweep's runs as its start kept them, or the one play
 			JSONNode vStage = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", iStage);
 			if (vChar == null || vStage == null)
 				return Result(-1);
@@ -124,13 +127,25 @@ namespace TM_GameServer
 				for (iRank = 0; iRank < 2 && c.L(7) >= vStage["fTime" + iRank].AsFloat; ++iRank) { }
 			JSONNode vRates = ChartRow("tm_class_chart.json", "TM_FORMULA_CHART", 102);
 			long lGold = 0, lEXP = 0;
-			if (iRank < 3)
+			// a running hot time raises each drop by its rate (TM_CharacterDB.EventGold/EventEXP)
+			int iGoldRate = m_vState.HotTimeRate(TM_EventType.hottime_goldboost, vStage["btType"].AsInt), iExpRate = m_vState.HotTimeRate(TM_EventType.hottime_expboost, vStage["btType"].AsInt);
+			if (vAcc.m_iSweepRuns > 0)
+			{
+				// a sweep pays each run as its window counts it (TM_SuppressResultCtrl.RewardResultToAPI): the stage's gold and
+				// EXP, half of them at the boost's rate on the runs its start took a boost for, and half of them at a running
+				// hot time's rate (the gold's in whole hundreds) taken twice
+				long lGoldInfo = vStage["lGoldinfo"].AsLong, lEXPInfo = vStage["lEXPinfo"].AsLong;
+				for (int i = 0; i < iRepeat; ++i)
+				{
+					lGold += lGoldInfo + (i < vAcc.m_vUsedBoosts[0] ? (long)(lGoldInfo / 2 * ChartRow("TM_BOOST_CHART", 1)["fRate"].AsFloat) : 0) + (long)(lGoldInfo / 2 * (iGoldRate / 100) * (iGoldRate / 100f));
+					lEXP += (long)(lEXPInfo + (i < vAcc.m_vUsedBoosts[1] ? (long)(lEXPInfo / 2 * ChartRow("TM_BOOST_CHART", 2)["fRate"].AsFloat) : 0) + lEXPInfo / 2f * (iExpRate / 100f) * (iExpRate / 100f));
+				}
+			}
+			else if (iRank < 3)
 			{
 				float fRate = vRates["fParam" + iRank].AsFloat, fExtra = iRank < 2 ? fRate - vRates["fParam2"].AsFloat : 0f;
 				JSONNode vUnits = StageUnits(vStage);
 				long lDropGold = 0, lDropEXP = 0, lEventGold = 0;
-				// a running hot time raises each drop by its rate (TM_CharacterDB.EventGold/EventEXP)
-				int iGoldRate = m_vState.HotTimeRate(TM_EventType.hottime_goldboost, vStage["btType"].AsInt), iExpRate = m_vState.HotTimeRate(TM_EventType.hottime_expboost, vStage["btType"].AsInt);
 				foreach (JSONNode vSpawn in vUnits["TM_SPAWN_CHART"].Childs)
 				{
 					JSONNode vUnit = vUnits["TM_UNIT_CHART"].Childs.First(v => v["iID"].AsInt == vSpawn["iUnitID"].AsInt);

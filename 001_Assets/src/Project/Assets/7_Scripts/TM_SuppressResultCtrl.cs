@@ -106,7 +106,7 @@ public class TM_SuppressResultCtrl : TM_Component
         if(m_lTotalGold > m_lCurrentGold)
         {
             //지급할 골드 - (골드/지급속도[시간초])/60[프레임]
-            m_lCurrentGold += m_lTotalGold / (long)TM_FormulaData.GetRewardSpeed() / 60L;
+            m_lCurrentGold += System.Math.Max(1L, m_lTotalGold / (long)TM_FormulaData.GetRewardSpeed() / 60L);
             if(m_lCurrentGold > m_lTotalGold)
                 m_lCurrentGold = m_lTotalGold;
 
@@ -116,7 +116,7 @@ public class TM_SuppressResultCtrl : TM_Component
         {
 
             //지급할 Exp - (Exp/지급속도[시간초])/60[프레임]
-            m_lCurrentExp += m_lTotalExp / (long)TM_FormulaData.GetRewardSpeed() / 60L;
+            m_lCurrentExp += System.Math.Max(1L, m_lTotalExp / (long)TM_FormulaData.GetRewardSpeed() / 60L);
             if(m_lCurrentExp > m_lTotalExp)
                 m_lCurrentExp = m_lTotalExp;
 
