@@ -87,12 +87,13 @@ public class StageTests
 
 	const string m_strDeath = "/ui_stage_1001/m_vPopupUIs/result_window(Clone)/";
 
-	// The revival takes the stage's 10 odin and brings the character back at full HP; with the odin gone on the
-	// server, the server refuses it and the game says so.
+	// The revival takes the stage's 10 odin (whatever the game names) and brings the character back at full HP; with
+	// the odin gone on the server, the server refuses it and the game says so; given up, the stage fails and pays nothing.
 	[Fact]
-	public void ADeathIsRevivedWithOdin_AndRefusedWithoutEnoughOdin()
+	public void ADeathIsRevivedWithOdin_AndRefusedWithoutEnoughOdin_GivenUpItPaysNothing()
 	{
 		DieInTheFirstStage("stage-5", "StageFive");
+		typeof(TM_ResultCtrl).GetField("m_iRevivalCostOdin", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Object.FindObjectOfType<TM_ResultCtrl>(), 1);
 		Program.Execute("touch " + m_strDeath + "death_btt_revival_enable");
 		TM_CharacterCtrl vChar = Object.FindObjectOfType<TM_CharacterCtrl>();
 		Assert.True(TestGame.RunUntil(() => vChar.a_iHP == vChar.a_iMaxHP && !TestGame.Screen().Contains(m_strDeath), 10));
@@ -104,6 +105,16 @@ public class StageTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_error_odin_shortage") + "\""), 10));
 		Assert.Contains(m_strDeath + "death_btt_revival_enable", TestGame.Screen());
 		Assert.Equal(5, Account("stage-6").m_dicResources[(int)TM_ResourceType.odin]);
+
+		long lGold = Account("stage-6").m_dicResources[(int)TM_ResourceType.gold];
+		Program.Execute("touch /ui_stage_1001/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
+		Program.Execute("touch " + m_strDeath + "death_btt_give_up");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strDeath + "fail_btt_go_lobby"), 10));
+		Program.Execute("touch " + m_strDeath + "fail_btt_go_lobby");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vChapterParent/stageset_chapter1(Clone)/stage_1001"), 30));
+		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"" + lGold.ToString("N0") + "\"", TestGame.Screen());
+		Assert.Equal(lGold, Account("stage-6").m_dicResources[(int)TM_ResourceType.gold]);
+		Assert.Equal(1, Account("stage-6").m_vSTAGEs.Single(v => v.L("Stage ID") == 1001).L("Failed"));
 	}
 
 	// The pause button, then Quit: the game asks first; on Quit the stage counts as failed and the stage select

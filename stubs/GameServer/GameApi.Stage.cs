@@ -3,7 +3,7 @@
 // clear time against the stage's times, pays the stage's gold and EXP at the rank's rate with its units' drops (raised by a running hot time),
 // counts the stage and checks the result flag the client encodes, and mails the reward of a level reached; a sweep's result
 // pays each run its start kept as the sweep window counts it, with the boosts its start took; the drops the
-// client reports then are checked against the start's grades and the drop groups and handed on by the commit; a revival takes odin. Everything is read from the shipped charts.
+// client reports then are checked against the start's grades and the drop groups and handed on by the commit; a revival takes the stage's odin. Everything is read from the shipped charts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -235,16 +235,18 @@ namespace TM_GameServer
 			return vChart["TM_LEVEL_CHART"].Count;
 		}
 
-		// v1 game DB, v2 device id, v3 account, v4 odin: -18 too little odin
+		// v1 game DB, v2 device id, v3 account, v4 the odin the client names: the stage started's revival cost in odin is
+		// taken; -18 too little odin
 		JSONNode CharacterRevival(Call c)
 		{
 			Account vAcc = m_vState.Find(c.L(3));
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
 				return Result(vAcc == null ? -1 : -2);
-			if (Count(vAcc, m_iOdin) < c.L(4))
+			long lCost = ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", vAcc.m_iSaveStage)["iRevivalCost"].AsLong;
+			if (Count(vAcc, m_iOdin) < lCost)
 				return Result(-18);
 
-			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - c.L(4);
+			vAcc.m_dicResources[m_iOdin] = Count(vAcc, m_iOdin) - lCost;
 			return Answer(0, One(R("Result", 0)), Resources(vAcc));
 		}
 	}

@@ -2276,7 +2276,7 @@ public class TM_ResultCtrl : TM_Component
 
 					StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_STAGE_RESULT(
 						m_vStageData.a_eType == TM_StageType.subjugate ? true : false,
-						!bExit && m_eResult < TM_StageResult.Pause,
+						!bExit && m_eResult < TM_StageResult.Count,
 						m_vStageData.a_iID,
 						1,
 						(int)(vGamePanelCtrl.a_fTimer + 1),
