@@ -124,6 +124,8 @@ public static partial class PlayerSetup
 			((Component)vUnits[i]).transform.position = new Vector3(-20f + 6f * i, 0f, 15f);
 		}
 		Field(vUI, "m_vSceneUNITs").SetValue(vUI, Array.ConvertAll(vUnits, u => (TM_UnitBase)u));
+		// The champion's statue, at its own place ahead of the start.
+		((Component)Get(vUI, "m_vChampionCTRL")).transform.position = new Vector3(0f, 0f, 8f);
 		// The compass (TM_ContentsObjType.compass_icon): touched, it opens the content shortcuts.
 		Tap(((GameObject[])Get(vUI, "m_vContentsMove"))[0], (MonoBehaviour)vUI, "OpenContentsMove");
 		// The marks of the day's missions left on the contents (TM_StageType), hidden till shown, each with the count of

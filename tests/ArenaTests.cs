@@ -143,20 +143,25 @@ public class ArenaTests
 		Assert.Equal(1, Account("arena-2").m_dicResources[(int)TM_ResourceType.arena_key]);
 	}
 
-	// The arena's first with points stands as the town's statue with its nick; its window (opened as a touch on the
-	// statue opens it) gives the blessing, a damage buff shown in the top menu, once per the reset time: opened again,
-	// it offers only the warning.
+	// The arena's first with points stands as the town's statue with its nick, at its own place: a touch on the champion
+	// itself at the start shows its profile; the statue's window (a touch on the statue) gives the blessing, a damage buff
+	// shown in the top menu, once per the reset time: opened again, it offers only the warning.
 	[Fact]
 	public void TheChampionsStatueShowsItsNick_ItsWindowGivesTheBuffOncePerResetTime()
 	{
-		TestGame.EnterTown("arena-champ", "ArenaChamp");
+		using OtherPlayer vOther = new OtherPlayer("arena-champ");
+		vOther.EnterTown("ArenaChamp");
 		TestGame.a_vServer.a_vState.Arena(Account("arena-champ").m_lSerialNO).m_iPoint = 1000;
 		TestGame.EnterTown("arena-3", "ArenaThree");
 		Assert.True(TestGame.Shows("/in_game_dynamic_gauge_base(Clone)#2/m_vNameLabel  \"ArenaChamp\""));
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_ChampionSculptureCtrl>().GetComponentInChildren<TM_CharacterCtrl>() != null, 5));
+		const string strTown = "/ui_castle_town01/";
+		Program.Execute("press " + strTown + "m_vUserRaycastCtrl " + strTown + "m_vRoot3D/char_berserker(Clone)#2");
+		Assert.True(TestGame.Shows(strTown + "m_vTopMenu/m_vUserNameLabel  \"ArenaChamp\""));
+		Program.Execute("touch " + strTown + "m_vTopMenu/UserInformationClose");
 
 		const string strWindow = "/ui_castle_town01/m_vPopupUIs/popup_sculpture_explan(Clone)/";
-		System.Action vTouchStatue = () => TM_UIBase.a_vCurrentUI.OnOpenSculptureExplanCTRL(new EventDelegate(Object.FindObjectOfType<TM_ChampionSculptureCtrl>(), "TryCallAPI"));
+		System.Action vTouchStatue = () => Program.Execute("press " + strTown + "m_vUserRaycastCtrl " + strTown + "m_vChampionCTRL");
 		vTouchStatue();
 		Assert.True(TestGame.Shows(strWindow + "increment  \"Damage +10%\""));
 		Program.Execute("touch " + strWindow + "btn_can");
