@@ -144,7 +144,8 @@ public static partial class PlayerSetup
 		TM_TopMenuCtrl vMenu = (TM_TopMenuCtrl)Get(vUI, "m_vTopMenu");
 		Touch(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.Channel], vMenu, "OnChangeChannel");
 		// Another player's profile: the town's layers and menus it hides, its particles; the window's character places,
-		// chemistry marks and gear slots; the top menu's actions on the player shown.
+		// chemistry marks, the gear slots with their items and a line per stat kind (TM_StatType), each set on its panel
+		// that the window shows, and the guild symbol; the top menu's actions on the player shown.
 		Fill(vUI, "m_vUserInfoLayer", vUI.gameObject, new[] { "town_layer", "info_layer" });
 		Fill(vUI, "m_vHideMenu", vUI.gameObject, new[] { "hide_menu0", "hide_menu1" });
 		Fill(vUI, "m_vParticleEffect", vUI.gameObject, Prefix("particle_", Names(vUI.GetType().GetNestedType("TM_TownParticleType", m_eFlags))));
@@ -153,9 +154,15 @@ public static partial class PlayerSetup
 		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
 		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
 			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
-		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
+		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl"), vStat = (Component)Get(vInfo, "m_vUserStatInfoCtrl");
+		GameObject vEquipPanel = ((Component)Get(vEquip, "m_vGameObjCtrl")).gameObject, vStatPanel = ((Component)Get(vStat, "m_vGameObjCtrl")).gameObject;
 		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
-			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
+			Fill(vEquip, strField, vEquipPanel, Prefix(strField.Substring(3), vTen));
+		foreach (GameObject vItem in (GameObject[])Get(vEquip, "m_vEquipItem")) vItem.AddComponent<TM_ItemCtrl>();
+		Fill(vStat, "m_vStatNames", vStatPanel, Numbered("stat_name", (int)TM_StatType.Count));
+		Fill(vStat, "m_vStatValues", vStatPanel, Numbered("stat_value", (int)TM_StatType.Count));
+		foreach (GameObject vPanel in new[] { vEquipPanel, vStatPanel }) { Labels(vPanel); vPanel.SetActive(false); }
+		Fill(vInfo, "m_vSymbol", (GameObject)Get(vInfo, "m_vSymbolMGR"), new[] { "mark", "frame" });
 		// (shown with the window's close; its add-friend button asks the player shown as a friend)
 		GameObject vInfoClose = ((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.UserInformationClose];
 		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");

@@ -109,6 +109,11 @@ public class TownTests
 			Program.Execute("call TM_SquareUI.CallUserinfoFunc " + m_strTown + "m_vRoot3D/char_berserker(Clone)#2");
 			Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strTown + "m_vTopMenu/m_vUserNameLabel  \"InfoB\"")));
 			Assert.Contains(m_strTown + "m_vTopMenu/m_vUserLevelLabel  \"Lv. 1\"", TestGame.Screen());
+			// its stat lines and its gear by name
+			string strInfo = m_strTown + "m_vUserInformationCtrl/", strScreen = TestGame.Screen();
+			Assert.Contains(strInfo + "m_vUserStatInfoCtrl/m_vGameObjCtrl/stat_name0  \"Attack\"", strScreen);
+			Assert.Contains(strInfo + "m_vUserStatInfoCtrl/m_vGameObjCtrl/stat_value0  \"30\"", strScreen);
+			Assert.Contains(strInfo + "m_vUserItemEquipStateCtrl/m_vGameObjCtrl/EquipItem0/m_vItemName  \"Berserker's Axe\"", strScreen);
 		}
 	}
 
