@@ -99,7 +99,13 @@ public static partial class PlayerSetup
 		UIInput vSearch = Child(vJoinNo[0].gameObject, "m_vSearchInput").AddComponent<UIInput>();
 		Button(vJoinNo[0], "btn_search", vJoinNo[0], "OnGuildSearch", vSearch);
 		Button(vJoinNo[0], "btn_refresh", vJoinNo[0], "OnListRefresh");
+		// (my requests: shown as the list is asked for; its close hides it and asks for the recommended guilds again)
+		Component vRequests = (Component)Get(vUI, "m_vGuildSignupRequestMgrCtrl");
+		TM_GameObjCtrl vRequestsOBJ = vRequests.gameObject.AddComponent<TM_GameObjCtrl>();
 		Button(vJoinNo[0], "btn_my_requests", vJoinNo[0], "OnSignupRequest");
+		Trigger(vJoinNo[0].transform.Find("btn_my_requests").gameObject, vRequestsOBJ, "Enable");
+		Button(vRequests, "btn_close", vRequests, "DoClose");
+		Trigger(vRequests.transform.Find("btn_close").gameObject, vRequestsOBJ, "Disable");
 		Fill(vJoinNo[1], "m_vCustomTabs", vJoinNo[1].gameObject, Prefix("tab_", Names(typeof(TM_GuildSymbolPartType))));
 		Fill(vJoinNo[1], "m_vSymbol", vJoinNo[1].gameObject, new[] { "mark", "frame" });
 		Fill(vJoinNo[1], "m_vCreateInnerLabels", vJoinNo[1].gameObject, Names(vJoinNo[1].GetType().GetNestedType("TM_CreateInnerLabel", m_eFlags)));
@@ -150,6 +156,7 @@ public static partial class PlayerSetup
 		Component vReward = (Component)Get(vUI, "m_vGuildTerritoryRewardCTRL");
 		Fill(vReward, "m_vLabels", vReward.gameObject, Names(vReward.GetType().GetNestedType("TM_RewardLabel", m_eFlags)));
 		Button(vReward, "btn_close", vReward.gameObject.AddComponent(Game("TM_GameObjCtrl")), "Disable");
+		vReward.gameObject.SetActive(false);
 
 		// settings popup: the settings and the join requests tabs
 		Component vSetting = (Component)Get(vUI, "m_vGuildSettingMgrCTRL");

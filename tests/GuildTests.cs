@@ -108,6 +108,13 @@ public class GuildTests
 			Assert.True(vB.WaitFor(s => s.Contains(Label(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/counter", "1/2")) && !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)#2")));
 			vB.Send("touch " + m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/btn_request");
 			Assert.True(vB.WaitFor(s => !s.Contains(m_strSearch + "m_vGrid/ui_guild_list_item(Clone)/name")));	// the asked guild leaves the list
+			// its requests list the asked guild, till closed; no territory reward shows on the search view
+			const string strRequests = m_strGuild + "m_vGuildSignupRequestMgrCtrl/";
+			vB.Send("touch " + m_strSearch + "btn_my_requests");
+			Assert.True(vB.WaitFor(s => s.Contains(Label(strRequests + "m_vGrid/ui_guild_list_item(Clone)/name", "Bears"))));
+			Assert.DoesNotContain(m_strGuild + "m_vGuildTerritoryRewardCTRL/", vB.Screen());
+			vB.Send("touch " + strRequests + "btn_close");
+			Assert.True(vB.WaitFor(s => !s.Contains(strRequests)));
 
 			Program.Execute("touch " + m_strManagement + "btn_management");
 			Program.Execute("touch " + m_strSetting + "tab_request");
