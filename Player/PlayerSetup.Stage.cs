@@ -46,7 +46,9 @@ public static partial class PlayerSetup
 			TM_StageCtrl vStage = (TM_StageCtrl)Get(vTutorial, "m_vStageCtrl");
 			vStage.a_iStageID = 10100;
 			vStage.transform.SetParent(vJoinStage.transform, false);
-			Button(vStage.gameObject, out _).onClick.Add(new EventDelegate(vTutorial, "DoStartStage"));
+			UIEventTrigger vJoin = Button(vStage.gameObject, out _);
+			vJoin.onClick.Add(new EventDelegate(vTutorial, "InitPrepareStage"));
+			vJoin.onClick.Add(new EventDelegate(vTutorial, "DoStartStage"));
 			vJoinStage.SetActive(false);
 		});
 		Resources.RegisterPrefab("popup_Message_ctrl", vOBJ =>

@@ -152,6 +152,15 @@ public class StageTests
 		// the stage's start action: the move lesson's page
 		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains("/ui_stage_10100/m_vPopupUIs/popup_Message_ctrl(Clone)/m_lblExplanation  \"" + Localization.Get("text_key_tutorial_msg_4") + "\""), 10));
 		Assert.Equal(30, Account("stage-8").m_dicResources[(int)TM_ResourceType.adv_point]);	// a tutorial start is free
+		// played to its end, its pages turned: the result window
+		const string strNext = "/ui_stage_10100/m_vPopupUIs/popup_Message_ctrl(Clone)/btn_next", strAttack = "/ui_stage_10100/m_vGameUIs/in_game_stick(Clone)/Attack";
+		int iFrame = 0;
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			string strNow = TestGame.Screen();
+			if (++iFrame % 15 == 0 && (strNow.Contains(strNext) || strNow.Contains(strAttack + "/"))) Program.Execute(strNow.Contains(strNext) ? "touch " + strNext : "press " + strAttack);
+			return strNow.Contains("/ui_stage_10100/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		}, 60));
 
 		// the tutorial done is remembered: the next visit does not open it again
 		TestGame.EnterTown("stage-8", "StageEight");
