@@ -262,7 +262,7 @@ public class ArenaTests
 
 	// A real-time duel invitation from one Player in the town to another (the duel action of its profile): the inviter waits with the countdown, the
 	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
-	// both load the duel stage.
+	// both load the duel stage in one group on the two teams and fight to a result.
 	[Fact]
 	public void ADuelInvitationIsDeclinedOnce_AndAcceptedOnce_ThenBothLoadTheDuelStage()
 	{
@@ -295,6 +295,10 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<TM_PlayUI>() != null, 30));
 		Assert.Equal("ui_stage_duel", Object.FindObjectOfType<TM_PlayUI>().gameObject.name);
 		Assert.True(vOther.WaitFor(s => s.Contains("[scene] ui_stage_duel")));
+		// in one group on the two teams: they fight to a win for the one, a loss for the other
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo" && c.a_eRelationType == TM_RelationType.enemy), 30));
+		Assert.True(Fight("ui_stage_duel", "arena_win_text"));
+		Assert.True(vOther.WaitFor(s => s.Contains("/ui_stage_duel/m_vPopupUIs/result_window(Clone)/arena_lose_text")));
 	}
 
 	// Two matched Players fight: each press of the attack button that hits is worked out by the attacker's client on its

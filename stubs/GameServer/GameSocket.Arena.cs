@@ -1,7 +1,8 @@
 // Stand-in for the game's server (not the real server): the 1v1 arena's socket messages. A CS_PVP_REQ names the
 // opponent the web API paired the sender with and their serial: both get CS_PVP_ACK (0) and go on to pay, and a new
 // group of the arena map to log in to (CS_CHANGEGROUP_ACK); otherwise the sender gets 1. A real-time duel invitation goes to the invited's game room (CS_RTDUEL_INVITE_ACK); an answer
-// (the invited's, or the inviter's own "no" when its wait is over) goes as CS_RTDUEL_ANSWER_ACK to both.
+// (the invited's, or the inviter's own "no" when its wait is over) goes as CS_RTDUEL_ANSWER_ACK to both; an accepted one
+// moves both to a new group of the duel map (CS_CHANGEGROUP_ACK), where the log-in puts them on the two teams.
 // A hit (CS_DEFEND_REQ, or their list at a frame's end) is worked out by the attacker's client on its copy of the
 // target: it goes as CS_DEFEND_ACK (CS_DEFENDLIST_ACK) to the whole group, the sender too, whose copies take it.
 using System.Collections.Generic;
@@ -47,6 +48,12 @@ namespace TM_GameServer
 			Send(c, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
 			Conn vOther = Room(r.lInvitorID);
 			if (vOther != null && vOther != c) Send(vOther, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
+			if (r.btResult != 0 || vOther == null || vOther == c)
+				return;
+			// accepted: both go to a new group of the duel map, their game rooms log in there again
+			CS_CHANGEGROUP_ACK g = new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = ++m_iLastDungeon, nMapID = r.nMapID, strIP = GameServer.m_strHost, nPort = m_iPort };
+			Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
+			Send(vOther, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
 		}
 
 		void Defend(Conn c, List<CS_DEFEND_REQ> vDefends, bool bList)
