@@ -193,6 +193,7 @@ public class BattlefieldTests
 		Assert.True(TestGame.Shows(strVote + "title  \"Send BfSix away?\""));
 		Program.Execute("touch " + strVote + "yes");
 		Assert.True(vAlly.WaitFor(s => s.Contains("/m_vMessageLabel  \"" + Localization.Get("text_key_ui_kick_message") + "\"")));
+		Assert.False(vAlly.WaitFor(s => s.Contains("/ui_stage_battlefield/m_vPopupUIs/popup_msgbox(Clone)#2/"), 3));		// told once
 		vAlly.Send("touch /ui_stage_battlefield/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
 		Assert.True(vAlly.WaitFor(s => s.Contains("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_success_kick_msg") + "\"")));
 		Assert.True(TestGame.RunUntil(() => !Object.FindObjectOfType<TM_PlayUI>().a_vDicCHARs.Values.Any(c => c.a_strNickName == "BfSix"), 30));
