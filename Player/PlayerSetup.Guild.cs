@@ -87,6 +87,7 @@ public static partial class PlayerSetup
 	static void GuildScene(Component vUI)
 	{
 		TopMenu(vUI, TM_MenuStyle.Guild);
+		UserInformation(vUI);
 		Component[] vViews = Parts(vUI, "m_vGuildBaseViews", vUI.gameObject, "TM_GuildBaseViewJoinNo", "TM_GuildBaseViewJoinOk");
 		Component[] vJoinNo = Parts(vViews[0], "m_vInnerFrames", vViews[0].gameObject, "TM_GuildSearchInnerFrame", "TM_GuildCreateInnerFrame");
 		Component[] vJoinOk = Parts(vViews[1], "m_vInnerFrames", vViews[1].gameObject, "TM_GuildInManagementInnerFrame", "TM_GuildNoticeInnerFrame", "TM_GuildTerritoryInnerFrame", "TM_GuildRankInnerFrame");
@@ -221,7 +222,7 @@ public static partial class PlayerSetup
 			}
 	}
 
-	// A guild member's row: labels, ranking marks, territory slot marks and point icons.
+	// A guild member's row: labels, ranking marks, territory slot marks, point icons and the detail button.
 	static void MemberItem(TM_GuildMemberItemCtrl vItem)
 	{
 		Fill(vItem, "m_vMemberLabels", vItem.gameObject, Names(vItem.GetType().GetNestedType("TM_GuildMemberLabel", m_eFlags)));
@@ -229,6 +230,9 @@ public static partial class PlayerSetup
 		Fill(vItem, "m_vTerritorySlotActive", vItem.gameObject, Names(vItem.GetType().GetNestedType("TM_TerritorySlotActiveType", m_eFlags)));
 		Fill(vItem, "m_vMemberPointIcon", vItem.gameObject, new[] { "point_territory", "point_plunder" });
 		Trigger(vItem.gameObject, vItem, "OnClickITEM");
+		GameObject vDetail = ((Component)Get(vItem, "m_vDetailInfoCollider")).gameObject;	// the member's profile
+		vDetail.AddComponent<UISprite>().spriteName = "btn_info";
+		Trigger(vDetail, vItem, "OnMemberDetailInfo");
 	}
 
 	// An array field filled with one child object per component type, each carrying its component.

@@ -146,14 +146,7 @@ public static partial class PlayerSetup
 		Fill(vUI, "m_vUserInfoLayer", vUI.gameObject, new[] { "town_layer", "info_layer" });
 		Fill(vUI, "m_vHideMenu", vUI.gameObject, new[] { "hide_menu0", "hide_menu1" });
 		Fill(vUI, "m_vParticleEffect", vUI.gameObject, Prefix("particle_", Names(vUI.GetType().GetNestedType("TM_TownParticleType", m_eFlags))));
-		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
-		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
-		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
-		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
-			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
-		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
-		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
-			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
+		UserInformation(vUI);
 		// (shown with the window's close; its add-friend button asks the player shown as a friend)
 		GameObject vInfoClose = ((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.UserInformationClose];
 		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");
@@ -175,6 +168,20 @@ public static partial class PlayerSetup
 	}
 
 	// A touch area on the object that runs the method.
+	// The profile window (the town's, the guild screen's): its character places, guild symbol, chemistry marks and gear slots.
+	static void UserInformation(Component vUI)
+	{
+		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
+		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
+		Fill(vInfo, "m_vSymbol", vInfo.gameObject, new[] { "mark", "frame" });
+		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
+			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
+		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl");
+		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
+			Fill(vEquip, strField, vEquip.gameObject, Prefix(strField.Substring(3), vTen));
+	}
+
 	static EventDelegate Touch(GameObject vOBJ, MonoBehaviour vTarget, string strMethod)
 	{
 		vOBJ.AddComponent<BoxCollider2D>();

@@ -127,6 +127,41 @@ public class GuildTests
 		}
 	}
 
+	// The member list tells each one's time since log-out; the invite button lists the master's friends (level, time since
+	// log-out); a member's detail button opens the member's profile.
+	[Fact]
+	public void TheInviteListsTheFriends_AMembersDetailOpensItsProfile()
+	{
+		foreach ((string strUser, string strNick) in new[] { ("guild-j", "Friendly"), ("guild-k", "Fellow") })
+			using (OtherPlayer vOther = new OtherPlayer(strUser))
+				vOther.EnterTown(strNick);
+		OpenGuildCleared("guild-i", "Inviter");
+		Create("Finches");
+		Assert.True(TestGame.Shows(Label(m_strManagement + "guild_name", "Finches")));
+		GameState vState = TestGame.a_vServer.a_vState;
+		Account vMe = vState.FindByID("guild-i"), vFriend = vState.FindByID("guild-j"), vMember = vState.FindByID("guild-k");
+		lock (vState)
+		{
+			vMe.m_dicFriends[vFriend.m_lSerialNO] = vFriend.m_dicFriends[vMe.m_lSerialNO] = DateTime.MinValue;
+			vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Finches"), vMember, 0);
+			vFriend.m_dtLogout = vMember.m_dtLogout = DateTime.Now.AddHours(-3);
+			vFriend.MainChar()["EXP"] = "100";		// level 2
+		}
+		OpenGuild("guild-i", "Inviter");
+		Assert.True(TestGame.Shows(Label(m_strMember + "#2/acctime", "3 h ago")));
+
+		Program.Execute("touch " + m_strManagement + "btn_invite");
+		string strFriend = m_strGuild + "m_vGuildInviteMgrCTRL/m_vGrid/ui_guild_playerlist_item(Clone)/";
+		Assert.True(TestGame.Shows(Label(strFriend + "Name", "Friendly")));
+		Assert.Contains(Label(strFriend + "Level", "Lv. 2"), TestGame.Screen());
+		Assert.Contains(Label(strFriend + "LoginTime", "3 h ago"), TestGame.Screen());
+		Program.Execute("touch " + m_strGuild + "m_vTopMenu/Back");		// the popup closed
+
+		Program.Execute("touch " + m_strMember + "#2/m_vDetailInfoCollider");
+		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vTopMenu/m_vUserNameLabel", "Fellow")));
+		Assert.Contains(Label(m_strGuild + "m_vUserInformationCtrl/m_vGuildName", "Finches"), TestGame.Screen());
+	}
+
 	[Fact]
 	public void TheMasterWritesANotice_TheBoardShowsIt_ANoticeWithoutTextIsRefused()
 	{

@@ -34,6 +34,9 @@ namespace TM_GameServer
 			m_dicAPIs["tm_guild_create"]			= GuildCreate;
 			m_dicAPIs["tm_guild_load_member"]		= GuildLoadMember;
 			m_dicAPIs["tm_guild_load_charinfo"]		= GuildCharInfo;
+			m_dicAPIs["tm_guild_load_userinfo"]		= c => m_vState.Find(c.L(2)) is Account a && a.MainChar() != null ? CharInfo(a, a.MainChar()) : Answer(-1);
+			m_dicAPIs["tm_guild_load_invite_friend"]	= GuildInviteFriends;
+			m_dicAPIs["tm_guild_load_invite_friendinfo"]	= c => FriendCharList(c, FriendsOf(m_vState.Find(c.L(2))));
 			m_dicAPIs["tm_guild_save_member"]		= GuildSaveMember;
 			m_dicAPIs["tm_guild_load_ask"]			= GuildLoadAsk;
 			m_dicAPIs["tm_guild_load_skill"]		= c => Answer(0, SkillRows(m_vState.FindGuild(c.I(2))));
@@ -195,14 +198,14 @@ namespace TM_GameServer
 			return Answer(0, One(R("Result", 0)), One(Resource(vAcc, m_iGold)));
 		}
 
-		// v2 guild: the members (Login Date: seconds since the account's last log-in is not kept, 0 = now)
+		// v2 guild: the members (Login Date: seconds since the account left the town, 0 = there now)
 		JSONNode GuildLoadMember(Call c)
 		{
 			Guild g = m_vState.FindGuild(c.I(2));
 			if (g == null)
 				return Answer(0, new Row[0]);
 			return Answer(0, g.m_vMembers.Select(m_vState.Find).Select(a => R("Member ID", a.m_lSerialNO, "Name", a.m_strNickName, "Grade", a.m_btGuildGrade,
-				"Honor", a.m_iGuildHonor, "Game DB", m_iGameDB, "Login Date", 0, "Join Date", 0)));
+				"Honor", a.m_iGuildHonor, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a), "Join Date", 0)));
 		}
 
 		// v2 guild, v3 0 members / 1 the accounts asking to join: the level (EXP) and class of each one's character
@@ -220,13 +223,19 @@ namespace TM_GameServer
 			return R(strID, a.m_lSerialNO, strExp, vChar.L("EXP"), strClass, vChar.L("Class ID"));
 		}
 
+		// v2 account: its friends, to be invited (their level and class: tm_guild_load_invite_friendinfo)
+		JSONNode GuildInviteFriends(Call c)
+		{
+			return Answer(0, FriendsOf(m_vState.Find(c.L(2))).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a))));
+		}
+
 		// v2 guild: the accounts asking to join
 		JSONNode GuildLoadAsk(Call c)
 		{
 			Guild g = m_vState.FindGuild(c.I(2));
 			if (g == null)
 				return Answer(0, new Row[0]);
-			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", 0)));
+			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a))));
 		}
 
 		// v2 action (1 grade v5, 2 skill v6 up, 3 send v4 away / leave when v4 is the owner's last, 4 skills reset, 5 claim owner), v3 guild, v4 member
@@ -380,7 +389,7 @@ namespace TM_GameServer
 			int iTerritory = c.I(2), iRank = 0;
 			return Answer(0, g.m_vMembers.Select(m_vState.Find).OrderByDescending(a => a.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0).ToList()
 					.Select(a => R("Rank", ++iRank, "AccNo", a.m_lSerialNO, "Name", a.m_strNickName, "Game DB", m_iGameDB,
-								   "Point", a.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0, "Login Date", 0, "Honor", a.m_iGuildHonor, "Grade", a.m_btGuildGrade)));
+								   "Point", a.m_dicTerritoryPoints.TryGetValue(iTerritory, out int i) ? i : 0, "Login Date", GameState.LoginAge(a), "Honor", a.m_iGuildHonor, "Grade", a.m_btGuildGrade)));
 		}
 
 		// v2 account, v3/v4 the target territories (-1, -1: the server picks the two held with the fewest points, then the free
