@@ -41,6 +41,9 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => vBot() != null, 10));
 		Assert.NotEqual("ArenaOne", vBot().a_strNickName);
 		Assert.NotNull(TestGame.a_vServer.a_vState.FindByNick(vBot().a_strNickName));
+		// with that character's gear and skills
+		Assert.Contains(vBot().a_vCharacterDB.a_vGEARs, g => g != null);
+		Assert.NotEmpty(vBot().a_vCharacterDB.a_dicSKILLs);
 		Assert.Equal(4, Account("arena-1").m_dicResources[(int)TM_ResourceType.arena_key]);
 
 		// the bot let down to 1 HP, the attack button pressed until the result

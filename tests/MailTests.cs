@@ -228,7 +228,7 @@ public class MailTests
 		Touch(FFound + "FRIEND_ADD");
 	}
 
-	// A request cancelled by its sender, another refused by its receiver; a friend's detail opens its profile.
+	// A request cancelled by its sender, another refused by its receiver; a friend's detail opens its profile with its guild.
 	[Fact]
 	public void ARequestIsCancelledBySenderOrRefusedByReceiver_AFriendsDetailOpensItsProfile()
 	{
@@ -257,12 +257,14 @@ public class MailTests
 		Assert.Empty(vA.m_vInvitesSent);
 		Assert.Empty(vB.m_dicFriends);
 
-		// friends (as an accepted request leaves them): B's list opens A's detail in the profile window
+		// friends (as an accepted request leaves them): B's list opens A's detail in the profile window, with A's guild
 		vA.m_dicFriends[vB.m_lSerialNO] = vB.m_dicFriends[vA.m_lSerialNO] = DateTime.MinValue;
+		lock (vState) vState.JoinGuild(vState.NewGuild("Plovers", 0), vA, 255);
 		Touch(F + "tab_tm_game_friend");
 		Shown(Label(FList + "m_vNickNameLabel", "CancelA"));
 		Touch(FList + "FRIEND_INFO");
 		Shown(Label(T + "m_vTopMenu/m_vUserNameLabel", "CancelA"));
+		Shown(Label(T + "m_vUserInformationCtrl/m_vGuildName", "Plovers"));
 	}
 
 	// A request refused: to a friend already, with the account's own list full, with the other's list full (server.json "FriendMax").

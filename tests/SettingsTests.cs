@@ -119,7 +119,7 @@ public class SettingsTests
 
 	// The general settings' coupon button opens the coupon page of the server's data address for the account in the web
 	// view; a coupon sent on the page is taken, its goods come as mail, the page closes; sent again, or an unknown one,
-	// the page answers an error and closes with its message.
+	// the page answers an error and closes with its message. The mail's row names the coupon.
 	[Fact]
 	public void ACouponIsTakenOnce_AnotherTimeOrAnUnknownOneIsRefused()
 	{
@@ -159,6 +159,10 @@ public class SettingsTests
 		Assert.StartsWith(TestGame.a_vServer.a_strBaseURL + "/data/cs?id=cpn-1&", WebPage(0));
 		Program.Execute("touch " + strWeb + "DoCLOSE");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strWeb), 10f));
+		// the coupon's mail in the letterbox: its row starts with the coupon's title, then the goods
+		Program.Execute("touch /ui_castle_town01/m_vTopMenu/Mail");
+		Assert.True(TestGame.Shows("/ui_castle_town01/m_vPopupUIs/popup_letterbox(Clone)/m_vGrid/ui_listitem_letter(Clone)/m_vLetterMsg  \"Coupon: Welcome coupon\n"
+								   + string.Format(Localization.Get("text_key_ui_format_accpet_gold"), 500) + "\""));
 	}
 
 	// A content's explanation page: the first visit of the daily dungeon on a device opens it in the web view, closed

@@ -141,9 +141,7 @@ namespace TM_GameServer
 				return Answer(0, One(R("Target No", 0, "Serial No", 0, "NickName", string.Empty)));
 			int iSerial = ++m_vState.m_iLastArenaSerial;
 			m_vState.m_dicArenaMatch[c.L(2)] = (0L, iSerial);
-			Row vChar = vBot.MainChar();
-			return Answer(0, One(R("Target No", 0, "Serial No", iSerial, "NickName", vBot.m_strNickName)),
-						  One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)), new Row[0], new Row[0]);
+			return CharInfo(vBot, vBot.MainChar(), One(R("Target No", 0, "Serial No", iSerial, "NickName", vBot.m_strNickName)));
 		}
 
 		// v1 game DB, v2 device, v3 account, v4 character, v5 fee type, v6 serial, v7 tutorial: the fee taken
@@ -223,16 +221,23 @@ namespace TM_GameServer
 			return vChar == null || vChar.L("Serial No") != c.L(2) ? Result(-1) : CharInfo(ArenaChampion(), vChar);
 		}
 
-		// a character's class, EXP, gear (what it wears, else what it holds) and skills
-		JSONNode CharInfo(Account a, Row vChar)
+		// a character's class, EXP and its account's guild (none: "", -1)
+		Row CharHead(Account a, Row vChar)
+		{
+			Guild g = m_vState.FindGuild(a.m_iGuildNo);
+			return R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", g?.m_strName ?? string.Empty, "Guild Symbol", g?.m_iSymbol ?? -1);
+		}
+
+		// after the tables given first: a character's class, EXP, guild, gear (what it wears, else what it holds) and skills
+		JSONNode CharInfo(Account a, Row vChar, params IEnumerable<IDictionary<string, string>>[] vFirst)
 		{
 			List<Row> vGear = a.m_vITEMs.Where(v => v["Slot Index"] == vChar["Slot Index"]).ToList();
 			if (vGear.Any(IsEquipped)) vGear = vGear.Where(IsEquipped).ToList();
-			return Answer(0, One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)),
+			return Answer(0, vFirst.Concat(new IEnumerable<IDictionary<string, string>>[] { One(CharHead(a, vChar)),
 						  vGear.Select(v => R("ITEM ID", v.L("Item ID"), "ITEM GRADE", v.L("Grade"), "ITEM LEVEL", v.L("Upgrade"), "OPTION 1", v.L("OptionID0"), "OPTION 2", v.L("OptionID1"),
 											  "OPTION 3", v.L("OptionID2"), "OPTION RATE 1", v.L("OptionRateID0"), "OPTION RATE 2", v.L("OptionRateID1"), "OPTION RATE 3", v.L("OptionRateID2"))),
 						  a.m_vSKILLs.Where(v => v["Slot Index"] == vChar["Slot Index"])
-							.Select(v => R("SKILL ID", v["Skill ID"], "SKILL LEVEL 0", v.L("StatLevel0"), "SKILL LEVEL 1", v.L("StatLevel1"), "SKILL LEVEL 2", v.L("StatLevel2"))));
+							.Select(v => R("SKILL ID", v["Skill ID"], "SKILL LEVEL 0", v.L("StatLevel0"), "SKILL LEVEL 1", v.L("StatLevel1"), "SKILL LEVEL 2", v.L("StatLevel2"))) }).ToArray());
 		}
 
 		// v1 game DB, v2 account, v3 character, v4 shop ID (the statue's buff row): once per the row's reset time (minutes);

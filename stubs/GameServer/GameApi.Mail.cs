@@ -276,7 +276,7 @@ namespace TM_GameServer
 			return Answer(0, One(R("Account No", v.m_lSerialNO, "Game DB", m_iGameDB, "EXP", Exp(v), "Class ID", ClassID(v), "Login Date", GameState.LoginAge(v))));
 		}
 
-		// v1 game DB, v2 account: its chosen character, the gear it wears and its skills
+		// v1 game DB, v2 account: its chosen character and guild, the gear it wears and its skills
 		JSONNode FriendDetailInfo(Call c)
 		{
 			Account v = m_vState.Find(c.L(2));
@@ -293,7 +293,7 @@ namespace TM_GameServer
 							   "OPTION RATE 3", r.TryGetValue("OptionRateID2", out string s2) ? s2 : "0"));
 			IEnumerable<Row> vSkills = v.m_vSKILLs.Where(r => r["Slot Index"] == strSlot)
 				.Select(r => R("SKILL ID", r["Skill ID"], "SKILL LEVEL 0", r.L("StatLevel0"), "SKILL LEVEL 1", r.L("StatLevel1"), "SKILL LEVEL 2", r.L("StatLevel2")));
-			return Answer(0, One(R("EXP", vChar.L("EXP"), "CLASS ID", vChar.L("Class ID"), "Guild Name", string.Empty, "Guild Symbol", -1)), vGear, vSkills);
+			return Answer(0, One(CharHead(v, vChar)), vGear, vSkills);
 		}
 	}
 }

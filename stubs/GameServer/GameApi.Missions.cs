@@ -174,7 +174,7 @@ namespace TM_GameServer
 				}
 				else
 				{
-					m_vState.AddMail(vAcc.m_lSerialNO, 0, m_iCouponMail, string.Empty, vCoupon["Title"].Value, vCoupon["Code"].Value, vCoupon["ResourceID"].AsInt, 0, vCoupon["Count"].AsLong);
+					m_vState.AddMail(vAcc.m_lSerialNO, 0, m_iCouponMail, "text_key_mail_coupon", vCoupon["Title"].Value, vCoupon["Code"].Value, vCoupon["ResourceID"].AsInt, 0, vCoupon["Count"].AsLong);
 					strBody = "The coupon's goods are in your mailbox.";
 				}
 			}
