@@ -196,6 +196,7 @@ public class BattlefieldTests
 		Assert.False(vAlly.WaitFor(s => s.Contains("/ui_stage_battlefield/m_vPopupUIs/popup_msgbox(Clone)#2/"), 3));		// told once
 		vAlly.Send("touch /ui_stage_battlefield/m_vPopupUIs/popup_msgbox(Clone)/OneButton/btn0");
 		Assert.True(vAlly.WaitFor(s => s.Contains("/ui_castle_town01/m_vPopupUIs/popup_msgbox(Clone)/m_vMessageLabel  \"" + Localization.Get("text_key_ui_success_kick_msg") + "\"")));
+		Assert.True(vAlly.WaitFor(s => s.Contains("/ui_castle_town01/m_vTopMenu/Channel  \"Channel ")));		// in a town room again
 		Assert.True(TestGame.RunUntil(() => !Object.FindObjectOfType<TM_PlayUI>().a_vDicCHARs.Values.Any(c => c.a_strNickName == "BfSix"), 30));
 	}
 }

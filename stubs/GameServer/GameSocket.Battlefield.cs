@@ -3,7 +3,7 @@
 // CS_CHANGEGROUP_ACK: it logs in there again as the stage loads. A kick vote (CS_KICKVOTESTART_REQ
 // on an ally) goes to the target's team but the target (1: not an ally, or a vote already running); when each has voted
 // (CS_KICKVOTE_REQ), the outcome (more than half for it) goes to the whole group, and a kicked player leaves it: its
-// session is ended, and its log-in again to that group is answered kick_ok once (the reconnection after it, in no group). A
+// session is ended, and its log-in again to that group is answered kick_ok. A
 // friend's invitation (CS_FRIENDINVITE_REQ) goes to the friend's game room in the town (accepted within a minute, the
 // friend's stage start does not move it again); CS_FRIENDINSQUARE_REQ is
 // answered with the friends listed who are not in the town (they cannot be invited).
@@ -31,7 +31,6 @@ namespace TM_GameServer
 		}
 		readonly Dictionary<int, KickVote> m_dicKickVotes = new Dictionary<int, KickVote>();
 		readonly Dictionary<long, int> m_dicKicked = new Dictionary<long, int>();	// a player voted out: the group
-		readonly HashSet<long> m_vKickTold = new HashSet<long>();					// told so since its last log-in elsewhere
 		readonly Dictionary<long, (int, DateTime)> m_dicInvited = new Dictionary<long, (int, DateTime)>();	// a friend invited: the map, when
 
 		static HashSet<int> s_vBattlefields;
@@ -100,16 +99,12 @@ namespace TM_GameServer
 			vTarget.m_vSocket.Shutdown(SocketShutdown.Both);
 		}
 
-		// a log-in again of a player voted out of that group: refused (kick_ok), its box's OK takes it to the town; its
-		// client's own reconnection after that answer is let in to no group, until it logs in elsewhere
+		// a log-in again of a player voted out of that group: refused (kick_ok), each time
 		bool Kicked(Conn c, CS_LOGIN_REQ r)
 		{
 			if (r.eType != GROUP_TYPE.GAME_ROOM || !m_dicKicked.TryGetValue(r.lUserID, out int iGroup) || iGroup != r.nGroupID)
-			{
-				if (r.eType == GROUP_TYPE.GAME_ROOM) m_vKickTold.Remove(r.lUserID);
 				return false;
-			}
-			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = m_vKickTold.Add(r.lUserID) ? (int)CC_LOGIN_RESULT.kick_ok : 0, lUserID = r.lUserID, lSeqNo = r.lSeqNo });
+			Send(c, (short)CS_PROTOCOL.CS_LOGIN_ACK, new CS_LOGIN_ACK { nResult = (int)CC_LOGIN_RESULT.kick_ok, lUserID = r.lUserID, lSeqNo = r.lSeqNo });
 			return true;
 		}
 

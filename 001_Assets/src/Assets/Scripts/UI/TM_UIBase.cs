@@ -268,6 +268,7 @@ public class TM_UIBase : TM_OBJBase
 		{
 			case SOCK_ERROR.CSERROR_SERVER_DOWN:	//서버 DOWN은 재접속 없이 끝낸다..
 			case SOCK_ERROR.CSERROR_AUTH_TIME_OUT:	//시간 초과도 마찬가지..		
+			case SOCK_ERROR.ERR_DISABLE_RETRY:		// a close of its own that is not to be retried (a refused log-in)
 			break;
 
 			case SOCK_ERROR.CSERROR_FAIL_TO_SEND_PACKET:		//고의로 끊은 것과 내부적인 에러는 재접속 메시지를 띄운다.
