@@ -150,20 +150,7 @@ public static partial class PlayerSetup
 		Fill(vUI, "m_vUserInfoLayer", vUI.gameObject, new[] { "town_layer", "info_layer" });
 		Fill(vUI, "m_vHideMenu", vUI.gameObject, new[] { "hide_menu0", "hide_menu1" });
 		Fill(vUI, "m_vParticleEffect", vUI.gameObject, Prefix("particle_", Names(vUI.GetType().GetNestedType("TM_TownParticleType", m_eFlags))));
-		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
-		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
-		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
-		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
-			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
-		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl"), vStat = (Component)Get(vInfo, "m_vUserStatInfoCtrl");
-		GameObject vEquipPanel = ((Component)Get(vEquip, "m_vGameObjCtrl")).gameObject, vStatPanel = ((Component)Get(vStat, "m_vGameObjCtrl")).gameObject;
-		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
-			Fill(vEquip, strField, vEquipPanel, Prefix(strField.Substring(3), vTen));
-		foreach (GameObject vItem in (GameObject[])Get(vEquip, "m_vEquipItem")) vItem.AddComponent<TM_ItemCtrl>();
-		Fill(vStat, "m_vStatNames", vStatPanel, Numbered("stat_name", (int)TM_StatType.Count));
-		Fill(vStat, "m_vStatValues", vStatPanel, Numbered("stat_value", (int)TM_StatType.Count));
-		foreach (GameObject vPanel in new[] { vEquipPanel, vStatPanel }) { Labels(vPanel); vPanel.SetActive(false); }
-		Fill(vInfo, "m_vSymbol", (GameObject)Get(vInfo, "m_vSymbolMGR"), new[] { "mark", "frame" });
+		UserInformation(vUI);
 		// (shown with the window's close; its add-friend button asks the player shown as a friend)
 		GameObject vInfoClose = ((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.UserInformationClose];
 		Tap(vInfoClose, (MonoBehaviour)vUI, "UserInfoEnd");
@@ -182,6 +169,25 @@ public static partial class PlayerSetup
 		Child(vUI.gameObject, "chat_notice").AddComponent<TM_ChatNoticeCtrl>();
 		// The reload of the town after a channel change.
 		((GameObject)Get(vUI, "m_vAcceptInvite")).AddComponent<TM_SceneLoader>();
+	}
+
+	// The profile window (the town's, the guild screen's): its character places, guild symbol, chemistry marks and gear slots.
+	static void UserInformation(Component vUI)
+	{
+		Component vInfo = (Component)Get(vUI, "m_vUserInformationCtrl");
+		Fill(vInfo, "m_vCharSLOTs", vInfo.gameObject, Prefix("slot", new[] { "0", "1", "2" }));
+		string[] vFive = { "0", "1", "2", "3", "4" }, vTen = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+		foreach (string strField in new[] { "m_vChemiIcon", "m_vChemiValue", "m_vChemiTransform" })
+			Fill(vInfo, strField, vInfo.gameObject, Prefix(strField.Substring(3), vFive));
+		Component vEquip = (Component)Get(vInfo, "m_vUserItemEquipStateCtrl"), vStat = (Component)Get(vInfo, "m_vUserStatInfoCtrl");
+		GameObject vEquipPanel = ((Component)Get(vEquip, "m_vGameObjCtrl")).gameObject, vStatPanel = ((Component)Get(vStat, "m_vGameObjCtrl")).gameObject;
+		foreach (string strField in new[] { "m_vEquipSLOTState", "m_vEquipSLOTElement", "m_vEquipItem" })
+			Fill(vEquip, strField, vEquipPanel, Prefix(strField.Substring(3), vTen));
+		foreach (GameObject vItem in (GameObject[])Get(vEquip, "m_vEquipItem")) vItem.AddComponent<TM_ItemCtrl>();
+		Fill(vStat, "m_vStatNames", vStatPanel, Numbered("stat_name", (int)TM_StatType.Count));
+		Fill(vStat, "m_vStatValues", vStatPanel, Numbered("stat_value", (int)TM_StatType.Count));
+		foreach (GameObject vPanel in new[] { vEquipPanel, vStatPanel }) { Labels(vPanel); vPanel.SetActive(false); }
+		Fill(vInfo, "m_vSymbol", (GameObject)Get(vInfo, "m_vSymbolMGR"), new[] { "mark", "frame" });
 	}
 
 	// A touch area on the object that runs the method.
