@@ -162,7 +162,6 @@ public class GuildTests
 		Assert.True(TestGame.Shows(Label(strFriend + "Name", "Friendly")));
 		Assert.Contains(Label(strFriend + "Level", "Lv. 2"), TestGame.Screen());
 		Assert.Contains(Label(strFriend + "LoginTime", "3 h ago"), TestGame.Screen());
-		Program.Execute("touch " + m_strGuild + "m_vTopMenu/Back");		// the popup closed
 
 		Program.Execute("touch " + m_strMember + "#2/m_vDetailInfoCollider");
 		Assert.True(TestGame.Shows(Label(m_strGuild + "m_vTopMenu/m_vUserNameLabel", "Fellow")));
