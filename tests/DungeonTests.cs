@@ -1,7 +1,7 @@
 // The dungeons as the Player joins them: the daily dungeon from the town's NPC popup, started with its key, played
 // to its result and its stones; its refusal without a key and odin. The sweep of a cleared stage with boosts. The
-// Tower of Kaya's floors. The subjugation's maps, played and left. The raid's popup, its party of a helper and a
-// friend, played to its reward.
+// Tower of Kaya's floors. The subjugation's maps, played and left, and a death's gold debuff. The raid's popup, its
+// party of a helper and a friend, played to its reward.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -177,7 +177,7 @@ public class DungeonTests
 
 	// The valley's easy map requires stage 1001: before it is cleared the map shows its lock and the start is refused
 	// with the stage's name; once it is cleared the start takes an adventure point and loads the map, played until a
-	// monster's gold and left from the pause window, the server holding what it paid.
+	// monster's gold and left from the pause window, the server holding what it paid; a death there leaves the gold debuff.
 	[Fact]
 	public void TheSubjugationsMapWaitsForItsRequiredStage_ThenIsPlayedAndLeftWithItsGoldSaved()
 	{
@@ -220,6 +220,24 @@ public class DungeonTests
 		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 		Assert.Equal(lGold + lStageGold, vAcc.m_dicResources[(int)TM_ResourceType.gold]);
 		Assert.Equal(lEXP + lStageEXP, vAcc.Char(vAcc.m_btSlotIndex).L("EXP"));
+
+		// a death there saves the gold debuff of the formula chart (10 minutes, gold -10%), shown in the town until its end
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Program.Execute("call TM_SquareUI.SubjugatePrepareBegin");
+		Assert.True(TestGame.Shows(m_strSubjugate + "reward_gold  \"Gold 100\""));	// the map chosen
+		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
+		Assert.True(TestGame.Shows("/ui_stage_subjugate/m_vGameUIs/in_game_panel(Clone)/m_vCharLevel"));
+		Object.FindObjectOfType<TM_CharacterCtrl>().a_iHP = 1;
+		Assert.True(TestGame.RunUntil(() => vAcc.m_dicBuffs.ContainsKey((int)TM_BuffType.SubjugateGoldDown), 60));
+		Assert.InRange((vAcc.m_dicBuffs[(int)TM_BuffType.SubjugateGoldDown] - System.DateTime.Now).TotalSeconds, 590, 600);
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		string strDisplay = "/ui_castle_town01/m_vGameUIs/popup_gold_debuff_display(Clone)/";
+		Assert.True(TestGame.Shows(strDisplay + "m_vExplainLabel  \"Gold -10%\""));
+		Assert.Contains(strDisplay + "m_vTimeLabel  \"09:5", TestGame.Screen());
+		vAcc.m_dicBuffs[(int)TM_BuffType.SubjugateGoldDown] = System.DateTime.Now.AddSeconds(3);
+		TestGame.EnterTown("dungeon-6", "DungeonSix");
+		Assert.True(TestGame.Shows(strDisplay + "m_vTimeLabel  \"00:0"));
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strDisplay) && vAcc.m_dicBuffs.Count == 0, 15));
 	}
 
 	const string m_strRaid = "/ui_castle_town01/raid_prepare_popup(Clone)/";
