@@ -397,6 +397,7 @@ public class MailTests
 		Answer("text_key_ui_send_gold_msg_07");
 		Gone(Receive + "m_vReturnButton");
 		Shown(Label(Gold, "1,000"));
+		Shown(Label(Letters + "m_LetterCountLabel", "0/300"));
 
 		// A claims the returned gold from its letterbox
 		Enter("mail-rt1", "BackA");

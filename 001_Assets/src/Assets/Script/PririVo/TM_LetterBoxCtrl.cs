@@ -246,6 +246,7 @@ public class TM_LetterBoxCtrl : TM_SimpleComp
 		{
 			TM_MailMGR.a_inst.DeleteMail( lGUID );
 			m_vGrid.repositionNow = true;
+			this.ResetLetterCount( TM_MailMGR.a_inst.a_vMail.Count );
 		}
 	}
 	
