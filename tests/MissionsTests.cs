@@ -12,7 +12,7 @@ public class MissionsTests
 	const string m_strMessage = m_strPopups + "popup_msgbox(Clone)/m_vMessageLabel  ";
 
 
-	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions.
+	// The first entry of the day opens the book on day 1 (today), whose reward is received: 3 potions (day 3 shows its 5 adventure points).
 	// The day is given once: a later entry the same day opens no book; the next day's entry gives day 2: 200 gold.
 	[Fact]
 	public void AttendanceGivesTodaysReward_TheNextDayTheNextDays()
@@ -24,6 +24,8 @@ public class MissionsTests
 		Assert.Contains(strBook + "day1/m_vRewardVALUE  \"3\"", strScreen);
 		Assert.Contains(strBook + "day1/m_vTodayIMG", strScreen);
 		Assert.Contains(strBook + "day2/m_vAttendDay  \"2\"", strScreen);
+		Assert.Contains(strBook + "day3/m_vRewardVALUE  \"5\"", strScreen);
+		Assert.Contains(strBook + "day3/reward_interface  [icon_resource_adv_point]", strScreen);
 		Assert.True(TestGame.Shows(m_strMessage + "\"" + string.Format(Localization.Get("text_key_ui_format_accpet_item"), Localization.Get("text_key_hp_potion"), 3) + "\""));
 		Assert.Contains(strBook + "day1/m_vCompleteBTN", TestGame.Screen());
 		Program.Execute("touch " + TestGame.m_strTownOK);
