@@ -155,7 +155,10 @@ public static partial class PlayerSetup
 			GameObject[] vPause = (GameObject[])Fill(vResult, "m_vPauseGroups", vOBJ, Prefix("pause_", Names(t.GetNestedType("ePauseGroups", m_eFlags))));
 			foreach (string strRank in new[] { "perfect", "good", "notbad" })
 				vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), strRank)].AddComponent<UISprite>().spriteName = "result_rank_" + strRank;
-			Fill(vResult, "m_vLabels", vOBJ, Names(t.GetNestedType("eLabelGroups", m_eFlags)));
+			UILabel[] vLabels = (UILabel[])Fill(vResult, "m_vLabels", vOBJ, Names(t.GetNestedType("eLabelGroups", m_eFlags)));
+			// the EXP and gold lines' titles, localized (a territory's or plunder's result names its points and merit there)
+			foreach ((string strTitle, string strKEY) in new[] { ("exp_title", "text_key_ui_exp"), ("gold_title", "text_key_resource_gold") })
+				vLabels[(int)Enum.Parse(t.GetNestedType("eLabelGroups", m_eFlags), strTitle)].gameObject.AddComponent<UILocalize>().key = strKEY;
 			Fill(vResult, "m_vRankPerTweenPlayer", vOBJ, new[] { "rank_perfect", "rank_good", "rank_notbad" });
 			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });
 			Fill(vResult, "m_vGoldExpTweenScale", vOBJ, new[] { "tween_gold", "tween_exp" });

@@ -534,6 +534,8 @@ public class GuildTests
 			const string strResult = "/ui_stage_plunder/m_vPopupUIs/result_window(Clone)/";
 			Assert.Contains(Label(strResult + "exp", "50"), TestGame.Screen());
 			Assert.Contains(Label(strResult + "gold", "20"), TestGame.Screen());		// the guild's EXP of a won plunder
+			Assert.Contains(Label(strResult + "exp_title", "Territory points"), TestGame.Screen());
+			Assert.Contains(Label(strResult + "gold_title", "Merit gained"), TestGame.Screen());
 			Assert.True(vB.WaitFor(s => s.Contains(Label(strResult + "fail_btt_go_lobby/label", "Guild lobby"))));		// the defence lost
 			Program.Execute("touch " + strResult + "success_btt_go_lobby");
 			Assert.True(TestGame.Shows("/ui_castle_town01/btn_stage"));
