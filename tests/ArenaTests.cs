@@ -278,7 +278,7 @@ public class ArenaTests
 
 	// A real-time duel invitation from one Player in the town to another (the duel action of its profile): the inviter waits with the countdown, the
 	// other sees the invitation with the inviter's nick and declines it: both are told so; invited again, it accepts and
-	// both load the duel stage in one group on the two teams and fight to a result.
+	// both load the duel stage in one group on the two teams and fight to a result; back in the town each is in a town room with the other.
 	[Fact]
 	public void ADuelInvitationIsDeclinedOnce_AndAcceptedOnce_ThenBothLoadTheDuelStage()
 	{
@@ -315,6 +315,13 @@ public class ArenaTests
 		Assert.True(TestGame.RunUntil(() => Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo" && c.a_eRelationType == TM_RelationType.enemy), 30));
 		Assert.True(Fight("ui_stage_duel", "arena_win_text"));
 		Assert.True(vOther.WaitFor(s => s.Contains("/ui_stage_duel/m_vPopupUIs/result_window(Clone)/arena_lose_text")));
+
+		// the result's go-lobby and exit: both log in to a town room again, each sees the other there
+		const string strChannel = "/ui_castle_town01/m_vTopMenu/Channel  \"Channel ";
+		Program.Execute("touch /ui_stage_duel/m_vPopupUIs/result_window(Clone)/success_btt_go_lobby");
+		vOther.Send("touch /ui_stage_duel/m_vPopupUIs/result_window(Clone)/pause_btt_exit");
+		Assert.True(TestGame.RunUntil(() => TestGame.InTown() && TestGame.Screen().Contains(strChannel) && Object.FindObjectsOfType<TM_CharacterCtrl>().Any(c => c.a_strNickName == "DuelTwo"), 30));
+		Assert.True(vOther.WaitFor(s => s.Contains(strChannel) && s.Split('\n').Any(l => l.StartsWith("/ui_castle_town01/") && l.Contains("/m_vNameLabel  \"DuelOne\""))));
 	}
 
 	// Two matched Players fight: each press of the attack button that hits is worked out by the attacker's client on its

@@ -226,6 +226,7 @@ public class TM_ResMGR : TM_SimpleMGR
 
 		ResetSceneHistory(SceneManager.GetActiveScene().name, strScene);
 		m_dicOBJs.Clear();
+		StartCoroutine(a_vNetworkCtrl.Close(M4NetCommon.GROUP_TYPE.GAME_ROOM));		// 씬을 옮기면 게임 룸을 나간다 : 다음 씬이 제 맵으로 다시 로그인한다
 
 		if (string.IsNullOrEmpty(strLoadingScene) && !string.IsNullOrEmpty(strChartData))
 			strLoadingScene = TM_Constant.m_strSceneLoad;
