@@ -61,8 +61,10 @@ namespace M4NetLib
         {
             CSession s = m_session;
             m_session = null;
-            if (s != null)
+            if (s != null) {
+                s.Detach();     //its own close, still to come, is not this host's any more
                 s.Close(SOCK_ERROR.NONE);
+            }
         }
 
         public SOCK_ERROR GetSockError()

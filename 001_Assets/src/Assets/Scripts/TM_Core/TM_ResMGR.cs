@@ -226,7 +226,9 @@ public class TM_ResMGR : TM_SimpleMGR
 
 		ResetSceneHistory(SceneManager.GetActiveScene().name, strScene);
 		m_dicOBJs.Clear();
-		StartCoroutine(a_vNetworkCtrl.Close(M4NetCommon.GROUP_TYPE.GAME_ROOM));		// 씬을 옮기면 게임 룸을 나간다 : 다음 씬이 제 맵으로 다시 로그인한다
+		// 로비 씬(스테이지 차트 없음)으로 옮기면 게임 룸을 (재접속 없이) 바로 나간다 : 그 씬이 제 맵으로 다시 로그인한다 (스테이지의 룸은 그룹 이동이 옮긴다)
+		TM_Session vRoom = a_vNetworkCtrl.GetHost(M4NetCommon.GROUP_TYPE.GAME_ROOM);
+		if (string.IsNullOrEmpty(strChartData) && vRoom != null && vRoom.a_bConnect) { vRoom.SendCS_LEAVE_REQ(); vRoom.ShutDown(true); vRoom.OnClose(); }
 
 		if (string.IsNullOrEmpty(strLoadingScene) && !string.IsNullOrEmpty(strChartData))
 			strLoadingScene = TM_Constant.m_strSceneLoad;
