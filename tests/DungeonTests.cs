@@ -250,7 +250,7 @@ public class DungeonTests
 		string strDisplay = "/ui_castle_town01/m_vGameUIs/popup_gold_debuff_display(Clone)/";
 		Assert.True(TestGame.Shows(strDisplay + "m_vExplainLabel  \"Gold -10%\""));
 		Assert.Contains(strDisplay + "m_vTimeLabel  \"09:5", TestGame.Screen());
-		vAcc.m_dicBuffs[(int)TM_BuffType.SubjugateGoldDown] = System.DateTime.Now.AddSeconds(3);
+		vAcc.m_dicBuffs[(int)TM_BuffType.SubjugateGoldDown] = System.DateTime.Now.AddSeconds(15);	// the town may take seconds to come up: the last 10 seconds are seen there
 		TestGame.EnterTown("dungeon-6", "DungeonSix");
 		Assert.True(TestGame.Shows(strDisplay + "m_vTimeLabel  \"00:0"));
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strDisplay) && vAcc.m_dicBuffs.Count == 0, 15));
