@@ -60,21 +60,31 @@ public class DropTests
 		Assert.Equal(vListed, vDrops.Select(v => Localization.Get("text_key_item_" + v["Item ID"]) + " " + Localization.Get("text_key_rarity" + (v.L("Grade") + 1))).OrderBy(s => s));
 		Assert.All(vDrops, v => Assert.Contains(v["Item ID"], new[] { "1001", "1002" }));
 
-		// the drops (Advanced or Rare) beat the equipped Normal gear: the stage select offers the first one, and equips it
+		// a drop that beats the equipped Normal gear by the game's own measure (its main stat, then its options, which the
+		// client rolls: an Advanced drop may tie): the stage select offers the first one, and equips it
 		const string strShift = "/ui_scene_stage/m_vPopupUIs/popup_shiftitem(Clone)/";
-		Assert.True(TestGame.Shows(strShift + "m_vGainItem/m_vItemRarity"));
-		Assert.Contains(vListed, v => TestGame.Screen().Contains(strShift + "m_vGainItem/m_vItemRarity  \"" + v.Split(' ').Last() + "\""));
-		Assert.Contains(strShift + "m_vEquipItem/m_vItemRarity  \"" + Localization.Get("text_key_rarity1") + "\"", TestGame.Screen());
-		Program.Execute("touch " + strShift + "equip");
-		Assert.True(TestGame.RunUntil(() => TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().a_vGEARs.Any(g => g != null && vDrops.Any(v => v.L("GUID") == g.a_lGUID)), 10));
-		Assert.Contains(vDrops, v => v["Gear SET0"] == "1");
-		// the next part's offer, if any, passed over
-		Assert.True(TestGame.RunUntil(() =>
+		TM_CharacterDB vDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB();
+		TM_GearItem[] vGained = vDB.a_vITEMs.OfType<TM_GearItem>().Where(i => vDrops.Any(v => v.L("GUID") == i.a_lGUID)).ToArray();
+		object vShiftMGR = typeof(TM_GearItem).Assembly.GetType("TM_ShiftItemMGR").GetProperty("a_inst").GetValue(null);
+		System.Func<TM_GearItem, TM_GearItem, int> Compare = (a, b) => (int)vShiftMGR.GetType().GetMethod("CompareITEM").Invoke(vShiftMGR, new object[] { a, b });
+		if (!vGained.Any(i => vDB.a_vGEARs[(int)i.a_vItemData.a_eEquipPartID] == null || Compare(vDB.a_vGEARs[(int)i.a_vItemData.a_eEquipPartID], i) < 0))
+			Assert.DoesNotContain(strShift, TestGame.Screen());
+		else
 		{
-			if (!TestGame.Screen().Contains(strShift)) return true;
-			Program.Execute("touch " + strShift + "next");
-			return false;
-		}, 10));
+			Assert.True(TestGame.Shows(strShift + "m_vGainItem/m_vItemRarity"));
+			Assert.Contains(vListed, v => TestGame.Screen().Contains(strShift + "m_vGainItem/m_vItemRarity  \"" + v.Split(' ').Last() + "\""));
+			Assert.Contains(strShift + "m_vEquipItem/m_vItemRarity  \"" + Localization.Get("text_key_rarity1") + "\"", TestGame.Screen());
+			Program.Execute("touch " + strShift + "equip");
+			Assert.True(TestGame.RunUntil(() => TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().a_vGEARs.Any(g => g != null && vDrops.Any(v => v.L("GUID") == g.a_lGUID)), 10));
+			Assert.Contains(vDrops, v => v["Gear SET0"] == "1");
+			// the next part's offer, if any, passed over
+			Assert.True(TestGame.RunUntil(() =>
+			{
+				if (!TestGame.Screen().Contains(strShift)) return true;
+				Program.Execute("touch " + strShift + "next");
+				return false;
+			}, 10));
+		}
 
 		Assert.Equal("14/50", InventoryCount());
 		Assert.All(vDrops, v => Assert.Contains(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().a_vITEMs, i => i.a_lGUID == v.L("GUID")));

@@ -74,7 +74,9 @@ public class GuildWarTests
 		Guild g = NewGuild("Ravens", "war-sentry", null, 0);
 		try
 		{
-			lock (vState) { g.m_dicTerritoryPoints[1] = 30; vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = DateTime.Now.AddHours(1).TimeOfDay; }
+			DateTime tEnd = DateTime.Now.AddMinutes(30);		// within the hour, and on this day (the town counts the end's hour of the day down)
+			if (tEnd.Date != DateTime.Today) tEnd = DateTime.Today.AddDays(1).AddSeconds(-1);
+			lock (vState) { g.m_dicTerritoryPoints[1] = 30; vState.m_btWarState = 2; vState.m_tWarStart = DateTime.Now.TimeOfDay; vState.m_tWarEnd = tEnd.TimeOfDay; }
 			TestGame.EnterTown("war-sentry", "Sentry");
 			TestGame.EnterTown("war-sentry", "Sentry");		// its guild known (loaded in the town before) as the war's state comes
 			// a rival's attacker: its game room in the first territory's plunder map, at the guild (as a plunder's entry logs it in)
