@@ -226,8 +226,11 @@ namespace TM_GameServer
 		// v2 account: its friends, to be invited (their level and class: tm_guild_load_invite_friendinfo)
 		JSONNode GuildInviteFriends(Call c)
 		{
-			return Answer(0, FriendsOf(m_vState.Find(c.L(2))).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a))));
+			return Answer(0, FriendsOf(m_vState.Find(c.L(2))).Select(UserRow));
 		}
+
+		// an account in a guild's lists of people: its name and time since log-out
+		Row UserRow(Account a) => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a));
 
 		// v2 guild: the accounts asking to join
 		JSONNode GuildLoadAsk(Call c)
@@ -235,7 +238,7 @@ namespace TM_GameServer
 			Guild g = m_vState.FindGuild(c.I(2));
 			if (g == null)
 				return Answer(0, new Row[0]);
-			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(a => R("User ID", a.m_lSerialNO, "User Name", a.m_strNickName, "Game DB", m_iGameDB, "Login Date", GameState.LoginAge(a))));
+			return Answer(0, g.m_vAsks.Select(m_vState.Find).Select(UserRow));
 		}
 
 		// v2 action (1 grade v5, 2 skill v6 up, 3 send v4 away / leave when v4 is the owner's last, 4 skills reset, 5 claim owner), v3 guild, v4 member

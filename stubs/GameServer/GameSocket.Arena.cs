@@ -23,11 +23,17 @@ namespace TM_GameServer
 			Send(c, (short)CS_PROTOCOL.CS_PVP_ACK, a);
 			if (a.btResult != 0)
 				return;
-			// both go to a new group of the arena map: their game rooms log in there again
+			// both go to a new group of the arena map
 			Send(vTarget, (short)CS_PROTOCOL.CS_PVP_ACK, a);
-			CS_CHANGEGROUP_ACK g = new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = ++m_iLastDungeon, nMapID = r.nMapID, strIP = GameServer.m_strHost, nPort = m_iPort };
+			NewGroup(c, vTarget, r.nMapID);
+		}
+
+		// the two to a new group of the map: their game rooms log in there again
+		void NewGroup(Conn c, Conn vOther, int nMapID)
+		{
+			CS_CHANGEGROUP_ACK g = new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = ++m_iLastDungeon, nMapID = nMapID, strIP = GameServer.m_strHost, nPort = m_iPort };
 			Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
-			Send(vTarget, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
+			Send(vOther, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
 		}
 
 		Conn Room(long lUserID) => m_vConns.FirstOrDefault(m => m.m_eType == GROUP_TYPE.GAME_ROOM && m.m_lUserID == lUserID && m.m_iGroupID != 0);
@@ -50,10 +56,7 @@ namespace TM_GameServer
 			if (vOther != null && vOther != c) Send(vOther, (short)CS_PROTOCOL.CS_RTDUEL_ANSWER_ACK, a);
 			if (r.btResult != 0 || vOther == null || vOther == c)
 				return;
-			// accepted: both go to a new group of the duel map, their game rooms log in there again
-			CS_CHANGEGROUP_ACK g = new CS_CHANGEGROUP_ACK { eType = GROUP_TYPE.GAME_ROOM, nGroup = ++m_iLastDungeon, nMapID = r.nMapID, strIP = GameServer.m_strHost, nPort = m_iPort };
-			Send(c, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
-			Send(vOther, (short)CS_PROTOCOL.CS_CHANGEGROUP_ACK, g);
+			NewGroup(c, vOther, r.nMapID);		// accepted: both go to a new group of the duel map
 		}
 
 		void Defend(Conn c, List<CS_DEFEND_REQ> vDefends, bool bList)
