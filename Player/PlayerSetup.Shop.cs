@@ -37,7 +37,8 @@ public static partial class PlayerSetup
 			foreach (string strField in new[] { "m_vItemOBJ", "m_vFinalOBJ" })
 			{
 				GameObject vTemplate = Child(vOBJ, strField);
-				Fill(vTemplate.AddComponent<TM_ItemCtrl>(), "m_vSelectElemental", vTemplate, Prefix("element", new[] { "0", "1", "2", "3", "4", "5", "6" }));
+				GameObject[] vMarks = (GameObject[])Fill(vTemplate.AddComponent<TM_ItemCtrl>(), "m_vSelectElemental", vTemplate, Prefix("element", new[] { "0", "1", "2", "3", "4", "5", "6" }));
+				for (int i = 0; i < vMarks.Length; i++) vMarks[i].AddComponent<UISprite>().spriteName = "icon_resource_" + (TM_ResourceType.thunder_halcon + i);	// the resource's mark
 				vTemplate.SetActive(false);
 				Set(vBox, strField, vTemplate);
 			}

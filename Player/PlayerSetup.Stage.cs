@@ -163,6 +163,7 @@ public static partial class PlayerSetup
 			Fill(vResult, "m_vSuccessFailTitle", vOBJ, new[] { "title_success", "title_fail" });
 			Fill(vResult, "m_vGoldExpTweenScale", vOBJ, new[] { "tween_gold", "tween_exp" });
 			Fill(vResult, "m_vSubjugateCountLabel", vOBJ, new[] { "subjugate_kills" });	// a subjugation's monsters felled
+			Fill(vResult, "m_vBattleFieldCountLabel", vOBJ, new[] { "battlefield_kills" });	// a battlefield's players felled
 			TM_SceneLoader vExit = (TM_SceneLoader)Get(vResult, "m_vExitSceneLoader");
 			vExit.a_strTargetScene = "ui_scene_stage";
 			TM_ResultMenuCtrl vMenu = (TM_ResultMenuCtrl)Get(vResult, "m_vResultMenuCtrl");
@@ -171,12 +172,13 @@ public static partial class PlayerSetup
 			Cutscene((TM_CutsceneCtrl)Get(vResult, "m_vCutsceneCtrl"), vResult, "CloseReslutWindow");
 			ArenaResult(vResult, vOBJ);
 			RaidResult(vResult, vOBJ);
-			// the buttons: back to the stage select, the next stage, revive, give up, quit and resume
+			// the buttons: back to the stage select, the next stage, revive, give up, revive free, quit and resume
 			ResultButton(vSuccess[0], vResult, "OnFinishStage", vExit);
 			ResultButton(vSuccess[(int)Enum.Parse(t.GetNestedType("eSuccessGroups", m_eFlags), "btt_next_stage_enable")], vResult, "DoNext", vExit);
 			ResultButton(vFail[0], vResult, "OnFinishStage", vExit);
 			ResultButton(vDeath[1], vResult, "OnRevival", null);
 			ResultButton(vDeath[4], vResult, "OnGiveUp", vDeath[4]);
+			ResultButton(vDeath[5], vResult, "OnFreeRevival", null);	// a battlefield's revival when its counter ends
 			ResultButton(vPause[0], vResult, "OnExit", null);
 			ResultButton(vPause[2], vResult, "Resume", null);
 			ResultButton(Child((GameObject)Get(vResult, "m_vConsecutivelyObject"), "btn_cancel"), vResult, "AskCancelConsecutivelyExplore", null);
@@ -218,7 +220,7 @@ public static partial class PlayerSetup
 	}
 
 	// The stage select: its top menu under the root UI, no chapter tweens (the moves finish at once), the back
-	// loader, and the prepare window's parts.
+	// loader, the prepare window's close on the top menu, and the prepare window's parts.
 	static void StageScene(Component vUI)
 	{
 		TopMenu(vUI, TM_MenuStyle.StageSelect);
@@ -230,6 +232,7 @@ public static partial class PlayerSetup
 			Set(vUI, strTween, null);
 		}
 		((TM_SceneLoader)Get(vUI, "m_vBackLoader")).a_strTargetScene = "ui_castle_town01";
+		Tap(((GameObject[])Get(vMenu, "m_vMenuGameObjects"))[(int)TM_TopMenuCtrl.TM_MenuGameObjects.StagePrepareClose], (MonoBehaviour)vUI, "ClosePrepare");	// the prepare window's close
 		Fill(vUI, "m_vPrevIconSprite", vUI.gameObject, Array.ConvertAll(new int[12], i => "prev_icon"));	// a chapter's twelve stage icons
 
 		TM_StagePrepareCtrl vPrepare = (TM_StagePrepareCtrl)Get(vUI, "m_vPrepareWindow");

@@ -134,6 +134,12 @@ public class BattlefieldTests
 			return TestGame.Screen().Contains(m_strPanel + "m_vBattleFieldTeamGaugeCtrl/red_kill  \"1 kills\"");
 		}, 40));
 		Assert.Equal(0, vEnemy.a_iHP);
+
+		// the one felled: its death window with its kills, and when the counter ends the free revival, back to play
+		const string strDeath = "/ui_stage_battlefield/m_vPopupUIs/result_window(Clone)/death_";
+		Assert.True(vOther.WaitFor(s => s.Contains("/result_window(Clone)/battlefield_kills  \"0\"") && s.Contains(strDeath + "btt_free_rivival")));
+		vOther.Send("touch " + strDeath + "btt_free_rivival");
+		Assert.True(vOther.WaitFor(s => !s.Contains(strDeath) && s.Contains(m_strLists + "m_vMyDeathCount  \"D 1\"")));
 	}
 
 	// In the battlefield, the invite row of its team's list shows the friends in the town; one invited sees the

@@ -184,10 +184,11 @@ public class InventoryTests
 		Assert.Contains(m_strScene + "m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
 	}
 
-	// The town's materials box lists the account's halcon, keys and potions; its mineral tab the halcon only.
+	// The town's materials box lists the account's halcon, magic stones, keys and potions; its mineral tab the minerals only.
 	[Fact]
 	public void TheMaterialsBoxListsTheAccountsMaterials()
 	{
+		lock (TestGame.a_vServer.a_vState) TestGame.a_vServer.a_vState.CreateAccount("inv-box").m_dicResources[(int)TM_ResourceType.magicstone] = 2;
 		TestGame.EnterTown("inv-box", "InvBox");
 		Program.Execute("touch /ui_castle_town01/materialsbox");
 		const string strBox = "/ui_castle_town01/m_vPopupUIs/popup_materialsbox(Clone)/";
@@ -196,6 +197,7 @@ public class InventoryTests
 		Program.Execute("touch " + strBox + "tab_mineral");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains("/m_vName  \"Daily dungeon key\""), 10));
 		Assert.Contains(strBox + "m_vGrid/ui_material_item(Clone)/m_vName  \"Fire Halcon\"", TestGame.Screen());
+		Assert.Contains("/m_vName  \"Magic Stone\"", TestGame.Screen());
 	}
 
 	// The hero item's grade prices each material above the gold the account holds for three.

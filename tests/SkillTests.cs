@@ -42,6 +42,19 @@ public class SkillTests
 		Assert.DoesNotContain(m_strSlot + "1/m_SlotLock", strScreen);
 	}
 
+	// The top menu's Life opens the shop; its Back returns to the skills, and theirs to the town.
+	[Fact]
+	public void TheShopsBackReturnsToTheSkills_TheirBackToTheTown()
+	{
+		OpenSkills("skill-back", "SkillBack", false);
+		Program.Execute("touch " + m_strScene + "m_vTopMenu/Life");
+		Assert.True(TestGame.Shows("/ui_scene_shop/m_vTopMenu/Back"));
+		Program.Execute("touch /ui_scene_shop/m_vTopMenu/Back");
+		Assert.True(TestGame.Shows(m_strSlot + "0/stat0/m_LEVEL  \"1/3\""));
+		Program.Execute("touch " + m_strScene + "m_vTopMenu/Back");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
+	}
+
 	// The gold is spent elsewhere meanwhile (the screen still shows it): the server refuses the learning.
 	[Fact]
 	public void ALearningBeyondTheGoldIsRefused()

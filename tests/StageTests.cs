@@ -47,9 +47,10 @@ public class StageTests
 	}
 
 	// Stage 1001 played with the attack button until its monsters fall and the exit trigger ends it: the result
-	// window's rank, gold and EXP; back on the stage select the stage's stars and the top menu's new gold.
+	// window's rank, gold and EXP; back on the stage select the stage's stars and the top menu's new gold, and the
+	// stage's prepare window again, which the top menu's close shuts; then Back goes to the town.
 	[Fact]
-	public void TheFirstStageIsPlayedToItsResult_TheStageSelectShowsItsStarsAndTheNewGold()
+	public void TheFirstStageIsPlayedToItsResult_TheStageSelectShowsItsStarsAndTheNewGold_ItsWindowClosesToTheTown()
 	{
 		OpenPrepare("stage-4", "StageFour", 1001);
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,000\"", TestGame.Screen());
@@ -71,6 +72,14 @@ public class StageTests
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/Gold/m_vGoldText  \"1,180\"", strScreen);
 		Assert.Contains(m_strStage + "m_vRootUI/m_vTopMenu/m_vProgressBar/m_vAmountUI  \"90 %\"", strScreen);
 		Assert.Single(Account("stage-4").m_vSTAGEs, v => v.L("Stage ID") == 1001 && v.L("Perfect") > 0);
+
+		Assert.Contains(m_strPrepare + "Explore_Basic", strScreen);
+		Assert.DoesNotContain(m_strStage + "m_vRootUI/m_vTopMenu/Back", strScreen);
+		Program.Execute("touch " + m_strStage + "m_vRootUI/m_vTopMenu/StagePrepareClose");
+		Assert.True(TestGame.RunUntil(() => TestGame.Screen().Contains(m_strStage + "m_vRootUI/m_vTopMenu/Back"), 10));
+		Assert.DoesNotContain(m_strPrepare + "Explore_Basic", TestGame.Screen());
+		Program.Execute("touch " + m_strStage + "m_vRootUI/m_vTopMenu/Back");
+		Assert.True(TestGame.RunUntil(TestGame.InTown, 30));
 	}
 
 	// Into stage 1001 from its prepare window, and its character's HP let down to 1: the goblins finish it and the

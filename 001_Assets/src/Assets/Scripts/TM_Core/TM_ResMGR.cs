@@ -268,7 +268,7 @@ public class TM_ResMGR : TM_SimpleMGR
 		TM_Progress.a_inst.Clear();
 	}
 
-	//! a_strPrevScene : 바로 전 씬 (상점의 '이전'), a_strLastScene : 메뉴 씬(인벤토리/상점/길드)이 아닌 마지막 씬 (메뉴의 '뒤로')
+	//! a_strPrevScene : 바로 전 씬 (상점의 '이전'), a_strLastScene : 메뉴 씬(인벤토리/상점/길드/스킬/도감)이 아닌 마지막 씬 (메뉴의 '뒤로')
 	protected void ResetSceneHistory(string strCurrent, string strScene)
 	{
 		if (string.IsNullOrEmpty(strCurrent) || strCurrent == strScene || IsLoadingScene(strCurrent))
@@ -276,9 +276,11 @@ public class TM_ResMGR : TM_SimpleMGR
 
 		m_strPrevScene = strCurrent;
 
-		if (strCurrent != TM_Constant.m_strSceneInven && strCurrent != TM_Constant.m_strSceneShop && strCurrent != TM_Constant.m_strSceneGuild)
+		if (Array.IndexOf(m_strMenuScenes, strCurrent) < 0)
 			m_strLastScene = strCurrent;
 	}
+
+	protected static readonly string[] m_strMenuScenes = { TM_Constant.m_strSceneInven, TM_Constant.m_strSceneShop, TM_Constant.m_strSceneGuild, "ui_scene_skill", "ui_scene_item_atlas" };
 
 	protected static bool IsLoadingScene(string strScene)
 	{
