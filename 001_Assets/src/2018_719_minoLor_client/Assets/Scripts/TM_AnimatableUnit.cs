@@ -559,7 +559,7 @@ public class TM_AnimatableUnit : TM_UnitBase
 		}
 		
 		m_eAISkill = null == m_vAISkill ? TM_SkillStatus.None : m_vAISkill.GetStatus( this, m_vTarget, bApplyRevise );
-		m_fAIOverforceRate = null == m_vAISkill ? 1f : vSkill.GetOverforceRate();
+		m_fAIOverforceRate = null == m_vAISkill || null == vSkill ? 1f : vSkill.GetOverforceRate();
 	}
 	
 	protected virtual bool IsFixLocation()
