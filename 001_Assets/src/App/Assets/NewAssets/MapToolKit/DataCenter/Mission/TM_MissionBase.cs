@@ -56,8 +56,8 @@ public class TM_MissionBase
 		m_bComplete = (TM_JSONCtrl.GetBYTE(vDATA, m_strCompleteKEY, 0) == 1 ? true : false);
 		m_bRewarded = (TM_JSONCtrl.GetBYTE(vDATA, m_strRewardedKEY, 0) == 1 ? true : false);
 		m_lCreateTick = TM_JSONCtrl.GetLONG(vDATA, m_strCreateTickKEY, 0);
-		if(m_vProgressCondition != null)
-            m_vProgressCondition.a_iProgressValue = TM_JSONCtrl.GetINT(vDATA, m_strProgressKEY, 0);
+		if(a_vProgressCondition != null)
+            a_vProgressCondition.a_iProgressValue = TM_JSONCtrl.GetINT(vDATA, m_strProgressKEY, 0);
         if(m_vMissionData != null && m_vMissionData.a_eMissionType == TM_MissionType.loop)
             TM_MissionMGR.a_inst.ResetTimeNOW(m_lCreateTick);
 	}
