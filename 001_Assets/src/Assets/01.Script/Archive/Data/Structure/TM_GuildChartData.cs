@@ -367,13 +367,13 @@ public class TM_GuildChartDataMgr
         int iLv = 0;
         for (iLv = 0; iLv < m_vGuildTierDATA.Count; ++iLv)
         {
-            if (m_vGuildTierDATA[iLv].a_iHonor < iHonor)
+            if (m_vGuildTierDATA[iLv].a_iHonor <= iHonor)
                 continue;
 
             break;
         }
 
-        iLv = Mathf.Min(m_vGuildTierDATA.Count - 1, iLv);
+        iLv = Mathf.Min(m_vGuildTierDATA.Count - 1, Mathf.Max(0, iLv - 1));
         return string.Format(Localization.Get("text_key_ui_guild_tier_format"), m_vGuildTierDATA[iLv].a_strTier, m_vGuildTierDATA[iLv].a_iLevel);
     }
 }
