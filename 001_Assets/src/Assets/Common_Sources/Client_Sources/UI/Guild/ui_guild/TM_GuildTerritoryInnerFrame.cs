@@ -422,6 +422,8 @@ public class TM_GuildTerritoryInnerFrame : TM_GuildViewInnerFrameBase
         switch (TM_AccountCtrl.a_eWarState)
         {
             case TM_GuildWarState.Territory:
+                if (null == m_vCurrSelectedArea || null == m_vCurrSelectedArea.a_vStageCTRL) return;
+
                 StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_GUILD_TERRITORY_JOIN
                 (m_vCurrSelectedArea.a_vStageCTRL.a_iStageID, m_bUseOdin,
                          (m_vTerritoryBotSlots[(int)TM_TerritoryBotMemberType.bot1] != null) && (m_vTerritoryBotSlots[(int)TM_TerritoryBotMemberType.bot1].a_vGuildMember != null)
@@ -765,7 +767,7 @@ public class TM_GuildTerritoryInnerFrame : TM_GuildViewInnerFrameBase
 
     public void OnTerritoryState()
     {
-        if (null == m_vParentView.a_vGuildTerritoryStateCTRL) return;
+        if (null == m_vParentView.a_vGuildTerritoryStateCTRL || null == m_vCurrSelectedArea) return;
         m_vParentView.a_vGuildTerritoryStateCTRL.ResetCTRL(m_vCurrSelectedArea.a_vDATA);
     }
 
