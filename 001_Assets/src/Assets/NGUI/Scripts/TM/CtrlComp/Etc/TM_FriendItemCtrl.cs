@@ -139,6 +139,7 @@ public class TM_FriendItemCtrl : TM_SimpleComp
 			
 		}
 		m_vSendGoldTargetButton.SetActive( false);
+		m_vButtonIndexList.Clear();
 
 		switch ( eType)
 		{
