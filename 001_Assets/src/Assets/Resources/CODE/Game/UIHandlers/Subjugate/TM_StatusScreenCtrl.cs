@@ -107,7 +107,7 @@ public class TM_StatusScreenCtrl : TM_SimpleComp
                     }
                     else
                     {
-                        _vStatusButtonUpgrade.ResetLabel("text_key_ui_format_plus_val");
+                        _vStatusButtonUpgrade.ResetFormatLabel("text_key_ui_format_plus_val", i);
                         _vStatusButtonUpgrade.a_iIndex = i;
                         _vStatusButtonUpgrade.a_eStatusType = TM_StatusType.upgrade;
                         _vItemAtlasUI.a_vStatusItem.Add(_vStatusGrid);
