@@ -295,7 +295,7 @@ public class TM_CharacterUI : TM_UIBaseEx
     {
         m_bBackBtnCheck = true;
 
-        bool bActive = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_btSlotIndex != m_btSlotIndex ? true : false;
+        bool bActive = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_btSlotIndex != SlotToChar(m_btSlotIndex) ? true : false;
 
         GameObject goWAITUI = BeginWaitUI("Prefabs/Base/UI/Common/popup_wait");
         a_vAccountCtrl.ResetSlotIndex(SlotToChar(m_btSlotIndex));
@@ -355,7 +355,10 @@ public class TM_CharacterUI : TM_UIBaseEx
             if (TM_Util.Random(100) < m_iMainActionRate)
             {
                 int iBlendID = m_vMainBlends != null && m_vMainBlends.Length > 0 ? m_vMainBlends[TM_Util.Random(m_vMainBlends.Length)] : 0;
-                a_vCHAR.ResetAnimation(150, iBlendID);
+                if (a_vCHAR != null)
+                {
+                    a_vCHAR.ResetAnimation(150, iBlendID);
+                }
             }
 
             m_fMainActionTime = m_fMainActionInterval;
@@ -376,7 +379,10 @@ public class TM_CharacterUI : TM_UIBaseEx
             {
                 int iBlendID = m_vSitBlends != null && m_vSitBlends.Length > 0 ? m_vSitBlends[TM_Util.Random(m_vSitBlends.Length)] : 0;
                 int iCharIndex = (m_btSlotIndex + (1 + TM_Util.Random(2))) % 3;
-                m_vCHARs[iCharIndex].ResetAnimation(160, iBlendID);
+                if (m_vCHARs[iCharIndex] != null)
+                {
+                    m_vCHARs[iCharIndex].ResetAnimation(160, iBlendID);
+                }
             }
 
             m_fSitActionTime = m_fSitActionInterval;
@@ -547,7 +553,7 @@ public class TM_CharacterUI : TM_UIBaseEx
 
     protected void ResetCharInfo()
     {
-        TM_CharacterDB vData = a_vAccountCtrl.GetCharacterDB(m_btSlotIndex);
+        TM_CharacterDB vData = a_vAccountCtrl.GetCharacterDB(SlotToChar(m_btSlotIndex));
         if (vData == null)
         {
             return;
