@@ -48,6 +48,7 @@ public class TM_GuildBaseView : TM_Component
             m_vGuildMemberCTRL.gameObject.SetActive(false);
             m_vGuildTerritoryStateCTRL.gameObject.SetActive(false);
             m_vGuildInformationCTRL.gameObject.SetActive(false);
+            m_vGuildTerritoryRewardCTRL.gameObject.SetActive(false);
             m_vGuildTerritoryInviteCTRL.gameObject.SetActive(false);
             m_vGuildTerrirotyTargetSetCTRL.gameObject.SetActive(false);
         }
