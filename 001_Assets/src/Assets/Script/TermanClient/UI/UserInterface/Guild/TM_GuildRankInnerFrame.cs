@@ -58,6 +58,7 @@ public class TM_GuildRankInnerFrame : TM_GuildViewInnerFrameBase
         {
             m_fRefreshTime                      -= Time.deltaTime;
             m_fRefreshTime                      = Math.Max(0f, m_fRefreshTime);
+            UpdateRefreshTime();
         }
     }
     #endregion
@@ -65,6 +66,7 @@ public class TM_GuildRankInnerFrame : TM_GuildViewInnerFrameBase
     #region on response
     private void OnRankResponse(TM_GuildRankingDATA[] vRankDATA, int iGuildRank, int iGuildHonor, int iMyHonor, int iSecond, int iMemberCount)
     {
+        m_fRefreshTime                          = iSecond;
         ResetSymbol();
         ResetFormatKEY(m_vLabels[(int)TM_RankingFrameLabel.GuildName], 
                        "text_key_ui_format_val", a_vGUILD.a_strGuildName);
