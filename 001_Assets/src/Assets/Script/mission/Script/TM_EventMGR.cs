@@ -52,7 +52,7 @@ public class TM_EventMGR : TM_Manager
 			int maxCount = resData.a_iCountMAX;
 			int maxTime = resData.a_iChargeTime;
 			if (maxCount <= 0 || maxTime <= 0)
-				return;
+				continue;
 
 			int value = (int)TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetResources(type);
 			if (maxCount > value)
