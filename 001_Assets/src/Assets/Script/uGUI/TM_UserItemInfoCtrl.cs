@@ -202,11 +202,11 @@ public class TM_UserItemInfoCtrl : TM_SimpleComp
         case TM_AtlasType.package:
 			if( null != m_vAtlasSampleOptionDescLabel )
 			{
-				if( ( 1 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[0] != null ) )
+				if( ( 0 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[0] != null ) )
 				{
 				    ResetLocalizeKEY( m_vAtlasSampleOptionDescLabel[0], "text_key_ui_item_option_shop_01" );
 				}
-				if( ( 2 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[1] != null ) )
+				if( ( 1 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[1] != null ) )
 				{
 				    ResetLocalizeKEY( m_vAtlasSampleOptionDescLabel[1], "text_key_ui_item_option_shop_02" );
 				}
@@ -216,11 +216,11 @@ public class TM_UserItemInfoCtrl : TM_SimpleComp
         default:
 			if( null != m_vAtlasSampleOptionDescLabel )
 			{
-				if( ( 1 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[0] != null ) )
+				if( ( 0 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[0] != null ) )
 				{
 				    ResetLocalizeKEY( m_vAtlasSampleOptionDescLabel[0], "text_key_ui_item_option_01" );
 				}
-				if( (2 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[1] != null ) )
+				if( (1 < m_vAtlasSampleOptionDescLabel.Length ) && ( m_vAtlasSampleOptionDescLabel[1] != null ) )
 				{
 				    ResetLocalizeKEY( m_vAtlasSampleOptionDescLabel[1], "text_key_ui_item_option_02" );
 				}
