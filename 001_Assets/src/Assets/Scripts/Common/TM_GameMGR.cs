@@ -144,6 +144,15 @@ public class TM_GameMGR : TM_ChartMGR {
 						TM_SpawnGroupData	vTutorialSPAWN	= GetData<TM_SpawnGroupData>(TM_ChartType.SpawnGroup, iTrapID);
 						if(vTutorialSPAWN != null)	{
 							if(vTutorialSPAWN.a_vTriggers == null)	vTutorialSPAWN.a_vTriggers	= new TM_TriggerData[(int)TM_TriggerType.count][];
+							else if(dicTRAPs[ind0][iTrapID] != null)	{
+								//	유닛 트랩으로 이미 연결된 트리거 유지
+								List<TM_TriggerData>[]	vTutorialList	= dicTRAPs[ind0][iTrapID];
+								for(int iSlot = 0; iSlot < vTutorialList.Length && iSlot < vTutorialSPAWN.a_vTriggers.Length; ++iSlot)	{
+									if(vTutorialSPAWN.a_vTriggers[iSlot] == null)	continue;
+									if(vTutorialList[iSlot] == null)	vTutorialList[iSlot]	= new List<TM_TriggerData>();
+									vTutorialList[iSlot].InsertRange(0, vTutorialSPAWN.a_vTriggers[iSlot]);
+								}
+							}
 							vTriggers	= vTutorialSPAWN.a_vTriggers;
 						}
 						break;
