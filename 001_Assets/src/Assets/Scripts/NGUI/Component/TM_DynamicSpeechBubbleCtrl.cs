@@ -47,7 +47,11 @@ public class TM_DynamicSpeechBubbleCtrl : TM_BillboardCtrl
 		{
 			if (Localization.Exists(strSpeeshKEY))
 			{
-				UILocalize uILocalize = this.m_vChatLabel.gameObject.AddComponent<UILocalize>();
+				UILocalize uILocalize = this.m_vChatLabel.gameObject.GetComponent<UILocalize>();
+				if (uILocalize == null)
+				{
+					uILocalize = this.m_vChatLabel.gameObject.AddComponent<UILocalize>();
+				}
 				base.ResetLocalizeKEY(uILocalize, strSpeeshKEY);
 			}
 			else

@@ -197,7 +197,9 @@ public class TM_DayDungeonCtrl : TM_SimpleComp
 
         if (Localization.Exists(m_vDayOfWeekKey[m_iCurrentDayOfWeek]))
         {
-            UILocalize vLocalization = m_vCurrentDayOfWeekLabel.gameObject.AddComponent<UILocalize>();
+            UILocalize vLocalization = m_vCurrentDayOfWeekLabel.gameObject.GetComponent<UILocalize>();
+            if (vLocalization == null)
+                vLocalization = m_vCurrentDayOfWeekLabel.gameObject.AddComponent<UILocalize>();
             ResetLocalizeKEY(vLocalization, m_vDayOfWeekKey[m_iCurrentDayOfWeek]);
         }
         else
