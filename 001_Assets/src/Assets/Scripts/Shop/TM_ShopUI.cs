@@ -764,7 +764,18 @@ internal class TM_ShopUI : TM_UIBase
         {
             return;
         }
-        m_dicPackageIndex.Remove(vItem.a_vShopData.a_iID);
+        int iRemovedIndex;
+        if (m_dicPackageIndex.TryGetValue(vItem.a_vShopData.a_iID, out iRemovedIndex))
+        {
+            m_dicPackageIndex.Remove(vItem.a_vShopData.a_iID);
+            foreach (int iKey in new List<int>(m_dicPackageIndex.Keys))
+            {
+                if (m_dicPackageIndex[iKey] > iRemovedIndex)
+                {
+                    m_dicPackageIndex[iKey] = m_dicPackageIndex[iKey] - 1;
+                }
+            }
+        }
 
         for (int i = 0; i < m_vPackageGrid.transform.childCount; ++i)
         {
