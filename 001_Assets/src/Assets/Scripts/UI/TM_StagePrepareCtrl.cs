@@ -539,7 +539,7 @@ public class TM_StagePrepareCtrl : TM_Component
 			m_vLinkbutton.SetActive(true);
 		}
 
-		if (m_vCHAR.GetSTAT(TM_StatType.DP) > vCoreLevelData.a_lSearchDP)
+		if ((m_vCHAR.GetSTAT(TM_StatType.DP) > vCoreLevelData.a_lSearchDP) && (m_vLinkbutton.activeSelf == false))
 		{
 			m_vLinkbutton.SetActive(false);
 		}
@@ -548,7 +548,7 @@ public class TM_StagePrepareCtrl : TM_Component
 			m_vLinkbutton.SetActive(true);
 		}
 
-		if (m_vCHAR.GetSTAT(TM_StatType.HP) > vCoreLevelData.a_lSearchHP)
+		if ((m_vCHAR.GetSTAT(TM_StatType.HP) > vCoreLevelData.a_lSearchHP) && (m_vLinkbutton.activeSelf == false))
 		{
 			m_vLinkbutton.SetActive(false);
 		}
