@@ -137,7 +137,7 @@ public class TM_UserInformationCtrl : TM_SimpleComp
 		// Frame
 		eType = TM_GuildSymbolPartType.Frame;
 
-		if (byteSymbol[2] > TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
+		if (byteSymbol[2] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
 		{
 			byteSymbol[2] = 0;
 		}

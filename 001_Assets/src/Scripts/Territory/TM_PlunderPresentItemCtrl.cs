@@ -59,7 +59,7 @@ public class TM_PlunderPresentItemCtrl : TM_SimpleComp
 		GetSprite(TM_PlunderPresentSpriteType.mark).color = vCDATA.a_vColor;
 		// frame
 		eType = TM_GuildSymbolPartType.Frame;
-		if (vByte[2] > TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
+		if (vByte[2] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
 		{
 			vByte[2] = 0;
 		}

@@ -243,7 +243,7 @@ public class TM_DynamicGaugeCtrl : TM_BillboardCtrl
         // frame
         eType = TM_GuildSymbolPartType.Frame;
         // 0.5.6.2 버전에서 프레임 개수를 줄였기 때문에 예전 코드를 수정해줌
-        if (btGuildSymbol[(int)eType] > TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
+        if (btGuildSymbol[(int)eType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
         {
             btGuildSymbol[(int)eType] = 0;
         }

@@ -143,7 +143,7 @@ public class TM_GuildTerritoryAreaItemCtrl : TM_SimpleComp
 
 		// 프레임
 		ePartType = TM_GuildSymbolPartType.Frame;
-		if (bSymbol[(int)ePartType] > TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
+		if (bSymbol[(int)ePartType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
 			bSymbol[(int)ePartType] = 0;
 		var vFrameDATA = TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType][bSymbol[(int)ePartType]] as TM_GuildSymbolFrameData;
 		m_vSymbol[(int)TM_SymbolByState.Frame_Active].spriteName = vFrameDATA.a_strFrameSpriteName;

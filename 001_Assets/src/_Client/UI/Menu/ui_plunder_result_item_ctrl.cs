@@ -55,7 +55,7 @@ public class TM_PlunderResultItemCtrl : TM_SimpleComp
         m_vSymbol[(int)TM_PlunderResultSymbolType.Mark].color = color.a_vColor;
 
         eType = TM_GuildSymbolPartType.Frame;
-        if (btId[(int)eType] > TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
+        if (btId[(int)eType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eType].Count)
             btId[(int)eType] = 0;
 
         TM_GuildSymbolFrameData frameDATA = TM_GuildChartDataMgr.m_dicSymbolDATA[eType][(int)btId[(int)eType]] as TM_GuildSymbolFrameData;

@@ -141,7 +141,7 @@ public class TM_SubjugateMapItemCtrl : TM_SimpleComp
         #region Symbol Frame  //シンボルフレーム  //　심볼 프레임
         _ePartType = TM_GuildSymbolPartType.Frame;
         int _iSymbolFrameDataCount = TM_GuildChartDataMgr.m_dicSymbolDATA[_ePartType].Count;
-        if (_bSymbolData[(int)_ePartType] > _iSymbolFrameDataCount)
+        if (_bSymbolData[(int)_ePartType] >= _iSymbolFrameDataCount)
         {
             // RU : 프레임 ID가 프레임 데이터 수보다 크면 0으로 변경
             // ENG : If the frame ID is larger than the frame data count, change it to 0

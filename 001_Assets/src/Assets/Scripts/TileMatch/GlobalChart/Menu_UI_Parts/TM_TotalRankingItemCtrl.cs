@@ -234,7 +234,7 @@ public class TM_TotalRankingItemCtrl : TM_SimpleComp
 
         ePartType = TM_GuildSymbolPartType.Frame;
 
-        if (vSymbol[2] > TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
+        if (vSymbol[2] >= TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
             vSymbol[2] = 0;
 
         TM_GuildSymbolFrameData vFrameData = TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType][vSymbol[(int)ePartType]] as TM_GuildSymbolFrameData;

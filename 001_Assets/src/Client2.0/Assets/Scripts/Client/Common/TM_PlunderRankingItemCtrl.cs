@@ -105,7 +105,7 @@ public class TM_PlunderRankingItemCtrl : TM_SimpleComp
 		//프레임
 		btPart = TM_GuildSymbolPartType.Frame;
 
-		if(byTemp[(int)TM_GuildSymbolPartType.Frame] > TM_GuildChartDataMgr.m_dicSymbolDATA[btPart].Count)
+		if(byTemp[(int)TM_GuildSymbolPartType.Frame] >= TM_GuildChartDataMgr.m_dicSymbolDATA[btPart].Count)
 		{
 			byTemp[(int)TM_GuildSymbolPartType.Frame] = 0;
 		}

@@ -96,7 +96,7 @@ public class TM_GuildRankInnerFrame : TM_GuildViewInnerFrameBase
 
         eTYPE                   = TM_GuildSymbolPartType.Frame;
 
-        if(vDATA[(int)eTYPE] > TM_GuildChartDataMgr.m_dicSymbolDATA[eTYPE].Count)
+        if(vDATA[(int)eTYPE] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eTYPE].Count)
             vDATA[(int)eTYPE]   = 0;
 
         TM_GuildSymbolFrameData vFRAME  = TM_GuildChartDataMgr.m_dicSymbolDATA[eTYPE][vDATA[(int)eTYPE]] as TM_GuildSymbolFrameData;

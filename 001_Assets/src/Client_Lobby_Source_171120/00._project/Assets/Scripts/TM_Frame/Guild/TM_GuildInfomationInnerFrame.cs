@@ -134,7 +134,7 @@ public class TM_GuildInfomationInnerFrame : TM_GuildViewInnerFrameBase
         m_vSymbol[0].color = vSymbolMarkColorDATA.a_vColor;
 
         vSymbolPartType = TM_GuildSymbolPartType.Frame;
-        if (bySymbolID[(int)vSymbolPartType] > TM_GuildChartDataMgr.m_dicSymbolDATA[vSymbolPartType].Count) bySymbolID[(int)vSymbolPartType] = 0;
+        if (bySymbolID[(int)vSymbolPartType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[vSymbolPartType].Count) bySymbolID[(int)vSymbolPartType] = 0;
         TM_GuildSymbolFrameData vSymbolFrameDATA = TM_GuildChartDataMgr.m_dicSymbolDATA[vSymbolPartType][(int)bySymbolID[(int)vSymbolPartType]] as TM_GuildSymbolFrameData;
         m_vSymbol[1].spriteName = vSymbolFrameDATA.a_strFrameSpriteName;
 

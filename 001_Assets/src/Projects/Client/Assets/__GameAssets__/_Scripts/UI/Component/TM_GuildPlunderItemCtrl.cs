@@ -81,7 +81,7 @@ public class TM_GuildPlunderItemCtrl
 
         //frame
         ePART = TM_GuildSymbolPartType.Frame;
-        if (SYMBOL[(int)ePART] > TM_GuildChartDataMgr.m_dicSymbolDATA[ePART].Count)
+        if (SYMBOL[(int)ePART] >= TM_GuildChartDataMgr.m_dicSymbolDATA[ePART].Count)
         {
             SYMBOL[(int)ePART] = 0;
         }

@@ -334,7 +334,7 @@ public class TM_GuildListItemCtrl : TM_SimpleComp
 
     // Frame
     eSymbolType = TM_GuildSymbolPartType.Frame;
-    if (baSymbol[(int)eSymbolType] > TM_GuildChartDataMgr.m_dicSymbolDATA[eSymbolType].Count)
+    if (baSymbol[(int)eSymbolType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[eSymbolType].Count)
       baSymbol[(int)eSymbolType] = 0; 
 
     TM_GuildSymbolFrameData vFrameData = TM_GuildChartDataMgr.m_dicSymbolDATA[eSymbolType][baSymbol[(int)eSymbolType]] as TM_GuildSymbolFrameData;

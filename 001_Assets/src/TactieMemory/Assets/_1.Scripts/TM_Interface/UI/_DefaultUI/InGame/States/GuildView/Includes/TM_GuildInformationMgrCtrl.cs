@@ -122,7 +122,7 @@ public class TM_GuildInformationMgrCtrl : TM_SimpleComp
 
         ePartType               = TM_GuildSymbolPartType.Frame;
         
-        if (vBYTEs[(int)ePartType] > TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
+        if (vBYTEs[(int)ePartType] >= TM_GuildChartDataMgr.m_dicSymbolDATA[ePartType].Count)
         {
             vBYTEs[(int)ePartType]  = 0;
         }
