@@ -231,7 +231,7 @@ public class TM_BattlefieldPlayerListCtrl : TM_PlayerListCtrl
 	private void ResetKD()
 	{
 		TM_PlayUI vPlayUI = TM_UIBase.a_vCurrentUI as TM_PlayUI;
-		if (null == vPlayUI)
+		if (null == vPlayUI || null == vPlayUI.a_vMainChar)
 		{
 			return;
 		}

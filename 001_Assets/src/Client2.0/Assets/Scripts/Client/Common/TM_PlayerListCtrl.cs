@@ -15,7 +15,7 @@ public class TM_PlayerListCtrl : TM_SimpleComp
 	{
 		var vUI = (TM_UIBase.a_vCurrentUI as TM_PlayUI);
 
-		if(vUI == null)
+		if(vUI == null || vUI.a_vMainChar == null)
 		{
 			return false;
 		}
