@@ -105,7 +105,7 @@ public class TM_StageCtrl : TM_SimpleComp
     //
     TM_StageDB vSTATE_RequiredSTAGE = vSTATE.a_vStageData.a_vRequired != null ? TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetStageDB ( vSTATE.a_vStageData.a_vRequired.a_iID ) : null;
     if( vSTATE_RequiredSTAGE == null ){
-      m_vLock.Disable();
+      if ( m_vLock != null ) m_vLock.Disable();
       SetButtonLock( false );
     }else{
       switch( vSTATE_RequiredSTAGE.a_eResult ){
