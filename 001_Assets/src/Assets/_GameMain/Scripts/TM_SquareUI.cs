@@ -1115,7 +1115,7 @@ public class TM_SquareUI : TM_UIBaseMMO
 		if (m_vUserRaycastCtrl)
 		{
 			m_vUserRaycastCtrl.ReleaseDIR();
-			m_vUserRaycastCtrl.enable = true;
+			m_vUserRaycastCtrl.enable = false;
 		}
 	}
 	public void SubjugatePrepareEnd()
@@ -1967,8 +1967,9 @@ public class TM_SquareUI : TM_UIBaseMMO
 		for (int i = 0; i < m_vEventBtnTexture.Length; i++)
 		{
 			TM_ShopBannerCtrl vBTN = m_vEventBtnTexture[i].GetComponent<TM_ShopBannerCtrl>();
-			if (vBTN != null)
-				vBTN.transform.parent.gameObject.SetActive(((int)vBTN.a_iBannerIndex == vBannerIndexArray[iChoice]) ? true : false);
+			if (vBTN == null)
+				continue;
+			vBTN.transform.parent.gameObject.SetActive(((int)vBTN.a_iBannerIndex == vBannerIndexArray[iChoice]) ? true : false);
 			m_vEventBtnTexture[i].transform.GetChild(0).gameObject.SetActive(((int)vBTN.a_iBannerIndex == vBannerIndexArray[iChoice]) ? true : false);
 		}
 	}
