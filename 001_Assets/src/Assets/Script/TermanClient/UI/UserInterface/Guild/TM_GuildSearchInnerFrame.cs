@@ -55,7 +55,10 @@ public class TM_GuildSearchInnerFrame : TM_GuildViewInnerFrameBase
     private void OnRecommendResponse(TM_GuildListDATA[] vGuildRecommendDATA)
     {
         if (null == vGuildRecommendDATA || 0 >= vGuildRecommendDATA.Length)
+        {
+            ClearList();
             return;
+        }
 
         ClearList();
         EntryList(vGuildRecommendDATA);

@@ -15,6 +15,7 @@ public class TM_GuildSignupRequestMgrCtrl : TM_SimpleComp
 	{
 		if( null == vJoinRequestDATA || 0 >= vJoinRequestDATA.Length )
 		{
+			DoClearList();
 			return;
 		}
 
