@@ -88,7 +88,7 @@ public class TM_GuildSkillMgrCtrl : TM_SimpleComp
 				ResetFormatKEY( m_vLabels[(int)TM_GuildSkillCtrlLabel.AccessoryBuffPercentApplied], "text_key_ui_guild_buffskill_percent_applied", iValue );
 			}
 
-			ResetFormatKEY( m_vLabels[(int)TM_GuildSkillCtrlLabel.WeaponBuffNotice], "text_key_ui_guild_skill_weapon_buff_explanation", (int)TM_GuildChartDataMgr.m_dicGuildSkillDATA[ vSkillDATA[1].a_eSkillKind ].a_fPerLevel );
+			ResetFormatKEY( m_vLabels[(int)TM_GuildSkillCtrlLabel.WeaponBuffNotice], "text_key_ui_guild_skill_weapon_buff_explanation", (int)TM_GuildChartDataMgr.m_dicGuildSkillDATA[ vSkillDATA[0].a_eSkillKind ].a_fPerLevel );
 		}
 		
 		ResetFormatKEY( m_vLabels[(int)TM_GuildSkillCtrlLabel.ResetForOdinPrice], "text_key_ui_format_wealth", TM_GuildChartDataMgr.m_dicBasicDATA[TM_GuildBasicType.GuildSkillResetPrice] );
