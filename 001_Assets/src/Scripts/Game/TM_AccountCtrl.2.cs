@@ -470,7 +470,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 	private void OnAPI_1VS1ARENA_WIN_MAINTAIN(JSONNode vRESULT, bool bERROR, string strERROR)
 	{
-		JSONNode vTABLE0 = vRESULT["table0"];
+		JSONNode vTABLE0 = (null == vRESULT) ? null : vRESULT["table0"];
 		if (null == vTABLE0)
 		{
 			this.RetryUPDATE(Localization.Get("text_key_error_connect"), STEP.API_BEGIN_UPDATE);
@@ -510,7 +510,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 	private void OnAPI_CHARACTER_REVIVAL(JSONNode vRESULT, bool bERROR, string strERROR)
 	{
-		JSONNode vTABLE0 = vRESULT["table0"];
+		JSONNode vTABLE0 = (null == vRESULT) ? null : vRESULT["table0"];
 		if (null == vTABLE0)
 		{
 			this.RetryUPDATE(Localization.Get("text_key_error_connect"), STEP.API_BEGIN_UPDATE);

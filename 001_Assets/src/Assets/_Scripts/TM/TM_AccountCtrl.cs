@@ -145,7 +145,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
     }
     protected virtual void OnAPI_ITEM_SELL(SimpleJSON.JSONNode vRESULT, bool bERROR, string strERROR)
     {
-        var vDATA = vRESULT["DATA"];
+        var vDATA = (null == vRESULT) ? null : vRESULT["DATA"];
         if (null == vDATA || vDATA.Count < 1)
         {
             RetryUPDATE(Localization.Get("text_key_error_connect"), STEP.API_BEGIN_UPDATE);

@@ -513,7 +513,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp {
 	}
 
 	private void OnAPI_1VS1ARENA_START_PAYMENT(SimpleJSON.JSONNode vRESULT, bool bERROR, string strERROR) {
-		SimpleJSON.JSONNode vResult = vRESULT["table0"];
+		SimpleJSON.JSONNode vResult = (null == vRESULT) ? null : vRESULT["table0"];
 		if (vResult == null) {
 			RetryUPDATE(Localization.Get("text_key_error_connect"), STEP.API_BEGIN_UPDATE);
 			return;
