@@ -242,7 +242,12 @@ public class TM_TotalRankingCtrl : TM_Component
                 TM_GearItem vGearItemDB = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.GetCharacterDB().GetGearItem((TM_EquipPart)iSubCategotyIndex);
 
                 // 아이템이 없으면 리턴한다
-                if(null == vGearItemDB) return;
+                if(null == vGearItemDB)
+                {
+                    ResetRankingPanel();
+                    if (null != m_vMyRankInfo) m_vMyRankInfo.gameObject.SetActive(false);
+                    return;
+                }
 
                 long lItemGUID = (null == vGearItemDB) ? 0 : vGearItemDB.a_lGUID;
                 
@@ -290,6 +295,8 @@ public class TM_TotalRankingCtrl : TM_Component
     private void ResetMyRankInfo(tagRANKINGINFO vInfo)
     {
         if (null == m_vMyRankInfo ) return;
+
+        m_vMyRankInfo.gameObject.SetActive(true);
 
         switch (m_eMainCategoryIndex)
         {
@@ -409,6 +416,7 @@ public class TM_TotalRankingCtrl : TM_Component
         vMyInfo.a_iSymbolID = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild == null ? -1 : TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_iSymbolID;
         vMyInfo.a_strGuildName = TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild == null ? string.Empty : TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_strGuildName;
 
+        m_vMyRankInfo.gameObject.SetActive(true);
         m_vMyRankInfo.ResetGuildRankInfo(vMyInfo, true, iMyHonor);
 
         if (null == vRankDATA)
