@@ -401,16 +401,23 @@ public class TM_GuildPlunderMgrCtrl : TM_SimpleComp {
         int i_Out = 0;
 
         // '내만' 비교
-        if (vSrc1.a_strGuildName != TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_strGuildName ||
-            vSrc2.a_strGuildName != TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_strGuildName)
+        bool bMy1 = vSrc1.a_strGuildName == TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_strGuildName;
+        bool bMy2 = vSrc2.a_strGuildName == TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_vGuild.a_strGuildName;
+        if (bMy1 != bMy2)
         {
-            return -1;
+            return bMy1 ? -1 : 1;
         }
+        if (!bMy1)
+            return 0;
 
         for (int i = 0; i < m_vPlunderAreaList.Count; ++i)
         {
-            if (vSrc1.a_vStageData.a_vDATA.a_iPlunderStageID == m_vPlunderAreaList[i] || vSrc2.a_vStageData.a_vDATA.a_iPlunderStageID == m_vPlunderAreaList[i])
-                return -1;
+            bool bArea1 = vSrc1.a_vStageData.a_vDATA.a_iPlunderStageID == m_vPlunderAreaList[i];
+            bool bArea2 = vSrc2.a_vStageData.a_vDATA.a_iPlunderStageID == m_vPlunderAreaList[i];
+            if (bArea1 != bArea2)
+                return bArea1 ? -1 : 1;
+            if (bArea1)
+                break;
         }
 
         // 영토 점수
