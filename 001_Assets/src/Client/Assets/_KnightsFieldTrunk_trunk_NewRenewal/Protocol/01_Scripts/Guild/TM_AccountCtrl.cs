@@ -259,10 +259,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 				int iStatus = TM_JSONCtrl.GetINT(vStatusResult, "Status", 0);
 				if( vResultDelegate != null )
 				{
-					if(vResultDelegate.parameters.Length > 0)
+					if(vResultDelegate.parameters != null && vResultDelegate.parameters.Length > 0)
 						vResultDelegate.parameters[vResultDelegate.parameters.Length - 1] = new EventDelegate.Parameter(iStatus);
-					else
-						vResultDelegate.parameters[0] = new EventDelegate.Parameter(iStatus);
 					ExecDelegate(vResultDelegate);
 				}
                 m_eSTEP = STEP.Completed;
