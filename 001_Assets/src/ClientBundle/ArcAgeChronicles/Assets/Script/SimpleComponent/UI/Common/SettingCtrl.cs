@@ -78,7 +78,7 @@ public class TM_SettingCtrl : TM_SettingBase
 		m_eUseOption = eOption;
 		int tabIndex = (int)eOption;
 		int attrIndex = tabIndex + 3;
-		TM_OptionAttribute[] setups = new TM_OptionAttribute[4] { m_vGameSetup, m_vDeviceSetup, m_vLanguageSetup, m_vGeneralCheckup };
+		TM_OptionAttribute[] setups = new TM_OptionAttribute[4] { m_vGameSetup, m_vLanguageSetup, m_vGeneralCheckup, m_vDeviceSetup };
 		switch (eOption)
 		{
 		case TM_UseOption.AllUse:
@@ -94,8 +94,8 @@ public class TM_SettingCtrl : TM_SettingBase
 			m_vGroups[tabIndex].GetComponent<TweenPosition>().enabled = true;
 			m_vGroups[tabIndex].GetComponent<TweenPosition>().ResetToBeginning();
 			m_vGroups[tabIndex].GetComponent<UIToggle>().Set(true);
-			m_vGroups[tabIndex].SetActive(true);
-			setups[attrIndex].Reset();
+			m_vGroups[attrIndex].SetActive(true);
+			setups[tabIndex].Reset();
 			break;
 		}
 	}
