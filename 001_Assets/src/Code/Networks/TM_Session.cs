@@ -74,7 +74,7 @@ public class TM_Session : CSessionHost
     //---------------------------------------------------------------
     public virtual void OnCS_RTDUEL_INVITE_ACK(CS_RTDUEL_INVITE_ACK vMSG)
     {
-        if( TM_UIBase.a_vCurrentUI.GetType() == typeof(TM_SquareUI) )
+        if( TM_UIBase.a_vCurrentUI != null && TM_UIBase.a_vCurrentUI.GetType() == typeof(TM_SquareUI) )
         {
             TM_SquareUI vUI  = TM_UIBase.a_vCurrentUI as TM_SquareUI;
             if(vUI == null)
@@ -128,6 +128,9 @@ public class TM_Session : CSessionHost
     //---------------------------------------------------------------
     public virtual void OnCS_PVP_ACK(CS_PVP_ACK vMSG)
     {
+        if( TM_UIBase.a_vCurrentUI == null )
+            return;
+
         if( TM_UIBase.a_vCurrentUI.GetType() == typeof(TM_SquareUI) )
         {
             TM_SquareUI vUI  = TM_UIBase.a_vCurrentUI as TM_SquareUI;
@@ -397,6 +400,7 @@ public class TM_Session : CSessionHost
     public virtual void OnLogin(int iGroupID, byte btTEAM)
     {
         if(m_eType != GROUP_TYPE.GAME_ROOM ||
+           TM_UIBase.a_vCurrentUI == null ||
            TM_UIBase.a_vCurrentUI.GetType() != typeof(TM_GuildUI) )
         {
             m_iPrevGroupID      = iGroupID;
