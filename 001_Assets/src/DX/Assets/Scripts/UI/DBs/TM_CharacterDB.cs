@@ -1059,7 +1059,7 @@ public class TM_CharacterDB : TM_UnitBaseDB
         if (iIndex < 0)
             return;
 
-        if (ePart == TM_EquipPart.weapon && m_vGEARs[iIndex].a_bEquip == TM_EquipType.currentslot)
+        if (ePart == TM_EquipPart.weapon && m_vGEARs[iIndex] != null && m_vGEARs[iIndex].a_bEquip == TM_EquipType.currentslot)
         {
             EquipSkill((TM_CharSkillBase)null, TM_SkillSLOT.skill_end);
         }
