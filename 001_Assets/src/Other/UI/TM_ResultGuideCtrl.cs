@@ -73,7 +73,8 @@ public class TM_ResultGuideCtrl : TM_SimpleComp
 			{
 				if(vResult[i] == vDATAs[j].a_iIndex)
 				{
-					vBig.Remove(vBig[j]);
+					if(j < vBig.Count)
+						vBig[j] = 0;
 					break;
 				}
 			}
