@@ -133,11 +133,11 @@ namespace TM_GameServer
 			{
 				// a sweep pays each run as its window counts it (TM_SuppressResultCtrl.RewardResultToAPI): the stage's gold and
 				// EXP, half of them at the boost's rate on the runs its start took a boost for, and half of them at a running
-				// hot time's rate (the gold's in whole hundreds) taken twice
+				// hot time's rate taken twice
 				long lGoldInfo = vStage["lGoldinfo"].AsLong, lEXPInfo = vStage["lEXPinfo"].AsLong;
 				for (int i = 0; i < iRepeat; ++i)
 				{
-					lGold += lGoldInfo + (i < vAcc.m_vUsedBoosts[0] ? (long)(lGoldInfo / 2 * ChartRow("TM_BOOST_CHART", 1)["fRate"].AsFloat) : 0) + (long)(lGoldInfo / 2 * (iGoldRate / 100) * (iGoldRate / 100f));
+					lGold += lGoldInfo + (i < vAcc.m_vUsedBoosts[0] ? (long)(lGoldInfo / 2 * ChartRow("TM_BOOST_CHART", 1)["fRate"].AsFloat) : 0) + (long)((long)(lGoldInfo / 2 * (iGoldRate / 100f)) * (iGoldRate / 100f));
 					lEXP += (long)(lEXPInfo + (i < vAcc.m_vUsedBoosts[1] ? (long)(lEXPInfo / 2 * ChartRow("TM_BOOST_CHART", 2)["fRate"].AsFloat) : 0) + lEXPInfo / 2f * (iExpRate / 100f) * (iExpRate / 100f));
 				}
 			}

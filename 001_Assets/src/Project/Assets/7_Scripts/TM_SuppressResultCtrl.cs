@@ -170,13 +170,13 @@ public class TM_SuppressResultCtrl : TM_Component
 
             
             // 이벤트에 따른 버프
-            int iEventBoostGold = 0;
+            float fEventBoostGold = 0f;
             TM_EventDB eventDB = TM_EventMGR.a_inst.GetEventData( TM_EventType.hottime_goldboost );
             if( null != eventDB )
             {
                 if( eventDB.IsEvent() == true )
                 {
-                    iEventBoostGold = eventDB.a_iValue / 100;
+                    fEventBoostGold = eventDB.a_iValue / 100f;
                 }
             }
             
@@ -190,7 +190,7 @@ public class TM_SuppressResultCtrl : TM_Component
                 }
             }
             
-            m_vCHAR.EventGold( (m_vStageDB.a_vStageData.a_lGoldinfo / 2) * iEventBoostGold );
+            m_vCHAR.EventGold( (long)( (m_vStageDB.a_vStageData.a_lGoldinfo / 2) * fEventBoostGold ) );
             fEventBoostExp = m_vCHAR.EventEXP( ( m_vStageDB.a_vStageData.a_lEXPinfo / 2.0f ) * fEventBoostExp );
 
             //스테이지 결과를 체크하여 증가시킨다.
