@@ -7,8 +7,12 @@ public class TM_BuffMgrCtrl : TM_SimpleComp {
 
     /*========================================================================*/
     public void BuffMgrListClear() {
-        foreach (var item in m_vBuffMgrGrid.GetChildList())
+        foreach (var item in m_vBuffMgrGrid.GetChildList()) {
+            TM_BuffItemCtrl vCTRL = item.gameObject.GetComponent<TM_BuffItemCtrl>();
+            if (vCTRL != null)
+                vCTRL.DoTryRemove();
             TM_UIBase.a_vCurrentUI.DestroyUI(item.gameObject);
+        }
 
         BuffMgrResetPosition();
     }
