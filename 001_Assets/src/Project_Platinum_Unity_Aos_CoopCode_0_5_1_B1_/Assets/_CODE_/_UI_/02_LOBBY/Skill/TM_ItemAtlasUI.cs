@@ -45,6 +45,7 @@ public class TM_ItemAtlasUI : TM_UIBaseEx
 	private int                          m_iCurrentSelectSet           = 0;
 
 	private int[]                        m_iBaseStat                   = new int[ 38 ];
+	private int[][]                      m_iClassBaseStat              = new int[ m_iCharacterClassCount ][];
 	private TM_ChemiPackgeData           m_vChemiPackageDATA           = new TM_ChemiPackgeData();
 
 	protected TM_CharacterDB[]           m_vCharDB                     = new TM_CharacterDB[ m_iCharacterClassCount ];
@@ -198,6 +199,14 @@ public class TM_ItemAtlasUI : TM_UIBaseEx
 			if( m_vCharDB[ iClass ] == null )
 			{
 				m_vCharDB[ iClass ] = TM_UnitBaseDB.CreateUnitBaseDB<TM_CharacterDB>( TM_GlobalChartMGR.a_inst.GetData<TM_ClassData>( TM_ChartType.GlobalStart , iClass + 1 ) );
+			}
+
+			if( m_vCharDB[ iClass ] != null && m_iClassBaseStat[ iClass ] == null )
+			{
+				m_vCharDB[ iClass ].UpdateSTATs();
+				m_iClassBaseStat[ iClass ] = new int[ m_iBaseStat.Length ];
+				for( int iStatType=0; iStatType<m_iBaseStat.Length; ++iStatType )
+					m_iClassBaseStat[ iClass ][ iStatType ] = m_vCharDB[ iClass ].GetSTAT( (TM_StatType)iStatType );
 			}
 
 			if( m_vMainChar[ iClass ] == null )
@@ -652,6 +661,9 @@ public class TM_ItemAtlasUI : TM_UIBaseEx
 		for( int i = 0; i < m_iCharacterClassCount; ++i )
 			m_vMainChar[ i ].transform.rotation                               = Quaternion.Euler( 0 , 180 , 0 );
 	
+		if( m_iClassBaseStat[ m_iCurrentSelectCharacter ] != null )
+			System.Array.Copy( m_iClassBaseStat[ m_iCurrentSelectCharacter ] , m_iBaseStat , m_iBaseStat.Length );
+
 		SetVisibleCharacter();
 		GetUseItem();
 		EquipItem();
