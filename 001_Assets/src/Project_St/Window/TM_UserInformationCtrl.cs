@@ -223,7 +223,7 @@ public class TM_UserInformationCtrl : TM_SimpleComp
 	void ClearSLOTs()
 	{
 		TM_UIBaseEx vUIEx = TM_UIBase.a_vCurrentUI as TM_UIBaseEx;
-		if (vUIEx == null)
+		if (vUIEx == null || m_vUserCharacterCtrl == null)
 			return;
 
 		vUIEx.UnRegUNIT(m_vUserCharacterCtrl.a_iID);
