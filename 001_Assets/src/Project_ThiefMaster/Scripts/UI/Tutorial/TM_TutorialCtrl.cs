@@ -157,7 +157,7 @@ internal class TM_TutorialCtrl : TM_SimpleComp
 		m_eCurrnetTutorialType	= eTutorialType;
 
 		m_vTutorialDATA.Clear();
-		m_vTutorialDATA			= TM_TutorialData.a_dicTutorial[ eTutorialType ];
+		m_vTutorialDATA			= new List<TM_TutorialData>( TM_TutorialData.a_dicTutorial[ eTutorialType ] );
 
 		ResetClickEvents();
 		
