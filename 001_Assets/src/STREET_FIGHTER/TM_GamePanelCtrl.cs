@@ -1114,7 +1114,7 @@ public class TM_GamePanelCtrl : TM_SimpleComp
                 }
                 break;
             default:
-                if (0 >= iCount || iCount <= TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_iUsePotionCount)
+                if (0 >= iCount || iCount <= TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_iUsePotionCount || m_vStageData.a_btServiceablePotion - TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_iUsePotionCount <= 0)
                 {
                     return;
                 }
