@@ -88,6 +88,9 @@ public class TM_SkillComponent_Active : TM_SkillComponentBase
 	
 	private  void  UpdateDETAILINFO()
 	{
+	    if (m_vCurrSKILLGROUP == null) {
+		    return;
+	    }
 	    TM_SkillContent  cSkillContent = m_vCurrSKILLGROUP.GetContent();
 	    if (cSkillContent == null) {
 		    return;
@@ -101,6 +104,10 @@ public class TM_SkillComponent_Active : TM_SkillComponentBase
 	
 	private void  UpdateSKILL()
 	{
+        if (m_vCurrSKILLGROUP == null)
+        {
+            return;
+        }
         bool bIsLearning = m_vCurrSKILLGROUP.a_vCharSkillBases[m_vSlotItemCtrl.a_SLOTINDEX].a_IsLearning;//Learn 여부
 
         m_vEquipCheck.SetActive(bIsLearning);   //장착/미장착 UI
