@@ -66,12 +66,14 @@ public class TM_SkillComponent_Linked : TM_SkillComponentBase
 	{
 	    m_vPerformanceUSE.SetActive(true);
         m_vPerformanceNotUSE.SetActive(false);
+		TM_SkillGroupCtrl  vPrevSKILLGROUP  =  m_vCurrSKILLGROUP;
 		m_vCurrSKILLGROUP  =  null;
 		int iIndexSelect = m_vSlotItemCtrl.a_iInitialSlotIndex;
 		int iSkillCount =  m_vSlotItemCtrl.a_vGetGroups.Length;
 		if (iSkillCount > iIndexSelect && iIndexSelect >= 0) {
 			OnSeletItem( m_vSlotItemCtrl.a_vGetGroups[iIndexSelect] );
-		} else {
+		} else if (vPrevSKILLGROUP != null) {
+			m_vCurrSKILLGROUP  =  vPrevSKILLGROUP;
 
 			UpdateSKILL();
 	        UpdateDETAILINFO();
