@@ -31,6 +31,9 @@ public class TM_HallOfHonorItemCtrl : TM_SimpleComp
         m_vDATA = vDATA;
 
         this.ResetCategory();
+        this.ResetRanking();
+        this.ResetClassIcon();
+        this.ResetInfoLabel();
     }
 
     private void ResetCategory()
