@@ -249,6 +249,7 @@ public class TM_ReinforceItemCtrl : TM_SimpleComp
                 int iIndex = i - (int)TM_InfoTextType.stat1;
                 if( m_vItem.a_vItemData.a_vUseSTATs.Length > iIndex )
                 {
+                   GetInfoTextSet((TM_InfoTextType)i).SetActive(true);
                    ResetLocalizeKEY( GetInfoTextSet((TM_InfoTextType)i).GetComponent<UILocalize>(), TM_FormulaData.GetStatTypename( m_vItem.a_vItemData.a_vUseSTATs[iIndex] ));
                 }
                 else
@@ -291,6 +292,7 @@ public class TM_ReinforceItemCtrl : TM_SimpleComp
                 int iIndex = i - (int)TM_InfoTextType.stat1;
                 if( m_vItem.a_vItemData.a_vUseSTATs.Length > iIndex )
                 {
+                    GetInfoValueSet((TM_InfoTextType)i).SetActive(true);
                     int iValue = m_vItem.GetSTAT( m_vItem.a_vItemData.a_vUseSTATs[iIndex] );
                     GetInfoValueSet((TM_InfoTextType)i).GetComponent<UILabel>().text = InsertComma(iValue.ToString());    
                 }
@@ -328,6 +330,7 @@ public class TM_ReinforceItemCtrl : TM_SimpleComp
                 int iIndex = i - (int)TM_InfoTextType.stat1;
                 if( m_vItem.a_vItemData.a_vUseSTATs.Length > iIndex )
                 {
+                    GetInfoAfterValueSet((TM_InfoTextType)i).SetActive(true);
                     int iValue = m_vItem.GetItemVirtualSTAT( m_vItem.a_vItemData.a_vUseSTATs[iIndex], 
                         m_vItem.a_eGrade, m_vItem.a_iUpgrade, m_vItem.a_iReinforce + 1);
                     GetInfoAfterValueSet((TM_InfoTextType)i).GetComponent<UILabel>().text = InsertComma(iValue.ToString());
