@@ -170,6 +170,9 @@ public class TM_ItemResultCtrl : TM_SimpleComp
             {
                 int iStatIdx = iIdx - 1;            // 1 부터 시작이라서.
 
+                if (iStatIdx >= m_vAfterItem.a_vItemData.a_vUseSTATs.Length)
+                    continue;
+
                 GetInfoText((TM_InfoTextType)iIdx).SetActive(true);
                 ResetLocalizeKEY(GetInfoText((TM_InfoTextType)iIdx).GetComponent<UILocalize>(), TM_FormulaData.GetStatTypename(m_vAfterItem.a_vItemData.a_vUseSTATs[iStatIdx]));
             }
@@ -233,6 +236,10 @@ public class TM_ItemResultCtrl : TM_SimpleComp
             if (GetInfoValue((TM_InfoTextType)iIdx) != null)
             {
                 int iStatIdx = iIdx - 1;            // 1 부터 시작이라서.
+
+                if (iStatIdx >= m_vItem.a_vItemData.a_vUseSTATs.Length)
+                    continue;
+
                 int iValue = m_vItem.GetPureSTAT(m_vItem.a_vItemData.a_vUseSTATs[iStatIdx]);
                 GetInfoValue((TM_InfoTextType)iIdx).SetActive((iValue == 0) ? false : true);
 
@@ -315,6 +322,10 @@ public class TM_ItemResultCtrl : TM_SimpleComp
             if (GetInfoAfterValue((TM_InfoTextType)iIdx) != null)
             {
                 int iStatIdx = iIdx - 1;            // 1 부터 시작이라서.
+
+                if (iStatIdx >= m_vAfterItem.a_vItemData.a_vUseSTATs.Length)
+                    continue;
+
                 int iValue = m_vAfterItem.GetItemVirtualSTAT(m_vAfterItem.a_vItemData.a_vUseSTATs[iStatIdx], m_vAfterItem.a_eGrade, m_vAfterItem.a_iUpgrade, m_vAfterItem.a_iReinforce );
                 GetInfoAfterValue((TM_InfoTextType)iIdx).SetActive((iValue == 0) ? false : true);
 
@@ -405,14 +416,16 @@ public class TM_ItemResultCtrl : TM_SimpleComp
 
             int i = vITEM_OPTION.GetSTAT(vITEM_OPTION.a_vItemOptionData.a_eStatType);
 
+            int iBefore = (j < vBeforeValues.Count) ? vBeforeValues[j] : 0;
+
             if (GetInfoAddValue(ePivotOption) != null)
             {
-                GetInfoAddValue(ePivotOption).SetActive((i - vBeforeValues[j] == 0) ? false : true);
+                GetInfoAddValue(ePivotOption).SetActive((i - iBefore == 0) ? false : true);
             }
 
             if (GetInfoAddValue(ePivotOption) != null)
             {
-                GetInfoAddValue(ePivotOption).GetComponent<UILabel>().text = (i - vBeforeValues[j]).ToString();
+                GetInfoAddValue(ePivotOption).GetComponent<UILabel>().text = (i - iBefore).ToString();
             }
 
             ePivotOption++;
@@ -496,9 +509,11 @@ public class TM_ItemResultCtrl : TM_SimpleComp
 
             int i = vITEM_OPTION.GetSTAT(vITEM_OPTION.a_vItemOptionData.a_eStatType);
 
+            int iBefore = (j < vBeforeValues.Count) ? vBeforeValues[j] : 0;
+
             if (GetInfoImage(ePivotOption) != null)
             {
-                GetInfoImage(ePivotOption).gameObject.SetActive((i - vBeforeValues[j] == 0) ? false : true);
+                GetInfoImage(ePivotOption).gameObject.SetActive((i - iBefore == 0) ? false : true);
             }
 
             ePivotOption++;
