@@ -71,7 +71,8 @@ public class TM_SkillPassiveGroupCtrl : TM_SkillGroupCtrl
         m_vCanLearning.SetActive(bLearning);
         m_vGrid.repositionNow = true;
 
-        SelectStat(m_listITEM[0]);
+        if (0 < m_listITEM.Count)
+            SelectStat(m_listITEM[0]);
     }
 
     private void ReleaseGRID()
