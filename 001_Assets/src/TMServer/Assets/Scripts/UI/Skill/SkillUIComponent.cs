@@ -224,6 +224,8 @@ public class TM_StrengthenSTAT
     [SerializeField]
     protected Collider2D m_GoldCollider;
 
+    private int m_iOdin;
+
     public void SetUI(int iOdin, int iGold, int iNextNeedLevel, int iStatLevel, int iMaxLevel, int iCharLevel, bool bLearn)
     {
         bool bEnableUpgrade = bLearn && iStatLevel < iMaxLevel;
@@ -261,10 +263,10 @@ public class TM_StrengthenSTAT
     {
         get
         {
-            return a_ODIN;
+            return m_iOdin;
         }
 
-        set { m_ODIN.text = string.Format(Localization.Get("text_key_ui_format_wealth"), value); }
+        set { m_iOdin = value; m_ODIN.text = string.Format(Localization.Get("text_key_ui_format_wealth"), value); }
     }
 
     public string a_LIMIT
