@@ -132,6 +132,8 @@ public class TM_ChampionSculptureCtrl : TM_Component
         TM_SquareUI vUI = TM_UIBase.a_vCurrentUI as TM_SquareUI;
         if(null != vUI && true == m_bCanParseRemain)
             yield return StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_LOAD_ARENA_CHAMPION_INFO(m_btGameDB.ToString(), m_lCharNo, CreateEventDelegate(vUI, "ResetChampionSculpture")));
+        else
+            m_bRefreshFlag = false;
     }
 
     public bool ParseHeader(JSONNode vDATA)
@@ -153,9 +155,10 @@ public class TM_ChampionSculptureCtrl : TM_Component
             // GameDB Number
             m_btGameDB = TM_JSONCtrl.GetBYTE(vDATA, m_strGameDBKEY);
 
-            // 리플레시 최초 시간 갱신
-            m_fRefreshTime = TM_JSONCtrl.GetINT(vDATA, m_strRefreshTimeKEY);
         }
+
+        // 리플레시 시간 갱신
+        m_fRefreshTime = TM_JSONCtrl.GetINT(vDATA, m_strRefreshTimeKEY);
 
         return true;
     }
