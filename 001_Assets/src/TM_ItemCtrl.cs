@@ -32,6 +32,7 @@ public class TM_ItemCtrl : TM_SimpleComp
 	[SerializeField] protected GameObject[] 			m_vSubHide;
 
 	protected UISprite									m_vIconSprite;
+	private GameObject									m_goResAtlas	= null;
 	protected TM_ItemBase								m_vItem			= null;
 	protected TM_EventUIType							m_eUIType		= TM_EventUIType.none;
 	protected bool										m_bMaterialRotation = false;
@@ -536,12 +537,13 @@ public class TM_ItemCtrl : TM_SimpleComp
 
 			if(m_vItemIcon)
 			{
-				GameObject goRes = TM_ResMGR.a_inst.Instantiate<GameObject>("Prefabs/Atlas/Item/item_It@Element_Stone");
+				if(m_goResAtlas == null) { m_goResAtlas = TM_ResMGR.a_inst.Instantiate<GameObject>("Prefabs/Atlas/Item/item_It@Element_Stone"); }
+				GameObject goRes = m_goResAtlas;
 				if (goRes && goRes.GetComponent<UIAtlas>()) {
 
 					UISprite vICON = TM_ResMGR.a_inst.a_vItemIconCtrl.GetIcon();
 					if(vICON) {
-						m_vIconSprite = (UISprite)GameObject.Instantiate(vICON, m_vItemIcon.transform, false);
+						if(m_vIconSprite == null) { m_vIconSprite = (UISprite)GameObject.Instantiate(vICON, m_vItemIcon.transform, false); }
 						if(m_vIconSprite) {
 							m_vIconSprite.atlas = goRes.GetComponent<UIAtlas>();
 							m_vIconSprite.spriteName = data.a_strIconKey;
