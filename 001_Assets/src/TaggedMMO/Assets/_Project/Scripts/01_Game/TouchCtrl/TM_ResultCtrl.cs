@@ -746,7 +746,11 @@ public class TM_ResultCtrl : TM_Component
     {
 		StartCoroutine(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.DoAPI_1VS1ARENA_WIN_MAINTAIN(TM_GlobalChartMGR.a_inst.a_vAccountCtrl.a_lSerialNO, m_vMainChar.a_vCharacterDB.a_iArenaSerialNo, 100));
 
-		m_vMainChar.a_vCharacterDB.a_iArenaPoint += m_iSaveRewardPoint;
+		if (!m_bSaveRewardPointCheck)
+		{
+			m_bSaveRewardPointCheck = true;
+			m_vMainChar.a_vCharacterDB.a_iArenaPoint += m_iSaveRewardPoint;
+		}
     }
 
 	private void OnWinMaintainOK()
@@ -1470,7 +1474,7 @@ public class TM_ResultCtrl : TM_Component
         ResetFormatKEY(GetArenaUI(eArenaGroups.runing_time_value).GetComponent<UILabel>(), "text_key_ui_playtime_value", ts.Minutes, ts.Seconds);
 
         GetArenaUI(eArenaGroups.successive_win_point_title).SetActive(true);
-        ResetFormatKEY(GetArenaUI(eArenaGroups.successive_win_point_label).GetComponent<UILabel>(), "text_key_ui_format_val", potionValue * (bSuccess ? 2 : 1));
+        ResetFormatKEY(GetArenaUI(eArenaGroups.successive_win_point_label).GetComponent<UILabel>(), "text_key_ui_format_val", potionValue);
 
         if (iWinCount > 1)
 		{
