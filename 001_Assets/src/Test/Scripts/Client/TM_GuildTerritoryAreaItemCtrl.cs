@@ -74,6 +74,8 @@ public class TM_GuildTerritoryAreaItemCtrl : TM_SimpleComp
 
 			// 심볼
 			int iSymbol = vDATA.a_vOccupyDATA.a_iSymbol;
+			for (int i = 0; i < m_vSymbol.Length; i++)
+				m_vSymbol[i].gameObject.SetActive(true);
 			ResetSymbol(iSymbol);
 
 			// 영역포인트
