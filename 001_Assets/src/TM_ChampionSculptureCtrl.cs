@@ -217,6 +217,8 @@ public class TM_ChampionSculptureCtrl : TM_Component
             TM_ItemData vItemData = TM_GlobalChartMGR.a_inst.GetData <TM_ItemData>(TM_ChartType.Item, iID);
 
             m_vGEARs[i] = TM_ItemBase.CreateItem<TM_GearItem>(vItemData);
+            if (null == m_vGEARs[i])
+                continue;
             m_vGEARs[i].a_eGrade = (TM_ItemGradeType)btGrade;
 
             m_vGEARs[i].a_iUpgrade = btLevel;

@@ -154,6 +154,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
                 TM_ItemData pDATA = TM_GlobalChartMGR.a_inst.GetData<TM_ItemData>(TM_ChartType.Item, iItemID);
                 vBotGears[i] = TM_GearItem.CreateItem<TM_GearItem>(pDATA);
+                if (vBotGears[i] == null)
+                    continue;
                 vBotGears[i].a_eGrade = (TM_ItemGradeType)btItemGrade;
                 vBotGears[i].a_iUpgrade = btItemLevel;
                 for (int j = 0; j < iItemOptions.Length; j++)
@@ -396,6 +398,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 			TM_ItemData pDATA = TM_GlobalChartMGR.a_inst.GetData<TM_ItemData>(TM_ChartType.Item, iItemID);
 			vBotGears[i] = TM_GearItem.CreateItem<TM_GearItem>(pDATA);
+			if (vBotGears[i] == null)
+				continue;
 			vBotGears[i].a_eGrade = (TM_ItemGradeType)btItemGrade;
 			vBotGears[i].a_iUpgrade = btItemLevel;
 			for (int j = 0; j < iItemOptions.Length; j++)

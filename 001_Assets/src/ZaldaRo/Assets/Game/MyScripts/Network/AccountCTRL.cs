@@ -298,6 +298,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp {
 			if (null != vItemData) {
 				vGear[ii] = TM_ItemBase.CreateItem<TM_GearItem>(vItemData);
 			}
+			if (null == vGear[ii]) continue;
 
 			for (int jj = 0; jj < aiOptionID.Length; jj++) {
 				TM_ItemOptionData vOption = TM_GlobalChartMGR.a_inst.GetOption(aiOptionID[jj]);
