@@ -399,7 +399,7 @@ public class TM_MissionMGR : TM_Manager
 		case TM_MissionType.daily:
 			return vDate.Ticks;
 		case TM_MissionType.weekly:
-			return vDate.AddDays(1 - ((int)vDate.DayOfWeek - 1)).Ticks;
+			return vDate.AddDays(-(((int)vDate.DayOfWeek + 6) % 7)).Ticks;
 		case TM_MissionType.monthly:
 			return vDate.AddDays(1 - vDate.Day).Ticks;
 		case TM_MissionType.attend:
@@ -1050,7 +1050,7 @@ public class TM_MissionMGR : TM_Manager
 					{
 						TM_MissionBase vChallengeMission = GetMission(eType, vMission.a_vMissionData.a_iLinkMission);	
 						
-						if (!vChallengeMission.a_bComplete || !vChallengeMission.a_bRewarded)
+						if (vChallengeMission != null && (!vChallengeMission.a_bComplete || !vChallengeMission.a_bRewarded))
 						{
 							bChallengeComplete = true;
 						}
