@@ -897,7 +897,7 @@ public class TM_NetworkCtrl : TM_Component
                         }
                         else
                         {
-                            if (TM_GuildChartDataMgr.m_vGuildRewardDATA.Count <= i)
+                            if (TM_GuildChartDataMgr.m_vGuildRewardDATA.Count <= vMSG.lstRank[i] - 1)
                             {
                                 TM_MailMGR.a_inst.a_bNewMail = true;
                                 TM_UIBase.a_vCurrentUI.ResetMailIcon();
