@@ -763,6 +763,10 @@ namespace M4NetLib
                 return false;
             }
 
+            if (((CPacket)p).GetBufferSize() < wSize) {
+                if (((CPacket)p).ExpandIoBuffer(wSize) == false)
+                    return false;
+            }
             System.Buffer.BlockCopy(m_buf, m_wOffset, ((CPacket)p).m_buf, 0, wSize);
             m_wOffset += wSize;
 
