@@ -77,7 +77,16 @@ namespace M4NetLib
             try
             {
                 EndPoint ep = so.m_ep;
-                int nReadBytes = so.m_sock.EndReceiveFrom(ar, ref ep);
+                int nReadBytes = 0;
+                try
+                {
+                    nReadBytes = so.m_sock.EndReceiveFrom(ar, ref ep);
+                }
+                catch (SocketException se)
+                {
+                    if (se.SocketErrorCode != SocketError.ConnectionReset)
+                        throw;
+                }
                 if (nReadBytes > 0)
                 {
                     so.m_recv.SetReadBytes(nReadBytes);
