@@ -203,6 +203,7 @@ public class DungeonTests
 		Assert.True(TestGame.Shows(strMap + "m_vItemTITLE  \"Goblin Valley (not occupied)\""));
 		Assert.Contains(strMap + "m_vLockMark  [icon_lock]", TestGame.Screen());
 		Assert.Contains(m_strSubjugate + "reward_gold  \"Gold 100\"", TestGame.Screen());
+		Assert.False(Object.FindObjectOfType<TM_SquareUI>().gameObject.GetComponentInChildren<TM_UserRaycastCtrl>(true).enable);	// the town's touches held under it
 		Program.Execute("touch " + m_strSubjugate + "m_vStageCtrl");
 		Assert.True(TestGame.Shows(m_strBox + "m_vMessageLabel  \"" + string.Format(Localization.Get("text_key_ui_required_stage"), Localization.Get("text_key_stage_1001")) + "\""));
 

@@ -153,9 +153,11 @@ public class GuildTests
 			vState.JoinGuild(vState.m_dicGuilds.Values.First(g => g.m_strName == "Finches"), vMember, 0);
 			vFriend.m_dtLogout = vMember.m_dtLogout = DateTime.Now.AddHours(-3);
 			vFriend.MainChar()["EXP"] = "100";		// level 2
+			vMember.m_iGuildHonor = 3000;			// past Bronze's 1000, short of Silver's 5000
 		}
 		OpenGuild("guild-i", "Inviter");
 		Assert.True(TestGame.Shows(Label(m_strMember + "#2/acctime", "3 h ago")));
+		Assert.Contains(Label(m_strMember + "#2/Tier", "Bronze 1"), TestGame.Screen());
 
 		Program.Execute("touch " + m_strManagement + "btn_invite");
 		string strFriend = m_strGuild + "m_vGuildInviteMgrCTRL/m_vGrid/ui_guild_playerlist_item(Clone)/";

@@ -145,6 +145,34 @@ public class GuildWarTests
 		Assert.True(TestGame.Shows(Label(strLetter + "m_vContentQuantity", "100")));
 	}
 
+	// A member of a guild whose symbol has the last frame past the frame chart's (as a guild made before the frames were cut
+	// has) sees its frame shown as the first; the war's end with the guild ranked past the territory reward chart's rows:
+	// the town goes on taking the messages that follow (an announcement).
+	[Fact]
+	public void AGuildPastTheCharts_ItsFrameIsTheFirst_ItsRankPastTheRewardsStopsNoMessage()
+	{
+		string strEnd = DateTime.Now.AddMinutes(-1).ToString("HH:mm");
+		SimpleJSON.JSONNode vWar = SimpleJSON.JSON.Parse("[{ \"State\": 2, \"Start\": \"00:00\", \"End\": \"" + strEnd + "\" }]");
+		GameState vState = TestGame.a_vServer.a_vState;
+		TestGame.EnterTown("war-f", "Fifth");
+		lock (vState)	// four guilds with more points in the first territory
+		{
+			foreach (string strName in new[] { "Kites", "Terns", "Gulls", "Puffins" })
+				vState.NewGuild(strName, 0).m_dicTerritoryPoints[1] = 30;
+			Guild g = NewGuild("Wrens", "war-f", null, 0);
+			g.m_iSymbol = 0x01020101;	// frame 2 of the 2 frames
+			g.m_dicTerritoryPoints[1] = 10;
+		}
+		TestGame.EnterTown("war-f", "Fifth");
+		Assert.True(TestGame.Shows("/in_game_dynamic_gauge_base(Clone)/frame  [guild_frame_01]"));
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Zero);
+		Assert.True(TestGame.RunUntil(() => TM_AccountCtrl.a_eWarState == TM_GuildWarState.Plunder));
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Parse(strEnd));
+		Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+		TM_GameServer.Program.Command(TestGame.a_vServer, "announce The war is over.");
+		Assert.True(TestGame.Shows("/ui_castle_town01/chat_notice/m_vChatMsgLabel  \"The war is over.\""));
+	}
+
 	// The battle tab's reward button: the holder's gold (the chosen area's range), the fame of the next ranks and past them.
 	[Fact]
 	public void TheBattleTabsRewardButtonShowsTheRewardsByRank()

@@ -17,6 +17,7 @@ public class M4NetLibTests : IDisposable
         public List<int> lstValue = new List<int>();
         public Inner vInner = new Inner();
     }
+    public class Carrier { public List<CPacket> lstPacket = new List<CPacket>(); }
 
     readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
     readonly BlockingCollection<CPacket> m_events = new BlockingCollection<CPacket>();
@@ -73,6 +74,22 @@ public class M4NetLibTests : IDisposable
         Assert.Equal(new[] { 1, 2, 3 }, b.lstValue);
         Assert.Equal(9, b.vInner.nLevel);
         Assert.Equal("guild", b.vInner.strName);
+    }
+
+    // a packet carried in another (as the game's object action list carries its actions), larger than a new packet's buffer
+    [Fact]
+    public void APacketCarriedInAnotherIsReadBackWhateverItsSize()
+    {
+        NetworkStream peer = Open();
+        CPacket inner = new CPacket(9);
+        Body big = new Body();
+        for (int i = 0; i < 200; i++) big.lstValue.Add(i);
+        inner.Write(big);
+        inner.SetSize();
+        m_host.Send(8, new Carrier { lstPacket = { inner } });
+
+        Carrier c = ReadPacket(peer).Read(new Carrier());
+        Assert.Equal(200, c.lstPacket[0].Read(new Body()).lstValue.Count);
     }
 
     [Fact]

@@ -253,6 +253,11 @@ public class MissionsTests
 		Assert.Contains(strInfo + "m_vItemIconCtrl/m_vItemUpgrade  \"6\"", TestGame.Screen());
 		Program.Execute("touch " + strInfo + "close");
 		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strInfo), 10f));
+
+		// a part not worn (the ring): the weapons' rows and one's own row are gone
+		Program.Execute("touch " + strRanking + "m_vSubCategoryBtn");
+		Program.Execute("touch " + strRanking + "m_vSubCategoryEquipmentList/item9");
+		Assert.True(TestGame.RunUntil(() => !TestGame.Screen().Contains(strRow) && !TestGame.Screen().Contains(strRanking + "m_vMyRankInfo/"), 10f));
 	}
 
 	// The guild ranking (the category before the characters'): the guilds by honour.
