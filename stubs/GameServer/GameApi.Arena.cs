@@ -37,7 +37,7 @@ namespace TM_GameServer
 
 	public partial class GameApi
 	{
-		const int m_iArenaKey = 304, m_iFame = 4, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100, m_iBotRevivalOdin = 100;
+		const int m_iArenaKey = (int)TM_ResourceType.arena_key, m_iFame = (int)TM_ResourceType.fame, m_iArenaTab = 102, m_iLeaguePoints = 100, m_iMaintainOdin = 100, m_iBotRevivalOdin = 100;
 
 		void AddArenaAPIs()
 		{
@@ -60,7 +60,7 @@ namespace TM_GameServer
 
 		// the Arena tab's row (TabIndex 102: the client counts tabs from 1) of the goods bought with the fee (price type 6 key, 1 odin)
 		JSONNode ArenaShop(int iFeeType, int iGoods) => m_vState.m_vConfig["Shop"].Childs.FirstOrDefault(v =>
-			v["TabIndex"].AsInt == m_iArenaTab && v["PriceType"].AsInt == (iFeeType == 1 ? 6 : 1) && v["GoodsType"].AsInt == iGoods);
+			v["TabIndex"].AsInt == m_iArenaTab && v["PriceType"].AsInt == (iFeeType == 1 ? (int)TM_ShopPriceType.arenakey : (int)TM_ShopPriceType.odin) && v["GoodsType"].AsInt == iGoods);
 
 		// every account's chosen character, by points
 		List<Account> ArenaRanks() => m_vState.m_dicAccounts.Values.Where(a => a.m_strNickName != null && a.MainChar() != null)
@@ -105,7 +105,7 @@ namespace TM_GameServer
 			Account vAcc = m_vState.Find(c.L(3));
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)))
 				return Result(vAcc == null ? -1 : -2);
-			JSONNode vPrice = ArenaShop(c.I(5), 13);
+			JSONNode vPrice = ArenaShop(c.I(5), (int)TM_ShopGoodsType.ArenaPoint);
 			if (Count(vAcc, c.I(5) == 1 ? m_iArenaKey : m_iOdin) < vPrice["PriceValue"].AsInt)
 				return Result(c.I(5) == 1 ? -19 : -18);
 
@@ -150,7 +150,7 @@ namespace TM_GameServer
 			Account vAcc = m_vState.Find(c.L(3));
 			if (vAcc == null || !IsOwnDevice(vAcc, c.S(2)) || !m_vState.m_dicArenaMatch.TryGetValue(vAcc.m_lSerialNO, out var vMatch) || vMatch.Item2 != c.I(6))
 				return Result(-1);
-			int iType = c.I(5) == 1 ? m_iArenaKey : m_iOdin, iPrice = ArenaShop(c.I(5), 13)["PriceValue"].AsInt;
+			int iType = c.I(5) == 1 ? m_iArenaKey : m_iOdin, iPrice = ArenaShop(c.I(5), (int)TM_ShopGoodsType.ArenaPoint)["PriceValue"].AsInt;
 			if (Count(vAcc, iType) < iPrice)
 				return Result(c.I(5) == 1 ? -19 : -18);
 			vAcc.m_dicResources[iType] = Count(vAcc, iType) - iPrice;
@@ -171,13 +171,13 @@ namespace TM_GameServer
 			if (v == null || v.m_iSerial == 0 || v.m_iSerial != c.I(4))
 				return Result(-1);
 			bool bWin = c.I(5) == 1;
-			int iGain = bWin ? ArenaShop(v.m_iFeeType, 13)["Count"].AsInt : 0;
+			int iGain = bWin ? ArenaShop(v.m_iFeeType, (int)TM_ShopGoodsType.ArenaPoint)["Count"].AsInt : 0;
 			v.m_iPoint += iGain;
 			v.m_iLostStreak = bWin ? 0 : v.m_iStreak;
 			v.m_iStreak = bWin ? v.m_iStreak + 1 : 0;
 			v.m_iMaxStreak = Math.Max(v.m_iMaxStreak, v.m_iStreak);
 			if (bWin) ++v.m_iWin; else ++v.m_iLoss;
-			vAcc.m_dicResources[m_iFame] = Count(vAcc, m_iFame) + ArenaShop(v.m_iFeeType, 14)["Count"].AsInt * (bWin ? 2 : 1);
+			vAcc.m_dicResources[m_iFame] = Count(vAcc, m_iFame) + ArenaShop(v.m_iFeeType, (int)TM_ShopGoodsType.FamePoint)["Count"].AsInt * (bWin ? 2 : 1);
 			v.m_iSerial = 0;
 			return Answer(0, One(R("Result", 0, "League", League(v), "Win Count", bWin ? v.m_iStreak : v.m_iLostStreak, "Gain Point", iGain, "Gain Total", v.m_iPoint,
 								   "Point", v.m_iPoint, "Result Win", bWin)), Resources(vAcc));

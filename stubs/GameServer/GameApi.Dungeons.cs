@@ -19,10 +19,11 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		// resource types (TM_ResourceType)
-		const int m_iDailyKey = 303, m_iKayaKey = 306, m_iRaidKey = 305;
+		const int m_iDailyKey = (int)TM_ResourceType.daily_key, m_iKayaKey = (int)TM_ResourceType.kaya_key, m_iRaidKey = (int)TM_ResourceType.raid_key;
 		// the resource of a reward's goods type (TM_ShopGoodsType): gold, the five stones, odin
-		static readonly Dictionary<int, int> m_dicGoodsResources = new Dictionary<int, int> { { 6, 1 }, { 7, 101 }, { 8, 102 }, { 9, 103 }, { 10, 104 }, { 11, 105 }, { 15, 2 } };
+		static readonly Dictionary<int, int> m_dicGoodsResources = new Dictionary<int, int> { { (int)TM_ShopGoodsType.gold, (int)TM_ResourceType.gold },
+			{ (int)TM_ShopGoodsType.UpgradeStone_fire, (int)TM_ResourceType.fire_halcon }, { (int)TM_ShopGoodsType.UpgradeStone_ice, (int)TM_ResourceType.ice_halcon }, { (int)TM_ShopGoodsType.UpgradeStone_thunder, (int)TM_ResourceType.thunder_halcon },
+			{ (int)TM_ShopGoodsType.UpgradeStone_poison, (int)TM_ResourceType.poison_halcon }, { (int)TM_ShopGoodsType.UpgradeStone_dark, (int)TM_ResourceType.dark_halcon }, { (int)TM_ShopGoodsType.odin, (int)TM_ResourceType.odin } };
 
 		void AddDungeonAPIs()
 		{
@@ -112,7 +113,7 @@ namespace TM_GameServer
 			vAcc.m_vPveRewards.Clear();
 			vAcc.m_vPveItems.Clear();
 			ChartRow("TM_ITEM_CHART", 0);
-			if (vStage["btType"].AsInt == 3)
+			if (vStage["btType"].AsInt == (int)TM_StageType.daily)
 			{
 				// the daily dungeon: today's element at rate 1 by a key, else odin; the stones of the reward row
 				Row vReward = ConfigRows("Shop").FirstOrDefault(v => v.L("TabIndex") == 101 && v.L("GoodsType") == c.L(6) && v.L("Difficult") == vStage["btDifficulty"].AsInt);
@@ -134,12 +135,12 @@ namespace TM_GameServer
 				int iHotTime = m_vState.HotTimeRate(TM_EventType.hottime_advancestone, vStage["btType"].AsInt);
 				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>(c.I(6), m_vRandom.Next((int)vGamble.L("CountMIN"), (int)vGamble.L("CountMAX") + 1) * iRate * (100 + iHotTime) / 100));
 			}
-			else if (vStage["btType"].AsInt == 4)
+			else if (vStage["btType"].AsInt == (int)TM_StageType.kaya)
 			{
 				// the Tower of Kaya: a key, a floor up to the one above the highest cleared; the floor's reward, the first
 				// clear's or a later one's
 				string strSlot = vAcc.m_btSlotIndex.ToString(CultureInfo.InvariantCulture);
-				Func<int, bool> IsCleared = iFloor => vAcc.m_vSTAGEs.Any(v => v["Slot Index"] == strSlot && v.L("Perfect") > 0 && ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", (int)v.L("Stage ID")) is JSONNode vRow && vRow["btType"].AsInt == 4 && vRow["iMission"].AsInt == iFloor);
+				Func<int, bool> IsCleared = iFloor => vAcc.m_vSTAGEs.Any(v => v["Slot Index"] == strSlot && v.L("Perfect") > 0 && ChartRow("tm_stage_chart.json", "TM_STAGE_CHART", (int)v.L("Stage ID")) is JSONNode vRow && vRow["btType"].AsInt == (int)TM_StageType.kaya && vRow["iMission"].AsInt == iFloor);
 				int iFloor = vStage["iMission"].AsInt;
 				if (Count(vAcc, m_iKayaKey) <= 0 || (iFloor > 1 && !IsCleared(iFloor - 1)))
 					return Result(-30);
@@ -147,7 +148,7 @@ namespace TM_GameServer
 				Row vReward = ConfigRows("Shop").First(v => v.L("TabIndex") == 104 && v.L("Difficult") == iFloor && v.L("Rank") == (IsCleared(iFloor) ? 1 : 0));
 				vAcc.m_vPveRewards.Add(new KeyValuePair<int, int>((int)vReward.L("GoodsType"), (int)vReward.L("Count")));
 			}
-			else if (vStage["btType"].AsInt == 5)
+			else if (vStage["btType"].AsInt == (int)TM_StageType.raid)
 			{
 				// the raid: a key; the chosen ticket's reward (its gamble group): as many pieces of its kind (weapon,
 				// armor, sub-weapon, accessory by the parts TM_EquipPart groups so) for the character's class as its

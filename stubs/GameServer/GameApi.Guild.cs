@@ -14,11 +14,11 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		// TM_GuildBasicType
-		const int	m_iMaxMember = 1, m_iCreatePrice = 2, m_iCoolTime = 5, m_iNameMin = 6, m_iNameMax = 7, m_iSkillResetPrice = 8, m_iDescriptionMax = 9;
+		const int	m_iMaxMember = (int)TM_GuildBasicType.MaxinumMember, m_iCreatePrice = (int)TM_GuildBasicType.CreatePrice, m_iCoolTime = (int)TM_GuildBasicType.AfterSecedeCoolTime, m_iNameMin = (int)TM_GuildBasicType.GuildNameMinLen,
+					m_iNameMax = (int)TM_GuildBasicType.GuildNameMaxlen, m_iSkillResetPrice = (int)TM_GuildBasicType.GuildSkillResetPrice, m_iDescriptionMax = (int)TM_GuildBasicType.GuildDescriptionMaxLen;
 		const byte	m_btOwner = 255;
 		const int	m_iNoticePage = 7;
-		const int	m_iTerritoryKey = 307;		// TM_ResourceType.Territory_key
+		const int	m_iTerritoryKey = (int)TM_ResourceType.Territory_key;
 
 		// TM_GUILD_BASIC_CHART iData of a TM_GuildBasicType
 		internal static bool IsPlunderStage(int iStage) { return ChartRow("TM_STAGE_CHART", iStage)?["btType"].AsInt == (int)TM_StageType.plunder; }

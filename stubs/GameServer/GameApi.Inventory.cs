@@ -14,7 +14,7 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		const int m_iGold = 1, m_iOdin = 2;
+		const int m_iGold = (int)TM_ResourceType.gold, m_iOdin = (int)TM_ResourceType.odin;
 		// the inventory's steps: the first size, the slots one step adds, the odin it costs and the last size
 		const int m_iInvenFirst = 50, m_iInvenStep = 10, m_iInvenStepOdin = 10, m_iInvenLast = 80;
 
@@ -99,7 +99,7 @@ namespace TM_GameServer
 				if (vSet.Length == 3)
 				{
 					vGrant.AddRange(new[] { new[] { vSet[0], 0, 0, 20 }, new[] { vSet[1], 7, 0, 20 }, new[] { vSet[2], 7, 0, 1 } });
-					int iHalcon = 101 + ChartRow("TM_ITEM_CHART", vSet[0])["btElementType"].AsInt;
+					int iHalcon = (int)TM_ResourceType.fire_halcon + ChartRow("TM_ITEM_CHART", vSet[0])["btElementType"].AsInt;
 					vAcc.m_dicResources[iHalcon] = Count(vAcc, iHalcon) + ChartRow("TM_ITEM_GRADE_CHART", 1)["iGradeupItem"].AsInt;
 				}
 				foreach (int[] v in vGrant)
@@ -247,8 +247,8 @@ namespace TM_GameServer
 		{
 			Account vAcc = UpdateAccount(c);
 			Row vItem = vAcc == null ? null : Item(vAcc, c.L(5));
-			int iHalcon = vItem == null ? 0 : 101 + ItemData(vItem)["btElementType"].AsInt;
-			if (vItem == null || I(vItem, "Upgrade") < 20 || I(vItem, "Grade") >= 7 || iHalcon > 105 || Count(vAcc, iHalcon) < GradeCost(vItem, "iGradeupItem"))
+			int iHalcon = vItem == null ? 0 : (int)TM_ResourceType.fire_halcon + ItemData(vItem)["btElementType"].AsInt;
+			if (vItem == null || I(vItem, "Upgrade") < 20 || I(vItem, "Grade") >= 7 || iHalcon > (int)TM_ResourceType.dark_halcon || Count(vAcc, iHalcon) < GradeCost(vItem, "iGradeupItem"))
 				return Result(-1);
 			if (!Pay(vAcc, 0, GradeCost(vItem, "iGradeupCost")))
 				return Result(-19);

@@ -12,10 +12,11 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		const int	m_iFriendship	= 3;												// TM_ResourceType
+		const int	m_iFriendship	= (int)TM_ResourceType.friendship;
 		const int	m_iGiftSeconds	= 24 * 3600;										// one gift to a friend a day
-		const int	m_iFeeCollect	= 100, m_iFeePayment = 101, m_iReturnFeeCollect = 102, m_iReturnFeePayment = 103;	// TM_MailType
-		const int	m_iSendGoldFormula = 135;											// TM_StatType.SendGoldInfo + 1
+		const int	m_iFeeCollect	= (int)TM_MailType.Exchange_FeeCollect, m_iFeePayment = (int)TM_MailType.Exchange_FeePayment,
+					m_iReturnFeeCollect = (int)TM_MailType.Exchange_Return_FeeCollect, m_iReturnFeePayment = (int)TM_MailType.Exchange_Return_FeePayment;
+		const int	m_iSendGoldFormula = (int)TM_StatType.SendGoldInfo + 1;				// its TM_FORMULA_CHART row (TM_FormulaData.GetFormulaData)
 
 		void AddMailApis()
 		{

@@ -14,14 +14,15 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		const int	m_iAttendStartID	= 50001;	// TM_MissionMGR.m_iATTEND_START_ID / m_iATTEND_END_ID
-		const int	m_iAttendEndID		= 50028;
+		const int	m_iAttendStartID	= TM_MissionMGR.m_iATTEND_START_ID;
+		const int	m_iAttendEndID		= TM_MissionMGR.m_iATTEND_END_ID;
 		const int	m_iNotRewardable	= -3;		// an unknown, unfinished or already rewarded mission
-		const int	m_iPenaltyGoods		= 23;		// TM_ShopGoodsType.penalty
-		const int	m_iCouponMail		= 0;		// TM_MailType.coupon
+		const int	m_iPenaltyGoods		= (int)TM_ShopGoodsType.penalty;
+		const int	m_iCouponMail		= (int)TM_MailType.coupon;
 
 		// TM_MissionRewardType -> TM_ResourceType (gold, cash, advpoint, potion, suppress, item, halcon, exp/gold/item boost, fame, random halcon, key)
-		static readonly int[] m_vRewardResources = { 1, 2, 301, 401, 204, 0, 0, 202, 201, 203, 4, 0, 501 };
+		static readonly int[] m_vRewardResources = { (int)TM_ResourceType.gold, (int)TM_ResourceType.odin, (int)TM_ResourceType.adv_point, (int)TM_ResourceType.hp_potion, (int)TM_ResourceType.suppress_boost, 0, 0,
+			(int)TM_ResourceType.exp_boost, (int)TM_ResourceType.gold_boost, (int)TM_ResourceType.item_boost, (int)TM_ResourceType.fame, 0, (int)TM_ResourceType.mysterybox_key };
 
 		void AddMissionsAPIs()
 		{

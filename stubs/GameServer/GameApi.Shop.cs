@@ -25,7 +25,7 @@ namespace TM_GameServer
 		}
 
 		// the price type's resource (TM_ShopPriceType gold, odin, -, friendship, honor) and its shortage code; cash is not sold here
-		static readonly int[] m_vPriceResource	= { 1, 2, 0, 3, 4 };
+		static readonly int[] m_vPriceResource	= { (int)TM_ResourceType.gold, (int)TM_ResourceType.odin, 0, (int)TM_ResourceType.friendship, (int)TM_ResourceType.fame };
 		static readonly int[] m_vShortageCode	= { -19, -18, -1, -1, -20 };
 
 		Row ResourceRow(Account vAcc, int iType)

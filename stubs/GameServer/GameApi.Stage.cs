@@ -18,9 +18,8 @@ namespace TM_GameServer
 {
 	public partial class GameApi
 	{
-		// resource types (TM_ResourceType)
-		const int m_iAdvPoint = 301, m_iSweepTicket = 204;
-		static readonly int[] m_vBoostTypes = { 201, 202, 203 };
+		const int m_iAdvPoint = (int)TM_ResourceType.adv_point, m_iSweepTicket = (int)TM_ResourceType.suppress_boost;
+		static readonly int[] m_vBoostTypes = { (int)TM_ResourceType.gold_boost, (int)TM_ResourceType.exp_boost, (int)TM_ResourceType.item_boost };
 		static readonly string[] m_vRankKeys = { "Perfect", "Good", "NotBad", "Failed" };
 
 		void AddStageAPIs()

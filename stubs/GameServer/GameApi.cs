@@ -295,9 +295,9 @@ namespace TM_GameServer
 			GrantSpareItems(vAcc);
 			List<Row> vResources = Resources(vAcc);
 			List<Row> vCHARs = vAcc.m_vCHARs.Where(v => v != null).Select(v => WithInven(vAcc, v)).ToList();
-			return Answer(0, One(R("Table Type", 2)), vResources, One(R("Table Type", 3)), vCHARs,
-						  One(R("Table Type", 4)), vAcc.m_vITEMs, One(R("Table Type", 5)), vAcc.m_vSTAGEs,
-						  One(R("Table Type", 6)), vAcc.m_vSKILLs, One(R("Table Type", 7)), vAcc.m_dicMISSIONs.Values);
+			return Answer(0, One(R("Table Type", (int)TM_TableType.Resource)), vResources, One(R("Table Type", (int)TM_TableType.Character)), vCHARs,
+						  One(R("Table Type", (int)TM_TableType.Inventory)), vAcc.m_vITEMs, One(R("Table Type", (int)TM_TableType.Stage)), vAcc.m_vSTAGEs,
+						  One(R("Table Type", (int)TM_TableType.Skill)), vAcc.m_vSKILLs, One(R("Table Type", (int)TM_TableType.Mission)), vAcc.m_dicMISSIONs.Values);
 		}
 
 		// v1 game DB, v2 account number, v3 platform: the shop (server.json "Shop"); the account's buy counts are not kept yet
@@ -411,7 +411,7 @@ namespace TM_GameServer
 		static readonly string[] m_vStageKeys	= { null, null, null, null, "Slot Index", "Stage ID", "Perfect", "Good", "NotBad", "Failed" };
 		static readonly string[] m_vSkillKeys	= { null, null, null, null, "Slot Index", "Skill ID", "Learning", "IsEquip", "StatLevel0", "StatLevel1", "StatLevel2" };
 		static readonly string[] m_vMissionKeys	= { null, null, null, null, "GUID", "Mission ID", "Complete", "Rewarded", "CreateTick", "Progress" };
-		const int m_iOptionIndex = 16, m_iOptionCount = 3, m_iOptionPackDIV = 1000;
+		const int m_iOptionIndex = 16, m_iOptionCount = TYPE.TM_ItemDefine.TM_MAX_OPTION_COUNT, m_iOptionPackDIV = 1000;
 
 		static Row MapRow(JSONNode vRow, string[] vKeys)
 		{

@@ -41,7 +41,7 @@ namespace TM_GameServer
 			if (s_vBattlefields == null)
 			{
 				JSONNode vChart = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData", "Charts", "tm_stage_chart.json")));
-				s_vBattlefields = new HashSet<int>(vChart["TM_STAGE_CHART"].Childs.Where(v => v["btType"].AsInt == 2).Select(v => v["iID"].AsInt));
+				s_vBattlefields = new HashSet<int>(vChart["TM_STAGE_CHART"].Childs.Where(v => v["btType"].AsInt == (int)TM_StageType.battlefield).Select(v => v["iID"].AsInt));
 			}
 			if (!s_vBattlefields.Contains(iMapID))
 				return -1;
