@@ -105,7 +105,7 @@ public static partial class PlayerSetup
 	{
 		MonoBehaviour vTopMenu = (MonoBehaviour)Get(vUI, "m_vTopMenu");
 		GameObject[] vActions = (GameObject[])Get(vTopMenu, "m_vUserAction");
-		TM_StageCtrl vDuel = vActions[(int)TM_DetailInfoUserActionType.ArenaInvite].AddComponent<TM_StageCtrl>(), vRTDuel = vActions[2].AddComponent<TM_StageCtrl>();
+		TM_StageCtrl vDuel = vActions[(int)TM_DetailInfoUserActionType.ArenaInvite].AddComponent<TM_StageCtrl>(), vRTDuel = vActions[(int)TM_DetailInfoUserActionType.DuelPvp].AddComponent<TM_StageCtrl>();
 		vDuel.a_iStageID = 10020100;
 		vRTDuel.a_iStageID = 10030100;
 		Tap(vDuel.gameObject, vTopMenu, "OnTryDuelRequest_PVE", vDuel);

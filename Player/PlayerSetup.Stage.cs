@@ -255,9 +255,9 @@ public static partial class PlayerSetup
 			Button(vConsum.gameObject, out _).onClick.Add(new EventDelegate(vConsum, "Reserve"));
 		}
 		TM_ExploreButtonCtrl[] vExplores = (TM_ExploreButtonCtrl[])Fill(vPrepare, "m_vExploreButtons", vWindow, Names(typeof(E_ExploreButtonType)));
-		Set(vExplores[1], "m_eButtonType", E_ExploreButtonType.Explore_Continuing);
-		Button(vExplores[0].gameObject, out _).onClick.Add(new EventDelegate(vExplores[0], "StarExplore"));
-		Button(vExplores[1].gameObject, out _).onClick.Add(new EventDelegate(vExplores[1], "ConsecutivelyExplore"));
+		Set(vExplores[(int)E_ExploreButtonType.Explore_Continuing], "m_eButtonType", E_ExploreButtonType.Explore_Continuing);
+		Button(vExplores[(int)E_ExploreButtonType.Explore_Basic].gameObject, out _).onClick.Add(new EventDelegate(vExplores[(int)E_ExploreButtonType.Explore_Basic], "StarExplore"));
+		Button(vExplores[(int)E_ExploreButtonType.Explore_Continuing].gameObject, out _).onClick.Add(new EventDelegate(vExplores[(int)E_ExploreButtonType.Explore_Continuing], "ConsecutivelyExplore"));
 		Fill(vPrepare, "m_vWarningTweens", vWindow, new[] { "warn_rating", "warn_ap", "warn_dp", "warn_hp" });
 		Set(vPrepare, "m_vRatingCompareColors", new[] { Color.white, Color.red, Color.blue });
 		Fill(vPrepare, "m_vStageStartLock", vWindow, new[] { "start_lock" });
