@@ -66,7 +66,7 @@ public static partial class PlayerSetup
 		GameObject[] vTabs = (GameObject[])Fill(vUI, "m_vInventoryTabList", vRoot, Names(vUI.GetType().GetNestedType("TM_InventoryTabType", m_eFlags)));
 		string[] vTabTypes = { null, "TM_CharacterInfoCtrl", "TM_GrowItemCtrl", "TM_MixItemCtrl", "TM_AdvancementItemCtrl", "TM_TranscendItemCtrl", "TM_ReinforceItemCtrl", "TM_ItemSellCtrl" };
 		for (int i = 1; i < vTabs.Length; i++) vTabs[i].AddComponent(Game(vTabTypes[i]));
-		Fill((Component)vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckBoxLabels", vTabs[7], Numbered("grade", 8));
+		Fill(vTabs[7].GetComponent(Game("TM_ItemSellCtrl")), "m_vCheckBoxLabels", vTabs[7], Numbered("grade", 8));
 		// sell all: its button, the grade boxes that pick the tab's items of a grade, the sell and cancel buttons
 		MonoBehaviour vSell = (MonoBehaviour)vTabs[7].GetComponent(Game("TM_ItemSellCtrl"));
 		Fill(vSell, "m_vCheckMarks", vTabs[7], Numbered("mark", 8));

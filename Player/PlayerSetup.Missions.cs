@@ -238,7 +238,7 @@ public static partial class PlayerSetup
 			for (int i = 0; i < iCount; i++)
 			{
 				GameObject vChild = Child(vPage, vField.Name + (vField.FieldType.IsArray ? i.ToString() : ""));
-				vArray.SetValue(vType == typeof(GameObject) ? vChild : (object)vChild.AddComponent(vType), i);
+				vArray.SetValue(vType == typeof(GameObject) ? vChild : vChild.AddComponent(vType), i);
 			}
 			vField.SetValue(vSetup, vField.FieldType.IsArray ? vArray : vArray.GetValue(0));
 		}

@@ -833,7 +833,7 @@ namespace M4NetLib
             if (!CanRead(wLength)) {
                 return false;
             }
-            b = (Double)BitConverter.ToDouble(m_buf, m_wOffset);
+            b = BitConverter.ToDouble(m_buf, m_wOffset);
             IncOffset(wLength);
             return true;
         }
@@ -843,7 +843,7 @@ namespace M4NetLib
             if (!CanRead(wLength)) {
                 return false;
             }
-            b = (float)BitConverter.ToSingle(m_buf, m_wOffset);
+            b = BitConverter.ToSingle(m_buf, m_wOffset);
             IncOffset(wLength);
             return true;
         }

@@ -371,7 +371,7 @@ public class TM_DetailinfoCtrl : TM_SimpleComp
 
     protected void ResetSkill(TM_ItemBase vITEM)
     {
-		if((int)vITEM.a_vItemData.a_eEquipPartID == (int)TM_EquipPart.weapon && vITEM.a_vItemSkill != null)
+		if(vITEM.a_vItemData.a_eEquipPartID == TM_EquipPart.weapon && vITEM.a_vItemSkill != null)
 		{
 			m_vSkillSet.SetActive(true);
 			ResetLocalizeKEY(m_vSkillName, vITEM.a_vItemSkill.a_vCharSkillData.a_strNameKey);

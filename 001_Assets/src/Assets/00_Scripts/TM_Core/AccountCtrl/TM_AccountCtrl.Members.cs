@@ -73,7 +73,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		if (iCount <= 0)
 			return;
 
-		m_vResources[eType] = Math.Min(GetResources(eType) + iCount, (long)vData.a_iCountMAX);
+		m_vResources[eType] = Math.Min(GetResources(eType) + iCount, vData.a_iCountMAX);
 		m_vKeyChargeTime[eType] = dtCharge.AddMinutes(iCount * vData.a_iChargeTime);
 	}
 

@@ -70,7 +70,7 @@ class TM_BattlefieldPrepareCtrl : TM_SimpleComp
 
 	public void ResetBattlefieldPrepare(EventDelegate vCloseDelegate)
 	{
-		(TM_UIBase.a_vCurrentUI.a_vUICamera as Behaviour).enabled = true;
+		TM_UIBase.a_vCurrentUI.a_vUICamera.enabled = true;
 		m_vCloseDelegate	= vCloseDelegate;
 
 		this.ResetDifficultyButtons();
