@@ -11,8 +11,8 @@ public class TM_FieldPlayerListItemCtrl : TM_Component
 		kill,
 		death,
 		revival,
-		test1,
-		test2
+		kickdeath,
+		notattacktime
 	}
 
 	protected TM_CharacterCtrl m_vItemCtrl;
@@ -284,11 +284,11 @@ public class TM_FieldPlayerListItemCtrl : TM_Component
 			{
 				this.m_vItemCtrl.a_iDEATH
 			});
-			base.ResetFormatKEY(this.GetItemLabel(TM_FieldPlayerListItemCtrl.TM_UserLabel.test1), "text_key_ui_format_val", new object[]
+			base.ResetFormatKEY(this.GetItemLabel(TM_FieldPlayerListItemCtrl.TM_UserLabel.kickdeath), "text_key_ui_format_val", new object[]
 			{
 				this.m_vItemCtrl.a_iKICKDEATH
 			});
-			base.ResetFormatKEY(this.GetItemLabel(TM_FieldPlayerListItemCtrl.TM_UserLabel.test2), "text_key_ui_format_val", new object[]
+			base.ResetFormatKEY(this.GetItemLabel(TM_FieldPlayerListItemCtrl.TM_UserLabel.notattacktime), "text_key_ui_format_val", new object[]
 			{
 				this.m_vItemCtrl.a_fNOTATTACKTIME
 			});
