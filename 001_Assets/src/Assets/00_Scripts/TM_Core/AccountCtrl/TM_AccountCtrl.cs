@@ -16,16 +16,16 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		if (OnAPI_UPATE_WWWRESULT_CHECK(vRESULT, bERROR, strERROR) == false)
 			return;
 
-		var vGEXT0 = vRESULT["table0"];
-		int iRET = TM_JSONCtrl.GetINT(vGEXT0[0], "Result", 0);
-		if (vGEXT0 == null || TM_JSONCtrl.GetINT(vGEXT0[0], "Result", -1) == -20)
+		var vTABLE0 = vRESULT["table0"];
+		int iRET = TM_JSONCtrl.GetINT(vTABLE0[0], "Result", 0);
+		if (vTABLE0 == null || TM_JSONCtrl.GetINT(vTABLE0[0], "Result", -1) == -20)
 		{
 			m_bAPIResultFail = true;
 			m_eSTEP = STEP.Wait;
 			TM_UIBase.a_vCurrentUI.MessageBox(TM_MBType.OneButton, Localization.Get("text_key_ui_honorpoint_shortage"), new string[1] { "text_key_ui_ok" }, new EventDelegate[][] { new EventDelegate[] { CreateEventDelegate(this, "ResetStepSkip") } }, true);
 			return;
 		}
-		else if (vGEXT0 == null || TM_JSONCtrl.GetINT(vGEXT0[0], "Result", -1) == -201)
+		else if (vTABLE0 == null || TM_JSONCtrl.GetINT(vTABLE0[0], "Result", -1) == -201)
 		{
 			m_bAPIResultFail = true;
 			m_eSTEP = STEP.Wait;
@@ -33,7 +33,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			TM_IAPPurchaseMGR.a_inst.DeleteLocalReceipt();
 			return;
 		}
-		else if (vGEXT0 == null || TM_JSONCtrl.GetINT(vGEXT0[0], "Result", -1) == -203)
+		else if (vTABLE0 == null || TM_JSONCtrl.GetINT(vTABLE0[0], "Result", -1) == -203)
 		{
 			m_bAPIResultFail = true;
 			m_eSTEP = STEP.Wait;
@@ -43,11 +43,11 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		}
 		else if (iRET == 0)
 		{
-			JSONNode vGEXT1 = vRESULT["table1"];
+			JSONNode vTABLE1 = vRESULT["table1"];
 			TM_GearItem vFirstItem = null;
-			for (int i = 0; i < vGEXT1.Count; ++i)
+			for (int i = 0; i < vTABLE1.Count; ++i)
 			{
-				int iChartID = TM_JSONCtrl.GetINT(vGEXT1[i], m_strItemIDKEY);
+				int iChartID = TM_JSONCtrl.GetINT(vTABLE1[i], m_strItemIDKEY);
 				TM_ItemData vChart = TM_GlobalChartMGR.a_inst.GetData<TM_ItemData>(TM_ChartType.Item, iChartID);
 				TM_GearItem vItem = TM_ItemBase.CreateItem<TM_GearItem>(vChart);
 				if (vItem == null)
@@ -55,15 +55,15 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 					m_eSTEP = STEP.Completed;
 					return;
 				}
-				vItem.a_lGUID = TM_JSONCtrl.GetLONG(vGEXT1[i], "GUID");
-				vItem.a_eGrade = (TM_ItemGradeType)TM_JSONCtrl.GetBYTE(vGEXT1[i], "Grade");
+				vItem.a_lGUID = TM_JSONCtrl.GetLONG(vTABLE1[i], "GUID");
+				vItem.a_eGrade = (TM_ItemGradeType)TM_JSONCtrl.GetBYTE(vTABLE1[i], "Grade");
 				for (int j = 0; j < 3; ++j)
 				{
-					int id = TM_JSONCtrl.GetINT(vGEXT1[i], m_strItemOptionID + j);
+					int id = TM_JSONCtrl.GetINT(vTABLE1[i], m_strItemOptionID + j);
 					var option = TM_GlobalChartMGR.a_inst.GetOption(id);
 					if (option == null)
 						continue;
-					float fRATE = TM_JSONCtrl.GetFLOAT(vGEXT1[i], "OptionRateID" + j);
+					float fRATE = TM_JSONCtrl.GetFLOAT(vTABLE1[i], "OptionRateID" + j);
 					var optionCore = TM_ItemOptionBase.CopyOption<TM_ItemOptionBase>(option, vItem.a_vItemData, fRATE);
 					if (optionCore == null)
 						continue;
@@ -169,15 +169,15 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			return;
 		}
 
-		var vGEXT0 = vRESULT["table0"];
-		if (vGEXT0 == null)
+		var vTABLE0 = vRESULT["table0"];
+		if (vTABLE0 == null)
 		{
 			m_bAPIResultFail = true;
 			m_eSTEP = STEP.Completed;
 			return;
 		}
 
-		int iRET = TM_JSONCtrl.GetINT(vGEXT0[0], "Result", 0);
+		int iRET = TM_JSONCtrl.GetINT(vTABLE0[0], "Result", 0);
 		if (iRET != 0)
 		{
 			m_bAPIResultFail = true;
@@ -185,7 +185,7 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 			return;
 		}
 
-		m_vGuild.ParseTargetTerritory(vGEXT0[0]);
+		m_vGuild.ParseTargetTerritory(vTABLE0[0]);
 		m_eSTEP = STEP.Completed;
 		ExecDelegate(vResult);
 	}
@@ -195,8 +195,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		if (!OnAPI_UPATE_WWWRESULT_CHECK(vRESULT, bERROR, strERROR))
 			return;
 		
-		var vGEXT0 = vRESULT["table0"];
-		if (vGEXT0 == null || vResult == null)
+		var vTABLE0 = vRESULT["table0"];
+		if (vTABLE0 == null || vResult == null)
 		{
 			m_eSTEP = STEP.Completed;
 			return;
@@ -204,10 +204,10 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 		List<TM_GuildNotice>	vNotices = new List<TM_GuildNotice>();
 
-		for (int i = 0; i < vGEXT0.Count; ++i)
+		for (int i = 0; i < vTABLE0.Count; ++i)
 		{
 			TM_GuildNotice vNotice = new TM_GuildNotice();
-			vNotice.FromJSON(vGEXT0[i]);
+			vNotice.FromJSON(vTABLE0[i]);
 			vNotices.Add(vNotice);
 		}
 
@@ -222,8 +222,8 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 		if (!OnAPI_UPATE_WWWRESULT_CHECK(vRESULT, bERROR, strERROR))
 			return;
 
-		var vGEXT0 = vRESULT["table0"];
-		if (vGEXT0 == null || vResult == null)
+		var vTABLE0 = vRESULT["table0"];
+		if (vTABLE0 == null || vResult == null)
 		{
 			m_eSTEP = STEP.Completed;
 			m_bAPIResultFail = true;
@@ -232,10 +232,10 @@ public partial class TM_AccountCtrl : TM_SimpleComp
 
 		List<TM_GuildNotice> vNotices = new List<TM_GuildNotice>();
 
-		for (int i = 0; i < vGEXT0.Count; ++i)
+		for (int i = 0; i < vTABLE0.Count; ++i)
 		{
 			TM_GuildNotice vNotice = new TM_GuildNotice();
-			vNotice.FromJSON(vGEXT0[i]);
+			vNotice.FromJSON(vTABLE0[i]);
 			vNotices.Add(vNotice);
 		}
 
