@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// using ZENDALIX;
 
 [AddComponentMenu("")]
 public class TM_SkillComponent_Linked : TM_SkillComponentBase

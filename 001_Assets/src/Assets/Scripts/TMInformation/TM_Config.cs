@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// using TM_Process_Ext;
 
 public static class TM_Constant
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-// using evdeVio;
 
 [AddComponentMenu("TMComponent/Unit/Monster Ctrl")]
 public class TM_MonsterCtrl : TM_MoveableUnit

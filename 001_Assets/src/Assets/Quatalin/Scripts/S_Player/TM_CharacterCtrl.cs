@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-// using evdeVio;
 
 [AddComponentMenu("TMComponent/Unit/Character Ctrl")]
 public class TM_CharacterCtrl : TM_MoveableUnit

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// using Simple;
 using SimpleJSON;
 
 //! 게임내부 갱신 관련 API

@@ -5,7 +5,6 @@ using System;
 using SimpleJSON;
 
 using M4NetLib; 
-// using M4.Json;
 
 public partial class TM_AccountCtrl : TM_SimpleComp
 {
