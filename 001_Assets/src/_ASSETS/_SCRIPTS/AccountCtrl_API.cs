@@ -6,7 +6,7 @@ using M4NetCommon;
 
 public partial class TM_AccountCtrl : TM_SimpleComp 
 {
-	#region Step 2 : Response
+	#region API Requests
 
     public IEnumerator DoAPI_PVE_STAGE_RESULT(int iStageID, bool bSuccess, EventDelegate onFinish = null)
     {
