@@ -30,6 +30,18 @@ public class GuildWarTests
 		}
 	}
 
+	// The war's hours by the clock (a table as server.json's "GuildWar"): the plunder war from midnight, ended a minute ago;
+	// the town's plunder button shows its result.
+	static void EndTheWar()
+	{
+		string strEnd = DateTime.Now.AddMinutes(-1).ToString("HH:mm");
+		SimpleJSON.JSONNode vWar = SimpleJSON.JSON.Parse("[{ \"State\": 2, \"Start\": \"00:00\", \"End\": \"" + strEnd + "\" }]");
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Zero);
+		Assert.True(TestGame.RunUntil(() => TM_AccountCtrl.a_eWarState == TM_GuildWarState.Plunder));
+		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Parse(strEnd));
+		Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+	}
+
 	[Fact]
 	public void TheMasterDemotesAnElder_BothSeeTheLowerGrade_TheMemberReadsTheMastersNotice()
 	{
@@ -117,8 +129,6 @@ public class GuildWarTests
 	[Fact]
 	public void TheWarEnds_TheHolderGetsTheMapsGold_TheSecondGuildTheFameOfItsRank_ByMail()
 	{
-		string strEnd = DateTime.Now.AddMinutes(-1).ToString("HH:mm");	// ended a minute ago: the town's plunder button shows its result
-		SimpleJSON.JSONNode vWar = SimpleJSON.JSON.Parse("[{ \"State\": 2, \"Start\": \"00:00\", \"End\": \"" + strEnd + "\" }]");
 		GameState vState = TestGame.a_vServer.a_vState;
 		const string strLetter = "/ui_castle_town01/m_vPopupUIs/popup_letterbox(Clone)/m_vGrid/ui_listitem_letter(Clone)/";
 		using (OtherPlayer vFirst = new OtherPlayer("war-r"))
@@ -130,10 +140,7 @@ public class GuildWarTests
 			NewGuild("Swans", "war-s", null, 0).m_dicTerritoryPoints[1] = 10;
 		}
 		TestGame.EnterTown("war-s", "Famekeeper");
-		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Zero);
-		Assert.True(TestGame.RunUntil(() => TM_AccountCtrl.a_eWarState == TM_GuildWarState.Plunder));
-		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Parse(strEnd));
-		Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+		EndTheWar();
 		Program.Execute("touch /ui_castle_town01/btn_plunder_end");
 		const string strResult = "/ui_castle_town01/m_vPopupUIs/popup_plunder_result(Clone)/m_vGrid/ui_item_plunder_result(Clone)/";
 		Assert.True(TestGame.Shows(Label(strResult + "m_vStageName", "Goblin Valley")));
@@ -151,8 +158,6 @@ public class GuildWarTests
 	[Fact]
 	public void AGuildPastTheCharts_ItsFrameIsTheFirst_ItsRankPastTheRewardsStopsNoMessage()
 	{
-		string strEnd = DateTime.Now.AddMinutes(-1).ToString("HH:mm");
-		SimpleJSON.JSONNode vWar = SimpleJSON.JSON.Parse("[{ \"State\": 2, \"Start\": \"00:00\", \"End\": \"" + strEnd + "\" }]");
 		GameState vState = TestGame.a_vServer.a_vState;
 		TestGame.EnterTown("war-f", "Fifth");
 		lock (vState)	// four guilds with more points in the first territory
@@ -165,10 +170,7 @@ public class GuildWarTests
 		}
 		TestGame.EnterTown("war-f", "Fifth");
 		Assert.True(TestGame.Shows("/in_game_dynamic_gauge_base(Clone)/frame  [guild_frame_01]"));
-		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Zero);
-		Assert.True(TestGame.RunUntil(() => TM_AccountCtrl.a_eWarState == TM_GuildWarState.Plunder));
-		TestGame.a_vServer.a_vSocket.WarClock(vWar, TimeSpan.Parse(strEnd));
-		Assert.True(TestGame.Shows("/ui_castle_town01/btn_plunder_end  "));
+		EndTheWar();
 		TM_GameServer.Program.Command(TestGame.a_vServer, "announce The war is over.");
 		Assert.True(TestGame.Shows("/ui_castle_town01/chat_notice/m_vChatMsgLabel  \"The war is over.\""));
 	}
