@@ -26,12 +26,12 @@ public class TM_ChatNoticeCtrl : TM_Component
     {
         base.Awake();
 
+        m_fPosition = m_vChatMsgLabel.transform.localPosition.x;
+
         if (m_vSaveNotice != null)
         {
 			ReceiveCS_MSG(m_vSaveNotice);
         }
-
-        m_fPosition = m_vChatMsgLabel.transform.localPosition.x;
 
         if (string.IsNullOrEmpty(m_vChatTitleLabel.text) || string.IsNullOrEmpty(m_vChatMsgLabel.text))
         {
