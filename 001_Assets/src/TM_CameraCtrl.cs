@@ -148,8 +148,8 @@ public class TM_CameraCtrl : TM_Component {
             return;
 
         m_fWarpTIME = m_fWarpTime;
-        m_eCamTYPE = eCamTYPE;
         ResetDIR(m_bKeepDIR);
+        m_eCamTYPE = eCamTYPE;
     }
 
     public virtual void ResetCenter(TM_UnitBase vCenter) {
